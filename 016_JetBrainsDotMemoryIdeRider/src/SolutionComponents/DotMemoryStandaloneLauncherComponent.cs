@@ -1,0 +1,45 @@
+using System;
+using JetBrains.Application.Install.Installable;
+using JetBrains.Application.Threading;
+using JetBrains.Collections.Viewable;
+using JetBrains.ProjectModel;
+using JetBrains.Rider.Model;
+using JetBrains.Util;
+using JetBrains.Util.Diagnostics;
+
+namespace JetBrains.DotMemory.Ide.Rider.SolutionComponents
+{
+    [SolutionComponent]
+    public sealed class DotMemoryStandaloneLauncherComponent
+    {
+        private readonly InstalledProductsDiscoveryComponent myInstalledProductsDiscoveryComponent;
+        private readonly DotMemoryBackendModel myModel;
+
+        public DotMemoryStandaloneLauncherComponent(
+            InstalledProductsDiscoveryComponent installedProductsDiscoveryComponent,
+            DotMemoryRiderExternalProcessComponent externalProcessComponent)
+        {
+            myInstalledProductsDiscoveryComponent = installedProductsDiscoveryComponent;
+            // Model is read at construction; it stays null if this runs before the process model
+            // has been created.
+            myModel = externalProcessComponent.Model;
+        }
+        
+        private void OpenWorkspaceInStandalone()
+        {
+            if (!myModel.SelectedWorkspacePath.HasValue()) return;
+            
+            var workspacePath = myModel.SelectedWorkspacePath.Value;
+            
+            if (String.IsNullOrWhiteSpace(workspacePath)) return;
+            
+            // The path is quoted so that workspace paths containing spaces stay one argument.
+            var arguments = $"/open-workspace:\"{workspacePath}\"";
+
+            var newExePath = myInstalledProductsDiscoveryComponent.GetInstalledHostFolder("dotMemory")?
+                .Combine("dotMemory.UI.64");
+            
+            System.Diagnostics.Process.Start(newExePath + ".exe", arguments);
+        }
+    }
+}

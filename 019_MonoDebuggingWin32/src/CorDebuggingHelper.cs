@@ -1,0 +1,62 @@
+using System;
+using JetBrains.Annotations;
+using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Util;
+using JetBrains.Util.DataStructures;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Client.Values.Render;
+using Mono.Debugging.Debugee;
+using Mono.Debugging.TypeSystem.KnownTypes;
+using Mono.Debugging.TypeSystem.KnownTypes.Predefined;
+using Mono.Debugging.Win32.Frames;
+using Mono.Debugging.Win32.HeapView;
+using Mono.Debugging.Win32.HeapView.Delegates;
+
+namespace Mono.Debugging.Win32
+{
+  [DebuggerSessionComponent(typeof(CorDebuggerType))]
+  public class CorDebuggingHelper : DebuggingHelper<ICorValue>
+  {
+    private readonly CorDebuggerSession myDebuggerSession;
+
+    public CorDebuggingHelper(CorDebuggerSession debuggerSession, ILogger logger) : base(logger)
+    {
+      myDebuggerSession = debuggerSession;
+    }
+
+    /// <summary>
+    /// The delegate object stays pinned while the helper call runs, so the address passed to the
+    /// debuggee stays valid.
+    /// </summary>
+    public ICorValue GetDelegateMethodInfo([NotNull] IStackFrame frame, [NotNull] CorDelegateObjectHeapValueRole heapRole)
+    {
+      return MakeHelperCall(frame, (stackFrame, options, helper) => Pin(heapRole, address => helper.GetDelegateMethodInfo(address).Call(stackFrame, options)));
+    }
+
+    /// <summary>
+    /// Pins the object at its exact heap address and passes that address to func. Returns
+    /// default(T) without calling func when no pinned handle is obtained. Disposing the handle ends
+    /// the pin after func returns.
+    /// </summary>
+    private T Pin<T>([NotNull] CorObjectHeapRole heapRole, Func<long, T> func)
+    {
+      ThrowIfNotDotNet5OrHigher();
+
+      var valueAddress = heapRole.HeapReference.ExactValueAddress;
+      var handle = ICorDebugProcessEx.GetObject(heapRole.HeapReference.Process, valueAddress).GetPinnedHandleValue();
+      if (handle == null)
+        return default;
+
+      using (handle)
+        return func((long)valueAddress);
+    }
+
+    private void ThrowIfNotDotNet5OrHigher()
+    {
+      if (myDebuggerSession.DebugeeRuntime.IsDotNetCoreAtLeast(5) != default(TriState))
+        throw new InvalidOperationException("Pinning is supported starting with .NET 5");
+    }
+  }
+}

@@ -1,0 +1,25 @@
+using JetBrains.Debugger.CorApi.ComInterop;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Async.Graph.Fillers.Frames.Processors;
+using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Client;
+using Mono.Debugging.Win32.Frames;
+using Mono.Debugging.Win32.Threads;
+using Mono.Debugging.Win32.Utils;
+
+namespace Mono.Debugging.Win32.TasksView.FramesProcessing;
+
+[DebuggerSessionComponent(typeof(CorDebuggerType))]
+internal class CorTaskRunSynchronouslyProcessor : TaskRunSynchronouslyProcessor<ICorValue, ICorThread, ICorFrame>
+{
+  private readonly CorDebuggerSession myCorDebuggerSession;
+  
+  /// <summary>
+  /// Recognises Task.InternalRunSynchronously. Frames without a function are never matched.
+  /// </summary>
+  protected override bool IsInternalRunSynchronously(IStackFrame<ICorFrame> stackFrame)
+  {
+    var function = stackFrame.Frame.GetFunctionSafe();
+    return function != null && CorDebugUtil.IsTaskMethod(function, "InternalRunSynchronously", myCorDebuggerSession);
+  }
+}

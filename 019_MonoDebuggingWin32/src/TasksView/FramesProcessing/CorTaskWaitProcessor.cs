@@ -1,0 +1,45 @@
+using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Util.DataStructures;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Async.Graph.Fillers.Frames.Processors;
+using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Client;
+using Mono.Debugging.Debugee;
+using Mono.Debugging.Win32.Frames;
+using Mono.Debugging.Win32.Threads;
+using Mono.Debugging.Win32.Utils;
+
+namespace Mono.Debugging.Win32.TasksView.FramesProcessing;
+
+[DebuggerSessionComponent(typeof(CorDebuggerType))]
+internal class CorTaskWaitProcessor : TaskWaitProcessor<ICorValue, ICorThread, ICorFrame>
+{
+  private readonly CorDebuggerSession myCorDebuggerSession;
+  
+  /// <summary>
+  /// The Task wait method name depends on the runtime. .NET Framework, and the default TriState
+  /// answer to the version check, use InternalWait. Every other runtime uses InternalWaitCore.
+  /// </summary>
+  protected override bool IsInternalWait(IStackFrame<ICorFrame> stackFrame)
+  {
+    var function = stackFrame.Frame.GetFunctionSafe();
+    if (function == null)
+      return false;
+
+    var debuggeeRuntime = myCorDebuggerSession.DebugeeRuntime;
+    if (debuggeeRuntime.IsDotNetFramework() || debuggeeRuntime.IsDotNetCoreUpTo(2) == default(TriState))
+      return IsInternalWait(function);
+    
+    return IsInternalWaitCore(function);
+  }
+
+  private bool IsInternalWaitCore(ICorDebugFunction function)
+  {
+    return CorDebugUtil.IsTaskMethod(function, "InternalWaitCore", myCorDebuggerSession);
+  }
+
+  private bool IsInternalWait(ICorDebugFunction function)
+  {
+    return CorDebugUtil.IsTaskMethod(function, "InternalWait", myCorDebuggerSession);
+  }
+}

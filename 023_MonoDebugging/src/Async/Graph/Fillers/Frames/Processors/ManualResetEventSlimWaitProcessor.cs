@@ -1,0 +1,66 @@
+using JetBrains.Annotations;
+using Mono.Debugging.Async.Graph.Nodes;
+using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators;
+using Mono.Debugging.Backend.Values.ValueReferences;
+using Mono.Debugging.Backend.Values;
+using Mono.Debugging.Client;
+using JetBrains.Util;
+
+namespace Mono.Debugging.Async.Graph.Fillers.Frames.Processors
+{
+  /// <summary>
+  /// Links a frame blocked in a ManualResetEventSlim wait to the nodes that the event is registered
+  /// as waiting on, as a synchronous wait.
+  /// </summary>
+  public abstract class ManualResetEventSlimWaitProcessor<TValue, TThread, TFrame> : IStackFramesProcessor<TValue, TThread, TFrame>
+    where TValue : class
+  {
+    private readonly IDebuggerSession myDebuggerSession;
+
+    protected ManualResetEventSlimWaitProcessor([NotNull] IDebuggerSession debuggerSession)
+    {
+      myDebuggerSession = debuggerSession;
+    }
+
+    public bool IsApplicable(IStackFrame<TFrame> stackFrame, AsyncGraphBuilder<TValue, TThread> graphBuilder)
+    {
+      // Frames without a graph node are skipped, which lets ProcessAfter ask for the node with the
+      // throwing lookup.
+      return graphBuilder.GetNodeForFrame(stackFrame) != null && IsManualResetEventSlimWait(stackFrame);
+    }
+
+    public void ProcessBefore(IStackFrame<TFrame> stackFrame, AsyncGraphBuilder<TValue, TThread> graphBuilder)
+    {
+    }
+
+    /// <summary>
+    /// Runs after deeper frames are handled, so nodes and waits they add are already in the graph.
+    /// </summary>
+    public void ProcessAfter(IStackFrame<TFrame> stackFrame, AsyncGraphBuilder<TValue, TThread> graphBuilder)
+    {
+      var mreFromFrame = GetMresFromFrame(stackFrame);
+      if (mreFromFrame == null)
+        return;
+
+      var mresWaitingNodes = graphBuilder.GetWaitingNodes(mreFromFrame);
+      if (CollectionUtil.IsEmpty(mresWaitingNodes))
+        return;
+
+      var stackFrameNode = graphBuilder.GetNodeForFrameOrThrow(stackFrame);
+      graphBuilder.SynchronousWait(stackFrameNode, mresWaitingNodes);
+    }
+
+    [CanBeNull]
+    private ManualResetEventSlimDecorator<TValue> GetMresFromFrame([NotNull] IStackFrame<TFrame> stackFrame)
+    {
+      // The event is read from the frame's this; a frame with no object this yields nothing.
+      if (!(stackFrame.GetThis(myDebuggerSession.EvaluationOptions) is IValue<TValue> thisValue))
+        return null;
+
+      return thisValue.ValueReference.AsManualResetEventSlimSafeNoThrow(myDebuggerSession.EvaluationOptions);
+    }
+
+    protected abstract bool IsManualResetEventSlimWait([NotNull] IStackFrame<TFrame> stackFrame);
+  }
+}

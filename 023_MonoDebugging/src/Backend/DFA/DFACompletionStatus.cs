@@ -1,0 +1,26 @@
+using JetBrains.Decompiler.Tools.InstructionSequences;
+using JetBrains.Metadata.IL;
+using JetBrains.Metadata.Reader.API;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValues;
+using Mono.Debugging.TypeSystem;
+using Mono.Debugging.TypeSystem.Generics;
+
+namespace Mono.Debugging.Backend.DFA
+{
+    /// <summary>
+    /// Only Success means a full result; the other values name the phase that failed.
+    /// </summary>
+    public enum DFACompletionStatus
+    {
+        Timeout,
+        InternalException_CodeInstrumentation,
+        InternalException_CodeRecompilation,
+        InternalException_TypeArgumentsReplacement,
+        InternalException_Interpretation,
+        InternalException_NotSpecified,
+        Success
+    }
+}

@@ -1,0 +1,17 @@
+using Mono.Debugging.Client.Values.Presentation.Tags;
+
+namespace Mono.Debugging.Backend.Values.ValueReferences
+{
+  /// <summary>
+  /// A tag that holds a fixed string.
+  /// </summary>
+  public class SimpleTextTag : IPersistentTag
+  {
+    public SimpleTextTag(string value)
+    {
+      Value = value;
+    }
+
+    public string Value { get; }
+  }
+}

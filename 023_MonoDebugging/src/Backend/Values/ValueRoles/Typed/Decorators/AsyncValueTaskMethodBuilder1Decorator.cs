@@ -1,0 +1,58 @@
+using System.Collections.Generic;
+using JetBrains.Annotations;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Backend.Values.ValueReferences;
+using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task;
+
+namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators
+{
+  public class AsyncValueTaskMethodBuilder1Decorator<TValue> : ObjectValueRoleDecorator<TValue>, IAsyncTaskMethodBuilder<TValue> where TValue : class
+  {
+    public AsyncValueTaskMethodBuilder1Decorator([NotNull] IObjectValueRole<TValue> valueRole) : base(valueRole)
+    {
+    }
+
+    /// <summary>
+    /// Tries m_task first, then the task of the inner _methodBuilder, which is read as an
+    /// AsyncTaskMethodBuilder`1.
+    /// </summary>
+    public TaskDecorator<TValue> GetTask()
+    {
+      return GetTaskCore() ?? GetTaskFramework();
+    }
+
+    [CanBeNull]
+    private TaskDecorator<TValue> GetTaskFramework()
+    {
+      return GetInnerBuilder()?.GetTask();
+    }
+
+    [CanBeNull]
+    private AsyncTaskMethodBuilder1Decorator<TValue> GetInnerBuilder()
+    {
+      var instanceFieldReference = this.GetInstanceFieldReference("_methodBuilder", false);
+      return instanceFieldReference?.AsAsyncTaskMethodBuilder1Safe(CreationOptions);
+    }
+
+    [CanBeNull]
+    private TaskDecorator<TValue> GetTaskCore()
+    {
+      var field = this.GetInstanceFieldReference("m_task", false);
+      return field?.AsTaskSafe(CreationOptions);
+    }
+    
+    [DebuggerSessionComponent]
+    private class DecoratorCreator : IObjectValueRoleDecoratorCreator<TValue>
+    {
+      public IEnumerable<Relation> GetRelations()
+      {
+        yield return Relation.Is("System.Runtime.CompilerServices.AsyncValueTaskMethodBuilder`1");
+      }
+
+      public IObjectValueRole<TValue> Create(IObjectValueRole<TValue> valueRole)
+      {
+        return new AsyncValueTaskMethodBuilder1Decorator<TValue>(valueRole);
+      }
+    }
+  }
+}

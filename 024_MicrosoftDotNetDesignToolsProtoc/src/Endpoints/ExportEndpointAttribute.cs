@@ -1,0 +1,16 @@
+using System;
+using System.Composition;
+
+namespace Microsoft.DotNet.DesignTools.Protocol.Endpoints;
+
+/// <summary>
+/// With no contract given, the class is exported under its own type.
+/// </summary>
+[MetadataAttribute]
+[AttributeUsage(AttributeTargets.Class)]
+public class ExportEndpointAttribute : ExportAttribute
+{
+    public ExportEndpointAttribute()
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace DPA.Core.DataCollector
+{
+    public interface ICollectorControllerMode
+    {
+        /// <summary>
+        /// Reports which transport this part serves.
+        /// </summary>
+        CollectorControllerMode Mode { get; }
+    }
+}

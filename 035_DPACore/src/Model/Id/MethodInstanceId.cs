@@ -1,0 +1,80 @@
+using System;
+using System.Runtime.InteropServices;
+using JetBrains.Util.PersistentMap;
+
+namespace DPA.Core.Model.Id
+{
+  // Id is highly used as they are members of each internal issue and reflect on memory
+  [StructLayout(LayoutKind.Explicit, Size = Size)]
+  public readonly struct MethodInstanceId : IId, IEquatable<MethodInstanceId>
+  {
+    /// <summary>
+    /// Empty is -1. default(MethodInstanceId) holds 0, so it is not IsEmpty and not equal to Empty.
+    /// </summary>
+    public static readonly MethodInstanceId Empty = new MethodInstanceId(-1);
+
+    [FieldOffset(0)]
+    private readonly long myValue;
+
+    /// <summary>
+    /// Explicit layout with this size keeps the struct at exactly 8 bytes, like a bare long.
+    /// </summary>
+    public const int Size = sizeof(long);
+
+    public MethodInstanceId(long value)
+    {
+      myValue = value;
+    }
+
+    public bool Equals(MethodInstanceId other)
+    {
+      return myValue == other.myValue;
+    }
+
+    public override bool Equals(object obj)
+    {
+      return obj is not null && obj is MethodInstanceId other && Equals(other);
+    }
+
+    public override int GetHashCode()
+    {
+      return myValue.GetHashCode();
+    }
+
+    public static bool operator ==(MethodInstanceId left, MethodInstanceId right)
+    {
+      return left.Equals(right);
+    }
+
+    public static bool operator !=(MethodInstanceId left, MethodInstanceId right)
+    {
+      return !left.Equals(right);
+    }
+
+    public override string ToString()
+    {
+      return myValue.ToString();
+    }
+
+    public bool IsEmpty => myValue == Empty.myValue;
+
+    public static IUnsafeMarshaller<MethodInstanceId> UnsafeMarshaller = new MethodInstanceIdUnsafeMarshaller();
+
+    /// <summary>
+    /// Writes and reads only the raw long, so Empty round-trips as -1. Marshal and Unmarshal must
+    /// stay in step.
+    /// </summary>
+    private class MethodInstanceIdUnsafeMarshaller : IUnsafeMarshaller<MethodInstanceId>
+    {
+      public void Marshal(JetBrains.Serialization.UnsafeWriter writer, MethodInstanceId value)
+      {
+        UnsafeMarshallers.LongMarshaller.Marshal(writer, value.myValue);
+      }
+
+      public MethodInstanceId Unmarshal(JetBrains.Serialization.UnsafeReader reader)
+      {
+        return new MethodInstanceId(UnsafeMarshallers.LongMarshaller.Unmarshal(reader));
+      }
+    }
+  }
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Runtime.InteropServices;
+using JetBrains.Util.PersistentMap;
+
+namespace DPA.Core.Model.Id
+{
+  // Id is highly used as they are members of each internal issue and reflect on memory
+  [StructLayout(LayoutKind.Explicit, Size = Size)]
+  public readonly struct MethodNamePartsId : IId, IEquatable<MethodNamePartsId>
+  {
+    /// <summary>
+    /// Empty is -1. default(MethodNamePartsId) holds 0, so it is not IsEmpty and not equal to
+    /// Empty.
+    /// </summary>
+    public static readonly MethodNamePartsId Empty = new MethodNamePartsId(-1);
+
+    [FieldOffset(0)]
+    private readonly long myValue;
+
+    /// <summary>
+    /// Explicit layout with this size keeps the struct at exactly 8 bytes, like a bare long.
+    /// </summary>
+    public const int Size = sizeof(long);
+
+    public MethodNamePartsId(long value)
+    {
+      myValue = value;
+    }
+
+    public bool Equals(MethodNamePartsId other)
+    {
+      return myValue == other.myValue;
+    }
+
+    public override bool Equals(object obj)
+    {
+      return obj is not null && obj is MethodNamePartsId other && Equals(other);
+    }
+
+    public override int GetHashCode()
+    {
+      return myValue.GetHashCode();
+    }
+
+    public static bool operator ==(MethodNamePartsId left, MethodNamePartsId right)
+    {
+      return left.Equals(right);
+    }
+
+    public static bool operator !=(MethodNamePartsId left, MethodNamePartsId right)
+    {
+      return !left.Equals(right);
+    }
+
+    public override string ToString()
+    {
+      return myValue.ToString();
+    }
+
+    public bool IsEmpty => myValue == Empty.myValue;
+
+    public static IUnsafeMarshaller<MethodNamePartsId> UnsafeMarshaller = new MethodNamePartsIdUnsafeMarshaller();
+
+    /// <summary>
+    /// Writes and reads only the raw long, so Empty round-trips as -1. Marshal and Unmarshal must
+    /// stay in step.
+    /// </summary>
+    private class MethodNamePartsIdUnsafeMarshaller : IUnsafeMarshaller<MethodNamePartsId>
+    {
+      public void Marshal(JetBrains.Serialization.UnsafeWriter writer, MethodNamePartsId value)
+      {
+        UnsafeMarshallers.LongMarshaller.Marshal(writer, value.myValue);
+      }
+
+      public MethodNamePartsId Unmarshal(JetBrains.Serialization.UnsafeReader reader)
+      {
+        return new MethodNamePartsId(UnsafeMarshallers.LongMarshaller.Unmarshal(reader));
+      }
+    }
+  }
+}

@@ -1,0 +1,11 @@
+namespace DPA.Core.Processing
+{
+  /// <summary>
+  /// Two-state progress flag shared by the pipeline stages.
+  /// </summary>
+  public enum ProcessingState
+  {
+    Processing,
+    Ready
+  }
+}

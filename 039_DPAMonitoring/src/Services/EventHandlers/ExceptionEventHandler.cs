@@ -1,0 +1,23 @@
+using DPA.Core.Session;
+using DPA.Monitoring.Metrics;
+using JetBrains.Lifetimes;
+using static DPA.Core.DataCollector.Dal.EventCounters;
+
+namespace DPA.Monitoring.Services.EventHandlers;
+
+public class ExceptionEventHandler
+{
+    public ExceptionEventHandler(IMonitoringSessionDataContainer sessionDataContainer,
+                                 IClrEvents clrEvents,
+                                 ClrSessionTickCalculator sessionTickCalculator,
+                                 Lifetime lifetime)
+    {
+        clrEvents.OnSumEventCounter.AdviseWithTimestamp(lifetime, counter =>
+        {
+            // Only the System.Runtime exception-count counter produces a marker. Each sample
+            // becomes a zero-length event at its timestamp, whatever its value.
+            if (counter.Event is { Name: "exception-count", ProviderName: "System.Runtime" })
+                sessionDataContainer.AddEvent(MonitoringDataKind.Exception, sessionTickCalculator.ToDateTime(counter.Timestamp), sessionTickCalculator.ToDateTime(counter.Timestamp));
+        });
+    }
+}

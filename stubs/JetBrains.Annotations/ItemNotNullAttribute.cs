@@ -1,0 +1,10 @@
+// Stands in for the code-annotation attribute ItemNotNullAttribute of the host's annotations library.
+using System;
+
+namespace JetBrains.Annotations
+{
+  [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+  public sealed class ItemNotNullAttribute : Attribute
+  {
+  }
+}

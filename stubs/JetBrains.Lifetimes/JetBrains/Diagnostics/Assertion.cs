@@ -1,0 +1,30 @@
+// Stands in for the diagnostics library's Assertion: checks that throw when a condition fails.
+using System;
+
+namespace JetBrains.Diagnostics
+{
+  public static class Assertion
+  {
+    public class AssertionException : Exception
+    {
+      public AssertionException(string message) : base(message)
+      {
+      }
+    }
+
+    public static void Assert(bool condition, string message = "Assertion failed")
+    {
+      if (!condition) throw new AssertionException(message);
+    }
+
+    public static void Fail(string message) => throw new AssertionException(message);
+
+    public static T NotNull<T>(this T value, string message = null) where T : class =>
+      value ?? throw new AssertionException(message ?? $"{typeof(T).Name} is null");
+
+    public static T NotNull<T>(this T? value, string message = null) where T : struct =>
+      value ?? throw new AssertionException(message ?? $"{typeof(T).Name} is null");
+
+    public static void AssertNotNull<T>(this T value, string message = null) where T : class => NotNull(value, message);
+  }
+}

@@ -1,0 +1,44 @@
+// Stands in for the diagnostics library's LogEx: level shortcuts on ILog.
+using System;
+
+namespace JetBrains.Diagnostics
+{
+  public static class LogEx
+  {
+    public static bool IsTraceEnabled(this ILog log) => log.IsEnabled(LoggingLevel.TRACE);
+
+    public static bool IsVersboseEnabled(this ILog log) => log.IsEnabled(LoggingLevel.VERBOSE);
+
+    public static LogWithLevel? WhenTrace(this ILog log) =>
+      log.IsEnabled(LoggingLevel.TRACE) ? new LogWithLevel(log, LoggingLevel.TRACE) : null;
+
+    public static LogWithLevel? WhenVerbose(this ILog log) =>
+      log.IsEnabled(LoggingLevel.VERBOSE) ? new LogWithLevel(log, LoggingLevel.VERBOSE) : null;
+
+    public static void Trace(this ILog log, string message) => log.Log(LoggingLevel.TRACE, message);
+
+    public static void Verbose(this ILog log, string message) => log.Log(LoggingLevel.VERBOSE, message);
+
+    public static void Info(this ILog log, string message) => log.Log(LoggingLevel.INFO, message);
+
+    public static void Warn(this ILog log, string message) => log.Log(LoggingLevel.WARN, message);
+
+    public static void Warn(this ILog log, Exception exception, string message = null) => log.Log(LoggingLevel.WARN, message ?? exception.Message, exception);
+
+    public static void Error(this ILog log, string message) => log.Log(LoggingLevel.ERROR, message);
+
+    public static void Error(this ILog log, Exception exception, string message = null) => log.Log(LoggingLevel.ERROR, message ?? exception.Message, exception);
+
+    public static void Catch(this ILog log, Action action)
+    {
+      try
+      {
+        action();
+      }
+      catch (Exception e)
+      {
+        log.Error(e);
+      }
+    }
+  }
+}

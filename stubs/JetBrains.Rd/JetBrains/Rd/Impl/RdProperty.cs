@@ -1,0 +1,108 @@
+// Stands in for the protocol framework's RdProperty: a viewable value kept equal on both ends; on a clash the server end's change wins.
+using System;
+using JetBrains.Collections.Viewable;
+using JetBrains.Lifetimes;
+using JetBrains.Rd.Base;
+using JetBrains.Rd.Util;
+using JetBrains.Serialization;
+
+namespace JetBrains.Rd.Impl
+{
+  /// <summary>Message: int master version, then the value. The server end counts its changes; the other end's changes only count when based on the latest of them.</summary>
+  public class RdProperty<T> : RdReactiveBase, IViewableProperty<T>
+  {
+    private readonly ViewableProperty<T> myProperty = new ViewableProperty<T>();
+    private readonly CtxReadDelegate<T> myReadValue;
+    private readonly CtxWriteDelegate<T> myWriteValue;
+    private int myMasterVersion;
+    private bool myReceiving;
+
+    public RdProperty(CtxReadDelegate<T> readValue, CtxWriteDelegate<T> writeValue)
+    {
+      myReadValue = readValue;
+      myWriteValue = writeValue;
+    }
+
+    public RdProperty(CtxReadDelegate<T> readValue, CtxWriteDelegate<T> writeValue, T defaultValue) : this(readValue, writeValue)
+    {
+      myProperty.Value = defaultValue;
+    }
+
+    public bool OptimizeNested { get; set; }
+
+    public bool HasValue => myProperty.HasValue;
+
+    public ISource<T> Change => myProperty.Change;
+
+    public T Value
+    {
+      get => myProperty.Value;
+      set => myProperty.Value = value;
+    }
+
+    private bool IsMaster => (Proto as Protocol)?.IsMaster ?? false;
+
+    public void Advise(Lifetime lifetime, Action<T> handler) => myProperty.Advise(lifetime, handler);
+
+    protected override void Init(Lifetime lifetime)
+    {
+      base.Init(lifetime);
+      var valueLifetimes = new SequentialLifetimes(lifetime);
+      myProperty.Advise(lifetime, value =>
+      {
+        if (value is IRdBindable bindable)
+        {
+          if (!myReceiving) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
+          bindable.Bind(valueLifetimes.Next(), this, "$");
+        }
+        if (myReceiving) return;
+        if (IsMaster) myMasterVersion++;
+        var version = myMasterVersion;
+        var ctx = SerializationContext;
+        Proto.Wire.Send(RdId, writer =>
+        {
+          writer.Write(version);
+          myWriteValue(ctx, writer, value);
+        });
+      });
+    }
+
+    protected override void OnWireReceived(UnsafeReader reader)
+    {
+      var version = reader.ReadInt();
+      var value = myReadValue(SerializationContext, reader);
+      if (IsMaster && version != myMasterVersion) return;
+      myMasterVersion = version;
+      myReceiving = true;
+      try
+      {
+        myProperty.Value = value;
+      }
+      finally
+      {
+        myReceiving = false;
+      }
+    }
+
+    public static RdProperty<T> Read(SerializationCtx ctx, UnsafeReader reader, CtxReadDelegate<T> readValue, CtxWriteDelegate<T> writeValue)
+    {
+      var id = RdId.Read(reader);
+      var property = new RdProperty<T>(readValue, writeValue).WithId(id);
+      if (reader.ReadBool()) property.myProperty.Value = readValue(ctx, reader);
+      return property;
+    }
+
+    public static void Write(SerializationCtx ctx, UnsafeWriter writer, RdProperty<T> property)
+    {
+      property.RdId.Write(writer);
+      writer.Write(property.HasValue);
+      if (property.HasValue) property.myWriteValue(ctx, writer, property.Value);
+    }
+
+    public override void Print(PrettyPrinter printer)
+    {
+      if (HasValue) Value.PrintEx(printer);
+      else printer.Print("<not initialized>");
+    }
+  }
+}

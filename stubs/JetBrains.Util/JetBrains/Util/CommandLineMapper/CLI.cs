@@ -1,0 +1,25 @@
+// Stand-in for the platform's command-line mapper entry points: parsers and mappers by kind.
+using System;
+using JetBrains.Util.CommandLineMapper.Impl;
+
+namespace JetBrains.Util.CommandLineMapper
+{
+  public static class CLI
+  {
+    public static class Parser
+    {
+      /// <summary>Parses a whole command line whose first token is the program itself.</summary>
+      public static ICommandLineParser Universal(string commandLine, Action<UniversalParserSettings>? configure = null)
+      {
+        var settings = new UniversalParserSettings();
+        configure?.Invoke(settings);
+        return new UniversalCommandLineParser(commandLine, settings);
+      }
+    }
+
+    public static class Mapper
+    {
+      public static ICommandLineMapper<T> Default<T>(ICommandLineParser parser) where T : class => new DefaultCommandLineMapper<T>();
+    }
+  }
+}

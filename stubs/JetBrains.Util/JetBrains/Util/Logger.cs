@@ -1,0 +1,48 @@
+// Stand-in for the platform's logger registry: named loggers that write to the root listeners attached for a lifetime.
+using System;
+using System.Collections.Generic;
+using JetBrains.Diagnostics;
+using JetBrains.Lifetimes;
+using JetBrains.Util.Logging;
+
+namespace JetBrains.Util
+{
+  public static class Logger
+  {
+    private static readonly List<(ILogEventListener Listener, LoggingLevel Level)> ourListeners = new();
+
+    public static ILogger GetLogger(Type type) => new ListenerLogger(type.FullName ?? type.Name);
+
+    public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
+    {
+      var entry = (listener, level);
+      lock (ourListeners) ourListeners.Add(entry);
+      lifetime.OnTermination(() =>
+      {
+        lock (ourListeners) ourListeners.Remove(entry);
+        listener.Dispose();
+      });
+    }
+
+    private sealed class ListenerLogger : ILogger
+    {
+      public ListenerLogger(string category) => Category = category;
+
+      public string Category { get; }
+
+      public bool IsEnabled(LoggingLevel level)
+      {
+        lock (ourListeners) return ourListeners.Exists(l => level != LoggingLevel.OFF && level <= l.Level);
+      }
+
+      public void Log(LoggingLevel level, string message, Exception exception = null)
+      {
+        var text = $"{DateTime.Now:HH:mm:ss.fff} |{level.ToString()[0]}| {Category} | {message}{(exception == null ? "" : Environment.NewLine + exception)}";
+        lock (ourListeners)
+          foreach (var (listener, listenerLevel) in ourListeners)
+            if (level != LoggingLevel.OFF && level <= listenerLevel)
+              listener.OnLogEvent(text);
+      }
+    }
+  }
+}

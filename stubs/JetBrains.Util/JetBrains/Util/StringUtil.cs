@@ -1,0 +1,8 @@
+// Stand-in for the platform's string extensions.
+namespace JetBrains.Util
+{
+  public static class StringUtil
+  {
+    public static bool IsNullOrWhitespace(this string? s) => string.IsNullOrWhiteSpace(s);
+  }
+}

@@ -1,0 +1,6 @@
+// Marker type of the Linux and macOS Unity timeline configuration template, named by its template entry in ConfigurationsStore.Templates.
+namespace JetBrains.Profiler.Configurations.Unix;
+
+public sealed class UnityTimeline
+{
+}

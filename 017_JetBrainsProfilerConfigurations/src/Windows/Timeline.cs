@@ -1,0 +1,6 @@
+// Marker type of the Windows timeline configuration template, named by its template entry in ConfigurationsStore.Templates.
+namespace JetBrains.Profiler.Configurations.Windows;
+
+public sealed class Timeline
+{
+}

@@ -1,0 +1,7 @@
+// Stands in for the profiler engine's options of the profiling core.
+
+namespace JetBrains.Profiler.Configuration.Options;
+
+public interface ICoreOptions
+{
+}

@@ -19,6 +19,9 @@ namespace JetBrains.Rd.Impl
       myWriteValue = writeValue;
     }
 
+    /// <summary>Marks a signal that may be fired from any thread; this wire sends from any thread alike.</summary>
+    public bool Async { get; set; }
+
     public void Advise(Lifetime lifetime, Action<T> handler) => mySignal.Advise(lifetime, handler);
 
     public void Fire(T value)

@@ -1,5 +1,7 @@
 // Stands in for the protocol framework's bindable extensions: WithId, which keeps an id read from the wire.
-namespace JetBrains.Rd.Base
+using JetBrains.Rd;
+
+namespace JetBrains
 {
   public static class RdBindableEx
   {

@@ -1,7 +1,8 @@
 // Stands in for the protocol framework's PrintEx extension: prints any value, list or printable object.
 using System.Collections;
+using JetBrains.Rd.Util;
 
-namespace JetBrains.Rd.Util
+namespace JetBrains
 {
   public static class PrintableEx
   {

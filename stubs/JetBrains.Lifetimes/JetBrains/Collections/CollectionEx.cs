@@ -1,0 +1,19 @@
+// Stands in for the collections library's content hash: a hash of a sequence's items in order, matching SequenceEqual.
+using System.Collections.Generic;
+
+namespace JetBrains.Collections
+{
+  public static class CollectionEx
+  {
+    public static int ContentHashCode<T>(this IEnumerable<T> items)
+    {
+      unchecked
+      {
+        var hash = 0;
+        foreach (var item in items)
+          hash = hash * 31 + (item == null ? 0 : EqualityComparer<T>.Default.GetHashCode(item));
+        return hash;
+      }
+    }
+  }
+}

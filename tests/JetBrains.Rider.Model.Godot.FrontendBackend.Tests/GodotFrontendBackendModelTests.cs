@@ -48,8 +48,8 @@ public class GodotFrontendBackendModelTests
     });
     backendScheduler.Queue(() => backend.BackendSettings.UseDynamicPort.Value = true);
 
-    Assert.Equal("/opt/godot", Wait(() => backend.GodotPath.HasValue ? backend.GodotPath.Value : null, v => v != null));
+    Assert.Equal("/opt/godot", Wait(() => backend.GodotPath.Maybe.ValueOrDefault, v => v != null));
     Assert.Equal(4711, backend.StartDebuggerServer.Sync(Unit.Instance, new RpcTimeouts(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(10))));
-    Assert.True(Wait(() => frontend.BackendSettings.UseDynamicPort.HasValue && frontend.BackendSettings.UseDynamicPort.Value, v => v));
+    Assert.True(Wait(() => frontend.BackendSettings.UseDynamicPort.Maybe.ValueOrDefault, v => v));
   }
 }

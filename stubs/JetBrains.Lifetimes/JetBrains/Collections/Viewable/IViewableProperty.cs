@@ -1,12 +1,8 @@
-// Stands in for the viewable-collections library's IViewableProperty: a value that tells its watchers the current value and every change.
+// Stands in for the viewable-collections library's IViewableProperty: a watched value that anyone holding it may set.
 namespace JetBrains.Collections.Viewable
 {
-  public interface IViewableProperty<T> : ISource<T>
+  public interface IViewableProperty<T> : IReadonlyProperty<T>
   {
-    T Value { get; set; }
-
-    bool HasValue { get; }
-
-    ISource<T> Change { get; }
+    new T Value { get; set; }
   }
 }

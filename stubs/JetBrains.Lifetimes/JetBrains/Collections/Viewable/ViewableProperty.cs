@@ -1,6 +1,7 @@
 // Stands in for the viewable-collections library's ViewableProperty: holds a value and fires its changes.
 using System;
 using System.Collections.Generic;
+using JetBrains.Core;
 using JetBrains.Lifetimes;
 
 namespace JetBrains.Collections.Viewable
@@ -21,6 +22,8 @@ namespace JetBrains.Collections.Viewable
     }
 
     public bool HasValue { get; private set; }
+
+    public Maybe<T> Maybe => HasValue ? new Maybe<T>(myValue) : Maybe<T>.None;
 
     public ISource<T> Change => myChange;
 

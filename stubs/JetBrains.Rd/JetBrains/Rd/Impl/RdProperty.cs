@@ -1,6 +1,7 @@
 // Stands in for the protocol framework's RdProperty: a viewable value kept equal on both ends; on a clash the server end's change wins.
 using System;
 using JetBrains.Collections.Viewable;
+using JetBrains.Core;
 using JetBrains.Lifetimes;
 using JetBrains.Rd.Base;
 using JetBrains.Rd.Util;
@@ -31,6 +32,8 @@ namespace JetBrains.Rd.Impl
     public bool OptimizeNested { get; set; }
 
     public bool HasValue => myProperty.HasValue;
+
+    public Maybe<T> Maybe => myProperty.Maybe;
 
     public ISource<T> Change => myProperty.Change;
 

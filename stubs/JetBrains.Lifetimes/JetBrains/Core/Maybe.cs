@@ -1,0 +1,26 @@
+// Stands in for the core library's Maybe: a value that may be absent.
+using System;
+
+namespace JetBrains.Core
+{
+  public readonly struct Maybe<T>
+  {
+    public static readonly Maybe<T> None = default;
+
+    private readonly T myValue;
+
+    public Maybe(T value)
+    {
+      myValue = value;
+      HasValue = true;
+    }
+
+    public bool HasValue { get; }
+
+    public T Value => HasValue ? myValue : throw new InvalidOperationException("Maybe has no value");
+
+    public T ValueOrDefault => myValue;
+
+    public override string ToString() => HasValue ? $"Some({myValue})" : "None";
+  }
+}

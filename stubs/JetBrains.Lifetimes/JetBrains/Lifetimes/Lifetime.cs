@@ -26,10 +26,9 @@ namespace JetBrains.Lifetimes
 
     public bool IsNotAlive => !IsAlive;
 
-    public static LifetimeDefinition Define(Lifetime parent, string id = null) => new LifetimeDefinition(parent) { Id = id };
+    public static LifetimeDefinition Define() => new LifetimeDefinition(Eternal);
 
-    public static LifetimeDefinition Define(Lifetime parent, string id, Action<LifetimeDefinition> atomicAction) =>
-      new LifetimeDefinition(parent, atomicAction) { Id = id };
+    public static LifetimeDefinition Define(Lifetime parent, string id = null) => new LifetimeDefinition(parent) { Id = id };
 
     public static LifetimeDefinition DefineIntersection(Lifetime first, Lifetime second)
     {
@@ -39,6 +38,8 @@ namespace JetBrains.Lifetimes
     }
 
     public static Lifetime Intersect(Lifetime first, Lifetime second) => DefineIntersection(first, second).Lifetime;
+
+    public Lifetime Intersect(Lifetime other) => Intersect(this, other);
 
     public LifetimeDefinition CreateNested() => new LifetimeDefinition(this);
 
@@ -65,6 +66,11 @@ namespace JetBrains.Lifetimes
       if (!TryOnTermination(disposable)) disposable.Dispose();
       return this;
     }
+
+    public Lifetime AddAction(Action action) => OnTermination(action);
+
+    /// <summary>Holds a reference to <paramref name="value"/> until this lifetime ends.</summary>
+    public void KeepAlive(object value) => OnTermination(() => GC.KeepAlive(value));
 
     public T AddDispose<T>(T disposable) where T : IDisposable
     {
@@ -100,6 +106,38 @@ namespace JetBrains.Lifetimes
       return value;
     }
 
+    public bool TryBracket(Action opening, Action closing)
+    {
+      using var cookie = UsingExecuteIfAlive();
+      if (!cookie.Succeed) return false;
+      opening();
+      OnTermination(closing);
+      return true;
+    }
+
+    /// <summary>Runs <paramref name="action"/> unless this lifetime has ended; termination waits for it.</summary>
+    public bool TryExecute(Action action)
+    {
+      using var cookie = UsingExecuteIfAlive();
+      if (!cookie.Succeed) return false;
+      action();
+      return true;
+    }
+
+    /// <summary>Runs <paramref name="action"/> as a task; termination waits for the whole of it.</summary>
+    public async Task ExecuteAsync(Func<Task> action)
+    {
+      using var cookie = UsingExecuteIfAlive();
+      if (!cookie.Succeed) throw new LifetimeCanceledException(this);
+      await action();
+    }
+
+    public Task Start(TaskScheduler scheduler, Action action) =>
+      Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler);
+
+    public Task StartAsync(TaskScheduler scheduler, Func<Task> action) =>
+      Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler).Unwrap();
+
     public static void Using(Action<Lifetime> action)
     {
       using var definition = new LifetimeDefinition();
@@ -110,12 +148,6 @@ namespace JetBrains.Lifetimes
     {
       using var definition = new LifetimeDefinition();
       return action(definition.Lifetime);
-    }
-
-    public static async Task UsingAsync(Func<Lifetime, Task> action)
-    {
-      using var definition = new LifetimeDefinition();
-      await action(definition.Lifetime);
     }
 
     public bool Equals(Lifetime other) => ReferenceEquals(Definition, other.Definition);

@@ -26,19 +26,6 @@ namespace JetBrains.Lifetimes
       parent.Definition.Attach(this);
     }
 
-    public LifetimeDefinition(Lifetime parent, Action<LifetimeDefinition> atomicAction) : this(parent)
-    {
-      try
-      {
-        atomicAction(this);
-      }
-      catch
-      {
-        Terminate();
-        throw;
-      }
-    }
-
     public Lifetime Lifetime => new Lifetime(this);
 
     public LifetimeStatus Status { get; private set; }

@@ -37,10 +37,17 @@ namespace JetBrains.Rd.Impl
 
     public ISource<T> Change => myProperty.Change;
 
+    /// <summary>When false, setting null throws.</summary>
+    public bool ValueCanBeNull { get; set; } = true;
+
     public T Value
     {
       get => myProperty.Value;
-      set => myProperty.Value = value;
+      set
+      {
+        if (value == null && !ValueCanBeNull) throw new ArgumentNullException(nameof(value), $"{Location} does not take null");
+        myProperty.Value = value;
+      }
     }
 
     private bool IsMaster => (Proto as Protocol)?.IsMaster ?? false;

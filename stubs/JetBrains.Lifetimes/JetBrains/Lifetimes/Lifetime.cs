@@ -26,7 +26,14 @@ namespace JetBrains.Lifetimes
 
     public bool IsNotAlive => !IsAlive;
 
-    public static LifetimeDefinition Define() => new LifetimeDefinition(Eternal);
+    /// <summary>The name of this lifetime, kept by its definition.</summary>
+    public object Id
+    {
+      get => Definition.Id;
+      set => Definition.Id = value;
+    }
+
+    public static LifetimeDefinition Define(string id = null) => new LifetimeDefinition(Eternal) { Id = id };
 
     public static LifetimeDefinition Define(Lifetime parent, string id = null) => new LifetimeDefinition(parent) { Id = id };
 

@@ -26,6 +26,8 @@ namespace JetBrains.Lifetimes
 
     public bool IsNotAlive => !IsAlive;
 
+    public static LifetimeDefinition Define() => new LifetimeDefinition();
+
     public static LifetimeDefinition Define(Lifetime parent, string id = null) => new LifetimeDefinition(parent) { Id = id };
 
     public static LifetimeDefinition Define(Lifetime parent, string id, Action<LifetimeDefinition> atomicAction) =>
@@ -39,6 +41,8 @@ namespace JetBrains.Lifetimes
     }
 
     public static Lifetime Intersect(Lifetime first, Lifetime second) => DefineIntersection(first, second).Lifetime;
+
+    public Lifetime Intersect(Lifetime other) => Intersect(this, other);
 
     public LifetimeDefinition CreateNested() => new LifetimeDefinition(this);
 

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace JetBrains.Serialization
 {
-  public class UnsafeWriter
+  public partial class UnsafeWriter
   {
     private byte[] myData = new byte[256];
 

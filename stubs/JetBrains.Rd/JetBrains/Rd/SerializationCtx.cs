@@ -8,6 +8,11 @@ namespace JetBrains.Rd
       Serializers = serializers;
     }
 
+    /// <summary>Intern roots are not kept here; values are always written whole.</summary>
+    public SerializationCtx(ISerializers serializers, object internRoots) : this(serializers)
+    {
+    }
+
     public SerializationCtx(IProtocol protocol) : this(protocol.Serializers)
     {
     }

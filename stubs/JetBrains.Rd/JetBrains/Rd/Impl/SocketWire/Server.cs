@@ -4,37 +4,40 @@ using System.Net.Sockets;
 using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
 
-namespace JetBrains.Rd.Impl.SocketWire
+namespace JetBrains.Rd.Impl
 {
-  public class Server : Base
+  public static partial class SocketWire
   {
-    public Server(Lifetime lifetime, IScheduler scheduler, IPEndPoint endPoint = null, string name = "ServerSocket")
-      : base(name, lifetime, scheduler)
+    public class Server : Base
     {
-      var listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-      listener.Bind(endPoint ?? new IPEndPoint(IPAddress.Loopback, 0));
-      listener.Listen(1);
-      Port = ((IPEndPoint)listener.LocalEndPoint).Port;
-      lifetime.OnTermination(listener);
-      StartThread(() =>
+      public Server(Lifetime lifetime, IScheduler scheduler, IPEndPoint endPoint = null, string name = "ServerSocket")
+        : base(name, lifetime, scheduler)
       {
-        while (lifetime.IsAlive)
+        var listener = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        listener.Bind(endPoint ?? new IPEndPoint(IPAddress.Loopback, 0));
+        listener.Listen(1);
+        Port = ((IPEndPoint)listener.LocalEndPoint).Port;
+        lifetime.OnTermination(listener);
+        StartThread(() =>
         {
-          Socket socket;
-          try
+          while (lifetime.IsAlive)
           {
-            socket = listener.Accept();
+            Socket socket;
+            try
+            {
+              socket = listener.Accept();
+            }
+            catch (SocketException)
+            {
+              return;
+            }
+            socket.NoDelay = true;
+            ReceiverProc(socket);
           }
-          catch (SocketException)
-          {
-            return;
-          }
-          socket.NoDelay = true;
-          ReceiverProc(socket);
-        }
-      });
-    }
+        });
+      }
 
-    public int Port { get; }
+      public int Port { get; }
+    }
   }
 }

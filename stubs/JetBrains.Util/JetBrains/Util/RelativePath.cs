@@ -3,11 +3,18 @@ namespace JetBrains.Util
 {
   public sealed class RelativePath
   {
-    private RelativePath(string path) => Path = path;
+    // Either separator may be written; '/' is kept, so equal paths compare equal.
+    private RelativePath(string path) => Path = path.Replace('\\', '/');
 
     public string Path { get; }
 
-    public static explicit operator RelativePath(string path) => new RelativePath(path);
+    public static implicit operator RelativePath(string path) => new RelativePath(path);
+
+    public static RelativePath operator /(RelativePath dir, string name) => new RelativePath(dir.Path.Length == 0 ? name : dir.Path + "/" + name);
+
+    public override bool Equals(object? obj) => obj is RelativePath other && other.Path == Path;
+
+    public override int GetHashCode() => Path.GetHashCode();
 
     public override string ToString() => Path;
   }

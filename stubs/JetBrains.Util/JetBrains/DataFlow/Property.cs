@@ -1,0 +1,32 @@
+// Stands in for the data-flow library's property: holds a value and tells its watchers of each change.
+using System;
+using JetBrains.Collections.Viewable;
+using JetBrains.Lifetimes;
+
+namespace JetBrains.DataFlow;
+
+public class Property<T> : IProperty<T>, ISource<PropertyChangedEventArgs<T>>
+{
+  private readonly Signal<PropertyChangedEventArgs<T>> myChange = new();
+  private T myValue;
+  private bool myHasValue;
+
+  public T Value
+  {
+    get => myValue;
+    set
+    {
+      myValue = value;
+      myHasValue = true;
+      myChange.Fire(new PropertyChangedEventArgs<T>(true, value));
+    }
+  }
+
+  public ISource<PropertyChangedEventArgs<T>> Change => this;
+
+  public void Advise(Lifetime lifetime, Action<PropertyChangedEventArgs<T>> handler)
+  {
+    myChange.Advise(lifetime, handler);
+    if (myHasValue) handler(new PropertyChangedEventArgs<T>(true, myValue));
+  }
+}

@@ -1,0 +1,7 @@
+// Stands in for the host build script's global product defines: the version the product is built as.
+namespace JetBrains.Application.BuildScript.Application;
+
+public static class GlobalDefines
+{
+  public static readonly string SemanticVersion = typeof(GlobalDefines).Assembly.GetName().Version!.ToString(3);
+}

@@ -19,7 +19,7 @@ internal static class WorkerRun
       RedirectStandardOutput = true,
       RedirectStandardError = true,
     };
-    startInfo.Environment["CLR_STACK_WORKER_LOG_DIR"] = Path.GetTempPath();
+    startInfo.Environment["CLR_STACK_WORKER_LOG_DIR"] = Path.Combine(Path.GetTempPath(), "ClrStackWorkerTestLogs");
     foreach (var (key, value) in environment ?? new Dictionary<string, string>()) startInfo.Environment[key] = value;
     return Process.Start(startInfo)!;
   }

@@ -5,13 +5,15 @@ using JetBrains.Diagnostics;
 using JetBrains.Lifetimes;
 using JetBrains.Util.Logging;
 
-namespace JetBrains.Util
+namespace JetBrains.Util.Logging
 {
   public static class Logger
   {
     private static readonly List<(ILogEventListener Listener, LoggingLevel Level)> ourListeners = new();
 
-    public static ILogger GetLogger(Type type) => new ListenerLogger(type.FullName ?? type.Name);
+    public static ILogger GetLogger(Type type) => GetLogger(type.FullName ?? type.Name);
+
+    public static ILogger GetLogger(string name) => new ListenerLogger(name);
 
     public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
     {

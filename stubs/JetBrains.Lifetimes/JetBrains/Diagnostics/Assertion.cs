@@ -12,11 +12,6 @@ namespace JetBrains.Diagnostics
       }
     }
 
-    public static void Assert(bool condition, string message = "Assertion failed")
-    {
-      if (!condition) throw new AssertionException(message);
-    }
-
     public static void Fail(string message) => throw new AssertionException(message);
 
     public static T NotNull<T>(this T value, string message = null) where T : class =>

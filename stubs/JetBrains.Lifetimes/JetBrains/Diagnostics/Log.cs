@@ -7,8 +7,6 @@ namespace JetBrains.Diagnostics
   {
     public static LoggingLevel DefaultLevel { get; set; } = LoggingLevel.WARN;
 
-    public static ILog Root { get; } = GetLog("Root");
-
     public static ILog GetLog(string category) => new TextLog(category);
 
     public static ILog GetLog(Type type) => GetLog(type.FullName);

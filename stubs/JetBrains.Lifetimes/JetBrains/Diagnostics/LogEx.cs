@@ -7,8 +7,6 @@ namespace JetBrains.Diagnostics
   {
     public static bool IsTraceEnabled(this ILog log) => log.IsEnabled(LoggingLevel.TRACE);
 
-    public static bool IsVersboseEnabled(this ILog log) => log.IsEnabled(LoggingLevel.VERBOSE);
-
     public static LogWithLevel? WhenTrace(this ILog log) =>
       log.IsEnabled(LoggingLevel.TRACE) ? new LogWithLevel(log, LoggingLevel.TRACE) : null;
 

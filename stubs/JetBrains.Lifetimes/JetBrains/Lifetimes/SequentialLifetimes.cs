@@ -12,8 +12,6 @@ namespace JetBrains.Lifetimes
       myParent = parent;
     }
 
-    public bool IsCurrentTerminated => myCurrent.Status != LifetimeStatus.Alive;
-
     public Lifetime Next()
     {
       TerminateCurrent();

@@ -6,8 +6,6 @@ namespace JetBrains.Rd
 {
   public readonly struct RdId : IEquatable<RdId>
   {
-    public static readonly RdId Nil = new RdId(0);
-
     public static readonly RdId Root = new RdId(-1);
 
     public RdId(long value)
@@ -29,8 +27,6 @@ namespace JetBrains.Rd
         return new RdId(hash == 0 ? 1 : hash);
       }
     }
-
-    public RdId Mix(long tail) => new RdId(unchecked(Value * 31 + tail));
 
     public static RdId Read(UnsafeReader reader) => new RdId(reader.ReadLong());
 

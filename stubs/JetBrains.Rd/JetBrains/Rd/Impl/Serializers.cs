@@ -22,10 +22,6 @@ namespace JetBrains.Rd.Impl
     public static readonly CtxWriteDelegate<int> WriteInt = (ctx, writer, value) => writer.Write(value);
     public static readonly CtxReadDelegate<long> ReadLong = (ctx, reader) => reader.ReadLong();
     public static readonly CtxWriteDelegate<long> WriteLong = (ctx, writer, value) => writer.Write(value);
-    public static readonly CtxReadDelegate<float> ReadFloat = (ctx, reader) => reader.ReadFloat();
-    public static readonly CtxWriteDelegate<float> WriteFloat = (ctx, writer, value) => writer.Write(value);
-    public static readonly CtxReadDelegate<double> ReadDouble = (ctx, reader) => reader.ReadDouble();
-    public static readonly CtxWriteDelegate<double> WriteDouble = (ctx, writer, value) => writer.Write(value);
     public static readonly CtxReadDelegate<string> ReadString = (ctx, reader) => reader.ReadString();
     public static readonly CtxWriteDelegate<string> WriteString = (ctx, writer, value) => writer.Write(value);
 

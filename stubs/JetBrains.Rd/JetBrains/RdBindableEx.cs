@@ -1,4 +1,5 @@
-// Stands in for the protocol framework's bindable extensions: WithId, which keeps an id read from the wire.
+// Stands in for the protocol framework's bindable extensions: WithId, which keeps an id read from the wire, and top-level binding.
+using JetBrains.Lifetimes;
 using JetBrains.Rd;
 
 namespace JetBrains
@@ -10,5 +11,9 @@ namespace JetBrains
       bindable.RdId = id;
       return bindable;
     }
+
+    /// <summary>Binds an identified top-level model right under its protocol.</summary>
+    public static void BindTopLevel(this IRdBindable bindable, Lifetime lifetime, IProtocol protocol, string name) =>
+      bindable.Bind(lifetime, protocol, name);
   }
 }

@@ -25,6 +25,23 @@ namespace JetBrains.Rd.Impl
     public static readonly CtxReadDelegate<string> ReadString = (ctx, reader) => reader.ReadString();
     public static readonly CtxWriteDelegate<string> WriteString = (ctx, writer, value) => writer.Write(value);
 
+    /// <summary>Length (-1 for null), then the bytes.</summary>
+    public static readonly CtxReadDelegate<byte[]> ReadByteArray = (ctx, reader) =>
+    {
+      var length = reader.ReadInt();
+      if (length < 0) return null;
+      var bytes = new byte[length];
+      for (var i = 0; i < length; i++) bytes[i] = reader.ReadByte();
+      return bytes;
+    };
+
+    public static readonly CtxWriteDelegate<byte[]> WriteByteArray = (ctx, writer, value) =>
+    {
+      writer.Write(value?.Length ?? -1);
+      if (value != null)
+        foreach (var b in value) writer.Write(b);
+    };
+
     public static T ReadEnum<T>(SerializationCtx ctx, UnsafeReader reader) where T : struct, Enum =>
       (T)Enum.ToObject(typeof(T), reader.ReadLong());
 

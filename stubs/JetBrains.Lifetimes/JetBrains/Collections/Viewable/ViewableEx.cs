@@ -10,6 +10,8 @@ namespace JetBrains.Collections.Viewable
   {
     public static void Fire(this ISignal<Unit> signal) => signal.Fire(Unit.Instance);
 
+    public static void Advise(this ISource<Unit> source, Lifetime lifetime, Action handler) => source.Advise(lifetime, _ => handler());
+
     public static void AdviseOnce<T>(this ISource<T> source, Lifetime lifetime, Action<T> handler)
     {
       var definition = lifetime.CreateNested();

@@ -27,13 +27,10 @@ namespace JetBrains.Collections.Viewable
 
     public ISource<T> Change => myChange;
 
+    /// <summary>Reads the default value until it is first set; watchers hear nothing until then.</summary>
     public T Value
     {
-      get
-      {
-        if (!HasValue) throw new InvalidOperationException("Property has no value yet");
-        return myValue;
-      }
+      get => myValue;
       set
       {
         if (HasValue && EqualityComparer<T>.Default.Equals(myValue, value)) return;

@@ -6,6 +6,17 @@ using JetBrains.Metadata.Reader.Impl;
 
 namespace Debugger.Common.ManagedSymbols
 {
+  /// <summary>
+  /// An import (using directive) of a method's scope: an alias, a namespace, or a type given by name or token.
+  /// </summary>
+  public interface IManagedImport
+  {
+    string Alias { get; }
+    string TargetNamespace { get; }
+    string TargetTypeString { get; }
+    MetadataToken TargetTypeToken { get; }
+  }
+
   public static class ManagedImportEx
   {
     public static IMetadataType TryResolveType(this IManagedImport import, IMetadataAssembly assembly)

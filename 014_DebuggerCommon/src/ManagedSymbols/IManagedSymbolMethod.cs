@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using JetBrains.Metadata.Reader.Impl.CustomDebugInformation;
+
+namespace Debugger.Common.ManagedSymbols
+{
+  /// <summary>
+  /// The symbols of one method: its documents and sequence points, and for async methods the kickoff method and the
+  /// await points.
+  /// </summary>
+  public interface IManagedSymbolMethod
+  {
+    uint Token { get; }
+    IReadOnlyList<IManagedSymbolDocument> Documents { get; }
+    IReadOnlyList<IManagedSequencePoint> SequencePoints { get; }
+    uint? KickoffMethod { get; }
+    AsyncMethodSteppingInformationData AsyncMethodSteppingInformation { get; }
+  }
+}

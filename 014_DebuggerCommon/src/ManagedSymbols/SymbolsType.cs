@@ -1,0 +1,12 @@
+namespace Debugger.Common.ManagedSymbols
+{
+  /// <summary>
+  /// The format the symbols of a module were read from.
+  /// </summary>
+  public enum SymbolsType
+  {
+    Portable,
+    WindowsPdb,
+    Mdb
+  }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using Debugger.Common.ManagedSymbols;
+using JetBrains.Collections.Viewable;
+using JetBrains.Core;
+using JetBrains.Lifetimes;
+
+namespace Debugger.Common.PathResolution
+{
+  /// <summary>
+  /// Maps between symbol URLs and user paths; ResolversUpdated fires when the mapping may have changed.
+  /// </summary>
+  public interface IPathResolutionManager
+  {
+    ISignal<Unit> ResolversUpdated { get; }
+    ISymbolUrl CreateManagedSymbolUrlFrom(string url, ISymbolModuleInfo moduleInfo);
+    IUserPathToSymbolResolver CreateUserPathToSymbolResolver(Lifetime lifetime, IEnumerable<ISymbolUrl> urls);
+  }
+}

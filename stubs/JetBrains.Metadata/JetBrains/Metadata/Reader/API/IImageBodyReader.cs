@@ -1,0 +1,9 @@
+// Stand-in for the host metadata reader's reader of method bodies from an assembly image.
+using System;
+
+namespace JetBrains.Metadata.Reader.API
+{
+  public interface IImageBodyReader : IDisposable
+  {
+  }
+}

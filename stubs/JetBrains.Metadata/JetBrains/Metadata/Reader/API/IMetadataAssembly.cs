@@ -1,0 +1,13 @@
+// Stand-in for the host metadata reader's assembly: its metadata access, location and type lookups.
+using JetBrains.Metadata.Access;
+
+namespace JetBrains.Metadata.Reader.API
+{
+  public interface IMetadataAssembly
+  {
+    IMetadataAccess MetadataAccess { get; }
+    IAssemblyLocation Location { get; }
+    IMetadataAssemblyInternals Internals { get; }
+    IImageBodyReader CreateImageBodyReader();
+  }
+}

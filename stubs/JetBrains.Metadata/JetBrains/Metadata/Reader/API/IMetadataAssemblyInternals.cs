@@ -1,0 +1,12 @@
+// Stand-in for the host metadata reader's type lookups of an assembly, by token or by qualified name.
+using JetBrains.Metadata.Access;
+
+namespace JetBrains.Metadata.Reader.API
+{
+  public interface IMetadataAssemblyInternals
+  {
+    IMetadataType GetTypeFromQualifiedName(string qualifiedName, bool searchReferences);
+    IMetadataType GetTypeFromToken(MetadataToken token);
+    IMetadataTypeInfo GetTypeInfoFromToken(MetadataToken token);
+  }
+}

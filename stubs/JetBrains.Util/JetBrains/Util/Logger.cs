@@ -13,6 +13,8 @@ namespace JetBrains.Util
 
     public static ILogger GetLogger(Type type) => new ListenerLogger(type.FullName ?? type.Name);
 
+    public static ILogger GetLogger<T>() => GetLogger(typeof(T));
+
     public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
     {
       var entry = (listener, level);

@@ -1,0 +1,8 @@
+// Stand-in for the platform's logger shortcuts that take the logger as an argument.
+namespace JetBrains.Util
+{
+  public static class ILoggerEx
+  {
+    public static void Warn(ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
+  }
+}

@@ -20,7 +20,7 @@ namespace Debugger.Common.Tests
       public bool Match(ISymbolUrl url) => url.OriginUrl == Path;
     }
 
-    private sealed class Url : ISymbolUrl
+    private sealed class Url : IManagedSymbolUrl
     {
       public Url(string path, ISymbolModuleInfo module) { OriginUrl = path; ModuleInfo = module; }
       public string OriginUrl { get; }
@@ -28,15 +28,16 @@ namespace Debugger.Common.Tests
       public ISymbolModuleInfo ModuleInfo { get; }
       public bool Match(string path) => path == OriginUrl;
       public bool Match(ISymbolUrl url) => url.OriginUrl == OriginUrl;
+      public bool MatchIgnoreModules(string path) => Match(path);
     }
 
     private sealed class Resolution : IPathResolutionManager, IUserPathToSymbolResolver
     {
       private readonly List<ISymbolUrl> myUrls = new List<ISymbolUrl>();
       public ISignal<Unit> ResolversUpdated { get; } = new Signal<Unit>();
-      public ISymbolUrl CreateManagedSymbolUrlFrom(string url, ISymbolModuleInfo moduleInfo) => new Url(url, moduleInfo);
+      public IManagedSymbolUrl CreateManagedSymbolUrlFrom(string url, ISymbolModuleInfo moduleInfo) => new Url(url, moduleInfo);
 
-      public IUserPathToSymbolResolver CreateUserPathToSymbolResolver(Lifetime lifetime, IEnumerable<ISymbolUrl> urls)
+      public IUserPathToSymbolResolver CreateUserPathToSymbolResolver(Lifetime lifetime, IEnumerable<IManagedSymbolUrl> urls)
       {
         myUrls.AddRange(urls);
         return this;

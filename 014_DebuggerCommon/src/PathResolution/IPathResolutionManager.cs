@@ -12,7 +12,7 @@ namespace Debugger.Common.PathResolution
   public interface IPathResolutionManager
   {
     ISignal<Unit> ResolversUpdated { get; }
-    ISymbolUrl CreateManagedSymbolUrlFrom(string url, ISymbolModuleInfo moduleInfo);
-    IUserPathToSymbolResolver CreateUserPathToSymbolResolver(Lifetime lifetime, IEnumerable<ISymbolUrl> urls);
+    IManagedSymbolUrl CreateManagedSymbolUrlFrom(string url, ISymbolModuleInfo moduleInfo);
+    IUserPathToSymbolResolver CreateUserPathToSymbolResolver(Lifetime lifetime, IEnumerable<IManagedSymbolUrl> urls);
   }
 }

@@ -1,0 +1,10 @@
+namespace Debugger.Common.PathResolution
+{
+  /// <summary>
+  /// A symbol URL tied to the module whose symbols name it; MatchIgnoreModules compares the path alone.
+  /// </summary>
+  public interface IManagedSymbolUrl : ISymbolUrl
+  {
+    bool MatchIgnoreModules(string path);
+  }
+}

@@ -51,7 +51,7 @@ namespace Debugger.Common.Tests
       public readonly List<object> Calls = new List<object>();
 
       public Reader(IPathResolutionManager resolution)
-        : base(JetBrains.Util.Logger.GetLogger<Reader>(), new[] { "/src/a.cs" }, resolution, new SymbolModuleInfo(Guid.NewGuid()), Lifetime.Eternal, SymbolsType.Portable)
+        : base(JetBrains.Util.Logging.Logger.GetLogger<Reader>(), new[] { "/src/a.cs" }, resolution, new SymbolModuleInfo(Guid.NewGuid()), Lifetime.Eternal, SymbolsType.Portable)
       {
       }
 

@@ -15,6 +15,8 @@ namespace JetBrains.Util.Logging
 
     public static ILogger GetLogger(string name) => new ListenerLogger(name);
 
+    public static ILogger GetLogger<T>() => GetLogger(typeof(T));
+
     public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
     {
       var entry = (listener, level);

@@ -1,0 +1,9 @@
+namespace JetBrains.Rider.Model.HotReloadAgentModel
+{
+  public enum RdHotReloadMessageLevel
+  {
+    Info,
+    Warning,
+    Error
+  }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host.Jobs;
+using JetBrains.Application.BuildScript.PreCompile.Autofix;
+using JetBrains.Lifetimes;
+using JetBrains.RdBackend.Common.Env;
+using JetBrains.ReSharper.Daemon.Syntax;
+using JetBrains.ReSharper.Plugins.Json;
+using JetBrains.Rider.Backend.Env;
+using JetBrains.Rider.Backend.Install;
+using JetBrains.Rider.Plugins.Verse.Application.Protocol;
+
+public class PlugInTests
+{
+  [Fact]
+  public void BuildStepsShipThePlugInsWithTheIde()
+  {
+    using var definition = new LifetimeDefinition();
+    var artifacts = BuildStepsJob.Runner(definition.Lifetime, Path.GetTempPath()).Run().SelectMany(s => s.Produced).ToList();
+
+    Assert.Equal(new[] { "DpaRider", "Verse" }, artifacts.OfType<RiderBundledProductArtifact>().Select(a => a.ProductTechnicalName).OrderBy(n => n));
+    Assert.Equal(new[] { "$(DefineConstants)", "RIDER" }, artifacts.OfType<AutofixAllowedDefineConstant>().Select(a => a.DefineConstant));
+  }
+
+  [Fact]
+  public void ComponentsAreCreatedOnlyWhenTheirZonesAreOn()
+  {
+    using var definition = new LifetimeDefinition();
+    var (_, _, off) = ZonesJob.Start(definition.Lifetime, Array.Empty<Type>());
+    var (_, _, on) = ZonesJob.Start(definition.Lifetime, new[] { typeof(IRiderFeatureZone), typeof(ILanguageJsonNewZone), typeof(IReSharperHostNetFeatureZone) });
+
+    Assert.Null(off.TryGetComponent<FrontendBackendHost>());
+    Assert.Empty(off.GetComponents<SyntaxHighlightingManager>());
+    Assert.True(on.GetComponent<FrontendBackendHost>().IsAvailable);
+    Assert.Null(Assert.Single(on.GetComponents<SyntaxHighlightingManager>()).CreateProcess(null, null, null));
+  }
+}

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Host.Jobs;
+using JetBrains.Application.BuildScript.Compile;
 using JetBrains.Application.BuildScript.PreCompile.Autofix;
 using JetBrains.Lifetimes;
 using JetBrains.RdBackend.Common.Env;
@@ -21,6 +22,8 @@ public class PlugInTests
 
     Assert.Equal(new[] { "DpaRider", "Verse" }, artifacts.OfType<RiderBundledProductArtifact>().Select(a => a.ProductTechnicalName).OrderBy(n => n));
     Assert.Equal(new[] { "$(DefineConstants)", "RIDER" }, artifacts.OfType<AutofixAllowedDefineConstant>().Select(a => a.DefineConstant));
+    Assert.Equal("Rider", artifacts.OfType<SubplatformComponentForPackagingFast>().Single(c => c.Metadata.ProductInfo != null).Metadata.ProductInfo.ProductTechnicalName);
+    Assert.True(Assert.Single(artifacts.OfType<SubplatformFileForPackagingFast>()).File.Origin.FullPath.EndsWith("Rider.ico"));
   }
 
   [Fact]

@@ -3,6 +3,7 @@ using System;
 using System.IO;
 using System.Linq;
 using JetBrains.Application.BuildScript;
+using JetBrains.Application.BuildScript.Application.Eula;
 using JetBrains.Application.BuildScript.Solution;
 using JetBrains.Build;
 using JetBrains.Lifetimes;
@@ -27,34 +28,38 @@ namespace Host.Jobs
         Console.WriteLine($"{step.DeclaringType!.Name}.{step.Name}:");
         foreach (var artifact in produced) Console.WriteLine($"  {Describe(artifact)}");
       }
-      foreach (var file in Directory.EnumerateFiles(scratch, "*", SearchOption.AllDirectories))
-        Console.WriteLine($"file {Path.GetRelativePath(scratch, file)}: {File.ReadAllText(file)}");
       return 0;
     }
 
-    /// <summary>The plug-ins' subplatforms, built from sources, and the scratch folder as the product's home.</summary>
+    /// <summary>
+    /// The plug-ins' subplatforms, built from sources, the scratch folder as the product's home (with the product
+    /// icon the packaging takes from its sources), the build time and the licence agreement text.
+    /// </summary>
     public static BuildStepRunner Runner(Lifetime lifetime, string scratch)
     {
+      var clipart = Path.Combine(scratch, typeof(JetBrains.Rider.Product.BuildScript.RiderActivatorForBuild).Assembly.GetName().Name!, "Clipart");
+      Directory.CreateDirectory(clipart);
+      File.WriteAllText(Path.Combine(clipart, "Rider.ico"), "icon");
       var subplatforms = ZonesJob.PlugIns.Select(a => new SubplatformOnSources(
         new SubplatformName(a == typeof(JetBrains.Rider.Plugins.Verse.ZoneMarker).Assembly
           ? JetBrains.Rider.Plugins.Verse.BuildScript.VerseInRiderProduct.ThisSubplatformName.RelativePath
           : (RelativePath)a.GetName().Name), new[] { a.GetName().Name! })).ToList();
       return new BuildStepRunner(lifetime, ZonesJob.PlugIns,
         new AllAssembliesOnSources(subplatforms), new AllAssembliesOnEverything(subplatforms),
-        new ProductHomeDirArtifact(FileSystemPath.Parse(scratch)));
+        new ProductHomeDirArtifact(FileSystemPath.Parse(scratch)), new BuiltOn(DateTime.UtcNow),
+        new ToolboxSubscriptionAgreementArtifact("subscription agreement"));
     }
 
-    private static string Describe(object artifact) =>
-      artifact.GetType().IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false) || artifact.GetType().GetMethod("<Clone>$") != null
-        ? artifact.ToString()!
-        : $"{artifact.GetType().Name} {{ {string.Join(", ", artifact.GetType().GetProperties().Select(p => $"{p.Name} = {Value(p.GetValue(artifact))}"))} }}";
-
-    private static string Value(object? value) => value switch
+    private static string Describe(object? value) => value switch
     {
       null => "null",
-      string s => s,
-      System.Collections.IEnumerable e => $"[{string.Join(", ", e.Cast<object>())}]",
-      _ => value.ToString()!
+      string text when text.Length > 80 => $"{text[..80].ReplaceLineEndings(" ")}... ({text.Length} chars)",
+      string or Enum or DateTime or SubplatformName or RelativePath => value.ToString()!,
+      _ when value.GetType().IsPrimitive => value.ToString()!,
+      JetBrains.Util.Storage.ImmutableFileItem file => $"file {file.Origin} ({file.Bytes.Length} bytes)",
+      System.Collections.IEnumerable items => $"[{string.Join(", ", items.Cast<object>().Select(Describe))}]",
+      _ => $"{value.GetType().Name} {{ {string.Join(", ", value.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0)
+        .Select(p => (p.Name, Value: p.GetValue(value))).Where(p => p.Value != null).Select(p => $"{p.Name} = {Describe(p.Value)}"))} }}"
     };
   }
 }

@@ -22,6 +22,7 @@ namespace Host.Jobs
       typeof(JetBrains.Rider.Plugins.Verse.ZoneMarker).Assembly,
       typeof(JetBrains.ReSharper.Plugins.Json.Rider.ZoneMarker).Assembly,
       typeof(JetBrains.DPA.Ide.RiderActivator.BuildScript.DPAInRiderProduct).Assembly,
+      typeof(JetBrains.Rider.Product.BuildScript.RiderActivatorForBuild).Assembly,
     };
 
     public string Name => "zones";

@@ -4,4 +4,9 @@ using JetBrains.Util.Storage;
 
 namespace JetBrains.Application.BuildScript.Compile;
 
-public sealed record SubplatformFileForPackagingFast(ImmutableFileItem File, SubplatformName SubplatformName);
+public sealed record SubplatformFileForPackagingFast(ImmutableFileItem File, SubplatformName SubplatformName)
+{
+  public SubplatformFileForPackagingFast(SubplatformName subplatformName, ImmutableFileItem file) : this(file, subplatformName)
+  {
+  }
+}

@@ -8,4 +8,11 @@ public class JetSubplatformSpec
   /// The product this subplatform's package complements, e.g. the IDE it ships with.
   /// </summary>
   public string ComplementedProductName { get; set; }
+
+  /// <summary>The product that hosts this one.</summary>
+  public string HostName { get; set; }
+
+  public string[] VsHosts { get; set; }
+
+  public ProductInstallSpec InstallOptions { get; set; }
 }

@@ -10,7 +10,7 @@ namespace JetBrains.Rider.Roslyn.Host.Resources
   [DebuggerNonUserCode]
   public static class Strings 
   {
-    private static readonly ILogger ourLog = Logger.GetLogger<Strings>();
+    private static readonly ILogger ourLog = Logger.GetLogger(typeof(Strings));
 
     static Strings() {
       CultureContextComponent.Instance.Change.Advise(Lifetimes.Lifetime.Eternal, args => {

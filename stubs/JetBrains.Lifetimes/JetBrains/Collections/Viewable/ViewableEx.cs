@@ -96,6 +96,8 @@ namespace JetBrains.Collections.Viewable
       });
     }
 
+    public static void Set<T>(this IViewableProperty<T> property, T value) => property.Value = value;
+
     public static void FlowInto<T>(this ISource<T> source, Lifetime lifetime, ISignal<T> target) => source.Advise(lifetime, target.Fire);
 
     public static void FlowInto<T>(this ISource<T> source, Lifetime lifetime, IViewableProperty<T> target) =>

@@ -1,0 +1,4 @@
+namespace JetBrains.Rider.Model
+{
+  public sealed record RdPairFrontendModel(string Name, string Data);
+}

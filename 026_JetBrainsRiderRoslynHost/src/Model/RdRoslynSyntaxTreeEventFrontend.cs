@@ -1,0 +1,4 @@
+namespace JetBrains.Rider.Model
+{
+  public abstract record RdRoslynSyntaxTreeEventFrontend(int NodeId, RdRoslynSyntaxItemFrontend? Node);
+}

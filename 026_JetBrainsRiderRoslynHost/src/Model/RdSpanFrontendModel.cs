@@ -1,0 +1,4 @@
+namespace JetBrains.Rider.Model
+{
+  public sealed record RdSpanFrontendModel(int StartLine, int StartColumn, int EndLine, int EndColumn);
+}

@@ -1,0 +1,4 @@
+namespace JetBrains.Rider.Model
+{
+  public sealed record RdSyntaxTreeNewVersionFrontend(int TreeVersion, int NodeId, RdRoslynSyntaxItemFrontend? Node) : RdRoslynSyntaxTreeEventFrontend(NodeId, Node);
+}

@@ -1,0 +1,11 @@
+namespace JetBrains.Rider.Model
+{
+  public enum RoslynWorkerStatus
+  {
+    Progress,
+    Success,
+    Issues,
+    Disabled,
+    Failure
+  }
+}

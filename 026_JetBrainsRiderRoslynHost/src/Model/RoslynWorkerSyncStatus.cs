@@ -1,0 +1,10 @@
+namespace JetBrains.Rider.Model
+{
+  public enum RoslynWorkerSyncStatus
+  {
+    Created,
+    Syncing,
+    WaitingForResults,
+    Failed
+  }
+}

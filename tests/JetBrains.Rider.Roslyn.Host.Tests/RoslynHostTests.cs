@@ -1,0 +1,45 @@
+using System.IO;
+using System.Linq;
+using Host.Jobs;
+using JetBrains.Core;
+using JetBrains.Lifetimes;
+using JetBrains.Rider.Model;
+using JetBrains.Roslyn.Common.Models;
+using JetBrains.Roslyn.Host.Core.Severity;
+using JetBrains.Roslyn.Host.Integration.Settings;
+
+public class RoslynHostTests
+{
+  [Fact]
+  public void FrontendSeesTheWorkerReadyRestartedAndAFilesSyntaxTree()
+  {
+    using var definition = new LifetimeDefinition();
+    var ide = RoslynHostJob.Open(definition.Lifetime);
+    var (pid, ready) = ide.WaitForWorker(null);
+    Assert.True(ready);
+
+    ide.Frontend(model => model.RestartRoslynWorker.Fire(Unit.Instance));
+    var (newPid, readyAgain) = ide.WaitForWorker(pid);
+    Assert.True(readyAgain);
+    Assert.NotEqual(pid, newPid);
+
+    var file = Path.GetTempFileName();
+    File.WriteAllText(file, "class C { int M() => 42; }");
+    var tree = ide.SyntaxTree(file);
+    Assert.Equal("CompilationUnit", tree[0].Kind);
+    Assert.Contains(tree, item => item.IsToken && item.Data == "42" && item.PathToNode.Count == 5);
+  }
+
+  [Fact]
+  public void SeverityPickedInTheFrontendReachesTheSolutionSettings()
+  {
+    using var definition = new LifetimeDefinition();
+    var ide = RoslynHostJob.Open(definition.Lifetime);
+    var settings = ide.Solution.GetComponent<RoslynSettingsServiceSolutionLevel>();
+
+    ide.Frontend(model => model.SetDiagnosticSeverity.Fire(new RdSetDiagnosticSeverityParameters("CA1822", RdRoslynSeverity.Warning)));
+
+    for (var i = 0; i < 50 && settings.GetCustomSeverity("CA1822") == RoslynCustomSeverity.Default; i++) System.Threading.Thread.Sleep(100);
+    Assert.Equal(RoslynCustomSeverity.Warning, settings.GetCustomSeverity("CA1822"));
+  }
+}

@@ -20,8 +20,8 @@ public class ComponentCatalog
   public ComponentCatalog(IEnumerable<Assembly> assemblies, params Type[] hostZones)
   {
     myTypes = assemblies.Distinct().SelectMany(a => a.GetTypes()).Where(t => t.IsClass).ToArray();
-    myMarkers = myTypes.Where(t => t.IsDefined(typeof(ZoneMarkerAttribute), false))
-      .Select(t => (t.Namespace ?? "", t.GetCustomAttribute<ZoneMarkerAttribute>()!.Zones.Concat(ZonesOf(t, typeof(IRequire<>))).ToArray()))
+    myMarkers = myTypes.Where(t => t.GetCustomAttribute<ZoneMarkerAttribute>(false) is { Zones.Length: 0 })
+      .Select(t => (t.Namespace ?? "", ZonesOf(t, typeof(IRequire<>)).ToArray()))
       .ToList();
     foreach (var zone in hostZones) Activate(zone);
     var activators = myTypes.Where(t => t.IsDefined(typeof(ZoneActivatorAttribute), false)).ToList();
@@ -40,11 +40,14 @@ public class ComponentCatalog
 
   public bool IsZoneActive(Type zone) => myActiveZones.Any(zone.IsAssignableFrom);
 
-  /// <summary>True when every zone that the zone markers of the type's namespace and its outer namespaces require is on.</summary>
+  /// <summary>
+  /// True when every zone is on that the type's own [ZoneMarker(zones)] names and that the zone marker classes
+  /// ([ZoneMarker] with IRequire) of its namespace and outer namespaces require.
+  /// </summary>
   public bool IsEnabled(Type type)
   {
     var ns = type.Namespace ?? "";
-    return myMarkers.Where(m => m.Namespace.Length == 0 || ns == m.Namespace || ns.StartsWith(m.Namespace + ".", StringComparison.Ordinal))
+    return (type.GetCustomAttribute<ZoneMarkerAttribute>(false)?.Zones ?? Type.EmptyTypes).All(IsZoneActive) && myMarkers.Where(m => m.Namespace.Length == 0 || ns == m.Namespace || ns.StartsWith(m.Namespace + ".", StringComparison.Ordinal))
       .All(m => m.Zones.All(IsZoneActive));
   }
 

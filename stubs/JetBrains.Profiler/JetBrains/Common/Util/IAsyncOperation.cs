@@ -1,0 +1,7 @@
+// Stands in for the profiler libraries' long-running operation handle.
+
+namespace JetBrains.Common.Util;
+
+public interface IAsyncOperation
+{
+}

@@ -47,7 +47,7 @@ namespace JetBrains.DotTrace.Ide.Core.Common.ShellComponents.Profiling
       IdeProfilingConfiguration ideConfiguration, string windowTitle)
     {
       return EditProfileConfigurationCore(source, windowTitle,
-        ideConfiguration.IsUnitTestConfiguration ? ShowArgumentsMode.Full : ShowArgumentsMode.None,
+        ideConfiguration.IsUnitTestConfiguration ? ShowArgumentsMode.Show : ShowArgumentsMode.DontShow,
         ideConfiguration.BuildConfiguration,
         ideConfiguration.CleanupConfiguration);
     }
@@ -68,7 +68,7 @@ namespace JetBrains.DotTrace.Ide.Core.Common.ShellComponents.Profiling
       
       // The app-model-id preparation runs only when arguments are shown. EditProfileConfiguration
       // shows them only for unit-test configurations.
-      if (validateArguments != ShowArgumentsMode.None)
+      if (validateArguments != ShowArgumentsMode.DontShow)
         myMetroAppUserModelIdHelper.Value.BeforeConfigurationEdit(modified);
 
       var edited = myProfileConfigurationEditor.Value.EditConfiguration(

@@ -16,6 +16,8 @@ namespace JetBrains.Util
 
     public bool IsEmpty => FullPath.Length == 0;
 
+    public string Name => Path.GetFileName(FullPath);
+
     public FileSystemPath Parent => new FileSystemPath(Path.GetDirectoryName(FullPath) ?? "");
 
     public bool IsAbsolute => !IsEmpty && Path.IsPathRooted(FullPath);

@@ -6,6 +6,7 @@ namespace JetBrains.Profiler.Windows.Info;
 public class PerformanceInfo : IInfo
 {
   public MeasureType MeasureType { get; set; }
+  public bool StartImmediately { get; set; }
 
   public MeterKind MeterKind { get; set; }
 

@@ -6,6 +6,7 @@ namespace JetBrains.Profiler.Windows.Info;
 public class TimelineInfo : IInfo
 {
   public bool ProfileNative { get; set; }
+  public bool StartImmediately { get; set; }
 
   public bool EnableNativeAllocations { get; set; }
 

@@ -1,0 +1,15 @@
+// Stands in for the profiler libraries' entry of the recent-snapshots list: one snapshot on disk.
+using System.Collections.Generic;
+using JetBrains.Profiler.Configuration;
+using JetBrains.Util;
+
+namespace JetBrains.Common.SnapshotManagement;
+
+public interface IRecentSnapshot
+{
+  string Id { get; }
+  FileSystemPath SnapshotPath { get; }
+  string ProcessName { get; }
+  ProfileConfiguration Configuration { get; }
+  bool ContainsModuleFrom(IReadOnlySet<string> moduleFileNames);
+}

@@ -1,0 +1,12 @@
+// Stands in for the profiler libraries' list of recent snapshots.
+using JetBrains.DataFlow;
+using JetBrains.Util;
+
+namespace JetBrains.Common.SnapshotManagement;
+
+public interface IRecentSnapshotsCollection
+{
+  IListEvents<ILiveRecentSnapshot> Snapshots { get; }
+  ILiveRecentSnapshot AddSnapshot(FileSystemPath snapshotPath);
+  bool TryRemoveSnapshot(IRecentSnapshot snapshot, bool removeFromDisk, bool askUser);
+}

@@ -1,0 +1,15 @@
+// Stands in for the profiler engine's argument for starting a Unity game or editor.
+using JetBrains.Profiler.Configuration.Argument;
+
+namespace JetBrains.Profiler.Windows.Argument;
+
+public class UnityArgument : IArgument
+{
+  public string Executable { get; set; }
+  public string Arguments { get; set; }
+  public string WorkingDirectory { get; set; }
+  public bool ProfileChildProcesses { get; set; }
+  public ScopeArgument Scope { get; set; }
+
+  public IArgument Clone() => (IArgument) MemberwiseClone();
+}

@@ -1,4 +1,5 @@
-// Stands in for the host platform's lazily created component that a constructor asks for.
+// Stands in for the host platform's deferred component: the container creates it when Value is first read.
+
 namespace JetBrains.Application.Components;
 
 public interface ILazy<out T>

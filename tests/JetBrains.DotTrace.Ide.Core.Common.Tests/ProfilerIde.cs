@@ -1,0 +1,62 @@
+// Starts the plug-in's components as the IDE does (through the component host), with the snapshot storage in a fresh folder.
+using System;
+using System.IO;
+using System.Linq;
+using JetBrains.Application;
+using JetBrains.Application.Components;
+using JetBrains.Common.SnapshotManagement;
+using JetBrains.Common.Util.Shell;
+using JetBrains.DotTrace.DataStructures.Zones;
+using JetBrains.DotTrace.Features.ShellComponents.BothSides.Settings;
+using JetBrains.DotTrace.Ide.Core.Common.Interfaces;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+using JetBrains.Util;
+
+namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
+
+public sealed class ProfilerIde : IDisposable
+{
+  private readonly LifetimeDefinition myLifetime = new();
+  private readonly ComponentCatalog myCatalog = new(
+    new[] { typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
+    typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone));
+
+  public ProfilerIde()
+  {
+    Shell = new ComponentContainer(myLifetime.Lifetime).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+    Settings = Shell.GetComponent<IDotTraceSnapshotsSettingsProvider>();
+    Settings.SnapshotsStoragePath.Value = FileSystemPath.Parse(Path.Combine(Path.GetTempPath(), "profiler-ide-tests", Guid.NewGuid().ToString("N")));
+    Directory.CreateDirectory(Storage.FullPath);
+  }
+
+  public ComponentContainer Shell { get; }
+  public IDotTraceSnapshotsSettingsProvider Settings { get; }
+  public FileSystemPath Storage => Settings.SnapshotsStoragePath.Value;
+
+  public IRecentSnapshotsCollection Start() => Shell.Compose().GetComponent<IRecentSnapshotsCollection>();
+
+  public HostSolution OpenSolution() =>
+    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
+
+  // What the profiler stand-in leaves in a folder: a snapshot file of the given size and its description.
+  public FileSystemPath WriteSnapshot(string name, string processName, int daysAgo, long size = 1024, FileSystemPath folder = null, SnapshotInfo info = null)
+  {
+    var path = (folder ?? Storage) / (name + RecentSnapshotsStorage.SnapshotExtension);
+    info ??= new SnapshotInfo();
+    info.ProcessName = processName;
+    RecentSnapshot.Write(path, info, new byte[0]);
+    using (var file = File.OpenWrite(path.FullPath)) file.SetLength(size);
+    File.SetLastWriteTime(path.FullPath, DateTime.Now.AddDays(-daysAgo));
+    return path;
+  }
+
+  public static string[] Names(System.Collections.Generic.IEnumerable<ILiveRecentSnapshot> snapshots) =>
+    snapshots.Select(s => s.Name.Value).OrderBy(n => n).ToArray();
+
+  public void Dispose()
+  {
+    myLifetime.Terminate();
+    Directory.Delete(Storage.FullPath, true);
+  }
+}

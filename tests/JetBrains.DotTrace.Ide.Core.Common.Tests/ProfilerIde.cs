@@ -4,6 +4,13 @@ using System.IO;
 using System.Linq;
 using JetBrains.Application;
 using JetBrains.Application.Components;
+using JetBrains.Application.Settings;
+using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.DotTrace.Ide.Core.Common.Options;
+using JetBrains.IDE.UI;
+using JetBrains.IDE.UI.Options;
+using JetBrains.Rider.Model.UIAutomation;
 using JetBrains.Common.SnapshotManagement;
 using JetBrains.Common.Util.Shell;
 using JetBrains.DotTrace.DataStructures.Zones;
@@ -24,11 +31,14 @@ public sealed class ProfilerIde : IDisposable
 
   public ProfilerIde()
   {
-    Shell = new ComponentContainer(myLifetime.Lifetime).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+    Shell = new ComponentContainer(myLifetime.Lifetime).Register(new InMemorySettingsStore()).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
     Settings = Shell.GetComponent<IDotTraceSnapshotsSettingsProvider>();
     Settings.SnapshotsStoragePath.Value = FileSystemPath.Parse(Path.Combine(Path.GetTempPath(), "profiler-ide-tests", Guid.NewGuid().ToString("N")));
     Directory.CreateDirectory(Storage.FullPath);
+    myRoot = Storage.FullPath;
   }
+
+  private readonly string myRoot;
 
   public ComponentContainer Shell { get; }
   public IDotTraceSnapshotsSettingsProvider Settings { get; }
@@ -51,12 +61,29 @@ public sealed class ProfilerIde : IDisposable
     return path;
   }
 
+  // The options dialog's part: creates the page with what its constructor asks for.
+  public DotTraceIdeGeneralOptionsPage OpenGeneralOptionsPage() =>
+    new ComponentContainer(myLifetime.Lifetime, Shell)
+      .Register(new OptionsPageContext())
+      .Register(new OptionsSettingsSmartContext(Shell.GetComponent<ISettingsStore>().BindToContextTransient(ContextRange.ApplicationWide)))
+      .Register(new IconHostBase())
+      .Register(new[] { typeof(DotTraceIdeGeneralOptionsPage) })
+      .GetComponent<DotTraceIdeGeneralOptionsPage>();
+
+  // The page's controls as the frontend shows them, grids opened.
+  public static T[] Find<T>(BeSimpleOptionsPage page) where T : BeControl
+  {
+    System.Collections.Generic.IEnumerable<BeControl> Open(BeControl control) =>
+      new[] { control }.Concat(control is BeGrid grid ? grid.Children.SelectMany(Open) : Enumerable.Empty<BeControl>());
+    return page.Controls.SelectMany(c => Open(c.Control)).OfType<T>().ToArray();
+  }
+
   public static string[] Names(System.Collections.Generic.IEnumerable<ILiveRecentSnapshot> snapshots) =>
     snapshots.Select(s => s.Name.Value).OrderBy(n => n).ToArray();
 
   public void Dispose()
   {
     myLifetime.Terminate();
-    Directory.Delete(Storage.FullPath, true);
+    Directory.Delete(myRoot, true);
   }
 }

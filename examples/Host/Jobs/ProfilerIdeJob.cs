@@ -1,10 +1,18 @@
 // Plays the IDE for the performance-profiler plug-in: starts its shell and solution components through the component host,
 // lets the profiler stand-in leave snapshots in the storage folder, and shows the solution's snapshots, the cleanup and the start gate.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JetBrains.Application;
 using JetBrains.Application.Components;
+using JetBrains.Application.Settings;
+using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.DotTrace.Ide.Core.Common.Options;
+using JetBrains.IDE.UI;
+using JetBrains.IDE.UI.Options;
+using JetBrains.Rider.Model.UIAutomation;
 using JetBrains.Common.SnapshotManagement;
 using JetBrains.Common.Util.Shell;
 using JetBrains.DotTrace.DataStructures.Zones;
@@ -36,10 +44,13 @@ namespace Host.Jobs
       using var definition = new LifetimeDefinition();
       var shell = StartShell(definition.Lifetime);
 
-      // Options: the storage folder and the cleanup settings.
+      // Options: the general page moves the storage folder into <folder> and keeps snapshots 7 days.
       var settings = shell.GetComponent<IDotTraceSnapshotsSettingsProvider>();
-      settings.SnapshotsStoragePath.Value = FileSystemPath.Parse(Path.Combine(folder, "snapshots"));
-      settings.CleanupByDateThreshold.Value = 7;
+      var page = OpenGeneralOptionsPage(shell);
+      Directory.CreateDirectory(folder);
+      Find<BeFolderChooser>(page).Single().Folder.Value = Path.Combine(folder, "snapshots");
+      Find<BeSpinner>(page).First().Value.Value = 7;
+      Console.WriteLine($"Options page: folder check {Find<BeFolderChooser>(page).Single().Validate().State}, OK {page.OnOk()}");
       Console.WriteLine($"Storage: {settings.SnapshotsStoragePath.Value}, cleanup after {settings.CleanupByDateThreshold.Value} days");
 
       // The profiler stand-in leaves three snapshots: two of the solution's App.exe (one 30 days old) and one of another process.
@@ -58,8 +69,11 @@ namespace Host.Jobs
       sessions.InitializeSnapshotsIfNeeded();
       Console.WriteLine($"Snapshots of the solution: {string.Join(", ", sessions.Snapshots.Select(s => s.Name.Value))}");
 
-      settings.IsAutoCleanupBySizeEnabled.Value = true;
-      settings.CleanupBySizeThreshold.Value = 0;
+      // Options again: the cleanup by size, with 0 GB allowed.
+      page = OpenGeneralOptionsPage(shell);
+      Find<BeCheckbox>(page).Last().Property.Value = true;
+      Find<BeSpinner>(page).Last().Value.Value = 0;
+      page.OnOk();
       Console.WriteLine($"Disk tab after the cleanup by size (0 GB): [{string.Join(", ", snapshots.Snapshots.Select(s => s.Name.Value))}], " +
                         $"files left: {Directory.GetFiles(settings.SnapshotsStoragePath.Value.FullPath, "*.dtp").Length}");
 
@@ -74,10 +88,29 @@ namespace Host.Jobs
       return 0;
     }
 
+    // The options dialog's part: creates the page with what its constructor asks for.
+    public static DotTraceIdeGeneralOptionsPage OpenGeneralOptionsPage(ComponentContainer shell)
+    {
+      var dialog = new ComponentContainer(shell.Lifetime, shell)
+        .Register(new OptionsPageContext { IsRider = true })
+        .Register(new OptionsSettingsSmartContext(shell.GetComponent<ISettingsStore>().BindToContextTransient(ContextRange.ApplicationWide)))
+        .Register(new IconHostBase())
+        .Register(new[] { typeof(DotTraceIdeGeneralOptionsPage) });
+      return dialog.GetComponent<DotTraceIdeGeneralOptionsPage>();
+    }
+
+    // What the frontend shows of the page: its controls, grids opened.
+    public static T[] Find<T>(BeSimpleOptionsPage page) where T : BeControl
+    {
+      IEnumerable<BeControl> Open(BeControl control) =>
+        new[] { control }.Concat(control is BeGrid grid ? grid.Children.SelectMany(Open) : Enumerable.Empty<BeControl>());
+      return page.Controls.SelectMany(c => Open(c.Control)).OfType<T>().ToArray();
+    }
+
     public static ComponentContainer StartShell(Lifetime lifetime)
     {
       var catalog = Catalog();
-      return new ComponentContainer(lifetime).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+      return new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
     }
 
     public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell)

@@ -7,6 +7,10 @@ public interface IProperty<T>
 {
   T Value { get; set; }
 
+  T GetValue() => Value;
+
+  string? Id => null;
+
   /// <summary>
   /// Tells a new watcher the current value, if there is one, then every change.
   /// </summary>

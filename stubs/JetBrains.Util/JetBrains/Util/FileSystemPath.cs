@@ -39,6 +39,8 @@ namespace JetBrains.Util
 
     public static FileSystemPath operator /(FileSystemPath dir, RelativePath relative) => dir / relative.Path;
 
+    public bool ExistsDirectory => !IsEmpty && Directory.Exists(FullPath);
+
     public bool ExistsFile => !IsEmpty && File.Exists(FullPath);
 
     public void Delete()

@@ -1,4 +1,4 @@
-// Stands in for the host platform's settings store, bound to a context before it is read.
+// Stands in for the host platform's settings store.
 using JetBrains.Application.Settings.Implementation;
 using JetBrains.Lifetimes;
 
@@ -6,7 +6,9 @@ namespace JetBrains.Application.Settings;
 
 public interface ISettingsStore
 {
-  IContextBoundSettingsStore BindToContextTransient(ContextRange context);
-  IContextBoundSettingsStore BindToContextLive(Lifetime lifetime, ContextRange context);
+  IContextBoundSettingsStoreLive BindToContextLive(Lifetime lifetime, ContextRange range);
+
+  IContextBoundSettingsStore BindToContextTransient(ContextRange range);
+
   IContextBoundSettingsStore BindToMountPointsTransient(ImmutableContextBoundMountPoints mountPoints);
 }

@@ -1,4 +1,4 @@
-// Stands in for the host platform's attribute that gives a settings key entry its default value.
+// Stands in for the host platform's attribute of a settings key member: its default value and description.
 using System;
 
 namespace JetBrains.Application.Settings;
@@ -6,12 +6,16 @@ namespace JetBrains.Application.Settings;
 [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
 public sealed class SettingsEntryAttribute : Attribute
 {
-  public SettingsEntryAttribute(object defaultValue, string description)
+  public SettingsEntryAttribute(object defaultValue, Type resourceType, string descriptionResourceName)
   {
     DefaultValue = defaultValue;
-    Description = description;
+    ResourceType = resourceType;
+    DescriptionResourceName = descriptionResourceName;
   }
 
   public object DefaultValue { get; }
-  public string Description { get; }
+
+  public Type ResourceType { get; }
+
+  public string DescriptionResourceName { get; }
 }

@@ -7,6 +7,6 @@ namespace JetBrains.DotTrace.DataStructures.Settings;
 [SettingsKey(typeof(EnvironmentSettings), null, null)]
 public class IdeIntegrationViewOptions
 {
-  [SettingsEntry(true, "Show only the snapshots of the open solution's processes")]
+  [SettingsEntry(true, null, "Show only the snapshots of the open solution's processes")]
   public bool FilterSnapshotsBySolution;
 }

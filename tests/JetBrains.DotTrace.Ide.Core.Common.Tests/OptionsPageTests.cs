@@ -1,0 +1,44 @@
+using System.IO;
+using System.Linq;
+using JetBrains.IDE.UI.Options;
+using JetBrains.Rider.Model.UIAutomation;
+
+namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
+
+public class OptionsPageTests
+{
+  [Fact]
+  public void GeneralPageChangesTheStorageFolderAndTheCleanupOnlyOnOk()
+  {
+    using var ide = new ProfilerIde();
+    var page = ide.OpenGeneralOptionsPage();
+    var newStorage = Path.Combine(ide.Storage.FullPath, "moved");
+    ProfilerIde.Find<BeFolderChooser>(page).Single().Folder.Value = newStorage;
+    ProfilerIde.Find<BeSpinner>(page).First().Value.Value = 3;
+    ProfilerIde.Find<BeSpinner>(page).Last().Value.Value = 2;
+    ProfilerIde.Find<BeCheckbox>(page).Last().Property.Value = true;
+
+    Assert.NotEqual(newStorage, ide.Settings.SnapshotsStoragePath.Value.FullPath);
+    Assert.Equal(7, ide.Settings.CleanupByDateThreshold.Value);
+
+    Assert.True(page.OnOk());
+    Assert.Equal(newStorage, ide.Settings.SnapshotsStoragePath.Value.FullPath);
+    Assert.Equal(3, ide.Settings.CleanupByDateThreshold.Value);
+    Assert.Equal(2, ide.Settings.CleanupBySizeThreshold.Value);
+    Assert.True(ide.Settings.IsAutoCleanupBySizeEnabled.Value);
+  }
+
+  [Fact]
+  public void StorageFolderMustHaveAnExistingParent()
+  {
+    using var ide = new ProfilerIde();
+    var page = ide.OpenGeneralOptionsPage();
+    var chooser = ProfilerIde.Find<BeFolderChooser>(page).Single();
+
+    chooser.Folder.Value = Path.Combine(ide.Storage.FullPath, "missing", "snapshots");
+    Assert.Equal(ValidationStates.Error, chooser.Validate().State);
+    chooser.Folder.Value = Path.Combine(ide.Storage.FullPath, "snapshots");
+    Assert.Equal(ValidationStates.Correct, chooser.Validate().State);
+
+  }
+}

@@ -78,14 +78,14 @@ namespace JetBrains.DotTrace.Ide.Rider.ShellComponents
       });
 
       // Runs only when the dialog completed with a response. The callback is started with
-      // BeginInvoke, so it does not run on the continuation's thread.
+      // Task.Run, so it does not run on the continuation's thread.
       tcs.Task.ContinueWith((task, _) =>
       {
         if (resultCallback == null)
           return;
 
         var response = ConvertResponse(task.Result);
-        resultCallback.BeginInvoke(response, resultCallback.EndInvoke, null);
+        Task.Run(() => resultCallback(response));
       }, null, default, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.Current);
 
       // Runs only on fault or cancellation. The failure is logged, and the callback then receives
@@ -101,7 +101,7 @@ namespace JetBrains.DotTrace.Ide.Rider.ShellComponents
         else
           myLogger.Error("Rider dialog request has been failed");
 
-        resultCallback.BeginInvoke(DialogBoxCommandId.Cancel, resultCallback.EndInvoke, null);
+        Task.Run(() => resultCallback(DialogBoxCommandId.Cancel));
       }, null, default, TaskContinuationOptions.NotOnRanToCompletion, TaskScheduler.Current);
     }
 

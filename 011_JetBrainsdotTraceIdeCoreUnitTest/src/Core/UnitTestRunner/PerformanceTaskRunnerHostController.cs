@@ -77,7 +77,7 @@ namespace JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestRunner
         // The selector is shown only on the first call for this launch.
         if (myIsFirstAfterLaunchStarted)
         {
-          await myConfigurationManager.ShowProfileConfigurationSelector(ConfigurationSource.Unittests);
+          await myConfigurationManager.ShowProfileConfigurationSelector(ConfigurationSource.Tests);
           myIsFirstAfterLaunchStarted = false;
         }
       }, myShellLocks.Tasks.GuardedMainThreadScheduler).Unwrap();
@@ -107,7 +107,7 @@ namespace JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestRunner
         if (myIsFirstPrepareForRun)
         {
           var configurationSource = myConfigurationManager.PrepareProfileConfiguration(
-            ConfigurationSource.Unittests, ShowArgumentsMode.Store, Strings.Tests_Configurator_WindowTitle);
+            ConfigurationSource.Tests, ShowArgumentsMode.DontShowDontValidate, Strings.Tests_Configurator_WindowTitle);
 
           // The chosen configuration is stored on the launch so later runs and the configuration
           // builders can read it.
@@ -168,7 +168,7 @@ namespace JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestRunner
           }, controlKindSettings, additionalEnvironment, chainProfiler);
 
           return myConfigurationManager.BuildProfileConfiguration(
-            ConfigurationSource.Unittests, Launch.GetData(ourEditedProfileConfiguration), unitTestProfilingConfiguration);
+            ConfigurationSource.Tests, Launch.GetData(ourEditedProfileConfiguration), unitTestProfilingConfiguration);
         });
     }
 
@@ -184,7 +184,7 @@ namespace JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestRunner
           controlKindSettings, EmptyDictionary<string, string>.Instance, null);
 
       return myConfigurationManager.BuildProfileConfiguration(
-        ConfigurationSource.Unittests, Launch.GetData(ourEditedProfileConfiguration), unitTestProfilingConfiguration);
+        ConfigurationSource.Tests, Launch.GetData(ourEditedProfileConfiguration), unitTestProfilingConfiguration);
     }
 
     private static IdeProfilingConfiguration BuildUnitTestProfilingConfiguration(

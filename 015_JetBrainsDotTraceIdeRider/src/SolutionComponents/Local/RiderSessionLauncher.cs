@@ -154,11 +154,11 @@ namespace JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local
       [CanBeNull] Action<Lifetime> onProfilingLifetimeReady)
     {
       var coresController = new MeasureProfilerCoresController();
-      var riderController = new RiderProfilingController(myErrorsHandler, coresController,
-        myListOfFilesToPreventConnecting,
-        command => { ExecuteOrQueueCommandOnSpecificCore(coresController, ToCoreCommand(command.Command), command.Pid); },
-        () => { session.Source.MarkAsFinished(); }, myDispatcher, sessionController.PauseEvents,
-        sessionController.IgnoreEvents, myRecentSnapshotsStorage);
+      var riderController = new RiderProfilingController(session.Lifetime, session.Source, sessionController,
+        new LogKeeper(), myThreading, myDispatcher, myRecentSnapshotsStorage);
+      myDataRulesController.BindToController(riderController);
+      session.Source.CoreCommand.Advise(session.Lifetime,
+        command => ExecuteOrQueueCommandOnSpecificCore(coresController, ToCoreCommand(command.Command), command.Pid));
 
       yield return riderController;
 
@@ -174,11 +174,8 @@ namespace JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local
 
       // The handler is attached only after every viewer has been yielded. The controller therefore
       // already holds the connected cores when a command arrives.
-      riderController.CommandExecuted +=
-        (ProfilerCoreCommand command) =>
-        {
-          OnSessionCommandIssued(coresController, riderController, ToCoreCommand(command));
-        };
+      session.Source.SessionCommand.Advise(session.Lifetime,
+        command => OnSessionCommandIssued(coresController, riderController, ToCoreCommand(command)));
 
       // Called with the session lifetime. That lifetime ends when the frontend asks to terminate
       // the session, and that also ends the data handler and re-enables profiling. Unit-test runs

@@ -20,6 +20,8 @@ namespace JetBrains.Util
 
     public FileSystemPath Parent => new FileSystemPath(Path.GetDirectoryName(FullPath) ?? "");
 
+    public FileSystemPath Directory => Parent;
+
     public bool IsAbsolute => !IsEmpty && Path.IsPathRooted(FullPath);
 
     public bool IsValidOnCurrentOS => !IsEmpty && FullPath.IndexOfAny(Path.GetInvalidPathChars()) < 0;
@@ -39,14 +41,14 @@ namespace JetBrains.Util
 
     public static FileSystemPath operator /(FileSystemPath dir, RelativePath relative) => dir / relative.Path;
 
-    public bool ExistsDirectory => !IsEmpty && Directory.Exists(FullPath);
+    public bool ExistsDirectory => !IsEmpty && System.IO.Directory.Exists(FullPath);
 
     public bool ExistsFile => !IsEmpty && File.Exists(FullPath);
 
     public void Delete()
     {
       if (File.Exists(FullPath)) File.Delete(FullPath);
-      else if (Directory.Exists(FullPath)) Directory.Delete(FullPath, true);
+      else if (System.IO.Directory.Exists(FullPath)) System.IO.Directory.Delete(FullPath, true);
     }
 
     public void WriteAllBytes(byte[] bytes) => File.WriteAllBytes(FullPath, bytes);

@@ -21,4 +21,6 @@ public class JetResourceManager
   public ChoiceFormatter? ChoiceFormatter { get; }
 
   public string? GetString(string name) => myResourceManager?.GetString(name, CultureInfo.CurrentUICulture);
+
+  public string? GetString(string name, CultureInfo? culture) => myResourceManager?.GetString(name, culture ?? CultureInfo.CurrentUICulture);
 }

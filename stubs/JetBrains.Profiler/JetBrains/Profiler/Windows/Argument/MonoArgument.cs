@@ -5,7 +5,7 @@ namespace JetBrains.Profiler.Windows.Argument;
 
 public class MonoArgument : IArgument
 {
-  public string Executable { get; set; }
+  public string FileName { get; set; }
   public string Arguments { get; set; }
   public string WorkingDirectory { get; set; }
   public bool ProfileChildProcesses { get; set; }

@@ -5,9 +5,10 @@ namespace JetBrains.Profiler.Windows.Argument;
 
 public class StandaloneArgument : IArgument
 {
-  public string Executable { get; set; }
+  public string FileName { get; set; }
   public string Arguments { get; set; }
   public string WorkingDirectory { get; set; }
+  public bool CreateNoWindow { get; set; }
   public bool ProfileChildProcesses { get; set; }
   public ScopeArgument Scope { get; set; }
 

@@ -11,6 +11,14 @@ using JetBrains.DotTrace.Ide.Core.Common.Options;
 using JetBrains.IDE.UI;
 using JetBrains.IDE.UI.Options;
 using JetBrains.Rider.Model.UIAutomation;
+using JetBrains.Common.SubsystemsManagement;
+using JetBrains.Common.Timeline.Framework.Interface;
+using JetBrains.Common.Util.Shell.Remoting.Zones;
+using JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local;
+using JetBrains.Rider.Backend.Env;
+using JetBrains.Rider.Backend.Product;
+using JetBrains.Rider.Model;
+using JetBrains.TextControl;
 using JetBrains.Common.SnapshotManagement;
 using JetBrains.Common.Util.Shell;
 using JetBrains.DotTrace.DataStructures.Zones;
@@ -26,8 +34,10 @@ public sealed class ProfilerIde : IDisposable
 {
   private readonly LifetimeDefinition myLifetime = new();
   private readonly ComponentCatalog myCatalog = new(
-    new[] { typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
-    typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone));
+    new[] { typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
+    typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
+    typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
+    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone));
 
   public ProfilerIde()
   {
@@ -41,13 +51,30 @@ public sealed class ProfilerIde : IDisposable
   private readonly string myRoot;
 
   public ComponentContainer Shell { get; }
+
+  public FrontendDialogs Frontend { get; } = new();
+
+  /// <summary>The frontend's dialogs: each is answered with the button the test picks.</summary>
+  public sealed class FrontendDialogs : IDialogHost, IOptionsDialogViewOwner
+  {
+    public int Answer { get; set; }
+    public string? OpenedOptionsPage { get; private set; }
+
+    public void Show(Func<Lifetime, BeControl> createDialog)
+    {
+      using var dialogLifetime = new LifetimeDefinition();
+      ((JetBrains.Rider.Model.UIAutomation.BeDialog) createDialog(dialogLifetime.Lifetime)).Buttons[Answer].OnClick?.Invoke();
+    }
+
+    public void Show(OptionsDialogParameters parameters) => OpenedOptionsPage = parameters.Page;
+  }
   public IDotTraceSnapshotsSettingsProvider Settings { get; }
   public FileSystemPath Storage => Settings.SnapshotsStoragePath.Value;
 
   public IRecentSnapshotsCollection Start() => Shell.Compose().GetComponent<IRecentSnapshotsCollection>();
 
   public HostSolution OpenSolution() =>
-    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
+    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(Frontend).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
 
   // What the profiler stand-in leaves in a folder: a snapshot file of the given size and its description.
   public FileSystemPath WriteSnapshot(string name, string processName, int daysAgo, long size = 1024, FileSystemPath folder = null, SnapshotInfo info = null)

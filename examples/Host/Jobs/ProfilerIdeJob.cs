@@ -13,6 +13,17 @@ using JetBrains.DotTrace.Ide.Core.Common.Options;
 using JetBrains.IDE.UI;
 using JetBrains.IDE.UI.Options;
 using JetBrains.Rider.Model.UIAutomation;
+using JetBrains.Common.SubsystemsManagement;
+using JetBrains.Common.Timeline.Framework.Interface;
+using JetBrains.Common.Util.Shell.Remoting.Zones;
+using JetBrains.DotTrace.Ide.Core.Common.SolutionComponents.Ui;
+using JetBrains.DotTrace.Ide.Core.Common.SolutionComponents.Ui.DiskManagement;
+using JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local;
+using JetBrains.IDE.UI.Extensions;
+using JetBrains.Rider.Backend.Env;
+using JetBrains.Rider.Backend.Product;
+using JetBrains.Rider.Model;
+using JetBrains.TextControl;
 using JetBrains.Common.SnapshotManagement;
 using JetBrains.Common.Util.Shell;
 using JetBrains.DotTrace.DataStructures.Zones;
@@ -63,7 +74,14 @@ namespace Host.Jobs
       var snapshots = shell.GetComponent<IRecentSnapshotsCollection>();
       Console.WriteLine($"Disk tab after the cleanup by days: {string.Join(", ", snapshots.Snapshots.Select(s => s.Name.Value))}");
 
-      var solution = StartSolution(definition.Lifetime, shell);
+      var frontend = new Frontend();
+      var solution = StartSolution(definition.Lifetime, shell, frontend);
+
+      // The frontend opens the tool window: the backend builds the disk toolbar (used space and a cleanup link).
+      var host = solution.GetComponent<DotTraceHostContainerBase>().RdHost;
+      solution.GetComponent<DiskManagementControlFactory>();
+      host.IsToolWindowVisible.Value = true;
+      Console.WriteLine($"Disk toolbar: {Toolbar(host)}");
       solution.GetComponent<StartupProjectPathNotifier>().SetOutputs(new[] { FileSystemPath.Parse(Path.Combine(folder, "bin", "App.exe")) }, false);
       var sessions = solution.GetComponent<ISolutionSessionsProvider>();
       sessions.InitializeSnapshotsIfNeeded();
@@ -74,8 +92,15 @@ namespace Host.Jobs
       Find<BeCheckbox>(page).Last().Property.Value = true;
       Find<BeSpinner>(page).Last().Value.Value = 0;
       page.OnOk();
+      Console.WriteLine($"Disk toolbar: {Toolbar(host)}");
       Console.WriteLine($"Disk tab after the cleanup by size (0 GB): [{string.Join(", ", snapshots.Snapshots.Select(s => s.Name.Value))}], " +
                         $"files left: {Directory.GetFiles(settings.SnapshotsStoragePath.Value.FullPath, "*.dtp").Length}");
+
+      // A new snapshot, then the toolbar's cleanup link, confirmed in its dialog.
+      snapshots.AddSnapshot(WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-later", "App.exe", 0));
+      Console.WriteLine($"Disk toolbar: {Toolbar(host)}");
+      ((BeGrid) host.DiskManagementToolbar.Value).Children.OfType<BeControls.BeLink>().First().OnClick();
+      Console.WriteLine($"Disk toolbar: {Toolbar(host)}, files left: {Directory.GetFiles(settings.SnapshotsStoragePath.Value.FullPath, "*.dtp").Length}");
 
       var canStart = shell.GetComponent<ICanStartProfiling>();
       Console.WriteLine($"Can start profiling: {canStart.CanStart()}");
@@ -113,11 +138,38 @@ namespace Host.Jobs
       return new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
     }
 
-    public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell)
+    public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell, Frontend frontend)
     {
       var solution = new HostSolution(lifetime, shell);
+      solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(frontend);
       solution.Register(Catalog().ComponentsMarkedWith(typeof(SolutionComponentAttribute)));
       return (HostSolution) solution.Compose();
+    }
+
+    // What the frontend shows of the disk toolbar.
+    private static string Toolbar(DotTraceHost host) =>
+      host.DiskManagementToolbar.Value is BeGrid grid
+        ? string.Join(" | ", grid.Children.Select(c => c switch
+        {
+          BeLiveLabel live => live.Text,
+          BeControls.BeLink link => $"[{link.Text}{(link.Enabled.Value ? "" : " (disabled)")}]",
+          BeLabel label => label.Text,
+          _ => null
+        }).Where(t => t != null))
+        : "(none)";
+
+    /// <summary>The IDE frontend's dialogs: answers each dialog with its first button, as a user confirming it.</summary>
+    public sealed class Frontend : IDialogHost, IOptionsDialogViewOwner
+    {
+      public void Show(Func<Lifetime, BeControl> createDialog)
+      {
+        using var dialogLifetime = new LifetimeDefinition();
+        var dialog = (JetBrains.Rider.Model.UIAutomation.BeDialog) createDialog(dialogLifetime.Lifetime);
+        Console.WriteLine($"Dialog '{dialog.Title}': {dialog.Buttons[0].Text}");
+        dialog.Buttons[0].OnClick?.Invoke();
+      }
+
+      public void Show(OptionsDialogParameters parameters) => Console.WriteLine($"Options dialog at {parameters.Page}");
     }
 
     // The profiler stand-in's output: a snapshot file and its description, last written the given days ago.
@@ -132,9 +184,11 @@ namespace Host.Jobs
     private static ComponentCatalog Catalog() =>
       new(new[]
         {
-          typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly,
+          typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly,
           typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly
         },
-        typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone));
+        typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
+        typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
+        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone));
   }
 }

@@ -9,6 +9,9 @@ public interface ILiveRecentSnapshot : IRecentSnapshot
 {
   IProperty<string> Name { get; }
   IProperty<FileSystemPath> IndexFilePath { get; }
+  // Where the index was unpacked to, when it was; the same as IndexFilePath otherwise.
+  IProperty<FileSystemPath> UnpackedIndexFilePath { get; }
+  IProperty<long> UnpackedSize { get; }
   IProperty<DateTime> LastAccessDate { get; }
   IProperty<long> Size { get; }
   IProperty<bool> IsTemporary { get; }

@@ -7,6 +7,8 @@ namespace JetBrains.Common.SnapshotManagement;
 public interface IRecentSnapshotsCollection
 {
   IListEvents<ILiveRecentSnapshot> Snapshots { get; }
+  // The snapshots in the storage folder, which the cleanup may delete.
+  IListEvents<ILiveRecentSnapshot> TempSnapshots { get; }
   ILiveRecentSnapshot AddSnapshot(FileSystemPath snapshotPath);
   bool TryRemoveSnapshot(IRecentSnapshot snapshot, bool removeFromDisk, bool askUser);
 }

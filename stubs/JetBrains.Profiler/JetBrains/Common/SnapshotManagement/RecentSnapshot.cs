@@ -25,6 +25,7 @@ public class RecentSnapshot : ILiveRecentSnapshot
     var file = new FileInfo(snapshotPath.FullPath);
     Name.Value = Path.GetFileNameWithoutExtension(snapshotPath.FullPath);
     IndexFilePath.Value = snapshotPath;
+    UnpackedIndexFilePath.Value = snapshotPath;
     LastAccessDate.Value = file.Exists ? file.LastWriteTime : DateTime.MinValue;
     Size.Value = file.Exists ? file.Length : 0;
     IsTemporary.Value = isTemporary;
@@ -47,6 +48,8 @@ public class RecentSnapshot : ILiveRecentSnapshot
 
   public IProperty<string> Name { get; } = new Property<string>();
   public IProperty<FileSystemPath> IndexFilePath { get; } = new Property<FileSystemPath>();
+  public IProperty<FileSystemPath> UnpackedIndexFilePath { get; } = new Property<FileSystemPath>();
+  public IProperty<long> UnpackedSize { get; } = new Property<long>();
   public IProperty<DateTime> LastAccessDate { get; } = new Property<DateTime>();
   public IProperty<long> Size { get; } = new Property<long>();
   public IProperty<bool> IsTemporary { get; } = new Property<bool>();

@@ -18,11 +18,15 @@ public class RecentSnapshotsCollection : IRecentSnapshotsCollection
   {
     myStorage = snapshotsStorage;
     Snapshots = new ListEvents<ILiveRecentSnapshot>(lifetime, "RecentSnapshots");
+    TempSnapshots = new ListEvents<ILiveRecentSnapshot>(lifetime, "TempSnapshots");
+    Snapshots.FlowInto(lifetime, TempSnapshots, s => s, s => s.IsTemporary.Value);
     foreach (var file in snapshotsStorage.Value.GetSnapshotFiles())
       AddSnapshot(file);
   }
 
   public IListEvents<ILiveRecentSnapshot> Snapshots { get; }
+
+  public IListEvents<ILiveRecentSnapshot> TempSnapshots { get; }
 
   // A snapshot inside the storage folder is temporary: the cleanup may delete it.
   public ILiveRecentSnapshot AddSnapshot(FileSystemPath snapshotPath)

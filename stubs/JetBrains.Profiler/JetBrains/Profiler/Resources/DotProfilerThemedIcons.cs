@@ -5,6 +5,8 @@ namespace JetBrains.Profiler.Resources;
 
 public static class DotProfilerThemedIcons
 {
+  public sealed class TempStorage { public static readonly IconId Id = new(nameof(TempStorage)); }
+
   public sealed class ProfileAll { public static readonly IconId Id = new(nameof(ProfileAll)); }
 
   public sealed class ProfileSampling { public static readonly IconId Id = new(nameof(ProfileSampling)); }

@@ -6,6 +6,10 @@ public sealed class RichText
 {
   public RichText(string text) => Text = text;
 
+  public RichText(string text, TextStyle style) : this(text) => Style = style;
+
+  public TextStyle? Style { get; }
+
   public string Text { get; }
 
   public override string ToString() => Text;

@@ -20,6 +20,8 @@ public class DataController<T> : IDataController<T>, IDataSink<T>
 
   public bool HasValue { get; private set; }
 
+  public IDataProvider<T> Provider => this;
+
   public T Value
   {
     get => myValue;

@@ -1,5 +1,9 @@
 // Stands in for the profiler libraries' operators over data pipes.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using JetBrains.Collections.Viewable;
+using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
 
 namespace JetBrains.Common.Util.DataPipes;
@@ -32,6 +36,30 @@ public static class DataPipeEx
   }
 
   public static T ValueOrDefault<T>(this IDataSink<T> sink) => sink.HasValue ? sink.Value : default;
+
+  // The list's items, again after every change, for as long as the lifetime lives.
+  public static IDataProvider<IReadOnlyList<T>> ToDataProvider<T>(this ICollectionEvents<T> list, Lifetime lifetime)
+  {
+    var provider = new DataController<IReadOnlyList<T>>(list.ToList());
+    list.AddRemove.Advise(lifetime, _ => provider.Value = list.ToList());
+    return provider;
+  }
+
+  // Here updates are not held back: every value passes at once.
+  public static IDataProvider<T> DeferUpdate<T>(this IDataProvider<T> source, TimeSpan delay) => source;
+
+  public static IProperty<T> ToProperty<T>(this IDataProvider<T> source, Lifetime lifetime, string id)
+  {
+    var property = new Property<T>(id, default);
+    source.Subscribe(lifetime, v => property.Value = v);
+    return property;
+  }
+
+  public static void BindToRd<T>(this IDataProvider<T> source, Lifetime lifetime, IProperty<T> target) =>
+    source.Subscribe(lifetime, v => target.Value = v);
+
+  public static void BindToRd<T>(this IDataProvider<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
+    source.Subscribe(lifetime, v => target.Value = v);
 
   // A provider computed from others: each subscriber gets its own chain, ended with its lifetime.
   private sealed class DerivedProvider<T> : IDataProvider<T>

@@ -5,4 +5,7 @@ public interface IDataSink<out T>
 {
   bool HasValue { get; }
   T Value { get; }
+
+  // The pipe the sink follows.
+  IDataProvider<T> Provider { get; }
 }

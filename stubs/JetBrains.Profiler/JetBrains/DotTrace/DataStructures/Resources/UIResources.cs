@@ -16,17 +16,17 @@ public static class UIResources
 
   public static string DaysSingularPluralForm => "days";
 
-  public static string DiskManagement_Cleanup_LinkText => "Disk management cleanup link text";
+  public static string DiskManagement_Cleanup_LinkText => "Clean up";
 
   public static string DiskManagement_ClearTemporarySnapshots_LinkText => "Disk management clear temporary snapshots link text";
 
-  public static string DiskManagement_Configure_LinkText => "Disk management configure link text";
+  public static string DiskManagement_Configure_LinkText => "Configure";
 
   public static string DiskManagement_Created_Column => "Disk management created column";
 
-  public static string DiskManagement_EmptySize => "Disk management empty size";
+  public static string DiskManagement_EmptySize => "empty";
 
-  public static string DiskManagement_Header => "Disk management header";
+  public static string DiskManagement_Header => "Temporary snapshots:";
 
   public static string DiskManagement_LastOpened_Column => "Disk management last opened column";
 
@@ -34,13 +34,13 @@ public static class UIResources
 
   public static string DiskManagement_ProfilingType_Column => "Disk management profiling type column";
 
-  public static string DiskManagement_RemoveAllTemp_No => "Disk management remove all temp no";
+  public static string DiskManagement_RemoveAllTemp_No => "Cancel";
 
-  public static string DiskManagement_RemoveAllTemp_Text => "Remove {0} temporary snapshots?";
+  public static string DiskManagement_RemoveAllTemp_Text => "Remove all temporary snapshots from the disk?";
 
-  public static string DiskManagement_RemoveAllTemp_Title => "Disk management remove all temp title";
+  public static string DiskManagement_RemoveAllTemp_Title => "Remove temporary snapshots";
 
-  public static string DiskManagement_RemoveAllTemp_Yes => "Disk management remove all temp yes";
+  public static string DiskManagement_RemoveAllTemp_Yes => "Remove";
 
   public static string DiskManagement_Size_Column => "Disk management size column";
 

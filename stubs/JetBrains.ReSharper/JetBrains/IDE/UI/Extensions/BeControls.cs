@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model.UIAutomation;
+using JetBrains.UI.Icons;
 using JetBrains.UI.RichText;
 
 namespace JetBrains.IDE.UI.Extensions;
@@ -17,6 +18,23 @@ public static class BeControls
   public static BeGrid GetAutoGrid(GridOrientation orientation, params BeControl[] children) => new(orientation, children);
 
   public static BeLabel GetBeRichText(this RichText text) => new(text.Text);
+
+  public static BeLabel GetRichText(string text) => new(text);
+
+  public static BeIcon GetBeIcon(IconId icon, IconHostBase iconHost) => new(icon);
+
+  /// <summary>A label that shows the property's current text.</summary>
+  public static BeLiveLabel GetBeRichText(this JetBrains.DataFlow.IProperty<RichText> text, Lifetime lifetime) => new(text);
+
+  public static T WithMargin<T>(this T control, BeMargin margin) where T : BeControl => control;
+
+  public static BeDialog InDialog(this BeControl content, string title, string id) => new(content, title, id);
+
+  public static BeDialog WithCustomButton(this BeDialog dialog, string text, Lifetime lifetime, System.Action? onClick = null)
+  {
+    dialog.Buttons.Add((text, onClick));
+    return dialog;
+  }
 
   public static BeTextBox GetBeTextBox(this JetBrains.DataFlow.IProperty<string> text, Lifetime lifetime) => new(text);
 

@@ -8,10 +8,14 @@ public class BeGrid : BeControl
   public BeGrid(GridOrientation orientation, IReadOnlyList<BeControl> children)
   {
     Orientation = orientation;
-    Children = children;
+    myChildren = new List<BeControl>(children);
   }
 
   public GridOrientation Orientation { get; }
 
-  public IReadOnlyList<BeControl> Children { get; }
+  private readonly List<BeControl> myChildren;
+
+  public IReadOnlyList<BeControl> Children => myChildren;
+
+  public void AddElement(BeControl control) => myChildren.Add(control);
 }

@@ -1,0 +1,28 @@
+using JetBrains.Collections.Viewable;
+using JetBrains.Rd.Base;
+using JetBrains.Rider.Model.UIAutomation;
+
+namespace JetBrains.Rider.Model
+{
+  /// <summary>
+  /// The profiler's protocol model of one solution, shared with the IDE frontend: the tool window's state and the
+  /// controls the backend builds for it.
+  /// </summary>
+  public class DotTraceHost : RdExtBase
+  {
+    /// <summary>Set by the frontend while the profiler's tool window is shown.</summary>
+    public IViewableProperty<bool> IsToolWindowVisible { get; } = new ViewableProperty<bool>(false);
+
+    /// <summary>The disk-usage toolbar of the snapshot list; null while the tool window is hidden.</summary>
+    public IViewableProperty<BeControl> DiskManagementToolbar { get; } = new ViewableProperty<BeControl>();
+  }
+
+  /// <summary>
+  /// One profiler model per solution, under this key.
+  /// </summary>
+  public static class SolutionDotTraceHostEx
+  {
+    public static DotTraceHost GetDotTraceHost(this Solution solution) =>
+      solution.GetOrCreateExtension("dotTraceHost", () => new DotTraceHost());
+  }
+}

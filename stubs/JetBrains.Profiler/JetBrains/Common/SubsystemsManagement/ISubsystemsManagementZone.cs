@@ -1,0 +1,6 @@
+// Stands in for the profiler libraries' zone of their subsystem management.
+namespace JetBrains.Common.SubsystemsManagement;
+
+public interface ISubsystemsManagementZone
+{
+}

@@ -1,0 +1,9 @@
+// Stands in for the platform's style of formatted text.
+namespace JetBrains.UI.RichText;
+
+public sealed class TextStyle
+{
+  public TextStyle(JetFontStyles fontStyle) => FontStyle = fontStyle;
+
+  public JetFontStyles FontStyle { get; }
+}

@@ -61,6 +61,13 @@ public static class DataPipeEx
   public static void BindToRd<T>(this IDataProvider<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
     source.Subscribe(lifetime, v => target.Value = v);
 
+  // Each side follows the other for the lifetime; the pipe's value wins at the start.
+  public static void BindTwoWayRd<T>(this IDataController<T> source, Lifetime lifetime, IViewableProperty<T> target)
+  {
+    source.Subscribe(lifetime, v => target.Value = v);
+    target.Advise(lifetime, v => source.Value = v);
+  }
+
   // A provider computed from others: each subscriber gets its own chain, ended with its lifetime.
   private sealed class DerivedProvider<T> : IDataProvider<T>
   {

@@ -1,0 +1,194 @@
+// Plays the IDE for the performance-profiler plug-in: starts its shell and solution components through the component host,
+// lets the profiler stand-in leave snapshots in the storage folder, and shows the solution's snapshots, the cleanup and the start gate.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using JetBrains.Application;
+using JetBrains.Application.Components;
+using JetBrains.Application.Settings;
+using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.DotTrace.Ide.Core.Common.Options;
+using JetBrains.IDE.UI;
+using JetBrains.IDE.UI.Options;
+using JetBrains.Rider.Model.UIAutomation;
+using JetBrains.Common.SubsystemsManagement;
+using JetBrains.Common.Timeline.Framework.Interface;
+using JetBrains.Common.Util.Shell.Remoting.Zones;
+using JetBrains.DotTrace.Ide.Core.Common.SolutionComponents.Ui;
+using JetBrains.DotTrace.Ide.Core.Common.SolutionComponents.Ui.DiskManagement;
+using JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local;
+using JetBrains.IDE.UI.Extensions;
+using JetBrains.Rider.Backend.Env;
+using JetBrains.Rider.Backend.Product;
+using JetBrains.Rider.Model;
+using JetBrains.TextControl;
+using JetBrains.Common.SnapshotManagement;
+using JetBrains.Common.Util.Shell;
+using JetBrains.DotTrace.DataStructures.Zones;
+using JetBrains.DotTrace.Features.ShellComponents.BothSides.Settings;
+using JetBrains.DotTrace.Ide.Core.Common.Interfaces;
+using JetBrains.DotTrace.Sessions;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+using JetBrains.ProjectModel.StartupProjects;
+using JetBrains.Util;
+
+namespace Host.Jobs
+{
+  public class ProfilerIdeJob : IHostJob
+  {
+    public string Name => "profiler-ide";
+
+    public string Usage => "<folder>: snapshots of the solution, storage cleanup and the profiling start gate, with the storage in <folder>/snapshots";
+
+    public int Run(string[] args)
+    {
+      if (args.Length != 1)
+      {
+        Console.Error.WriteLine($"usage: Host {Name} {Usage}");
+        return 1;
+      }
+
+      var folder = Path.GetFullPath(args[0]);
+      using var definition = new LifetimeDefinition();
+      var shell = StartShell(definition.Lifetime);
+
+      // Options: the general page moves the storage folder into <folder> and keeps snapshots 7 days.
+      var settings = shell.GetComponent<IDotTraceSnapshotsSettingsProvider>();
+      var page = OpenGeneralOptionsPage(shell);
+      Directory.CreateDirectory(folder);
+      Find<BeFolderChooser>(page).Single().Folder.Value = Path.Combine(folder, "snapshots");
+      Find<BeSpinner>(page).First().Value.Value = 7;
+      Console.WriteLine($"Options page: folder check {Find<BeFolderChooser>(page).Single().Validate().State}, OK {page.OnOk()}");
+      Console.WriteLine($"Storage: {settings.SnapshotsStoragePath.Value}, cleanup after {settings.CleanupByDateThreshold.Value} days");
+
+      // The profiler stand-in leaves three snapshots: two of the solution's App.exe (one 30 days old) and one of another process.
+      Directory.CreateDirectory(settings.SnapshotsStoragePath.Value.FullPath);
+      WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-new", "App.exe", 0);
+      WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-old", "App.exe", 30);
+      WriteSnapshot(settings.SnapshotsStoragePath.Value, "Other", "Other.exe", 0);
+
+      shell.Compose();
+      var snapshots = shell.GetComponent<IRecentSnapshotsCollection>();
+      Console.WriteLine($"Disk tab after the cleanup by days: {string.Join(", ", snapshots.Snapshots.Select(s => s.Name.Value))}");
+
+      var frontend = new Frontend();
+      var solution = StartSolution(definition.Lifetime, shell, frontend);
+
+      // The frontend opens the tool window: the backend builds the disk toolbar (used space and a cleanup link).
+      var host = solution.GetComponent<DotTraceHostContainerBase>().RdHost;
+      solution.GetComponent<DiskManagementControlFactory>();
+      host.IsToolWindowVisible.Value = true;
+      Console.WriteLine($"Disk toolbar: {Toolbar(host)}");
+      solution.GetComponent<StartupProjectPathNotifier>().SetOutputs(new[] { FileSystemPath.Parse(Path.Combine(folder, "bin", "App.exe")) }, false);
+      var sessions = solution.GetComponent<ISolutionSessionsProvider>();
+      sessions.InitializeSnapshotsIfNeeded();
+      Console.WriteLine($"Snapshots of the solution: {string.Join(", ", sessions.Snapshots.Select(s => s.Name.Value))}");
+
+      // Options again: the cleanup by size, with 0 GB allowed.
+      page = OpenGeneralOptionsPage(shell);
+      Find<BeCheckbox>(page).Last().Property.Value = true;
+      Find<BeSpinner>(page).Last().Value.Value = 0;
+      page.OnOk();
+      Console.WriteLine($"Disk toolbar: {Toolbar(host)}");
+      Console.WriteLine($"Disk tab after the cleanup by size (0 GB): [{string.Join(", ", snapshots.Snapshots.Select(s => s.Name.Value))}], " +
+                        $"files left: {Directory.GetFiles(settings.SnapshotsStoragePath.Value.FullPath, "*.dtp").Length}");
+
+      // A new snapshot, then the toolbar's cleanup link, confirmed in its dialog.
+      snapshots.AddSnapshot(WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-later", "App.exe", 0));
+      Console.WriteLine($"Disk toolbar: {Toolbar(host)}");
+      ((BeGrid) host.DiskManagementToolbar.Value).Children.OfType<BeControls.BeLink>().First().OnClick();
+      Console.WriteLine($"Disk toolbar: {Toolbar(host)}, files left: {Directory.GetFiles(settings.SnapshotsStoragePath.Value.FullPath, "*.dtp").Length}");
+
+      var canStart = shell.GetComponent<ICanStartProfiling>();
+      Console.WriteLine($"Can start profiling: {canStart.CanStart()}");
+      using (var session = new LifetimeDefinition())
+      {
+        shell.GetComponent<SessionsCollection>().AddSession(session.Lifetime);
+        Console.WriteLine($"Can start profiling while a session runs: {canStart.CanStart()}");
+      }
+      Console.WriteLine($"Can start profiling after the session: {canStart.CanStart()}");
+      return 0;
+    }
+
+    // The options dialog's part: creates the page with what its constructor asks for.
+    public static DotTraceIdeGeneralOptionsPage OpenGeneralOptionsPage(ComponentContainer shell)
+    {
+      var dialog = new ComponentContainer(shell.Lifetime, shell)
+        .Register(new OptionsPageContext { IsRider = true })
+        .Register(new OptionsSettingsSmartContext(shell.GetComponent<ISettingsStore>().BindToContextTransient(ContextRange.ApplicationWide)))
+        .Register(new IconHostBase())
+        .Register(new[] { typeof(DotTraceIdeGeneralOptionsPage) });
+      return dialog.GetComponent<DotTraceIdeGeneralOptionsPage>();
+    }
+
+    // What the frontend shows of the page: its controls, grids opened.
+    public static T[] Find<T>(BeSimpleOptionsPage page) where T : BeControl
+    {
+      IEnumerable<BeControl> Open(BeControl control) =>
+        new[] { control }.Concat(control is BeGrid grid ? grid.Children.SelectMany(Open) : Enumerable.Empty<BeControl>());
+      return page.Controls.SelectMany(c => Open(c.Control)).OfType<T>().ToArray();
+    }
+
+    public static ComponentContainer StartShell(Lifetime lifetime)
+    {
+      var catalog = Catalog();
+      return new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+    }
+
+    public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell, Frontend frontend)
+    {
+      var solution = new HostSolution(lifetime, shell);
+      solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(frontend);
+      solution.Register(Catalog().ComponentsMarkedWith(typeof(SolutionComponentAttribute)));
+      return (HostSolution) solution.Compose();
+    }
+
+    // What the frontend shows of the disk toolbar.
+    private static string Toolbar(DotTraceHost host) =>
+      host.DiskManagementToolbar.Value is BeGrid grid
+        ? string.Join(" | ", grid.Children.Select(c => c switch
+        {
+          BeLiveLabel live => live.Text,
+          BeControls.BeLink link => $"[{link.Text}{(link.Enabled.Value ? "" : " (disabled)")}]",
+          BeLabel label => label.Text,
+          _ => null
+        }).Where(t => t != null))
+        : "(none)";
+
+    /// <summary>The IDE frontend's dialogs: answers each dialog with its first button, as a user confirming it.</summary>
+    public sealed class Frontend : IDialogHost, IOptionsDialogViewOwner
+    {
+      public void Show(Func<Lifetime, BeControl> createDialog)
+      {
+        using var dialogLifetime = new LifetimeDefinition();
+        var dialog = (JetBrains.Rider.Model.UIAutomation.BeDialog) createDialog(dialogLifetime.Lifetime);
+        Console.WriteLine($"Dialog '{dialog.Title}': {dialog.Buttons[0].Text}");
+        dialog.Buttons[0].OnClick?.Invoke();
+      }
+
+      public void Show(OptionsDialogParameters parameters) => Console.WriteLine($"Options dialog at {parameters.Page}");
+    }
+
+    // The profiler stand-in's output: a snapshot file and its description, last written the given days ago.
+    public static FileSystemPath WriteSnapshot(FileSystemPath storage, string name, string processName, int daysAgo, params string[] modules)
+    {
+      var path = storage / (name + RecentSnapshotsStorage.SnapshotExtension);
+      RecentSnapshot.Write(path, new SnapshotInfo { ProcessName = processName, Modules = modules.ToList() }, new byte[1024]);
+      File.SetLastWriteTime(path.FullPath, DateTime.Now.AddDays(-daysAgo));
+      return path;
+    }
+
+    private static ComponentCatalog Catalog() =>
+      new(new[]
+        {
+          typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly,
+          typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly
+        },
+        typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
+        typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
+        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone));
+  }
+}

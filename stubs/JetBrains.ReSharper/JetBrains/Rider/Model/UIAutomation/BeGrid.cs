@@ -1,0 +1,21 @@
+// Stands in for the IDE's UI model of a grid of controls.
+using System.Collections.Generic;
+
+namespace JetBrains.Rider.Model.UIAutomation;
+
+public class BeGrid : BeControl
+{
+  public BeGrid(GridOrientation orientation, IReadOnlyList<BeControl> children)
+  {
+    Orientation = orientation;
+    myChildren = new List<BeControl>(children);
+  }
+
+  public GridOrientation Orientation { get; }
+
+  private readonly List<BeControl> myChildren;
+
+  public IReadOnlyList<BeControl> Children => myChildren;
+
+  public void AddElement(BeControl control) => myChildren.Add(control);
+}

@@ -1,0 +1,116 @@
+// Starts the plug-in's components as the IDE does (through the component host), with the snapshot storage in a fresh folder.
+using System;
+using System.IO;
+using System.Linq;
+using JetBrains.Application;
+using JetBrains.Application.Components;
+using JetBrains.Application.Settings;
+using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.DotTrace.Ide.Core.Common.Options;
+using JetBrains.IDE.UI;
+using JetBrains.IDE.UI.Options;
+using JetBrains.Rider.Model.UIAutomation;
+using JetBrains.Common.SubsystemsManagement;
+using JetBrains.Common.Timeline.Framework.Interface;
+using JetBrains.Common.Util.Shell.Remoting.Zones;
+using JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local;
+using JetBrains.Rider.Backend.Env;
+using JetBrains.Rider.Backend.Product;
+using JetBrains.Rider.Model;
+using JetBrains.TextControl;
+using JetBrains.Common.SnapshotManagement;
+using JetBrains.Common.Util.Shell;
+using JetBrains.DotTrace.DataStructures.Zones;
+using JetBrains.DotTrace.Features.ShellComponents.BothSides.Settings;
+using JetBrains.DotTrace.Ide.Core.Common.Interfaces;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+using JetBrains.Util;
+
+namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
+
+public sealed class ProfilerIde : IDisposable
+{
+  private readonly LifetimeDefinition myLifetime = new();
+  private readonly ComponentCatalog myCatalog = new(
+    new[] { typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
+    typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
+    typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
+    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone));
+
+  public ProfilerIde()
+  {
+    Shell = new ComponentContainer(myLifetime.Lifetime).Register(new InMemorySettingsStore()).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+    Settings = Shell.GetComponent<IDotTraceSnapshotsSettingsProvider>();
+    Settings.SnapshotsStoragePath.Value = FileSystemPath.Parse(Path.Combine(Path.GetTempPath(), "profiler-ide-tests", Guid.NewGuid().ToString("N")));
+    Directory.CreateDirectory(Storage.FullPath);
+    myRoot = Storage.FullPath;
+  }
+
+  private readonly string myRoot;
+
+  public ComponentContainer Shell { get; }
+
+  public FrontendDialogs Frontend { get; } = new();
+
+  /// <summary>The frontend's dialogs: each is answered with the button the test picks.</summary>
+  public sealed class FrontendDialogs : IDialogHost, IOptionsDialogViewOwner
+  {
+    public int Answer { get; set; }
+    public string? OpenedOptionsPage { get; private set; }
+
+    public void Show(Func<Lifetime, BeControl> createDialog)
+    {
+      using var dialogLifetime = new LifetimeDefinition();
+      ((JetBrains.Rider.Model.UIAutomation.BeDialog) createDialog(dialogLifetime.Lifetime)).Buttons[Answer].OnClick?.Invoke();
+    }
+
+    public void Show(OptionsDialogParameters parameters) => OpenedOptionsPage = parameters.Page;
+  }
+  public IDotTraceSnapshotsSettingsProvider Settings { get; }
+  public FileSystemPath Storage => Settings.SnapshotsStoragePath.Value;
+
+  public IRecentSnapshotsCollection Start() => Shell.Compose().GetComponent<IRecentSnapshotsCollection>();
+
+  public HostSolution OpenSolution() =>
+    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(Frontend).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
+
+  // What the profiler stand-in leaves in a folder: a snapshot file of the given size and its description.
+  public FileSystemPath WriteSnapshot(string name, string processName, int daysAgo, long size = 1024, FileSystemPath folder = null, SnapshotInfo info = null)
+  {
+    var path = (folder ?? Storage) / (name + RecentSnapshotsStorage.SnapshotExtension);
+    info ??= new SnapshotInfo();
+    info.ProcessName = processName;
+    RecentSnapshot.Write(path, info, new byte[0]);
+    using (var file = File.OpenWrite(path.FullPath)) file.SetLength(size);
+    File.SetLastWriteTime(path.FullPath, DateTime.Now.AddDays(-daysAgo));
+    return path;
+  }
+
+  // The options dialog's part: creates the page with what its constructor asks for.
+  public DotTraceIdeGeneralOptionsPage OpenGeneralOptionsPage() =>
+    new ComponentContainer(myLifetime.Lifetime, Shell)
+      .Register(new OptionsPageContext())
+      .Register(new OptionsSettingsSmartContext(Shell.GetComponent<ISettingsStore>().BindToContextTransient(ContextRange.ApplicationWide)))
+      .Register(new IconHostBase())
+      .Register(new[] { typeof(DotTraceIdeGeneralOptionsPage) })
+      .GetComponent<DotTraceIdeGeneralOptionsPage>();
+
+  // The page's controls as the frontend shows them, grids opened.
+  public static T[] Find<T>(BeSimpleOptionsPage page) where T : BeControl
+  {
+    System.Collections.Generic.IEnumerable<BeControl> Open(BeControl control) =>
+      new[] { control }.Concat(control is BeGrid grid ? grid.Children.SelectMany(Open) : Enumerable.Empty<BeControl>());
+    return page.Controls.SelectMany(c => Open(c.Control)).OfType<T>().ToArray();
+  }
+
+  public static string[] Names(System.Collections.Generic.IEnumerable<ILiveRecentSnapshot> snapshots) =>
+    snapshots.Select(s => s.Name.Value).OrderBy(n => n).ToArray();
+
+  public void Dispose()
+  {
+    myLifetime.Terminate();
+    Directory.Delete(myRoot, true);
+  }
+}

@@ -5,5 +5,6 @@ namespace JetBrains.Profiler.Windows;
 public enum Collect
 {
   Always,
-  Sampling
+  Sampling,
+  Off
 }

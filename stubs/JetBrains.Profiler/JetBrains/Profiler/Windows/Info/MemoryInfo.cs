@@ -6,4 +6,6 @@ namespace JetBrains.Profiler.Windows.Info;
 public class MemoryInfo : IInfo
 {
   public Collect CollectAllocations { get; set; }
+
+  public bool CollectFinalizers { get; set; }
 }

@@ -21,6 +21,12 @@ namespace JetBrains.Core
 
     public T ValueOrDefault => myValue;
 
+    /// <summary>Runs the action on the value when there is one.</summary>
+    public void WhenHasValueThen(Action<T> action)
+    {
+      if (HasValue) action(myValue);
+    }
+
     public override string ToString() => HasValue ? $"Some({myValue})" : "None";
   }
 }

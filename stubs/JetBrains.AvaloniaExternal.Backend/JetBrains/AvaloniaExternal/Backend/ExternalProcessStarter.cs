@@ -1,0 +1,111 @@
+// Stands in for the out-of-process UI framework's starter of a UI process: serves the process's protocol on a loopback port, binds the owner's model to it and runs `dotnet <name>.dll` from the given folder.
+using System;
+using System.Diagnostics;
+using System.Net;
+using JetBrains.Application.Processes;
+using JetBrains.Application.Threading;
+using JetBrains.Collections.Viewable;
+using JetBrains.Diagnostics;
+using JetBrains.Lifetimes;
+using JetBrains.Rider.Model;
+using JetBrains.Rd;
+using JetBrains.Rd.Base;
+using JetBrains.Rd.Impl;
+using JetBrains.Util;
+
+namespace JetBrains.AvaloniaExternal.Backend;
+
+public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TModel : RdExtBase
+{
+  /// <summary>The argument that tells the process the loopback port of its backend protocol.</summary>
+  public const string BackendPortArgument = "--backend-port=";
+
+  private readonly FileSystemPath myDirectory;
+  private readonly string myProcessName;
+  private readonly ExternalProcessKind myKind;
+  private readonly string myCommandLineArguments;
+  private readonly IExternalProcessEnvironmentMutator myMutator;
+  private readonly ILogger myLogger;
+  private readonly IProcessStartInfoPatcher myPatcher;
+  private readonly IExternalProcessFacade<TModel> myFacade;
+  private readonly IScheduler? myScheduler;
+
+  public ExternalProcessStarter(FileSystemPath directory, string processName, ExternalProcessKind kind, string commandLineArguments,
+    Lifetime lifetime, IExternalProcessEnvironmentMutator mutator, ILogger logger, IShellLocks shellLocks,
+    IProcessStartInfoPatcher patcher, IExternalProcessFacade<TModel> facade, IScheduler? scheduler = null)
+  {
+    myDirectory = directory;
+    myProcessName = processName;
+    myKind = kind;
+    myCommandLineArguments = commandLineArguments ?? "";
+    myMutator = mutator;
+    myLogger = logger;
+    myPatcher = patcher;
+    myFacade = facade;
+    myScheduler = scheduler;
+  }
+
+  /// <summary>
+  /// The owner's state goes Initializing, then Running once the process connects; a missing program, a failed start or
+  /// the process's exit put it in Error and end the process lifetime.
+  /// </summary>
+  public void Start(Lifetime processLifetime)
+  {
+    var definition = processLifetime.CreateNested();
+    var lifetime = definition.Lifetime;
+    myFacade.AppState.Value = RemoteApplicationState.Initializing;
+
+    var program = myDirectory / (myProcessName + ".dll");
+    if (!program.ExistsFile)
+    {
+      myLogger.Error($"Cannot start {myProcessName}: {program} is missing");
+      Fail(definition);
+      return;
+    }
+
+    var scheduler = myScheduler ?? SingleThreadScheduler.RunOnSeparateThread(lifetime, myProcessName + " protocol");
+    var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), myProcessName);
+    var protocol = new Protocol(myProcessName, new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime);
+    var model = myFacade.CreateModel(lifetime, new ProtocolBinder(protocol, scheduler));
+    model.BindTopLevel(lifetime, protocol, myProcessName);
+    myFacade.OnModelCreated(lifetime, model);
+    wire.Connected.WhenTrue(lifetime, connected =>
+    {
+      myFacade.AppState.Value = RemoteApplicationState.Running;
+      myFacade.OnInitialized(connected);
+    });
+
+    var startInfo = new ProcessStartInfo("dotnet") { UseShellExecute = false };
+    startInfo.ArgumentList.Add(program.FullPath);
+    startInfo.ArgumentList.Add(BackendPortArgument + wire.Port);
+    if (myKind.HasFlag(ExternalProcessKind.AllowGpuRenderer)) startInfo.ArgumentList.Add("--force-gpu");
+    foreach (var argument in myCommandLineArguments.Split(' ', StringSplitOptions.RemoveEmptyEntries)) startInfo.ArgumentList.Add(argument);
+    myMutator.Mutate(startInfo.Environment);
+    myPatcher.Patch(startInfo);
+    try
+    {
+      var process = Process.Start(startInfo)!;
+      process.EnableRaisingEvents = true;
+      process.Exited += (_, _) =>
+      {
+        myLogger.Info($"{myProcessName} exited with code {process.ExitCode}");
+        Fail(definition);
+      };
+      lifetime.OnTermination(() =>
+      {
+        if (!process.HasExited) process.Kill(true);
+      });
+    }
+    catch (Exception e)
+    {
+      myLogger.Error($"Cannot start {myProcessName}: {e.Message}");
+      Fail(definition);
+    }
+  }
+
+  private void Fail(LifetimeDefinition definition)
+  {
+    myFacade.AppState.Value = RemoteApplicationState.Error;
+    definition.Terminate();
+  }
+}

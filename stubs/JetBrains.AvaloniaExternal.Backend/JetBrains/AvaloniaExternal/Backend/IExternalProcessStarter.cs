@@ -1,0 +1,10 @@
+// Stands in for the out-of-process UI framework's starter of one UI process.
+using JetBrains.Lifetimes;
+
+namespace JetBrains.AvaloniaExternal.Backend;
+
+public interface IExternalProcessStarter
+{
+  /// <summary>Starts the process; it is stopped when the lifetime ends.</summary>
+  void Start(Lifetime processLifetime);
+}

@@ -1,0 +1,7 @@
+// Stands in for the profiler libraries' zone shared by all the profiler and coverage products.
+
+namespace JetBrains.Common.Util.Shell;
+
+public interface IDotCommonSharedZone
+{
+}

@@ -60,5 +60,16 @@ namespace JetBrains.AvaloniaExternal.Host
     {
       return Task.FromResult<object>(null);
     }
+
+    // The data transfers of Avalonia 11.3's clipboard are not carried either.
+    public Task SetDataAsync(Avalonia.Input.IAsyncDataTransfer data) => Task.CompletedTask;
+
+    public Task FlushAsync() => Task.CompletedTask;
+
+    public Task<Avalonia.Input.IAsyncDataTransfer> TryGetDataAsync() => Task.FromResult<Avalonia.Input.IAsyncDataTransfer>(null);
+
+    public Task<Avalonia.Input.IAsyncDataTransfer> TryGetInProcessDataAsync() => TryGetDataAsync();
+
+    public Task<Avalonia.Input.IDataObject> TryGetInProcessDataObjectAsync() => Task.FromResult<Avalonia.Input.IDataObject>(null);
   }
 }

@@ -149,7 +149,7 @@ public sealed class OffscreenGlRenderTarget(
         if (isOk)
         {
           var windowSurface = myServer.GetSurfaceHandle();
-          myServer.NotifyAboutNewFrame(myRenderSize, myFrameSize, windowSurface.Handle);
+          myServer.NotifyAboutNewFrame(myRenderSize, myFrameSize, windowSurface.GetHandle());
         }
       }
       catch (Exception e)

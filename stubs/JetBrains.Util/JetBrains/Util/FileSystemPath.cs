@@ -39,6 +39,10 @@ namespace JetBrains.Util
 
     public bool ExistsFile => !IsEmpty && File.Exists(FullPath);
 
+    public bool ExistsDirectory => !IsEmpty && Directory.Exists(FullPath);
+
+    public FileSystemPath Combine(string relative) => this / relative;
+
     public void Delete()
     {
       if (File.Exists(FullPath)) File.Delete(FullPath);

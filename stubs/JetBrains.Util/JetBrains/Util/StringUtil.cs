@@ -4,5 +4,9 @@ namespace JetBrains.Util
   public static class StringUtil
   {
     public static bool IsNullOrWhitespace(this string? s) => string.IsNullOrWhiteSpace(s);
+
+    /// <summary>Cuts the suffix off the end once, when the string ends with it.</summary>
+    public static string TrimFromEnd(this string s, string suffix) =>
+      s.EndsWith(suffix, System.StringComparison.Ordinal) ? s.Substring(0, s.Length - suffix.Length) : s;
   }
 }

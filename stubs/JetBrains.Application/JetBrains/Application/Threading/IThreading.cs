@@ -1,0 +1,7 @@
+// Stands in for the platform's threading service, which the UI host launcher takes.
+namespace JetBrains.Application.Threading
+{
+  public interface IThreading
+  {
+  }
+}

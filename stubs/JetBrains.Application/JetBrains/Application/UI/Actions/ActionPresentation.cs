@@ -1,0 +1,8 @@
+// Stands in for the platform's action presentation: the text an action shows.
+namespace JetBrains.Application.UI.Actions
+{
+  public class ActionPresentation
+  {
+    public string Text { get; set; }
+  }
+}

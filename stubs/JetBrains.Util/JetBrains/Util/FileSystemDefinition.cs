@@ -1,4 +1,4 @@
-// Stands in for the platform's file system helpers: temporary files.
+// Stands in for the platform's file system helpers: temporary files and folders.
 using System;
 using System.IO;
 
@@ -13,6 +13,14 @@ namespace JetBrains.Util
       var path = Path.Combine(dir, prefix + Guid.NewGuid().ToString("N") + extension);
       File.WriteAllBytes(path, content ?? Array.Empty<byte>());
       return FileSystemPath.Parse(path);
+    }
+  
+    /// <summary>Creates and gives the folder name under parent (the temporary folder when empty).</summary>
+    public static FileSystemPath CreateTemporaryDirectory(FileSystemPath? parent, string name)
+    {
+      var dir = Path.Combine(parent == null || parent.IsEmpty ? Path.GetTempPath() : parent.FullPath, name);
+      Directory.CreateDirectory(dir);
+      return FileSystemPath.Parse(dir);
     }
   }
 }

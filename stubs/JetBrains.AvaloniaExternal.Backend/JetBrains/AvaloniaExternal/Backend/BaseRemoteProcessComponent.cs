@@ -14,7 +14,7 @@ public abstract class BaseRemoteProcessComponent
     RdDispatcher dispatcher, IScheduler scheduler)
   {
     var processLifetimes = new SequentialLifetimes(lifetime);
-    processControlFlow.Start.Advise(lifetime, (Unit _) => scheduler.Queue(() => starter.Start(processLifetimes.Next())));
+    processControlFlow.Start.Advise(lifetime, ports => scheduler.Queue(() => starter.Start(processLifetimes.Next(), ports)));
     processControlFlow.Stop.Advise(lifetime, (Unit _) => processLifetimes.TerminateCurrent());
   }
 }

@@ -1,8 +1,9 @@
-// Stands in for the out-of-process UI framework's starter of a UI process: serves the process's protocol on a loopback port, binds the owner's model to it and runs `dotnet <name>.dll` from the given folder.
+// Stands in for the out-of-process UI framework's starter of a UI process: serves the process's backend protocol on a loopback port, binds the owner's model to it and runs `dotnet <name>.dll` from the given folder with the ports of both servers.
 using System;
 using System.Diagnostics;
 using System.Net;
 using JetBrains.Application.Processes;
+using JetBrains.AvaloniaExternal.Core;
 using JetBrains.Application.Threading;
 using JetBrains.Collections.Viewable;
 using JetBrains.Diagnostics;
@@ -17,9 +18,6 @@ namespace JetBrains.AvaloniaExternal.Backend;
 
 public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TModel : RdExtBase
 {
-  /// <summary>The argument that tells the process the loopback port of its backend protocol.</summary>
-  public const string BackendPortArgument = "--backend-port=";
-
   private readonly FileSystemPath myDirectory;
   private readonly string myProcessName;
   private readonly ExternalProcessKind myKind;
@@ -49,7 +47,7 @@ public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TMod
   /// The owner's state goes Initializing, then Running once the process connects; a missing program, a failed start or
   /// the process's exit put it in Error and end the process lifetime.
   /// </summary>
-  public void Start(Lifetime processLifetime)
+  public void Start(Lifetime processLifetime, ExternalProcessFrontendPorts frontendPorts)
   {
     var definition = processLifetime.CreateNested();
     var lifetime = definition.Lifetime;
@@ -67,7 +65,7 @@ public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TMod
     var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), myProcessName);
     var protocol = new Protocol(myProcessName, new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime);
     var model = myFacade.CreateModel(lifetime, new ProtocolBinder(protocol, scheduler));
-    model.BindTopLevel(lifetime, protocol, myProcessName);
+    model.BindProtocolModel(protocol, model.GetType().Name, lifetime, myLogger);
     myFacade.OnModelCreated(lifetime, model);
     wire.Connected.WhenTrue(lifetime, connected =>
     {
@@ -77,7 +75,9 @@ public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TMod
 
     var startInfo = new ProcessStartInfo("dotnet") { UseShellExecute = false };
     startInfo.ArgumentList.Add(program.FullPath);
-    startInfo.ArgumentList.Add(BackendPortArgument + wire.Port);
+    startInfo.ArgumentList.Add("--backend-port=" + wire.Port);
+    startInfo.ArgumentList.Add("--frontend-port=" + frontendPorts.RiderPort);
+    startInfo.ArgumentList.Add("--render-port=" + frontendPorts.RenderPort);
     if (myKind.HasFlag(ExternalProcessKind.AllowGpuRenderer)) startInfo.ArgumentList.Add("--force-gpu");
     foreach (var argument in myCommandLineArguments.Split(' ', StringSplitOptions.RemoveEmptyEntries)) startInfo.ArgumentList.Add(argument);
     myMutator.Mutate(startInfo.Environment);

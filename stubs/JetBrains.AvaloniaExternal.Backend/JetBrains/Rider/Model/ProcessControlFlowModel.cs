@@ -1,4 +1,4 @@
-// Stands in for the out-of-process UI framework's frontend model of one UI process: the frontend asks to start or stop it.
+// Stands in for the out-of-process UI framework's frontend model of one UI process: the frontend asks to start it (connected to its servers) or stop it.
 using JetBrains.Collections.Viewable;
 using JetBrains.Core;
 using JetBrains.Rd.Base;
@@ -8,7 +8,7 @@ namespace JetBrains.Rider.Model;
 
 public class ProcessControlFlowModel : RdExtBase
 {
-  private readonly RdSignal<Unit> myStart = new(Serializers.ReadVoid, Serializers.WriteVoid);
+  private readonly RdSignal<ExternalProcessFrontendPorts> myStart = new(ExternalProcessFrontendPorts.Read, ExternalProcessFrontendPorts.Write);
   private readonly RdSignal<Unit> myStop = new(Serializers.ReadVoid, Serializers.WriteVoid);
 
   public ProcessControlFlowModel()
@@ -17,7 +17,7 @@ public class ProcessControlFlowModel : RdExtBase
     BindableChildren.Add(new("stop", myStop));
   }
 
-  public ISignal<Unit> Start => myStart;
+  public ISignal<ExternalProcessFrontendPorts> Start => myStart;
 
   public ISignal<Unit> Stop => myStop;
 }

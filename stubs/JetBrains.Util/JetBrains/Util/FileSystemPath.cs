@@ -39,14 +39,16 @@ namespace JetBrains.Util
 
     public bool ExistsFile => !IsEmpty && File.Exists(FullPath);
 
-    public bool ExistsDirectory => !IsEmpty && Directory.Exists(FullPath);
+    public bool ExistsDirectory => !IsEmpty && System.IO.Directory.Exists(FullPath);
+
+    public FileSystemPath Directory => Parent;
 
     public FileSystemPath Combine(string relative) => this / relative;
 
     public void Delete()
     {
       if (File.Exists(FullPath)) File.Delete(FullPath);
-      else if (Directory.Exists(FullPath)) Directory.Delete(FullPath, true);
+      else if (System.IO.Directory.Exists(FullPath)) System.IO.Directory.Delete(FullPath, true);
     }
 
     public void WriteAllBytes(byte[] bytes) => File.WriteAllBytes(FullPath, bytes);

@@ -6,5 +6,7 @@ namespace JetBrains.Util
     public static bool IsNullOrEmpty(this FileSystemPath? path) => path == null || path.IsEmpty;
 
     public static bool IsValidAndExistFile(this FileSystemPath? path) => path != null && path.IsValidOnCurrentOS && path.ExistsFile;
+
+    public static bool IsValidAndExistDirectory(this FileSystemPath? path) => path != null && path.IsValidOnCurrentOS && path.ExistsDirectory;
   }
 }

@@ -7,6 +7,8 @@ public interface IProperty<T>
 {
   T Value { get; set; }
 
+  string? Id => null;
+
   T GetValue() => Value;
 
   /// <summary>

@@ -1,0 +1,7 @@
+// Stands in for the profiler libraries' common user interface texts.
+namespace JetBrains.Common.Util.Resources;
+
+public static class Strings
+{
+  public static string SizeUnits_Labels_GB => "GB";
+}

@@ -1,0 +1,13 @@
+// Stands in for the IDE's factory of simple UI model controls.
+using JetBrains.DataFlow;
+using JetBrains.Lifetimes;
+using JetBrains.Rider.Model.UIAutomation;
+
+namespace JetBrains.IDE.UI.Extensions;
+
+public static class BeCreationExtensions
+{
+  public static BeLabel GetBeLabel(string text) => new(text);
+
+  public static BeSpinner GetBeSpinner(IProperty<int> value, Lifetime lifetime, int min, int max, int step) => new(value, min, max, step);
+}

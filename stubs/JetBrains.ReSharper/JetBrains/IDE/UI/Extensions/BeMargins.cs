@@ -1,0 +1,9 @@
+// Stands in for the IDE's factory of control margins.
+using JetBrains.Rider.Model.UIAutomation;
+
+namespace JetBrains.IDE.UI.Extensions;
+
+public static class BeMargins
+{
+  public static BeMargin Create(int left, int top, int right, int bottom) => new(left, top, right, bottom);
+}

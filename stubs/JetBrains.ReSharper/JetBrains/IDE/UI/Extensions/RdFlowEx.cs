@@ -1,0 +1,12 @@
+// Stands in for the IDE's binding of a property to a UI model property.
+using JetBrains.DataFlow;
+using JetBrains.Lifetimes;
+
+namespace JetBrains.IDE.UI.Extensions;
+
+public static class RdFlowEx
+{
+  // The target follows the source for the lifetime.
+  public static void FlowIntoRd<T>(this IProperty<T> source, Lifetime lifetime, IProperty<T> target) =>
+    source.Change.Advise(lifetime, args => target.Value = args.New);
+}

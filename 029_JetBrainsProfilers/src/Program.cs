@@ -15,7 +15,7 @@ using JetBrains.Application.I18n;
 using JetBrains.AvaloniaExternal.Core.Arguments;
 using JetBrains.Application.BuildScript.Application;
 using JetBrains.UI.Avalonia.Ide.Application.Rider;
-using JetBrains.Util.CommandLineMapper.CLI;
+using static JetBrains.Util.CommandLineMapper.CLI;
 using JetBrains.Util.CommandLineMapper.Impl;
 using JetBrains.Util.Concurrency;
 using JetBrains.Util.Interop;

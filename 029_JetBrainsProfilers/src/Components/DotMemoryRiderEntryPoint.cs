@@ -42,7 +42,7 @@ using JetBrains.UI.Avalonia.OldTheming;
 using JetBrains.UI.Feedback;
 using JetBrains.Util;
 using JetBrains.Util.CommandLineMapper;
-using JetBrains.Util.CommandLineMapper.CLI;
+using static JetBrains.Util.CommandLineMapper.CLI;
 using JetBrains.Util.CommandLineMapper.Impl;
 using JetBrains.Util.Logging;
 

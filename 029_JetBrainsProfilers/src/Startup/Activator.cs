@@ -1,3 +1,4 @@
+using JetBrains.Application.BuildScript.Application.Zones;
 using JetBrains.Application.Environment;
 using JetBrains.Profilers.Components;
 

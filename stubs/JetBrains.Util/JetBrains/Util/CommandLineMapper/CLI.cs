@@ -15,6 +15,10 @@ namespace JetBrains.Util.CommandLineMapper
         configure?.Invoke(settings);
         return new UniversalCommandLineParser(commandLine, settings);
       }
+
+      /// <summary>Parses "--key value" and "--key=value" style command lines, as the universal parser does.</summary>
+      public static ICommandLineParser UnixStyle(string commandLine, Action<UniversalParserSettings>? configure = null) =>
+        Universal(commandLine, configure);
     }
 
     public static class Mapper

@@ -1,0 +1,25 @@
+// Stands in for the host platform's shutdown requests: a request ends the host's lifetime, which ends its run.
+using JetBrains.Lifetimes;
+
+namespace JetBrains.Application;
+
+public class ApplicationShutdownRequests
+{
+  private readonly LifetimeDefinition myHostLifetime;
+
+  public ApplicationShutdownRequests(LifetimeDefinition hostLifetime) => myHostLifetime = hostLifetime;
+
+  public ShutdownErrorStatus? RequestedStatus { get; private set; }
+
+  public void ShutdownRequested(ShutdownErrorStatus status)
+  {
+    RequestedStatus = status;
+    myHostLifetime.Terminate();
+  }
+
+  public enum ShutdownErrorStatus
+  {
+    Success,
+    Error
+  }
+}

@@ -1,0 +1,9 @@
+// Stands in for the host platform's typed key of a value in a data context.
+namespace JetBrains.Application.DataContext;
+
+public sealed class DataConstant<T>
+{
+  public DataConstant(string name) => Name = name;
+
+  public string Name { get; }
+}

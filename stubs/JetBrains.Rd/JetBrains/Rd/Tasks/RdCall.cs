@@ -41,6 +41,9 @@ namespace JetBrains.Rd.Tasks
 
     public void Set(Func<Lifetime, TReq, RdTask<TRes>> handler) => myHandler = handler;
 
+    /// <summary>A handler that answers at once.</summary>
+    public void Set(Func<Lifetime, TReq, TRes> handler) => myHandler = (lifetime, request) => RdTask.Successful(handler(lifetime, request));
+
     protected override void Init(Lifetime lifetime)
     {
       myBindLifetime = lifetime;

@@ -1,0 +1,8 @@
+// Stands in for the profiler libraries' factory of a scope's services.
+namespace JetBrains.Common.Util
+{
+  public interface IFactory
+  {
+    T Create<T>();
+  }
+}

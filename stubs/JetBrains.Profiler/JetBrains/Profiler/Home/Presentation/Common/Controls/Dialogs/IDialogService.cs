@@ -1,0 +1,7 @@
+// Stands in for the profiler home's dialog service.
+namespace JetBrains.Profiler.Home.Presentation.Common.Controls.Dialogs
+{
+  public interface IDialogService
+  {
+  }
+}

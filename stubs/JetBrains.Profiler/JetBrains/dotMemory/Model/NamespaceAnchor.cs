@@ -1,0 +1,7 @@
+// Stands in for a namespace of the memory profiler's libraries that the UI process imports.
+namespace JetBrains.dotMemory.Model
+{
+  internal static class NamespaceAnchor
+  {
+  }
+}

@@ -1,0 +1,7 @@
+// Stands in for the UI framework's runner of platform actions.
+namespace JetBrains.UI.Avalonia.Actions
+{
+  public interface IAvaloniaActionRunner
+  {
+  }
+}

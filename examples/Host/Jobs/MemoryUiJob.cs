@@ -60,7 +60,7 @@ namespace Host.Jobs
       var frontendHost = frontendSolution.GetDotMemoryHost();
       var frontendProcess = frontendSolution.GetOrCreateExtension("JetBrains.Profilers", () => new ProcessControlFlowModel());
       frontendHost.ProfilingSession.Advise(lifetime, session => Console.WriteLine($"Frontend: profiling session, finished: {session?.IsFinished.Value}"));
-      WaitFor(() => frontendWire.Connected.Value, "the frontend to connect");
+      if (!WaitFor(() => frontendWire.Connected.Value, TimeSpan.FromSeconds(10))) throw new TimeoutException("The IDE frontend did not connect");
 
       var canStart = new StartGate();
       var shell = new ComponentContainer(lifetime)
@@ -80,18 +80,19 @@ namespace Host.Jobs
       var riderServer = new SocketWire.Server(lifetime, frontendScheduler, null, "frontend for the UI process");
       var renderServer = new SocketWire.Server(lifetime, frontendScheduler, null, "frontend render");
       frontendProcess.Start.Fire(new ExternalProcessFrontendPorts(riderServer.Port, renderServer.Port));
-      WaitFor(() => process.AppState.Value != RemoteApplicationState.Initializing, "the UI process");
+      WaitFor(() => process.AppState.Value != RemoteApplicationState.Initializing, TimeSpan.FromSeconds(20));
       Console.WriteLine($"UI process: {process.AppState.Value}");
+      process.Model?.Profile.Advise(lifetime, path => Console.WriteLine($"Backend: configuration file {path} sent to the UI process"));
 
       var target = Process.GetCurrentProcess();
       var configuration = new ProfileConfiguration { Info = new MemoryInfo { CollectAllocations = Collect.Always } };
       var task = solution.GetComponent<DotMemoryProfilerEntryPoint>().RunProfiling(configuration, isAttach: true);
       Console.WriteLine($"Run memory profiling of {target.ProcessName} ({target.Id}): {task.Result.Value.Status}; can start another: {canStart.CanStartProfiling.Value}");
+      WaitFor(() => frontendHost.ProfilingSession.Maybe.HasValue, TimeSpan.FromSeconds(5));
       if (process.AppState.Value == RemoteApplicationState.Running)
       {
-        WaitFor(() => frontendHost.ProfilingSession.Maybe.HasValue, "the profiling session");
         frontendHost.ImportWorkspace.Fire(args.Length > 0 ? args[0] : "");
-        Thread.Sleep(TimeSpan.FromSeconds(2));
+        Thread.Sleep(TimeSpan.FromSeconds(5));
       }
       return process.AppState.Value == RemoteApplicationState.Running ? 0 : 2;
     }
@@ -103,14 +104,15 @@ namespace Host.Jobs
       return solution;
     }
 
-    private static void WaitFor(Func<bool> condition, string what)
+    private static bool WaitFor(Func<bool> condition, TimeSpan timeout)
     {
       var stopwatch = Stopwatch.StartNew();
       while (!condition())
       {
-        if (stopwatch.Elapsed > TimeSpan.FromSeconds(30)) throw new TimeoutException("Waited too long for " + what);
+        if (stopwatch.Elapsed > timeout) return false;
         Thread.Sleep(20);
       }
+      return true;
     }
 
     private sealed class StartGate : IRdCanStartProfiling

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using JetBrains.Application;
@@ -19,7 +20,13 @@ using JetBrains.Application.UI.Controls.FileSystem;
 using JetBrains.Collections.Viewable;
 using JetBrains.Diagnostics;
 using JetBrains.Common.Util.Shell;
+using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.DotMemory.Ide.Rider.Options;
 using JetBrains.DotMemory.Ide.Rider.SolutionComponents;
+using JetBrains.dotMemory.Resources;
+using JetBrains.IDE.UI;
+using JetBrains.Rider.Model.UIAutomation;
 using JetBrains.dotMemory.Shell;
 using JetBrains.Lifetimes;
 using JetBrains.Platform.RdFramework.Impl;
@@ -89,12 +96,28 @@ namespace Host.Jobs
       var task = solution.GetComponent<DotMemoryProfilerEntryPoint>().RunProfiling(configuration, isAttach: true);
       Console.WriteLine($"Run memory profiling of {target.ProcessName} ({target.Id}): {task.Result.Value.Status}; can start another: {canStart.CanStartProfiling.Value}");
       WaitFor(() => frontendHost.ProfilingSession.Maybe.HasValue, TimeSpan.FromSeconds(5));
+      ShowOptions(lifetime, shell);
       if (process.AppState.Value == RemoteApplicationState.Running)
       {
         frontendHost.ImportWorkspace.Fire(args.Length > 0 ? args[0] : "");
         Thread.Sleep(TimeSpan.FromSeconds(5));
       }
       return process.AppState.Value == RemoteApplicationState.Running ? 0 : 2;
+    }
+
+    // The frontend's options dialog: GPU rendering is turned on and cancelled, then turned on and confirmed.
+    private static void ShowOptions(Lifetime lifetime, ComponentContainer shell)
+    {
+      var settings = shell.GetComponent<DotMemorySettings>();
+      foreach (var ok in new[] { false, true })
+      {
+        var page = new DotMemoryRiderGeneralOptionsPage(lifetime, new OptionsPageContext { IsRider = true },
+          new OptionsSettingsSmartContext(shell.GetComponent<SettingsStore>()), new IconHostBase(), shell.GetComponent<ICommonFileDialogs>(), settings,
+          shell.GetComponent<DotMemoryRiderSnapshotsSettingsProvider>());
+        page.Controls.Select(c => c.Control).OfType<BeCheckbox>().Single(c => c.Text == TextResources.Options_BackendGpuSwitch_Label).Property.Value = true;
+        if (ok) page.OnOk();
+        Console.WriteLine($"Options: GPU rendering turned on, {(ok ? "OK" : "cancel")}: setting is {settings.UseGpuRenderer.Value}");
+      }
     }
 
     private static Solution Bound(Solution solution, IProtocol protocol, Lifetime lifetime)

@@ -5,9 +5,11 @@ using System.Linq;
 using Avalonia.Threading;
 using JetBrains.Common.Util;
 using JetBrains.Common.Util.DataPipes;
+using JetBrains.Diagnostics;
 using JetBrains.dotMemory.Presentation.Standalone.ProfilingSession.Workspace;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
+using JetBrains.Util.Logging;
 
 namespace JetBrains.DotMemory.Rider.GUI.ViewModels
 {
@@ -27,6 +29,7 @@ namespace JetBrains.DotMemory.Rider.GUI.ViewModels
         if (origin == null) return;
         var workspacePath = FileSystemPath.Parse(Path.Combine(Path.GetTempPath(), $"dotMemory_{System.Guid.NewGuid():N}.dmw"));
         openedWorkspaces.Open(workspacePath);
+        Logger.GetLogger<MainRiderViewModel>().Info($"Workspace {workspacePath.FullPath} opened to profile with the configuration given");
         Dispatcher.UIThread.Post(() => RecentWorkspaces.Insert(0, workspacePath.FullPath));
       });
     }
@@ -42,6 +45,7 @@ namespace JetBrains.DotMemory.Rider.GUI.ViewModels
       RunningProcesses.Clear();
       foreach (var process in Process.GetProcesses().OrderBy(p => p.ProcessName))
         RunningProcesses.Add($"{process.ProcessName} ({process.Id})");
+      Logger.GetLogger<MainRiderViewModel>().Info($"Running processes listed: {RunningProcesses.Count}");
     }
   }
 }

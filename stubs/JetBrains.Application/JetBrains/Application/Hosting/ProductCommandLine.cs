@@ -5,11 +5,13 @@ using System.Linq;
 
 namespace JetBrains.Application.Hosting;
 
-public sealed class ProductCommandLine : IProductCommandLine
+public sealed class ProductCommandLine : IProductCommandLine, JetBrains.Util.CommandLineMapper.ICommandLine
 {
   private readonly string[] myArguments;
 
   public ProductCommandLine(string[] arguments) => myArguments = arguments;
+
+  public string CommandLine => string.Join(" ", myArguments.Select(a => a.Contains(' ') ? $"\"{a}\"" : a));
 
   public string? TryGetKeyValue(string key, bool caseSensitive)
   {

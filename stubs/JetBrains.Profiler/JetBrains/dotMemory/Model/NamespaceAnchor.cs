@@ -1,4 +1,4 @@
-// Stands in for a namespace of the memory profiler's libraries that the UI process imports.
+// Stands in for a namespace of the memory profiler's libraries that the memory profiler's UI process imports.
 namespace JetBrains.dotMemory.Model
 {
   internal static class NamespaceAnchor

@@ -24,6 +24,14 @@ namespace JetBrains.Util.CommandLineMapper
     public static class Mapper
     {
       public static ICommandLineMapper<T> Default<T>(ICommandLineParser parser) where T : class => new DefaultCommandLineMapper<T>();
+
+      /// <summary>A mapper for the given key style; keys no option defines are let through when the settings say so.</summary>
+      public static ICommandLineMapper<T> Custom<T>(IOptionMarkers markers, Action<CommandLineMapperSettings.Builder> configure) where T : class
+      {
+        var builder = new CommandLineMapperSettings.Builder();
+        configure(builder);
+        return new DefaultCommandLineMapper<T>();
+      }
     }
   }
 }

@@ -9,6 +9,10 @@ namespace JetBrains.Util.Logging
     private readonly Rolling myRolling;
     private StreamWriter? myWriter;
 
+    public FileLogEventListener(FileSystemPath path) : this(path, true, default)
+    {
+    }
+
     public FileLogEventListener(FileSystemPath path, bool append, Rolling rolling)
     {
       myPath = path;

@@ -9,6 +9,14 @@ namespace JetBrains.Util.Logging
 
     public void Initialize(FileSystemPath logPath, string? configuration, InitFileSystemWatcher watcher) => LogPath = logPath;
 
+    public XmlLogConfigModel? Config { get; private set; }
+
+    public void SetConfig(XmlLogConfigModel config) => Config = config;
+
+    /// <summary>Sends every log line to the listener while the lifetime lives.</summary>
+    public void AddOmnipresentLogger(JetBrains.Lifetimes.Lifetime lifetime, ILogEventListener listener) =>
+      Logger.AttachRootListener(lifetime, listener, JetBrains.Diagnostics.LoggingLevel.INFO);
+
     public enum InitFileSystemWatcher
     {
       Async

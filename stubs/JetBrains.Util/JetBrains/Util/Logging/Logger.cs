@@ -17,6 +17,8 @@ namespace JetBrains.Util.Logging
 
     public static ILogger GetLogger<T>() => GetLogger(typeof(T));
 
+    public static void LogException(string message, Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.ERROR, message, exception);
+
     public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
     {
       var entry = (listener, level);

@@ -2,6 +2,7 @@
 using BeatyBit.Armature;
 using BeatyBit.Armature.Core;
 using JetBrains.Application.Components;
+using JetBrains.Common.ArmatureExtension;
 using JetBrains.Common.Util;
 using JetBrains.Common.Util.DataPipes;
 using JetBrains.dotMemory.Presentation.Standalone.ProfilingSession.Workspace;

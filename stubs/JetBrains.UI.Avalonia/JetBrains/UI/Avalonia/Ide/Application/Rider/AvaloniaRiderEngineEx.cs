@@ -17,6 +17,7 @@ namespace JetBrains.UI.Avalonia.Ide.Application.Rider
     {
       host.Services.Add(() => new ThemeLoader());
       host.Services.Add(() => new AvaloniaThreading());
+      host.Services.Add(() => new IDE.UI.IconHost());
       host.Services.Add(() => new ThemedIconManager.AvaloniaThemedIconManagerComponent());
       host.Engine = (lifetime, start) =>
       {

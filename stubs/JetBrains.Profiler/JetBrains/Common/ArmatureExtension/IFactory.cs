@@ -1,5 +1,5 @@
 // Stands in for the profiler libraries' factory of a scope's services.
-namespace JetBrains.Common.Util
+namespace JetBrains.Common.ArmatureExtension
 {
   public interface IFactory
   {

@@ -66,14 +66,14 @@ public class RiderAlertUser: IAlertUser
       }
     });
     
-    // On success the converted answer is passed to the callback through a delegate BeginInvoke, so
+    // On success the converted answer is passed to the callback on a thread-pool task, so
     // the callback never runs on the continuation thread.
     tcs.Task.ContinueWith((task, _) =>
       {
         if (resultCallback != null)
         {
           var commandId = ConvertResponse(task.Result);
-          resultCallback.BeginInvoke(commandId, resultCallback.EndInvoke, null);
+          Task.Run(() => resultCallback(commandId));
         }
       },
       null,
@@ -95,7 +95,7 @@ public class RiderAlertUser: IAlertUser
               myLogger.Error("Rider dialog request has been failed");
             }
             
-            resultCallback.BeginInvoke(DialogBoxCommandId.Cancel, resultCallback.EndInvoke, null);
+            Task.Run(() => resultCallback(DialogBoxCommandId.Cancel));
           }
         }, 
         null,

@@ -6,6 +6,10 @@ namespace JetBrains.Application.Settings;
 [AttributeUsage(AttributeTargets.Class)]
 public sealed class SettingsKeyAttribute : Attribute
 {
+  public SettingsKeyAttribute(Type parent, string description) : this(parent, null, description)
+  {
+  }
+
   public SettingsKeyAttribute(Type parent, Type resourceType, string descriptionResourceName)
   {
     Parent = parent;

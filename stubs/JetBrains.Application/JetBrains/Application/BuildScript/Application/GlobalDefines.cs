@@ -4,4 +4,8 @@ namespace JetBrains.Application.BuildScript.Application;
 public static class GlobalDefines
 {
   public static readonly string SemanticVersion = typeof(GlobalDefines).Assembly.GetName().Version!.ToString(3);
+
+  public static readonly System.Version ProductVersion = typeof(GlobalDefines).Assembly.GetName().Version!;
+
+  public static readonly string FullMarketingVersionString = SemanticVersion;
 }

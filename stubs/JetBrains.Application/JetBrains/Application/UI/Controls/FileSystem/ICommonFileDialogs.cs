@@ -7,4 +7,12 @@ namespace JetBrains.Application.UI.Controls.FileSystem;
 public interface ICommonFileDialogs
 {
   FileSystemPath? BrowseForOpenFile(string windowtitle, ChooseFileType[] filetypes, FileSystemPath? initialDirectory = null);
+
+  FileSystemPath? BrowseForFolder(string title = "Select Folder", FileSystemPath? initialFolder = null, IWindowOwner? windowOwner = null) => null;
+
+  IEnumerable<string>? BrowseForFoldersWithMultiselect(string title = "Select Folders", FileSystemPath? initialFolder = null, IWindowOwner? windowOwner = null) => null;
+
+  ICollection<FileSystemPath>? BrowseForOpenMultipleFiles(string windowtitle, ChooseFileType[] filetypes, FileSystemPath? initialDirectory = null) => null;
+
+  FileSystemPath? BrowseForSaveFile(string windowtitle, ChooseFileType[] filetypes, FileSystemPath? initialDirectory = null, string? fileName = null) => null;
 }

@@ -1,7 +1,0 @@
-// Stands in for a namespace of the host platform that the memory profiler's UI process imports.
-namespace JetBrains.Application.License2
-{
-  internal static class NamespaceAnchor
-  {
-  }
-}

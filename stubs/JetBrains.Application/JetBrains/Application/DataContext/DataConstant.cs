@@ -2,7 +2,7 @@
 
 namespace JetBrains.Application.DataContext;
 
-public sealed class DataConstant<T> where T : class
+public sealed class DataConstant<T>
 {
   public DataConstant(string name) => Name = name;
 

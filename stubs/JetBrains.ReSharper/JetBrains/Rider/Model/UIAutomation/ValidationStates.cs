@@ -5,5 +5,7 @@ public enum ValidationStates
 {
   Correct,
   Warning,
-  Error
+  Error,
+  NORMAL = Correct,
+  WARNING = Warning,
 }

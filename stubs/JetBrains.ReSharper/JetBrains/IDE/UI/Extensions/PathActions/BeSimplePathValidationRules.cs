@@ -4,5 +4,7 @@ namespace JetBrains.IDE.UI.Extensions.PathActions;
 public enum BeSimplePathValidationRules
 {
   OnlyExists,
-  NotEmpty
+  NotEmpty,
+  SHOULD_EXIST = OnlyExists,
+  SHOULD_BE_ABSOLUTE,
 }

@@ -53,7 +53,12 @@ public class SettingsStore : ISettingsStore, IContextBoundSettingsStoreLive
     var property = new Property<TValue>(id, GetValue(entry));
     myChanged.Advise(lifetime, changed =>
     {
-      if (changed == id) property.Value = GetValue(entry);
+      if (changed == id && !Equals(property.Value, GetValue(entry))) property.Value = GetValue(entry);
+    });
+    // Live: a value set on the property is stored.
+    property.Change.Advise(lifetime, args =>
+    {
+      if (!Equals(args.New, GetValue(entry))) SetValue(entry, args.New);
     });
     return property;
   }

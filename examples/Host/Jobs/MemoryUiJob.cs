@@ -97,7 +97,10 @@ namespace Host.Jobs
         backendModel.Profile.Fire(configuration);
         Console.WriteLine($"asked to profile {configuration}");
         System.Threading.Thread.Sleep(1000);
-        return process.HasExited ? 1 : 0;
+        if (process.HasExited) return 1;
+        lifetimeDefinition.Terminate();
+        Console.WriteLine(process.WaitForExit(10000) ? $"the IDE went away: the UI process ended ({process.ExitCode})" : "the UI process did not end");
+        return 0;
       }
       finally
       {

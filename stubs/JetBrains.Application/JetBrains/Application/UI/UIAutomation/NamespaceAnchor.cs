@@ -1,0 +1,7 @@
+// Stands in for a namespace of the host platform that the memory profiler's UI process imports.
+namespace JetBrains.Application.UI.UIAutomation
+{
+  internal static class NamespaceAnchor
+  {
+  }
+}

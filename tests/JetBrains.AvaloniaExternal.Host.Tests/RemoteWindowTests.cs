@@ -138,6 +138,7 @@ public class RemoteWindowTests
     Assert.Equal("run", Wait(clicks, _ => true));
     input.InputMessage.Fire(new KeyEventMessage((int)Key.A, true, none));
     Assert.Equal(Key.A, Wait(keys, _ => true));
+    foreach (var name in init.FrameNames) File.Delete("/dev/shm" + name);
   }
 
   private sealed class RunCommand(Action action) : System.Windows.Input.ICommand

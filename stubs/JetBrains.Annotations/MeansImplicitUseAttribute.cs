@@ -6,6 +6,7 @@ namespace JetBrains.Annotations
   [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
   public sealed class MeansImplicitUseAttribute : Attribute
   {
+    public MeansImplicitUseAttribute() { }
     public MeansImplicitUseAttribute(ImplicitUseKindFlags useKindFlags) { UseKindFlags = useKindFlags; }
 
     public ImplicitUseKindFlags UseKindFlags { get; }

@@ -16,7 +16,6 @@ using Mono.Debugging.DebugTime.Calculators;
 using Mono.Debugging.DebugTime.IntervalProviders;
 using Mono.Debugging.DebugTime.Models;
 using Mono.Debugging.DebugTime.Storage.Accessor;
-using Mono.Debugging.DebugTime.Utils;
 using Mono.Debugging.Utils;
 
 namespace Mono.Debugging.DebugTime
@@ -25,7 +24,7 @@ namespace Mono.Debugging.DebugTime
   /// Records debugger stop intervals for local and Docker sessions so elapsed time between stops
   /// can be computed.
   /// </summary>
-  [DebuggerSessionComponent(nameof(DebuggerType.Local), nameof(DebuggerType.Docker))]
+  [DebuggerSessionComponent(typeof(DebuggerType))]
   public class DebuggerTimeTracker
   {
     [NotNull] private readonly ILogger myLogger = Logger.GetLogger<DebuggerTimeTracker>();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
 using JetBrains.Annotations;
+using JetBrains.Util;
 using JetBrains.Util.Logging;
 
 namespace Mono.Debugging.Autofac.AssembliesProviders

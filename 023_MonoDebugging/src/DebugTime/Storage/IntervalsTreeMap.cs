@@ -9,7 +9,7 @@ namespace Mono.Debugging.DebugTime.Storage
   /// Stores non-overlapping stop intervals keyed by start; adding an overlapping interval merges it
   /// with its neighbours.
   /// </summary>
-  internal class IntervalsTreeMap : IIntervalsTreeMap
+  internal class IntervalsTreeMap : IIntervalsTreeMap, IReadonlyIntervalsTreeMap
   {
     readonly JetBinaryTree<long, DebuggerStopInterval> myIntervals = new JetBinaryTree<long, DebuggerStopInterval>();
 

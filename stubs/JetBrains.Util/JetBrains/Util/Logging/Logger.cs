@@ -17,6 +17,13 @@ namespace JetBrains.Util.Logging
 
     public static ILogger GetLogger<T>() => GetLogger(typeof(T));
 
+    /// <summary>Runs the action; an exception is logged as an error and swallowed.</summary>
+    public static void Catch(Action action)
+    {
+      try { action(); }
+      catch (Exception e) { GetLogger("Logger").Log(LoggingLevel.ERROR, e.Message, e); }
+    }
+
     public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
     {
       var entry = (listener, level);

@@ -1,0 +1,13 @@
+namespace Debugger.Common.ManagedSymbols
+{
+  /// <summary>
+  /// Why the symbols of a module were not loaded.
+  /// </summary>
+  public enum SymbolsLoadingFailureReason
+  {
+    /// <summary>The module was emitted at run time and has no symbols file.</summary>
+    DynamicModule,
+    /// <summary>The session's symbols kind does not load symbols of this kind.</summary>
+    DisabledDebugSymbolsKind,
+  }
+}

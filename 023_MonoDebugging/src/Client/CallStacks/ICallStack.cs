@@ -1,0 +1,15 @@
+using Mono.Debugging.Client.Threads;
+
+namespace Mono.Debugging.Client.CallStacks
+{
+  /// <summary>
+  /// The frames of one thread while it is stopped.
+  /// </summary>
+  public interface ICallStack
+  {
+    IThread Thread { get; }
+
+    /// <summary>Null when the thread has no frames.</summary>
+    IStackFrame TopFrame { get; }
+  }
+}

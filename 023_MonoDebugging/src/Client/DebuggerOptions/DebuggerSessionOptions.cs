@@ -1,0 +1,30 @@
+using JetBrains.Collections.Viewable;
+using Mono.Debugging.HotReload;
+
+namespace Mono.Debugging.Client.DebuggerOptions
+{
+  /// <summary>
+  /// The options a debugger session is started with; the IDE may change some while it runs.
+  /// </summary>
+  public class DebuggerSessionOptions
+  {
+    public IEvaluationOptions EvaluationOptions { get; set; } = new EvaluationOptions();
+    public DebugKind DebugKind { get; set; }
+    public bool ProjectAssembliesOnly { get; set; }
+    public bool EnableExternalSourceDebug { get; set; }
+    public bool EnableHeuristicPathResolve { get; set; }
+    public bool TrackHandledExceptionsInAsyncCode { get; set; }
+    public bool ProcessExceptionsOutsideMyCode { get; set; }
+    public bool DisableJitOptimizationOnModuleLoad { get; set; }
+    public bool StepOverPropertiesAndOperators { get; set; }
+    public bool IsRemoteDebug { get; set; }
+    public bool IgnorePrecompiledAssemblies { get; set; }
+    public bool ForceLoadMethodByToken { get; set; }
+    public bool EnableSingleThreadStepper { get; set; }
+    public bool DisableSteppingHandlers { get; set; }
+    public HotReloadInfo HotReload { get; set; }
+
+    /// <summary>While true, the time between debugger stops is tracked.</summary>
+    public IViewableProperty<bool> ShowElapsedTimeBetweenDebuggerStops { get; } = new ViewableProperty<bool>(false);
+  }
+}

@@ -1,0 +1,12 @@
+using System;
+using Mono.Debugging.Utils;
+
+namespace Mono.Debugging.Client
+{
+  public static class DebuggerSessionTimestampEx
+  {
+    /// <summary>A value worked out once per stop of the debuggee: it is made again after the debuggee ran.</summary>
+    public static TimestampedValue<TValue> CreateTimestampedValue<TValue>(this IDebuggerSession session, Func<TValue> valueFactory) =>
+      new TimestampedValue<TValue>(() => session.DebuggeeTimestamp, valueFactory);
+  }
+}

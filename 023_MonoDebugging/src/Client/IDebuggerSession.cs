@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using Debugger.Common.ManagedSymbols;
+using JetBrains.Collections.Viewable;
+using JetBrains.Core;
+using JetBrains.Lifetimes;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Events;
+using Mono.Debugging.Client.Threads;
+
+namespace Mono.Debugging.Client
+{
+  /// <summary>
+  /// One debugging session of one process, as its components see it.
+  /// </summary>
+  public interface IDebuggerSession
+  {
+    Lifetime Lifetime { get; }
+
+    DebuggerSessionOptions Options { get; }
+
+    /// <summary>The session's evaluation options, the ones of <see cref="Options"/>.</summary>
+    IEvaluationOptions EvaluationOptions { get; }
+
+    DebugSymbolsKind SymbolsKind { get; }
+
+    IBackendModulesManager BackendModulesManager { get; }
+
+    bool IsMono { get; }
+
+    bool IsIl2Cpp { get; }
+
+    bool TargetProcessCouldBeLocatedOnAnotherMachine { get; }
+
+    /// <summary>Grows each time the debuggee runs, so values cached while it was stopped are known to be old.</summary>
+    int DebuggeeTimestamp { get; }
+
+    IThread ActiveThread { get; }
+
+    IEnumerable<IThread> GetThreads();
+
+    /// <summary>Fires after the debuggee was told to continue.</summary>
+    ISource<Unit> AfterContinueCalled { get; }
+
+    event EventHandler<ModuleLoadedEventArgs> ModuleLoaded;
+
+    void SetEnableCustomNotification(bool enabled);
+
+    void StepLine();
+
+    /// <summary>Moves the active thread to the IL offset; returns the offset it ended at.</summary>
+    int SetNextStatement(int ilOffset, bool checkOnly);
+  }
+}

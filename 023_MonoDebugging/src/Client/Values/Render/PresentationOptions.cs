@@ -94,7 +94,7 @@ namespace Mono.Debugging.Client.Values.Render
       TryInterpret = true,
       AllowNseSpecifier = true,
       PresentDisabledMethodWithTitle = false,
-      InterpreterOptions = InterpreterOptions.Default
+      InterpreterOptions = DebuggerOptions.InterpreterOptions.Default
     };
   }
 }

@@ -1,4 +1,6 @@
-namespace Debugger.Common.PathResolution
+using Debugger.Common.PathResolution;
+
+namespace Debugger.Common.ManagedSymbols
 {
   /// <summary>
   /// A symbol URL tied to the module whose symbols name it; MatchIgnoreModules compares the path alone.

@@ -1,0 +1,6 @@
+namespace Mono.Debugging.Backend.Values.ValueReferences
+{
+  public interface IPropertyValueReference<TValue> : IPropertyValueReference, IValueReference<TValue>
+  {
+  }
+}

@@ -1,0 +1,28 @@
+using System;
+using Debugger.Common.ManagedSymbols;
+using Debugger.Common.PathResolution;
+using JetBrains.Util;
+
+namespace Mono.Debugging.Client
+{
+  /// <summary>
+  /// The session as the debugger's own components see it: its output, logging and symbol services.
+  /// </summary>
+  public interface IDebuggerSessionInternal : IDebuggerSession
+  {
+    ILogger Logger { get; }
+
+    IManagedSymbolReaderFactory SymbolReaderFactory { get; }
+
+    IPathResolutionManager PathResolutionManager { get; }
+
+    /// <summary>Writes a line to the debugger output the IDE shows.</summary>
+    void OnDebuggerOutput(bool isStdErr, string text);
+
+    /// <summary>Writes debuggee debug output, such as a breakpoint's trace message.</summary>
+    void OnTargetDebug(int level, string category, string message);
+
+    /// <summary>Reports an exception of the debugger itself; true when it was handled.</summary>
+    bool HandleException(Exception exception);
+  }
+}

@@ -1,0 +1,7 @@
+namespace Mono.Debugging.Client.ObjectId
+{
+  public interface IObjectIdListener
+  {
+    void OnObjectIdRemoved(string label);
+  }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the host metadata reader's generic parameter of a type or method.
+namespace JetBrains.Metadata.Reader.API
+{
+  public interface IMetadataTypeParameter : IMetadataType
+  {
+  }
+}

@@ -14,6 +14,9 @@ namespace Host.Debugger
     {
     }
 
+    /// <summary>Stops reach the tracker on its own thread; a query waits this long for them.</summary>
+    public override TimeSpan GetDelay() => TimeSpan.FromMilliseconds(200);
+
     /// <summary>The debuggee was stopped from <paramref name="start"/> to <paramref name="end"/> (timestamps).</summary>
     public void Stopped(long start, long end)
     {

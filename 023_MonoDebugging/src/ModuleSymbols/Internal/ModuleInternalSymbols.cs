@@ -14,16 +14,13 @@ using Microsoft.DiaSymReader;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.ModuleSymbols.External;
-using Mono.Debugging.ModuleSymbols.Modules;
 using Mono.Debugging.ModuleSymbols.Utils;
 using Debugger.Common;
 using Debugger.Common.EnC;
 using Debugger.Common.ManagedSymbols;
-using Debugger.Common.ManagedSymbols.UnmangedSymbols;
 using Debugger.Common.Location;
 using Debugger.Common.Location.Utils;
 using Debugger.Common.PathResolution;
-using Debugger.Common.SymReaders;
 
 namespace Mono.Debugging.ModuleSymbols.Internal
 {

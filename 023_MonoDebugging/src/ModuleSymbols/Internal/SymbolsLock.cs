@@ -4,7 +4,6 @@ using JetBrains.Application;
 using JetBrains.Diagnostics;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
-using JetBrains.Util.Storages;
 using JetBrains.Util.Threading;
 using Mono.Debugging.Client;
 

@@ -6,8 +6,6 @@ using Microsoft.DiaSymReader;
 using Debugger.Common;
 using Debugger.Common.EnC;
 using Debugger.Common.ManagedSymbols;
-using Debugger.Common.SymReaders;
-using Debugger.Common.ManagedSymbols.UnmangedSymbols;
 using Debugger.Common.PathResolution;
 
 namespace Mono.Debugging.ModuleSymbols.Internal

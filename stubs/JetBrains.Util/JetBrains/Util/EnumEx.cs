@@ -7,5 +7,8 @@ namespace JetBrains.Util
   {
     /// <summary>True when every bit of <paramref name="flag"/> is set in <paramref name="value"/>.</summary>
     public static bool Has<T>(this Enum value, T flag) where T : Enum => value.HasFlag(flag);
+
+    /// <summary>True when any of the flags is set in <paramref name="value"/>.</summary>
+    public static bool HasAny<T>(this Enum value, params T[] flags) where T : Enum => Array.Exists(flags, f => value.HasFlag(f));
   }
 }

@@ -9,12 +9,24 @@ namespace JetBrains.Util
   {
     private static readonly ILogger ourLogger = Logging.Logger.GetLogger<PerfStatCookie>();
     private readonly string myName;
+    private readonly Action<PerfStatCookie> myOnDispose;
     private readonly Stopwatch myStopwatch = Stopwatch.StartNew();
 
-    private PerfStatCookie(string name) => myName = name;
+    private PerfStatCookie(string name, Action<PerfStatCookie> onDispose)
+    {
+      myName = name;
+      myOnDispose = onDispose;
+    }
 
-    public static PerfStatCookie MeasureScope(string name) => new PerfStatCookie(name);
+    public static PerfStatCookie MeasureScope(string name) => new PerfStatCookie(name, null);
 
-    public void Dispose() => ourLogger.WhenTrace()?.Log($"{myName}: {myStopwatch.ElapsedMilliseconds} ms");
+    /// <summary><paramref name="onDispose"/>, when given, runs as the scope ends.</summary>
+    public static PerfStatCookie MeasureScope(string name, Action<PerfStatCookie> onDispose) => new PerfStatCookie(name, onDispose);
+
+    public void Dispose()
+    {
+      ourLogger.WhenTrace()?.Log($"{myName}: {myStopwatch.ElapsedMilliseconds} ms");
+      myOnDispose?.Invoke(this);
+    }
   }
 }

@@ -7,6 +7,7 @@ using JetBrains.Lifetimes;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.Threads;
+using Mono.Debugging.TypeSystem;
 
 namespace Mono.Debugging.Client
 {
@@ -25,6 +26,8 @@ namespace Mono.Debugging.Client
     DebugSymbolsKind SymbolsKind { get; }
 
     IBackendModulesManager BackendModulesManager { get; }
+
+    ITypeUniverse TypeUniverse { get; }
 
     bool IsMono { get; }
 

@@ -47,6 +47,31 @@ namespace JetBrains.Util
 
     public FileSystemPath Combine(string relative) => this / relative;
 
+    public FileSystemPath ChangeExtension(string extension) => IsEmpty ? this : new FileSystemPath(Path.ChangeExtension(FullPath, extension));
+
+    /// <summary>A relative path is put under <paramref name="basePath"/>; an absolute one stays as it is.</summary>
+    public FileSystemPath MakeAbsoluteBasedOn(FileSystemPath basePath) => IsAbsolute ? this : basePath / FullPath;
+
+    /// <summary>True when this path is <paramref name="other"/> or a folder that holds it.</summary>
+    public bool IsPrefixOf(FileSystemPath other)
+    {
+      if (IsEmpty || other == null || other.IsEmpty) return false;
+      var self = Path.TrimEndingDirectorySeparator(Path.GetFullPath(FullPath));
+      var path = Path.GetFullPath(other.FullPath);
+      return path == self || path.StartsWith(self + Path.DirectorySeparatorChar, StringComparison.Ordinal);
+    }
+
+    public FileSystemPath[] GetChildFiles(string mask = "*") =>
+      ExistsDirectory ? Array.ConvertAll(System.IO.Directory.GetFiles(FullPath, mask), f => new FileSystemPath(f)) : Array.Empty<FileSystemPath>();
+
+    public VirtualFileSystemPath ToVirtualFileSystemPath() => new VirtualFileSystemPath(this);
+
+    public string QuoteIfNeeded() => FullPath.IndexOf(' ') >= 0 ? "\"" + FullPath + "\"" : FullPath;
+
+    public override bool Equals(object obj) => obj is FileSystemPath other && other.FullPath == FullPath;
+
+    public override int GetHashCode() => FullPath.GetHashCode();
+
     public void Delete()
     {
       if (File.Exists(FullPath)) File.Delete(FullPath);

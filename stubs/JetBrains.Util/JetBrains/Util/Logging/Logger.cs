@@ -18,6 +18,12 @@ namespace JetBrains.Util.Logging
     public static ILogger GetLogger<T>() => GetLogger(typeof(T));
 
     public static void LogException(string message, Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.ERROR, message, exception);
+    /// <summary>Runs the action; an exception is logged as an error and swallowed.</summary>
+    public static void Catch(Action action)
+    {
+      try { action(); }
+      catch (Exception e) { GetLogger("Logger").Log(LoggingLevel.ERROR, e.Message, e); }
+    }
 
     public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
     {

@@ -15,7 +15,7 @@ namespace DPA.Core.Storage.Impl
       if (storageScope == null) throw new ArgumentNullException(nameof(storageScope));
       // A single persistent map holds the last reserved value of every counter, keyed by counter
       // name.
-      var storedLastId = storageScope.GetMap<string, long>("IdGenerator", UnsafeMarshallers.UnicodeStringMarshaller, UnsafeMarshallers.LongMarshaller, validate: true);
+      var storedLastId = storageScope.GetMap<string, long>("IdGenerator", UnsafeMarshallers.UnicodeStringMarshaller, UnsafeMarshallers.LongMarshaller, verifyTypes: true);
       
       myLastStringId = new Id(lifetime, "StringId", storedLastId);
       myLastModuleId = new Id(lifetime, "ModuleId", storedLastId);

@@ -1,0 +1,26 @@
+// Stands in for the Armature DI container's argument rule: which constructor parameter it matches and the tag to build it with.
+using System;
+using System.Reflection;
+
+namespace BeatyBit.Armature
+{
+  public class ArgumentTuner
+  {
+    private readonly Func<ParameterInfo, bool> myMatches;
+
+    public ArgumentTuner(Func<ParameterInfo, bool> matches)
+    {
+      myMatches = matches;
+    }
+
+    public object Tag { get; private set; }
+
+    public ArgumentTuner UseTag(object tag)
+    {
+      Tag = tag;
+      return this;
+    }
+
+    public (bool, object) Match(ParameterInfo parameter) => (myMatches(parameter), Tag);
+  }
+}

@@ -1,0 +1,9 @@
+// Stands in for the Armature DI container's GetConstructorWithMaxParametersCount action; the Builder carries out this step itself.
+namespace BeatyBit.Armature.Core
+{
+  public class GetConstructorWithMaxParametersCount : IBuildAction
+  {
+    public void Process(IBuildSession buildSession) { }
+    public void PostProcess(IBuildSession buildSession) { }
+  }
+}

@@ -1,0 +1,7 @@
+// Stands in for the Armature DI container's unit pattern: tells which build unit a rule applies to.
+namespace BeatyBit.Armature.Core
+{
+  public interface IUnitPattern
+  {
+  }
+}

@@ -1,11 +1,9 @@
 using DPA.Core.DataCollector;
 using DPA.Core.DataCollector.Dal;
 using DPA.Core.Processing;
-using JetBrains.Application.CommandProcessing;
 using JetBrains.Application.Threading;
 using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
-using JetBrains.Util.Dotnet.TargetFrameworkIds;
 
 namespace DPA.Core.Session
 {

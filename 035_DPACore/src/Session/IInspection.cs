@@ -2,7 +2,6 @@ using DPA.Core.Model;
 using DPA.Core.Model.Session;
 using DPA.Core.Processing;
 using JetBrains.Collections.Viewable;
-using JetBrains.DataStructures.Viewable;
 
 namespace DPA.Core.Session
 {

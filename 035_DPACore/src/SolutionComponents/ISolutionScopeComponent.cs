@@ -4,13 +4,10 @@ using DPA.Core.Processing;
 using DPA.Core.Util;
 using JetBrains.Annotations;
 using JetBrains.Application.BuildScript.Application.Zones;
-using JetBrains.Application.Caches;
 using JetBrains.Application.Parts;
-using JetBrains.Application.Settings.Implementation;
 using JetBrains.Diagnostics;
 using JetBrains.DPA.Ide.Core.FrontendControllerScope;
 using JetBrains.Rider.Model;
-using JetBrains.TextControl;
 
 namespace DPA.Core.SolutionComponents
 {

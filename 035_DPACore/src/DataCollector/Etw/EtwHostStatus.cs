@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Annotations;
-using JetBrains.Etw;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
 

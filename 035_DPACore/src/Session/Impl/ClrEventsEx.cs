@@ -7,7 +7,6 @@ using JetBrains.DataFlow;
 using JetBrains.Diagnostics;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
-using JetBrains.Util.Dotnet.TypeNames;
 using JetBrains.Util.Logging;
 
 namespace DPA.Core.Session.Impl

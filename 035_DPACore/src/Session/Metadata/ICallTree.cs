@@ -1,6 +1,5 @@
 using DPA.Core.Model.Session;
 using JetBrains.Metadata.Access;
-using JetBrains.Util.Caches;
 
 namespace DPA.Core.Session.Metadata
 {

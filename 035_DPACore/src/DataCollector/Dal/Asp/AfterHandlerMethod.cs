@@ -2,7 +2,6 @@ using JetBrains.Util;
 using JetBrains.Util.Logging;
 using System;
 using System.Runtime.InteropServices;
-using JetBrains.Etw;
 using JetBrains.Lifetimes;
 using JetBrains.Metadata.Access;
 

@@ -1,6 +1,5 @@
 using JetBrains.Util;
 using JetBrains.Util.Logging;
-using JetBrains.Etw;
 using JetBrains.Lifetimes;
 
 namespace DPA.Core.DataCollector.Dal.EventCounters;

@@ -5,7 +5,6 @@ using DPA.Core.Model.Id;
 using DPA.Core.Model.Session;
 using DPA.Core.Session;
 using JetBrains.DataFlow;
-using JetBrains.DataStructures.Caches;
 
 namespace DPA.Core.Processing.Impl.ActualIssuesService
 {

@@ -16,7 +16,6 @@ using JetBrains.Collections.Viewable;
 using JetBrains.Core;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
-using JetBrains.Util.Extension;
 using JetBrains.Util.Logging;
 using JetBrains.Util.Storage;
 

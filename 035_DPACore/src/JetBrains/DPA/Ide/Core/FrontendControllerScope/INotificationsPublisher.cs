@@ -1,7 +1,5 @@
 using JetBrains.Application.BuildScript.Application.Zones;
 using JetBrains.Application.Parts;
-using JetBrains.ReSharper.Feature.Services.Intentions;
-using JetBrains.ReSharper.Resources.Shell;
 
 namespace JetBrains.DPA.Ide.Core.FrontendControllerScope
 {

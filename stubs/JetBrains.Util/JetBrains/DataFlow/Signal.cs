@@ -1,0 +1,13 @@
+// Stands in for the platform's data-flow Signal: a named viewable signal.
+namespace JetBrains.DataFlow
+{
+  public class Signal<T> : JetBrains.Collections.Viewable.Signal<T>, ISignal<T>
+  {
+    public Signal(string name = null)
+    {
+      Name = name;
+    }
+
+    public string Name { get; }
+  }
+}

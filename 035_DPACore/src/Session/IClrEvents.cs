@@ -8,7 +8,6 @@ using DPA.Core.DataCollector.Dal.Metrics;
 using DPA.Core.DataCollector.Dal.Sampling;
 using DPA.Core.DataCollector.Dal.Sql;
 using DPA.Core.DataCollector.Dal.Win32k;
-using DPA.Core.Session.Data;
 using JetBrains.DataFlow;
 
 namespace DPA.Core.Session

@@ -5,7 +5,7 @@ namespace DPA.Core.Util
   /// </summary>
   public static class HashEx
   {
-    public static int AddHash(int hash, int value)
+    public static int AddHash(this int hash, int value)
     {
       unchecked
       {

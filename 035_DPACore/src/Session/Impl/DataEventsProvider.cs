@@ -117,7 +117,7 @@ namespace DPA.Core.Session.Impl
     {
       // Allocation ticks are counted in the session statistics before being republished, and they
       // are never filtered.
-      clrEvents.OnAllocationTick.Advise(lifetime,
+      clrEvents.OnAllocationTickWithCallstack.Advise(lifetime,
         (EventWithCallstack<AllocationTick> @event) =>
         {
           sessionStatistics.AllocationReceived();
@@ -125,7 +125,7 @@ namespace DPA.Core.Session.Impl
         });
 
 
-      clrEvents.OnCommandExecuting.Advise(lifetime, @event =>
+      clrEvents.OnCommandExecutingWithCallstack.AdviseWithTimestamp(lifetime, @event =>
       {
         // Commands with an empty id are dropped without reaching the deduplicator or the cache.
         if(@event.Event.Event.CommandId == Guid.Empty)
@@ -143,7 +143,7 @@ namespace DPA.Core.Session.Impl
             @event.Timestamp)).Event);
       });
 
-      clrEvents.OnCommandExecuted.Advise(lifetime, @event =>
+      clrEvents.OnCommandExecuted.AdviseWithTimestamp(lifetime, @event =>
       {
         if(@event.Event.CommandId == Guid.Empty)
           return;
@@ -167,7 +167,7 @@ namespace DPA.Core.Session.Impl
         OnCommandDataReaderDisposing.Fire(@event);
       });
 
-      clrEvents.OnConnectionOpened.Advise(lifetime, @event =>
+      clrEvents.OnConnectionOpenedWithCallstack.Advise(lifetime, @event =>
       {
         if(@event.Event.ConnectionId == Guid.Empty)
           return;

@@ -100,8 +100,8 @@ namespace DPA.Monitoring.Services.EventHandlers
       // Only waiting samples are counted. When the optional flag is set, every sample on the main
       // threads is counted as well.
       if (myCalculateWaitingTimeOnMainThread
-        ? myMainThreads.Contains(sampling.ThreadId) || sampling.ThreadState == ThreadState.Wait
-        : sampling.ThreadState == ThreadState.Wait)
+        ? myMainThreads.Contains(sampling.ThreadId) || sampling.ThreadState == ThreadState.Waiting
+        : sampling.ThreadState == ThreadState.Waiting)
       {
         // The lock guards the hotspot map against GetHotSpots, which runs from the timer.
         lock (myLockObject)

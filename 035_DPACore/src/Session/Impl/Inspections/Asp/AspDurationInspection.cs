@@ -88,7 +88,7 @@ public class AspDurationInspection : IInspection
     private bool myDisableProcessing;
 
     private readonly ViewableProperty<ProcessingState> myProcessingState =
-        new(ProcessingState.Processing);
+        new(DPA.Core.Processing.ProcessingState.Processing);
 
     private int myEventsCountPerFrame;
     /// <summary>

@@ -65,7 +65,7 @@ public abstract class AllocationInspection : IInspection
     public ISignal<Suspicion> OnSuspicion { get; } = new Signal<Suspicion>();
 
     private readonly ViewableProperty<ProcessingState> myProcessingState =
-        new(ProcessingState.Processing);
+        new(DPA.Core.Processing.ProcessingState.Processing);
 
     private readonly SessionId mySessionId;
 

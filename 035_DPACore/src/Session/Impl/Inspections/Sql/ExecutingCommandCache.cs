@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
+using JetBrains.Util;
 using DPA.Core.DataCollector.Dal;
 using DPA.Core.DataCollector.Dal.Sql;
 namespace DPA.Core.Session.Impl.Inspections.Sql

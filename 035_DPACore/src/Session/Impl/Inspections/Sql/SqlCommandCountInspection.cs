@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using JetBrains.Collections.Viewable;
+using DPA.Core.DataCollector.Dal;
 using DPA.Core.DataCollector.Dal.Sql;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
@@ -26,7 +27,7 @@ namespace DPA.Core.Session.Impl.Inspections.Sql
     private readonly Dictionary<string, CommandStatistics> myCommandStatisticsMap = new Dictionary<string, CommandStatistics>();
     [NotNull]
     private readonly ICallTree myCallTree;
-    private readonly ViewableProperty<ProcessingState> myProcessingState = new ViewableProperty<ProcessingState>(ProcessingState.Processing);
+    private readonly ViewableProperty<ProcessingState> myProcessingState = new ViewableProperty<ProcessingState>(DPA.Core.Processing.ProcessingState.Processing);
     private static readonly ILogger ourLogger = Logger.GetLogger<SqlCommandCountInspection>();
     private int myTotalSuspicionCount;
 

@@ -1,8 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
+using DPA.Core.Model.Id;
 using JetBrains.Util.PersistentMap;
 
-namespace DPA.Core.Model.Id
+namespace DPA.Core.ShellComponents
 {
   // Id is highly used as they are members of each internal issue and reflect on memory
   [StructLayout(LayoutKind.Explicit, Size = Size)]

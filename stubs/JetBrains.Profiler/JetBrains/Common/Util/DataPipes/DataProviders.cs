@@ -1,0 +1,13 @@
+// Stands in for the profiler libraries' factory of data pipes.
+namespace JetBrains.Common.Util.DataPipes;
+
+public static class DataProviders
+{
+  public static IDataController<T> Create<T>(T value) => new DataController<T>(value);
+
+  public static IDataProvider<T> CreateConst<T>(T value) => new DataController<T>(value);
+
+  public static IDataProvider<T> Null<T>() where T : class => new DataController<T>(null);
+
+  public static IDataProvider<bool> False => new DataController<bool>(false);
+}

@@ -13,7 +13,7 @@ namespace DPA.Core.Model
     {
       Id = id;
       Module = module;
-      MethodNameParts = methodNameParts;
+      NameParts = methodNameParts;
       AsyncDeclarationMethod = asyncDeclarationMethod;
     }
 
@@ -23,7 +23,7 @@ namespace DPA.Core.Model
 
     public MethodId Id { get; }
     public Module Module { get; }
-    public MethodNameParts MethodNameParts { get; }
+    public MethodNameParts NameParts { get; }
     public Method AsyncDeclarationMethod { get; }
 
     /// <summary>
@@ -32,10 +32,10 @@ namespace DPA.Core.Model
     public Method UserMethod => AsyncDeclarationMethod ?? this;
 
     public override bool Equals(object obj) =>
-      obj is Method other && Equals(Module, other.Module) && Equals(MethodNameParts, other.MethodNameParts);
+      obj is Method other && Equals(Module, other.Module) && Equals(NameParts, other.NameParts);
 
-    public override int GetHashCode() => (Module, MethodNameParts).GetHashCode();
-    public override string ToString() => $"{MethodNameParts} in {Module}";
+    public override int GetHashCode() => (Module, NameParts).GetHashCode();
+    public override string ToString() => $"{NameParts} in {Module}";
 
     public static IEqualityComparer<Method> ByMethodIdComparer { get; } = new MethodIdComparer();
 

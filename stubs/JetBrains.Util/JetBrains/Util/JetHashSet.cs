@@ -1,4 +1,4 @@
-// Stands in for the platform's hash set: a plain hash set.
+// Stands in for the platform's hash set: a plain hash set that can also intern its values.
 using System.Collections.Generic;
 
 namespace JetBrains.Util
@@ -11,6 +11,17 @@ namespace JetBrains.Util
 
     public JetHashSet(IEnumerable<T> items) : base(items)
     {
+    }
+
+    /// <summary>
+    /// Gives the set's element equal to the item, adding the item when there is none, so equal
+    /// values share one instance.
+    /// </summary>
+    public T Intern(T item)
+    {
+      if (TryGetValue(item, out var existing)) return existing;
+      Add(item);
+      return item;
     }
   }
 }

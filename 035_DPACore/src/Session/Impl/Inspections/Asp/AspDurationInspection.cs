@@ -176,7 +176,7 @@ public class AspDurationInspection : IInspection
 
         ourLogger.Info("SessionId: {0} inspection generate {1} suspicions", mySessionId,
             myTotalSuspicionDuration);
-        myProcessingState.Value = ProcessingState.Ready;
+        myProcessingState.Value = DPA.Core.Processing.ProcessingState.Ready;
     }
 
     /// <summary>

@@ -115,7 +115,7 @@ public abstract class AllocationInspection : IInspection
         ourLogger.Info(
             "SessionId: {0}, {1} inspection generate {2} suspicions containing {3} with user frames",
             mySessionId, Type, myTotalSuspicionCount, myTotalSuspicionWithUserFrameCount);
-        myProcessingState.Value = ProcessingState.Ready;
+        myProcessingState.Value = DPA.Core.Processing.ProcessingState.Ready;
     }
 
     /// <summary>

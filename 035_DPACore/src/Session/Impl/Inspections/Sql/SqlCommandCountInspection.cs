@@ -63,7 +63,7 @@ namespace DPA.Core.Session.Impl.Inspections.Sql
       ourLogger.Info("SessionId: {0} inspection generate {1} suspicions containing {2} with user frames", mySessionId, myTotalSuspicionCount, myTotalSuspicionWithUserFrameCount);
       // Set after every suspicion has fired so subscribers see Ready only once the results are
       // complete.
-      myProcessingState.Value = ProcessingState.Ready;
+      myProcessingState.Value = DPA.Core.Processing.ProcessingState.Ready;
     }
 
     private void ProceedSuspicion(CommandStatistics type, int callTreeIndex, long executionCount)

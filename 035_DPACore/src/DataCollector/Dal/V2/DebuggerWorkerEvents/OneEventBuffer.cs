@@ -1,3 +1,4 @@
+using JetBrains.Timeline.EventLog.Converter.Events;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DebuggerWorker_Events.V16;
 
 namespace DPA.Core.DataCollector.Dal.V2.DebuggerWorkerEvents

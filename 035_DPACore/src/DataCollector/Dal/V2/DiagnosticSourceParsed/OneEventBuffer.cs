@@ -1,3 +1,4 @@
+using JetBrains.Timeline.EventLog.Converter.Events;
 using V16 = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Diagnostics_DiagnosticSource_Parsed.V16;
 
 namespace DPA.Core.DataCollector.Dal.V2.DiagnosticSourceParsed {

@@ -1,5 +1,4 @@
 using System;
-using JetBrains.Etw;
 using JetBrains.Timeline.EventLog.Converter.Events;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windows_DotNETRuntime.V16;

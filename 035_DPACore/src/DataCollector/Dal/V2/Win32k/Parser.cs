@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Common.Util.MemoryMappedStorage;
-using JetBrains.DotTrace.DalInterface.V24;
 using JetBrains.Timeline.EventLog.Converter.Events;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windows_Win32k.V16;

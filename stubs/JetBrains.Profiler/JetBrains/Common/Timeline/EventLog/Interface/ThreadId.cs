@@ -3,7 +3,7 @@ namespace JetBrains.Common.Timeline.EventLog.Interface
 {
   public readonly record struct ThreadId(uint Value)
   {
-    public static explicit operator ThreadId(uint value) => new ThreadId(value);
+    public static implicit operator ThreadId(uint value) => new ThreadId(value);
     public static explicit operator uint(ThreadId id) => id.Value;
     public override string ToString() => Value.ToString();
   }

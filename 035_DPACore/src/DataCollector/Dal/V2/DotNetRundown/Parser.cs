@@ -37,7 +37,7 @@ namespace DPA.Core.DataCollector.Dal.V2.DotNetRundown
       switch (buffer.EventId)
       {
 
-        case EventId.EventTraceHeader:
+        case EventId.StackWalk:
           buffer.StackWalk = contentReader.ReadUnaligned<StackWalk>();
           break;
 
@@ -120,8 +120,8 @@ namespace DPA.Core.DataCollector.Dal.V2.DotNetRundown
 
 
         // For these ids only SystemData is read, and no payload field is set.
-        case EventId.CLRMethodRundownMethodDCStartVerboseId4V1:
-        case EventId.CLRMethodRundownMethodDCStartVerboseId5V2:
+        case EventId.CLRMethodRundownDCStartCompleteId4V1:
+        case EventId.CLRMethodRundownDCStartInitId5V1:
           break;
 
 

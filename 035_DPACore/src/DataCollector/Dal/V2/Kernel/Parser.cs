@@ -43,9 +43,9 @@ namespace DPA.Core.DataCollector.Dal.V2.Kernel
 				default:
 					throw new ArgumentOutOfRangeException();
 
-				// Idle-state-change events carry no payload read here, so only the header is
+				// Sample events (id 49) carry no payload read here, so only the header is
 				// consumed.
-				case EventId.ThreadIdleStateChangeId49V0:
+				case EventId.PerfInfoSampleProfId49V2:
 					break;
 			}
         }

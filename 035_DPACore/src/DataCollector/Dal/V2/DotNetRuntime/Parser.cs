@@ -51,7 +51,7 @@ namespace DPA.Core.DataCollector.Dal.V2.DotNetRuntime
       switch (buffer.EventId)
       {
 
-        case EventId.EventTraceHeader:
+        case EventId.StackWalk:
           buffer.StackWalk = contentReader.ReadUnaligned<StackWalk>();
           break;
 
@@ -260,10 +260,10 @@ namespace DPA.Core.DataCollector.Dal.V2.DotNetRuntime
 
 
         // For these ids only SystemData is read, so their payload fields are never filled.
-        case EventId.GarbageCollectionStopId3V1:
-        case EventId.ExceptionStartId8:
-        case EventId.ContentionStartId10:
-        case EventId.ContentionStartId11V1:
+        case EventId.GarbageCollectionGCRestartEEEndId3V1:
+        case EventId.GarbageCollectionGCFinalizersBeginId8V1:
+        case EventId.ContentionStartId10V1:
+        case EventId.AppDomainResourceManagementThreadCreatedId11:
         case EventId.ContentionStopId12:
           break;
 

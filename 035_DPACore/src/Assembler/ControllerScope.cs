@@ -41,8 +41,8 @@ public class ControllerScope : StandardScope
         Builder.Treat<EventPipeHostController>().AsIs().AsSingleton(lifetime);
         // The host controller is chosen by the collector mode when it is first resolved; being a
         // singleton, later mode changes do not switch it.
-        Builder.Treat<IHostController>().AsCreatedWith((ICollectorControllerMode mode) => mode.Mode == CollectorMode.Etw ? Builder.Build<IEtwHostController>() : Builder.Build<EventPipeHostController>()).AsSingleton(lifetime);
-        Builder.Treat<ICollectorControllerProvider>().AsCreatedWith((ICollectorControllerMode mode) => mode.Mode == CollectorMode.Etw ? Builder.Build<EtwCollectorControllerProvider>() : Builder.Build<EventPipeCollectorControllerProvider>()).AsSingleton(lifetime);
+        Builder.Treat<IHostController>().AsCreatedWith((ICollectorControllerMode mode) => mode.Mode == CollectorControllerMode.ETW ? Builder.Build<IEtwHostController>() : Builder.Build<EventPipeHostController>()).AsSingleton(lifetime);
+        Builder.Treat<ICollectorControllerProvider>().AsCreatedWith((ICollectorControllerMode mode) => mode.Mode == CollectorControllerMode.ETW ? Builder.Build<EtwCollectorControllerProvider>() : Builder.Build<EventPipeCollectorControllerProvider>()).AsSingleton(lifetime);
         // The two provider types are registered as themselves so the mode-based factory above can
         // build either one.
         Builder.Treat<EtwCollectorControllerProvider>().AsIs();

@@ -83,12 +83,12 @@ namespace JetBrains.DPA.Ide.Core.Assembler
       Builder.Treat<EventPipeCollectorControllerProvider>((object) null).AsIs().AsSingleton(lifetime);
       // The provider is chosen from ICollectorControllerMode when first resolved; both concrete
       // providers are registered above so either branch can be built.
-      Builder.Treat<ICollectorControllerProvider>((object) null).AsCreatedWith<ICollectorControllerMode>((Func<ICollectorControllerMode, ICollectorControllerProvider>) (mode => mode.Mode == CollectorControllerMode.Etw ? (ICollectorControllerProvider) this.Builder.Build<EtwCollectorControllerProvider>() : (ICollectorControllerProvider) this.Builder.Build<EventPipeCollectorControllerProvider>())).AsSingleton(lifetime);
+      Builder.Treat<ICollectorControllerProvider>((object) null).AsCreatedWith<ICollectorControllerMode>((Func<ICollectorControllerMode, ICollectorControllerProvider>) (mode => mode.Mode == CollectorControllerMode.ETW ? (ICollectorControllerProvider) this.Builder.Build<EtwCollectorControllerProvider>() : (ICollectorControllerProvider) this.Builder.Build<EventPipeCollectorControllerProvider>())).AsSingleton(lifetime);
       Builder.Treat<EtwPresentationCollectorHost>((object) null).AsIs().AsSingleton(lifetime);
       Builder.Treat<EventPipePresentationCollectorHost>((object) null).AsIs().AsSingleton(lifetime);
       // Same mode switch as the controller provider, so the presentation host always matches the
       // collector kind (ETW or EventPipe).
-      Builder.Treat<IPresentationCollectorHost>((object) null).AsCreatedWith<ICollectorControllerMode>((Func<ICollectorControllerMode, IPresentationCollectorHost>) (mode => mode.Mode == CollectorControllerMode.Etw ? (IPresentationCollectorHost) this.Builder.Build<EtwPresentationCollectorHost>() : (IPresentationCollectorHost) this.Builder.Build<EventPipePresentationCollectorHost>())).AsSingleton(lifetime);
+      Builder.Treat<IPresentationCollectorHost>((object) null).AsCreatedWith<ICollectorControllerMode>((Func<ICollectorControllerMode, IPresentationCollectorHost>) (mode => mode.Mode == CollectorControllerMode.ETW ? (IPresentationCollectorHost) this.Builder.Build<EtwPresentationCollectorHost>() : (IPresentationCollectorHost) this.Builder.Build<EventPipePresentationCollectorHost>())).AsSingleton(lifetime);
       Builder.Treat<FrontendEtwHostController>((object) null).AsIs().AsSingleton(lifetime);
       // Not a singleton here, so the lines below depend on how DpaExternalProcess itself is
       // registered to share one process instance.
@@ -106,7 +106,7 @@ namespace JetBrains.DPA.Ide.Core.Assembler
       configurator.SetupControllerScope(this);
       // The ETW host controller is built eagerly only in ETW mode; in EventPipe mode it is
       // registered but never created here.
-      if (Builder.Build<ICollectorControllerMode>().Mode != CollectorControllerMode.Etw)
+      if (Builder.Build<ICollectorControllerMode>().Mode != CollectorControllerMode.ETW)
         return;
       Builder.Build<FrontendEtwHostController>();
     }

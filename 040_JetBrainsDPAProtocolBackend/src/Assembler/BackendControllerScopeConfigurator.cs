@@ -59,7 +59,7 @@ public class BackendControllerScopeConfigurator : IControllerScopeConfigurator
     builder.Build<VsProcessListener>();
 
     // The ETW host status setter is created only in ETW collector mode.
-    if (builder.Build<ICollectorControllerMode>().Mode == CollectorControllerMode.Etw)
+    if (builder.Build<ICollectorControllerMode>().Mode == CollectorControllerMode.ETW)
     {
       builder.Build<BackendDpaEtwHostStatusSetter>();
     }

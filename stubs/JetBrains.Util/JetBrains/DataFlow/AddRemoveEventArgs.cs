@@ -7,7 +7,18 @@ namespace JetBrains.DataFlow
     {
       Action = action;
       Value = value;
+      IsAcknowledging = false;
     }
+
+    public AddRemoveEventArgs(AddRemove action, T value, bool isAcknowledging)
+    {
+      Action = action;
+      Value = value;
+      IsAcknowledging = isAcknowledging;
+    }
+
+    // True when a new subscriber is told of an item that was already there.
+    public bool IsAcknowledging { get; }
 
     public AddRemove Action { get; }
     public T Value { get; }

@@ -1,9 +1,7 @@
-// Stands in for the data-flow library's signal: values fired by hand to the handlers advised for a lifetime.
-using JetBrains.Collections.Viewable;
-
-namespace JetBrains.DataFlow;
-
-public interface ISignal<T> : ISource<T>
+// Stands in for the platform's data-flow ISignal: a viewable signal under the data-flow name.
+namespace JetBrains.DataFlow
 {
-  void Fire(T value);
+  public interface ISignal<T> : JetBrains.Collections.Viewable.ISignal<T>
+  {
+  }
 }

@@ -25,7 +25,7 @@ namespace JetBrains.DataFlow
     public void Advise(Lifetime lifetime, Action<AddRemoveEventArgs<T>> handler)
     {
       myChanges.Advise(lifetime, handler);
-      foreach (var item in ToArray()) handler(new AddRemoveEventArgs<T>(DataFlow.AddRemove.Add, item));
+      foreach (var item in ToArray()) handler(new AddRemoveEventArgs<T>(DataFlow.AddRemove.Add, item, true));
     }
 
     public T[] ToArray() { lock (myItems) return myItems.ToArray(); }

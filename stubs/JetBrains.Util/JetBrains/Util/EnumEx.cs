@@ -10,5 +10,6 @@ namespace JetBrains.Util
 
     /// <summary>True when any of the flags is set in <paramref name="value"/>.</summary>
     public static bool HasAny<T>(this Enum value, params T[] flags) where T : Enum => Array.Exists(flags, f => value.HasFlag(f));
+    public static T[] GetValues<T>() where T : struct, Enum => Enum.GetValues<T>();
   }
 }

@@ -16,6 +16,14 @@ namespace JetBrains.Util
 
     public static void Info(this ILogger logger, string message) => logger.Log(LoggingLevel.INFO, message);
 
+    public static void Info(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.INFO, string.Format(format, args));
+
+    public static void Verbose(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.VERBOSE, string.Format(format, args));
+
+    public static void Trace(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.TRACE, string.Format(format, args));
+
+    public static bool IsTraceEnabled(this ILogger logger) => logger.IsEnabled(LoggingLevel.TRACE);
+
     public static void Error(this ILogger logger, string message) => logger.Log(LoggingLevel.ERROR, message);
 
     public static void Error(this ILogger logger, Exception exception, string message = null) => logger.Log(LoggingLevel.ERROR, message ?? exception.Message, exception);

@@ -13,7 +13,7 @@ namespace JetBrains.Application.Settings;
 public class InMemorySettingsStore : ISettingsStore, IContextBoundSettingsStoreLive
 {
   private readonly Dictionary<(Type, string), object?> myValues = new();
-  private readonly Signal<(Type, string)> myChanged = new();
+  private readonly JetBrains.Collections.Viewable.Signal<(Type, string)> myChanged = new();
 
   public ISettingsStore SettingsStore => this;
 

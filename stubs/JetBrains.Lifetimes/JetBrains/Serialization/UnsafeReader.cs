@@ -33,9 +33,15 @@ namespace JetBrains.Serialization
 
     public long ReadLong() => BinaryPrimitives.ReadInt64LittleEndian(Take(8));
 
+#if NETFRAMEWORK
+    public float ReadFloat() => BitConverter.ToSingle(Take(4).ToArray(), 0);
+
+    public double ReadDouble() => BitConverter.ToDouble(Take(8).ToArray(), 0);
+#else
     public float ReadFloat() => BinaryPrimitives.ReadSingleLittleEndian(Take(4));
 
     public double ReadDouble() => BinaryPrimitives.ReadDoubleLittleEndian(Take(8));
+#endif
 
     public string ReadString()
     {

@@ -28,9 +28,15 @@ namespace JetBrains.Serialization
 
     public void Write(long value) => BinaryPrimitives.WriteInt64LittleEndian(Alloc(8), value);
 
+#if NETFRAMEWORK
+    public void Write(float value) => BitConverter.GetBytes(value).CopyTo(Alloc(4));
+
+    public void Write(double value) => BitConverter.GetBytes(value).CopyTo(Alloc(8));
+#else
     public void Write(float value) => BinaryPrimitives.WriteSingleLittleEndian(Alloc(4), value);
 
     public void Write(double value) => BinaryPrimitives.WriteDoubleLittleEndian(Alloc(8), value);
+#endif
 
     /// <summary>Length in UTF-16 units (-1 for null), then the characters.</summary>
     public void Write(string value)

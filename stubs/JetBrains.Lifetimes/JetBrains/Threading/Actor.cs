@@ -34,7 +34,12 @@ namespace JetBrains.Threading
 
     private async Task Process()
     {
+#if NETFRAMEWORK
+      while (await myChannel.Reader.WaitToReadAsync())
+      while (myChannel.Reader.TryRead(out var message))
+#else
       await foreach (var message in myChannel.Reader.ReadAllAsync())
+#endif
       {
         try
         {

@@ -11,6 +11,10 @@ namespace JetBrains.Util
 
     public static LocalStopwatch StartNew() => new LocalStopwatch(Stopwatch.GetTimestamp());
 
+#if NETFRAMEWORK
+    public long ElapsedMilliseconds => (Stopwatch.GetTimestamp() - myStart) * 1000 / Stopwatch.Frequency;
+#else
     public long ElapsedMilliseconds => (long) Stopwatch.GetElapsedTime(myStart).TotalMilliseconds;
+#endif
   }
 }

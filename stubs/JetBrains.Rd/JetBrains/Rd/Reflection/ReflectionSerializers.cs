@@ -147,7 +147,11 @@ namespace JetBrains.Rd.Reflection
           .Where(f => !typeof(Delegate).IsAssignableFrom(f.FieldType)).OrderBy(f => f.MetadataToken));
       return new SerializerPair((c, r) =>
       {
+#if NETFRAMEWORK
+        var value = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+#else
         var value = RuntimeHelpers.GetUninitializedObject(type);
+#endif
         foreach (var field in fields) field.SetValue(value, Get(field.FieldType).Reader(c, r));
         return value;
       }, (c, w, v) =>

@@ -10,7 +10,11 @@ namespace JetBrains.Metadata.EditAndContinue.Writer
     public static unsafe void WriteMetadata(MetadataHeader header, IMetadataAccess access, BinaryWriter writer)
     {
       var reader = access.Reader;
+#if NETFRAMEWORK
+      writer.Write(new System.ReadOnlySpan<byte>(reader.MetadataPointer, reader.MetadataLength).ToArray());
+#else
       writer.Write(new System.ReadOnlySpan<byte>(reader.MetadataPointer, reader.MetadataLength));
+#endif
     }
   }
 }

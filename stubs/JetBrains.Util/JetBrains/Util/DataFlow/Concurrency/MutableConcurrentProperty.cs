@@ -36,7 +36,11 @@ namespace JetBrains.Util.DataFlow.Concurrency
     /// </summary>
     public Task ViewLatestAsync(Lifetime lifetime, TaskScheduler scheduler, Func<Lifetime, T, Task> handler)
     {
+#if NETFRAMEWORK
+      var viewEnded = new TaskCompletionSource<bool>();
+#else
       var viewEnded = new TaskCompletionSource();
+#endif
       LifetimeDefinition? latest = null;
 
       void OnValue(T value)
@@ -56,7 +60,11 @@ namespace JetBrains.Util.DataFlow.Concurrency
       lifetime.OnTermination(() =>
       {
         lock (myLock) myChanged -= OnValue;
+#if NETFRAMEWORK
+        viewEnded.TrySetResult(true);
+#else
         viewEnded.TrySetResult();
+#endif
       });
       return viewEnded.Task;
     }

@@ -26,12 +26,12 @@ namespace Microsoft.DotNet.DesignTools.Protocol
 
 		public IAttributeSerializer GetAttributeSerializer(Type type)
 		{
-			return AttributeSerializers.Get().Where(p => p.ReferenceType == type).First();
+			return AttributeSerializers.Get().Where(p => p.Type == type).First();
 		}
 
 		public bool TryGetAttributeSerializer(Type type, [NotNullWhen(true)] out IAttributeSerializer? attributeSerializer)
 		{
-			return (attributeSerializer = AttributeSerializers.Get().FirstOrDefault(p => p.ReferenceType == type)) is not null;
+			return (attributeSerializer = AttributeSerializers.Get().FirstOrDefault(p => p.Type == type)) is not null;
 		}
 
 		public IEndpoint GetEndpoint(string name)
@@ -80,12 +80,12 @@ namespace Microsoft.DotNet.DesignTools.Protocol
 
 		public IValueSerializer GetValueSerializer(Type type)
 		{
-			return ValueSerializers.Get().Where(p => p.ReferenceType == type).First();
+			return ValueSerializers.Get().Where(p => p.Type == type).First();
 		}
 
 		public bool TryGetValueSerializer(Type type, [NotNullWhen(true)] out IValueSerializer? valueSerializer)
 		{
-			return (valueSerializer = ValueSerializers.Get().FirstOrDefault(p => p.ReferenceType == type)) is not null;
+			return (valueSerializer = ValueSerializers.Get().FirstOrDefault(p => p.Type == type)) is not null;
 		}
 	}
 }

@@ -303,7 +303,7 @@ public partial class TypeIdentity : IEquatable<TypeIdentity>
 	{
         // Hashes a subset of the fields Equals compares. Identities differing only in assembly
         // name or flags share a hash but stay unequal.
-        return HashCode.Combine(TypeName, Kind, ArrayRank, TypeArguments is null ? null : string.Concat(TypeArguments), ElementType);
+        return HashCode.Combine(TypeName, Kind, ArrayRank, TypeArguments is null ? null : string.Concat((object[])TypeArguments), ElementType);
 	}
 
 	public override string ToString()
@@ -315,7 +315,7 @@ public partial class TypeIdentity : IEquatable<TypeIdentity>
             TypeIdentityKind.ByRef => ElementType.ToString() + '&',
             TypeIdentityKind.Pointer => ElementType.ToString() + '*',
             TypeIdentityKind.OpenGeneric => TypeName + '`' + TypeArguments!.Length,
-            TypeIdentityKind.ClosedGeneric => TypeName + '[' + string.Join(',', TypeArguments!.Select(p => p.ToString())) + ']',
+            TypeIdentityKind.ClosedGeneric => TypeName + '[' + string.Join(",", TypeArguments!.Select(p => p.ToString())) + ']',
             _ => TypeName ?? string.Empty,
         };
 	}

@@ -1,0 +1,9 @@
+namespace Microsoft.DotNet.DesignTools.Protocol.Values;
+
+public enum ValueKind
+{
+    Null,
+    Primitive,
+    Serialized,
+    Object,
+}

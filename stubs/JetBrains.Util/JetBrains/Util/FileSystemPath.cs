@@ -39,10 +39,47 @@ namespace JetBrains.Util
 
     public bool ExistsFile => !IsEmpty && File.Exists(FullPath);
 
+    public bool ExistsDirectory => !IsEmpty && System.IO.Directory.Exists(FullPath);
+
+    public string Name => Path.GetFileName(FullPath);
+
+    public FileSystemPath Directory => Parent;
+
+    public FileSystemPath Combine(string relative) => this / relative;
+
+    public FileSystemPath ChangeExtension(string extension) => IsEmpty ? this : new FileSystemPath(Path.ChangeExtension(FullPath, extension));
+
+    /// <summary>A relative path is put under <paramref name="basePath"/>; an absolute one stays as it is.</summary>
+    public FileSystemPath MakeAbsoluteBasedOn(FileSystemPath basePath) => IsAbsolute ? this : basePath / FullPath;
+
+    /// <summary>True when this path is <paramref name="other"/> or a folder that holds it.</summary>
+    public bool IsPrefixOf(FileSystemPath other)
+    {
+      if (IsEmpty || other == null || other.IsEmpty) return false;
+#if NETFRAMEWORK
+      var self = Path.GetFullPath(FullPath).TrimEnd(Path.DirectorySeparatorChar);
+#else
+      var self = Path.TrimEndingDirectorySeparator(Path.GetFullPath(FullPath));
+#endif
+      var path = Path.GetFullPath(other.FullPath);
+      return path == self || path.StartsWith(self + Path.DirectorySeparatorChar, StringComparison.Ordinal);
+    }
+
+    public FileSystemPath[] GetChildFiles(string mask = "*") =>
+      ExistsDirectory ? Array.ConvertAll(System.IO.Directory.GetFiles(FullPath, mask), f => new FileSystemPath(f)) : Array.Empty<FileSystemPath>();
+
+    public VirtualFileSystemPath ToVirtualFileSystemPath() => new VirtualFileSystemPath(this);
+
+    public string QuoteIfNeeded() => FullPath.IndexOf(' ') >= 0 ? "\"" + FullPath + "\"" : FullPath;
+
+    public override bool Equals(object obj) => obj is FileSystemPath other && other.FullPath == FullPath;
+
+    public override int GetHashCode() => FullPath.GetHashCode();
+
     public void Delete()
     {
       if (File.Exists(FullPath)) File.Delete(FullPath);
-      else if (Directory.Exists(FullPath)) Directory.Delete(FullPath, true);
+      else if (System.IO.Directory.Exists(FullPath)) System.IO.Directory.Delete(FullPath, true);
     }
 
     public void WriteAllBytes(byte[] bytes) => File.WriteAllBytes(FullPath, bytes);

@@ -10,6 +10,16 @@ namespace JetBrains.Metadata.Utils
 
     public string Name { get; }
 
+    /// <summary>Reads the simple name from a display name ("Name, Version=..."); null when there is none.</summary>
+    public static AssemblyNameInfo? TryParse(string? displayName)
+    {
+      var name = displayName?.Split(',')[0].Trim();
+      return string.IsNullOrEmpty(name) ? null : new AssemblyNameInfo(name!);
+    }
+
+    public static AssemblyNameInfo Parse(string displayName) =>
+      TryParse(displayName) ?? throw new System.ArgumentException($"Not an assembly name: '{displayName}'", nameof(displayName));
+
     public override string ToString() => Name;
   }
 }

@@ -9,5 +9,6 @@ namespace JetBrains.Metadata.Reader.API
     IAssemblyLocation Location { get; }
     IMetadataAssemblyInternals Internals { get; }
     IImageBodyReader CreateImageBodyReader();
+    IClrTypeName[] CustomAttributesTypeNames { get; }
   }
 }

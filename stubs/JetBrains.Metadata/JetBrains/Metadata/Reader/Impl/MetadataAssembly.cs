@@ -20,6 +20,25 @@ namespace JetBrains.Metadata.Reader.Impl
 
     public IImageBodyReader CreateImageBodyReader() => new ImageBodyReader(this, Location.OpenForReading());
 
+    /// <summary>The types of the assembly's own attributes.</summary>
+    public IClrTypeName[] CustomAttributesTypeNames
+    {
+      get
+      {
+        var reader = MetadataAccess.Reader;
+        var names = new System.Collections.Generic.List<IClrTypeName>();
+        foreach (var handle in reader.GetAssemblyDefinition().GetCustomAttributes())
+        {
+          var ctor = reader.GetCustomAttribute(handle).Constructor;
+          if (ctor.Kind == HandleKind.MemberReference && reader.GetMemberReference((MemberReferenceHandle) ctor).Parent is { Kind: HandleKind.TypeReference } parent)
+            names.Add(new ClassType(FullName(reader, (TypeReferenceHandle) parent)));
+          else if (ctor.Kind == HandleKind.MethodDefinition)
+            names.Add(new ClassType(FullName(reader, reader.GetMethodDefinition((MethodDefinitionHandle) ctor).GetDeclaringType())));
+        }
+        return names.ToArray();
+      }
+    }
+
     public IMetadataType GetTypeFromQualifiedName(string qualifiedName, bool searchReferences)
     {
       var reader = MetadataAccess.Reader;
@@ -73,7 +92,7 @@ namespace JetBrains.Metadata.Reader.Impl
       return ns.Length == 0 ? name : ns + "." + name;
     }
 
-    private sealed class ClassType : IMetadataType, IMetadataTypeInfo
+    private sealed class ClassType : IMetadataType, IMetadataTypeInfo, IClrTypeName
     {
       public ClassType(string fullName) => FullName = fullName;
       public string FullName { get; }

@@ -1,0 +1,8 @@
+namespace JetBrains.ReSharper.Features.WinForms.Designer.Protocol.Model
+{
+  public enum DesignerMode
+  {
+    WinForms,
+    Extended,
+  }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the host metadata reader's context of a reference being resolved.
+namespace JetBrains.Metadata.Reader.API
+{
+  public interface IModuleReferenceResolveContext
+  {
+  }
+}

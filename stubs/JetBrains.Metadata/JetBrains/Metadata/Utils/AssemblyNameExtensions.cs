@@ -1,0 +1,8 @@
+// Stand-in for the platform's assembly name helpers.
+namespace JetBrains.Metadata.Utils
+{
+  public static class AssemblyNameExtensions
+  {
+    public static AssemblyNameInfo? ParseAssemblyName(string displayName) => AssemblyNameInfo.TryParse(displayName);
+  }
+}

@@ -14,6 +14,8 @@ using JetBrains.Util.Logging;
 
 namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core
 {
+  using Application = System.Windows.Forms.Application;
+
   public static class DesignerNativeCalls
   {
     // ReSharper disable once InconsistentNaming

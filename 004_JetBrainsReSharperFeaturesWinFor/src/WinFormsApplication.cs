@@ -5,6 +5,8 @@ using JetBrains.Collections.Viewable;
 
 namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core
 {
+  using Application = System.Windows.Forms.Application;
+
   public class WinFormsApplication : IScheduler
   {
     private readonly WindowsFormsSynchronizationContext myWindowsFormsSynchronizationContext;

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.Windows.Forms.Design;
 using JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Designers.Fallback;
 using JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.Services;
 using JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.Services.Loading;

@@ -11,6 +11,8 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Designers
   /// </summary>
   public class DesignerAttributesStorage : Dictionary<string, Attribute[]>
   {
+    public void Add(string name, Attribute attribute) => Add(name, new[] { attribute });
+
     public static DefaultValueAttribute DefaultValue(object value)
     {
       return new DefaultValueAttribute(value);

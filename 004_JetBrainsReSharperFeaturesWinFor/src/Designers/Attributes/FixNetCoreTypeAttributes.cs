@@ -126,7 +126,7 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Designers
     {
       return new DesignerAttributesStorage
       {
-        {nameof(ProcessStartInfo.ArgumentList), DesignerAttributesStorage.Hidden},
+        {"ArgumentList", DesignerAttributesStorage.Hidden},
 
         {
           nameof(ProcessStartInfo.Arguments),
@@ -216,7 +216,7 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Designers
           }
         },
 
-        {nameof(ProcessStartInfo.StandardInputEncoding), DesignerAttributesStorage.Hidden},
+        {"StandardInputEncoding", DesignerAttributesStorage.Hidden},
         {nameof(ProcessStartInfo.StandardErrorEncoding), DesignerAttributesStorage.Hidden},
         {nameof(ProcessStartInfo.StandardOutputEncoding), DesignerAttributesStorage.Hidden},
 

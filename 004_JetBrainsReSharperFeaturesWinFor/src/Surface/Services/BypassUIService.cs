@@ -14,6 +14,11 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
   public class BypassUIService : Microsoft.DotNet.DesignTools.Services.IUIService
   {
     private readonly Lazy<System.Windows.Forms.Design.IUIService> myUIService;
+
+    public BypassUIService(IServiceProvider serviceProvider)
+    {
+      myUIService = new Lazy<System.Windows.Forms.Design.IUIService>(() => (System.Windows.Forms.Design.IUIService)serviceProvider.GetService(typeof(System.Windows.Forms.Design.IUIService)));
+    }
     public IDictionary Styles => myUIService.Value.Styles;
 
     public void ShowError(string message)

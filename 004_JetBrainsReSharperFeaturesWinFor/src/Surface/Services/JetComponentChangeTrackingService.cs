@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
 using System.ComponentModel.Design;
 using JetBrains.Annotations;
 using JetBrains.ReSharper.Features.WinForms.Designer.Protocol.Model;

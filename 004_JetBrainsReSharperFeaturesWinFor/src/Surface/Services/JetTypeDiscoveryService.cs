@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Design;
 using System.Diagnostics.CodeAnalysis;
 using JetBrains.Annotations;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.Services.Loading;
 
 namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.Services

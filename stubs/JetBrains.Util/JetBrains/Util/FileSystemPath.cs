@@ -41,7 +41,18 @@ namespace JetBrains.Util
 
     public bool ExistsDirectory => !IsEmpty && System.IO.Directory.Exists(FullPath);
 
+    public static FileSystemPath Parse(string path, FileSystemPathInternStrategy internStrategy) => Parse(path);
+
     public string Name => Path.GetFileName(FullPath);
+
+    public string NameWithoutExtension => Path.GetFileNameWithoutExtension(FullPath);
+
+    /// <summary>This path relative to the folder <paramref name="basePath"/>.</summary>
+    public RelativePath MakeRelativeTo(FileSystemPath basePath)
+    {
+      var folder = new Uri(Path.GetFullPath(basePath.FullPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
+      return Uri.UnescapeDataString(folder.MakeRelativeUri(new Uri(Path.GetFullPath(FullPath))).ToString());
+    }
 
     public FileSystemPath Directory => Parent;
 

@@ -5,6 +5,8 @@ namespace JetBrains.Util
 {
   public static class FileSystemPathEx
   {
+    public static FileSystemPath ToFileSystemPath(this string path) => FileSystemPath.TryParse(path);
+
     public static bool IsNullOrEmpty(this FileSystemPath? path) => path == null || path.IsEmpty;
 
     /// <summary>Paths like "\\dir" that start at the root of the current drive.</summary>

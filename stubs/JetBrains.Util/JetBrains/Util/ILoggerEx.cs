@@ -1,8 +1,47 @@
 // Stand-in for the platform's logger shortcuts that take the logger as an argument.
+using System;
+using JetBrains.Diagnostics;
+
 namespace JetBrains.Util
 {
   public static class ILoggerEx
   {
-    public static void Warn(ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
+    public static void Warn(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
+
+    public static void Warn(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.WARN, string.Format(format, args));
+
+    public static void Verbose(this ILogger logger, string message) => logger.Log(LoggingLevel.VERBOSE, message);
+
+    public static void Trace(this ILogger logger, string message) => logger.Log(LoggingLevel.TRACE, message);
+
+    public static void Info(this ILogger logger, string message) => logger.Log(LoggingLevel.INFO, message);
+
+    public static void Error(this ILogger logger, string message) => logger.Log(LoggingLevel.ERROR, message);
+
+    public static void Error(this ILogger logger, Exception exception, string message = null) => logger.Log(LoggingLevel.ERROR, message ?? exception.Message, exception);
+
+    /// <summary>Runs the action; an exception is logged as an error and swallowed.</summary>
+    public static void Catch(this ILogger logger, Action action)
+    {
+      try { action(); }
+      catch (Exception e) { logger.Error(e); }
+    }
+
+    /// <summary>Runs the function; an exception is logged as an error and gives the default value.</summary>
+    public static T Catch<T>(this ILogger logger, Func<T> func)
+    {
+      try { return func(); }
+      catch (Exception e) { logger.Error(e); return default; }
+    }
+
+    /// <summary>Runs a named calculation, logging its start and how long it took at verbose level.</summary>
+    public static T DoCalculation<T>(this ILogger logger, string operationName, string description, Func<T> calculation)
+    {
+      logger.Verbose($"{operationName}: {description}");
+      var start = DateTime.UtcNow;
+      var result = calculation();
+      logger.Verbose($"{operationName}: done in {(DateTime.UtcNow - start).TotalMilliseconds:F0} ms");
+      return result;
+    }
   }
 }

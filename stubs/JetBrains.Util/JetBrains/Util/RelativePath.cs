@@ -8,6 +8,8 @@ namespace JetBrains.Util
 
     public string Path { get; }
 
+    public string FullPath => Path;
+
     public static implicit operator RelativePath(string path) => new RelativePath(path);
 
     public static RelativePath operator /(RelativePath dir, string name) => new RelativePath(dir.Path.Length == 0 ? name : dir.Path + "/" + name);

@@ -4,5 +4,7 @@ namespace JetBrains.Util
   public static class StringUtil
   {
     public static bool IsNullOrWhitespace(this string? s) => string.IsNullOrWhiteSpace(s);
+
+    public static bool IsNullOrEmpty(string? s) => string.IsNullOrEmpty(s);
   }
 }

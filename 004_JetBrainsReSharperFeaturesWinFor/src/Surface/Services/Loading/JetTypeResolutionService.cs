@@ -15,7 +15,7 @@ using JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Designers.Fal
 using JetBrains.ReSharper.Features.WinForms.Designer.Protocol.Model;
 using JetBrains.Util;
 using Microsoft.DotNet.DesignTools.TypeRouting;
-using AssemblyLoader = JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.Services.Loading.WinFormsDesignerAssemblyLoader;
+using AssemblyLoader = JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.WinFormsDesignerAssemblyLoader;
 
 namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.Services.Loading
 {
@@ -321,6 +321,8 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
     /// Rows are "type|assembly"; a row without a separator maps the name to itself, and later rows
     /// overwrite earlier ones.
     /// </summary>
+    public void UpdateTypeToAssemblyCache(string typeToAssembly) => UpdateTypeToAssemblyCache(new[] { typeToAssembly });
+
     public void UpdateTypeToAssemblyCache(IEnumerable<string> typeToAssemblyCache)
     {
       foreach (var row in typeToAssemblyCache)

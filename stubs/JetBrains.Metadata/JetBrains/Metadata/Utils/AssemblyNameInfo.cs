@@ -6,15 +6,19 @@ namespace JetBrains.Metadata.Utils
     public AssemblyNameInfo(string name)
     {
       Name = name;
+      FullName = name;
     }
 
     public string Name { get; }
+
+    /// <summary>The display name it was read from, else the simple name.</summary>
+    public string FullName { get; private set; } = null!;
 
     /// <summary>Reads the simple name from a display name ("Name, Version=..."); null when there is none.</summary>
     public static AssemblyNameInfo? TryParse(string? displayName)
     {
       var name = displayName?.Split(',')[0].Trim();
-      return string.IsNullOrEmpty(name) ? null : new AssemblyNameInfo(name!);
+      return string.IsNullOrEmpty(name) ? null : new AssemblyNameInfo(name!) { FullName = displayName! };
     }
 
     public static AssemblyNameInfo Parse(string displayName) =>

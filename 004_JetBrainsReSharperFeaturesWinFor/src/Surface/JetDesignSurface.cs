@@ -27,7 +27,7 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface
       // container and stored back into the private field. Both names must exist in the framework
       // assembly.
       var activator = Activator.CreateInstance(typeof(DesignSurface).Assembly.GetType("System.ComponentModel.Design.DesignSurfaceServiceContainer")!,
-                  System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, binder: null, args: new object[] { serviceContainer }, culture: null);
+                  System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public, binder: null, args: new object[] { serviceContainer }, culture: null);
 
       this.SetDynamicFieldOrProperty(typeof(DesignSurface), "_serviceContainer", activator);
     }

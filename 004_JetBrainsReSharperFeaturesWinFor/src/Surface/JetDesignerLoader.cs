@@ -33,7 +33,7 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface
     private readonly JetDesignSurface mySurface;
     private readonly ISignal<DesignerStructureUpdate> myDesignerUpdate;
 
-    private readonly CodeDomLocalizationProvider myLocalizationProvider;
+    private readonly CodeDomLocalizationProvider? myLocalizationProvider;
     private readonly IServiceContainer myServiceContainer;
 
     private readonly JetResourceService? myResourceService;
@@ -56,7 +56,9 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface
       myDesignerUpdate = designerUpdate;
 
       myServiceContainer = surface.Container;
-      myLocalizationProvider = new CodeDomLocalizationProvider(myServiceContainer, CodeDomLocalizationModel.PropertyReflection);
+      // Mono's System.Design has no CodeDomLocalizationProvider (it throws); forms are then designed without localization.
+      try { myLocalizationProvider = new CodeDomLocalizationProvider(myServiceContainer, CodeDomLocalizationModel.PropertyReflection); }
+      catch (NotImplementedException) { }
       TypeResolutionService = mySurface.GetService<ITypeResolutionService>();
       myResourceService = mySurface.GetService<IResourceService>() as JetResourceService;
       myStateService = mySurface.GetService<JetDesignerStateService>();
@@ -121,12 +123,18 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface
     {
       // The providers must be registered before base.Initialize, so that the base loader's own
       // setup already serializes through them.
+      // Mono's base loader registers the serialization manager in base.Initialize, .NET's before it.
+      var initializedFirst = myServiceContainer.GetService<IDesignerSerializationManager>() == null;
+      if (initializedFirst)
+        base.Initialize();
       var serializationManager = myServiceContainer.GetService<IDesignerSerializationManager>().NotNull("IDesignerSerializationManager != null");
       serializationManager.AddSerializationProvider(new JetSerializationProvider(myServiceContainer));
-      serializationManager.AddSerializationProvider(myLocalizationProvider);
+      if (myLocalizationProvider != null)
+        serializationManager.AddSerializationProvider(myLocalizationProvider);
 
 
-      base.Initialize();
+      if (!initializedFirst)
+        base.Initialize();
       // Registered after base.Initialize and read back from the surface, so the field holds
       // whatever instance the surface resolves.
       mySurface.AddService<JetUndoEngine>(new JetUndoEngine(mySurface));

@@ -139,6 +139,9 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Views.Con
     {
       const uint f_flagSelChange = 0x10;
       var flags = this.GetDynamicField("_gridView").GetDynamicField("_flags");
+      // Mono's grid keeps no such flags.
+      if (flags == null)
+        return false;
       var val = FlagsConverter(flags);
       return (val & f_flagSelChange) > 0;
     }

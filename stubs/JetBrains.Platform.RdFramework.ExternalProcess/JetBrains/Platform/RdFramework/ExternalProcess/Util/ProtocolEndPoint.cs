@@ -73,15 +73,23 @@ namespace JetBrains.Platform.RdFramework.ExternalProcess.Util
         return;
       new Thread(() =>
       {
-        try
-        {
-          Process.GetProcessById(pid).WaitForExit();
-        }
-        catch (ArgumentException)
-        {
-        }
+        // Polled: a runtime may not wait for a process that is not its child.
+        while (IsRunning(pid))
+          Thread.Sleep(1000);
         Terminate(Unit.Instance);
       }) { IsBackground = true, Name = "Parent process watcher" }.Start();
+    }
+
+    private static bool IsRunning(int pid)
+    {
+      try
+      {
+        return !Process.GetProcessById(pid).HasExited;
+      }
+      catch (Exception e) when (e is ArgumentException || e is InvalidOperationException)
+      {
+        return false;
+      }
     }
   }
 }

@@ -1,11 +1,11 @@
-// Stands in for the designer SDK's designer action service, here the Framework's own.
+// Stands in for the designer SDK's designer action service: a plain service that the designer registers on its surface.
 using System;
 
 namespace Microsoft.DotNet.DesignTools.Designers.Actions
 {
-  public class DesignerActionService : System.ComponentModel.Design.DesignerActionService
+  public class DesignerActionService
   {
-    public DesignerActionService(IServiceProvider serviceProvider) : base(serviceProvider)
+    public DesignerActionService(IServiceProvider serviceProvider)
     {
     }
   }

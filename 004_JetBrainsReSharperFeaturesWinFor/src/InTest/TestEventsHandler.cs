@@ -89,7 +89,7 @@ public static class TestEventsHandler
 
       // The host is read from the surface's private "_host" field by reflection, so renaming that
       // field breaks this handler.
-      IDesignerHost designerHost = (IDesignerHost)designSurface.GetDynamicField("_host", null)!;
+      IDesignerHost designerHost = (IDesignerHost)(designSurface.GetDynamicField("_host", null) ?? designSurface.GetDynamicField("_designerHost", null))!; // Mono names it _designerHost
       IToolboxUser toolboxUser = (IToolboxUser)designerHost.GetDesigner(parentControl)!;
 
       toolboxUser.ToolPicked(toolboxItem);
@@ -103,7 +103,7 @@ public static class TestEventsHandler
   {
     foreach (Control control in root.Controls)
     {
-      if (control.Name == name)
+      if (control.Name == name || control.Site?.Name == name)
         return control;
     }
 

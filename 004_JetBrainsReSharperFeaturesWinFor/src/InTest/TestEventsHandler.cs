@@ -180,7 +180,7 @@ public static class TestEventsHandler
       // back to the design surface.
       ServiceContainer serviceContainer = new(designSurface);
       serviceContainer.AddService(resourceEditorForm);
-      serviceContainer.AddService((IWindowsFormsEditorService)jetPropertyGrid.GetDynamicField("gridView", null)!);
+      serviceContainer.AddService((IWindowsFormsEditorService)(jetPropertyGrid.GetDynamicField("gridView", null) ?? jetPropertyGrid.GetDynamicField("property_grid_view", null))!); // Mono names it property_grid_view
       object value = ((UITypeEditor)editor).EditValue(new TestTypeDescriptorContext(serviceContainer, control, backgroundImageProperty), serviceContainer, control)!;
       control.BackgroundImage = (Image)value;
     });

@@ -49,7 +49,7 @@ namespace Host.Jobs
       {
         model = new WinFormsProcessModel(lifetime, protocol);
         model.ProcessInitialized.Advise(lifetime, _ => events.Add("initialized"));
-        model.AddProjectResourceItem.Advise(lifetime, r => Console.WriteLine($"Project resource added: {r}"));
+        model.AddProjectResourceItem.Advise(lifetime, r => events.Add($"project resource added: {r}"));
       });
 
       using var designer = StartDesigner(server.Port);
@@ -63,7 +63,7 @@ namespace Host.Jobs
         scheduler.Queue(() =>
         {
           designerModel.UpdateDesignerInfo.Advise(lifetime, update => events.Add(update == null ? "no update" : "update:\n" + Print(update)));
-          designerModel.ErrorMessage.Advise(lifetime, error => { if (error != null) events.Add($"error: {error.Message}\n{error.StackTrace}"); });
+          designerModel.ErrorMessage.Advise(lifetime, error => { if (error != null) events.Add($"error: {error.Message}"); });
           designerModel.DesignerState.Advise(lifetime, state => Console.WriteLine($"Designer state: {state}"));
           model.ActiveDesigners.Add(designerModel);
         });
@@ -87,6 +87,7 @@ namespace Host.Jobs
       {
         Console.WriteLine("== Resources: an image as the form's background");
         Fire(scheduler, () => form.TestModel.ForceGenerateGlobalResource.Fire(new TestResourceGenerationInfo(formName, new TestResource(new FilePath(Path.GetFullPath(args[1]), false)))));
+        Console.WriteLine(Wait(events, "project resource added"));
         Fire(scheduler, () => form.RequestUpdate.Fire(true));
         Console.WriteLine(Wait(events, "update"));
       }

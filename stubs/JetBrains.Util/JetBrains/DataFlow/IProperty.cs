@@ -7,9 +7,9 @@ public interface IProperty<T>
 {
   T Value { get; set; }
 
-  T GetValue() => Value;
+  T GetValue();
 
-  string? Id => null;
+  string? Id { get; }
 
   /// <summary>
   /// Tells a new watcher the current value, if there is one, then every change.

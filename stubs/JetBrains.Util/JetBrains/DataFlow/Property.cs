@@ -36,6 +36,8 @@ public class Property<T> : IProperty<T>, ISource<PropertyChangedEventArgs<T>>
     }
   }
 
+  public T GetValue() => Value;
+
   public ISource<PropertyChangedEventArgs<T>> Change => this;
 
   public void Advise(Lifetime lifetime, Action<PropertyChangedEventArgs<T>> handler)

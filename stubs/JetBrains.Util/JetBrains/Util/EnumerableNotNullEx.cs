@@ -15,7 +15,8 @@ namespace JetBrains.Util
       items.Select(selector).Where(x => x != null);
 
     /// <summary>The first item of each key, in order.</summary>
-    public static IEnumerable<T> Distinct<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keySelector) => items.DistinctBy(keySelector);
+    public static IEnumerable<T> Distinct<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keySelector) =>
+      items.GroupBy(keySelector).Select(g => g.First());
 
     public static bool IsNullOrEmpty<T>(this IEnumerable<T> items) => items == null || !items.Any();
 

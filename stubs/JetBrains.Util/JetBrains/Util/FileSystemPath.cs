@@ -45,6 +45,17 @@ namespace JetBrains.Util
 
     public bool ExistsFile => !IsEmpty && File.Exists(FullPath);
 
+    public static FileSystemPath Parse(string path, FileSystemPathInternStrategy internStrategy) => Parse(path);
+
+    public string NameWithoutExtension => Path.GetFileNameWithoutExtension(FullPath);
+
+    /// <summary>This path relative to the folder <paramref name="basePath"/>.</summary>
+    public RelativePath MakeRelativeTo(FileSystemPath basePath)
+    {
+      var folder = new Uri(Path.GetFullPath(basePath.FullPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
+      return Uri.UnescapeDataString(folder.MakeRelativeUri(new Uri(Path.GetFullPath(FullPath))).ToString());
+    }
+
     public FileSystemPath Combine(string relative) => this / relative;
 
     public FileSystemPath ChangeExtension(string extension) => IsEmpty ? this : new FileSystemPath(Path.ChangeExtension(FullPath, extension));
@@ -56,7 +67,11 @@ namespace JetBrains.Util
     public bool IsPrefixOf(FileSystemPath other)
     {
       if (IsEmpty || other == null || other.IsEmpty) return false;
+#if NETFRAMEWORK
+      var self = Path.GetFullPath(FullPath).TrimEnd(Path.DirectorySeparatorChar);
+#else
       var self = Path.TrimEndingDirectorySeparator(Path.GetFullPath(FullPath));
+#endif
       var path = Path.GetFullPath(other.FullPath);
       return path == self || path.StartsWith(self + Path.DirectorySeparatorChar, StringComparison.Ordinal);
     }

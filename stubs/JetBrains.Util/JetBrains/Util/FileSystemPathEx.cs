@@ -5,11 +5,17 @@ namespace JetBrains.Util
 {
   public static class FileSystemPathEx
   {
+    public static FileSystemPath ToFileSystemPath(this string path) => FileSystemPath.TryParse(path);
+
     public static bool IsNullOrEmpty(this FileSystemPath? path) => path == null || path.IsEmpty;
 
     /// <summary>Paths like "\\dir" that start at the root of the current drive.</summary>
     public static bool IsRelativeToDriveRoot(this FileSystemPath path) =>
+#if NETFRAMEWORK
+      !path.IsEmpty && (path.FullPath[0] == '\\' || path.FullPath[0] == '/') && !path.FullPath.StartsWith("\\\\") && !(System.IO.Path.DirectorySeparatorChar == '/' && path.FullPath[0] == '/');
+#else
       !path.IsEmpty && (path.FullPath[0] == '\\' || path.FullPath[0] == '/') && !path.FullPath.StartsWith("\\\\") && !System.IO.Path.IsPathFullyQualified(path.FullPath);
+#endif
 
     /// <summary>The file an assembly was loaded from.</summary>
     public static FileSystemPath GetPath(this Assembly assembly) => FileSystemPath.Parse(assembly.Location);

@@ -29,6 +29,7 @@ namespace JetBrains.Util
     public static void Error(this ILogger logger, Exception exception, string message = null) => logger.Log(LoggingLevel.ERROR, message ?? exception.Message, exception);
     public static void LogException(this ILogger logger, Exception exception) => logger.Error(exception);
 
+
     /// <summary>Runs the action; an exception is logged as an error and swallowed.</summary>
     public static void Catch(this ILogger logger, Action action)
     {

@@ -9,6 +9,10 @@ namespace JetBrains.Util
 
     public string FullPath => Path.FullPath;
 
+    public bool ExistsFile => Path.ExistsFile;
+
+    public FileSystemPath ToNativeFileSystemPath() => Path;
+
     public override bool Equals(object obj) => obj is VirtualFileSystemPath other && other.Path.Equals(Path);
 
     public override int GetHashCode() => Path.GetHashCode();

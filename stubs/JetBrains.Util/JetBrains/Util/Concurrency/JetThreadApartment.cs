@@ -1,14 +1,15 @@
-// Stands in for the platform's thread apartment helper: COM apartments exist on Windows only, so elsewhere it does nothing.
-using System.Runtime.InteropServices;
+// Stand-in for the platform's thread apartment helper.
 using System.Threading;
 
 namespace JetBrains.Util.Concurrency
 {
   public static class JetThreadApartment
   {
+    /// <summary>Asks for a single-threaded apartment for the calling thread, where it has none yet.</summary>
     public static void STAThread()
     {
-      if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) Thread.CurrentThread.SetApartmentState(ApartmentState.STA);
+      if (Thread.CurrentThread.GetApartmentState() != ApartmentState.STA)
+        Thread.CurrentThread.TrySetApartmentState(ApartmentState.STA);
     }
   }
 }

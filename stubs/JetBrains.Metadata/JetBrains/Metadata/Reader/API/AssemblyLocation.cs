@@ -10,6 +10,8 @@ namespace JetBrains.Metadata.Reader.API
 
     public VirtualFileSystemPath Path { get; }
 
+    public VirtualFileSystemPath AssemblyPhysicalPath => Path;
+
     public Stream OpenForReading() => File.OpenRead(Path.FullPath);
 
     public override string ToString() => Path.FullPath;

@@ -26,6 +26,21 @@ namespace JetBrains.Metadata.Reader.API
       return new MetadataAssembly(ILReaderMetadataAccess.FromBytes(System.Linq.ImmutableArrayExtensions.ToArray(metadata)), new AssemblyLocation(path));
     }
 
+    public IMetadataAssembly TryLoadFrom(VirtualFileSystemPath path) => TryLoadFrom(path, _ => false);
+
+    /// <summary>As above; null also when the file is missing or unreadable.</summary>
+    public IMetadataAssembly TryLoadFrom(VirtualFileSystemPath path, Func<AssemblyNameInfo, bool> resolveReference, bool loadReferences, object? context)
+    {
+      try
+      {
+        return TryLoadFrom(path, resolveReference);
+      }
+      catch (Exception e) when (e is IOException || e is BadImageFormatException || e is UnauthorizedAccessException)
+      {
+        return null;
+      }
+    }
+
     public void Dispose()
     {
     }

@@ -43,5 +43,8 @@ namespace JetBrains.Rider.Model
 
     /// <summary>Set by the frontend when its syntax tree viewer opens.</summary>
     public RdProperty<RoslynSyntaxTreeFrontendModel> RoslynSyntaxTree { get; }
+
+    /// <summary>Set by the frontend while it runs a hot reload session.</summary>
+    public RdProperty<BackendHotReloadManagerModel?> HotReloadBackendSession { get; }
   }
 }

@@ -1,4 +1,6 @@
 // Stands in for the IDE's access to an open solution's components.
+using System;
+using System.Linq;
 using JetBrains.Application.Components;
 
 namespace JetBrains.ProjectModel;
@@ -8,4 +10,7 @@ public static class SolutionEx
   public static T GetComponent<T>(this ISolution solution) where T : class => ((IComponentContainer)solution).GetComponent<T>();
 
   public static T? TryGetComponent<T>(this ISolution solution) where T : class => (solution as IComponentContainer)?.TryGetComponent<T>();
+
+  public static IProject? GetProjectByGuid(this ISolution solution, Guid guid) =>
+    ((ComponentContainer)solution).GetComponents<IProject>().FirstOrDefault(project => project.Guid == guid);
 }

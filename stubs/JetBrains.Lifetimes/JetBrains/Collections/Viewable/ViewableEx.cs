@@ -52,6 +52,13 @@ namespace JetBrains.Collections.Viewable
         if (value) handler(valueLifetime);
       });
 
+    public static void WhenTrueOnce(this IReadonlyProperty<bool> property, Lifetime lifetime, Action handler) =>
+      property.AdviseUntil(lifetime, value =>
+      {
+        if (value) handler();
+        return value;
+      });
+
     public static void WhenFalse(this IReadonlyProperty<bool> property, Lifetime lifetime, Action<Lifetime> handler) =>
       property.View(lifetime, (valueLifetime, value) =>
       {

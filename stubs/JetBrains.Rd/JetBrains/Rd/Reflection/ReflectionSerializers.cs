@@ -100,6 +100,7 @@ namespace JetBrains.Rd.Reflection
           var id = RdId.Read(r);
           var model = (IRdBindable)Activator.Activate(Type.GetType(r.ReadString(), true));
           model.Identify(null, id);
+          ModelFields(model.GetType()).Reader(c, r, model);
           return model;
         }, (c, w, v) =>
         {
@@ -107,6 +108,7 @@ namespace JetBrains.Rd.Reflection
           if (v == null) return;
           ((IRdBindable)v).RdId.Write(w);
           w.Write(v.GetType().AssemblyQualifiedName);
+          ModelFields(v.GetType()).Writer(c, w, v);
         });
 
       if (type.IsValueType) return Fields(type);
@@ -141,10 +143,7 @@ namespace JetBrains.Rd.Reflection
 
     private SerializerPair Fields(Type type)
     {
-      var fields = new List<FieldInfo>();
-      for (var t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
-        fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-          .Where(f => !typeof(Delegate).IsAssignableFrom(f.FieldType)).OrderBy(f => f.MetadataToken));
+      var fields = FieldsOf(type, typeof(object));
       return new SerializerPair((c, r) =>
       {
         var value = RuntimeHelpers.GetUninitializedObject(type);
@@ -154,6 +153,28 @@ namespace JetBrains.Rd.Reflection
       {
         foreach (var field in fields) Get(field.FieldType).Writer(c, w, field.GetValue(v));
       });
+    }
+
+    /// <summary>A model's plain values: its own fields, less its reactive members and those of the framework's base classes.</summary>
+    private (Action<SerializationCtx, UnsafeReader, object> Reader, CtxWriteDelegate<object> Writer) ModelFields(Type type)
+    {
+      var fields = FieldsOf(type, typeof(IRdBindable)).Where(f => f.DeclaringType.Assembly != typeof(IRdBindable).Assembly).ToList();
+      return ((c, r, model) =>
+      {
+        foreach (var field in fields) field.SetValue(model, Get(field.FieldType).Reader(c, r));
+      }, (c, w, v) =>
+      {
+        foreach (var field in fields) Get(field.FieldType).Writer(c, w, field.GetValue(v));
+      });
+    }
+
+    private static List<FieldInfo> FieldsOf(Type type, Type skipped)
+    {
+      var fields = new List<FieldInfo>();
+      for (var t = type; t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
+        fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+          .Where(f => !typeof(Delegate).IsAssignableFrom(f.FieldType) && (skipped == typeof(object) || !skipped.IsAssignableFrom(f.FieldType))).OrderBy(f => f.MetadataToken));
+      return fields;
     }
   }
 }

@@ -12,7 +12,8 @@ namespace JetBrains.Rd.Tasks
 {
   /// <summary>
   /// Messages: byte kind (0 request, 1 response, 2 cancel), int64 call id, then for a request the request value,
-  /// for a response a byte status and the result value or the error text.
+  /// for a response a byte status and the result value or the error text. A model in the result is bound on both ends
+  /// until the caller's lifetime ends, which then sends a cancel.
   /// </summary>
   public class RdCall<TReq, TRes> : RdReactiveBase, IRdCall<TReq, TRes>, IRdEndpoint<TReq, TRes>
   {
@@ -20,7 +21,7 @@ namespace JetBrains.Rd.Tasks
     private readonly CtxWriteDelegate<TReq> myWriteRequest;
     private readonly CtxReadDelegate<TRes> myReadResponse;
     private readonly CtxWriteDelegate<TRes> myWriteResponse;
-    private readonly ConcurrentDictionary<long, (RdTask<TRes> Task, IScheduler Scheduler)> myPending = new ConcurrentDictionary<long, (RdTask<TRes>, IScheduler)>();
+    private readonly ConcurrentDictionary<long, (RdTask<TRes> Task, IScheduler Scheduler, Lifetime Lifetime)> myPending = new ConcurrentDictionary<long, (RdTask<TRes>, IScheduler, Lifetime)>();
     private readonly ConcurrentDictionary<long, LifetimeDefinition> myRunning = new ConcurrentDictionary<long, LifetimeDefinition>();
     private Func<Lifetime, TReq, RdTask<TRes>> myHandler;
     private Lifetime myBindLifetime = Lifetime.Terminated;
@@ -61,7 +62,7 @@ namespace JetBrains.Rd.Tasks
         return task;
       }
       var callId = Interlocked.Increment(ref myNextCallId);
-      myPending[callId] = (task, responseScheduler ?? SynchronousScheduler.Instance);
+      myPending[callId] = (task, responseScheduler ?? SynchronousScheduler.Instance, lifetime);
       var ctx = SerializationContext;
       lifetime.TryOnTermination(() =>
       {
@@ -109,6 +110,11 @@ namespace JetBrains.Rd.Tasks
             RdTaskStatus.Canceled => RdTaskResult<TRes>.Cancelled(),
             _ => RdTaskResult<TRes>.Faulted(new Exception(reader.ReadString()))
           };
+          if (result.Status == RdTaskStatus.Success && result.Result is IRdBindable model && pending.Lifetime.IsAlive)
+          {
+            model.Bind(pending.Lifetime, this, "$" + callId);
+            pending.Lifetime.TryOnTermination(() => { if (IsBound) Proto.Wire.Send(RdId, writer => { writer.Write((byte)2); writer.Write(callId); }); });
+          }
           pending.Scheduler.Queue(() => pending.Task.Set(result));
           break;
         case 2:
@@ -137,7 +143,13 @@ namespace JetBrains.Rd.Tasks
       }
       task.Result.Advise(definition.Lifetime, result =>
       {
-        myRunning.TryRemove(callId, out _);
+        var model = result.Status == RdTaskStatus.Success ? result.Result as IRdBindable : null;
+        if (model == null) myRunning.TryRemove(callId, out _);
+        else
+        {
+          model.Identify(Proto.Identities, Proto.Identities.Next(RdId));
+          model.Bind(definition.Lifetime, this, "$" + callId);
+        }
         var ctx = SerializationContext;
         Proto.Wire.Send(RdId, writer =>
         {
@@ -147,7 +159,7 @@ namespace JetBrains.Rd.Tasks
           if (result.Status == RdTaskStatus.Success) myWriteResponse(ctx, writer, result.Result);
           else if (result.Status == RdTaskStatus.Faulted) writer.Write(result.Error.GetType().Name + ": " + result.Error.Message);
         });
-        definition.Terminate();
+        if (model == null) definition.Terminate();
       });
     }
 

@@ -8,8 +8,8 @@ namespace JetBrains.Roslyn.Host.Facade;
 
 public interface IRoslynFacade
 {
-  /// <summary>Runs the action with the worker's model on its protocol thread once the worker is ready; does nothing before.</summary>
-  void ScopeModel(Action<RoslynWorkerModel> action);
+  /// <summary>Runs the action with the worker's model on its protocol thread once the worker is ready; does nothing before, and says so by false.</summary>
+  bool ScopeModel(Action<RoslynWorkerModel> action);
 
   /// <summary>The function's result with the worker's model on its protocol thread, or default while the worker isn't ready.</summary>
   Task<T?> ScopeModelAsync<T>(Lifetime lifetime, Func<Lifetime, RoslynWorkerModel, Task<T>> function);

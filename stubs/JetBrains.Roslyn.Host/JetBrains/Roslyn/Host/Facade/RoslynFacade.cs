@@ -16,10 +16,12 @@ public class RoslynFacade : IRoslynFacade
 
   public RoslynFacade(RoslynExternalProcessManager processManager) => myProcessManager = processManager;
 
-  public void ScopeModel(Action<RoslynWorkerModel> action)
+  public bool ScopeModel(Action<RoslynWorkerModel> action)
   {
     var model = ReadyModel();
-    if (model != null) model.Proto.Scheduler.Queue(() => action(model));
+    if (model == null) return false;
+    model.Proto.Scheduler.Queue(() => action(model));
+    return true;
   }
 
   public Task<T?> ScopeModelAsync<T>(Lifetime lifetime, Func<Lifetime, RoslynWorkerModel, Task<T>> function)

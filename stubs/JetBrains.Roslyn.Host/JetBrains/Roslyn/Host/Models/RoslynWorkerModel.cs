@@ -21,4 +21,6 @@ public class RoslynWorkerModel : RdExtReflectionBindableBase
   public RdProperty<RdRoslynSyntaxTreeBackendModel> RoslynSyntaxTree { get; }
 
   public RdProperty<RdDumpModel> Dump { get; }
+
+  public RdProperty<RdHotReloadManagerModel?> RoslynHotReloadManagerModel { get; }
 }

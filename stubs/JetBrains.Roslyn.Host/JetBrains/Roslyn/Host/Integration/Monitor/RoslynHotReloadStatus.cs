@@ -4,7 +4,7 @@ using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 
-namespace JetBrains.Roslyn.Host.Models;
+namespace JetBrains.Roslyn.Host.Integration.Monitor;
 
 [SolutionComponent(Instantiation.DemandAnyThreadSafe)]
 public class RoslynHotReloadStatus

@@ -1,0 +1,3 @@
+namespace JetBrains.Rider.Model;
+
+public sealed record BackendDebugHotReloadServiceArg(int Port, long Id);

@@ -1,0 +1,3 @@
+namespace JetBrains.Rider.Model;
+
+public sealed record BackendHotReloadApplyDeltaDiagnostic(string ModuleName, string Message);

@@ -1,0 +1,3 @@
+namespace JetBrains.Rider.Model;
+
+public sealed record BackendPrepareRuntimeHotReloadArg(string NamePipe);

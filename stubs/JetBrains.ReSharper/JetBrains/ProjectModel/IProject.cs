@@ -1,0 +1,11 @@
+// Stands in for the IDE's project in a solution.
+using System;
+
+namespace JetBrains.ProjectModel;
+
+public interface IProject
+{
+  string Name { get; }
+
+  Guid Guid { get; }
+}

@@ -1,0 +1,22 @@
+// Stands in for the IDE's shell tasks under a lifetime: runs the action on the thread pool while the lifetime lives (the IDE's read lock is not modelled).
+using System;
+using System.Threading.Tasks;
+using JetBrains.Lifetimes;
+
+namespace JetBrains.ReSharper.Resources.Shell;
+
+public static class ShellLifetimes
+{
+  public static Task StartMainRead(Lifetime lifetime, Action action) => StartBackgroundRead(lifetime, () =>
+  {
+    action();
+    return true;
+  }, false);
+
+  public static Task<T> StartBackgroundRead<T>(Lifetime lifetime, Func<T> function, bool retryOnWriteLock) =>
+    Task.Run(() =>
+    {
+      if (!lifetime.IsAlive) throw new OperationCanceledException();
+      return function();
+    });
+}

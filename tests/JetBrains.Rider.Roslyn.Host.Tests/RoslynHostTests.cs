@@ -42,4 +42,13 @@ public class RoslynHostTests
     for (var i = 0; i < 50 && settings.GetCustomSeverity("CA1822") == RoslynCustomSeverity.Default; i++) System.Threading.Thread.Sleep(100);
     Assert.Equal(RoslynCustomSeverity.Warning, settings.GetCustomSeverity("CA1822"));
   }
+
+  [Fact]
+  public void HotReloadSessionAppliesABodyEditAndReportsASignatureChangeAsRude()
+  {
+    using var definition = new LifetimeDefinition();
+    var (applied, rude) = RoslynHotReloadJob.Session(definition.Lifetime, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), _ => { });
+    Assert.True(applied);
+    Assert.Contains(rude, d => d.DiagnosticId == "RudeEdit" && d.Message.Contains("App.Greet(string)") && d.ProjectId > 0);
+  }
 }

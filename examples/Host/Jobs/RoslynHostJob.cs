@@ -59,7 +59,7 @@ namespace Host.Jobs
     }
 
     /// <summary>The backend with the plug-in's components in an open solution, and the frontend's side of the solution's protocol.</summary>
-    public static RoslynIde Open(Lifetime lifetime)
+    public static RoslynIde Open(Lifetime lifetime, params string[] workerArguments)
     {
       var backendScheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "backend");
       var server = new SocketWire.Server(lifetime, backendScheduler, new IPEndPoint(IPAddress.Loopback, 0));
@@ -73,7 +73,7 @@ namespace Host.Jobs
       var shell = new ComponentContainer(lifetime);
       var solution = new HostSolution(lifetime, shell);
       var worker = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
-      foreach (var argument in new[] { typeof(Program).Assembly.Location, "roslyn-worker", Environment.ProcessId.ToString() }) worker.ArgumentList.Add(argument);
+      foreach (var argument in new[] { typeof(Program).Assembly.Location, "roslyn-worker", Environment.ProcessId.ToString() }.Concat(workerArguments)) worker.ArgumentList.Add(argument);
       solution.Register(new SolutionModel(backendSolution)).Register(worker).Register(catalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
       return new RoslynIde(solution, frontendSolution.GetRoslynFrontendModel(), frontendScheduler, lifetime);
     }

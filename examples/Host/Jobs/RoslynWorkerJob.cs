@@ -25,11 +25,11 @@ namespace Host.Jobs
   {
     public string Name => "roslyn-worker";
 
-    public string Usage => "<ide pid> <port>: the Roslyn worker the IDE starts (roslyn-host starts it)";
+    public string Usage => "<ide pid> [<project folder> <project guid>] <port>: the Roslyn worker the IDE starts (roslyn-host and roslyn-hot-reload start it)";
 
     public int Run(string[] args)
     {
-      if (args.Length != 2 || !int.TryParse(args[0], out var idePid) || !int.TryParse(args[1], out var port))
+      if (args.Length is not (2 or 4) || !int.TryParse(args[0], out var idePid) || !int.TryParse(args[^1], out var port) || args.Length == 4 && !Guid.TryParse(args[2], out _))
       {
         Console.Error.WriteLine($"usage: Host {Name} {Usage}");
         return 1;
@@ -63,6 +63,13 @@ namespace Host.Jobs
             syntaxTree.SyntaxTreeUpdates.Fire(new RdSyntaxTreeAddEventBackend(id++, Item(node, nodePath)));
           return RdTask.Successful(true);
         });
+        if (args.Length == 4)
+          model.RoslynHotReloadManagerModel.Advise(lifetime, manager =>
+          {
+            if (manager == null) return;
+            manager.StartHotReloadSession.Set((_, _) => RdTask.Successful(new RoslynWorkerHotReload(args[1], Guid.Parse(args[2])).StartSession()));
+            manager.Ready.Fire(Unit.Instance);
+          });
         model.SyncStatus.Value = RoslynSyncStatus.WaitingForResults;
         model.Ready.Value = true;
         model.Events.Fire(new RdRoslynEventBackend(RoslynEvent.WorkerStarted, $"pid {Environment.ProcessId}"));

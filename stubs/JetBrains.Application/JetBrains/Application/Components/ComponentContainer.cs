@@ -1,9 +1,11 @@
-// Stands in for the host platform's component container: creates each registered component once and hands in what its constructor asks for.
+// Stands in for the host platform's component container: creates each registered component once and hands in what its constructor asks for (a logger named after the component for ILogger).
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using JetBrains.Lifetimes;
+using JetBrains.Util;
+using JetBrains.Util.Logging;
 
 namespace JetBrains.Application.Components;
 
@@ -99,7 +101,7 @@ public class ComponentContainer : IComponentContainer
     {
       var constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
         .OrderByDescending(c => c.IsPublic).ThenByDescending(c => c.GetParameters().Length).First();
-      var arguments = constructor.GetParameters().Select(p => TryResolve(p.ParameterType) ?? (p.HasDefaultValue
+      var arguments = constructor.GetParameters().Select(p => (p.ParameterType == typeof(ILogger) ? Logger.GetLogger(type) : TryResolve(p.ParameterType)) ?? (p.HasDefaultValue
         ? p.DefaultValue
         : throw new InvalidOperationException($"Component {type}: nothing to hand in for {p.ParameterType} {p.Name}"))).ToArray();
       var component = constructor.Invoke(arguments);

@@ -1,5 +1,6 @@
 // Stands in for the IDE's open solution: the container of its solution components, below the shell's.
 using JetBrains.Application.Components;
+using JetBrains.Application.Threading;
 using JetBrains.Lifetimes;
 
 namespace JetBrains.ProjectModel;
@@ -9,4 +10,9 @@ public class HostSolution : ComponentContainer, ISolution
   public HostSolution(Lifetime lifetime, ComponentContainer shell) : base(lifetime, shell)
   {
   }
+
+  /// <summary>The shell's locks when a component provides them, else the plain ones.</summary>
+  public IShellLocks Locks => TryGetComponent<IShellLocks>() ?? (myLocks ??= new JetBrains.Application.Threading.Threading());
+
+  private IShellLocks? myLocks;
 }

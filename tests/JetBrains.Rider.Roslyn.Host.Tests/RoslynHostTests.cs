@@ -51,4 +51,14 @@ public class RoslynHostTests
     Assert.True(applied);
     Assert.Contains(rude, d => d.DiagnosticId == "RudeEdit" && d.Message.Contains("App.Greet(string)") && d.ProjectId > 0);
   }
+
+  [Fact]
+  public void GeneratedFileShowsInTheManagerAndIsRefreshedAfterAnEdit()
+  {
+    using var definition = new LifetimeDefinition();
+    var (generated, refreshed) = RoslynSourceGeneratorsJob.Session(definition.Lifetime, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), _ => { });
+    Assert.EndsWith("TypeNames.g.cs", generated);
+    Assert.Equal(generated, refreshed);
+    Assert.Contains("App, Farewell, Greeter", File.ReadAllText(refreshed!));
+  }
 }

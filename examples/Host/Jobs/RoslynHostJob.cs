@@ -19,6 +19,7 @@ using JetBrains.Rd.Impl;
 using JetBrains.Rd.Reflection;
 using JetBrains.Rd.Tasks;
 using JetBrains.ReSharper.Daemon.SolutionAnalysis;
+using JetBrains.ReSharper.Feature.Services.Protocol;
 using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.Rider.Backend.Env;
 using JetBrains.Rider.Backend.Features.Diagnostics;
@@ -61,37 +62,48 @@ namespace Host.Jobs
     /// <summary>The backend with the plug-in's components in an open solution, and the frontend's side of the solution's protocol.</summary>
     public static RoslynIde Open(Lifetime lifetime, params string[] workerArguments)
     {
-      var backendScheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "backend");
-      var server = new SocketWire.Server(lifetime, backendScheduler, new IPEndPoint(IPAddress.Loopback, 0));
-      var backendSolution = Bind(lifetime, server, IdKind.Server, backendScheduler);
-      var frontendScheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "frontend");
-      var frontendSolution = Bind(lifetime, new SocketWire.Client(lifetime, frontendScheduler, new IPEndPoint(IPAddress.Loopback, server.Port)), IdKind.Client, frontendScheduler);
-
       var catalog = new ComponentCatalog(new[] { typeof(JetBrains.Rider.Roslyn.Host.ZoneMarker).Assembly, typeof(RoslynWorkerHost).Assembly, typeof(RiderMemoryUsageTracker).Assembly },
         typeof(IRiderBackendFeatureZone), typeof(IRiderBackendFeatureEnvironmentZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone), typeof(IProjectModelZone),
         typeof(IRoslynHostSupportZone), typeof(PsiFeaturesImplZone), typeof(IHostSolutionZone), typeof(IRdFrameworkZone), typeof(SweaZone));
       var shell = new ComponentContainer(lifetime);
       var solution = new HostSolution(lifetime, shell);
+
+      var backendScheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "backend");
+      var server = new SocketWire.Server(lifetime, backendScheduler, new IPEndPoint(IPAddress.Loopback, 0));
+      var backendProtocol = Bind(lifetime, server, IdKind.Server, backendScheduler, solution.GetProtocolSolution());
+      var frontendScheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "frontend");
+      var frontendSolution = new Solution();
+      Bind(lifetime, new SocketWire.Client(lifetime, frontendScheduler, new IPEndPoint(IPAddress.Loopback, server.Port)), IdKind.Client, frontendScheduler, frontendSolution);
+
       var worker = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
       foreach (var argument in new[] { typeof(Program).Assembly.Location, "roslyn-worker", Environment.ProcessId.ToString() }.Concat(workerArguments)) worker.ArgumentList.Add(argument);
-      solution.Register(new SolutionModel(backendSolution)).Register(worker).Register(catalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
-      return new RoslynIde(solution, frontendSolution.GetRoslynFrontendModel(), frontendScheduler, lifetime);
+      var editor = new EditorDocuments();
+      solution.Register(new SolutionModel(solution.GetProtocolSolution())).Register(backendProtocol).Register(worker).Register(editor)
+        .Register(catalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
+      return new RoslynIde(solution, frontendSolution, frontendScheduler, editor, lifetime);
     }
 
-    private static Solution Bind(Lifetime lifetime, IWire wire, IdKind kind, IScheduler scheduler)
+    private static IProtocol Bind(Lifetime lifetime, IWire wire, IdKind kind, IScheduler scheduler, Solution solution)
     {
       var protocol = new Protocol(kind.ToString(), new Serializers(), new Identities(kind), scheduler, wire, lifetime);
-      var solution = new Solution();
       solution.Identify(protocol.Identities, RdId.Root.Mix("solution"));
       solution.Bind(lifetime, protocol, "solution");
-      return solution;
+      return protocol;
     }
   }
 
   /// <summary>The IDE with the Roslyn host plug-in running: its open solution and what its frontend sees.</summary>
-  public class RoslynIde(HostSolution solution, RoslynFrontendModel frontendModel, IScheduler frontendScheduler, Lifetime lifetime)
+  public class RoslynIde(HostSolution solution, Solution frontendSolution, IScheduler frontendScheduler, EditorDocuments editor, Lifetime lifetime)
   {
+    private readonly RoslynFrontendModel frontendModel = frontendSolution.GetRoslynFrontendModel();
+
     public HostSolution Solution => solution;
+
+    /// <summary>The frontend's side of the solution's protocol model.</summary>
+    public Solution FrontendSolution => frontendSolution;
+
+    /// <summary>The documents open in the IDE's editor.</summary>
+    public EditorDocuments Editor => editor;
 
     public void Frontend(Action<RoslynFrontendModel> action) => frontendScheduler.Queue(() => action(frontendModel));
 

@@ -11,6 +11,7 @@ using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model;
+using JetBrains.Util;
 
 namespace Host.Jobs
 {
@@ -101,6 +102,9 @@ namespace Host.Jobs
       return task.Wait(TimeSpan.FromSeconds(30)) ? task.Result : throw new TimeoutException("no answer");
     }
 
-    private sealed record AppProject(string Name, Guid Guid) : IProject;
+    private sealed record AppProject(string Name, Guid Guid) : IProject
+    {
+      public VirtualFileSystemPath? ProjectFileLocation => null;
+    }
   }
 }

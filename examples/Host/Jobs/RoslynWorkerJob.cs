@@ -64,6 +64,8 @@ namespace Host.Jobs
           return RdTask.Successful(true);
         });
         if (args.Length == 4)
+          RoslynWorkerSourceGenerators.Watch(lifetime, args[1], Guid.Parse(args[2]), scheduler, model.SourceGeneratedFiles);
+        if (args.Length == 4)
           model.RoslynHotReloadManagerModel.Advise(lifetime, manager =>
           {
             if (manager == null) return;

@@ -1,5 +1,6 @@
 // Stands in for the IDE's project in a solution.
 using System;
+using JetBrains.Util;
 
 namespace JetBrains.ProjectModel;
 
@@ -8,4 +9,6 @@ public interface IProject
   string Name { get; }
 
   Guid Guid { get; }
+
+  VirtualFileSystemPath? ProjectFileLocation { get; }
 }

@@ -50,5 +50,9 @@ namespace JetBrains.Util
     public void WriteAllText(string text) => File.WriteAllText(FullPath, text);
 
     public override string ToString() => FullPath;
+
+    public override bool Equals(object obj) => obj is FileSystemPath other && other.FullPath == FullPath;
+
+    public override int GetHashCode() => FullPath.GetHashCode();
   }
 }

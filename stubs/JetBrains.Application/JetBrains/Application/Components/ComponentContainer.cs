@@ -3,13 +3,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
 
 namespace JetBrains.Application.Components;
 
-public class ComponentContainer : IComponentContainer
+public class ComponentContainer : IComponentContainer, IContainerComposing
 {
   private readonly ComponentContainer? myParent;
   private readonly List<object> myInstances = new();
@@ -45,8 +46,13 @@ public class ComponentContainer : IComponentContainer
   {
     lock (myCreated)
       foreach (var type in myComponentTypes.ToList()) Create(type);
+    myComposed.TrySetResult();
     return this;
   }
+
+  public Task WhenContainerAsyncComposed() => myComposed.Task;
+
+  private readonly TaskCompletionSource myComposed = new(TaskCreationOptions.RunContinuationsAsynchronously);
 
   public T GetComponent<T>() where T : class =>
     TryGetComponent<T>() ?? throw new InvalidOperationException($"No component of type {typeof(T)}");

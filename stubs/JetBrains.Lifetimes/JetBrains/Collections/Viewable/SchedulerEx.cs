@@ -1,12 +1,21 @@
-// Stands in for the viewable-collections library's scheduler extensions: a task scheduler that runs tasks on a scheduler.
+// Stands in for the viewable-collections library's scheduler extensions: running or queueing an action, a task scheduler that runs tasks on a scheduler.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using JetBrains.Lifetimes;
 
 namespace JetBrains.Collections.Viewable
 {
   public static class SchedulerEx
   {
+    /// <summary>Runs the action at once when on the scheduler's thread, else queues it; nothing runs once the lifetime has ended.</summary>
+    public static void InvokeOrQueue(this IScheduler scheduler, Lifetime lifetime, Action action)
+    {
+      if (scheduler.IsActive) { if (lifetime.IsAlive) action(); }
+      else scheduler.Queue(() => { if (lifetime.IsAlive) action(); });
+    }
+
     public static TaskScheduler AsTaskScheduler(this IScheduler scheduler) => new SchedulerTaskScheduler(scheduler);
 
     private sealed class SchedulerTaskScheduler : TaskScheduler

@@ -5,6 +5,7 @@ using JetBrains.Application.Parts;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.Roslyn.Host.ExternalProcess;
+using JetBrains.Roslyn.Host.Integration.SourceGenerators;
 using JetBrains.Roslyn.Host.Models;
 
 namespace JetBrains.Roslyn.Host.Facade;
@@ -13,8 +14,19 @@ namespace JetBrains.Roslyn.Host.Facade;
 public class RoslynFacade : IRoslynFacade
 {
   private readonly RoslynExternalProcessManager myProcessManager;
+  private readonly object[] myFacades;
 
-  public RoslynFacade(RoslynExternalProcessManager processManager) => myProcessManager = processManager;
+  public RoslynFacade(RoslynExternalProcessManager processManager, RoslynGeneratedFilesFacade generatedFilesFacade)
+  {
+    myProcessManager = processManager;
+    myFacades = new object[] { generatedFilesFacade };
+  }
+
+  public void ScopeFacade<T>(Action<T> action) where T : class
+  {
+    foreach (var facade in myFacades)
+      if (facade is T t) action(t);
+  }
 
   public bool ScopeModel(Action<RoslynWorkerModel> action)
   {

@@ -23,4 +23,6 @@ public class RoslynWorkerModel : RdExtReflectionBindableBase
   public RdProperty<RdDumpModel> Dump { get; }
 
   public RdProperty<RdHotReloadManagerModel?> RoslynHotReloadManagerModel { get; }
+
+  public RdSignal<RdSourceGeneratedFile> SourceGeneratedFiles { get; }
 }

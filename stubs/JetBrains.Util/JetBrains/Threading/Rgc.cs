@@ -1,6 +1,6 @@
 // Stands in for the host platform's kinds of primary-thread guard.
 
-namespace JetBrains.Application.Threading;
+namespace JetBrains.Threading;
 
 public enum Rgc
 {

@@ -1,0 +1,7 @@
+// Stands in for the IDE's file of a project.
+
+namespace JetBrains.ProjectModel;
+
+public interface IProjectFile : IProjectItem
+{
+}

@@ -1,9 +1,11 @@
 // Plays the IDE's editor: the documents open in it, each with a lifetime that ends when it is closed.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using JetBrains.DocumentModel;
 using JetBrains.Lifetimes;
 using JetBrains.RdBackend.Common.Features.Documents;
+using JetBrains.Text;
 using JetBrains.Util;
 
 namespace Host.Jobs
@@ -19,7 +21,7 @@ namespace Host.Jobs
       {
         myViewers.Add((lifetime, handler));
         foreach (var (open, document) in myDocuments)
-          if (open.Lifetime.IsAlive) handler(Lifetime.Intersect(lifetime, open.Lifetime), document.Location.FullPath, document, document.Location.FullPath);
+          if (open.Lifetime.IsAlive) handler(Lifetime.Intersect(lifetime, open.Lifetime), document.Location!.FullPath, document, document.Location.FullPath);
       }
     }
 
@@ -27,7 +29,7 @@ namespace Host.Jobs
     public LifetimeDefinition Open(string path)
     {
       var open = new LifetimeDefinition();
-      var document = new Document(new VirtualFileSystemPath(FileSystemPath.Parse(path)));
+      var document = new Document(new VirtualFileSystemPath(FileSystemPath.Parse(path)), new StringBuffer(File.ReadAllText(path)));
       lock (myDocuments)
       {
         myDocuments.Add((open, document));
@@ -36,6 +38,6 @@ namespace Host.Jobs
       return open;
     }
 
-    private sealed record Document(VirtualFileSystemPath Location) : IDocument;
+    private sealed record Document(VirtualFileSystemPath Location, IBuffer Buffer) : IDocument;
   }
 }

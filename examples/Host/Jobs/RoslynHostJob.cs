@@ -65,7 +65,7 @@ namespace Host.Jobs
       var catalog = new ComponentCatalog(new[] { typeof(JetBrains.Rider.Roslyn.Host.ZoneMarker).Assembly, typeof(RoslynWorkerHost).Assembly, typeof(RiderMemoryUsageTracker).Assembly },
         typeof(IRiderBackendFeatureZone), typeof(IRiderBackendFeatureEnvironmentZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone), typeof(IProjectModelZone),
         typeof(IRoslynHostSupportZone), typeof(PsiFeaturesImplZone), typeof(IHostSolutionZone), typeof(IRdFrameworkZone), typeof(SweaZone));
-      var shell = new ComponentContainer(lifetime);
+      var shell = new ComponentContainer(lifetime).Register(new JetBrains.Application.Threading.Threading());
       var solution = new HostSolution(lifetime, shell);
 
       var backendScheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "backend");

@@ -11,6 +11,8 @@ public static class SolutionEx
 
   public static T? TryGetComponent<T>(this ISolution solution) where T : class => (solution as IComponentContainer)?.TryGetComponent<T>();
 
+  public static bool IsValidAndAlive(this ISolution solution) => ((ComponentContainer)solution).Lifetime.IsAlive;
+
   public static IProject? GetProjectByGuid(this ISolution solution, Guid guid) =>
     ((ComponentContainer)solution).GetComponents<IProject>().FirstOrDefault(project => project.Guid == guid);
 }

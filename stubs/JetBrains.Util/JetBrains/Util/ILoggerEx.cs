@@ -4,5 +4,7 @@ namespace JetBrains.Util
   public static class ILoggerEx
   {
     public static void Warn(ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
+
+    public static void Trace(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Trace(logger, message);
   }
 }

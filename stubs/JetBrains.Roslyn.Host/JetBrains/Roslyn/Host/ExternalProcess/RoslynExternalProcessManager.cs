@@ -30,7 +30,7 @@ public class RoslynExternalProcessManager
 
   public IViewableProperty<bool> WorkerExitedUnexpectedly { get; } = new ViewableProperty<bool>(false);
 
-  /// <summary>The model of the running worker, bound on its own protocol thread; null while none runs.</summary>
+  /// <summary>The model of the running worker, set on its own protocol thread once bound; null while none runs.</summary>
   public IViewableProperty<RoslynWorkerModel?> Model { get; } = new ViewableProperty<RoslynWorkerModel?>(null);
 
   /// <summary>Stops the running worker, if any, and starts a new one.</summary>
@@ -49,6 +49,7 @@ public class RoslynExternalProcessManager
     {
       model.Identify(protocol.Identities, RdId.Root.Mix(nameof(RoslynWorkerModel)));
       model.Bind(lifetime, protocol, nameof(RoslynWorkerModel));
+      if (lifetime.IsAlive) Model.Value = model;
     });
 
     var startInfo = new ProcessStartInfo(myWorkerStartInfo.FileName) { UseShellExecute = false };
@@ -66,6 +67,5 @@ public class RoslynExternalProcessManager
       process.Dispose();
     });
     CurrentRoslynProcessId.Value = process.Id;
-    Model.Value = model;
   }
 }

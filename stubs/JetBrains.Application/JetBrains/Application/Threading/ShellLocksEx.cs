@@ -1,0 +1,15 @@
+// Stands in for the host platform's lock helpers: runs an action under the read lock, at once or queued.
+using System;
+using JetBrains.Lifetimes;
+
+namespace JetBrains.Application.Threading;
+
+public static class ShellLocksEx
+{
+  public static void ExecuteOrQueueReadLock(this IShellLocks locks, string name, Action action) => locks.ExecuteOrQueue(Lifetime.Eternal, name, action);
+
+  public static T ExecuteWithReadLock<T>(this IShellLocks locks, Func<T> function)
+  {
+    using (locks.UsingReadLock()) return function();
+  }
+}

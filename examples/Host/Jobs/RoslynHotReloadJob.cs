@@ -11,7 +11,6 @@ using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model;
-using JetBrains.Util;
 
 namespace Host.Jobs
 {
@@ -102,9 +101,6 @@ namespace Host.Jobs
       return task.Wait(TimeSpan.FromSeconds(30)) ? task.Result : throw new TimeoutException("no answer");
     }
 
-    private sealed record AppProject(string Name, Guid Guid) : IProject
-    {
-      public VirtualFileSystemPath? ProjectFileLocation => null;
-    }
+    private sealed record AppProject(string Name, Guid Guid) : IProject;
   }
 }

@@ -1,6 +1,8 @@
-// Stands in for the IDE's project in a solution.
+// Stands in for the IDE's project in a solution; what a project does not say (its file, frameworks, analyzers, outputs) is empty.
 using System;
+using System.Collections.Generic;
 using JetBrains.Util;
+using JetBrains.Util.Dotnet.TargetFrameworkIds;
 
 namespace JetBrains.ProjectModel;
 
@@ -10,5 +12,11 @@ public interface IProject
 
   Guid Guid { get; }
 
-  VirtualFileSystemPath? ProjectFileLocation { get; }
+  VirtualFileSystemPath? ProjectFileLocation => null;
+
+  IReadOnlyList<TargetFrameworkId> TargetFrameworkIds => Array.Empty<TargetFrameworkId>();
+
+  IEnumerable<ProjectAnalyzerReference> GetAnalyzerReferences(TargetFrameworkId targetFrameworkId) => Array.Empty<ProjectAnalyzerReference>();
+
+  VirtualFileSystemPath? GetOutputFilePath(TargetFrameworkId targetFrameworkId) => null;
 }

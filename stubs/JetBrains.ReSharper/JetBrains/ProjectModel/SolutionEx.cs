@@ -1,5 +1,6 @@
 // Stands in for the IDE's access to an open solution's components.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Application.Components;
 
@@ -10,6 +11,8 @@ public static class SolutionEx
   public static T GetComponent<T>(this ISolution solution) where T : class => ((IComponentContainer)solution).GetComponent<T>();
 
   public static T? TryGetComponent<T>(this ISolution solution) where T : class => (solution as IComponentContainer)?.TryGetComponent<T>();
+
+  public static ICollection<IProject> GetAllProjects(this ISolution solution) => ((ComponentContainer)solution).GetComponents<IProject>().ToList();
 
   public static bool IsValidAndAlive(this ISolution solution) => ((ComponentContainer)solution).Lifetime.IsAlive;
 

@@ -6,5 +6,7 @@ namespace JetBrains.Util
     public static void Warn(ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
 
     public static void Trace(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Trace(logger, message);
+
+    public static void Trace(this ILogger logger, string format, params object?[] args) => JetBrains.Diagnostics.LogEx.Trace(logger, string.Format(format, args));
   }
 }

@@ -14,6 +14,10 @@ public static class SolutionEx
 
   public static ICollection<IProject> GetAllProjects(this ISolution solution) => ((ComponentContainer)solution).GetComponents<IProject>().ToList();
 
+  public static bool IsValid(this ISolution solution) => ((ComponentContainer)solution).Lifetime.IsAlive;
+
+  public static IEnumerable<ProjectTargetFramework> GetAllTargetFrameworks(this IProject project) => project.TargetFrameworkIds.Select(id => new ProjectTargetFramework(id));
+
   public static bool IsValidAndAlive(this ISolution solution) => ((ComponentContainer)solution).Lifetime.IsAlive;
 
   public static IProject? GetProjectByGuid(this ISolution solution, Guid guid) =>

@@ -3,7 +3,10 @@ namespace JetBrains.Util
 {
   public static class ILoggerEx
   {
-    public static void Warn(ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
+    public static void Warn(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
+
+    /// <summary>The logger when it writes warnings, else null.</summary>
+    public static ILogger? WhenWarn(this ILogger logger) => logger.IsEnabled(JetBrains.Diagnostics.LoggingLevel.WARN) ? logger : null;
 
     public static void Trace(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Trace(logger, message);
 

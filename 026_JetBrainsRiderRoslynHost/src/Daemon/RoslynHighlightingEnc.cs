@@ -7,7 +7,7 @@ using JetBrains.Roslyn.Host.Integration.Analyzers.Daemon;
 using JetBrains.Roslyn.Host.Integration.Analyzers.Highlightings;
 using JetBrains.Roslyn.Host.Models;
 
-namespace JetBrains.Rider.Roslyn.Host.Daemon;
+namespace JetBrains.Roslyn.Host.Integration.Analyzers.Highlightings;
 
 /// <summary>
 /// Always an error with no overlap resolution, so both the highlight and the gutter-mark instance

@@ -1,0 +1,12 @@
+// Stands in for the host platform's standard places in a bulb menu.
+
+namespace JetBrains.Application.UI.Controls.BulbMenu.Anchors;
+
+public static class BulbMenuAnchors
+{
+  public static readonly IAnchor FirstClassContextItems = new Anchor();
+
+  private sealed class Anchor : IAnchor
+  {
+  }
+}

@@ -1,0 +1,22 @@
+// Stands in for the IDE's registration of an editor highlighter style by id: layer, effect, colours and gutter mark.
+using System;
+
+namespace JetBrains.TextControl.DocumentMarkup;
+
+[AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
+public sealed class RegisterHighlighterAttribute : Attribute
+{
+  public RegisterHighlighterAttribute(string id) => Id = id;
+
+  public string Id { get; }
+
+  public int Layer { get; set; }
+
+  public EffectType EffectType { get; set; }
+
+  public string? ForegroundColor { get; set; }
+
+  public string? DarkForegroundColor { get; set; }
+
+  public Type? GutterMarkType { get; set; }
+}

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Host.Jobs;
 using JetBrains.Core;
+using JetBrains.Rd.Tasks;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model;
 using JetBrains.Roslyn.Common.Models;
@@ -60,5 +61,20 @@ public class RoslynHostTests
     Assert.EndsWith("TypeNames.g.cs", generated);
     Assert.Equal(generated, refreshed);
     Assert.Contains("App, Farewell, Greeter", File.ReadAllText(refreshed!));
+  }
+
+  [Fact]
+  public void AppWhoseAgentCannotBeReachedGetsNoHotReloadService()
+  {
+    using var definition = new LifetimeDefinition();
+    var folder = Directory.CreateTempSubdirectory().FullName;
+    File.WriteAllText(Path.Combine(folder, "App.cs"), "class App { }");
+    var ide = RoslynHostJob.Open(definition.Lifetime, folder, System.Guid.NewGuid().ToString());
+    ide.WaitForWorker(null);
+    var session = RoslynHotReloadJob.StartSession(definition.Lifetime, ide, _ => { });
+
+    var prepared = session.PrepareRuntimeHotReload.Start(definition.Lifetime, new BackendPrepareRuntimeHotReloadArg("no-agent-" + System.Guid.NewGuid().ToString("N"))).AsTask().Result;
+    Assert.Equal(HotReloadAgentConnectionState.Failed, prepared.ConnectionState);
+    Assert.ThrowsAny<System.Exception>(() => prepared.StartRuntimeHotReloadService.Start(definition.Lifetime, Unit.Instance).AsTask().Wait(30000));
   }
 }

@@ -42,16 +42,7 @@ namespace Host.Jobs
       var pipeName = "hot-reload-agent-" + Guid.NewGuid().ToString("N");
       var agent = Task.Run(() => Agent(pipeName, log));
 
-      var manager = new BackendHotReloadManagerModel(false);
-      var initialized = new ManualResetEventSlim();
-      ide.Frontend(model =>
-      {
-        model.HotReloadBackendSession.Value = manager;
-        manager.Status.Advise(lifetime, status => { if (status == Status.Initialized) initialized.Set(); });
-      });
-      log($"hot reload initialized: {initialized.Wait(TimeSpan.FromSeconds(30))}");
-
-      var session = Wait(manager.StartHotReloadSession.Start(lifetime, Unit.Instance))!;
+      var session = StartSession(lifetime, ide, log);
       var prepared = Wait(session.PrepareRuntimeHotReload.Start(lifetime, new BackendPrepareRuntimeHotReloadArg(pipeName)));
       log($"prepared: {prepared.ConnectionState}, process {prepared.ProcessId}");
       var service = Wait(prepared.StartRuntimeHotReloadService.Start(lifetime, Unit.Instance));
@@ -68,6 +59,20 @@ namespace Host.Jobs
       foreach (var diagnostic in rude.Diagnostics ?? new List<BackendHotReloadDiagnostic>())
         log($"  rude: {diagnostic.DiagnosticId} {diagnostic.Message} ({Path.GetFileName(diagnostic.FilePath)}:{diagnostic.Line + 1}, project {diagnostic.ProjectId})");
       return (applied, rude.Kind == HotReloadBuildDeltaResultKind.CompilationError ? rude.Diagnostics! : new List<BackendHotReloadDiagnostic>());
+    }
+
+    /// <summary>The frontend opens its hot reload session once the backend reports it initialized.</summary>
+    public static BackendHotReloadSessionModel StartSession(Lifetime lifetime, RoslynIde ide, Action<string> log)
+    {
+      var manager = new BackendHotReloadManagerModel(false);
+      var initialized = new ManualResetEventSlim();
+      ide.Frontend(model =>
+      {
+        model.HotReloadBackendSession.Value = manager;
+        manager.Status.Advise(lifetime, status => { if (status == Status.Initialized) initialized.Set(); });
+      });
+      log($"hot reload initialized: {initialized.Wait(TimeSpan.FromSeconds(30))}");
+      return Wait(manager.StartHotReloadSession.Start(lifetime, Unit.Instance))!;
     }
 
     /// <summary>Plays the running app's hot reload agent: says its process id, then takes deltas and answers each with an empty line (applied).</summary>

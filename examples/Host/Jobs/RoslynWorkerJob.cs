@@ -25,7 +25,7 @@ namespace Host.Jobs
   {
     public string Name => "roslyn-worker";
 
-    public string Usage => "<ide pid> [<project folder> <project guid>] <port>: the Roslyn worker the IDE starts (roslyn-host and roslyn-hot-reload start it)";
+    public string Usage => "<ide pid> [<project folder> <project guid>] <port>: the Roslyn worker the IDE starts (the other roslyn-* jobs start it)";
 
     public int Run(string[] args)
     {

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Host.Jobs;
 using JetBrains.Core;
+using JetBrains.Rd.Tasks;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model;
 using JetBrains.Roslyn.Common.Models;
@@ -41,5 +42,39 @@ public class RoslynHostTests
 
     for (var i = 0; i < 50 && settings.GetCustomSeverity("CA1822") == RoslynCustomSeverity.Default; i++) System.Threading.Thread.Sleep(100);
     Assert.Equal(RoslynCustomSeverity.Warning, settings.GetCustomSeverity("CA1822"));
+  }
+
+  [Fact]
+  public void HotReloadSessionAppliesABodyEditAndReportsASignatureChangeAsRude()
+  {
+    using var definition = new LifetimeDefinition();
+    var (applied, rude) = RoslynHotReloadJob.Session(definition.Lifetime, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), _ => { });
+    Assert.True(applied);
+    Assert.Contains(rude, d => d.DiagnosticId == "RudeEdit" && d.Message.Contains("App.Greet(string)") && d.ProjectId > 0);
+  }
+
+  [Fact]
+  public void GeneratedFileShowsInTheManagerAndIsRefreshedAfterAnEdit()
+  {
+    using var definition = new LifetimeDefinition();
+    var (generated, refreshed) = RoslynSourceGeneratorsJob.Session(definition.Lifetime, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()), _ => { });
+    Assert.EndsWith("TypeNames.g.cs", generated);
+    Assert.Equal(generated, refreshed);
+    Assert.Contains("App, Farewell, Greeter", File.ReadAllText(refreshed!));
+  }
+
+  [Fact]
+  public void AppWhoseAgentCannotBeReachedGetsNoHotReloadService()
+  {
+    using var definition = new LifetimeDefinition();
+    var folder = Directory.CreateTempSubdirectory().FullName;
+    File.WriteAllText(Path.Combine(folder, "App.cs"), "class App { }");
+    var ide = RoslynHostJob.Open(definition.Lifetime, folder, System.Guid.NewGuid().ToString());
+    ide.WaitForWorker(null);
+    var session = RoslynHotReloadJob.StartSession(definition.Lifetime, ide, _ => { });
+
+    var prepared = session.PrepareRuntimeHotReload.Start(definition.Lifetime, new BackendPrepareRuntimeHotReloadArg("no-agent-" + System.Guid.NewGuid().ToString("N"))).AsTask().Result;
+    Assert.Equal(HotReloadAgentConnectionState.Failed, prepared.ConnectionState);
+    Assert.ThrowsAny<System.Exception>(() => prepared.StartRuntimeHotReloadService.Start(definition.Lifetime, Unit.Instance).AsTask().Wait(30000));
   }
 }

@@ -84,7 +84,7 @@ namespace Host.Jobs
       var canStart = new StartGate();
       var shell = new ComponentContainer(lifetime)
         .Register(logger).Register(new RdDispatcher(lifetime)).Register(new SolutionModel(backendSolution)).Register(canStart)
-        .Register(new FrontendFileDialogs(answer)).Register(new ShellLocks()).Register(new StartInfoPatcher())
+        .Register(new FrontendFileDialogs(answer)).Register(new StartInfoPatcher())
         .Register(new LocalizationEnv()).Register(new HostInfo("dotMemory", "Rider", 0, false)).Register(new SettingsFactory())
         .Register(new SettingsStore()).Register(new JetBrains.Application.Threading.Threading()).Register(new ProductSettingsLocation())
         .Register(new InstalledProductsDiscoveryComponent(FileSystemPath.Parse(AppContext.BaseDirectory)));
@@ -256,8 +256,6 @@ namespace Host.Jobs
         return answer == null ? null : FileSystemPath.Parse(answer);
       }
     }
-
-    private sealed class ShellLocks : IShellLocks;
 
     private sealed class StartInfoPatcher : IProcessStartInfoPatcher
     {

@@ -8,6 +8,10 @@ namespace JetBrains.DataFlow
       Name = name;
     }
 
+    public Signal(PropertyId<T> id, JetBrains.Util.ILogger logger) : this(id.Name)
+    {
+    }
+
     public string Name { get; }
   }
 }

@@ -8,6 +8,9 @@ namespace JetBrains.Util
   {
     public static void Warn(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
 
+    /// <summary>The logger when it writes warnings, else null.</summary>
+    public static ILogger? WhenWarn(this ILogger logger) => logger.IsEnabled(LoggingLevel.WARN) ? logger : null;
+
     public static void Warn(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.WARN, string.Format(format, args));
 
     public static void Verbose(this ILogger logger, string message) => logger.Log(LoggingLevel.VERBOSE, message);

@@ -3,4 +3,7 @@ namespace JetBrains.Application.Threading;
 
 public interface IThreading
 {
+  GroupingEvents GroupingEvents { get; }
+
+  ReentrancyGuard ReentrancyGuard { get; }
 }

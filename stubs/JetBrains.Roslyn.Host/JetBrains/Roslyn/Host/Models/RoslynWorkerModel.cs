@@ -21,4 +21,8 @@ public class RoslynWorkerModel : RdExtReflectionBindableBase
   public RdProperty<RdRoslynSyntaxTreeBackendModel> RoslynSyntaxTree { get; }
 
   public RdProperty<RdDumpModel> Dump { get; }
+
+  public RdProperty<RdHotReloadManagerModel?> RoslynHotReloadManagerModel { get; }
+
+  public RdSignal<RdSourceGeneratedFile> SourceGeneratedFiles { get; }
 }

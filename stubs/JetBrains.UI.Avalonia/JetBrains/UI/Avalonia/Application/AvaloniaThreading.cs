@@ -5,5 +5,8 @@ namespace JetBrains.UI.Avalonia.Application
 {
   public sealed class AvaloniaThreading : IThreading
   {
+    public GroupingEvents GroupingEvents { get; } = new();
+
+    public ReentrancyGuard ReentrancyGuard { get; } = new();
   }
 }

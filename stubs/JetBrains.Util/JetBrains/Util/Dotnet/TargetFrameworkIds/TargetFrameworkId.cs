@@ -17,5 +17,7 @@ public sealed class TargetFrameworkId
 
   public Version Version { get; }
 
+  public string Name => ToString();
+
   public override string ToString() => (IsNetCoreApp ? "net" : "netfx") + Version;
 }

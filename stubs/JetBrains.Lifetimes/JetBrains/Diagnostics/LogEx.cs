@@ -19,6 +19,8 @@ namespace JetBrains.Diagnostics
 
     public static void Info(this ILog log, string message) => log.Log(LoggingLevel.INFO, message);
 
+    public static void Info(this ILog log, string format, params object[] args) => log.Log(LoggingLevel.INFO, string.Format(format, args));
+
     public static void Warn(this ILog log, string message) => log.Log(LoggingLevel.WARN, message);
 
     public static void Warn(this ILog log, Exception exception, string message = null) => log.Log(LoggingLevel.WARN, message ?? exception.Message, exception);
@@ -36,6 +38,19 @@ namespace JetBrains.Diagnostics
       catch (Exception e)
       {
         log.Error(e);
+      }
+    }
+
+    /// <summary>Runs the action; a failure is logged at the warning level and goes no further.</summary>
+    public static void CatchSilent(this ILog log, Action action)
+    {
+      try
+      {
+        action();
+      }
+      catch (Exception e)
+      {
+        log.Warn(e);
       }
     }
   }

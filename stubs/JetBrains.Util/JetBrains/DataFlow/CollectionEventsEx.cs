@@ -23,5 +23,26 @@ namespace JetBrains.DataFlow
           if (filter(item)) target.Remove(convert(item));
       });
     }
+
+    /// <summary>Runs the handler for each item, present and added later, with a lifetime that ends when the item is removed; from any thread.</summary>
+    public static void ForEachItemFreeThreaded<T>(this ICollectionEvents<T> collection, Lifetime lifetime, Action<Lifetime, T> handler)
+    {
+      var items = new Dictionary<object, LifetimeDefinition>();
+      collection.AddRemove.Advise(lifetime, args =>
+      {
+        LifetimeDefinition definition;
+        lock (items)
+        {
+          if (!args.IsAdding)
+          {
+            if (items.Remove(args.Value!, out definition)) definition.Terminate();
+            return;
+          }
+          definition = lifetime.CreateNested();
+          items[args.Value!] = definition;
+        }
+        handler(definition.Lifetime, args.Value);
+      });
+    }
   }
 }

@@ -33,6 +33,17 @@ namespace JetBrains.Util
       return new FileSystemPath(path);
     }
 
+    public static FileSystemPath TryParse(string? path, FileSystemPathInternStrategy internStrategy) => TryParse(path);
+
+    public enum Existence
+    {
+      Missing,
+      Existing
+    }
+
+    /// <summary>Whether a file or folder is at this path.</summary>
+    public Existence Exists => ExistsFile || ExistsDirectory ? Existence.Existing : Existence.Missing;
+
     public static FileSystemPath Parse(string path) =>
       TryParse(path) is { IsEmpty: false } p ? p : throw new ArgumentException($"Invalid path '{path}'");
 

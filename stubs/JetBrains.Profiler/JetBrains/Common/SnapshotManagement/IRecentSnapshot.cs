@@ -1,5 +1,6 @@
 // Stands in for the profiler libraries' entry of the recent-snapshots list: one snapshot on disk.
 using System.Collections.Generic;
+using JetBrains.DataFlow;
 using JetBrains.Profiler.Configuration;
 using JetBrains.Util;
 
@@ -9,6 +10,7 @@ public interface IRecentSnapshot
 {
   string Id { get; }
   FileSystemPath SnapshotPath { get; }
+  IProperty<FileSystemPath> IndexFilePath { get; }
   string ProcessName { get; }
   ProfileConfiguration Configuration { get; }
   bool ContainsModuleFrom(IReadOnlySet<string> moduleFileNames);

@@ -3,12 +3,13 @@ using System.IO;
 using System.Linq;
 using JetBrains.Application;
 using JetBrains.DotTrace.Features.ShellComponents.BothSides.Settings;
+using JetBrains.Lifetimes;
 using JetBrains.Util;
 
 namespace JetBrains.Common.SnapshotManagement;
 
 [ShellComponent]
-public class RecentSnapshotsStorage
+public class RecentSnapshotsStorage : IRecentSnapshotsStorage
 {
   public const string SnapshotExtension = ".dtp";
   private readonly IDotTraceSnapshotsSettingsProvider mySettings;
@@ -21,4 +22,11 @@ public class RecentSnapshotsStorage
     Directory.Exists(Folder.FullPath)
       ? Directory.GetFiles(Folder.FullPath, "*" + SnapshotExtension).OrderBy(f => f).Select(FileSystemPath.Parse).ToArray()
       : new FileSystemPath[0];
+
+  // A snapshot file loads when it is there; one in the storage folder is temporary.
+  public bool TryLoadLiveSnapshot(Lifetime lifetime, FileSystemPath indexFilePath, out ILiveRecentSnapshot snapshot)
+  {
+    snapshot = indexFilePath.ExistsFile ? new RecentSnapshot(indexFilePath, indexFilePath.Parent.FullPath == Folder.FullPath) : null;
+    return snapshot != null;
+  }
 }

@@ -35,6 +35,13 @@ public static class DataPipeEx
     return sink;
   }
 
+  /// <summary>The value the source holds now (default when it holds none).</summary>
+  public static T GetValue<T>(this IDataProvider<T> source)
+  {
+    using var lifetime = new LifetimeDefinition();
+    return source.ToSink(lifetime.Lifetime).ValueOrDefault();
+  }
+
   public static T ValueOrDefault<T>(this IDataSink<T> sink) => sink.HasValue ? sink.Value : default;
 
   // The list's items, again after every change, for as long as the lifetime lives.

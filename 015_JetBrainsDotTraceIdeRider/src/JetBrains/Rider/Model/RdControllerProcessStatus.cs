@@ -1,0 +1,12 @@
+namespace JetBrains.Rider.Model
+{
+  public enum RdControllerProcessStatus
+  {
+    Running,
+    Profiling,
+    Backuping,
+    Dropped,
+    Terminating,
+    Removed
+  }
+}

@@ -1,0 +1,10 @@
+namespace JetBrains.Rider.Model
+{
+  public enum RdControllerSnapshotStatus
+  {
+    Pending,
+    Receiving,
+    Succeeded,
+    Dropped
+  }
+}

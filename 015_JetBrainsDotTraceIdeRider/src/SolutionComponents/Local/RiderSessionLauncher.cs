@@ -160,6 +160,7 @@ namespace JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local
       session.Source.CoreCommand.Advise(session.Lifetime,
         command => ExecuteOrQueueCommandOnSpecificCore(coresController, ToCoreCommand(command.Command), command.Pid));
 
+      yield return coresController;
       yield return riderController;
 
       var liveSnapshotListController = new LiveSnapshotListController(myActionDefs, myRecentSnapshotsStorage,

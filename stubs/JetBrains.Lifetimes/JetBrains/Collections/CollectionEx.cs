@@ -1,5 +1,6 @@
 // Stands in for the collections library's content hash: a hash of a sequence's items in order, matching SequenceEqual.
 using System.Collections.Generic;
+using JetBrains.Lifetimes;
 
 namespace JetBrains.Collections
 {
@@ -15,5 +16,9 @@ namespace JetBrains.Collections
         return hash;
       }
     }
+
+    /// <summary>Adds the item for as long as the lifetime lives.</summary>
+    public static void Add<T>(this ICollection<T> collection, Lifetime lifetime, T item) =>
+      lifetime.Bracket(() => collection.Add(item), () => collection.Remove(item));
   }
 }

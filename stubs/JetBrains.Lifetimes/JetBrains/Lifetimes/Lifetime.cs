@@ -50,6 +50,9 @@ namespace JetBrains.Lifetimes
 
     public LifetimeDefinition CreateNested() => new LifetimeDefinition(this);
 
+    /// <summary>A lifetime that ends with this one.</summary>
+    public Lifetime CreateSubLifetime(string id) => CreateNested().Lifetime;
+
     public Lifetime CreateTerminatedAfter(TimeSpan timeout)
     {
       var definition = CreateNested();

@@ -1,4 +1,5 @@
 // Stands in for the lifetimes library's SequentialLifetimes: hands out one nested lifetime at a time, ending the previous one first.
+using System;
 
 namespace JetBrains.Lifetimes
 {
@@ -19,6 +20,9 @@ namespace JetBrains.Lifetimes
       myCurrent = next;
       return next.Lifetime;
     }
+
+    /// <summary>Ends the current lifetime and runs the action with the next one.</summary>
+    public void Next(Action<Lifetime> action) => action(Next());
 
     public void TerminateCurrent() => myCurrent.Terminate();
   }

@@ -6,5 +6,13 @@ namespace JetBrains.Util
   public static class CollectionUtil
   {
     public static bool IsNullOrEmpty<T>(this IReadOnlyCollection<T>? collection) => collection == null || collection.Count == 0;
+
+    public static bool IsEmpty<T>(this ICollection<T> collection) => collection.Count == 0;
+
+    public static IEnumerable<T> EmptyIfNull<T>(this IEnumerable<T>? items) => items ?? System.Linq.Enumerable.Empty<T>();
+
+    public static T[] AsArray<T>(this IEnumerable<T> items) => items as T[] ?? System.Linq.Enumerable.ToArray(items);
+
+    public static IReadOnlyList<T> ToIReadOnlyList<T>(this IEnumerable<T> items) => System.Linq.Enumerable.ToList(items);
   }
 }

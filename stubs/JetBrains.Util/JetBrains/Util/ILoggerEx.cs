@@ -5,6 +5,8 @@ namespace JetBrains.Util
   {
     public static void Warn(ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
 
+    public static void Trace(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Trace(logger, message);
+
     public static void Verbose(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Verbose(logger, message);
   }
 }

@@ -15,6 +15,17 @@ namespace JetBrains.Rider.Model
 
     /// <summary>The disk-usage toolbar of the snapshot list; null while the tool window is hidden.</summary>
     public IViewableProperty<BeControl> DiskManagementToolbar { get; } = new ViewableProperty<BeControl>();
+
+    /// <summary>The running profiling session; null while none runs.</summary>
+    public IViewableProperty<DotTraceActiveSession> ActiveSession { get; } = new ViewableProperty<DotTraceActiveSession>();
+
+    /// <summary>Set by the frontend to keep new profiling sessions from starting.</summary>
+    public IViewableProperty<bool> DisableProfiling { get; } = new ViewableProperty<bool>(false);
+
+    /// <summary>Fired when the backend asks the frontend to show the tool window (true: and focus it).</summary>
+    public ISignal<bool> ToolWindowActivation { get; } = new Signal<bool>();
+
+    public void ActivateToolWindow(bool focus) => ToolWindowActivation.Fire(focus);
   }
 
   /// <summary>

@@ -1,4 +1,5 @@
 // Stands in for the profiler libraries' storage that loads snapshot files as live recent snapshots.
+using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 
@@ -6,5 +7,6 @@ namespace JetBrains.Common.SnapshotManagement;
 
 public interface IRecentSnapshotsStorage
 {
+  IListEvents<ILiveRecentSnapshot> Snapshots { get; }
   bool TryLoadLiveSnapshot(Lifetime lifetime, FileSystemPath indexFilePath, out ILiveRecentSnapshot snapshot);
 }

@@ -2,7 +2,9 @@
 using System.IO;
 using System.Linq;
 using JetBrains.Application;
+using JetBrains.Application.Components;
 using JetBrains.DotTrace.Features.ShellComponents.BothSides.Settings;
+using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 
@@ -13,8 +15,15 @@ public class RecentSnapshotsStorage : IRecentSnapshotsStorage
 {
   public const string SnapshotExtension = ".dtp";
   private readonly IDotTraceSnapshotsSettingsProvider mySettings;
+  private readonly ILazy<IRecentSnapshotsCollection> myCollection;
 
-  public RecentSnapshotsStorage(IDotTraceSnapshotsSettingsProvider settings) => mySettings = settings;
+  public RecentSnapshotsStorage(IDotTraceSnapshotsSettingsProvider settings, ILazy<IRecentSnapshotsCollection> collection)
+  {
+    mySettings = settings;
+    myCollection = collection;
+  }
+
+  public IListEvents<ILiveRecentSnapshot> Snapshots => myCollection.Value.Snapshots;
 
   public FileSystemPath Folder => mySettings.SnapshotsStoragePath.Value;
 

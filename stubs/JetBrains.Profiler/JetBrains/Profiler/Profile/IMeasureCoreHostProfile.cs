@@ -9,4 +9,5 @@ public interface IMeasureCoreHostProfile : ICoreHostProfile
   IProperty<string> CommandLine { get; }
   IProperty<MeasureCoreHostProfileStates> MeasureState { get; }
   bool CanClose(CoreCloseWay way);
+  void Execute(JetBrains.ProfilingInstance.MeasureCoreCommand command);
 }

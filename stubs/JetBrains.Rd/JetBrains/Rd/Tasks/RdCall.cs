@@ -41,6 +41,9 @@ namespace JetBrains.Rd.Tasks
 
     public void Set(Func<Lifetime, TReq, RdTask<TRes>> handler) => myHandler = handler;
 
+    /// <summary>A handler that answers at once.</summary>
+    public void Set(Func<TReq, TRes> handler) => myHandler = (_, request) => RdTask.Successful(handler(request));
+
     protected override void Init(Lifetime lifetime)
     {
       myBindLifetime = lifetime;

@@ -17,6 +17,9 @@ namespace JetBrains.Util.Logging
 
     public static ILogger GetLogger<T>() => GetLogger(typeof(T));
 
+    /// <summary>Logs the exception at the warning level without passing it on.</summary>
+    public static void LogExceptionSilently(Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.WARN, exception.Message, exception);
+
     public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
     {
       var entry = (listener, level);

@@ -13,6 +13,20 @@ public static class DataPipeEx
   public static IDataProvider<TResult> Transform<T, TResult>(this IDataProvider<T> source, Func<T, TResult> map) =>
     new DerivedProvider<TResult>((lifetime, push) => source.Subscribe(lifetime, v => push(map(v))));
 
+  /// <summary>Like Transform; a value the map fails on becomes <paramref name="onError"/>.</summary>
+  public static IDataProvider<TResult> TransformSafe<T, TResult>(this IDataProvider<T> source, Func<T, TResult> map, TResult onError = default) =>
+    source.Transform(v =>
+    {
+      try
+      {
+        return map(v);
+      }
+      catch (Exception)
+      {
+        return onError;
+      }
+    });
+
   public static IDataProvider<bool> Invert(this IDataProvider<bool> source) => source.Transform(v => !v);
 
   public static IDataProvider<TResult> Combine<T1, T2, TResult>(this IDataProvider<T1> first, IDataProvider<T2> second,

@@ -2,7 +2,7 @@
 using System;
 using JetBrains.Application;
 
-namespace JetBrains.ReSharper.Feature.Services.Protocol;
+namespace JetBrains.Platform.RdFramework.Impl;
 
 [ShellComponent]
 public class ShellRdDispatcher

@@ -1,0 +1,11 @@
+using JetBrains.RdBackend.Common.Features.Actions.AsyncActions.DataRules.Providers;
+
+namespace JetBrains.DotTrace.Ide.Rider.ShellComponents
+{
+  /// <summary>
+  /// A provider of action data rules that lives with the shell; RiderDataRuleProvider asks it for rules.
+  /// </summary>
+  public interface IRiderDataRuleProviderPerShell : IRiderBackendActionTimestampDataRuleProvider
+  {
+  }
+}

@@ -1,0 +1,7 @@
+// Stands in for the host platform's data rule: a named provider of a data constant's value.
+namespace JetBrains.Application.DataContext;
+
+public interface IDataRule
+{
+  string Name { get; }
+}

@@ -55,8 +55,10 @@ public sealed class ProfilerIde : IDisposable
   public FrontendDialogs Frontend { get; } = new();
 
   /// <summary>The frontend's dialogs: each is answered with the button the test picks.</summary>
-  public sealed class FrontendDialogs : IDialogHost, IOptionsDialogViewOwner
+  public sealed class FrontendDialogs : IDialogHost, IOptionsDialogViewOwner, JetBrains.Profiler.Configurations.IRdCanStartProfiling
   {
+    public JetBrains.Collections.Viewable.IViewableProperty<bool> CanStartProfiling { get; } = new JetBrains.Collections.Viewable.ViewableProperty<bool>(true);
+
     public int Answer { get; set; }
     public string? OpenedOptionsPage { get; private set; }
 

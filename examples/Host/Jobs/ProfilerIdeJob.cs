@@ -34,6 +34,11 @@ using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.StartupProjects;
 using JetBrains.Util;
+using JetBrains.Collections.Viewable;
+using JetBrains.HabitatDetector;
+using JetBrains.Profiler.Configuration;
+using JetBrains.Profiler.Configurations;
+using JetBrains.Profiler.Windows.Argument;
 
 namespace Host.Jobs
 {
@@ -110,8 +115,53 @@ namespace Host.Jobs
         Console.WriteLine($"Can start profiling while a session runs: {canStart.CanStart()}");
       }
       Console.WriteLine($"Can start profiling after the session: {canStart.CanStart()}");
+
+      StartSession(shell, host, frontend);
       return 0;
     }
+
+    // Job 1: the frontend starts a session with the store's default configuration for this OS and .NET, asks the running
+    // program for a snapshot and watches the session model; then a web configuration, which this OS can't run.
+    public static DotTraceActiveSession StartSession(ComponentContainer shell, DotTraceHost host, Frontend frontend, string program = "sleep", string arguments = "2")
+    {
+      var launcher = shell.GetComponent<RiderSessionLauncher>();
+      var configuration = StoreConfiguration(new OsAndRuntime(CurrentOs, Runtime.Net));
+      configuration.Argument = new StandaloneArgument { FileName = program, Arguments = arguments };
+      var started = launcher.StartNewSession(configuration);
+      var session = host.ActiveSession.Value;
+      Console.WriteLine($"Session start: {started.Result.Value.Status}, waiting text '{session.WaitingForText.Value}', " +
+                        $"can start another: {frontend.CanStartProfiling.Value}");
+      Console.WriteLine($"Processes: {Processes(session)}");
+      session.SessionCommand.Fire(ProfilerCoreCommand.GetSnapshot);
+      Console.WriteLine($"After the snapshot command: processes {Processes(session)}; snapshots {Snapshots(session)}");
+      var deadline = DateTime.Now.AddSeconds(30);
+      while (!session.SessionIsFinished.Value && DateTime.Now < deadline) System.Threading.Thread.Sleep(100);
+      Console.WriteLine($"After the program ended: processes {Processes(session)}; snapshots {Snapshots(session)}; finished {session.SessionIsFinished.Value}");
+      session.TerminateSession.Sync(JetBrains.Core.Unit.Instance);
+      Console.WriteLine($"Session terminated: can start another: {frontend.CanStartProfiling.Value}");
+
+      configuration = StoreConfiguration(new OsAndRuntime(CurrentOs, Runtime.Net));
+      configuration.Argument = new IISArgument();
+      var refused = launcher.StartNewSession(configuration).Result.Value;
+      Console.WriteLine($"Web configuration: {refused.Status}: {refused.Error?.Message}; can start another: {frontend.CanStartProfiling.Value}");
+      return session;
+    }
+
+    private static Os CurrentOs =>
+      PlatformUtil.RuntimePlatform switch { JetPlatform.Windows => Os.Windows, JetPlatform.MacOsX => Os.MacOS, _ => Os.Linux };
+
+    // The store's default profiling configuration for the OS and runtime.
+    public static ProfileConfiguration StoreConfiguration(OsAndRuntime osAndRuntime)
+    {
+      var id = ConfigurationsStore.DefaultSelectedProfileConfigurationId[osAndRuntime];
+      return ConfigurationsStore.CreateConfigurationFromTemplate(ConfigurationsStore.Templates.Single(t => t.Id.Id == id), id).Configuration;
+    }
+
+    private static string Processes(DotTraceActiveSession session) =>
+      string.Join(", ", session.SessionProcesses.Select(p => $"{p.Name.Value} {p.Status.Value}"));
+
+    private static string Snapshots(DotTraceActiveSession session) =>
+      string.Join(", ", session.SessionSnapshots.Select(s => $"{s.Process.Value} {s.Status.Value} {Path.GetFileName(s.Path.Value)} {s.Size.Value}"));
 
     // The options dialog's part: creates the page with what its constructor asks for.
     public static DotTraceIdeGeneralOptionsPage OpenGeneralOptionsPage(ComponentContainer shell)
@@ -159,8 +209,10 @@ namespace Host.Jobs
         : "(none)";
 
     /// <summary>The IDE frontend's dialogs: answers each dialog with its first button, as a user confirming it.</summary>
-    public sealed class Frontend : IDialogHost, IOptionsDialogViewOwner
+    public sealed class Frontend : IDialogHost, IOptionsDialogViewOwner, IRdCanStartProfiling
     {
+      public IViewableProperty<bool> CanStartProfiling { get; } = new ViewableProperty<bool>(true);
+
       public void Show(Func<Lifetime, BeControl> createDialog)
       {
         using var dialogLifetime = new LifetimeDefinition();

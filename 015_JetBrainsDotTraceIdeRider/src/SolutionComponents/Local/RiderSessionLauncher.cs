@@ -136,6 +136,8 @@ namespace JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local
       {
         Logger.LogExceptionSilently(e);
         myErrorsHandler.FailedProfile(e);
+        // The session that never started ends here, which opens the start gate again.
+        session.Terminate();
         // Failures are reported to the user and to the caller instead of being rethrown.
         return RdTask.Faulted<Unit>(e);
       }
@@ -454,6 +456,10 @@ namespace JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local
 
       [NotNull] public readonly DotTraceActiveSession Source;
 
+      private readonly LifetimeDefinition myLifetimeDefinition;
+
+      public void Terminate() => myLifetimeDefinition.Terminate();
+
       public RiderControllerActiveSession(string apiOrTestMessage, IActionDefs actionDefs,
         ConfigurationView profileConfiguration)
       {
@@ -465,6 +471,7 @@ namespace JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local
         // the session.
         var lifetimeDefinition = new LifetimeDefinition();
         Lifetime = lifetimeDefinition.Lifetime;
+        myLifetimeDefinition = lifetimeDefinition;
 
         Source.TerminateSession.Set(@void =>
         {

@@ -31,8 +31,8 @@ public class ProfilingInstanceFactory
     var process = Process.Start(new ProcessStartInfo(standalone.FileName, standalone.Arguments ?? "")
       { WorkingDirectory = standalone.WorkingDirectory ?? "", UseShellExecute = false });
     var core = new ProfiledProcessCore(process, $"{standalone.FileName} {standalone.Arguments}".Trim());
-    core.MeasureState.Value = MeasureCoreHostProfileStates.ApplicationActive;
     subscription.Connections.Add(core);
+    core.MeasureState.Value = MeasureCoreHostProfileStates.ApplicationActive;
     process!.EnableRaisingEvents = true;
     process.Exited += (_, _) =>
     {

@@ -60,6 +60,8 @@ namespace JetBrains.Rd.Tasks
       var task = new RdTask<TRes>();
       if (!IsBound)
       {
+        // Both ends in one process: an unbound call with a handler is answered here.
+        if (myHandler != null) return myHandler(lifetime, request);
         task.Set(new InvalidOperationException($"{this} is not bound"));
         return task;
       }

@@ -56,6 +56,8 @@ namespace JetBrains.Util
 
     public bool ExistsFile => !IsEmpty && File.Exists(FullPath);
 
+    public FileSystemPath Combine(string relative) => this / relative;
+
     public void Delete()
     {
       if (File.Exists(FullPath)) File.Delete(FullPath);

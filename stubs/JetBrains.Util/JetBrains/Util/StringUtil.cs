@@ -8,5 +8,9 @@ namespace JetBrains.Util
     public static bool IsNullOrEmpty(this string? s) => string.IsNullOrEmpty(s);
 
     public static string FormatEx(this string format, params object[] args) => string.Format(format, args);
+
+    /// <summary>Cuts the suffix off the end once, when the string ends with it.</summary>
+    public static string TrimFromEnd(this string s, string suffix) =>
+      s.EndsWith(suffix, System.StringComparison.Ordinal) ? s.Substring(0, s.Length - suffix.Length) : s;
   }
 }

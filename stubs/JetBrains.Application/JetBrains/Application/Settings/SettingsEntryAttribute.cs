@@ -13,7 +13,15 @@ public sealed class SettingsEntryAttribute : Attribute
     DescriptionResourceName = descriptionResourceName;
   }
 
+  public SettingsEntryAttribute(object defaultValue, string description)
+  {
+    DefaultValue = defaultValue;
+    Description = description;
+  }
+
   public object DefaultValue { get; }
+
+  public string? Description { get; }
 
   public Type ResourceType { get; }
 

@@ -44,6 +44,8 @@ namespace JetBrains.Rd.Tasks
     /// <summary>A handler that answers at once.</summary>
     public void Set(Func<TReq, TRes> handler) => myHandler = (_, request) => RdTask.Successful(handler(request));
 
+    public void Set(Func<Lifetime, TReq, TRes> handler) => myHandler = (lifetime, request) => RdTask.Successful(handler(lifetime, request));
+
     protected override void Init(Lifetime lifetime)
     {
       myBindLifetime = lifetime;

@@ -20,6 +20,8 @@ namespace JetBrains.Util.Logging
     /// <summary>Logs the exception at the warning level without passing it on.</summary>
     public static void LogExceptionSilently(Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.WARN, exception.Message, exception);
 
+    public static void LogException(string message, Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.ERROR, message, exception);
+
     public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
     {
       var entry = (listener, level);

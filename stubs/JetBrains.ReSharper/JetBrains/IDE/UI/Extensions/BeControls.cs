@@ -26,8 +26,6 @@ public static class BeControls
   /// <summary>A label that shows the property's current text.</summary>
   public static BeLiveLabel GetBeRichText(this JetBrains.DataFlow.IProperty<RichText> text, Lifetime lifetime) => new(text);
 
-  public static T WithMargin<T>(this T control, BeMargin margin) where T : BeControl => control;
-
   public static BeDialog InDialog(this BeControl content, string title, string id) => new(content, title, id);
 
   public static BeDialog WithCustomButton(this BeDialog dialog, string text, Lifetime lifetime, System.Action? onClick = null)

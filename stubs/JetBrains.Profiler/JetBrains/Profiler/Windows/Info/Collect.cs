@@ -1,9 +1,10 @@
 // Stands in for the profiler engine's modes of collecting memory allocations.
 
-namespace JetBrains.Profiler.Windows;
+namespace JetBrains.Profiler.Windows.Info;
 
 public enum Collect
 {
   Always,
-  Sampling
+  Sampling,
+  Off
 }

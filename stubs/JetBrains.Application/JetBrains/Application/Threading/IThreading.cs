@@ -5,6 +5,6 @@ namespace JetBrains.Application.Threading;
 
 public interface IThreading
 {
-  // Runs the action on the primary thread: at once when called there, else later.
-  void ExecuteOrQueue(string name, Action action);
+  // Runs the action on the primary thread: the host here plays that thread, so the action runs at once.
+  void ExecuteOrQueue(string name, Action action) => action();
 }

@@ -1,10 +1,7 @@
 // Stands in for the host platform's threading services; the host here runs everything on the caller's thread.
-using System;
-
 namespace JetBrains.Application.Threading;
 
 [ShellComponent]
 public class Threading : IThreading
 {
-  public void ExecuteOrQueue(string name, Action action) => action();
 }

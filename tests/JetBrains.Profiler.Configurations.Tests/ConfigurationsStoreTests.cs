@@ -38,6 +38,20 @@ public class ConfigurationsStoreTests
   }
 
   [Fact]
+  public void EachOsAndRuntimeSelectsAConfigurationMadeForThatOs()
+  {
+    var selections = ConfigurationsStore.DefaultSelectedProfileConfigurationId
+      .Concat(ConfigurationsStore.DefaultSelectedAttachConfigurationId)
+      .Concat(ConfigurationsStore.DefaultSelectedProfileTestsConfigurationId);
+    Assert.All(selections, selection =>
+    {
+      var templateId = Guid.Parse((string) Newtonsoft.Json.Linq.JObject.Parse(ConfigurationsStore.DefaultConfigurations[selection.Value])["TemplateId"]!["Id"]!);
+      var marker = ConfigurationsStore.Templates.Single(t => t.Id.Id == templateId).MarkerType;
+      Assert.EndsWith(selection.Key.Os == JetBrains.Rider.Model.Os.Windows ? ".Windows" : ".Unix", marker.Namespace);
+    });
+  }
+
+  [Fact]
   public void ConfigurationsFromOneTemplateNeverShareTheirSettings()
   {
     var template = ConfigurationsStore.Templates.Single(t => t.Id.Id == WinTimeline);

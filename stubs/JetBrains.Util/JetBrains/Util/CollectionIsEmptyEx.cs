@@ -6,8 +6,6 @@ namespace JetBrains.Util
 {
   public static class CollectionIsEmptyEx
   {
-    public static bool IsNullOrEmpty(this string? value) => string.IsNullOrEmpty(value);
-
     /// <summary>The first key holding the value, or the default.</summary>
     public static TKey FindKey<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TValue value) =>
       dictionary.FirstOrDefault(p => EqualityComparer<TValue>.Default.Equals(p.Value, value)).Key;

@@ -5,5 +5,6 @@ namespace JetBrains.Util
   {
     None,
     INTERN,
+    Memory,
   }
 }

@@ -43,6 +43,8 @@ namespace JetBrains.Rd.Tasks
     public void Set(Func<Lifetime, TReq, RdTask<TRes>> handler) => myHandler = handler;
 
     /// <summary>A handler that answers at once.</summary>
+    public void Set(Func<TReq, TRes> handler) => myHandler = (_, request) => RdTask.Successful(handler(request));
+
     public void Set(Func<Lifetime, TReq, TRes> handler) => myHandler = (lifetime, request) => RdTask.Successful(handler(lifetime, request));
 
     protected override void Init(Lifetime lifetime)
@@ -61,6 +63,8 @@ namespace JetBrains.Rd.Tasks
       var task = new RdTask<TRes>();
       if (!IsBound)
       {
+        // Both ends in one process: an unbound call with a handler is answered here.
+        if (myHandler != null) return myHandler(lifetime, request);
         task.Set(new InvalidOperationException($"{this} is not bound"));
         return task;
       }

@@ -5,6 +5,7 @@ using DPA.Core.Model;
 using DPA.Core.Model.Session;
 using JetBrains.Annotations;
 using JetBrains.Util;
+using SequencePoint = DPA.Core.Model.Session.SequencePoint;
 
 namespace DPA.Core.Session.Metadata;
 

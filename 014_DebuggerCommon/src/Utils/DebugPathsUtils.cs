@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using JetBrains.Util;
+
+namespace Debugger.Common.Utils
+{
+  /// <summary>
+  /// Compares paths by their folder and file names from the end, whichever separator ('/' or '\') they use.
+  /// </summary>
+  public static class DebugPathsUtils
+  {
+    private static readonly char[] ourSeparators = { '/', '\\' };
+
+    /// <summary>
+    /// The candidate that shares the most trailing names with the path; the first such on a tie, null for no candidates.
+    /// </summary>
+    public static string GetNearestPath(string path, IEnumerable<string> candidates)
+    {
+      string nearest = null;
+      var best = -1;
+      foreach (var candidate in candidates)
+      {
+        var common = CommonTailLength(Split(path), Split(candidate));
+        if (common <= best) continue;
+        best = common;
+        nearest = candidate;
+      }
+      return nearest;
+    }
+
+    /// <summary>
+    /// Cuts the trailing names the two paths share and gives what is left of each: the symbol-side prefix and
+    /// the user-side prefix that replaces it.
+    /// </summary>
+    public static (FileSystemPath symbolPrefix, FileSystemPath userPrefix) GetPrefixMapping(string symbolPath, string userPath)
+    {
+      var common = CommonTailLength(Split(symbolPath), Split(userPath));
+      return (FileSystemPath.TryParse(CutTail(symbolPath, common)), FileSystemPath.TryParse(CutTail(userPath, common)));
+    }
+
+    private static string[] Split(string path) => path.Split(ourSeparators, StringSplitOptions.RemoveEmptyEntries);
+
+    private static int CommonTailLength(string[] left, string[] right)
+    {
+      var count = 0;
+      while (count < left.Length && count < right.Length &&
+             string.Equals(left[left.Length - 1 - count], right[right.Length - 1 - count], StringComparison.OrdinalIgnoreCase))
+        count++;
+      return count;
+    }
+
+    private static string CutTail(string path, int names)
+    {
+      var end = path.TrimEnd(ourSeparators).Length;
+      for (var i = 0; i < names && end > 0; i++)
+        end = path.LastIndexOfAny(ourSeparators, end - 1) is var sep and >= 0 ? sep : 0;
+      return path.Substring(0, end);
+    }
+  }
+}

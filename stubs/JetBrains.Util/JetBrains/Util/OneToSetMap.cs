@@ -23,7 +23,7 @@ public class OneToSetMap<TKey, TValue> where TKey : notnull
     return true;
   }
 
-  public IEnumerable<TValue> GetValuesSafe(TKey key) => myMap.TryGetValue(key, out var values) ? new List<TValue>(values) : new List<TValue>();
+  public ISet<TValue> GetValuesSafe(TKey key) => myMap.TryGetValue(key, out var values) ? new HashSet<TValue>(values) : new HashSet<TValue>();
 
   public void Clear() => myMap.Clear();
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Debugger.Common.ManagedSymbols;
 using Debugger.Common.PathResolution;
 using JetBrains.Util;
@@ -15,6 +16,9 @@ namespace Mono.Debugging.Client
     IManagedSymbolReaderFactory SymbolReaderFactory { get; }
 
     IPathResolutionManager PathResolutionManager { get; }
+
+    /// <summary>Handlers offered a trace breakpoint's message before it goes to the debug output.</summary>
+    IEnumerable<IBreakpointTraceHandler> BreakpointTraceHandler { get; }
 
     /// <summary>Writes a line to the debugger output the IDE shows.</summary>
     void OnDebuggerOutput(bool isStdErr, string text);

@@ -9,15 +9,11 @@ namespace Mono.Debugging.Evaluation
   public class AttemptToInvokeDisabledMethodException : EvaluatorException
   {
     public AttemptToInvokeDisabledMethodException(string methodTitle, StringPresentationKind messagePresentationKind, PresentationFlags presentationFlags)
-      : base($"Evaluation of {methodTitle} is disabled")
+      : base($"Evaluation of {methodTitle} is disabled", presentationFlags, messagePresentationKind)
     {
       MethodTitle = methodTitle;
-      MessagePresentationKind = messagePresentationKind;
-      PresentationFlags = presentationFlags;
     }
 
     public string MethodTitle { get; }
-    public StringPresentationKind MessagePresentationKind { get; }
-    public PresentationFlags PresentationFlags { get; }
   }
 }

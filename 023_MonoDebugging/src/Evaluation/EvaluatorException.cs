@@ -1,18 +1,23 @@
 using System;
+using Mono.Debugging.Client.Values.Render;
 
 namespace Mono.Debugging.Evaluation
 {
   /// <summary>
-  /// An expression could not be evaluated; the message says why and is shown to the user.
+  /// An expression could not be evaluated; the message says why and is shown to the user with the given
+  /// presentation flags and kind (an error by default).
   /// </summary>
   public class EvaluatorException : Exception
   {
-    public EvaluatorException(string message) : base(message)
+    public EvaluatorException(string message,
+      PresentationFlags presentationFlags = PresentationFlags.Error,
+      StringPresentationKind messagePresentationKind = StringPresentationKind.Error) : base(message)
     {
+      PresentationFlags = presentationFlags;
+      MessagePresentationKind = messagePresentationKind;
     }
 
-    public EvaluatorException(string message, Exception innerException) : base(message, innerException)
-    {
-    }
+    public PresentationFlags PresentationFlags { get; }
+    public StringPresentationKind MessagePresentationKind { get; }
   }
 }

@@ -1,5 +1,6 @@
 using JetBrains.Annotations;
 using JetBrains.Application;
+using JetBrains.Application.Parts;
 using JetBrains.dotCover.Core.ProfilerConfigurator;
 using JetBrains.dotCover.Core.Util;
 using JetBrains.dotCover.Model.Interface.Settings;

@@ -1,6 +1,7 @@
 using System;
 using JetBrains.Annotations;
 using JetBrains.Application;
+using JetBrains.Application.Parts;
 using JetBrains.dotCover.Core.ProfilerLauncher;
 using JetBrains.dotCover.Core.Util;
 using JetBrains.dotCover.ViewModels.Interface;

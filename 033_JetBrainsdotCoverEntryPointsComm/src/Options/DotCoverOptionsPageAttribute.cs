@@ -14,5 +14,11 @@ namespace JetBrains.dotCover.EntryPoints.Common.Options
       : base(id, string.Empty, typeOfIcon)
     {
     }
+
+    public DotCoverOptionsPageAttribute([NotNull] string id, Type typeOfIcon, string helpKeyword)
+      : this(id, typeOfIcon)
+    {
+      HelpKeyword = helpKeyword;
+    }
   }
 }

@@ -28,7 +28,7 @@ namespace JetBrains.dotCover.EntryPoints.Common.ContinuousTesting.Actions
                 return false;
 
             var enabled = viewModel.Enable.GetValue();
-            var canNavigate = viewModel.State.GetValue() == CoverageIndicatorState.Issue;
+            var canNavigate = viewModel.State.GetValue() == CoverageIndicatorState.CoveredWithWarnings;
 
             return enabled && canNavigate;
         }

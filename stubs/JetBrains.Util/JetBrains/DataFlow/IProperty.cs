@@ -7,6 +7,8 @@ public interface IProperty<T>
 {
   T Value { get; set; }
 
+  T GetValue() => Value;
+
   /// <summary>
   /// Tells a new watcher the current value, if there is one, then every change.
   /// </summary>

@@ -11,6 +11,18 @@ public class Property<T> : IProperty<T>, ISource<PropertyChangedEventArgs<T>>
   private T myValue;
   private bool myHasValue;
 
+  public Property()
+  {
+  }
+
+  public Property(string id, T value)
+  {
+    Id = id;
+    Value = value;
+  }
+
+  public string? Id { get; }
+
   public T Value
   {
     get => myValue;

@@ -18,6 +18,8 @@ namespace JetBrains.Util
 
     public FileSystemPath Parent => new FileSystemPath(Path.GetDirectoryName(FullPath) ?? "");
 
+    public FileSystemPath Directory => Parent;
+
     public bool IsAbsolute => !IsEmpty && Path.IsPathRooted(FullPath);
 
     public bool IsValidOnCurrentOS => !IsEmpty && FullPath.IndexOfAny(Path.GetInvalidPathChars()) < 0;
@@ -42,7 +44,7 @@ namespace JetBrains.Util
     public void Delete()
     {
       if (File.Exists(FullPath)) File.Delete(FullPath);
-      else if (Directory.Exists(FullPath)) Directory.Delete(FullPath, true);
+      else if (System.IO.Directory.Exists(FullPath)) System.IO.Directory.Delete(FullPath, true);
     }
 
     public void WriteAllBytes(byte[] bytes) => File.WriteAllBytes(FullPath, bytes);

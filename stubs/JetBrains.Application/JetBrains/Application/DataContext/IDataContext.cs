@@ -4,4 +4,8 @@ namespace JetBrains.Application.DataContext;
 
 public interface IDataContext
 {
+  /// <summary>
+  /// Null when the context holds no such value.
+  /// </summary>
+  T? GetData<T>(DataConstant<T> constant) where T : class;
 }

@@ -1,0 +1,7 @@
+// The status of a running coverage profiler.
+namespace JetBrains.dotCover.Core.ProfilerLauncher
+{
+  public interface IProfilerStatus
+  {
+  }
+}

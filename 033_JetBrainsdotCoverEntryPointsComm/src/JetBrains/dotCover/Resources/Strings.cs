@@ -1,0 +1,118 @@
+// The plug-ins' texts: each property reads its string from Strings.resx.
+using System.Resources;
+using JetBrains.Application.I18n;
+
+namespace JetBrains.dotCover.Resources
+{
+  public static class Strings
+  {
+    public static JetResourceManager ResourceManager { get; } =
+      new JetResourceManager(new ResourceManager("JetBrains.dotCover.Resources.Strings", typeof(Strings).Assembly), null);
+
+    public static string CodeInsights_OneCoveringTestFailed => ResourceManager.GetString("CodeInsights_OneCoveringTestFailed");
+    public static string CodeInsights_OneCoveringTestSucceed => ResourceManager.GetString("CodeInsights_OneCoveringTestSucceed");
+    public static string CodeInsights_OneCoveringTestSucceedWithFailed => ResourceManager.GetString("CodeInsights_OneCoveringTestSucceedWithFailed");
+    public static string CodeInsights_OneTestFailed => ResourceManager.GetString("CodeInsights_OneTestFailed");
+    public static string CodeInsights_OneTestSucceed => ResourceManager.GetString("CodeInsights_OneTestSucceed");
+    public static string CodeInsights_OneTestSucceedWithFailed => ResourceManager.GetString("CodeInsights_OneTestSucceedWithFailed");
+    public static string CodeInsights_OutdatedInfo => ResourceManager.GetString("CodeInsights_OutdatedInfo");
+    public static string CodeInsights_SomeCoveringTestsFailed => ResourceManager.GetString("CodeInsights_SomeCoveringTestsFailed");
+    public static string CodeInsights_SomeCoveringTestsSucceed => ResourceManager.GetString("CodeInsights_SomeCoveringTestsSucceed");
+    public static string CodeInsights_SomeCoveringTestsSucceedWithFailed => ResourceManager.GetString("CodeInsights_SomeCoveringTestsSucceedWithFailed");
+    public static string CodeInsights_SomeTestsFailed => ResourceManager.GetString("CodeInsights_SomeTestsFailed");
+    public static string CodeInsights_SomeTestsSucceed => ResourceManager.GetString("CodeInsights_SomeTestsSucceed");
+    public static string CodeInsights_SomeTestsSucceedWithFailed => ResourceManager.GetString("CodeInsights_SomeTestsSucceedWithFailed");
+    public static string ContinuousTestingTurnOff => ResourceManager.GetString("ContinuousTestingTurnOff");
+    public static string ContinuousTestingTurnOn => ResourceManager.GetString("ContinuousTestingTurnOn");
+    public static string CoverageAnalysis => ResourceManager.GetString("CoverageAnalysis");
+    public static string CoveringTests_Text => ResourceManager.GetString("CoveringTests_Text");
+    public static string DotCoverAppendAndEnableContinuousTestingActionText => ResourceManager.GetString("DotCoverAppendAndEnableContinuousTestingActionText");
+    public static string DotCoverAppendTestsToContinuousTestingContextActionText => ResourceManager.GetString("DotCoverAppendTestsToContinuousTestingContextActionText");
+    public static string DotCoverNavigateToNextIssueActionText => ResourceManager.GetString("DotCoverNavigateToNextIssueActionText");
+    public static string DotCoverOptions_ContinuousTesting_BuildMode_Caption => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_BuildMode_Caption");
+    public static string DotCoverOptions_ContinuousTesting_BuildMode_TestProjects => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_BuildMode_TestProjects");
+    public static string DotCoverOptions_ContinuousTesting_BuildMode_TestProjectsAndProjectsWithCoverage => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_BuildMode_TestProjectsAndProjectsWithCoverage");
+    public static string DotCoverOptions_ContinuousTesting_BuildMode_WholeSolution => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_BuildMode_WholeSolution");
+    public static string DotCoverOptions_ContinuousTesting_ContinuousTestingMode_Caption => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_ContinuousTestingMode_Caption");
+    public static string DotCoverOptions_ContinuousTesting_ContinuousTestingMode_CoverNewAndOutdated => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_ContinuousTestingMode_CoverNewAndOutdated");
+    public static string DotCoverOptions_ContinuousTesting_ContinuousTestingMode_RunAll => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_ContinuousTestingMode_RunAll");
+    public static string DotCoverOptions_ContinuousTesting_ContinuousTestingMode_RunNewAndOutdated => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_ContinuousTestingMode_RunNewAndOutdated");
+    public static string DotCoverOptions_ContinuousTesting_CoverAllTestsAtFirstTime_Caption => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_CoverAllTestsAtFirstTime_Caption");
+    public static string DotCoverOptions_ContinuousTesting_HighlightContinuousTestingSession_Caption => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_HighlightContinuousTestingSession_Caption");
+    public static string DotCoverOptions_ContinuousTesting_OnDemand_VsDescription => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_OnDemand_VsDescription");
+    public static string DotCoverOptions_ContinuousTesting_PageTitle => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_PageTitle");
+    public static string DotCoverOptions_ContinuousTesting_ShadowCopyAllFiles_AssembliesAndSymbols => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_ShadowCopyAllFiles_AssembliesAndSymbols");
+    public static string DotCoverOptions_ContinuousTesting_ShadowCopyAllFiles_ByFiler => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_ShadowCopyAllFiles_ByFiler");
+    public static string DotCoverOptions_ContinuousTesting_ShadowCopyAllFiles_Caption => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_ShadowCopyAllFiles_Caption");
+    public static string DotCoverOptions_ContinuousTesting_ShadowCopyCustomFileMask_Caption => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_ShadowCopyCustomFileMask_Caption");
+    public static string DotCoverOptions_ContinuousTesting_ShowStatusBarIndicator_Caption => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_ShowStatusBarIndicator_Caption");
+    public static string DotCoverOptions_ContinuousTesting_TriggerMode_Caption => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_TriggerMode_Caption");
+    public static string DotCoverOptions_ContinuousTesting_TriggerMode_OnBuild => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_TriggerMode_OnBuild");
+    public static string DotCoverOptions_ContinuousTesting_TriggerMode_OnSave => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_TriggerMode_OnSave");
+    public static string DotCoverOptions_ContinuousTesting_TriggerOnAction_Edit => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_TriggerOnAction_Edit");
+    public static string DotCoverOptions_ContinuousTesting_TriggerOnAction_NotAssigned => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_TriggerOnAction_NotAssigned");
+    public static string DotCoverOptions_ContinuousTesting_TriggerOnAction_WithShortcut => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_TriggerOnAction_WithShortcut");
+    public static string DotCoverOptions_ContinuousTesting_TriggerOnAction_WithoutShortcut => ResourceManager.GetString("DotCoverOptions_ContinuousTesting_TriggerOnAction_WithoutShortcut");
+    public static string DotCoverOptions_Diagnostics_CoreLogLevel => ResourceManager.GetString("DotCoverOptions_Diagnostics_CoreLogLevel");
+    public static string DotCoverOptions_Diagnostics_CoreLogLevel_None => ResourceManager.GetString("DotCoverOptions_Diagnostics_CoreLogLevel_None");
+    public static string DotCoverOptions_Diagnostics_CoreLogLevel_Trace => ResourceManager.GetString("DotCoverOptions_Diagnostics_CoreLogLevel_Trace");
+    public static string DotCoverOptions_Diagnostics_CoreLogLevel_Verbose => ResourceManager.GetString("DotCoverOptions_Diagnostics_CoreLogLevel_Verbose");
+    public static string DotCoverOptions_Diagnostics_EnableDotCoverBackendDebug => ResourceManager.GetString("DotCoverOptions_Diagnostics_EnableDotCoverBackendDebug");
+    public static string DotCoverOptions_Diagnostics_EnableDotCoverBackendLogging => ResourceManager.GetString("DotCoverOptions_Diagnostics_EnableDotCoverBackendLogging");
+    public static string DotCoverOptions_Diagnostics_KeepIntermediateResults => ResourceManager.GetString("DotCoverOptions_Diagnostics_KeepIntermediateResults");
+    public static string DotCoverOptions_Diagnostics_PageTitle => ResourceManager.GetString("DotCoverOptions_Diagnostics_PageTitle");
+    public static string DotCoverOptions_Editor_ConsiderUnitTestResultsInHighlightingColors => ResourceManager.GetString("DotCoverOptions_Editor_ConsiderUnitTestResultsInHighlightingColors");
+    public static string DotCoverOptions_Editor_ConsiderUnitTestResultsInHighlightingColors_Description => ResourceManager.GetString("DotCoverOptions_Editor_ConsiderUnitTestResultsInHighlightingColors_Description");
+    public static string DotCoverOptions_Editor_HighlightingEnabled => ResourceManager.GetString("DotCoverOptions_Editor_HighlightingEnabled");
+    public static string DotCoverOptions_Editor_HighlightingMode => ResourceManager.GetString("DotCoverOptions_Editor_HighlightingMode");
+    public static string DotCoverOptions_Editor_HighlightingMode_MarkersAndFullLine => ResourceManager.GetString("DotCoverOptions_Editor_HighlightingMode_MarkersAndFullLine");
+    public static string DotCoverOptions_Editor_HighlightingMode_OnlyFullLine => ResourceManager.GetString("DotCoverOptions_Editor_HighlightingMode_OnlyFullLine");
+    public static string DotCoverOptions_Editor_HighlightingMode_OnlyMarkers => ResourceManager.GetString("DotCoverOptions_Editor_HighlightingMode_OnlyMarkers");
+    public static string DotCoverOptions_Editor_PageTitle => ResourceManager.GetString("DotCoverOptions_Editor_PageTitle");
+    public static string DotCoverOptions_Editor_ShowDocumentCoverageIndicator => ResourceManager.GetString("DotCoverOptions_Editor_ShowDocumentCoverageIndicator");
+    public static string DotCoverOptions_Editor_UseShapedMarkers => ResourceManager.GetString("DotCoverOptions_Editor_UseShapedMarkers");
+    public static string DotCoverOptions_Filtering_AssemblyFilters_Dialog_EmptyValueError => ResourceManager.GetString("DotCoverOptions_Filtering_AssemblyFilters_Dialog_EmptyValueError");
+    public static string DotCoverOptions_Filtering_AssemblyFilters_Dialog_Title_Add => ResourceManager.GetString("DotCoverOptions_Filtering_AssemblyFilters_Dialog_Title_Add");
+    public static string DotCoverOptions_Filtering_AssemblyFilters_Dialog_Title_Edit => ResourceManager.GetString("DotCoverOptions_Filtering_AssemblyFilters_Dialog_Title_Edit");
+    public static string DotCoverOptions_Filtering_AssemblyFilters_Dialog_ValueHeader => ResourceManager.GetString("DotCoverOptions_Filtering_AssemblyFilters_Dialog_ValueHeader");
+    public static string DotCoverOptions_Filtering_AssemblyFilters_EmptyState_AddButtonText => ResourceManager.GetString("DotCoverOptions_Filtering_AssemblyFilters_EmptyState_AddButtonText");
+    public static string DotCoverOptions_Filtering_AssemblyFilters_Header => ResourceManager.GetString("DotCoverOptions_Filtering_AssemblyFilters_Header");
+    public static string DotCoverOptions_Filtering_AssemblyFilters_RemovalConfirmation_Plural => ResourceManager.GetString("DotCoverOptions_Filtering_AssemblyFilters_RemovalConfirmation_Plural");
+    public static string DotCoverOptions_Filtering_AssemblyFilters_RemovalConfirmation_Singular => ResourceManager.GetString("DotCoverOptions_Filtering_AssemblyFilters_RemovalConfirmation_Singular");
+    public static string DotCoverOptions_Filtering_AttributeFilters_Dialog_EmptyValueError => ResourceManager.GetString("DotCoverOptions_Filtering_AttributeFilters_Dialog_EmptyValueError");
+    public static string DotCoverOptions_Filtering_AttributeFilters_Dialog_Title_Add => ResourceManager.GetString("DotCoverOptions_Filtering_AttributeFilters_Dialog_Title_Add");
+    public static string DotCoverOptions_Filtering_AttributeFilters_Dialog_Title_Edit => ResourceManager.GetString("DotCoverOptions_Filtering_AttributeFilters_Dialog_Title_Edit");
+    public static string DotCoverOptions_Filtering_AttributeFilters_Dialog_ValueHeader => ResourceManager.GetString("DotCoverOptions_Filtering_AttributeFilters_Dialog_ValueHeader");
+    public static string DotCoverOptions_Filtering_AttributeFilters_EmptyState_AddButtonText => ResourceManager.GetString("DotCoverOptions_Filtering_AttributeFilters_EmptyState_AddButtonText");
+    public static string DotCoverOptions_Filtering_AttributeFilters_Header => ResourceManager.GetString("DotCoverOptions_Filtering_AttributeFilters_Header");
+    public static string DotCoverOptions_Filtering_AttributeFilters_RemovalConfirmation_Plural => ResourceManager.GetString("DotCoverOptions_Filtering_AttributeFilters_RemovalConfirmation_Plural");
+    public static string DotCoverOptions_Filtering_AttributeFilters_RemovalConfirmation_Singular => ResourceManager.GetString("DotCoverOptions_Filtering_AttributeFilters_RemovalConfirmation_Singular");
+    public static string DotCoverOptions_Filtering_PageTitle => ResourceManager.GetString("DotCoverOptions_Filtering_PageTitle");
+    public static string DotCoverOptions_Filtering_ResultFilters_Description => ResourceManager.GetString("DotCoverOptions_Filtering_ResultFilters_Description");
+    public static string DotCoverOptions_Filtering_RuntimeFilters_Description => ResourceManager.GetString("DotCoverOptions_Filtering_RuntimeFilters_Description");
+    public static string DotCoverOptions_Filtering_RuntimeFilters_Header => ResourceManager.GetString("DotCoverOptions_Filtering_RuntimeFilters_Header");
+    public static string DotCoverOptions_General_PageTitle => ResourceManager.GetString("DotCoverOptions_General_PageTitle");
+    public static string DotCoverOptions_General_ToolWindowActivationMode_AfterEachRun => ResourceManager.GetString("DotCoverOptions_General_ToolWindowActivationMode_AfterEachRun");
+    public static string DotCoverOptions_General_ToolWindowActivationMode_AfterFirstRun => ResourceManager.GetString("DotCoverOptions_General_ToolWindowActivationMode_AfterFirstRun");
+    public static string DotCoverOptions_General_ToolWindowActivationMode_Desctiption => ResourceManager.GetString("DotCoverOptions_General_ToolWindowActivationMode_Desctiption");
+    public static string DotCoverOptions_General_ToolWindowActivationMode_Never => ResourceManager.GetString("DotCoverOptions_General_ToolWindowActivationMode_Never");
+    public static string DotCoverOptions_General_UseNGenImages => ResourceManager.GetString("DotCoverOptions_General_UseNGenImages");
+    public static string DotCoverOptions_General_UseNGenImages_Description => ResourceManager.GetString("DotCoverOptions_General_UseNGenImages_Description");
+    public static string DotCoverSetTestsToContinuousTestingContextActionText => ResourceManager.GetString("DotCoverSetTestsToContinuousTestingContextActionText");
+    public static string DotCoverToggleContinuousTestingActionText => ResourceManager.GetString("DotCoverToggleContinuousTestingActionText");
+    public static string GotoNextUncoveredStatementActionText => ResourceManager.GetString("GotoNextUncoveredStatementActionText");
+    public static string Pencil_Background => ResourceManager.GetString("Pencil_Background");
+    public static string Pencil_GutterMarkers => ResourceManager.GetString("Pencil_GutterMarkers");
+    public static string ShowCoveringTestsActionText => ResourceManager.GetString("ShowCoveringTestsActionText");
+    public static string TriggerContinuousTestingActionText => ResourceManager.GetString("TriggerContinuousTestingActionText");
+    public static string UnitTestCoverage => ResourceManager.GetString("UnitTestCoverage");
+    public static string UnitTestCoverageNotification => ResourceManager.GetString("UnitTestCoverageNotification");
+    public static string UnitTestHostProvider_Cover => ResourceManager.GetString("UnitTestHostProvider_Cover");
+    public static string UnitTestHostProvider_Cover_Format => ResourceManager.GetString("UnitTestHostProvider_Cover_Format");
+    public static string UnitTesting_CoverAllTestsAction_Text => ResourceManager.GetString("UnitTesting_CoverAllTestsAction_Text");
+    public static string UnitTesting_CoverAllTestsFromCurrentSessionAction_Text => ResourceManager.GetString("UnitTesting_CoverAllTestsFromCurrentSessionAction_Text");
+    public static string UnitTesting_CoverAllTestsFromSolutionAction_Text => ResourceManager.GetString("UnitTesting_CoverAllTestsFromSolutionAction_Text");
+    public static string UnitTesting_CoverUnitTestsAction_Text => ResourceManager.GetString("UnitTesting_CoverUnitTestsAction_Text");
+    public static string UnitTestsCoverage_Text => ResourceManager.GetString("UnitTestsCoverage_Text");
+  }
+}

@@ -1,0 +1,8 @@
+// Stands in for the host platform's deferred component: the container creates it when Value is first read.
+
+namespace JetBrains.Application.Components;
+
+public interface ILazy<out T>
+{
+  T Value { get; }
+}

@@ -1,0 +1,9 @@
+// Stands in for the host platform's shorthand instantiation modes of older components.
+
+namespace JetBrains.Application.Parts;
+
+public static class InstantiationEx
+{
+  public const Instantiation LegacyDefault = Instantiation.LegacyDefault;
+  public const Instantiation LegacyDemandAnyThreadSafe = Instantiation.DemandAnyThreadSafe;
+}

@@ -1,0 +1,12 @@
+// Stands in for the host platform's range of settings layers a store is bound to.
+
+namespace JetBrains.Application.Settings;
+
+public sealed class ContextRange
+{
+  private ContextRange(string name) => Name = name;
+
+  public static ContextRange ApplicationWide { get; } = new("ApplicationWide");
+
+  public string Name { get; }
+}

@@ -1,0 +1,11 @@
+// Stands in for the host platform's settings store.
+using JetBrains.Lifetimes;
+
+namespace JetBrains.Application.Settings;
+
+public interface ISettingsStore
+{
+  IContextBoundSettingsStoreLive BindToContextLive(Lifetime lifetime, ContextRange range);
+
+  IContextBoundSettingsStore BindToContextTransient(ContextRange range);
+}

@@ -1,0 +1,10 @@
+// Stands in for the host platform's presentation of an action in menus.
+
+namespace JetBrains.Application.UI.ActionSystem.ActionsRevised.Menu;
+
+public class ActionPresentation
+{
+  public bool Visible { get; set; } = true;
+
+  public string? Text { get; set; }
+}

@@ -1,0 +1,26 @@
+// Stands in for the host platform's attribute that registers a class as a user action, with its text, icon and shortcuts.
+using System;
+
+namespace JetBrains.Application.UI.ActionsRevised.Menu;
+
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class ActionAttribute : Attribute
+{
+  public ActionAttribute(Type resourceType, string textResourceName)
+  {
+    ResourceType = resourceType;
+    TextResourceName = textResourceName;
+  }
+
+  public Type ResourceType { get; }
+
+  public string TextResourceName { get; }
+
+  public Type? Icon { get; set; }
+
+  public string[]? VsShortcuts { get; set; }
+
+  public string[]? IdeaShortcuts { get; set; }
+
+  public int Id { get; set; }
+}

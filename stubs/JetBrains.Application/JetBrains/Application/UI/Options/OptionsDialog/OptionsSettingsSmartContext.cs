@@ -1,0 +1,27 @@
+// Stands in for the host platform's settings context an options page writes to.
+using System;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using JetBrains.Application.Settings;
+
+namespace JetBrains.Application.UI.Options.OptionsDialog;
+
+public class OptionsSettingsSmartContext : IContextBoundSettingsStore
+{
+  private readonly IContextBoundSettingsStore myStore;
+
+  public OptionsSettingsSmartContext(IContextBoundSettingsStore store) => myStore = store;
+
+  public object StoreOptionsTransactionContext => myStore;
+
+  public IContextBoundSettingsStore StoreUnchangedSnapshotContext => myStore;
+
+  public ISettingsStore SettingsStore => myStore.SettingsStore;
+
+  public TValue GetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry) => myStore.GetValue(entry);
+
+  public void SetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry, TValue value, IDictionary<string, object>? keyIndices = null) =>
+    myStore.SetValue(entry, value, keyIndices);
+
+  public void ResetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry) => myStore.ResetValue(entry);
+}

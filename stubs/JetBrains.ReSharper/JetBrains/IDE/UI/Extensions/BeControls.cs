@@ -1,0 +1,31 @@
+// Stands in for the IDE's factory of UI model controls.
+using System.Collections.Generic;
+using System.Linq;
+using JetBrains.Lifetimes;
+using JetBrains.Rider.Model.UIAutomation;
+using JetBrains.UI.RichText;
+
+namespace JetBrains.IDE.UI.Extensions;
+
+public static class BeControls
+{
+  public static BeControl GetLinkButton(string text, Lifetime lifetime, System.Action onClick) => new BeLink(text, onClick);
+
+  public static BeGrid GetGrid(GridOrientation orientation, params (BeControl Control, BeSizingType Sizing)[] children) =>
+    new(orientation, children.Select(c => c.Control).ToList());
+
+  public static BeLabel GetBeRichText(this RichText text) => new(text.Text);
+
+  public static BeTextBox GetBeTextBox(this JetBrains.DataFlow.IProperty<string> text, Lifetime lifetime) => new(text);
+
+  public static T WithDescription<T>(this T control, string description, Lifetime lifetime) where T : BeControl => control;
+
+  public static BeGrid InAutoGrid(this BeControl control, GridOrientation orientation) => new(orientation, new List<BeControl> { control });
+
+  public sealed class BeLink : BeLabel
+  {
+    public BeLink(string text, System.Action onClick) : base(text) => OnClick = onClick;
+
+    public System.Action OnClick { get; }
+  }
+}

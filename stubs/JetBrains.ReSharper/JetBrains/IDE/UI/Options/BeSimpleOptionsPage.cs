@@ -1,0 +1,108 @@
+// Stands in for the IDE's options page built of simple controls bound to settings; the controls are kept in a list the frontend shows.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using JetBrains.Application.Settings;
+using JetBrains.Application.UI.Help;
+using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.Application.UI.Options.OptionsDialog.SimpleOptions.ViewModel;
+using JetBrains.IDE.UI.Extensions;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+using JetBrains.Rider.Model.UIAutomation;
+using JetBrains.UI.RichText;
+
+namespace JetBrains.IDE.UI.Options;
+
+public class BeSimpleOptionsPage
+{
+  private int myIndent;
+
+  public BeSimpleOptionsPage(Lifetime lifetime, OptionsPageContext optionsPageContext, OptionsSettingsSmartContext optionsSettingsSmartContext,
+    bool wrapInScrollablePanel = true)
+  {
+    Lifetime = lifetime;
+    OptionsPageContext = optionsPageContext;
+    OptionsSettingsSmartContext = optionsSettingsSmartContext;
+  }
+
+  public Lifetime Lifetime { get; }
+
+  public OptionsPageContext OptionsPageContext { get; }
+
+  public OptionsSettingsSmartContext OptionsSettingsSmartContext { get; }
+
+  /// <summary>
+  /// The page's controls in order, each with its indent.
+  /// </summary>
+  public List<(int Indent, BeControl Control)> Controls { get; } = new();
+
+  public BeControl AddControl(BeControl control)
+  {
+    Controls.Add((myIndent, control));
+    return control;
+  }
+
+  public BeControl AddText(string text) => AddControl(new BeLabel(text));
+
+  public BeControl AddHeader(string text) => AddControl(new BeLabel(text));
+
+  public BeControl AddCommentText(string text) => AddControl(new BeLabel(text));
+
+  public BeControl AddRichText(RichText text) => AddControl(text.GetBeRichText());
+
+  public BeControl AddSpacer() => AddControl(new BeLabel(""));
+
+  public IDisposable Indent()
+  {
+    myIndent++;
+    return new Unindent(this);
+  }
+
+  public BeSettingControl<bool> AddBoolOption<TKey>(Expression<Func<TKey, bool>> option, string text) =>
+    (BeSettingControl<bool>) AddControl(new BeSettingControl<bool>(text, OptionsSettingsSmartContext, option, null));
+
+  public BeSettingControl<TValue> AddRadioOption<TKey, TValue>(Expression<Func<TKey, TValue>> option, string caption, params RadioOptionPoint[] points) =>
+    (BeSettingControl<TValue>) AddControl(new BeSettingControl<TValue>(caption, OptionsSettingsSmartContext, option, points));
+
+  protected static BeControl GetStringListWithCheckBoxes(Func<IEnumerable<KeyValuePair<string, bool>>> getValues, Action<string, bool> setValue,
+    Action<string> removeValue, string header, string emptyStateAddButtonText, string id, IIconHost iconHost, IDialogHost dialogHost,
+    IWindowBranding windowBranding, Action<IReadOnlyList<StringListItem>, StringListItem?> addOrEdit,
+    Func<IReadOnlyList<StringListItem>, string> removalConfirmation) =>
+    new BeStringList(header, getValues, setValue, removeValue, addOrEdit);
+
+  protected static BeControl GetEditDialog<T>(Lifetime lifetime, Func<Lifetime, string?, T> createData, Func<Lifetime, T, BeControl> createControl,
+    Action<T> onOk, string title, string? initialValue)
+  {
+    var data = createData(lifetime, initialValue);
+    return new BeDialog(title, createControl(lifetime, data), () => onOk(data));
+  }
+
+  /// <summary>
+  /// Replaces the selected item's value with the new one, or adds it when nothing is selected.
+  /// </summary>
+  protected static void ApplyNewValue(IReadOnlyList<StringListItem> items, StringListItem? selectedItem, string value)
+  {
+    var list = items.FirstOrDefault()?.List;
+    if (list == null) return;
+    if (selectedItem != null && selectedItem.Value != value) list.RemoveValue(selectedItem.Value);
+    list.SetValue(value, selectedItem?.Checked ?? true);
+  }
+
+  protected static void AddSolutionLayerIsDefaultNotification(BeSimpleOptionsPage page, Lifetime lifetime, IIconHost iconHost, HelpSystem helpSystem,
+    bool showHelpLink) => page.AddText("Settings are saved to the solution layer by default.");
+
+  protected static OptionsSettingsSmartContext GetOptionsSettingsSmartContextForSolutionIfAvailable(OptionsSettingsSmartContext context,
+    ISettingsStore settingsStore, Lifetime lifetime, ISolution? solution, IContextBoundSettingsStore snapshot) => context;
+
+  private sealed class Unindent : IDisposable
+  {
+    private readonly BeSimpleOptionsPage myPage;
+
+    public Unindent(BeSimpleOptionsPage page) => myPage = page;
+
+    public void Dispose() => myPage.myIndent--;
+  }
+}

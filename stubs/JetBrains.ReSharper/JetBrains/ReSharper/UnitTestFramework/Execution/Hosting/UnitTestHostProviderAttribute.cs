@@ -1,0 +1,13 @@
+// Stands in for the IDE's attribute registering a test run host.
+using System;
+using JetBrains.Application.Parts;
+
+namespace JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
+
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class UnitTestHostProviderAttribute : Attribute
+{
+  public UnitTestHostProviderAttribute(Instantiation instantiation = Instantiation.LegacyDefault) => Instantiation = instantiation;
+
+  public Instantiation Instantiation { get; }
+}

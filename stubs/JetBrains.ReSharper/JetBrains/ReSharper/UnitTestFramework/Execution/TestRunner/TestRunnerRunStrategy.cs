@@ -1,0 +1,13 @@
+// Stands in for the IDE's strategy of running tests in a test runner process.
+using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
+
+namespace JetBrains.ReSharper.UnitTestFramework.Execution.TestRunner;
+
+public class TestRunnerRunStrategy : IRunStrategy
+{
+  public bool Cancelled { get; private set; }
+
+  public void Cancel(IUnitTestRun run) => Cancelled = true;
+
+  public void Abort(IUnitTestRun run) => Cancelled = true;
+}

@@ -1,0 +1,9 @@
+// Stands in for the IDE's UI model of how a grid cell is sized.
+
+namespace JetBrains.Rider.Model.UIAutomation;
+
+public enum BeSizingType
+{
+  FIT,
+  STAR
+}

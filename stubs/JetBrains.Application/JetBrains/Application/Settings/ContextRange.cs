@@ -1,12 +1,7 @@
-// Stands in for the host platform's range of settings layers a store is bound to.
-
+// Stands in for the host platform's range of contexts a settings store is bound to.
 namespace JetBrains.Application.Settings;
 
-public sealed class ContextRange
+public class ContextRange
 {
-  private ContextRange(string name) => Name = name;
-
-  public static ContextRange ApplicationWide { get; } = new("ApplicationWide");
-
-  public string Name { get; }
+  public static readonly ContextRange ApplicationWide = new();
 }

@@ -7,11 +7,12 @@ namespace JetBrains.Application.Settings;
 
 public interface IContextBoundSettingsStore
 {
+  TValue GetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry);
+  void SetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry, TValue value);
+
   ISettingsStore SettingsStore { get; }
 
-  TValue GetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry);
-
-  void SetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry, TValue value, IDictionary<string, object>? keyIndices = null);
+  void SetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry, TValue value, IDictionary<string, object>? keyIndices);
 
   void ResetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry);
 }

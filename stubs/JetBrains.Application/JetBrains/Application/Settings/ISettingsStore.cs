@@ -1,11 +1,12 @@
-// Stands in for the host platform's settings store.
+// Stands in for the host platform's settings store, bound to a context before it is read.
+using JetBrains.Application.Settings.Implementation;
 using JetBrains.Lifetimes;
 
 namespace JetBrains.Application.Settings;
 
 public interface ISettingsStore
 {
-  IContextBoundSettingsStoreLive BindToContextLive(Lifetime lifetime, ContextRange range);
-
-  IContextBoundSettingsStore BindToContextTransient(ContextRange range);
+  IContextBoundSettingsStore BindToContextTransient(ContextRange context);
+  IContextBoundSettingsStoreLive BindToContextLive(Lifetime lifetime, ContextRange context);
+  IContextBoundSettingsStore BindToMountPointsTransient(ImmutableContextBoundMountPoints mountPoints);
 }

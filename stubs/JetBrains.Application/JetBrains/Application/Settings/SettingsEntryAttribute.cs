@@ -1,4 +1,4 @@
-// Stands in for the host platform's attribute of a settings key member: its default value and description.
+// Stands in for the host platform's attribute that gives a settings key entry its default value.
 using System;
 
 namespace JetBrains.Application.Settings;
@@ -6,16 +6,16 @@ namespace JetBrains.Application.Settings;
 [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
 public sealed class SettingsEntryAttribute : Attribute
 {
-  public SettingsEntryAttribute(object defaultValue, Type resourceType, string descriptionResourceName)
+  public SettingsEntryAttribute(object defaultValue, string description)
   {
     DefaultValue = defaultValue;
-    ResourceType = resourceType;
-    DescriptionResourceName = descriptionResourceName;
+    Description = description;
+  }
+
+  public SettingsEntryAttribute(object defaultValue, Type resourceType, string descriptionResourceName) : this(defaultValue, descriptionResourceName)
+  {
   }
 
   public object DefaultValue { get; }
-
-  public Type ResourceType { get; }
-
-  public string DescriptionResourceName { get; }
+  public string Description { get; }
 }

@@ -1,5 +1,6 @@
 // Stands in for the IDE's control bound to one settings entry (check box, radio group or text box).
 using System;
+using System.Linq;
 using System.Linq.Expressions;
 using JetBrains.Application.Settings;
 using JetBrains.Application.UI.Options.OptionsDialog.SimpleOptions.ViewModel;
@@ -20,9 +21,10 @@ public sealed class BeSettingControl<TValue> : BeControl
     Points = points;
     var keyType = entry.Parameters[0].Type;
     var get = typeof(IContextBoundSettingsStore).GetMethod(nameof(IContextBoundSettingsStore.GetValue))!.MakeGenericMethod(keyType, typeof(TValue));
-    var set = typeof(IContextBoundSettingsStore).GetMethod(nameof(IContextBoundSettingsStore.SetValue))!.MakeGenericMethod(keyType, typeof(TValue));
+    var set = typeof(IContextBoundSettingsStore).GetMethods().Single(m => m.Name == nameof(IContextBoundSettingsStore.SetValue) && m.GetParameters().Length == 2)
+      .MakeGenericMethod(keyType, typeof(TValue));
     myGet = () => (TValue) get.Invoke(myStore, new object[] { entry })!;
-    mySet = value => set.Invoke(myStore, new object?[] { entry, value, null });
+    mySet = value => set.Invoke(myStore, new object?[] { entry, value });
   }
 
   public string Text { get; }

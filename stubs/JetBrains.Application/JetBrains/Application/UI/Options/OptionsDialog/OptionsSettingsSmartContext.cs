@@ -20,7 +20,9 @@ public class OptionsSettingsSmartContext : IContextBoundSettingsStore
 
   public TValue GetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry) => myStore.GetValue(entry);
 
-  public void SetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry, TValue value, IDictionary<string, object>? keyIndices = null) =>
+  public void SetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry, TValue value) => myStore.SetValue(entry, value);
+
+  public void SetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry, TValue value, IDictionary<string, object>? keyIndices) =>
     myStore.SetValue(entry, value, keyIndices);
 
   public void ResetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry) => myStore.ResetValue(entry);

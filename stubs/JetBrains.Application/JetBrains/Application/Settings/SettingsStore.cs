@@ -1,0 +1,60 @@
+// Stands in for the host platform's settings store: values kept in memory, keyed by settings key and entry; an entry never set reads as its [SettingsEntry] default.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using System.Reflection;
+using JetBrains.Application.Settings.Implementation;
+using JetBrains.Collections.Viewable;
+using JetBrains.DataFlow;
+using JetBrains.Lifetimes;
+
+namespace JetBrains.Application.Settings;
+
+[ShellComponent]
+public class SettingsStore : ISettingsStore, IContextBoundSettingsStoreLive
+{
+  private readonly ConcurrentDictionary<string, object> myValues = new();
+  private readonly Signal<string> myChanged = new();
+
+  public IContextBoundSettingsStore BindToContextTransient(ContextRange context) => this;
+  public IContextBoundSettingsStoreLive BindToContextLive(Lifetime lifetime, ContextRange context) => this;
+  public IContextBoundSettingsStore BindToMountPointsTransient(ImmutableContextBoundMountPoints mountPoints) => this;
+
+  ISettingsStore IContextBoundSettingsStore.SettingsStore => this;
+
+  public TValue GetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry)
+  {
+    var member = ((MemberExpression) entry.Body).Member;
+    if (myValues.TryGetValue(typeof(TKey).FullName + "." + member.Name, out var value)) return (TValue) value;
+    var defaultValue = member.GetCustomAttribute<SettingsEntryAttribute>()?.DefaultValue;
+    return defaultValue is TValue typed ? typed : default;
+  }
+
+  public void SetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry, TValue value) => SetValue(entry, value, null);
+
+  public void SetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry, TValue value, IDictionary<string, object>? keyIndices)
+  {
+    var id = typeof(TKey).FullName + "." + ((MemberExpression) entry.Body).Member.Name;
+    myValues[id] = value!;
+    myChanged.Fire(id);
+  }
+
+  public void ResetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry)
+  {
+    var id = typeof(TKey).FullName + "." + ((MemberExpression) entry.Body).Member.Name;
+    myValues.TryRemove(id, out _);
+    myChanged.Fire(id);
+  }
+
+  public IProperty<TValue> GetValueProperty<TKey, TValue>(Lifetime lifetime, Expression<Func<TKey, TValue>> entry)
+  {
+    var id = typeof(TKey).FullName + "." + ((MemberExpression) entry.Body).Member.Name;
+    var property = new Property<TValue>(id, GetValue(entry));
+    myChanged.Advise(lifetime, changed =>
+    {
+      if (changed == id) property.Value = GetValue(entry);
+    });
+    return property;
+  }
+}

@@ -376,9 +376,9 @@ public class DotCoverRiderMarkupModelContributor
     // A background is needed when the mode is not line-markers-only and the statement either has
     // no background yet or its old one is being removed. The second check keeps existing,
     // unchanged backgrounds from being duplicated.
-    bool flag = HighlightingModeSerializer.ParseOrGetDefault(myProperties.HighlightingModeString.Value) != HighlightingMode.LineMarkers && (!context.ValidDocumentInfo.StatementBackgrounds.ContainsKey(statementId) || context.Statements.StatementsToRemoveBackgrounds.Contains(statementId));
+    bool flag = HighlightingModeSerializer.ParseOrGetDefault(myProperties.HighlightingModeString.Value) != HighlightingMode.OnlyMarkers && (!context.ValidDocumentInfo.StatementBackgrounds.ContainsKey(statementId) || context.Statements.StatementsToRemoveBackgrounds.Contains(statementId));
     // The same rule for line markers, applied when the mode is not background-only.
-    bool flag2 = HighlightingModeSerializer.ParseOrGetDefault(myProperties.HighlightingModeString.Value) != HighlightingMode.Background && (!context.ValidDocumentInfo.StatementLineMarkers.ContainsKey(statementId) || context.Statements.StatementsToRemoveLineMarkers.Contains(statementId));
+    bool flag2 = HighlightingModeSerializer.ParseOrGetDefault(myProperties.HighlightingModeString.Value) != HighlightingMode.OnlyFullLine && (!context.ValidDocumentInfo.StatementLineMarkers.ContainsKey(statementId) || context.Statements.StatementsToRemoveLineMarkers.Contains(statementId));
     if (!flag && !flag2)
     {
       return;

@@ -157,15 +157,15 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting
       }
       else
       {
-        // With no highlighting mode every background goes; otherwise only statements whose ranges
+        // In markers-only mode every background goes; otherwise only statements whose ranges
         // changed lose theirs.
-        if (highlightingMode == HighlightingMode.None)
+        if (highlightingMode == HighlightingMode.OnlyMarkers)
           StatementsToRemoveBackgrounds.AddRange(validDocumentInfo.StatementBackgrounds.Keys);
         else if (args.StatementsWithChangedRanges.Count > 0)
           StatementsToRemoveBackgrounds.AddRange(args.StatementsWithChangedRanges);
 
-        // Totals mode shows no line markers, so all are removed.
-        if (highlightingMode == HighlightingMode.Totals)
+        // Line-backgrounds-only mode shows no line markers, so all are removed.
+        if (highlightingMode == HighlightingMode.OnlyFullLine)
           StatementsToRemoveLineMarkers.AddRange(validDocumentInfo.StatementLineMarkers.Keys);
         else if (args.StatementsWithChangedRanges.Count > 0)
         {

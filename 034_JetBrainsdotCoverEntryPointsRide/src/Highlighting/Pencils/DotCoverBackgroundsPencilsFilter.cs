@@ -33,7 +33,7 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting.Pencils
     /// </summary>
     protected override bool FromHighlightingSettings(bool highlightingEnable, HighlightingMode highlightingMode)
     {
-      return highlightingEnable && highlightingMode != HighlightingMode.GUTTER_MARKS;
+      return highlightingEnable && highlightingMode != HighlightingMode.OnlyMarkers;
     }
 
     protected override (bool, HighlightingMode) ToHighlightingSettings(bool value, IContextBoundSettingsStore oldValuesSource)
@@ -45,9 +45,9 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting.Pencils
       if (value)
       {
         if (highlightingEnable)
-          return (true, highlightingMode == HighlightingMode.GUTTER_MARKS ? HighlightingMode.BOTH : highlightingMode);
+          return (true, highlightingMode == HighlightingMode.OnlyMarkers ? HighlightingMode.MarkersAndFullLine : highlightingMode);
 
-        return (true, HighlightingMode.LINES);
+        return (true, HighlightingMode.OnlyFullLine);
       }
 
       if (!highlightingEnable)
@@ -57,10 +57,10 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting.Pencils
       // backgrounds were the only style.
       switch (highlightingMode)
       {
-        case HighlightingMode.LINES:
+        case HighlightingMode.OnlyFullLine:
           return (false, highlightingMode);
-        case HighlightingMode.BOTH:
-          return (true, HighlightingMode.GUTTER_MARKS);
+        case HighlightingMode.MarkersAndFullLine:
+          return (true, HighlightingMode.OnlyMarkers);
         default:
           return (true, highlightingMode);
       }

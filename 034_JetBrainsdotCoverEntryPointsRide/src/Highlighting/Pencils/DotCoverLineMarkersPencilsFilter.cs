@@ -33,7 +33,7 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting.Pencils
     /// </summary>
     protected override bool FromHighlightingSettings(bool highlightingEnable, HighlightingMode highlightingMode)
     {
-      return highlightingEnable && highlightingMode != HighlightingMode.LINES;
+      return highlightingEnable && highlightingMode != HighlightingMode.OnlyFullLine;
     }
 
     protected override (bool, HighlightingMode) ToHighlightingSettings(bool value, IContextBoundSettingsStore oldValuesSource)
@@ -46,9 +46,9 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting.Pencils
       if (value)
       {
         if (highlightingEnable)
-          return (true, highlightingMode == HighlightingMode.LINES ? HighlightingMode.BOTH : highlightingMode);
+          return (true, highlightingMode == HighlightingMode.OnlyFullLine ? HighlightingMode.MarkersAndFullLine : highlightingMode);
 
-        return (true, HighlightingMode.GUTTER_MARKS);
+        return (true, HighlightingMode.OnlyMarkers);
       }
 
       if (!highlightingEnable)
@@ -58,10 +58,10 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting.Pencils
       // were the only style.
       switch (highlightingMode)
       {
-        case HighlightingMode.GUTTER_MARKS:
+        case HighlightingMode.OnlyMarkers:
           return (false, highlightingMode);
-        case HighlightingMode.BOTH:
-          return (true, HighlightingMode.LINES);
+        case HighlightingMode.MarkersAndFullLine:
+          return (true, HighlightingMode.OnlyFullLine);
         default:
           return (true, highlightingMode);
       }

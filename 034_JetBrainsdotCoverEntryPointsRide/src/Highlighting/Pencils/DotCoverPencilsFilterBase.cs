@@ -1,6 +1,7 @@
 using JetBrains.Annotations;
 using JetBrains.Application.Settings;
 using JetBrains.DataFlow;
+using JetBrains.Lifetimes;
 using JetBrains.dotCover.Model.Interface.Highlighting;
 using JetBrains.dotCover.Model.Settings;
 using JetBrains.ReSharper.Feature.Services.Pencils.Filters;
@@ -15,6 +16,20 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting.Pencils
   internal abstract class DotCoverPencilsFilterBase : PencilsFilterBase, ICustomPencilsFilter
   {
     private readonly ISimpleSignal myTryToSetValue;
+
+    /// <summary>
+    /// The toggle changes whenever either of the two highlighting settings changes.
+    /// </summary>
+    protected DotCoverPencilsFilterBase(Lifetime lifetime, string id, string presentableText, IProperty<bool> isVisible, bool isEnabledByDefault,
+      ISettingsStore settingsStore, ISimpleSignal tryToSetValue)
+      : base(id, presentableText, isVisible, isEnabledByDefault)
+    {
+      myTryToSetValue = tryToSetValue;
+      Changed = new SimpleSignal(id + ".Changed");
+      var store = settingsStore.BindToContextLive(lifetime, ContextRange.ApplicationWide);
+      store.GetValueProperty(lifetime, EditorSettingsKey.HighlightingEnabledExpression).Change.Advise_NoAcknowledgement(lifetime, Changed.Fire);
+      store.GetValueProperty(lifetime, EditorSettingsKey.HighlightingModeStringExpression).Change.Advise_NoAcknowledgement(lifetime, Changed.Fire);
+    }
 
     public ISimpleSignal Changed { get; }
     /// <summary>

@@ -15,7 +15,7 @@ namespace JetBrains.Application.Settings;
 public class SettingsStore : ISettingsStore, IContextBoundSettingsStoreLive
 {
   private readonly ConcurrentDictionary<string, object> myValues = new();
-  private readonly Signal<string> myChanged = new();
+  private readonly Collections.Viewable.Signal<string> myChanged = new();
 
   public IContextBoundSettingsStore BindToContextTransient(ContextRange context) => this;
   public IContextBoundSettingsStoreLive BindToContextLive(Lifetime lifetime, ContextRange context) => this;

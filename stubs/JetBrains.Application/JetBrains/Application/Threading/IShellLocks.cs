@@ -2,6 +2,6 @@
 
 namespace JetBrains.Application.Threading;
 
-public interface IShellLocks
+public interface IShellLocks : IThreading
 {
 }

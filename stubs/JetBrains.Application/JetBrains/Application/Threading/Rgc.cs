@@ -1,0 +1,9 @@
+// Stands in for the host platform's kinds of primary-thread guard.
+
+namespace JetBrains.Application.Threading;
+
+public enum Rgc
+{
+  Guarded,
+  Invisible
+}

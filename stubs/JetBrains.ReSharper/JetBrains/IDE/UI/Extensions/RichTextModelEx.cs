@@ -1,0 +1,18 @@
+// Stands in for the IDE's conversion of formatted text into its protocol model.
+using System.Collections.Generic;
+using System.Linq;
+using JetBrains.Rider.Model;
+using JetBrains.UI.RichText;
+
+namespace JetBrains.IDE.UI.Extensions;
+
+public static class RichTextModelEx
+{
+  public static RichTextModel ToModelRichText(this RichText text) => new(new List<RichStringModel> { new(text.Text) });
+
+  /// <summary>
+  /// One line of the block per line of the text.
+  /// </summary>
+  public static RichTextModel ToModelRichTextBlock(this RichText text) =>
+    new(text.Text.Split('\n').Select(line => new RichStringModel(line)).ToList());
+}

@@ -1,0 +1,90 @@
+// Stands in for the data-flow library's helpers that watch a property's value.
+using System;
+using JetBrains.Collections.Viewable;
+using JetBrains.Diagnostics;
+using JetBrains.Core;
+using JetBrains.Lifetimes;
+using JetBrains.Util;
+
+namespace JetBrains.DataFlow;
+
+public static class DataFlowPropertyEx
+{
+  /// <summary>
+  /// Runs the handler for each value, with a lifetime that ends when the value changes.
+  /// </summary>
+  public static void ForEachValue<T>(this IProperty<T> property, Lifetime lifetime, Action<Lifetime, T> handler)
+  {
+    var lifetimes = new SequentialLifetimes(lifetime);
+    property.Change.Advise(lifetime, args =>
+    {
+      if (args.HasNew) handler(lifetimes.Next(), args.New);
+    });
+  }
+
+  public static void ForEachValue_NotNull<T>(this IProperty<T> property, Lifetime lifetime, Action<Lifetime, T> handler) where T : class =>
+    property.ForEachValue(lifetime, (lt, value) =>
+    {
+      if (value != null) handler(lt, value);
+    });
+
+  public static void WhenTrue(this IProperty<bool> property, Lifetime lifetime, Action<Lifetime> handler) =>
+    property.ForEachValue(lifetime, (lt, value) =>
+    {
+      if (value) handler(lt);
+    });
+
+  public static void WhenFalse(this IProperty<bool> property, Lifetime lifetime, Action<Lifetime> handler) =>
+    property.ForEachValue(lifetime, (lt, value) =>
+    {
+      if (!value) handler(lt);
+    });
+
+  public static void WhenNotNull<T>(this IProperty<T> property, Lifetime lifetime, Action<Lifetime, T> handler) where T : class =>
+    property.ForEachValue_NotNull(lifetime, handler);
+
+  public static IProperty<bool> MakeFlag_NotNull<T>(this IProperty<T> property) where T : class
+  {
+    var flag = new Property<bool>("NotNull", property.Value != null);
+    property.Change.Advise(Lifetime.Eternal, args => flag.Value = args.New != null);
+    return flag;
+  }
+
+  public static void SetValue<T>(this IProperty<T> property, T value) => property.Value = value;
+
+  /// <summary>
+  /// Changes after the current value only.
+  /// </summary>
+  public static void Advise_NoAcknowledgement<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, Action handler)
+  {
+    var acknowledged = false;
+    change.Advise(lifetime, _ =>
+    {
+      if (acknowledged) handler();
+    });
+    acknowledged = true;
+  }
+
+  public static void Advise_HasNew<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, Action<PropertyChangedEventArgs<T>> handler) =>
+    change.Advise(lifetime, args =>
+    {
+      if (args.HasNew) handler(args);
+    });
+
+  public static void Advise_NewNotNull<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, Action<PropertyChangedEventArgs<T>> handler) =>
+    change.Advise(lifetime, args =>
+    {
+      if (args.HasNew && args.New != null) handler(args);
+    });
+
+  public static void Advise<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, Action handler) =>
+    change.Advise(lifetime, _ => handler());
+
+  public static void FlowInto<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, ISimpleSignal target) =>
+    change.Advise(lifetime, _ => target.Fire());
+
+  public static void FlowInto(this ISource<Unit> source, Lifetime lifetime, ISimpleSignal target) => source.Advise(lifetime, _ => target.Fire());
+
+  public static void LogChanges<T>(this IProperty<T> property, Lifetime lifetime, ILogger logger) =>
+    property.Change.Advise(lifetime, args => logger.Trace($"{(property as Property<T>)?.Id} = {args.New}"));
+}

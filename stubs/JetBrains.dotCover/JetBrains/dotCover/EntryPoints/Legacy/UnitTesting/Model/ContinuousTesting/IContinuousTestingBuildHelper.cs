@@ -1,0 +1,7 @@
+// Stands in for the coverage engine's helper deciding what continuous testing builds.
+
+namespace JetBrains.dotCover.EntryPoints.Legacy.UnitTesting.Model.ContinuousTesting;
+
+public interface IContinuousTestingBuildHelper
+{
+}

@@ -1,0 +1,7 @@
+// Stands in for the coverage engine's registry of builds continuous testing started itself.
+
+namespace JetBrains.dotCover.EntryPoints.Legacy.UnitTesting.Model.ContinuousTesting;
+
+public interface IContinuousTestingOwnBuildsRegistry
+{
+}

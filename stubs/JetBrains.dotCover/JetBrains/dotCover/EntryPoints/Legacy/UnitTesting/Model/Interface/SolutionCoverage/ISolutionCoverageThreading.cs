@@ -1,0 +1,7 @@
+// Stands in for the coverage engine's threads of solution coverage.
+
+namespace JetBrains.dotCover.EntryPoints.Legacy.UnitTesting.Model.Interface.SolutionCoverage;
+
+public interface ISolutionCoverageThreading
+{
+}

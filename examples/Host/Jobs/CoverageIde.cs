@@ -1,0 +1,132 @@
+// Plays the IDE for the coverage plug-ins: the component host with the plug-ins' components, the solution's tests read from a coverage folder, the frontend's licence check.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using JetBrains.Application;
+using JetBrains.Application.Components;
+using JetBrains.Application.DataContext;
+using JetBrains.Application.Processes;
+using JetBrains.Application.Settings;
+using JetBrains.dotCover.EntryPoints.Rider.Backend;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+using JetBrains.ProjectModel.DataContext;
+using JetBrains.ReSharper.UnitTestFramework;
+using JetBrains.ReSharper.UnitTestFramework.Elements;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
+using JetBrains.Rider.Backend.Features;
+using JetBrains.Rider.Backend.Platform.Icons;
+using JetBrains.Rider.Backend.Product;
+using JetBrains.Rider.Model;
+using JetBrains.Util.Dotnet.TargetFrameworkIds;
+using JetBrains.Util.Logging;
+
+namespace Host.Jobs
+{
+  public class CoverageIde
+  {
+    public CoverageIde(Lifetime lifetime, string folder)
+    {
+      Folder = Path.GetFullPath(folder);
+      Lines = CoverageLine.Read(Path.Combine(Folder, "coverage.txt"));
+      var framework = new TargetFrameworkId(true, new Version(10, 0));
+      Tests = Lines.SelectMany(l => l.Hits.Keys).Distinct().OrderBy(t => t).Select(t => (IUnitTestElement) new TestElement(t, framework)).ToList();
+      UnitTestLauncher.Instance.SolutionElements = Tests;
+      UnitTestLauncher.Instance.RunnerStartInfo = _ => new System.Diagnostics.ProcessStartInfo("/bin/sh",
+        "-c \"echo test runner: profiling=$CORECLR_ENABLE_PROFILING profiler=$CORECLR_PROFILER\"");
+
+      var assemblies = new[]
+      {
+        typeof(JetBrains.dotCover.EntryPoints.Common.ZoneMarker).Assembly,
+        typeof(JetBrains.dotCover.EntryPoints.Rider.Backend.ZoneMarker).Assembly,
+        typeof(JetBrains.dotCover.Workspace.IWorkspace).Assembly,
+        typeof(SettingsStore).Assembly,
+        typeof(SolutionModel).Assembly,
+      };
+      Catalog = new ComponentCatalog(assemblies, typeof(IRiderProductEnvironmentZone));
+      Shell = new ComponentContainer(lifetime)
+        .Register(new DotNetProcessStartInfoPatcher())
+        .Register(new IconHost())
+        .Register(Logger.GetLogger("Host"))
+        .Register(new ReflectionModels().IdeModel)
+        .Register(Catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)))
+        .Compose();
+      Solution = new HostSolution(lifetime, Shell);
+      Solution.Register(SolutionModel).Register(Catalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute)));
+      // The IDE keeps one run host per id: a host that derives from another replaces it.
+      var hostTypes = Catalog.ComponentsMarkedWith(typeof(UnitTestHostProviderAttribute)).ToList();
+      hostTypes.RemoveAll(t => hostTypes.Any(other => other != t && t.IsAssignableFrom(other)));
+      Solution.Register(hostTypes).Compose();
+      foreach (var host in Solution.GetComponents<IHostProvider>()) UnitTestHost.Instance.Register(host);
+      foreach (var host in Solution.GetComponents<IHostProviderDescriptor>()) UnitTestHost.Instance.Register(host);
+      Model = SolutionModel.GetCurrentSolution().GetDotCoverModel();
+    }
+
+    public string Folder { get; }
+
+    public IReadOnlyList<CoverageLine> Lines { get; }
+
+    public IReadOnlyList<IUnitTestElement> Tests { get; }
+
+    public ComponentCatalog Catalog { get; }
+
+    public ComponentContainer Shell { get; }
+
+    public HostSolution Solution { get; }
+
+    public SolutionModel SolutionModel { get; } = new();
+
+    public DotCoverModel Model { get; }
+
+    public IContextBoundSettingsStore Settings => Shell.GetComponent<ISettingsStore>().BindToContextTransient(ContextRange.ApplicationWide);
+
+    public DictionaryDataContext Context() => new DictionaryDataContext().With(ProjectModelDataConstants.SOLUTION, (ISolution) Solution);
+
+    /// <summary>
+    /// The frontend's licence check: the licence stand-in has no licence to give.
+    /// </summary>
+    public static bool IsLicensed() => false;
+
+    public sealed class TestElement : IUnitTestElement, IUnitTestProvider
+    {
+      public TestElement(string name, TargetFrameworkId framework)
+      {
+        ShortName = name;
+        TargetFrameworkId = framework;
+      }
+
+      public string ShortName { get; }
+
+      public IUnitTestProvider Provider => this;
+
+      public IProject Project => null;
+
+      public TargetFrameworkId TargetFrameworkId { get; }
+
+      public bool IsSupported(IHostProvider hostProvider, IProject project, TargetFrameworkId targetFrameworkId) => true;
+
+      public override string ToString() => ShortName;
+    }
+
+    private sealed class ReflectionModels
+    {
+      public DotCoverIdeModel IdeModel { get; } = new JetBrains.Rd.Reflection.ReflectionRdActivator(new JetBrains.Rd.Reflection.ReflectionSerializers()).Activate<DotCoverIdeModel>();
+    }
+  }
+
+  /// <summary>
+  /// One line of coverage.txt: where a statement is and how often each test ran it.
+  /// </summary>
+  public sealed record CoverageLine(string Assembly, string Type, string Method, string File, int Line, IReadOnlyDictionary<string, int> Hits)
+  {
+    public static IReadOnlyList<CoverageLine> Read(string path) =>
+      System.IO.File.ReadAllLines(path).Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l =>
+      {
+        var parts = l.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var hits = parts.Skip(5).Select(p => p.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]));
+        return new CoverageLine(parts[0], parts[1], parts[2], parts[3], int.Parse(parts[4]), hits);
+      }).ToList();
+  }
+}

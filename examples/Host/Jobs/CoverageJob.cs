@@ -1,0 +1,119 @@
+// Plays the IDE and its frontend for the coverage plug-ins on a solution folder: each step is one job of the plug-ins.
+using System;
+using System.Linq;
+using JetBrains.Application.Settings;
+using JetBrains.Core;
+using JetBrains.dotCover.EntryPoints.Common.ContinuousTesting.Actions;
+using JetBrains.dotCover.EntryPoints.Common.Options;
+using JetBrains.dotCover.EntryPoints.Common.UnitTesting.Actions;
+using JetBrains.dotCover.EntryPoints.Legacy.Filtering.Model.Interface;
+using JetBrains.dotCover.EntryPoints.Legacy.UnitTesting.Model.ContinuousTesting.Controller;
+using JetBrains.dotCover.EntryPoints.Legacy.UnitTesting.Model.Interface.ContinuousTesting;
+using JetBrains.dotCover.Model.Settings;
+using JetBrains.IDE.UI.Options;
+using JetBrains.Lifetimes;
+using JetBrains.ReSharper.Feature.Services.Pencils.Filters;
+using JetBrains.ReSharper.UnitTestFramework.Criteria;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
+using JetBrains.ReSharper.UnitTestFramework.Session;
+using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
+
+namespace Host.Jobs
+{
+  public class CoverageJob : IHostJob
+  {
+    public string Name => "coverage";
+
+    public string Usage => "<folder>: the coverage plug-ins on the solution in <folder> (coverage.txt: per-line hit counts)";
+
+    public int Run(string[] args)
+    {
+      if (args.Length < 1)
+      {
+        Console.Error.WriteLine("usage: coverage <folder>");
+        return 1;
+      }
+      using var definition = new LifetimeDefinition();
+      var ide = new CoverageIde(definition.Lifetime, args[0]);
+      var ok = CoverTests(ide, Console.WriteLine) != null;
+      ok &= ContinuousTesting(ide, Console.WriteLine) == (0, 1);
+      ok &= TurnOnPencil(ide, Console.WriteLine) == false;
+      ok &= StoreFilter(ide, "*.Tests", Console.WriteLine).Length == 1;
+      Console.WriteLine(ok ? "all steps done" : "a step failed");
+      return ok ? 0 : 1;
+    }
+
+    /// <summary>
+    /// 1. The cover action runs the selected tests through the Cover host; returns the launch.
+    /// </summary>
+    public static UnitTestLaunch CoverTests(CoverageIde ide, Action<string> log)
+    {
+      var session = new UnitTestSession("Tests", new ElementsCriterion(ide.Tests), ide.Tests);
+      var context = ide.Context()
+        .With(UnitTestDataConstants.Session.CURRENT, session)
+        .With(UnitTestDataConstants.Elements.SELECTED, new UnitTestElements(new ElementsCriterion(ide.Tests)));
+      new CoverTestsInCurrentContextAction().Execute(context, null);
+      var launch = UnitTestLauncher.Instance.LastLaunch;
+      if (launch == null) return null;
+      var runner = launch.Settings.TestRunner;
+      log($"1. covered run through host '{launch.HostId}': synchronous events {runner.SynchronousEvents.Value}, exit timeout {runner.HangingTestRunner.ExitTimeout.Value}s, shadow copy {runner.ShadowCopy.Mode.Value} '{runner.ShadowCopy.FileMask.Value}'");
+      foreach (var (startInfo, exitCode) in launch.Processes)
+        log($"   process {startInfo.FileName} under the profiler (CORECLR_PROFILER={startInfo.Environment["CORECLR_PROFILER"]}) exited {exitCode}");
+      log($"   session activated on start: {session.ActivationCount} time(s)");
+      return launch;
+    }
+
+    /// <summary>
+    /// 6. Saves with continuous testing off, then on; returns the number of runs after each save.
+    /// </summary>
+    public static (int, int) ContinuousTesting(CoverageIde ide, Action<string> log)
+    {
+      ide.Settings.SetValue(ContinuousTestingSettingsKey.TriggerOnSaveExpression, true);
+      var controller = (ContinuousTestingController) ide.Solution.GetComponent<IContinuousTestingController>();
+      controller.SetTests(null, new UnitTestElements(new ElementsCriterion(ide.Tests)), false);
+      ide.Model.IdeActionsNotifier.SaveActionPerformed.Fire(Unit.Instance);
+      var off = controller.Runs.Count;
+      new DotCoverToggleContinuousTestingAction().Execute(ide.Context(), null);
+      ide.Model.IdeActionsNotifier.SaveActionPerformed.Fire(Unit.Instance);
+      var on = controller.Runs.Count;
+      log($"6. continuous testing off: save -> {off} run(s); toggled on ({controller.ContinuousTestingEnabled()}): save -> {on} run(s) of {controller.Session.Elements.Count} test(s)");
+      return (off, on);
+    }
+
+    /// <summary>
+    /// 7. Turns the line markers pencil on; the frontend is asked to check the licence and, unlicensed, turns it off again. Returns the pencil's value.
+    /// </summary>
+    public static bool TurnOnPencil(CoverageIde ide, Action<string> log)
+    {
+      var store = ide.Settings;
+      store.SetValue(EditorSettingsKey.HighlightingEnabledExpression, false);
+      var provider = ide.Solution.GetComponents<IPencilsFiltersProvider>().Single();
+      var pencil = provider.GetFilters(Lifetime.Eternal, ide.Solution, ide.Shell.GetComponent<ISettingsStore>()).OfType<ICustomPencilsFilter>().First();
+      var checks = 0;
+      ide.Model.LicenseHost.CheckLicenseRequested.Advise(Lifetime.Eternal, _ =>
+      {
+        checks++;
+        if (!CoverageIde.IsLicensed()) pencil.SetValue(false, store, store);
+      });
+      pencil.SetValue(true, store, store);
+      var value = pencil.GetValue(store);
+      log($"7. pencil '{pencil.PresentableText}' turned on: licence checks asked {checks}, licensed {CoverageIde.IsLicensed()} -> pencil {(value ? "on" : "off (refused)")}");
+      return value;
+    }
+
+    /// <summary>
+    /// 8. Adds an assembly filter on the filtering options page; returns the masks the engine then excludes.
+    /// </summary>
+    public static string[] StoreFilter(CoverageIde ide, string mask, Action<string> log)
+    {
+      var context = new OptionsSettingsSmartContext(ide.Settings);
+      var page = new DotCoverFilteringOptionsPage(Lifetime.Eternal, new OptionsPageContext { IsRider = true }, context, null, null, null, null);
+      var list = page.Controls.Select(c => c.Control).OfType<JetBrains.Rider.Model.UIAutomation.BeGrid>().SelectMany(g => g.Children).OfType<BeStringList>().First();
+      list.SetValue(mask, true);
+      var excluded = ide.Shell.GetComponent<IFiltersProvider>().GetExcludedAssemblies();
+      log($"8. '{list.Header}' stored as {ide.Settings.GetValue(FilteringSettingsKey.ExcludedAssembliesStringExpression)}; excluded assemblies: {string.Join(", ", excluded)}");
+      return excluded;
+    }
+  }
+}

@@ -1,0 +1,78 @@
+using System.IO;
+using System.Linq;
+using Host.Jobs;
+using JetBrains.Application.Settings;
+using JetBrains.DataFlow;
+using JetBrains.dotCover.EntryPoints.Legacy.CoverageIndicator.ViewModel.Interface;
+using JetBrains.dotCover.Model.Interface.Highlighting;
+using JetBrains.dotCover.Model.Settings;
+using JetBrains.Lifetimes;
+using JetBrains.ReSharper.Feature.Services.Pencils.Filters;
+using JetBrains.Rider.Model;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class RiderPluginTests
+{
+  private static readonly string Folder = Path.Combine(System.AppContext.BaseDirectory, "../../../../../examples/coverage");
+
+  [Fact]
+  public void SavingRunsContinuousTestingOnlyWhileItIsOn()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.Equal((0, 1), CoverageJob.ContinuousTesting(new CoverageIde(definition.Lifetime, Folder), _ => { }));
+  }
+
+  [Fact]
+  public void PencilIsRefusedWithoutALicence()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.False(CoverageJob.TurnOnPencil(new CoverageIde(definition.Lifetime, Folder), _ => { }));
+  }
+
+  [Theory]
+  [InlineData(0, true, HighlightingMode.OnlyFullLine, true, HighlightingMode.MarkersAndFullLine)]
+  [InlineData(0, false, HighlightingMode.MarkersAndFullLine, true, HighlightingMode.OnlyFullLine)]
+  [InlineData(0, false, HighlightingMode.OnlyMarkers, false, HighlightingMode.OnlyMarkers)]
+  [InlineData(1, true, HighlightingMode.OnlyMarkers, true, HighlightingMode.MarkersAndFullLine)]
+  [InlineData(1, false, HighlightingMode.MarkersAndFullLine, true, HighlightingMode.OnlyMarkers)]
+  [InlineData(1, false, HighlightingMode.OnlyFullLine, false, HighlightingMode.OnlyFullLine)]
+  public void PencilsSwitchTheirPartOfTheHighlightingMode(int pencilIndex, bool on, HighlightingMode mode, bool enabledAfter, HighlightingMode modeAfter)
+  {
+    using var definition = new LifetimeDefinition();
+    var ide = new CoverageIde(definition.Lifetime, Folder);
+    var store = ide.Settings;
+    store.SetValue(EditorSettingsKey.HighlightingEnabledExpression, true);
+    store.SetValue(EditorSettingsKey.HighlightingModeStringExpression, HighlightingModeSerializer.Serialize(mode));
+    var pencil = Pencils(ide)[pencilIndex];
+
+    pencil.SetValue(on, store, store);
+
+    Assert.Equal(enabledAfter, store.GetValue(EditorSettingsKey.HighlightingEnabledExpression));
+    Assert.Equal(modeAfter, HighlightingModeSerializer.ParseOrGetDefault(store.GetValue(EditorSettingsKey.HighlightingModeStringExpression)));
+    Assert.Equal(on, pencil.GetValue(store));
+  }
+
+  [Fact]
+  public void UnknownHighlightingModeReadsAsMarkersAndBackgrounds()
+  {
+    Assert.Equal(HighlightingMode.MarkersAndFullLine, HighlightingModeSerializer.ParseOrGetDefault("LINES"));
+  }
+
+  [Theory]
+  [InlineData(CoverageIndicatorState.CompletelyCovered, RdDotCoverCoverageIndicatorStateType.Covered)]
+  [InlineData(CoverageIndicatorState.Covered, RdDotCoverCoverageIndicatorStateType.PartiallyCovered)]
+  [InlineData(CoverageIndicatorState.CoveredWithWarnings, RdDotCoverCoverageIndicatorStateType.NotCovered)]
+  [InlineData(CoverageIndicatorState.Error, RdDotCoverCoverageIndicatorStateType.Error)]
+  public void IndicatorStateReachesTheFrontendUnderItsName(CoverageIndicatorState state, RdDotCoverCoverageIndicatorStateType shown)
+  {
+    using var definition = new LifetimeDefinition();
+    var ide = new CoverageIde(definition.Lifetime, Folder);
+    ide.Solution.GetComponent<ICoverageIndicatorViewModel>().State.Value = state;
+    Assert.Equal(shown, ide.Model.StatusBarIndicatorHost.IndicatorState.Value);
+  }
+
+  private static ICustomPencilsFilter[] Pencils(CoverageIde ide) =>
+    ide.Solution.GetComponents<IPencilsFiltersProvider>().Single()
+      .GetFilters(Lifetime.Eternal, ide.Solution, ide.Shell.GetComponent<ISettingsStore>()).OfType<ICustomPencilsFilter>().ToArray();
+}

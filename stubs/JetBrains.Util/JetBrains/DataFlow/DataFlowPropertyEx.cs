@@ -85,6 +85,32 @@ public static class DataFlowPropertyEx
 
   public static void FlowInto(this ISource<Unit> source, Lifetime lifetime, ISimpleSignal target) => source.Advise(lifetime, _ => target.Fire());
 
+  public static void Advise(this ISimpleSignal signal, Lifetime lifetime, Action handler) => signal.Advise(lifetime, _ => handler());
+
+  public static void Advise_Add<T>(this ISource<AddRemoveEventArgs<T>> source, Lifetime lifetime, Action<AddRemoveEventArgs<T>> handler) =>
+    source.Advise(lifetime, args =>
+    {
+      if (args.IsAdding) handler(args);
+    });
+
+  /// <summary>
+  /// Runs the handler for each item, with a lifetime that ends when the item is removed.
+  /// </summary>
+  public static void ForEachItem<T>(this ICollectionEvents<T> collection, Lifetime lifetime, Action<Lifetime, T> handler)
+  {
+    var items = new System.Collections.Generic.Dictionary<object, LifetimeDefinition>();
+    collection.AddRemove.Advise(lifetime, args =>
+    {
+      if (args.IsAdding)
+      {
+        var definition = lifetime.CreateNested();
+        items[args.Value!] = definition;
+        handler(definition.Lifetime, args.Value);
+      }
+      else if (items.Remove(args.Value!, out var definition)) definition.Terminate();
+    });
+  }
+
   public static void LogChanges<T>(this IProperty<T> property, Lifetime lifetime, ILogger logger) =>
     property.Change.Advise(lifetime, args => logger.Trace($"{(property as Property<T>)?.Id} = {args.New}"));
 }

@@ -15,6 +15,8 @@ public class Property<T> : IProperty<T>, ISource<PropertyChangedEventArgs<T>>
   {
   }
 
+  public Property(string id) => Id = id;
+
   public Property(string id, T value)
   {
     Id = id;

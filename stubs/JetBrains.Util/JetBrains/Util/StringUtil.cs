@@ -5,8 +5,6 @@ namespace JetBrains.Util
   {
     public static bool IsNullOrWhitespace(this string? s) => string.IsNullOrWhiteSpace(s);
 
-    public static bool IsNullOrEmpty(string? s) => string.IsNullOrEmpty(s);
-
-    public static string FormatEx(this string format, params object[] args) => string.Format(format, args);
+    public static bool IsNullOrEmpty(this string? s) => string.IsNullOrEmpty(s);
   }
 }

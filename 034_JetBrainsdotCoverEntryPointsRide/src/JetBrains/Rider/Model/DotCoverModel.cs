@@ -14,5 +14,9 @@ namespace JetBrains.Rider.Model
     public RdDotCoverStatusBarIndicatorHost StatusBarIndicatorHost { get; }
 
     public RdDotCoverIdeActionsNotifier IdeActionsNotifier { get; }
+
+    public RdDotCoverSolutionCoverageBrowserViewModel SolutionCoverageBrowser { get; }
+
+    public RdMap<string, RdDotCoverWorkspace> Workspaces { get; }
   }
 }

@@ -14,7 +14,7 @@ namespace JetBrains.Rider.Model
 
     public RdProperty<bool> Visible { get; }
 
-    public RdProperty<RichTextModel> IndicatorTooltip { get; }
+    public RdProperty<RichTextBlockModel> IndicatorTooltip { get; }
 
     public RdProperty<RdDotCoverCoverageIndicatorStateType> IndicatorState { get; }
   }

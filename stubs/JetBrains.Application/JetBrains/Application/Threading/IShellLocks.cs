@@ -1,7 +1,15 @@
 // Stands in for the host platform's read/write locks and primary-thread access.
+using System;
+using JetBrains.Application.Threading.Tasks;
+using JetBrains.Lifetimes;
 
 namespace JetBrains.Application.Threading;
 
 public interface IShellLocks : IThreading
 {
+  TaskHost Tasks { get; }
+
+  IDisposable UsingReadLock();
+
+  void ExecuteOrQueue(Lifetime lifetime, string name, Action action);
 }

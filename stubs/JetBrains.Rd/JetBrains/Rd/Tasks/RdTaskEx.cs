@@ -10,6 +10,16 @@ namespace JetBrains.Rd.Tasks
     public static void Set<TReq, TRes>(this IRdEndpoint<TReq, TRes> endpoint, Func<Lifetime, TReq, TRes> handler) =>
       endpoint.Set((lifetime, request) => RdTask.Successful(handler(lifetime, request)));
 
+    public static void Set<TReq, TRes>(this IRdEndpoint<TReq, TRes> endpoint, Func<Lifetime, TReq, Task<TRes>> handler) =>
+      endpoint.Set((lifetime, request) => handler(lifetime, request).ToRdTask());
+
+    public static RdTask<JetBrains.Core.Unit> ToRdTask(this Task task) =>
+      task.ContinueWith(t =>
+      {
+        t.GetAwaiter().GetResult();
+        return JetBrains.Core.Unit.Instance;
+      }, TaskContinuationOptions.ExecuteSynchronously).ToRdTask();
+
     public static void SetSync<TReq, TRes>(this IRdEndpoint<TReq, TRes> endpoint, Func<Lifetime, TReq, TRes> handler) =>
       endpoint.Set(handler);
 

@@ -13,6 +13,6 @@ public static class RichTextModelEx
   /// <summary>
   /// One line of the block per line of the text.
   /// </summary>
-  public static RichTextModel ToModelRichTextBlock(this RichText text) =>
-    new(text.Text.Split('\n').Select(line => new RichStringModel(line)).ToList());
+  public static RichTextBlockModel ToModelRichTextBlock(this RichText text) =>
+    new(text.Text.Split('\n').Select(line => new RichTextModel(new List<RichStringModel> { new(line) })).ToList());
 }

@@ -17,5 +17,13 @@ public sealed class TargetFrameworkId
 
   public Version Version { get; }
 
+  public string UniqueString => ToString();
+
+  /// <summary>
+  /// From a unique string: "net" (.NET Core) or "netfx" (.NET Framework) followed by the version.
+  /// </summary>
+  public static TargetFrameworkId Create(string uniqueString) =>
+    uniqueString.StartsWith("netfx") ? new(false, System.Version.Parse(uniqueString.Substring(5))) : new(true, System.Version.Parse(uniqueString.Substring(3)));
+
   public override string ToString() => (IsNetCoreApp ? "net" : "netfx") + Version;
 }

@@ -1,0 +1,11 @@
+// What the coverage browser counts: statements, methods, types or namespaces.
+namespace JetBrains.Rider.Model
+{
+  public enum RdDotCoverDataSliceType
+  {
+    Statements,
+    Methods,
+    Types,
+    Namespaces
+  }
+}

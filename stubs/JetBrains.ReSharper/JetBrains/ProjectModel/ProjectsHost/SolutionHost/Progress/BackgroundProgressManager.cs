@@ -1,0 +1,18 @@
+// Stands in for the IDE's background tasks shown in the status bar; kept in a list here.
+using System.Collections.Generic;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+
+namespace JetBrains.ProjectModel.ProjectsHost.SolutionHost.Progress;
+
+[SolutionComponent]
+public class BackgroundProgressManager
+{
+  public List<BackgroundProgressBuilder> Tasks { get; } = new();
+
+  public void AddNewTask(Lifetime lifetime, BackgroundProgressBuilder task)
+  {
+    Tasks.Add(task);
+    lifetime.OnTermination(() => Tasks.Remove(task));
+  }
+}

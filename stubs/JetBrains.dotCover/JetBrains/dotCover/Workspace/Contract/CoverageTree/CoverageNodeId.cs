@@ -1,0 +1,8 @@
+// Stands in for the coverage engine's id of a node of the coverage tree.
+
+namespace JetBrains.dotCover.Workspace.Contract.CoverageTree;
+
+public readonly record struct CoverageNodeId(int Value)
+{
+  public override string ToString() => Value.ToString();
+}

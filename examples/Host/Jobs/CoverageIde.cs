@@ -9,6 +9,7 @@ using JetBrains.Application.DataContext;
 using JetBrains.Application.Processes;
 using JetBrains.Application.Settings;
 using JetBrains.dotCover.EntryPoints.Rider.Backend;
+using JetBrains.dotCover.Workspace;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.DataContext;
@@ -30,9 +31,9 @@ namespace Host.Jobs
     public CoverageIde(Lifetime lifetime, string folder)
     {
       Folder = Path.GetFullPath(folder);
-      Lines = CoverageLine.Read(Path.Combine(Folder, "coverage.txt"));
+      Lines = ReadLines(Path.Combine(Folder, "coverage.txt"));
       var framework = new TargetFrameworkId(true, new Version(10, 0));
-      Tests = Lines.SelectMany(l => l.Hits.Keys).Distinct().OrderBy(t => t).Select(t => (IUnitTestElement) new TestElement(t, framework)).ToList();
+      Tests = Lines.SelectMany(l => l.TestHits.Keys).Distinct().OrderBy(t => t).Select(t => (IUnitTestElement) new TestElement(t, framework)).ToList();
       UnitTestLauncher.Instance.SolutionElements = Tests;
       UnitTestLauncher.Instance.RunnerStartInfo = _ => new System.Diagnostics.ProcessStartInfo("/bin/sh",
         "-c \"echo test runner: profiling=$CORECLR_ENABLE_PROFILING profiler=$CORECLR_PROFILER\"");
@@ -46,11 +47,14 @@ namespace Host.Jobs
         typeof(SolutionModel).Assembly,
       };
       Catalog = new ComponentCatalog(assemblies, typeof(IRiderProductEnvironmentZone));
+      Frontend = BindFrontend(lifetime, SolutionModel.GetCurrentSolution());
       Shell = new ComponentContainer(lifetime)
         .Register(new DotNetProcessStartInfoPatcher())
         .Register(new IconHost())
         .Register(Logger.GetLogger("Host"))
         .Register(new ReflectionModels().IdeModel)
+        .Register(Catalog)
+        .Register(new JetBrains.Rider.Model.Notifications.NotificationsModel())
         .Register(Catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)))
         .Compose();
       Solution = new HostSolution(lifetime, Shell);
@@ -66,7 +70,7 @@ namespace Host.Jobs
 
     public string Folder { get; }
 
-    public IReadOnlyList<CoverageLine> Lines { get; }
+    public IReadOnlyList<LineHits> Lines { get; }
 
     public IReadOnlyList<IUnitTestElement> Tests { get; }
 
@@ -79,6 +83,30 @@ namespace Host.Jobs
     public SolutionModel SolutionModel { get; } = new();
 
     public DotCoverModel Model { get; }
+
+    /// <summary>
+    /// The frontend's end of the plug-in's model, over a socket on 127.0.0.1.
+    /// </summary>
+    public DotCoverModel Frontend { get; }
+
+    private static DotCoverModel BindFrontend(Lifetime lifetime, JetBrains.Rider.Model.Solution backendSolution)
+    {
+      var server = new JetBrains.Rd.Impl.SocketWire.Server(lifetime, JetBrains.Collections.Viewable.SynchronousScheduler.Instance);
+      Bind(lifetime, backendSolution, server, JetBrains.Rd.IdKind.Server);
+      var client = new JetBrains.Rd.Impl.SocketWire.Client(lifetime, JetBrains.Collections.Viewable.SynchronousScheduler.Instance,
+        new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, server.Port));
+      var frontendSolution = new JetBrains.Rider.Model.Solution();
+      Bind(lifetime, frontendSolution, client, JetBrains.Rd.IdKind.Client);
+      return frontendSolution.GetDotCoverModel();
+    }
+
+    private static void Bind(Lifetime lifetime, JetBrains.Rider.Model.Solution solution, JetBrains.Rd.IWire wire, JetBrains.Rd.IdKind kind)
+    {
+      var protocol = new JetBrains.Rd.Impl.Protocol(kind.ToString(), new JetBrains.Rd.Impl.Serializers(), new JetBrains.Rd.Impl.Identities(kind),
+        JetBrains.Collections.Viewable.SynchronousScheduler.Instance, wire, lifetime);
+      solution.Identify(protocol.Identities, JetBrains.Rd.RdId.Root.Mix("solution"));
+      solution.Bind(lifetime, protocol, "solution");
+    }
 
     public IContextBoundSettingsStore Settings => Shell.GetComponent<ISettingsStore>().BindToContextTransient(ContextRange.ApplicationWide);
 
@@ -97,6 +125,8 @@ namespace Host.Jobs
         TargetFrameworkId = framework;
       }
 
+      public int Id => ShortName.GetHashCode();
+
       public string ShortName { get; }
 
       public IUnitTestProvider Provider => this;
@@ -110,23 +140,20 @@ namespace Host.Jobs
       public override string ToString() => ShortName;
     }
 
+    /// <summary>
+    /// coverage.txt: per line, the assembly, type, method, file and line of a statement, then test=hits for each test that ran it.
+    /// </summary>
+    public static IReadOnlyList<LineHits> ReadLines(string path) =>
+      File.ReadAllLines(path).Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l =>
+      {
+        var parts = l.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var hits = parts.Skip(5).Select(p => p.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]));
+        return new LineHits(parts[0], parts[1], parts[2], parts[3], int.Parse(parts[4]), hits);
+      }).ToList();
+
     private sealed class ReflectionModels
     {
       public DotCoverIdeModel IdeModel { get; } = new JetBrains.Rd.Reflection.ReflectionRdActivator(new JetBrains.Rd.Reflection.ReflectionSerializers()).Activate<DotCoverIdeModel>();
     }
-  }
-
-  /// <summary>
-  /// One line of coverage.txt: where a statement is and how often each test ran it.
-  /// </summary>
-  public sealed record CoverageLine(string Assembly, string Type, string Method, string File, int Line, IReadOnlyDictionary<string, int> Hits)
-  {
-    public static IReadOnlyList<CoverageLine> Read(string path) =>
-      System.IO.File.ReadAllLines(path).Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l =>
-      {
-        var parts = l.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        var hits = parts.Skip(5).Select(p => p.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]));
-        return new CoverageLine(parts[0], parts[1], parts[2], parts[3], int.Parse(parts[4]), hits);
-      }).ToList();
   }
 }

@@ -1,6 +1,11 @@
 // Plays the IDE and its frontend for the coverage plug-ins on a solution folder: each step is one job of the plug-ins.
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using JetBrains.Rd.Tasks;
+using JetBrains.Rider.Model;
+using JetBrains.dotCover.Workspace;
+using JetBrains.dotCover.EntryPoints.Legacy.UnitTesting.Model.Interface.SolutionCoverage;
 using JetBrains.Application.Settings;
 using JetBrains.Core;
 using JetBrains.dotCover.EntryPoints.Common.ContinuousTesting.Actions;
@@ -23,6 +28,8 @@ namespace Host.Jobs
 {
   public class CoverageJob : IHostJob
   {
+    private static int ourWorkspaces;
+
     public string Name => "coverage";
 
     public string Usage => "<folder>: the coverage plug-ins on the solution in <folder> (coverage.txt: per-line hit counts)";
@@ -37,6 +44,7 @@ namespace Host.Jobs
       using var definition = new LifetimeDefinition();
       var ide = new CoverageIde(definition.Lifetime, args[0]);
       var ok = CoverTests(ide, Console.WriteLine) != null;
+      ok &= ResultsTree(ide, "Divide", Console.WriteLine).Contains("Calculator.cs:12");
       ok &= ContinuousTesting(ide, Console.WriteLine) == (0, 1);
       ok &= TurnOnPencil(ide, Console.WriteLine) == false;
       ok &= StoreFilter(ide, "*.Tests", Console.WriteLine).Length == 1;
@@ -62,6 +70,65 @@ namespace Host.Jobs
         log($"   process {startInfo.FileName} under the profiler (CORECLR_PROFILER={startInfo.Environment["CORECLR_PROFILER"]}) exited {exitCode}");
       log($"   session activated on start: {session.ActivationCount} time(s)");
       return launch;
+    }
+
+    /// <summary>
+    /// Opens the solution's coverage workspace with the snapshot the engine builds from the hits, leaving out the excluded assemblies.
+    /// </summary>
+    public static CoverageSnapshot OpenWorkspace(CoverageIde ide)
+    {
+      var controller = (SolutionCoverageWorkspaceController) ide.Solution.GetComponent<ISolutionCoverageWorkspaceController>();
+      var workspace = new CoverageWorkspace(ide.Solution.Lifetime, new WorkspaceId("solution-coverage-" + ++ourWorkspaces));
+      var snapshot = workspace.LoadSnapshot(ide.Lines, ide.Shell.GetComponent<IFiltersProvider>().GetExcludedAssemblies());
+      controller.Bind(workspace);
+      return snapshot;
+    }
+
+    /// <summary>
+    /// 2. The frontend reads the workspace's tree node by node, searches it and navigates from a found node; returns the printed tree and the navigation.
+    /// </summary>
+    public static string ResultsTree(CoverageIde ide, string search, Action<string> log)
+    {
+      var snapshot = OpenWorkspace(ide);
+      var timeouts = new RpcTimeouts(TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(10));
+      var workspaceId = WaitFor(() => ide.Frontend.SolutionCoverageBrowser.WorkspaceId.Value);
+      var tree = WaitFor(() => ide.Frontend.Workspaces.TryGetValue(workspaceId, out var w) ? w.Snapshot.Value : null).CoverageTree;
+      var lines = new List<string>();
+      void Print(RdDotCoverCoverageNode node, string indent)
+      {
+        var marks = node.HighlightingRanges == null ? "" : " [found]";
+        lines.Add($"{indent}{node.Name} {node.CoveragePercent}% ({node.TotalStatements - node.UncoveredStatements}/{node.TotalStatements}){marks}");
+        foreach (var child in tree.GetChildren.Sync(node.Id, timeouts)) Print(child, indent + "  ");
+      }
+      Print(tree.GetRoot.Sync(Unit.Instance, timeouts), "   ");
+      var finished = new System.Threading.ManualResetEventSlim();
+      var search2 = ide.Frontend.Workspaces[workspaceId].Snapshot.Value.Search;
+      search2.SearchIsFinishedSignal.Advise(Lifetime.Eternal, _ => finished.Set());
+      search2.SearchQuery.Fire(search);
+      finished.Wait(TimeSpan.FromSeconds(5));
+      var found = new List<RdDotCoverCoverageNode>();
+      void Find(RdDotCoverCoverageNode node)
+      {
+        if (node.HighlightingRanges != null) found.Add(node);
+        foreach (var child in tree.GetChildren.Sync(node.Id, timeouts)) Find(child);
+      }
+      Find(tree.GetRoot.Sync(Unit.Instance, timeouts));
+      foreach (var node in found) tree.Navigate.Fire(node.Id);
+      WaitFor(() => snapshot.LastNavigation);
+      lines.Add($"   search '{search}' found: {string.Join(", ", found.Select(n => n.Name))}; navigated to {snapshot.LastNavigation}");
+      log("2. results tree (frontend, over the protocol):");
+      foreach (var line in lines) log(line);
+      return string.Join("\n", lines);
+    }
+
+    private static T WaitFor<T>(Func<T> get) where T : class
+    {
+      for (var i = 0; i < 100; i++)
+      {
+        if (get() is { } value) return value;
+        System.Threading.Thread.Sleep(50);
+      }
+      return get();
     }
 
     /// <summary>

@@ -111,6 +111,13 @@ public static class DataFlowPropertyEx
     });
   }
 
+  public static IProperty<bool> CreateIsNotEmpty<T>(this ICollectionEvents<T> collection, Lifetime lifetime)
+  {
+    var flag = new Property<bool>("IsNotEmpty", collection.Count > 0);
+    collection.AddRemove.Advise(lifetime, _ => flag.Value = collection.Count > 0);
+    return flag;
+  }
+
   public static void LogChanges<T>(this IProperty<T> property, Lifetime lifetime, ILogger logger) =>
     property.Change.Advise(lifetime, args => logger.Trace($"{(property as Property<T>)?.Id} = {args.New}"));
 }

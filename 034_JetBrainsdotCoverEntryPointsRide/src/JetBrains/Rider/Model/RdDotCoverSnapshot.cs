@@ -10,6 +10,8 @@ namespace JetBrains.Rider.Model
   [RdModel]
   public class RdDotCoverSnapshot : RdReflectionBindableBase
   {
+    public RdDotCoverSnapshot() => DotCoverModels.Init(this);
+
     public RdDotCoverCoverageTreeViewModel CoverageTree { get; }
 
     public RdDotCoverSnapshotConfigurationViewModel Configuration { get; }

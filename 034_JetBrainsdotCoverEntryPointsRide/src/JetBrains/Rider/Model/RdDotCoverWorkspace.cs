@@ -10,6 +10,8 @@ namespace JetBrains.Rider.Model
   [RdModel]
   public class RdDotCoverWorkspace : RdReflectionBindableBase
   {
+    public RdDotCoverWorkspace() => DotCoverModels.Init(this);
+
     public RdProperty<RdDotCoverSnapshot> Snapshot { get; }
   }
 }

@@ -12,4 +12,6 @@ public interface IShellLocks : IThreading
   IDisposable UsingReadLock();
 
   void ExecuteOrQueue(Lifetime lifetime, string name, Action action);
+
+  JetBrains.Threading.GroupingEvent CreateGroupingEvent(Lifetime lifetime, string name, TimeSpan waitTime, Action action);
 }

@@ -18,6 +18,9 @@ public class Threading : IShellLocks
 
   public void ExecuteOrQueue(Lifetime lifetime, string name, Action action) => ReentrancyGuard.ExecuteOrQueue(lifetime, name, action);
 
+  public JetBrains.Threading.GroupingEvent CreateGroupingEvent(Lifetime lifetime, string name, TimeSpan waitTime, Action action) =>
+    new(lifetime, name, waitTime, action);
+
   private sealed class ReadLockCookie : IDisposable
   {
     public void Dispose()

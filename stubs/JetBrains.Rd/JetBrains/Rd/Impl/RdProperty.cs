@@ -46,9 +46,12 @@ namespace JetBrains.Rd.Impl
       set
       {
         if (value == null && !ValueCanBeNull) throw new ArgumentNullException(nameof(value), $"{Location} does not take null");
+        myFromWire = false;
         myProperty.Value = value;
       }
     }
+
+    private bool myFromWire;
 
     private bool IsMaster => (Proto as Protocol)?.IsMaster ?? false;
 
@@ -62,10 +65,11 @@ namespace JetBrains.Rd.Impl
       {
         if (value is IRdBindable bindable)
         {
-          if (!myReceiving) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
+          if (!myReceiving && !myFromWire && bindable.RdId.IsNil) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
           bindable.Bind(valueLifetimes.Next(), this, "$");
         }
-        if (myReceiving) return;
+        // A value that came from the other end is not sent back to it.
+        if (myReceiving || myFromWire) return;
         if (IsMaster) myMasterVersion++;
         var version = myMasterVersion;
         var ctx = SerializationContext;
@@ -84,6 +88,7 @@ namespace JetBrains.Rd.Impl
       if (IsMaster && version != myMasterVersion) return;
       myMasterVersion = version;
       myReceiving = true;
+      myFromWire = true;
       try
       {
         myProperty.Value = value;

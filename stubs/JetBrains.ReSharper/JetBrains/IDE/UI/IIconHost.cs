@@ -4,4 +4,5 @@ namespace JetBrains.IDE.UI;
 
 public interface IIconHost
 {
+  JetBrains.Rider.Model.IconModel? Transform(JetBrains.UI.Icons.IconId? icon);
 }

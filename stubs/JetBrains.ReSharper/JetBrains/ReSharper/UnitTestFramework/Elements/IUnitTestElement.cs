@@ -6,6 +6,8 @@ namespace JetBrains.ReSharper.UnitTestFramework.Elements;
 
 public interface IUnitTestElement
 {
+  int Id { get; }
+
   string ShortName { get; }
 
   IUnitTestProvider Provider { get; }

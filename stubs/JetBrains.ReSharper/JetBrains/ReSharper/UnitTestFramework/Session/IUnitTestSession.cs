@@ -7,7 +7,13 @@ namespace JetBrains.ReSharper.UnitTestFramework.Session;
 
 public interface IUnitTestSession
 {
+  System.Guid Id { get; }
+
   string Title { get; }
+
+  IProperty<string> Name { get; }
+
+  IProperty<bool> IsIdle { get; }
 
   IProperty<IUnitTestElementCriterion> Criterion { get; }
 

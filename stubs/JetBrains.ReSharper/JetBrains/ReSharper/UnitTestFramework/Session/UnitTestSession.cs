@@ -19,7 +19,13 @@ public class UnitTestSession : IUnitTestSession
     ContinuousTestingIsOn.Value = false;
   }
 
+  public System.Guid Id { get; } = System.Guid.NewGuid();
+
   public string Title { get; }
+
+  public IProperty<string> Name => new Property<string>("Name", Title);
+
+  public IProperty<bool> IsIdle { get; } = new Property<bool>("IsIdle", true);
 
   public IProperty<IUnitTestElementCriterion> Criterion { get; } = new Property<IUnitTestElementCriterion>();
 

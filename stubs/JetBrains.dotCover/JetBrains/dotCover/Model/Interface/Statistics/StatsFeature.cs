@@ -8,5 +8,6 @@ public enum StatsFeature
   Rider,
   Popups,
   DocumentSummary,
-  TreeSnapshot
+  TreeSnapshot,
+  CoveringTestsPopup
 }

@@ -1,0 +1,32 @@
+// A covering test in a popup: its name and its last result.
+using JetBrains.Rd.Impl;
+using JetBrains.Rd.Reflection;
+
+namespace JetBrains.Rider.Model
+{
+  [RdModel]
+  public class RdDotCoverCoveringTest : RdReflectionBindableBase
+  {
+    private RdDotCoverCoveringTest() => DotCoverModels.Init(this);
+
+    public RdDotCoverCoveringTest(RdDotCoverCoveringTestId id, RichTextModel presentation) : this()
+    {
+      Id = id;
+      Presentation = presentation;
+    }
+
+    public RdDotCoverCoveringTestId Id { get; private set; }
+
+    public RichTextModel Presentation { get; private set; }
+
+    public RdProperty<RdUnitTestStatus> Status { get; }
+
+    public RdProperty<string> StatusMessage { get; }
+
+    public RdProperty<IconModel> Icon { get; }
+
+    public RdProperty<bool> Outdated { get; }
+
+    public RdProperty<string> ShortMessage { get; }
+  }
+}

@@ -1,0 +1,11 @@
+// Stands in for the IDE's result status of a test.
+
+namespace JetBrains.ReSharper.UnitTestFramework;
+
+public enum UnitTestStatus
+{
+  Unknown,
+  Success,
+  Failed,
+  Ignored
+}

@@ -76,3 +76,27 @@ public class RiderPluginTests
     ide.Solution.GetComponents<IPencilsFiltersProvider>().Single()
       .GetFilters(Lifetime.Eternal, ide.Solution, ide.Shell.GetComponent<ISettingsStore>()).OfType<ICustomPencilsFilter>().ToArray();
 }
+
+public class ResultsTreeTests
+{
+  private static readonly string Folder = Path.Combine(System.AppContext.BaseDirectory, "../../../../../examples/coverage");
+
+  [Fact]
+  public void FrontendReadsTheTreeWithPercentagesFindsAMethodAndNavigatesToIt()
+  {
+    using var definition = new LifetimeDefinition();
+    var tree = CoverageJob.ResultsTree(new CoverageIde(definition.Lifetime, Folder), "Divide", _ => { });
+    Assert.Contains("Divide 66% (2/3)", tree);
+    Assert.Contains("found: Divide; navigated to Calculator.cs:12", tree);
+  }
+
+  [Fact]
+  public void ExcludedAssembliesAreLeftOutOfTheTree()
+  {
+    using var definition = new LifetimeDefinition();
+    var ide = new CoverageIde(definition.Lifetime, Folder);
+    Assert.Contains(CoverageJob.OpenWorkspace(ide).Lines, l => l.Assembly == "Demo.Tests");
+    CoverageJob.StoreFilter(ide, "*.Tests", _ => { });
+    Assert.DoesNotContain(CoverageJob.OpenWorkspace(ide).Lines, l => l.Assembly == "Demo.Tests");
+  }
+}

@@ -179,7 +179,8 @@ namespace Host.Jobs
       var list = page.Controls.Select(c => c.Control).OfType<JetBrains.Rider.Model.UIAutomation.BeGrid>().SelectMany(g => g.Children).OfType<BeStringList>().First();
       list.SetValue(mask, true);
       var excluded = ide.Shell.GetComponent<IFiltersProvider>().GetExcludedAssemblies();
-      log($"8. '{list.Header}' stored as {ide.Settings.GetValue(FilteringSettingsKey.ExcludedAssembliesStringExpression)}; excluded assemblies: {string.Join(", ", excluded)}");
+      var assemblies = OpenWorkspace(ide).Lines.Select(l => l.Assembly).Distinct();
+      log($"8. '{list.Header}' stored as {ide.Settings.GetValue(FilteringSettingsKey.ExcludedAssembliesStringExpression)}; excluded assemblies: {string.Join(", ", excluded)}; assemblies in the tree: {string.Join(", ", assemblies)}");
       return excluded;
     }
   }

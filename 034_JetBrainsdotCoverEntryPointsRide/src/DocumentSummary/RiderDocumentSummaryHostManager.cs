@@ -56,7 +56,7 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.DocumentSummary
       // Live application-wide binding: the property follows later edits to the editor setting for
       // as long as the component lifetime lasts.
       var showIndicatorProperty = settingsStore.BindToContextLive(lifetime, ContextRange.ApplicationWide)
-        .GetValueProperty(lifetime, (EditorSettingsKey key) => key.ShowDocumentCoverageIndicatorExpression);
+        .GetValueProperty(lifetime, (EditorSettingsKey key) => key.ShowDocumentCoverageIndicator);
 
       // We have property mapping here because showIndicatorProperty cannot be changed locally at frontend.
       new RdFreeThreadedBinder(lifetime, shellLocks, "RiderDocumentSummaryHostManager.Binder")

@@ -47,7 +47,6 @@ namespace Host.Jobs
         typeof(SolutionModel).Assembly,
       };
       Catalog = new ComponentCatalog(assemblies, typeof(IRiderProductEnvironmentZone));
-      Frontend = BindFrontend(lifetime, SolutionModel.GetCurrentSolution());
       Shell = new ComponentContainer(lifetime)
         .Register(new DotNetProcessStartInfoPatcher())
         .Register(new IconHost())
@@ -58,6 +57,8 @@ namespace Host.Jobs
         .Register(Catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)))
         .Compose();
       Solution = new HostSolution(lifetime, Shell);
+      SolutionModel = new SolutionModel(Solution);
+      Frontend = BindFrontend(lifetime, SolutionModel.GetCurrentSolution());
       Solution.Register(SolutionModel).Register(Catalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute)));
       // The IDE keeps one run host per id: a host that derives from another replaces it.
       var hostTypes = Catalog.ComponentsMarkedWith(typeof(UnitTestHostProviderAttribute)).ToList();
@@ -70,6 +71,11 @@ namespace Host.Jobs
 
     public string Folder { get; }
 
+    /// <summary>
+    /// The editors the frontend has open, by file, with the context of their actions.
+    /// </summary>
+    public Dictionary<string, (JetBrains.TextControl.TextControl, DictionaryDataContext)> Editors { get; } = new();
+
     public IReadOnlyList<LineHits> Lines { get; }
 
     public IReadOnlyList<IUnitTestElement> Tests { get; }
@@ -80,7 +86,7 @@ namespace Host.Jobs
 
     public HostSolution Solution { get; }
 
-    public SolutionModel SolutionModel { get; } = new();
+    public SolutionModel SolutionModel { get; }
 
     public DotCoverModel Model { get; }
 

@@ -3,6 +3,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Rd.Tasks;
+using JetBrains.Application.DataContext;
+using JetBrains.DocumentModel;
+using JetBrains.TextControl;
+using JetBrains.TextControl.DataContext;
+using JetBrains.RdBackend.Common.Features.TextControls;
+using JetBrains.Platform.RdFramework.Actions.Backend;
+using JetBrains.dotCover.EntryPoints.Legacy.Workspaces.Model.Interface;
+using JetBrains.dotCover.EntryPoints.Rider.Backend.DocumentSummary.Actions;
 using JetBrains.Rider.Model;
 using JetBrains.dotCover.Workspace;
 using JetBrains.dotCover.EntryPoints.Legacy.UnitTesting.Model.Interface.SolutionCoverage;
@@ -45,6 +53,8 @@ namespace Host.Jobs
       var ide = new CoverageIde(definition.Lifetime, args[0]);
       var ok = CoverTests(ide, Console.WriteLine) != null;
       ok &= ResultsTree(ide, "Divide", Console.WriteLine).Contains("Calculator.cs:12");
+      ok &= DocumentSummary(ide, "Calculator.cs", Console.WriteLine) == 13;
+      ok &= CoveringTests(ide, "Calculator.cs", Console.WriteLine).Length == 3;
       ok &= ContinuousTesting(ide, Console.WriteLine) == (0, 1);
       ok &= TurnOnPencil(ide, Console.WriteLine) == false;
       ok &= StoreFilter(ide, "*.Tests", Console.WriteLine).Length == 1;
@@ -119,6 +129,60 @@ namespace Host.Jobs
       log("2. results tree (frontend, over the protocol):");
       foreach (var line in lines) log(line);
       return string.Join("\n", lines);
+    }
+
+    /// <summary>
+    /// Opens the document in an editor of the frontend, with the coverage workspace active; returns the editor and the context of its actions.
+    /// </summary>
+    public static (TextControl, DictionaryDataContext) OpenEditor(CoverageIde ide, string file)
+    {
+      if (ide.Editors.TryGetValue(file, out var open)) return open;
+      var workspaceSnapshot = OpenWorkspace(ide);
+      var tracker = ide.Solution.GetComponent<IActiveWorkspaceTracker>();
+      var controller = (SolutionCoverageWorkspaceController) ide.Solution.GetComponent<ISolutionCoverageWorkspaceController>();
+      controller.TryExecuteWithWorkspace(w => tracker.ActiveWorkspace.Value = w);
+      var editor = new TextControl(new FileDocument(System.IO.Path.Combine(ide.Folder, file)));
+      ((TextControlHost) ide.Solution.GetComponent<ITextControlHost>()).Open(ide.Solution.Lifetime, editor.GetTextControlId(), editor);
+      var context = ide.Context().With(TextControlDataConstants.TEXT_CONTROL, (ITextControl) editor);
+      foreach (var provider in ide.Shell.GetComponents<IRdDataRuleProvider>())
+      foreach (var rule in provider.GetDataRules(new TextControlConstant(editor.GetTextControlId())))
+        rule.AddTo(context);
+      return ide.Editors[file] = (editor, context);
+    }
+
+    /// <summary>
+    /// 5. The document's summary reaches the frontend; "next uncovered statement" moves the caret; returns the caret's line.
+    /// </summary>
+    public static int DocumentSummary(CoverageIde ide, string file, Action<string> log)
+    {
+      var (editor, context) = OpenEditor(ide, file);
+      var indicator = WaitFor(() => ide.Frontend.DocumentSummaryHost.Indicators.TryGetValue(editor.GetTextControlId(), out var i) ? i : null);
+      var action = new RiderDocumentSummaryAction();
+      var presentation = new JetBrains.Application.UI.ActionsRevised.Menu.ActionPresentation();
+      var enabled = action.Update(context, presentation, null);
+      var before = editor.Caret.Line;
+      action.Execute(context, null);
+      log($"5. document summary of {file} in the frontend: {indicator?.State}, '{string.Join(" / ", indicator?.ToolTip.Lines.Select(l => string.Concat(l.Parts.Select(p => p.Text))) ?? new string[0])}'");
+      log($"   action '{presentation.Text}' enabled {enabled}: caret line {before} -> {editor.Caret.Line} ('{editor.Document.Lines[editor.Caret.Line - 1].Trim()}')");
+      return editor.Caret.Line;
+    }
+
+    /// <summary>
+    /// 4. The covering tests popup of the document lists the tests that cover its lines; returns their names as the frontend got them.
+    /// </summary>
+    public static string[] CoveringTests(CoverageIde ide, string file, Action<string> log)
+    {
+      var (_, context) = OpenEditor(ide, file);
+      // The IDE creates actions by their attribute.
+      var actionType = typeof(RiderDocumentSummaryAction).Assembly.GetTypes()
+        .Single(t => t.Name == "RiderShowDocumentSummaryTestsAction" && t.IsDefined(typeof(JetBrains.Application.UI.ActionsRevised.Menu.ActionAttribute), false));
+      var action = (JetBrains.Application.UI.ActionsRevised.Menu.IExecutableAction) Activator.CreateInstance(actionType, true);
+      action.Execute(context, null);
+      var popup = WaitFor(() => ide.Frontend.CoveringTestsPopupsHost.Popups.Values.LastOrDefault()?.Popup.Value);
+      WaitFor(() => popup?.Tests.Count > 0 && popup.Tests.All(t => t.Presentation != null) ? popup : null);
+      var tests = popup?.Tests.Select(t => string.Concat(t.Presentation?.Parts.Select(p => p.Text) ?? new string[0])).ToArray() ?? new string[0];
+      log($"4. covering tests popup for {file} in the frontend: {string.Join(", ", tests)}");
+      return tests;
     }
 
     private static T WaitFor<T>(Func<T> get) where T : class

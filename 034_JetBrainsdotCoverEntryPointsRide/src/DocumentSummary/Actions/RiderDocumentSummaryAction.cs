@@ -64,13 +64,13 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.DocumentSummary.Actions
     {
       switch (state)
       {
-        case RdDotCoverDocumentSummaryStateType.NeutralCoverage:
+        case RdDotCoverDocumentSummaryStateType.PartiallyCovered:
           return DotCoverThemedIcons.DocumentSummaryNeutral.Id;
 
-        case RdDotCoverDocumentSummaryStateType.FailureCoverage:
+        case RdDotCoverDocumentSummaryStateType.NotCovered:
           return DotCoverThemedIcons.DocumentSummaryFailure.Id;
 
-        case RdDotCoverDocumentSummaryStateType.SuccessCoverage:
+        case RdDotCoverDocumentSummaryStateType.Covered:
           return DotCoverThemedIcons.DocumentSummarySuccess.Id;
 
         case RdDotCoverDocumentSummaryStateType.FailureLineByLineCoverage:

@@ -15,6 +15,8 @@ namespace JetBrains.Rider.Model
 
     public RdDotCoverIdeActionsNotifier IdeActionsNotifier { get; }
 
+    public RdDotCoverDocumentSummaryHost DocumentSummaryHost { get; }
+
     public RdDotCoverCoveringTestsPopupsHost CoveringTestsPopupsHost { get; }
 
     public RdDotCoverSolutionCoverageBrowserViewModel SolutionCoverageBrowser { get; }

@@ -11,13 +11,17 @@ namespace JetBrains.Rider.Model
 
     public RdDotCoverCoveringTest(RdDotCoverCoveringTestId id, RichTextModel presentation) : this()
     {
-      Id = id;
-      Presentation = presentation;
+      IdValue.Value = id;
+      PresentationValue.Value = presentation;
     }
 
-    public RdDotCoverCoveringTestId Id { get; private set; }
+    public RdDotCoverCoveringTestId Id => IdValue.Value;
 
-    public RichTextModel Presentation { get; private set; }
+    public RichTextModel Presentation => PresentationValue.Value;
+
+    public RdProperty<RdDotCoverCoveringTestId> IdValue { get; }
+
+    public RdProperty<RichTextModel> PresentationValue { get; }
 
     public RdProperty<RdUnitTestStatus> Status { get; }
 

@@ -8,9 +8,6 @@ namespace JetBrains.Rider.Model
     PartiallyCovered,
     Covered,
     NotLoaded,
-    NeutralCoverage,
-    FailureCoverage,
-    SuccessCoverage,
     FailureLineByLineCoverage,
     SuccessLineByLineCoverage
   }

@@ -37,24 +37,25 @@ namespace JetBrains.Rd.Impl
           itemLifetimes[e.Index].Terminate();
           itemLifetimes.RemoveAt(e.Index);
         }
+        // The other end learns of a new item before the item's own members send their values.
+        if (e.Kind != AddUpdateRemove.Remove && e.NewValue is IRdBindable added && !myReceiving && added.RdId.IsNil)
+          added.Identify(Proto.Identities, Proto.Identities.Next(RdId));
+        if (!myReceiving)
+        {
+          var ctx = SerializationContext;
+          Proto.Wire.Send(RdId, writer =>
+          {
+            writer.Write((byte)e.Kind);
+            writer.Write(e.Index);
+            if (e.Kind != AddUpdateRemove.Remove) myWriteValue(ctx, writer, e.NewValue);
+          });
+        }
         if (e.Kind != AddUpdateRemove.Remove)
         {
           var definition = lifetime.CreateNested();
           itemLifetimes.Insert(e.Index, definition);
-          if (e.NewValue is IRdBindable bindable)
-          {
-            if (!myReceiving) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
-            bindable.Bind(definition.Lifetime, this, $"[{e.Index}]");
-          }
+          if (e.NewValue is IRdBindable bindable) bindable.Bind(definition.Lifetime, this, $"[{e.Index}]");
         }
-        if (myReceiving) return;
-        var ctx = SerializationContext;
-        Proto.Wire.Send(RdId, writer =>
-        {
-          writer.Write((byte)e.Kind);
-          writer.Write(e.Index);
-          if (e.Kind != AddUpdateRemove.Remove) myWriteValue(ctx, writer, e.NewValue);
-        });
       });
     }
 

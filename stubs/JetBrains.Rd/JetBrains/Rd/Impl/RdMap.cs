@@ -33,15 +33,12 @@ namespace JetBrains.Rd.Impl
     protected override void Init(Lifetime lifetime)
     {
       base.Init(lifetime);
-      myMap.View(lifetime, (entryLifetime, key, value) =>
-      {
-        if (value is not IRdBindable bindable) return;
-        if (!myReceiving) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
-        bindable.Bind(entryLifetime, this, $"[{key}]");
-      });
+      // The other end learns of a new entry before the entry's own members send their values.
       myMap.Advise(lifetime, e =>
       {
         if (myReceiving) return;
+        if (e.Kind != AddUpdateRemove.Remove && e.NewValue is IRdBindable added && added.RdId.IsNil)
+          added.Identify(Proto.Identities, Proto.Identities.Next(RdId));
         var ctx = SerializationContext;
         Proto.Wire.Send(RdId, writer =>
         {
@@ -49,6 +46,12 @@ namespace JetBrains.Rd.Impl
           myWriteKey(ctx, writer, e.Key);
           if (e.Kind != AddUpdateRemove.Remove) myWriteValue(ctx, writer, e.NewValue);
         });
+      });
+      myMap.View(lifetime, (entryLifetime, key, value) =>
+      {
+        if (value is not IRdBindable bindable) return;
+        if (!myReceiving && bindable.RdId.IsNil) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
+        bindable.Bind(entryLifetime, this, $"[{key}]");
       });
     }
 

@@ -63,21 +63,21 @@ namespace JetBrains.Rd.Impl
       var valueLifetimes = new SequentialLifetimes(lifetime);
       myProperty.Advise(lifetime, value =>
       {
-        if (value is IRdBindable bindable)
+        var bindable = value as IRdBindable;
+        if (bindable != null && !myReceiving && !myFromWire && bindable.RdId.IsNil) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
+        // A value that came from the other end is not sent back to it; the other end learns of a value before its members send theirs.
+        if (!myReceiving && !myFromWire)
         {
-          if (!myReceiving && !myFromWire && bindable.RdId.IsNil) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
-          bindable.Bind(valueLifetimes.Next(), this, "$");
+          if (IsMaster) myMasterVersion++;
+          var version = myMasterVersion;
+          var ctx = SerializationContext;
+          Proto.Wire.Send(RdId, writer =>
+          {
+            writer.Write(version);
+            myWriteValue(ctx, writer, value);
+          });
         }
-        // A value that came from the other end is not sent back to it.
-        if (myReceiving || myFromWire) return;
-        if (IsMaster) myMasterVersion++;
-        var version = myMasterVersion;
-        var ctx = SerializationContext;
-        Proto.Wire.Send(RdId, writer =>
-        {
-          writer.Write(version);
-          myWriteValue(ctx, writer, value);
-        });
+        if (bindable != null) bindable.Bind(valueLifetimes.Next(), this, "$");
       });
     }
 

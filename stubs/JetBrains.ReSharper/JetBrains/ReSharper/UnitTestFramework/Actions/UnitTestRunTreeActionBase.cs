@@ -1,7 +1,7 @@
 // Stands in for the IDE's action running the tests of the session tree through a run host.
 using System.Linq;
 using JetBrains.Application.DataContext;
-using JetBrains.Application.UI.ActionSystem.ActionsRevised.Menu;
+using JetBrains.Application.UI.ActionsRevised.Menu;
 using JetBrains.ReSharper.UnitTestFramework.Criteria;
 using JetBrains.ReSharper.UnitTestFramework.Elements;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;

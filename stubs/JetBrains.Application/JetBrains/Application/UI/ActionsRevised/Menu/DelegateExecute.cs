@@ -1,5 +1,5 @@
 // Stands in for the host platform's next execution in an action's chain.
 
-namespace JetBrains.Application.UI.ActionSystem.ActionsRevised.Menu;
+namespace JetBrains.Application.UI.ActionsRevised.Menu;
 
 public delegate void DelegateExecute();

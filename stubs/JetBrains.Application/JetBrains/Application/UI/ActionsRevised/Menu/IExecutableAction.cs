@@ -1,7 +1,7 @@
 // Stands in for the host platform's action that updates its presentation and executes.
 using JetBrains.Application.DataContext;
 
-namespace JetBrains.Application.UI.ActionSystem.ActionsRevised.Menu;
+namespace JetBrains.Application.UI.ActionsRevised.Menu;
 
 public interface IExecutableAction
 {

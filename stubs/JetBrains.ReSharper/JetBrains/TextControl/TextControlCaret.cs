@@ -1,0 +1,10 @@
+// Stands in for the IDE's caret of an editor: its line, counted from 1.
+
+namespace JetBrains.TextControl;
+
+public sealed class TextControlCaret
+{
+  public int Line { get; private set; } = 1;
+
+  public void MoveToLine(int line) => Line = line;
+}

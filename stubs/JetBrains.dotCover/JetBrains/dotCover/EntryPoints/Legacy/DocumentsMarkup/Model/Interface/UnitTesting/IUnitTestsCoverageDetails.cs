@@ -1,0 +1,16 @@
+// Stands in for the coverage engine's coverage of a statement by tests.
+using System.Collections.Generic;
+using JetBrains.ReSharper.UnitTestFramework.Elements;
+using JetBrains.ReSharper.UnitTestFramework.Session;
+using JetBrains.Util;
+
+namespace JetBrains.dotCover.EntryPoints.Legacy.DocumentsMarkup.Model.Interface.UnitTesting;
+
+public interface IUnitTestsCoverageDetails
+{
+  int TotalTestsCount { get; }
+
+  int FailedTestsCount { get; }
+
+  IEnumerable<Pair<IUnitTestElement, IUnitTestSession>> GetCoveringTests();
+}

@@ -1,0 +1,32 @@
+// Stands in for the coverage engine's coverage of one statement by the tests that ran it, matched to the IDE's tests by name.
+using System.Collections.Generic;
+using System.Linq;
+using JetBrains.dotCover.EntryPoints.Legacy.DocumentsMarkup.Model.Interface.UnitTesting;
+using JetBrains.ReSharper.UnitTestFramework.Criteria;
+using JetBrains.ReSharper.UnitTestFramework.Elements;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
+using JetBrains.ReSharper.UnitTestFramework.Session;
+using JetBrains.Util;
+
+namespace JetBrains.dotCover.Workspace;
+
+public sealed class LineTestsCoverage : IUnitTestsCoverageDetails
+{
+  private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<IReadOnlyList<IUnitTestElement>, IUnitTestSession> ourSessions = new();
+
+  private readonly LineHits myLine;
+
+  public LineTestsCoverage(LineHits line) => myLine = line;
+
+  public int TotalTestsCount => myLine.TestHits.Count;
+
+  public int FailedTestsCount => 0;
+
+  public IEnumerable<Pair<IUnitTestElement, IUnitTestSession>> GetCoveringTests()
+  {
+    var solutionTests = UnitTestLauncher.Instance.SolutionElements;
+    // One session holds the covering tests of all statements.
+    var session = ourSessions.GetValue(solutionTests, all => new UnitTestSession("Covering tests", new ElementsCriterion(all), all));
+    return solutionTests.Where(e => myLine.TestHits.ContainsKey(e.ShortName)).Select(t => Pair.Of(t, session)).ToList();
+  }
+}

@@ -100,3 +100,23 @@ public class ResultsTreeTests
     Assert.DoesNotContain(CoverageJob.OpenWorkspace(ide).Lines, l => l.Assembly == "Demo.Tests");
   }
 }
+
+public class DocumentCoverageTests
+{
+  private static readonly string Folder = Path.Combine(System.AppContext.BaseDirectory, "../../../../../examples/coverage");
+
+  [Fact]
+  public void NextUncoveredStatementMovesTheCaretToIt()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.Equal(13, CoverageJob.DocumentSummary(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", _ => { }));
+  }
+
+  [Fact]
+  public void CoveringTestsPopupListsEachCoveringTestOnce()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.Equal(new[] { "Demo.Tests.AddTest", "Demo.Tests.DivideTest", "Demo.Tests.MixedTest" },
+      CoverageJob.CoveringTests(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", _ => { }));
+  }
+}

@@ -63,7 +63,14 @@ namespace JetBrains.Rd.Impl
         lock (mySendLock)
         {
           mySocket = socket;
-          foreach (var frame in myPending) socket.Send(frame);
+          try
+          {
+            foreach (var frame in myPending) socket.Send(frame);
+          }
+          catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
+          {
+            Log.Warn($"{Name}: messages lost, {e.Message}");
+          }
           myPending.Clear();
         }
         Connected.Value = true;

@@ -179,7 +179,7 @@ namespace Host.Jobs
       var action = (JetBrains.Application.UI.ActionsRevised.Menu.IExecutableAction) Activator.CreateInstance(actionType, true);
       action.Execute(context, null);
       var popup = WaitFor(() => ide.Frontend.CoveringTestsPopupsHost.Popups.Values.LastOrDefault()?.Popup.Value);
-      WaitFor(() => popup?.Tests.Count > 0 && popup.Tests.All(t => t.Presentation != null) ? popup : null);
+      WaitFor(() => popup?.Finished.Value == true && popup.Tests.All(t => t.Presentation != null) ? popup : null);
       var tests = popup?.Tests.Select(t => string.Concat(t.Presentation?.Parts.Select(p => p.Text) ?? new string[0])).ToArray() ?? new string[0];
       log($"4. covering tests popup for {file} in the frontend: {string.Join(", ", tests)}");
       return tests;

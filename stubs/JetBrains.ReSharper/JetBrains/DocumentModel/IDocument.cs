@@ -10,4 +10,9 @@ public interface IDocument
   string Moniker { get; }
 
   string[] Lines { get; }
+
+  /// <summary>
+  /// The whole text, lines joined by line breaks.
+  /// </summary>
+  DocumentRange DocumentRange => new(this, 0, System.Linq.Enumerable.Sum(Lines, line => line.Length + 1));
 }

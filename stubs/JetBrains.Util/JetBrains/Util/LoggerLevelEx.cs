@@ -1,4 +1,5 @@
 // Stands in for the platform's logger shortcuts by level.
+using System.Collections.Generic;
 using System;
 using JetBrains.Diagnostics;
 
@@ -15,4 +16,9 @@ public static class LoggerLevelEx
   public static void Error(this ILogger logger, string message) => logger.Log(LoggingLevel.ERROR, message);
 
   public static void LogException(this ILogger logger, Exception exception) => logger.Log(LoggingLevel.ERROR, exception.Message, exception);
+
+  public static void LogAggregatedException(this ILogger logger, AggregateException? exception)
+  {
+    foreach (var inner in exception?.Flatten().InnerExceptions ?? (IEnumerable<Exception>) Array.Empty<Exception>()) logger.LogException(inner);
+  }
 }

@@ -20,7 +20,7 @@ using JetBrains.Util.Dotnet.TargetFrameworkIds;
 namespace JetBrains.dotCover.Workspace;
 
 public class CoverageSnapshot : ICoverageTreeStructureProvider, ICoverageDetailsProvider, ICoverageTreeQuickSearchPresenter, ICoverageNodesSelector,
-  ICoverageTreeNavigationService, ISnapshotHighlightingState, ISnapshotPresentationState, IManualFilterFeaturePresenter, ITargetFrameworkFilterFeaturePresenter
+  ICoverageTreeNavigationService, ISnapshotHighlightingState, IGlobalHighlightingState, ISnapshotPresentationState, IManualFilterFeaturePresenter, ITargetFrameworkFilterFeaturePresenter
 {
   private readonly List<Node> myNodes = new();
   private string myQuery = "";
@@ -43,6 +43,12 @@ public class CoverageSnapshot : ICoverageTreeStructureProvider, ICoverageDetails
   }
 
   public IReadOnlyList<LineHits> Lines => myNodes[0].AllLines().ToList();
+
+  /// <summary>
+  /// The statements of a source file: each line with its method's node.
+  /// </summary>
+  public IEnumerable<(CoverageNodeId MethodNodeId, LineHits Line)> StatementsOf(string file) =>
+    myNodes.SelectMany(n => n.Lines.Where(l => l.File == file).Select(l => (n.Id, l)));
 
   /// <summary>
   /// Where the last navigation to code went: file and line.

@@ -22,6 +22,8 @@ public sealed class LineTestsCoverage : IUnitTestsCoverageDetails
 
   public int FailedTestsCount => 0;
 
+  public bool IsCovered => myLine.IsCovered;
+
   public IEnumerable<Pair<IUnitTestElement, IUnitTestSession>> GetCoveringTests()
   {
     var solutionTests = UnitTestLauncher.Instance.SolutionElements;

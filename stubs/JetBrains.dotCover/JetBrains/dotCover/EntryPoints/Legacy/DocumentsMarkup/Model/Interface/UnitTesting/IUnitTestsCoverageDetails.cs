@@ -6,7 +6,7 @@ using JetBrains.Util;
 
 namespace JetBrains.dotCover.EntryPoints.Legacy.DocumentsMarkup.Model.Interface.UnitTesting;
 
-public interface IUnitTestsCoverageDetails
+public interface IUnitTestsCoverageDetails : ICoverageDetails
 {
   int TotalTestsCount { get; }
 

@@ -1,0 +1,26 @@
+// Stands in for the platform's collection helpers: ordering, filtering nulls and views of a collection.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JetBrains.Util;
+
+public static class EnumerableCollectionEx
+{
+  public static IOrderedEnumerable<T> OrderBy<T>(this IEnumerable<T> items) => items.OrderBy(item => item);
+
+  public static IEnumerable<TResult> SelectNotNull<T, TResult>(this IEnumerable<T> items, Func<T, TResult?> selector) where TResult : class =>
+    items.Select(selector).Where(item => item != null)!;
+
+  public static bool IsEmpty<T>(this IEnumerable<T> items) => !items.Any();
+
+  public static ICollection<T> AsCollection<T>(this IEnumerable<T> items) => items as ICollection<T> ?? items.ToList();
+
+  public static List<T> AsList<T>(this IEnumerable<T> items) => items as List<T> ?? items.ToList();
+
+  public static TValue GetOrCreateValue<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, TKey key, Func<TValue> create)
+  {
+    if (!dictionary.TryGetValue(key, out var value)) dictionary[key] = value = create();
+    return value;
+  }
+}

@@ -1,0 +1,29 @@
+// Stands in for the platform's map from a key to a list of values, in the order added.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JetBrains.Util;
+
+public class OneToListMap<TKey, TValue> : IEnumerable<KeyValuePair<TKey, IList<TValue>>> where TKey : notnull
+{
+  private readonly Dictionary<TKey, IList<TValue>> myMap = new();
+
+  public ICollection<TKey> Keys => myMap.Keys;
+
+  /// <summary>The values of the key; an empty list when there are none.</summary>
+  public IList<TValue> this[TKey key] => myMap.TryGetValue(key, out var values) ? values : new List<TValue>();
+
+  /// <summary>All values of all keys.</summary>
+  public IEnumerable<TValue> Values => myMap.Values.SelectMany(values => values);
+
+  public void AddValueRange(TKey key, IEnumerable<TValue> values)
+  {
+    if (!myMap.TryGetValue(key, out var list)) myMap[key] = list = new List<TValue>();
+    foreach (var value in values) list.Add(value);
+  }
+
+  public IEnumerator<KeyValuePair<TKey, IList<TValue>>> GetEnumerator() => myMap.GetEnumerator();
+
+  IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+}

@@ -1,0 +1,10 @@
+// Stands in for the platform's range of offsets in a text, end excluded.
+
+namespace JetBrains.Util;
+
+public readonly record struct TextRange(int StartOffset, int EndOffset)
+{
+  public bool IsEmpty => StartOffset == EndOffset;
+
+  public override string ToString() => $"({StartOffset}-{EndOffset})";
+}

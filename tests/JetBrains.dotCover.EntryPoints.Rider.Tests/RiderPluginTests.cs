@@ -91,6 +91,20 @@ public class ResultsTreeTests
   }
 
   [Fact]
+  public void EditorGetsMarkersAndBackgroundsPerModeAndThePencilHidesTheMarkers()
+  {
+    using var definition = new LifetimeDefinition();
+    var steps = CoverageJob.Highlighting(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", _ => { });
+    Assert.Equal(4, steps[0].Split("Line Marker").Length - 1);
+    Assert.DoesNotContain("Code Highlighter", steps[0]);
+    Assert.Equal(4, steps[1].Split("Code Highlighter").Length - 1);
+    Assert.DoesNotContain("Line Marker", steps[1]);
+    Assert.Contains("Range=(181-222), AttributeId=dotCover Line Marker (Uncovered)", steps[2]);
+    Assert.Equal(8, steps[2].Split("Range=").Length - 1);
+    Assert.DoesNotContain("Line Marker", steps[3]);
+  }
+
+  [Fact]
   public void ExcludedAssembliesAreLeftOutOfTheTree()
   {
     using var definition = new LifetimeDefinition();

@@ -31,6 +31,9 @@ using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
 using JetBrains.ReSharper.UnitTestFramework.Session;
 using JetBrains.Application.UI.Options;
 using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.dotCover.Model.Interface.Highlighting;
+using JetBrains.RdBackend.Common.Features.Daemon;
+using JetBrains.TextControl.DocumentMarkup;
 
 namespace Host.Jobs
 {
@@ -53,6 +56,7 @@ namespace Host.Jobs
       var ide = new CoverageIde(definition.Lifetime, args[0]);
       var ok = CoverTests(ide, Console.WriteLine) != null;
       ok &= ResultsTree(ide, "Divide", Console.WriteLine).Contains("Calculator.cs:12");
+      ok &= Highlighting(ide, "Calculator.cs", Console.WriteLine).Length == 4;
       ok &= DocumentSummary(ide, "Calculator.cs", Console.WriteLine) == 13;
       ok &= CoveringTests(ide, "Calculator.cs", Console.WriteLine).Length == 3;
       ok &= ContinuousTesting(ide, Console.WriteLine) == (0, 1);
@@ -148,6 +152,37 @@ namespace Host.Jobs
       foreach (var rule in provider.GetDataRules(new TextControlConstant(editor.GetTextControlId())))
         rule.AddTo(context);
       return ide.Editors[file] = (editor, context);
+    }
+
+    /// <summary>
+    /// 3. The open document's markup gets the coverage highlighters of each highlighting mode, then the line markers pencil turns them off; returns what was drawn at each step.
+    /// </summary>
+    public static string[] Highlighting(CoverageIde ide, string file, Action<string> log)
+    {
+      var (editor, _) = OpenEditor(ide, file);
+      var store = ide.Settings;
+      store.SetValue(EditorSettingsKey.HighlightingEnabledExpression, true);
+      var markup = new RiderMarkupModelContributor(new DocumentMarkup(editor.Document));
+      ide.Solution.GetComponent<IMarkupAdaptersProvider>().MarkupAdapters.Add(markup);
+      string Drawn()
+      {
+        System.Threading.Thread.Sleep(300);
+        return string.Join(" ", markup.Highlighters.ToList().Select(h => h.ToString()).OrderBy(h => h));
+      }
+      var steps = new List<string>();
+      log($"3. coverage highlighters of {file}:");
+      foreach (var mode in new[] { HighlightingMode.OnlyMarkers, HighlightingMode.OnlyFullLine, HighlightingMode.MarkersAndFullLine })
+      {
+        store.SetValue(EditorSettingsKey.HighlightingModeStringExpression, HighlightingModeSerializer.Serialize(mode));
+        steps.Add(Drawn());
+        log($"   {mode}: {steps[^1]}");
+      }
+      var pencil = ide.Solution.GetComponents<IPencilsFiltersProvider>().Single()
+        .GetFilters(Lifetime.Eternal, ide.Solution, ide.Shell.GetComponent<ISettingsStore>()).OfType<ICustomPencilsFilter>().First();
+      pencil.SetValue(false, store, store);
+      steps.Add(Drawn());
+      log($"   pencil '{pencil.PresentableText}' off: [{steps[^1]}]");
+      return steps.ToArray();
     }
 
     /// <summary>

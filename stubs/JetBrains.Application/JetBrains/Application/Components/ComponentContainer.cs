@@ -97,11 +97,20 @@ public class ComponentContainer : IComponentContainer
     if (!myCreating.Add(type)) throw new InvalidOperationException($"Component {type} asks for itself through its constructor");
     try
     {
-      var constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-        .OrderByDescending(c => c.IsPublic).ThenByDescending(c => c.GetParameters().Length).First();
-      var arguments = constructor.GetParameters().Select(p => TryResolve(p.ParameterType) ?? (p.HasDefaultValue
-        ? p.DefaultValue
-        : throw new InvalidOperationException($"Component {type}: nothing to hand in for {p.ParameterType} {p.Name}"))).ToArray();
+      // The first constructor (public, longest first) whose parameters can all be handed in.
+      var constructors = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+        .OrderByDescending(c => c.IsPublic).ThenByDescending(c => c.GetParameters().Length).ToList();
+      string? missing = null;
+      ConstructorInfo? constructor = null;
+      object?[] arguments = Array.Empty<object?>();
+      foreach (var candidate in constructors)
+      {
+        var candidateArguments = candidate.GetParameters().Select(p => TryResolve(p.ParameterType) ?? (p.HasDefaultValue ? p.DefaultValue : null)).ToArray();
+        var absent = candidate.GetParameters().FirstOrDefault(p => !p.HasDefaultValue && candidateArguments[p.Position] == null);
+        if (absent == null) { constructor = candidate; arguments = candidateArguments; break; }
+        missing ??= $"{absent.ParameterType} {absent.Name}";
+      }
+      if (constructor == null) throw new InvalidOperationException($"Component {type}: nothing to hand in for {missing}");
       var component = constructor.Invoke(arguments);
       myCreated[type] = component;
       if (component is IDisposable disposable) Lifetime.OnTermination(disposable);

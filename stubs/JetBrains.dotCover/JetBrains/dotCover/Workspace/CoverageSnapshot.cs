@@ -20,7 +20,7 @@ using JetBrains.Util.Dotnet.TargetFrameworkIds;
 namespace JetBrains.dotCover.Workspace;
 
 public class CoverageSnapshot : ICoverageTreeStructureProvider, ICoverageDetailsProvider, ICoverageTreeQuickSearchPresenter, ICoverageNodesSelector,
-  ICoverageTreeNavigationService, ISnapshotHighlightingState, IGlobalHighlightingState, ISnapshotPresentationState, IManualFilterFeaturePresenter, ITargetFrameworkFilterFeaturePresenter
+  ICoverageTreeNavigationService, ISnapshotHighlightingState, ISnapshotPresentationState, IManualFilterFeaturePresenter, ITargetFrameworkFilterFeaturePresenter
 {
   private readonly List<Node> myNodes = new();
   private string myQuery = "";

@@ -1,25 +1,31 @@
-// Stands in for the coverage engine's coverage of open documents, read from the snapshot's per-line hits: each hit line of the document is one statement over the line's text.
+// Stands in for the coverage engine's coverage of open documents, read from the active workspace's snapshot's per-line hits: each hit line of the document is one statement over the line's text.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using JetBrains.Collections.Viewable;
 using JetBrains.DocumentModel;
 using JetBrains.dotCover.EntryPoints.Legacy.DocumentsMarkup.Model.Interface;
+using JetBrains.dotCover.EntryPoints.Legacy.Workspaces.Model.Interface;
 using JetBrains.dotCover.Workspace;
 using JetBrains.dotCover.Workspace.Contract.DocumentsMarkup;
 using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
 using JetBrains.Util;
 
 namespace JetBrains.dotCover.EntryPoints.Legacy.DocumentsMarkup.Model;
 
+[SolutionComponent]
 public class DocumentCoverageMarkupProvider : IDocumentCoverageMarkupProvider
 {
-  private readonly CoverageSnapshot mySnapshot;
+  private readonly IActiveWorkspaceTracker myTracker;
 
-  public DocumentCoverageMarkupProvider(CoverageSnapshot snapshot) => mySnapshot = snapshot;
+  public DocumentCoverageMarkupProvider(IActiveWorkspaceTracker tracker) => myTracker = tracker;
 
   public IDocumentCoverageMarkup? TryGetOrCreateCoverageMarkup(IDocument document, Lifetime lifetime)
   {
-    var statements = mySnapshot.StatementsOf(document.Moniker).Select((s, index) =>
+    var snapshot = myTracker.ActiveWorkspace.Value?.SnapshotContainer.Value?.GetComponent<CoverageSnapshot>();
+    if (snapshot == null) return null;
+    var statements = snapshot.StatementsOf(Path.GetFileName(document.Moniker)).Select((s, index) =>
     {
       var line = s.Line.Line - 1;
       var start = document.Lines.Take(line).Sum(text => text.Length + 1);

@@ -3,6 +3,7 @@ using JetBrains.UI.RichText;
 
 namespace JetBrains.dotCover.EntryPoints.Legacy.Highlighting.Model.Interface.MarkerTooltipBuilders.SimpleCoverage;
 
+[JetBrains.Application.ShellComponent]
 public class SimpleCoverageMarkerTooltipBuilder : ISimpleCoverageMarkerTooltipBuilder
 {
   public RichTextBlock BuildTooltip(int coveredStatementsCount, int uncoveredStatementsCount, bool allRangesAreNormal)

@@ -6,6 +6,7 @@ using JetBrains.UI.RichText;
 
 namespace JetBrains.dotCover.EntryPoints.Legacy.Highlighting.Model.Interface.MarkerTooltipBuilders.UnitTesting;
 
+[JetBrains.Application.ShellComponent]
 public class UnitTestsCoverageMarkerTooltipBuilder : IUnitTestsCoverageMarkerTooltipBuilder
 {
   public RichTextBlock BuildTooltip(List<StatementCoverageInfo<IUnitTestsCoverageDetails>> statements)

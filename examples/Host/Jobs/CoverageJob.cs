@@ -167,7 +167,7 @@ namespace Host.Jobs
       string Drawn()
       {
         System.Threading.Thread.Sleep(300);
-        return string.Join(" ", markup.Highlighters.ToList().Select(h => h.ToString()).OrderBy(h => h));
+        return string.Join(" ", markup.Highlighters.Values.ToList().Select(h => h.ToString()).OrderBy(h => h));
       }
       var steps = new List<string>();
       log($"3. coverage highlighters of {file}:");

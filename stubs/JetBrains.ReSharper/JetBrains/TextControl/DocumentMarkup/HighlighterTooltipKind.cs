@@ -4,6 +4,5 @@ namespace JetBrains.TextControl.DocumentMarkup;
 
 public enum HighlighterTooltipKind
 {
-  TextEditor,
-  Gutter
+  TRIGGER_POINT
 }

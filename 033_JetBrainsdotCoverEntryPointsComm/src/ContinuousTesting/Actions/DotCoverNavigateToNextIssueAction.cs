@@ -4,6 +4,10 @@ using JetBrains.Application.DataContext;
 using JetBrains.Application.UI.ActionsRevised.Menu;
 using JetBrains.Application.UI.ActionSystem.ActionsRevised.Menu;
 using JetBrains.Application.UI.Actions;
+using IExecutableAction = JetBrains.Application.UI.ActionsRevised.Menu.IExecutableAction;
+using ActionPresentation = JetBrains.Application.UI.Actions.ActionPresentation;
+using DelegateUpdate = JetBrains.Application.UI.Actions.DelegateUpdate;
+using DelegateExecute = JetBrains.Application.UI.Actions.DelegateExecute;
 using JetBrains.dotCover.EntryPoints.Legacy.CoverageIndicator.ViewModel.Interface;
 using JetBrains.dotCover.EntryPoints.Legacy.SolutionCoverage;
 using JetBrains.dotCover.Resources;
@@ -28,7 +32,7 @@ namespace JetBrains.dotCover.EntryPoints.Common.ContinuousTesting.Actions
                 return false;
 
             var enabled = viewModel.Enable.GetValue();
-            var canNavigate = viewModel.State.GetValue() == CoverageIndicatorState.Issue;
+            var canNavigate = viewModel.State.GetValue() == CoverageIndicatorState.CoveredWithWarnings;
 
             return enabled && canNavigate;
         }

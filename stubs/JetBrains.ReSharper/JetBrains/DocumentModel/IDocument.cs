@@ -1,4 +1,4 @@
-// Stands in for the IDE's text document: its file (null for a sandbox document) and its text.
+// Stands in for the IDE's text document: its file (null for a sandbox document) and its text, also by lines.
 using JetBrains.Text;
 using JetBrains.Util;
 
@@ -9,4 +9,16 @@ public interface IDocument
   VirtualFileSystemPath? Location { get; }
 
   IBuffer Buffer { get; }
+
+  /// <summary>
+  /// The document's file path.
+  /// </summary>
+  string Moniker => Location?.FullPath ?? "";
+
+  string[] Lines => Buffer.GetText().Split('\n');
+
+  /// <summary>
+  /// The whole text, lines joined by line breaks.
+  /// </summary>
+  DocumentRange DocumentRange => new(this, 0, System.Linq.Enumerable.Sum(Lines, line => line.Length + 1));
 }

@@ -5,6 +5,8 @@ namespace JetBrains.Util
 {
   public class JetHashSet<T> : HashSet<T>
   {
+    public static readonly JetHashSet<T> Empty = new JetHashSet<T>();
+
     public JetHashSet()
     {
     }

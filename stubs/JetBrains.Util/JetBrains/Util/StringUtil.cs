@@ -12,5 +12,6 @@ namespace JetBrains.Util
     /// <summary>Cuts the suffix off the end once, when the string ends with it.</summary>
     public static string TrimFromEnd(this string s, string suffix) =>
       s.EndsWith(suffix, System.StringComparison.Ordinal) ? s.Substring(0, s.Length - suffix.Length) : s;
+    public static string Join(System.Collections.Generic.IEnumerable<string> items, string separator) => string.Join(separator, items);
   }
 }

@@ -1,3 +1,4 @@
+using JetBrains.Rider.Model;
 using JetBrains.Application.Parts;
 using JetBrains.Application.Settings;
 using JetBrains.DataFlow;

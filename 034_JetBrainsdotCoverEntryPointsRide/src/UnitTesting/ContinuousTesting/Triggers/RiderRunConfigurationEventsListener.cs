@@ -1,3 +1,4 @@
+using JetBrains.Rider.Model;
 using System;
 using JetBrains.Application.Parts;
 using JetBrains.Application.Threading;

@@ -15,4 +15,6 @@ public sealed class DataRule<T> : IDataRule
   public DataConstant<T> Constant { get; }
 
   public T Value { get; }
+
+  public void AddTo(DictionaryDataContext context) => context.Put(Constant, Value);
 }

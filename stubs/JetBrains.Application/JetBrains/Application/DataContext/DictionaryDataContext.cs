@@ -13,5 +13,7 @@ public class DictionaryDataContext : IDataContext
     return this;
   }
 
+  internal void Put(object constant, object? value) => myValues[constant] = value!;
+
   public T? GetData<T>(DataConstant<T> constant) where T : class => myValues.TryGetValue(constant, out var value) ? (T) value : null;
 }

@@ -4,4 +4,9 @@ namespace JetBrains.Application.DataContext;
 public interface IDataRule
 {
   string Name { get; }
+
+  /// <summary>
+  /// Puts the rule's value, computed from the context, into it.
+  /// </summary>
+  void AddTo(DictionaryDataContext context);
 }

@@ -12,4 +12,6 @@ public class ValueDataRule<T> : IDataRule where T : class
   public DataConstant<T> Constant { get; }
   public T Value { get; }
   public string Name => Constant.Name;
+
+  public void AddTo(DictionaryDataContext context) => context.With(Constant, Value);
 }

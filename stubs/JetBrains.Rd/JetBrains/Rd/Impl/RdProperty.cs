@@ -46,9 +46,12 @@ namespace JetBrains.Rd.Impl
       set
       {
         if (value == null && !ValueCanBeNull) throw new ArgumentNullException(nameof(value), $"{Location} does not take null");
+        myFromWire = false;
         myProperty.Value = value;
       }
     }
+
+    private bool myFromWire;
 
     private bool IsMaster => (Proto as Protocol)?.IsMaster ?? false;
 
@@ -60,20 +63,21 @@ namespace JetBrains.Rd.Impl
       var valueLifetimes = new SequentialLifetimes(lifetime);
       myProperty.Advise(lifetime, value =>
       {
-        if (value is IRdBindable bindable)
+        var bindable = value as IRdBindable;
+        if (bindable != null && !myReceiving && !myFromWire && bindable.RdId.IsNil) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
+        // A value that came from the other end is not sent back to it; the other end learns of a value before its members send theirs.
+        if (!myReceiving && !myFromWire)
         {
-          if (!myReceiving) bindable.Identify(Proto.Identities, Proto.Identities.Next(RdId));
-          bindable.Bind(valueLifetimes.Next(), this, "$");
+          if (IsMaster) myMasterVersion++;
+          var version = myMasterVersion;
+          var ctx = SerializationContext;
+          Proto.Wire.Send(RdId, writer =>
+          {
+            writer.Write(version);
+            myWriteValue(ctx, writer, value);
+          });
         }
-        if (myReceiving) return;
-        if (IsMaster) myMasterVersion++;
-        var version = myMasterVersion;
-        var ctx = SerializationContext;
-        Proto.Wire.Send(RdId, writer =>
-        {
-          writer.Write(version);
-          myWriteValue(ctx, writer, value);
-        });
+        if (bindable != null) bindable.Bind(valueLifetimes.Next(), this, "$");
       });
     }
 
@@ -84,6 +88,7 @@ namespace JetBrains.Rd.Impl
       if (IsMaster && version != myMasterVersion) return;
       myMasterVersion = version;
       myReceiving = true;
+      myFromWire = true;
       try
       {
         myProperty.Value = value;

@@ -6,4 +6,5 @@ namespace JetBrains.ProjectModel.BuildTools;
 public interface IBuildTool
 {
   VirtualFileSystemPath Directory { get; }
+  Version2 Version { get; }
 }

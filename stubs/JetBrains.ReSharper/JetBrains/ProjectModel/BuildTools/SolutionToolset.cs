@@ -25,5 +25,9 @@ public class SolutionToolset : ISolutionToolset
     return File.Exists(exe) ? new DotNetCoreToolset(new DotNetCoreCli(new VirtualFileSystemPath(FileSystemPath.Parse(exe)))) : null;
   }
 
-  private sealed record BuildTool(VirtualFileSystemPath Directory) : IBuildTool;
+  private sealed record BuildTool(VirtualFileSystemPath Directory) : IBuildTool
+  {
+    // The MSBuild version is not known here: the default version, as callers without a build tool use.
+    public Version2 Version { get; } = new();
+  }
 }

@@ -4,5 +4,9 @@ namespace JetBrains.Application.UI.Actions
   public class ActionPresentation
   {
     public string Text { get; set; }
+
+    public bool Visible { get; set; } = true;
+
+    public JetBrains.UI.Icons.IconId? Image { get; set; }
   }
 }

@@ -5,6 +5,8 @@ namespace JetBrains.Rider.Backend.Features
 {
   public static class SolutionModelEx
   {
-    public static Solution GetCurrentSolution(this SolutionModel solutionModel) => solutionModel.CurrentSolution;
+    public static Solution GetCurrentSolution(this JetBrains.Rider.Model.SolutionModel solutionModel) => solutionModel.CurrentSolution;
+
+    public static Solution? TryGetCurrentSolution(this JetBrains.Rider.Model.SolutionModel solutionModel) => solutionModel.CurrentSolution;
   }
 }

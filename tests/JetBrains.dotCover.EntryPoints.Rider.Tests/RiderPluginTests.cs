@@ -1,0 +1,136 @@
+using System.IO;
+using System.Linq;
+using Host.Jobs;
+using JetBrains.Application.Settings;
+using JetBrains.DataFlow;
+using JetBrains.dotCover.EntryPoints.Legacy.CoverageIndicator.ViewModel.Interface;
+using JetBrains.dotCover.Model.Interface.Highlighting;
+using JetBrains.dotCover.Model.Settings;
+using JetBrains.Lifetimes;
+using JetBrains.ReSharper.Feature.Services.Pencils.Filters;
+using JetBrains.Rider.Model;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class RiderPluginTests
+{
+  private static readonly string Folder = Path.Combine(System.AppContext.BaseDirectory, "../../../../../examples/coverage");
+
+  [Fact]
+  public void SavingRunsContinuousTestingOnlyWhileItIsOn()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.Equal((0, 1), CoverageJob.ContinuousTesting(new CoverageIde(definition.Lifetime, Folder), _ => { }));
+  }
+
+  [Fact]
+  public void PencilIsRefusedWithoutALicence()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.False(CoverageJob.TurnOnPencil(new CoverageIde(definition.Lifetime, Folder), _ => { }));
+  }
+
+  [Theory]
+  [InlineData(0, true, HighlightingMode.OnlyFullLine, true, HighlightingMode.MarkersAndFullLine)]
+  [InlineData(0, false, HighlightingMode.MarkersAndFullLine, true, HighlightingMode.OnlyFullLine)]
+  [InlineData(0, false, HighlightingMode.OnlyMarkers, false, HighlightingMode.OnlyMarkers)]
+  [InlineData(1, true, HighlightingMode.OnlyMarkers, true, HighlightingMode.MarkersAndFullLine)]
+  [InlineData(1, false, HighlightingMode.MarkersAndFullLine, true, HighlightingMode.OnlyMarkers)]
+  [InlineData(1, false, HighlightingMode.OnlyFullLine, false, HighlightingMode.OnlyFullLine)]
+  public void PencilsSwitchTheirPartOfTheHighlightingMode(int pencilIndex, bool on, HighlightingMode mode, bool enabledAfter, HighlightingMode modeAfter)
+  {
+    using var definition = new LifetimeDefinition();
+    var ide = new CoverageIde(definition.Lifetime, Folder);
+    var store = ide.Settings;
+    store.SetValue(EditorSettingsKey.HighlightingEnabledExpression, true);
+    store.SetValue(EditorSettingsKey.HighlightingModeStringExpression, HighlightingModeSerializer.Serialize(mode));
+    var pencil = Pencils(ide)[pencilIndex];
+
+    pencil.SetValue(on, store, store);
+
+    Assert.Equal(enabledAfter, store.GetValue(EditorSettingsKey.HighlightingEnabledExpression));
+    Assert.Equal(modeAfter, HighlightingModeSerializer.ParseOrGetDefault(store.GetValue(EditorSettingsKey.HighlightingModeStringExpression)));
+    Assert.Equal(on, pencil.GetValue(store));
+  }
+
+  [Fact]
+  public void UnknownHighlightingModeReadsAsMarkersAndBackgrounds()
+  {
+    Assert.Equal(HighlightingMode.MarkersAndFullLine, HighlightingModeSerializer.ParseOrGetDefault("LINES"));
+  }
+
+  [Theory]
+  [InlineData(CoverageIndicatorState.CompletelyCovered, RdDotCoverCoverageIndicatorStateType.Covered)]
+  [InlineData(CoverageIndicatorState.Covered, RdDotCoverCoverageIndicatorStateType.PartiallyCovered)]
+  [InlineData(CoverageIndicatorState.CoveredWithWarnings, RdDotCoverCoverageIndicatorStateType.NotCovered)]
+  [InlineData(CoverageIndicatorState.Error, RdDotCoverCoverageIndicatorStateType.Error)]
+  public void IndicatorStateReachesTheFrontendUnderItsName(CoverageIndicatorState state, RdDotCoverCoverageIndicatorStateType shown)
+  {
+    using var definition = new LifetimeDefinition();
+    var ide = new CoverageIde(definition.Lifetime, Folder);
+    ide.Solution.GetComponent<ICoverageIndicatorViewModel>().State.Value = state;
+    Assert.Equal(shown, ide.Model.StatusBarIndicatorHost.IndicatorState.Value);
+  }
+
+  private static ICustomPencilsFilter[] Pencils(CoverageIde ide) =>
+    ide.Solution.GetComponents<IPencilsFiltersProvider>().Single()
+      .GetFilters(Lifetime.Eternal, ide.Solution, ide.Shell.GetComponent<ISettingsStore>()).OfType<ICustomPencilsFilter>().ToArray();
+}
+
+public class ResultsTreeTests
+{
+  private static readonly string Folder = Path.Combine(System.AppContext.BaseDirectory, "../../../../../examples/coverage");
+
+  [Fact]
+  public void FrontendReadsTheTreeWithPercentagesFindsAMethodAndNavigatesToIt()
+  {
+    using var definition = new LifetimeDefinition();
+    var tree = CoverageJob.ResultsTree(new CoverageIde(definition.Lifetime, Folder), "Divide", _ => { });
+    Assert.Contains("Divide 66% (2/3)", tree);
+    Assert.Contains("found: Divide; navigated to Calculator.cs:12", tree);
+  }
+
+  [Fact]
+  public void EditorGetsMarkersAndBackgroundsPerModeAndThePencilHidesTheMarkers()
+  {
+    using var definition = new LifetimeDefinition();
+    var steps = CoverageJob.Highlighting(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", _ => { });
+    Assert.Equal(4, steps[0].Split("Line Marker").Length - 1);
+    Assert.DoesNotContain("Code Highlighter", steps[0]);
+    Assert.Equal(4, steps[1].Split("Code Highlighter").Length - 1);
+    Assert.DoesNotContain("Line Marker", steps[1]);
+    Assert.Contains("Range=(181-222), AttributeId=dotCover Line Marker (Uncovered)", steps[2]);
+    Assert.Equal(8, steps[2].Split("Range=").Length - 1);
+    Assert.DoesNotContain("Line Marker", steps[3]);
+  }
+
+  [Fact]
+  public void ExcludedAssembliesAreLeftOutOfTheTree()
+  {
+    using var definition = new LifetimeDefinition();
+    var ide = new CoverageIde(definition.Lifetime, Folder);
+    Assert.Contains(CoverageJob.OpenWorkspace(ide).Lines, l => l.Assembly == "Demo.Tests");
+    CoverageJob.StoreFilter(ide, "*.Tests", _ => { });
+    Assert.DoesNotContain(CoverageJob.OpenWorkspace(ide).Lines, l => l.Assembly == "Demo.Tests");
+  }
+}
+
+public class DocumentCoverageTests
+{
+  private static readonly string Folder = Path.Combine(System.AppContext.BaseDirectory, "../../../../../examples/coverage");
+
+  [Fact]
+  public void NextUncoveredStatementMovesTheCaretToIt()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.Equal(13, CoverageJob.DocumentSummary(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", _ => { }));
+  }
+
+  [Fact]
+  public void CoveringTestsPopupListsEachCoveringTestOnce()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.Equal(new[] { "Demo.Tests.AddTest", "Demo.Tests.DivideTest", "Demo.Tests.MixedTest" },
+      CoverageJob.CoveringTests(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", _ => { }));
+  }
+}

@@ -107,10 +107,10 @@ namespace Host.Jobs
 
     public void Frontend(Action<RoslynFrontendModel> action) => frontendScheduler.Queue(() => action(frontendModel));
 
-    /// <summary>Waits (up to 30 s) until the frontend shows a ready worker with a process id other than the given one.</summary>
+    /// <summary>Waits (up to 90 s) until the frontend shows a ready worker with a process id other than the given one.</summary>
     public (int? Pid, bool Ready) WaitForWorker(int? previousPid)
     {
-      for (var i = 0; i < 300; i++)
+      for (var i = 0; i < 900; i++)
       {
         var pid = frontendModel.CurrentRoslynProcessPid.HasValue ? frontendModel.CurrentRoslynProcessPid.Value : null;
         var ready = frontendModel.RoslynReady.HasValue && frontendModel.RoslynReady.Value;

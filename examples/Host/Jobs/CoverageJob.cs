@@ -193,7 +193,7 @@ namespace Host.Jobs
       var (editor, context) = OpenEditor(ide, file);
       var indicator = WaitFor(() => ide.Frontend.DocumentSummaryHost.Indicators.TryGetValue(editor.GetTextControlId(), out var i) ? i : null);
       var action = new RiderDocumentSummaryAction();
-      var presentation = new JetBrains.Application.UI.ActionsRevised.Menu.ActionPresentation();
+      var presentation = new JetBrains.Application.UI.Actions.ActionPresentation();
       var enabled = action.Update(context, presentation, null);
       var before = editor.Caret.Line;
       action.Execute(context, null);

@@ -9,7 +9,7 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.DataFlow
 {
-  public class DictionaryEvents<TKey, TValue> : IDictionaryEvents<TKey, TValue>, ISource<AddRemoveEventArgs<KeyValuePair<TKey, TValue>>>
+  public class DictionaryEvents<TKey, TValue> : IDictionaryEvents<TKey, TValue>, IReadOnlyDictionary<TKey, TValue>, ISource<AddRemoveEventArgs<KeyValuePair<TKey, TValue>>>
   {
     private readonly Dictionary<TKey, TValue> myItems = new Dictionary<TKey, TValue>();
     private readonly Signal<AddRemoveEventArgs<KeyValuePair<TKey, TValue>>> myChanges =
@@ -19,7 +19,7 @@ namespace JetBrains.DataFlow
 
     public string Id { get; }
 
-    // When set, a subscriber's exception is not passed on to the one who changed the dictionary.
+    // When set, a subscriber's exception is not passed on to the one who changed the dictionary, and adding a present key is ignored.
     public bool SuppressItemErrors { get; set; }
 
     public ISource<AddRemoveEventArgs<KeyValuePair<TKey, TValue>>> AddRemove => this;
@@ -59,7 +59,11 @@ namespace JetBrains.DataFlow
 
     public void Add(TKey key, TValue value)
     {
-      lock (myItems) myItems.Add(key, value);
+      lock (myItems)
+      {
+        if (SuppressItemErrors && myItems.ContainsKey(key)) return;
+        myItems.Add(key, value);
+      }
       Fire(DataFlow.AddRemove.Add, key, value);
     }
 
@@ -87,6 +91,8 @@ namespace JetBrains.DataFlow
 
     public ICollection<TKey> Keys => Snapshot().Select(p => p.Key).ToList();
     public ICollection<TValue> Values => Snapshot().Select(p => p.Value).ToList();
+    IEnumerable<TKey> IReadOnlyDictionary<TKey, TValue>.Keys => Keys;
+    IEnumerable<TValue> IReadOnlyDictionary<TKey, TValue>.Values => Values;
     public int Count { get { lock (myItems) return myItems.Count; } }
     public bool IsReadOnly => false;
 

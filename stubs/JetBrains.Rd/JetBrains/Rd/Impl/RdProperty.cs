@@ -51,6 +51,8 @@ namespace JetBrains.Rd.Impl
       }
     }
 
+    public void Set(T value) => Value = value;
+
     private bool myFromWire;
 
     private bool IsMaster => (Proto as Protocol)?.IsMaster ?? false;

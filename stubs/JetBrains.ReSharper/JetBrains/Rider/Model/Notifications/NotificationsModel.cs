@@ -1,10 +1,14 @@
-// Stands in for the IDE's notifications shown by the frontend; kept in a list here.
+// Stands in for the IDE frontend's notifications protocol model; notifications shown are kept in a list here.
 using System.Collections.Generic;
+using JetBrains.Rd.Base;
+using JetBrains.Rd.Reflection;
 
 namespace JetBrains.Rider.Model.Notifications;
 
-public class NotificationsModel
+public class NotificationsModel : RdExtBase
 {
+  public NotificationsModel() => new ReflectionRdActivator(new ReflectionSerializers()).ReflectionInit(this);
+
   public List<NotificationModel> Shown { get; } = new();
 
   public void Notification(NotificationModel notification) => Shown.Add(notification);

@@ -71,6 +71,20 @@ public class RazorCodeCompletionSession : ICodeCompletionSession
     return true;
   }
 
+  /// <summary>
+  /// Prints the code around the caret token, within MaxCost, with the marker at the caret.
+  /// </summary>
+  public bool TryCreateCodeSets(string marker, out IReadOnlyCollection<CodeSet>? codeSets)
+  {
+    codeSets = [];
+    var tokenNode = myCodeCompletionContext.TokenNodePointer.GetTreeNode();
+    var graph = new CodeSetsGraph(myCodeSetNodesFactory, myChatTokenCounter);
+    if (tokenNode == null || !TryExtendGraph(graph, tokenNode))
+      return false;
+    codeSets = graph.GetCodeSets(new CodeSetsGraphPrintingInfo(tokenNode.GetContainingFile(), myCodeCompletionContext.TreeOffset, marker));
+    return codeSets.Count > 0;
+  }
+
   public CompletionResult TrySetResponse(string responseMessage)
   {
     using (ReadLockCookie.Create())

@@ -5,5 +5,14 @@ namespace JetBrains.DocumentModel;
 
 public readonly record struct DocumentRange(IDocument Document, int StartOffset, int EndOffset)
 {
+  public DocumentRange(IDocument document, TextRange range) : this(document, range.StartOffset, range.EndOffset)
+  {
+  }
+
   public TextRange TextRange => new(StartOffset, EndOffset);
+
+  /// <summary>
+  /// False for a range of text that is in no document.
+  /// </summary>
+  public bool IsValid() => Document != null && StartOffset <= EndOffset;
 }

@@ -21,4 +21,9 @@ public interface IDocument
   /// The whole text, lines joined by line breaks.
   /// </summary>
   DocumentRange DocumentRange => new(this, 0, System.Linq.Enumerable.Sum(Lines, line => line.Length + 1));
+
+  /// <summary>
+  /// Only an in-memory document can be edited.
+  /// </summary>
+  void InsertText(int offset, string text, TextModificationSide side) => throw new System.NotSupportedException($"{Moniker} is read-only");
 }

@@ -6,4 +6,6 @@ namespace JetBrains.DocumentModel.DataContext;
 public static class DocumentModelDataConstants
 {
   public static readonly DataConstant<IDocument> DOCUMENT = new("DOCUMENT");
+
+  public static readonly DataConstant<DocumentEditorContext> EDITOR_CONTEXT = new("EDITOR_CONTEXT");
 }

@@ -2,6 +2,11 @@
 
 namespace JetBrains.ReSharper.Psi.CSharp;
 
-public class CSharpLanguage
+public class CSharpLanguage : PsiLanguageType
 {
+  public static readonly CSharpLanguage Instance = new();
+
+  private CSharpLanguage() : base("CSHARP")
+  {
+  }
 }

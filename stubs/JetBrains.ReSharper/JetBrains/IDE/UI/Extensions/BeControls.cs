@@ -12,6 +12,13 @@ public static class BeControls
 {
   public static BeControl GetLinkButton(string text, Lifetime lifetime, System.Action onClick) => new BeLink(text, onClick);
 
+  public static BeControl GetLinkButton(string text, Lifetime lifetime, System.Action onClick, string id, object? tooltip, object? context) => new BeLink(text, onClick);
+
+  /// <summary>
+  /// The columns' widths are not modelled.
+  /// </summary>
+  public static BeSpanGrid GetSpanGrid(string columns, BeMarginType margin) => new();
+
   public static BeGrid GetGrid(GridOrientation orientation, params (BeControl Control, BeSizingType Sizing)[] children) =>
     new(orientation, children.Select(c => c.Control).ToList());
 

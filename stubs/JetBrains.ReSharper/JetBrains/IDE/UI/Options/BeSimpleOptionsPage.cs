@@ -49,6 +49,11 @@ public class BeSimpleOptionsPage
     return control;
   }
 
+  /// <summary>
+  /// The row's height is not modelled.
+  /// </summary>
+  public BeControl AddControl(BeControl control, bool rowUseRemainingSpace) => AddControl(control);
+
   public BeControl AddText(string text) => AddControl(new BeLabel(text));
 
   public BeControl AddHeader(string text) => AddControl(new BeLabel(text));

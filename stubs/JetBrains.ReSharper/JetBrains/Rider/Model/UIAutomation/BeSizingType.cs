@@ -5,5 +5,6 @@ namespace JetBrains.Rider.Model.UIAutomation;
 public enum BeSizingType
 {
   FIT,
-  STAR
+  STAR,
+  Auto
 }

@@ -85,7 +85,7 @@ namespace JetBrains.Debugger.BrowserHub.Chromium
         if (destroyed.TargetId.Value == PageId)
         {
           ClearRuntimes();
-          rdPage.OnDestroy(0);
+          OnDestroy?.Invoke(0);
         }
       });
 

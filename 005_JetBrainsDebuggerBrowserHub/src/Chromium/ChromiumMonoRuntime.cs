@@ -108,7 +108,7 @@ namespace JetBrains.Debugger.BrowserHub.Chromium
       ReplyPacket p;
       // VM command 4 is handled here and never forwarded to the adapter; it answers with an empty
       // reply after resuming the page.
-      if (command.CommandSet == CommandSet.VM && command.Command == 4)
+      if (command.CommandSet == CommandSet.VirtualMachine && command.Command == 4)
       {
         p = await processInterrupt(command).ConfigureAwait(false);
       }
@@ -125,7 +125,7 @@ namespace JetBrains.Debugger.BrowserHub.Chromium
         // interrupts just resume.
         if (State.Value == MonoRuntimeState.ReadyToAttach)
         {
-          await myMessenger.NotifyMonoAsync(WasmMonoNotification.DebuggerAttached).ConfigureAwait(false);
+          await myMessenger.NotifyMonoAsync(WasmMonoNotification.DebuggerAttachRequested).ConfigureAwait(false);
           State.Value = MonoRuntimeState.DebuggerAttached;
         }
 

@@ -8,7 +8,7 @@ using JetBrains.Debugger.BrowserHub.StaticWebAssets;
 using JetBrains.Diagnostics.StringInterpolation;
 using JetBrains.Lifetimes;
 using JetBrains.Rd.Impl;
-using JetBrains.Rd.Impl.SocketWire;
+using static JetBrains.Rd.Impl.SocketWire;
 using JetBrains.Rd.Tasks;
 using JetBrains.Util;
 using JetBrains.Util.Logging;

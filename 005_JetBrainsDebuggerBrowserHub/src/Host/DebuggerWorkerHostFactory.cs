@@ -4,7 +4,7 @@ using JetBrains.Debugger.BrowserHub.Model.BrowserHubModelToDebuggerWorker;
 using JetBrains.Debugger.BrowserHub.State;
 using JetBrains.Lifetimes;
 using JetBrains.Rd.Impl;
-using JetBrains.Rd.Impl.SocketWire;
+using static JetBrains.Rd.Impl.SocketWire;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
 using Server = JetBrains.Rd.Impl.SocketWire.Server;

@@ -4,6 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 using Mono.Debugging.Soft.Packets;
 using Mono.Debugging.Soft.Packets.Commands;
+using Mono.Debugging.Soft.Packets.Events;
 using JetBrains.Debugger.BrowserHub.Exceptions;
 using JetBrains.Debugger.BrowserHub.Messaging;
 using JetBrains.Debugger.BrowserHub.StaticWebAssets;

@@ -69,7 +69,7 @@ public class MonoRuntimeInfo : RdMirrorHolder<RdMonoRuntimeInfo>
         Generation = generation;
     }
 
-    public static async Task<MonoRuntimeInfo> CreateAsync(int runtimeId, int generation)
+    public static async Task<MonoRuntimeInfo> CreateAsync(int runtimeId, int generation = 0)
     {
         var runtimeInfo = new MonoRuntimeInfo(runtimeId, generation);
         await runtimeInfo.InitializeRdAsync().ConfigureAwait(false);
@@ -111,7 +111,7 @@ public class MonoRuntimeInfo : RdMirrorHolder<RdMonoRuntimeInfo>
 /// Page the hub is attached to. Available runtimes can be connected and are then listed in
 /// ConnectedMonoRuntimes.
 /// </summary>
-public abstract class ConnectedPage : RdMirrorHolder<RdConnectedPage>
+public abstract partial class ConnectedPage : RdMirrorHolder<RdConnectedPage>
 {
     private readonly Lifetime myLifetime;
     /// <summary>

@@ -6,5 +6,6 @@ namespace JetBrains.Util
     None,
     INTERN,
     Memory,
+    Agnostic,
   }
 }

@@ -23,7 +23,7 @@ namespace JetBrains.Util.Concurrency.Threading.Tasks
         if (finished == cancelled) return default;
         var task = (Task<T>) finished;
         pending.Remove(task);
-        if (task.IsCompletedSuccessfully && check(task.Result)) return task.Result;
+        if (task.Status == TaskStatus.RanToCompletion && check(task.Result)) return task.Result;
       }
       return default;
     }

@@ -18,6 +18,7 @@ using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ReSharper.Feature.Services.Daemon;
 using JetBrains.TextControl;
+using JetBrains.TextControl.Data;
 using JetBrains.TextControl.DocumentMarkup;
 using JetBrains.Util;
 using JetBrains.Util.DataStructures;

@@ -6,4 +6,6 @@ namespace JetBrains.DocumentModel;
 public readonly record struct DocumentRange(IDocument Document, int StartOffset, int EndOffset)
 {
   public TextRange TextRange => new(StartOffset, EndOffset);
+
+  public bool Contains(TextRange range) => StartOffset <= range.StartOffset && range.EndOffset <= EndOffset;
 }

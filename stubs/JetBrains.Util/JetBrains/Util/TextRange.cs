@@ -6,5 +6,7 @@ public readonly record struct TextRange(int StartOffset, int EndOffset)
 {
   public bool IsEmpty => StartOffset == EndOffset;
 
+  public bool IsValid => StartOffset >= 0 && StartOffset <= EndOffset;
+
   public override string ToString() => $"({StartOffset}-{EndOffset})";
 }

@@ -4,5 +4,6 @@ namespace JetBrains.TextControl.Data;
 
 public enum AreaType
 {
-  ALL
+  ALL,
+  EXACT_RANGE
 }

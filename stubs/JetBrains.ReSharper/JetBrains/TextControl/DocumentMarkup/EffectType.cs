@@ -5,5 +5,6 @@ namespace JetBrains.TextControl.DocumentMarkup;
 public enum EffectType
 {
   DOTTED_LINE,
-  GUTTER_MARK
+  GUTTER_MARK,
+  NONE
 }

@@ -7,6 +7,8 @@ public readonly record struct HighlighterLayer(int Value)
 {
   public const int DEFAULT = 0;
 
+  public const int ADDITIONAL_SYNTAX = 1000;
+
   public const int WARNING = 2000;
 
   public const int ERROR = 3000;

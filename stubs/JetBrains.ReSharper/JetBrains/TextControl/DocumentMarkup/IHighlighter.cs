@@ -1,5 +1,6 @@
 // Stands in for the IDE's highlighter placed in an editor.
 using JetBrains.UI.RichText;
+using JetBrains.Util;
 
 namespace JetBrains.TextControl.DocumentMarkup;
 
@@ -10,4 +11,9 @@ public interface IHighlighter
   bool HasTooltip(HighlighterTooltipKind where);
 
   IGutterMarkType GutterMarkType { get; }
+
+  TextRange Range { get; }
+
+  /// <summary>What the highlighter's owner put on it: for an analysis highlighter, its highlighting.</summary>
+  object UserData { get; }
 }

@@ -19,4 +19,11 @@ public sealed class RegisterHighlighterAttribute : Attribute
   public string? DarkForegroundColor { get; set; }
 
   public Type? GutterMarkType { get; set; }
+
+  public string? GroupId { get; set; }
+
+  public bool NotRecyclable { get; set; }
+
+  /// <summary>Changes of the highlighter go on to the frontend.</summary>
+  public bool TransmitUpdates { get; set; }
 }

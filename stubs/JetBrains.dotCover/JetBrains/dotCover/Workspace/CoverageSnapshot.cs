@@ -15,12 +15,13 @@ using JetBrains.dotCover.EntryPoints.Legacy.Highlighting.Model.Interface;
 using JetBrains.dotCover.EntryPoints.Legacy.PresentationState.Model.Interface;
 using JetBrains.dotCover.Workspace.Contract.CoverageAnalysis;
 using JetBrains.dotCover.Workspace.Contract.CoverageTree;
+using JetBrains.dotCover.Workspace.Contract.SourceCodeMapping;
 using JetBrains.Util.Dotnet.TargetFrameworkIds;
 
 namespace JetBrains.dotCover.Workspace;
 
 public class CoverageSnapshot : ICoverageTreeStructureProvider, ICoverageDetailsProvider, ICoverageTreeQuickSearchPresenter, ICoverageNodesSelector,
-  ICoverageTreeNavigationService, ISnapshotHighlightingState, ISnapshotPresentationState, IManualFilterFeaturePresenter, ITargetFrameworkFilterFeaturePresenter
+  ICoverageTreeNavigationService, ISourceCodeToCoverageTreeMapper, ISnapshotHighlightingState, ISnapshotPresentationState, IManualFilterFeaturePresenter, ITargetFrameworkFilterFeaturePresenter
 {
   private readonly List<Node> myNodes = new();
   private string myQuery = "";
@@ -132,6 +133,13 @@ public class CoverageSnapshot : ICoverageTreeStructureProvider, ICoverageDetails
     LastNavigation = $"{line.File}:{line.Line}";
     return Task.FromResult(true);
   }
+
+  /// <summary>The method node under the declaration's type (full name, namespaces and type) with the declaration's name.</summary>
+  public Task<CoverageNodeId?> TryFindCoverageNode(SourceCodeInfo sourceCodeInfo) => Task.FromResult(myNodes
+    .Where(n => n.Kind == CoverageNodeKind.Method && n.Name == sourceCodeInfo.MemberName && n.Parent != null && TypeName(n.Parent) == sourceCodeInfo.TypeName)
+    .Select(n => (CoverageNodeId?) n.Id).FirstOrDefault());
+
+  private static string TypeName(Node type) => type.Parent?.Kind == CoverageNodeKind.Namespace ? type.Parent.Name + "." + type.Name : type.Name;
 
   private IEnumerable<Node> Children(CoverageNodeId id) => Find(id)?.Children ?? Enumerable.Empty<Node>();
 

@@ -18,11 +18,24 @@ public sealed class LineTestsCoverage : IUnitTestsCoverageDetails
 
   public LineTestsCoverage(LineHits line) => myLine = line;
 
+  public LineHits Line => myLine;
+
   public int TotalTestsCount => myLine.TestHits.Count;
 
   public int FailedTestsCount => 0;
 
   public bool IsCovered => myLine.IsCovered;
+
+  /// <summary>The hits come from the last run: never outdated.</summary>
+  public bool IsOutdated() => false;
+
+  /// <summary>The statements of a method taken together: a test covers them when it ran any of them.</summary>
+  public static LineTestsCoverage Aggregate(IEnumerable<LineHits> lines)
+  {
+    var all = lines.ToList();
+    var hits = all.SelectMany(l => l.TestHits).GroupBy(h => h.Key).ToDictionary(g => g.Key, g => g.Sum(h => h.Value));
+    return new LineTestsCoverage(all[0] with { TestHits = hits });
+  }
 
   public IEnumerable<Pair<IUnitTestElement, IUnitTestSession>> GetCoveringTests()
   {

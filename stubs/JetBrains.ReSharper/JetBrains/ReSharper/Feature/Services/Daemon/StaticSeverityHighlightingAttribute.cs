@@ -17,4 +17,6 @@ public sealed class StaticSeverityHighlightingAttribute : Attribute
   public Type Group { get; }
 
   public OverlapResolveKind OverlapResolve { get; set; }
+
+  public string? AttributeId { get; set; }
 }

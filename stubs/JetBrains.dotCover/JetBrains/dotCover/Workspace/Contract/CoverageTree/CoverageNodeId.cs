@@ -2,7 +2,7 @@
 
 namespace JetBrains.dotCover.Workspace.Contract.CoverageTree;
 
-public readonly record struct CoverageNodeId(int Value)
+public sealed record CoverageNodeId(int Value)
 {
   public override string ToString() => Value.ToString();
 }

@@ -7,6 +7,7 @@ using JetBrains.DocumentModel;
 using JetBrains.dotCover.EntryPoints.Legacy.DocumentsMarkup.Model.Interface;
 using JetBrains.dotCover.EntryPoints.Legacy.Workspaces.Model.Interface;
 using JetBrains.dotCover.Workspace;
+using JetBrains.dotCover.Workspace.Contract.CoverageTree;
 using JetBrains.dotCover.Workspace.Contract.DocumentsMarkup;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
@@ -54,5 +55,12 @@ public class DocumentCoverageMarkupProvider : IDocumentCoverageMarkupProvider
 
     public IEnumerable<Pair<TextRange, StatementCoverageInfo>> TryGetStatementCoverage(StatementId statementId) =>
       myStatements.Where(s => s.Second.StatementInfo.StatementId == statementId);
+
+    public ICoverageDetails? TryGetAggregatedCoverageDetails(CoverageNodeId nodeId)
+    {
+      var lines = myStatements.Where(s => s.Second.StatementInfo.StatementId.MethodNodeId == nodeId)
+        .Select(s => ((LineTestsCoverage) s.Second.CoverageDetails).Line).ToList();
+      return lines.Count == 0 ? null : LineTestsCoverage.Aggregate(lines);
+    }
   }
 }

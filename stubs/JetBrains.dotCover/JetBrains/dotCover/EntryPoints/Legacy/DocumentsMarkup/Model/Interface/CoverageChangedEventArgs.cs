@@ -9,7 +9,7 @@ public sealed class CoverageChangedEventArgs
 {
   public static readonly CoverageChangedEventArgs EverythingChanged = new(null, null);
 
-  public CoverageChangedEventArgs(ICollection<StatementId>? statementsWithChangedRanges, ICollection<CoverageNodeId>? nodesWithChangedCoverageDetails)
+  public CoverageChangedEventArgs(ICollection<StatementId>? statementsWithChangedRanges, IReadOnlySet<CoverageNodeId>? nodesWithChangedCoverageDetails)
   {
     StatementsWithChangedRanges = statementsWithChangedRanges;
     NodesWithChangedCoverageDetails = nodesWithChangedCoverageDetails;
@@ -17,5 +17,5 @@ public sealed class CoverageChangedEventArgs
 
   public ICollection<StatementId>? StatementsWithChangedRanges { get; }
 
-  public ICollection<CoverageNodeId>? NodesWithChangedCoverageDetails { get; }
+  public IReadOnlySet<CoverageNodeId>? NodesWithChangedCoverageDetails { get; }
 }

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using JetBrains.Collections.Viewable;
 using JetBrains.DocumentModel;
+using JetBrains.dotCover.Workspace.Contract.CoverageTree;
 using JetBrains.dotCover.Workspace.Contract.DocumentsMarkup;
 using JetBrains.Util;
 
@@ -16,4 +17,7 @@ public interface IDocumentCoverageMarkup
   IEnumerable<Pair<TextRange, StatementCoverageInfo>> GetCoverageOver(DocumentRange range);
 
   IEnumerable<Pair<TextRange, StatementCoverageInfo>> TryGetStatementCoverage(StatementId statementId);
+
+  /// <summary>The coverage of all the node's statements in the document taken together; null when it has none here.</summary>
+  ICoverageDetails? TryGetAggregatedCoverageDetails(CoverageNodeId nodeId);
 }

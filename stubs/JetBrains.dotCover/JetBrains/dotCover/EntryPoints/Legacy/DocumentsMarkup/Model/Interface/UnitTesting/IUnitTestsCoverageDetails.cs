@@ -12,5 +12,8 @@ public interface IUnitTestsCoverageDetails : ICoverageDetails
 
   int FailedTestsCount { get; }
 
+  /// <summary>The code changed since the covering tests ran.</summary>
+  bool IsOutdated();
+
   IEnumerable<Pair<IUnitTestElement, IUnitTestSession>> GetCoveringTests();
 }

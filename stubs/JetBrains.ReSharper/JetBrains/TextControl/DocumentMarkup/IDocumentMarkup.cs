@@ -1,0 +1,22 @@
+// Stands in for the IDE's markup of an open document: the highlighters placed over it, by key.
+using System;
+using JetBrains.DocumentModel;
+using JetBrains.TextControl.Data;
+using JetBrains.UI.RichText;
+using JetBrains.Util;
+
+namespace JetBrains.TextControl.DocumentMarkup;
+
+public interface IDocumentMarkup
+{
+  IDocument Document { get; }
+
+  IDisposable BatchChangeCookie(string name);
+
+  IHighlighter AddHighlighterRegistered(string key, TextRange range, AreaType areaType, int? layer, string attributeId,
+    ErrorStripeAttributes? errorStripeAttributes, RichTextBlock? toolTip, IGutterMarkType? gutterMark, object userData);
+
+  void RemoveHighlighter(IHighlighter highlighter);
+
+  void RemoveHighlighters(string key);
+}

@@ -1,0 +1,9 @@
+// Stands in for the IDE's registry of the markups of open documents.
+using JetBrains.DocumentModel;
+
+namespace JetBrains.TextControl.DocumentMarkup;
+
+public interface IDocumentMarkupManager
+{
+  IDocumentMarkup? TryGetMarkupModel(IDocument document);
+}

@@ -34,6 +34,9 @@ using JetBrains.Application.UI.Options.OptionsDialog;
 using JetBrains.dotCover.Model.Interface.Highlighting;
 using JetBrains.RdBackend.Common.Features.Daemon;
 using JetBrains.TextControl.DocumentMarkup;
+using JetBrains.ReSharper.Daemon.CodeInsights;
+using JetBrains.ReSharper.Feature.Services.Daemon;
+using JetBrains.dotCover.EntryPoints.Legacy.DocumentsMarkup.Model.Interface.UnitTesting;
 
 namespace Host.Jobs
 {
@@ -59,6 +62,7 @@ namespace Host.Jobs
       ok &= Highlighting(ide, "Calculator.cs", Console.WriteLine).Length == 4;
       ok &= DocumentSummary(ide, "Calculator.cs", Console.WriteLine) == 13;
       ok &= CoveringTests(ide, "Calculator.cs", Console.WriteLine).Length == 3;
+      ok &= CodeInsight(ide, "Calculator.cs", "Add", Console.WriteLine).Length == 2;
       ok &= ContinuousTesting(ide, Console.WriteLine) == (0, 1);
       ok &= TurnOnPencil(ide, Console.WriteLine) == false;
       ok &= StoreFilter(ide, "*.Tests", Console.WriteLine).Length == 1;
@@ -217,6 +221,24 @@ namespace Host.Jobs
       WaitFor(() => popup?.Finished.Value == true && popup.Tests.All(t => t.Presentation != null) ? popup : null);
       var tests = popup?.Tests.Select(t => string.Concat(t.Presentation?.Parts.Select(p => p.Text) ?? new string[0])).ToArray() ?? new string[0];
       log($"4. covering tests popup for {file} in the frontend: {string.Join(", ", tests)}");
+      return tests;
+    }
+
+    /// <summary>
+    /// 4. The code-insight entry over a covered method's name lists the tests that cover it; returns their names.
+    /// </summary>
+    public static string[] CodeInsight(CoverageIde ide, string file, string method, Action<string> log)
+    {
+      var (editor, _) = OpenEditor(ide, file);
+      var markup = (DocumentMarkup) ide.Solution.GetComponent<IDocumentMarkupManager>().TryGetMarkupModel(editor.Document);
+      var text = string.Join("\n", editor.Document.Lines);
+      var insight = WaitFor(() => markup.GetHighlighters("CoveringTestsCodeInsights")
+        .FirstOrDefault(h => text.Substring(h.Range.StartOffset, h.Range.EndOffset - h.Range.StartOffset) == method)?.GetHighlighting<CodeInsightsHighlighting>());
+      if (insight == null) return new string[0];
+      // The entry keeps the coverage it was made from, as the frontend's click on it would use.
+      var details = (IUnitTestsCoverageDetails) insight.GetType().GetProperty("CoverageDetails")!.GetValue(insight)!;
+      var tests = details.GetCoveringTests().Select(t => t.First.ShortName).ToArray();
+      log($"4. code insight over {method} in {file}: '{string.Concat(insight.Entry.Text.Parts.Select(p => p.Text))}' ({insight.Entry.Tooltip}): {string.Join(", ", tests)}");
       return tests;
     }
 

@@ -18,6 +18,7 @@ public interface IProperty<T>
   /// </summary>
   ISource<PropertyChangedEventArgs<T>> Change { get; }
 
+#if NETCOREAPP
   /// <summary>
   /// Runs the handler for each non-null value, with a lifetime that ends at the next change; callable without the data-flow namespace's extensions.
   /// </summary>
@@ -26,4 +27,5 @@ public interface IProperty<T>
     {
       if (value != null) handler(lt, value);
     });
+#endif
 }

@@ -133,4 +133,12 @@ public class DocumentCoverageTests
     Assert.Equal(new[] { "Demo.Tests.AddTest", "Demo.Tests.DivideTest", "Demo.Tests.MixedTest" },
       CoverageJob.CoveringTests(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", _ => { }));
   }
+
+  [Fact]
+  public void CodeInsightOverACoveredMethodListsItsCoveringTests()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.Equal(new[] { "Demo.Tests.AddTest", "Demo.Tests.MixedTest" },
+      CoverageJob.CodeInsight(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", "Add", _ => { }));
+  }
 }

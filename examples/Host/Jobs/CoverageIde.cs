@@ -54,6 +54,7 @@ namespace Host.Jobs
         .Register(new ReflectionModels().IdeModel)
         .Register(Catalog)
         .Register(new JetBrains.Rider.Model.Notifications.NotificationsModel())
+        .Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel())
         .Register(Catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)))
         .Compose();
       Solution = new HostSolution(lifetime, Shell);

@@ -8,5 +8,7 @@ namespace JetBrains.Rider.Model
     public SolutionModel(Solution currentSolution) => CurrentSolution = currentSolution;
 
     public Solution CurrentSolution { get; }
+
+    public Solution? TryGetCurrentSolution() => CurrentSolution;
   }
 }

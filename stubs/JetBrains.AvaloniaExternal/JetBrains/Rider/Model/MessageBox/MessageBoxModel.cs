@@ -19,7 +19,8 @@ namespace JetBrains.Rider.Model.MessageBox
     Ok,
     OkCancel,
     YesNo,
-    YesNoCancel
+    YesNoCancel,
+    YES_NO = YesNo
   }
 
   public enum RdMessageBoxIconType
@@ -28,7 +29,8 @@ namespace JetBrains.Rider.Model.MessageBox
     Information,
     Warning,
     Error,
-    Question
+    Question,
+    QUESTION = Question
   }
 
   public enum RdMessageBoxResponse
@@ -36,6 +38,7 @@ namespace JetBrains.Rider.Model.MessageBox
     Ok,
     Cancel,
     Yes,
-    No
+    No,
+    YES = Yes
   }
 }

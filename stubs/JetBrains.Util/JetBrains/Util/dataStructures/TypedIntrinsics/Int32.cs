@@ -21,5 +21,7 @@ public readonly record struct Int32<T>(int Value) : IComparable<Int32<T>>
 
   public static explicit operator int(Int32<T> x) => x.Value;
 
+  public static explicit operator Int32<T>(int x) => new(x);
+
   public override string ToString() => Value.ToString();
 }

@@ -14,6 +14,9 @@ public class ChooseFileType
     Extensions = extensions;
   }
 
+  /// <summary>The filter of one extension, for dialogs that take a list of filters.</summary>
+  public static ChooseFileType[] Add(string extension, string displayName) => new[] { new ChooseFileType(displayName, extension) };
+
   public string DisplayName { get; }
 
   public IReadOnlyList<string> Extensions { get; }

@@ -16,12 +16,14 @@ using JetBrains.dotCover.EntryPoints.Legacy.PresentationState.Model.Interface;
 using JetBrains.dotCover.Workspace.Contract.CoverageAnalysis;
 using JetBrains.dotCover.Workspace.Contract.CoverageTree;
 using JetBrains.dotCover.Workspace.Contract.SourceCodeMapping;
+using JetBrains.dotCover.Workspace.Contract.CoverageTreeReverseCoverage;
+using JetBrains.dotCover.Workspace.Contract.UnitTesting;
 using JetBrains.Util.Dotnet.TargetFrameworkIds;
 
 namespace JetBrains.dotCover.Workspace;
 
 public class CoverageSnapshot : ICoverageTreeStructureProvider, ICoverageDetailsProvider, ICoverageTreeQuickSearchPresenter, ICoverageNodesSelector,
-  ICoverageTreeNavigationService, ISourceCodeToCoverageTreeMapper, ISnapshotHighlightingState, ISnapshotPresentationState, IManualFilterFeaturePresenter, ITargetFrameworkFilterFeaturePresenter
+  ICoverageTreeNavigationService, ISourceCodeToCoverageTreeMapper, ICoverageTreeReverseCoverageProvider, ISnapshotHighlightingState, ISnapshotPresentationState, IManualFilterFeaturePresenter, ITargetFrameworkFilterFeaturePresenter
 {
   private readonly List<Node> myNodes = new();
   private string myQuery = "";
@@ -138,6 +140,15 @@ public class CoverageSnapshot : ICoverageTreeStructureProvider, ICoverageDetails
   public Task<CoverageNodeId?> TryFindCoverageNode(SourceCodeInfo sourceCodeInfo) => Task.FromResult(myNodes
     .Where(n => n.Kind == CoverageNodeKind.Method && n.Name == sourceCodeInfo.MemberName && n.Parent != null && TypeName(n.Parent) == sourceCodeInfo.TypeName)
     .Select(n => (CoverageNodeId?) n.Id).FirstOrDefault());
+
+  /// <summary>The tests that ran any statement under the node, in the covering tests' session.</summary>
+  public Task<IEnumerable<UnitTestSessionTestId>> GetTestsCoveringNode(CoverageNodeId nodeId)
+  {
+    var names = Find(nodeId)?.AllLines().SelectMany(l => l.TestHits.Keys).ToHashSet() ?? new HashSet<string>();
+    var session = LineTestsCoverage.Session();
+    return Task.FromResult<IEnumerable<UnitTestSessionTestId>>(session.Elements.Where(e => names.Contains(e.ShortName))
+      .Select(e => new UnitTestSessionTestId(session.Id, e.Id)).ToList());
+  }
 
   private static string TypeName(Node type) => type.Parent?.Kind == CoverageNodeKind.Namespace ? type.Parent.Name + "." + type.Name : type.Name;
 

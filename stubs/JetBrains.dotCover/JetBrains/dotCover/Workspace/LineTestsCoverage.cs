@@ -39,9 +39,11 @@ public sealed class LineTestsCoverage : IUnitTestsCoverageDetails
 
   public IEnumerable<Pair<IUnitTestElement, IUnitTestSession>> GetCoveringTests()
   {
-    var solutionTests = UnitTestLauncher.Instance.SolutionElements;
-    // One session holds the covering tests of all statements.
-    var session = ourSessions.GetValue(solutionTests, all => new UnitTestSession("Covering tests", new ElementsCriterion(all), all));
-    return solutionTests.Where(e => myLine.TestHits.ContainsKey(e.ShortName)).Select(t => Pair.Of(t, session)).ToList();
+    var session = Session();
+    return session.Elements.Where(e => myLine.TestHits.ContainsKey(e.ShortName)).Select(t => Pair.Of(t, session)).ToList();
   }
+
+  /// <summary>One session holds the covering tests of all statements: the solution's tests.</summary>
+  public static IUnitTestSession Session() =>
+    ourSessions.GetValue(UnitTestLauncher.Instance.SolutionElements, all => new UnitTestSession("Covering tests", new ElementsCriterion(all), all));
 }

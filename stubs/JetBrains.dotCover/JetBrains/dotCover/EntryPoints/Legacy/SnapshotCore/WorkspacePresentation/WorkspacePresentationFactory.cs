@@ -23,7 +23,24 @@ public class WorkspacePresentationFactory : IWorkspacePresentationFactory
     myParent = parent;
   }
 
-  public IWorkspacePresentation CreatePresentation(Lifetime lifetime, IWorkspace workspace, object[] services) => new Presentation(this, lifetime, workspace, services);
+  private readonly System.Collections.Generic.Dictionary<WorkspaceId, IWorkspacePresentation> myPresentations = new();
+
+  public IWorkspacePresentation CreatePresentation(Lifetime lifetime, IWorkspace workspace, object[] services)
+  {
+    var presentation = new Presentation(this, lifetime, workspace, services);
+    lock (myPresentations) myPresentations[workspace.Id] = presentation;
+    lifetime.OnTermination(() =>
+    {
+      lock (myPresentations) myPresentations.Remove(workspace.Id);
+    });
+    return presentation;
+  }
+
+  /// <summary>The presentation of the workspace while it lasts, else null.</summary>
+  public IWorkspacePresentation? TryGetPresentation(IWorkspace workspace)
+  {
+    lock (myPresentations) return myPresentations.TryGetValue(workspace.Id, out var presentation) ? presentation : null;
+  }
 
   private sealed class Presentation : IWorkspacePresentation, ISnapshotPresentationProvider
   {
@@ -35,6 +52,7 @@ public class WorkspacePresentationFactory : IWorkspacePresentationFactory
         var container = new ComponentContainer(snapshotLifetime, factory.myParent);
         container.Register(snapshot.GetComponent<CoverageSnapshot>());
         foreach (var service in services.Where(s => s != null)) container.Register(service);
+        container.Register(new WorkspacePresentationContext(container));
         container.Register(factory.myCatalog.ComponentsMarkedWith(typeof(SnapshotPresentationComponentAttribute))).Compose();
         SnapshotPresentationContainer.Value = new SimpleContainer(container);
         snapshotLifetime.OnTermination(() => SnapshotPresentationContainer.Value = null!);
@@ -43,6 +61,7 @@ public class WorkspacePresentationFactory : IWorkspacePresentationFactory
 
     public IProperty<IReadOnlySimpleContainer> SnapshotPresentationContainer { get; }
 
-    public T GetComponent<T>() where T : class => this as T ?? throw new System.InvalidOperationException($"No component of type {typeof(T)}");
+    /// <summary>The presentation itself, or a component of its current snapshot's presentation.</summary>
+    public T GetComponent<T>() where T : class => this as T ?? SnapshotPresentationContainer.Value?.GetComponent<T>() ?? throw new System.InvalidOperationException($"No component of type {typeof(T)}");
   }
 }

@@ -141,4 +141,12 @@ public class DocumentCoverageTests
     Assert.Equal(new[] { "Demo.Tests.AddTest", "Demo.Tests.MixedTest" },
       CoverageJob.CodeInsight(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", "Add", _ => { }));
   }
+
+  [Fact]
+  public void ShowCoveringTestsOnALineListsTheTestsThatRanIt()
+  {
+    using var definition = new LifetimeDefinition();
+    Assert.Equal(new[] { "Demo.Tests.DivideTest" },
+      CoverageJob.CoveringTestsOfLine(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", 12, _ => { }));
+  }
 }

@@ -63,6 +63,7 @@ namespace Host.Jobs
       ok &= DocumentSummary(ide, "Calculator.cs", Console.WriteLine) == 13;
       ok &= CoveringTests(ide, "Calculator.cs", Console.WriteLine).Length == 3;
       ok &= CodeInsight(ide, "Calculator.cs", "Add", Console.WriteLine).Length == 2;
+      ok &= CoveringTestsOfLine(ide, "Calculator.cs", 12, Console.WriteLine).Length == 1;
       ok &= ContinuousTesting(ide, Console.WriteLine) == (0, 1);
       ok &= TurnOnPencil(ide, Console.WriteLine) == false;
       ok &= StoreFilter(ide, "*.Tests", Console.WriteLine).Length == 1;
@@ -221,6 +222,25 @@ namespace Host.Jobs
       WaitFor(() => popup?.Finished.Value == true && popup.Tests.All(t => t.Presentation != null) ? popup : null);
       var tests = popup?.Tests.Select(t => string.Concat(t.Presentation?.Parts.Select(p => p.Text) ?? new string[0])).ToArray() ?? new string[0];
       log($"4. covering tests popup for {file} in the frontend: {string.Join(", ", tests)}");
+      return tests;
+    }
+
+    /// <summary>
+    /// 4. "Show covering tests" on a covered line of the editor opens a popup of the tests that ran it; returns their names as the frontend got them.
+    /// </summary>
+    public static string[] CoveringTestsOfLine(CoverageIde ide, string file, int line, Action<string> log)
+    {
+      var (editor, context) = OpenEditor(ide, file);
+      editor.Caret.MoveToLine(line);
+      var popups = ide.Frontend.CoveringTestsPopupsHost.Popups;
+      var before = popups.Keys.ToList();
+      var actionType = typeof(RiderDocumentSummaryAction).Assembly.GetTypes().Single(t => t.Name == "RiderShowCoveringTestsEditorContextAction");
+      var action = (JetBrains.Application.UI.ActionsRevised.Menu.IExecutableAction) Activator.CreateInstance(actionType, true);
+      action.Execute(context, null);
+      var popup = WaitFor(() => popups.Where(p => !before.Contains(p.Key)).Select(p => p.Value.Popup.Value).FirstOrDefault());
+      WaitFor(() => popup?.Finished.Value == true && popup.Tests.All(t => t.Presentation != null) ? popup : null);
+      var tests = popup?.Tests.Select(t => string.Concat(t.Presentation?.Parts.Select(p => p.Text) ?? new string[0])).ToArray() ?? new string[0];
+      log($"4. covering tests of line {line} ('{editor.Document.Lines[line - 1].Trim()}') in the frontend: {string.Join(", ", tests)}");
       return tests;
     }
 

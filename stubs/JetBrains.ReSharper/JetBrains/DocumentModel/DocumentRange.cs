@@ -15,4 +15,6 @@ public readonly record struct DocumentRange(IDocument Document, int StartOffset,
   /// False for a range of text that is in no document.
   /// </summary>
   public bool IsValid() => Document != null && StartOffset <= EndOffset;
+
+  public bool Contains(TextRange range) => StartOffset <= range.StartOffset && range.EndOffset <= EndOffset;
 }

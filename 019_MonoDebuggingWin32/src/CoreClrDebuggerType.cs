@@ -1,5 +1,3 @@
-using JetBrains.Debugger.CorApi.Pinvoke;
-using JetBrains.Runtime;
 using Mono.Debugging.Autofac;
 
 namespace Mono.Debugging.Win32

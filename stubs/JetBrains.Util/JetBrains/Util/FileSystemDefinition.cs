@@ -6,6 +6,9 @@ namespace JetBrains.Util
 {
   public static class FileSystemDefinition
   {
+    /// <summary>The separator of paths in the given context; every context is this machine here.</summary>
+    public static string GetPathSeparator(InteractionContext context) => Path.DirectorySeparatorChar.ToString();
+
     /// <summary>Creates a file, empty unless content is given, named prefix + unique id + extension in the folder (the temporary folder when null).</summary>
     public static FileSystemPath CreateTemporaryFile(FileSystemPath? folder, string extension, string prefix, byte[]? content)
     {

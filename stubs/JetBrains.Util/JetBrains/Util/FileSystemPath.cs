@@ -108,6 +108,8 @@ namespace JetBrains.Util
 
     public void WriteAllText(string text) => File.WriteAllText(FullPath, text);
 
+    public string PathWithCurrentPlatformSeparators() => FullPath.Replace(Path.DirectorySeparatorChar == '/' ? '\\' : '/', Path.DirectorySeparatorChar);
+
     public override string ToString() => FullPath;
   }
 }

@@ -4,5 +4,6 @@ namespace JetBrains.Util;
 
 public enum InteractionContext
 {
-  Local
+  Local,
+  SolutionContext
 }

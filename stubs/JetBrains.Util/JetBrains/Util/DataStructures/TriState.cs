@@ -6,5 +6,7 @@ namespace JetBrains.Util.DataStructures
     Unknown,
     True,
     False,
+    Yes = True,
+    No = False,
   }
 }

@@ -1,0 +1,47 @@
+using JetBrains.Lifetimes;
+using JetBrains.Util;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Client;
+using Mono.Debugging.Debugee;
+
+namespace Mono.Debugging.Win32
+{
+  /// <summary>
+  /// The session of the CLR debugging API engine: the debuggee process (live or a dump), its run state and the
+  /// session's SOS host. Desktop and CoreCLR sessions derive from it.
+  /// </summary>
+  public abstract class CorDebuggerSession
+  {
+    protected CorDebuggerSession(Lifetime lifetime, ILogger logger)
+    {
+      Lifetime = lifetime;
+      Logger = logger;
+    }
+
+    public Lifetime Lifetime { get; }
+
+    public ILogger Logger { get; }
+
+    public abstract bool IsNetCore { get; }
+
+    /// <summary>The debuggee process id, once the session has started or attached; null before and for dumps.</summary>
+    public long? ProcessId { get; protected set; }
+
+    public string ProcessName { get; protected set; }
+
+    /// <summary>The dump file a dump session reads; null for a live process.</summary>
+    public string DumpLocation { get; protected set; }
+
+    public bool IsDumpDebug => DumpLocation != null;
+
+    /// <summary>True while the debuggee runs; SOS can inspect it only while it is stopped.</summary>
+    public bool IsRunning { get; protected set; }
+
+    public DebugeeRuntime DebugeeRuntime { get; protected set; }
+
+    [Injected]
+    public SosHost SosHost { get; set; }
+
+    public ProcessInfo GetProcessInfo() => new ProcessInfo(ProcessId, ProcessName);
+  }
+}

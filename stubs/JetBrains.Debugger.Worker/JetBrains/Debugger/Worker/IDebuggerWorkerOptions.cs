@@ -1,0 +1,7 @@
+// Stand-in for the debugger worker's options as its session components receive them.
+namespace JetBrains.Debugger.Worker
+{
+  public interface IDebuggerWorkerOptions
+  {
+  }
+}

@@ -1,0 +1,43 @@
+using JetBrains.UI.Interop;
+using JetBrains.Debugger.CorApi.ComInterop;
+
+namespace Mono.Debugging.Win32
+{
+  /// <summary>Frame and function helpers over the CLR debugging API that do not throw where the API fails.</summary>
+  public static class ICorDebugFrameEx
+  {
+    public enum CorFrameType
+    {
+      ILFrame,
+      InternalFrame,
+      NativeFrame,
+    }
+
+    public static ICorDebugFunction GetFunctionSafe(this ICorDebugFrame frame) =>
+      frame.GetFunction(out ICorDebugFunction function) < 0 ? null : function;
+
+    public static bool TryGetFunctionToken(this ICorDebugFrame frame, out uint token)
+    {
+      token = 0;
+      return frame.GetFunctionToken(out token) >= 0;
+    }
+
+    public static ICorDebugFrame GetCalleeSafe(this ICorDebugFrame frame) =>
+      frame.GetCallee(out ICorDebugFrame callee) < 0 ? null : callee;
+
+    public static ICorDebugFrame GetCallerSafe(this ICorDebugFrame frame) =>
+      frame.GetCaller(out ICorDebugFrame caller) < 0 ? null : caller;
+
+    public static ICorDebugFunction GetFunction(this ICorDebugFrame frame)
+    {
+      frame.GetFunction(out ICorDebugFunction function).AssertSucceeded("frame.GetFunction");
+      return function;
+    }
+
+    public static uint GetToken(this ICorDebugFunction function)
+    {
+      function.GetToken(out uint token).AssertSucceeded("function.GetToken");
+      return token;
+    }
+  }
+}

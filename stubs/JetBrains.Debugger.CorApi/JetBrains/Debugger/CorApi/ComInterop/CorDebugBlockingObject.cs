@@ -1,0 +1,7 @@
+// Stand-in for the CLR debugging API structure CorDebugBlockingObject.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public struct CorDebugBlockingObject
+  {
+  }
+}

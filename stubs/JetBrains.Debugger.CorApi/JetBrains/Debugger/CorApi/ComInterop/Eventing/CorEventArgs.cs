@@ -1,0 +1,9 @@
+// Stand-in for the CLR debugging API binding's base of managed callback event arguments.
+using System;
+
+namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
+{
+  public class CorEventArgs : EventArgs
+  {
+  }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the CLR debugging API interface ICorDebugChain: called members only.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugChain
+  {
+  }
+}

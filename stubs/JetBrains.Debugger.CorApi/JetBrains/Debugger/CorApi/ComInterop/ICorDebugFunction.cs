@@ -1,0 +1,9 @@
+// Stand-in for the CLR debugging API interface ICorDebugFunction: called members only.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugFunction
+  {
+    int GetToken(out uint token);
+    int GetModule(out ICorDebugModule module);
+  }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the CLR debugging API interface ICorDebugGenericValue: called members only.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugGenericValue : ICorDebugValue
+  {
+  }
+}

@@ -1,0 +1,7 @@
+// Stand-in for the CLR debugging API interface ICorDebugInternalFrame: called members only.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugInternalFrame : ICorDebugFrame
+  {
+  }
+}

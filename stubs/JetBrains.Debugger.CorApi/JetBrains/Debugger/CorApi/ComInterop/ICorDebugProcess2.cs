@@ -1,0 +1,7 @@
+// Stand-in for the CLR debugging API interface ICorDebugProcess2: called members only.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugProcess2
+  {
+  }
+}

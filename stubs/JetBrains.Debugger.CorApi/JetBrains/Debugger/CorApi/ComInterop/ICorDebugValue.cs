@@ -1,0 +1,7 @@
+// Stand-in for the CLR debugging API interface ICorDebugValue: called members only.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugValue
+  {
+  }
+}

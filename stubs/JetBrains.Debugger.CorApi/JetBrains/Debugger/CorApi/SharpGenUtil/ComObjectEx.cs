@@ -1,0 +1,12 @@
+// Stand-in for the CLR debugging API binding's interface queries on COM objects: here plain casts between the stand-in interfaces.
+namespace JetBrains.Debugger.CorApi.SharpGenUtil
+{
+  public static class ComObjectEx
+  {
+    /// <summary>The object as <typeparamref name="T"/>, or null when it does not implement it.</summary>
+    public static T QI<T>(this object comObject) where T : class => comObject as T;
+
+    /// <summary>The object as <typeparamref name="T"/>; throws when it does not implement it.</summary>
+    public static T QueryInterface<T>(this object comObject) where T : class => (T)comObject;
+  }
+}

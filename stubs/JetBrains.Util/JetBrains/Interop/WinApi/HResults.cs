@@ -1,0 +1,30 @@
+// Stands in for the platform's table of HRESULT codes: the ones the debugger engines name.
+namespace JetBrains.Interop.WinApi
+{
+  public enum HResults
+  {
+    S_OK = 0,
+    E_FAIL = unchecked((int)0x80004005),
+    CORDBG_S_BAD_START_SEQUENCE_POINT = 0x0013130B,
+    CORDBG_S_BAD_END_SEQUENCE_POINT = 0x0013130C,
+    CORDBG_S_INSUFFICIENT_INFO_FOR_SET_IP = 0x0013130D,
+    CORDBG_E_CANT_SET_IP_INTO_FINALLY = unchecked((int)0x8013130E),
+    CORDBG_E_CANT_SET_IP_OUT_OF_FINALLY = unchecked((int)0x8013130F),
+    CORDBG_E_CANT_SET_IP_INTO_CATCH = unchecked((int)0x80131310),
+    CORDBG_E_SET_IP_NOT_ALLOWED_ON_NONLEAF_FRAME = unchecked((int)0x80131311),
+    CORDBG_E_SET_IP_IMPOSSIBLE = unchecked((int)0x80131312),
+    CORDBG_E_FUNC_EVAL_BAD_START_POINT = unchecked((int)0x80131313),
+    CORDBG_E_CLASS_NOT_LOADED = unchecked((int)0x80131303),
+    CORDBG_E_STATIC_VAR_NOT_AVAILABLE = unchecked((int)0x8013131A),
+    CORDBG_E_BAD_THREAD_STATE = unchecked((int)0x8013132D),
+    CORDBG_E_SET_IP_NOT_ALLOWED_ON_EXCEPTION = unchecked((int)0x80131323),
+    CORDBG_E_CANT_SET_IP_OUT_OF_CATCH_ON_WIN64 = unchecked((int)0x80131325),
+    CORDBG_E_CANT_SET_IP_OUT_OF_FINALLY_ON_WIN64 = unchecked((int)0x80131324),
+    CORDBG_E_CANT_SETIP_INTO_OR_OUT_OF_FILTER = unchecked((int)0x80131326),
+    CORDBG_E_ILLEGAL_IN_STACK_OVERFLOW = unchecked((int)0x80131C3A),
+    CORDBG_E_ILLEGAL_AT_GC_UNSAFE_POINT = unchecked((int)0x80131C23),
+    CORDBG_E_ILLEGAL_IN_PROLOG = unchecked((int)0x80131C24),
+    CORDBG_E_ILLEGAL_IN_NATIVE_IMPL = unchecked((int)0x80131C25),
+    CORDBG_E_ILLEGAL_IN_OPTIMIZED_CODE = unchecked((int)0x80131C26),
+  }
+}

@@ -1,0 +1,23 @@
+// Stands in for the platform's HRESULT extension helpers: success tests and asserting a call succeeded.
+using JetBrains.Interop.WinApi;
+
+namespace JetBrains.UI.Interop
+{
+  public static class HResultsEx
+  {
+    public static bool FAILED(this int hr) => hr < 0;
+
+    public static bool SUCCEEDED(this int hr) => hr >= 0;
+
+    public static bool FAILED(this HResults hr) => (int)hr < 0;
+
+    public static bool SUCCEEDED(this HResults hr) => (int)hr >= 0;
+
+    /// <summary>Throws, telling the message and the code, when the call failed.</summary>
+    public static void AssertSucceeded(this int hr, string message)
+    {
+      if (HResultHelpers.GetExceptionIfFailed(hr, message) is { } exception)
+        throw exception;
+    }
+  }
+}

@@ -23,7 +23,7 @@ using Mono.Debugging.Win32.Utils;
 
 namespace Mono.Debugging.Win32.Steppers.Impl
 {
-  [DebuggerSessionComponent(CorDebuggerType.Default, CorDebuggerType.DebugViews, CorDebuggerType.BackgroundDefault)]
+  [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public partial class DeOptimizeCallingMethodStepListener : IStepListener<ICorThread, CorStepContext>
   {
     private CorDebuggerSession corDebuggerSession;

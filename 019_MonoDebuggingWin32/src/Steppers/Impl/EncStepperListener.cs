@@ -11,7 +11,7 @@ namespace Mono.Debugging.Win32.Steppers.Impl
   /// <summary>
   /// Ends a step at the new code when an edit-and-continue remap completes during a step.
   /// </summary>
-  [DebuggerSessionComponent(CorDebuggerType.Default)]
+  [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public class EncStepperListener : IStepListener<ICorThread, CorStepContext>
   {
     private readonly CorDebuggerSession mySession;

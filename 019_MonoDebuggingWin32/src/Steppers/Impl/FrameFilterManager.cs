@@ -6,7 +6,7 @@ using JetBrains.Util;
 
 namespace Mono.Debugging.Win32.Steppers.Impl
 {
-  [DebuggerSessionComponent(CorDebuggerType.Default, CorDebuggerType.BackgroundDefault)]
+  [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public class FrameFilterManager : IStepHandler<ICorThread, CorAfterStepState, CorStepContext>
   {
     private readonly IEnumerable<IFrameFilter> myFrameFilters;

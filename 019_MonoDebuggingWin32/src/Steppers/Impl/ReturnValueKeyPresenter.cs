@@ -6,7 +6,7 @@ using Mono.Debugging.Client.Values.Render;
 
 namespace Mono.Debugging.Win32.Steppers.Impl
 {
-  [DebuggerSessionComponent(CorDebuggerType.DebugViews)]
+  [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public class ReturnValueKeyPresenter : IValueKeyPresenter<ICorValue>, IOrdered, IApplicable<IValueReference<ICorValue>, IPresentationOptions>
   {
     /// <summary>

@@ -13,6 +13,8 @@ namespace JetBrains.UI.Interop
 
     public static bool SUCCEEDED(this HResults hr) => (int)hr >= 0;
 
+    public static string GetFullMessageForHr(this HResults hr) => HResultHelpers.GetFullMessageForHr(hr);
+
     /// <summary>Throws, telling the message and the code, when the call failed.</summary>
     public static void AssertSucceeded(this int hr, string message)
     {

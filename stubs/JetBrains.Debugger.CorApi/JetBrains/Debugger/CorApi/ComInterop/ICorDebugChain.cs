@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugChain
   {
+    int IsManaged(out int isManaged);
+    int EnumerateFrames(out ICorDebugFrameEnum frames);
   }
 }

@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugStackWalk
   {
+    int GetFrame(out ICorDebugFrame frame);
+    int Next();
   }
 }

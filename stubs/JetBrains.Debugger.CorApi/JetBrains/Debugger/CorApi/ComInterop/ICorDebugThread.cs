@@ -3,5 +3,9 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugThread
   {
+    int GetID(out uint threadId);
+    int EnumerateChains(out ICorDebugChainEnum chains);
+    int GetDebugState(out CorDebugThreadState state);
+    int GetUserState(out CorDebugUserState state);
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugThread3
   {
+    int CreateStackWalk(out ICorDebugStackWalk stackWalk);
   }
 }

@@ -1,0 +1,45 @@
+// Creates a CoreCLR session's components through the debugger core's modules: those of the CLR debugging API engine and of the debug injectors.
+using System;
+using System.Linq;
+using Autofac;
+using Autofac.Core;
+using Host.Debugger;
+using Mono.Debugging.Win32;
+
+namespace Host.Jobs
+{
+  public class CorComponentsJob : IHostJob
+  {
+    public string Name => "cor-components";
+
+    public string Usage => ": the session components of the CLR debugging API engine (and the debug injectors) for a CoreCLR session";
+
+    public int Run(string[] args)
+    {
+      var assemblies = DebuggerContainer.FindAssemblies();
+      var engines = new[] { typeof(CorDebuggerSession).Assembly.GetName().Name, "JetBrains.Debugger.DebugInjector" };
+      using var container = DebuggerContainer.Build(assemblies);
+      using var session = DebuggerContainer.BeginSession(container, assemblies, GenericCoreClrDebuggerType.Instance);
+
+      var components = session.ComponentRegistry.Registrations
+        .Select(r => r.Activator.LimitType)
+        .Where(t => engines.Contains(t.Assembly.GetName().Name))
+        .Distinct().OrderBy(t => t.FullName).ToList();
+      Console.WriteLine($"Session of {nameof(GenericCoreClrDebuggerType)}: {components.Count} component(s) of {string.Join(", ", engines)}");
+      var unresolved = 0;
+      foreach (var type in components)
+      {
+        try
+        {
+          Console.WriteLine($"  {type.FullName}: created {session.Resolve(type).GetType().Name}");
+        }
+        catch (DependencyResolutionException e)
+        {
+          unresolved++;
+          Console.WriteLine($"  {type.FullName}: unresolved ({(e.InnerException ?? e).Message.Split('\n')[0]})");
+        }
+      }
+      return unresolved == 0 ? 0 : 2;
+    }
+  }
+}

@@ -1,8 +1,10 @@
+using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
 using Mono.Debugging.Debugee;
+using Mono.Debugging.Win32.RazorPathResolution;
 
 namespace Mono.Debugging.Win32
 {
@@ -12,10 +14,11 @@ namespace Mono.Debugging.Win32
   /// </summary>
   public abstract class CorDebuggerSession
   {
-    protected CorDebuggerSession(Lifetime lifetime, ILogger logger)
+    protected CorDebuggerSession(Lifetime lifetime, ILogger logger, IRazorFilePathResolverManager razorPathResolverManager)
     {
       Lifetime = lifetime;
       Logger = logger;
+      RazorPathResolverManager = razorPathResolverManager;
     }
 
     public Lifetime Lifetime { get; }
@@ -23,6 +26,8 @@ namespace Mono.Debugging.Win32
     public ILogger Logger { get; }
 
     public abstract bool IsNetCore { get; }
+
+    public IRazorFilePathResolverManager RazorPathResolverManager { get; }
 
     /// <summary>The debuggee process id, once the session has started or attached; null before and for dumps.</summary>
     public long? ProcessId { get; protected set; }
@@ -38,6 +43,9 @@ namespace Mono.Debugging.Win32
     public bool IsRunning { get; protected set; }
 
     public DebugeeRuntime DebugeeRuntime { get; protected set; }
+
+    /// <summary>The evaluations running now; each lives in the list while it runs.</summary>
+    public IViewableList<EvaluationInfo> EvaluationInfos { get; } = new ViewableList<EvaluationInfo>();
 
     [Injected]
     public SosHost SosHost { get; set; }

@@ -8,6 +8,7 @@ using JetBrains.Util.DataStructures;
 using JetBrains.Util.Logging;
 using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.Debugee;
+using Mono.Debugging.Win32.RazorPathResolution;
 
 namespace Mono.Debugging.Win32.Tests
 {
@@ -16,7 +17,7 @@ namespace Mono.Debugging.Win32.Tests
     /// <summary>A stopped CoreCLR session attached to a process: what the engine's session gives once the debuggee is up.</summary>
     private class StoppedSession : CorDebuggerSession
     {
-      public StoppedSession(long? processId) : base(Lifetime.Eternal, JetBrains.Util.Logging.Logger.GetLogger<StoppedSession>())
+      public StoppedSession(long? processId) : base(Lifetime.Eternal, JetBrains.Util.Logging.Logger.GetLogger<StoppedSession>(), new RazorFilePathResolverManager())
       {
         ProcessId = processId;
         SosHost = new SosHost(this);

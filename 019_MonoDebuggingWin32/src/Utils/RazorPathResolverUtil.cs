@@ -1,3 +1,5 @@
+using Debugger.Common.PathResolution;
+
 namespace Mono.Debugging.Win32.Utils
 {
   public static class RazorPathResolverUtil
@@ -5,5 +7,7 @@ namespace Mono.Debugging.Win32.Utils
     /// <summary>True for Razor pages and components (.cshtml, .razor), whatever the case.</summary>
     public static bool IsRazorFile(string path) =>
       path != null && (path.EndsWith(".cshtml", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".razor", StringComparison.OrdinalIgnoreCase));
+
+    public static bool IsRazorFile(ISymbolUrl url) => IsRazorFile(url?.OriginUrl);
   }
 }

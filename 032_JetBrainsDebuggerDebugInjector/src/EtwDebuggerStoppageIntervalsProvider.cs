@@ -78,10 +78,10 @@ public class EtwDebuggerStoppageIntervalsProvider : DebugIntervalsProvider
     myDelayCalculator.Process(debuggerEvent);
     switch (debuggerEvent.Type)
     {
-      case EventId.DebugIPCEventStart:
+      case EventId.DebugIPCEvent_StartId23:
         OnDebugIpcStart(debuggerEvent);
         break;
-      case EventId.DebugIPCEventEnd:
+      case EventId.DebugIPCEvent_StopId24:
         OnDebugIpcStop(debuggerEvent);
         break;
     }

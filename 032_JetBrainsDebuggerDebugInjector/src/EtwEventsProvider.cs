@@ -86,7 +86,7 @@ public class EtwEventsProvider
     var interProcessHandle = InterProcessHandle.CreateForCurrentProcess(storage.StorageFileHandle);
     // Only debugger events are collected, and this process's ID is passed to the collector next to
     // the target's.
-    controller.CreateClrSession(lifetime, null, new ViewableProperty<CollectorSessionStopReason>(default(CollectorSessionStopReason)), new CollectorParameters(CollectFlags.CF_DOTNET_DEBUGGER, null, null, null), processId, interProcessHandle, (uint)Process.GetCurrentProcess().Id);
+    controller.CreateClrSession(lifetime, null, new ViewableProperty<CollectorSessionStopReason>(default(CollectorSessionStopReason)), new CollectorParameters(CollectFlags.CollectDebugger, null, null, null), processId, interProcessHandle, (uint)Process.GetCurrentProcess().Id);
     myLogger.Verbose("Debugger attached for debugger monitoring");
     return storage;
   }

@@ -36,7 +36,8 @@ namespace Host.Jobs
         catch (DependencyResolutionException e)
         {
           unresolved++;
-          Console.WriteLine($"  {type.FullName}: unresolved ({(e.InnerException ?? e).Message.Split('\n')[0]})");
+          var missing = System.Text.RegularExpressions.Regex.Match((e.InnerException ?? e).Message, "Cannot resolve parameter '([^']+)'");
+          Console.WriteLine($"  {type.FullName}: unresolved, needs {(missing.Success ? missing.Groups[1].Value : e.Message)}");
         }
       }
       return unresolved == 0 ? 0 : 2;

@@ -1,0 +1,11 @@
+// Stand-in for the CLR debugging API interface ICorDebugThread: called members only.
+namespace JetBrains.Debugger.CorApi.ComInterop
+{
+  public interface ICorDebugThread
+  {
+    int GetID(out uint threadId);
+    int EnumerateChains(out ICorDebugChainEnum chains);
+    int GetDebugState(out CorDebugThreadState state);
+    int GetUserState(out CorDebugUserState state);
+  }
+}

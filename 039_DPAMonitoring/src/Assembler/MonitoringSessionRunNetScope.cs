@@ -47,9 +47,9 @@ public class MonitoringSessionRunNetScope : StandardScope
     Builder.Build<GcEventHandler>();
     Builder.Build<NetSessionControlHandler>();
     Builder.Build<RunNetScopeStatisticReport>();
-    // UiFreezeProvider is created only when the GC pressure inspection flag is on. The flag is
+    // UiFreezeProvider is created only when the UI freeze inspection flag is on. The flag is
     // checked once, at scope creation.
-    if (settingsService.IsEnabledGcPressureInspection.Value)
+    if (settingsService.IsEnabledUiFreezeInspection.Value)
     {
       Builder.Build<UiFreezeProvider>();
     }

@@ -7,7 +7,7 @@ using JetBrains.Diagnostics.StringInterpolation;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
-using static DPA.Core.DataCollector.Dal.EventCounters;
+using DPA.Core.DataCollector.Dal.EventCounters;
 
 namespace DPA.Monitoring.Services.EventHandlers;
 

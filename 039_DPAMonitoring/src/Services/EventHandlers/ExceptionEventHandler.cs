@@ -1,7 +1,7 @@
 using DPA.Core.Session;
 using DPA.Monitoring.Metrics;
 using JetBrains.Lifetimes;
-using static DPA.Core.DataCollector.Dal.EventCounters;
+using DPA.Core.DataCollector.Dal.EventCounters;
 
 namespace DPA.Monitoring.Services.EventHandlers;
 

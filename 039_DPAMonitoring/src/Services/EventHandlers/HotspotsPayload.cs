@@ -92,7 +92,7 @@ namespace DPA.Monitoring.Services.EventHandlers
       }
       else
       {
-        myLastRange.End = end;
+        myLastRange = myLastRange with { End = end };
       }
     }
 

@@ -1,0 +1,22 @@
+using JetBrains.Rd.Impl;
+using JetBrains.Rd.Reflection;
+
+namespace JetBrains.Rider.Model
+{
+  /// <summary>
+  /// The DPA backend process's model with the IDE frontend: readiness of the DPA and monitoring scopes and the
+  /// monitoring model the frontend hands in.
+  /// </summary>
+  [RdExt]
+  public class DpaRiderModel : RdExtReflectionBindableBase
+  {
+    public DpaRiderModel()
+    {
+      new ReflectionSerializersFacade().Activator.ReflectionInit(this);
+    }
+
+    public RdProperty<bool> DpaReady { get; }
+    public RdProperty<bool> MonitoringReady { get; }
+    public RdProperty<MonitoringProtocolModel> Monitoring { get; }
+  }
+}

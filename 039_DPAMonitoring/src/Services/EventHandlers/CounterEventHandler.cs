@@ -1,7 +1,6 @@
 using System;
 using DPA.Core.Session;
 using DPA.Monitoring.Counters;
-using DPA.Monitoring.Metrics;
 using JetBrains.Annotations;
 using JetBrains.Diagnostics.StringInterpolation;
 using JetBrains.Lifetimes;

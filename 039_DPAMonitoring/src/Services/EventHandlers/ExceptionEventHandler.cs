@@ -1,5 +1,4 @@
 using DPA.Core.Session;
-using DPA.Monitoring.Metrics;
 using JetBrains.Lifetimes;
 using DPA.Core.DataCollector.Dal.EventCounters;
 

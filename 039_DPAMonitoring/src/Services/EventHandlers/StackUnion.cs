@@ -1,10 +1,7 @@
 using System.Buffers.Binary;
 using System.Collections.Immutable;
 using System.Runtime.CompilerServices;
-using DPA.Core.Logging;
 using DPA.Core.Model;
-using DPA.Monitoring.Analysis.DataAccess;
-using DPA.Monitoring.Analysis.DataInflow;
 using JetBrains.Common.Util;
 using JetBrains.Common.Util.Metadata;
 using JetBrains.Diagnostics;

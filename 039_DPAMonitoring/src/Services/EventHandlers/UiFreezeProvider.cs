@@ -1,8 +1,6 @@
 namespace DPA.Monitoring.Services.EventHandlers
 {
   using System;
-  using Core.DataCollector.Data;
-  using Core.DataCollector.Data.Events;
   using Core.DataCollector.Dal;
   using Core.DataCollector.Dal.Win32k;
   using Core.Session;

@@ -4,10 +4,8 @@ using JetBrains.Lifetimes;
 using JetBrains.Rd;
 using JetBrains.Rd.Impl;
 using JetBrains.Util;
-using JetBrains.Util.Ext;
 using JetBrains.Annotations;
 using JetBrains.Core;
-using JetBrains.DPA.Protocol.Reflection;
 
 namespace JetBrains.DPA.Protocol.Core
 {

@@ -9,15 +9,11 @@ using JetBrains.Annotations;
 using JetBrains.Common.Util.Metadata;
 using JetBrains.Common.Util.Transforms;
 using JetBrains.Core;
-using JetBrains.DPA.Core;
-using JetBrains.DPA.Core.IO;
-using JetBrains.DPA.Monitoring;
 using JetBrains.Lifetimes;
 using JetBrains.Rd.Impl;
 using JetBrains.Rd.Reflection;
 using JetBrains.Rd.Tasks;
 using JetBrains.Util;
-using JetBrains.Util.Dotnet.Platforms;
 
 namespace JetBrains.DPA.Protocol.Core
 {

@@ -1,10 +1,16 @@
-// Stands in for the UI host core's root provider: hands in the application models instead of new ones.
+// Stands in for the UI host core's root provider: hands in the application models, and the serializers for their protocols, instead of new ones.
+using JetBrains.Rd;
+
 namespace JetBrains.AvaloniaExternal.Core.Startup
 {
   public interface IRootProvider<out TBackendAppModel, out TRiderAppModel>
   {
-    TBackendAppModel CreateBackendModel();
+    ISerializers BackendSerializers { get; }
 
-    TRiderAppModel CreateRiderModel();
+    TBackendAppModel BackendRoot { get; }
+
+    TRiderAppModel FrontendRoot { get; }
+
+    ISerializers FrontendSerializers { get; }
   }
 }

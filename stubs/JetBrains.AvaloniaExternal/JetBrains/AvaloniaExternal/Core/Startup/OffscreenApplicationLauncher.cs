@@ -65,8 +65,8 @@ namespace JetBrains.AvaloniaExternal.Core.Startup
       var processTerminated = new Signal<Unit>();
       var scheduler = CreateScheduler(processLifetime, "ProtocolScheduler");
 
-      var riderProtocol = CreateProtocol("Rider Protocol", myProcessArgs.RiderPort, scheduler, processLifetime, GetRiderSerializers());
-      var riderModel = myRootProvider?.CreateRiderModel() ?? new TRiderAppModel();
+      var riderProtocol = CreateProtocol("Rider Protocol", myProcessArgs.RiderPort, scheduler, processLifetime, myRootProvider?.FrontendSerializers ?? GetRiderSerializers());
+      var riderModel = myRootProvider?.FrontendRoot ?? new TRiderAppModel();
       riderModel.BindProtocolModel(riderProtocol, typeof(TRiderAppModel).Name, processLifetime, Logger);
       var dialogModel = Bound(new DialogModel(), riderProtocol, processLifetime);
       var notificationsModel = Bound(new NotificationsModel(), riderProtocol, processLifetime);
@@ -75,8 +75,8 @@ namespace JetBrains.AvaloniaExternal.Core.Startup
       ConfigureRiderModels(riderModel, dialogModel, notificationsModel, messageBoxModel, backgroundTasksModel, processLifetime);
       InitRiderProtocolEntities(processLifetime, riderProtocol, initFinished, processTerminated);
 
-      var backendProtocol = CreateProtocol("Backend Protocol", myProcessArgs.BackendPort, scheduler, processLifetime, new Serializers());
-      var backendModel = myRootProvider?.CreateBackendModel() ?? new TBackendAppModel();
+      var backendProtocol = CreateProtocol("Backend Protocol", myProcessArgs.BackendPort, scheduler, processLifetime, myRootProvider?.BackendSerializers ?? new Serializers());
+      var backendModel = myRootProvider?.BackendRoot ?? new TBackendAppModel();
       backendModel.BindProtocolModel(backendProtocol, typeof(TBackendAppModel).Name, processLifetime, Logger);
       ConfigureBackendModel(backendModel, processLifetime);
       InitBackendProtocolEntities(processLifetime, backendProtocol, initFinished, processTerminated);

@@ -59,7 +59,7 @@ namespace JetBrains.DPA.Protocol.Core
                 new global::DPA.Core.Model.Occurrence<TOccurrencePayload>(dalIssue.LastOccurrenceOverThresholdId,
                     occurrencePayloadLoader(lastDalOccurrenceOverThreshold.Payload),
                     MetadataLoader.LoadSessionInfo(lastDalOccurrenceOverThreshold.BaseOccurrence.SessionId)), 
-    MetadataLoader.LoadStackTrace(dalIssue.StacktraceId));
+    MetadataLoader.LoadStackTrace(dalIssue.StackTraceId));
         }
 
         /// <summary>

@@ -89,8 +89,8 @@ namespace JetBrains.DPA.Protocol.Core
       {
         IssueId = issue.IssueId,
         IssueType = issue.Type,
-        DalIssue = new DalIssue(lastOccurrence.Id, maxConcreteOccurrence.Id, lastConcreteOccurrenceOverThreshold.Id,
-          PersistStackTrace(issue.StackTrace), default),
+        DalIssue = new DalIssue(LastOccurrenceId: lastOccurrence.Id, MaxOccurrenceId: maxConcreteOccurrence.Id, LastOccurrenceOverThresholdId: lastConcreteOccurrenceOverThreshold.Id,
+          StackTraceId: PersistStackTrace(issue.StackTrace), Type: default),
         LastDalOccurrence = new DalOccurrence<TDalOccurrencePayload>(
           PersistSessionInfo(lastOccurrence.SessionInfo),
           occurrencePayloadPersister(lastOccurrence.Payload)),

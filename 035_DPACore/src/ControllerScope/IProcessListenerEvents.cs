@@ -8,7 +8,7 @@ namespace DPA.Core.ControllerScope
         /// <summary>
         /// The pair holds a process id and an optional second id that may be null.
         /// </summary>
-        ISignal<(int, int?)> StartNotified { get; }
+        ISignal<(int processId, int? keyProcessId)> StartNotified { get; }
 
         ISignal<int> ProcessTerminated { get; }
 

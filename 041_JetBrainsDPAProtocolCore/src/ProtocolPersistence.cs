@@ -11,6 +11,7 @@ using DPA.Core.Util.Tasks;
 using JetBrains.Annotations;
 using JetBrains.Lifetimes;
 using JetBrains.Rd.Impl;
+using SequencePoint = DPA.Core.Model.SequencePoint;
 using JetBrains.Util;
 
 namespace JetBrains.DPA.Protocol.Core

@@ -11,6 +11,7 @@ using DPA.Core.Util.Tasks;
 using JetBrains.Annotations;
 using JetBrains.Lifetimes;
 using JetBrains.Rd.Impl;
+using SequencePoint = DPA.Core.Model.SequencePoint;
 using JetBrains.Util;
 
 namespace JetBrains.DPA.Protocol.Core
@@ -89,8 +90,8 @@ namespace JetBrains.DPA.Protocol.Core
       {
         IssueId = issue.IssueId,
         IssueType = issue.Type,
-        DalIssue = new DalIssue(lastOccurrence.Id, maxConcreteOccurrence.Id, lastConcreteOccurrenceOverThreshold.Id,
-          PersistStackTrace(issue.StackTrace), default),
+        DalIssue = new DalIssue(LastOccurrenceId: lastOccurrence.Id, MaxOccurrenceId: maxConcreteOccurrence.Id, LastOccurrenceOverThresholdId: lastConcreteOccurrenceOverThreshold.Id,
+          StackTraceId: PersistStackTrace(issue.StackTrace), Type: default),
         LastDalOccurrence = new DalOccurrence<TDalOccurrencePayload>(
           PersistSessionInfo(lastOccurrence.SessionInfo),
           occurrencePayloadPersister(lastOccurrence.Payload)),

@@ -1,13 +1,12 @@
 using System;
 using DPA.Core.Session;
 using DPA.Monitoring.Counters;
-using DPA.Monitoring.Metrics;
 using JetBrains.Annotations;
 using JetBrains.Diagnostics.StringInterpolation;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
-using static DPA.Core.DataCollector.Dal.EventCounters;
+using DPA.Core.DataCollector.Dal.EventCounters;
 
 namespace DPA.Monitoring.Services.EventHandlers;
 

@@ -4,6 +4,7 @@ using Debugger.Common.ManagedSymbols;
 using JetBrains.Collections.Viewable;
 using JetBrains.Core;
 using JetBrains.Lifetimes;
+using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.Threads;
@@ -28,6 +29,8 @@ namespace Mono.Debugging.Client
     IBackendModulesManager BackendModulesManager { get; }
 
     ITypeUniverse TypeUniverse { get; }
+
+    IAppDomainsManager AppDomainsManager { get; }
 
     bool IsMono { get; }
 

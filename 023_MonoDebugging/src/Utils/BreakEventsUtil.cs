@@ -12,8 +12,6 @@ using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
-using Mono.Debugging.Evaluation.EvaluatorExceptions;
-using Mono.Debugging.Evaluation.Exceptions;
 using Exception = System.Exception;
 
 namespace Mono.Debugging.Utils;

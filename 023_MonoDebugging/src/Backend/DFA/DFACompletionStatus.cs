@@ -4,9 +4,7 @@ using JetBrains.Metadata.Reader.API;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
-using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValues;
 using Mono.Debugging.TypeSystem;
-using Mono.Debugging.TypeSystem.Generics;
 
 namespace Mono.Debugging.Backend.DFA
 {

@@ -1,4 +1,3 @@
-using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterDiagnostic;
 
 namespace Mono.Debugging.Backend.DFA
 {

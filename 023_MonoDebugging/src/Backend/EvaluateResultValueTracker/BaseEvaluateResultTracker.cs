@@ -12,7 +12,6 @@ using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
-using Mono.Debugging.Evaluation.TreeVisitor;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
 using Mono.Debugging.MetadataLite.Services;

@@ -5,8 +5,6 @@ using System.Linq;
 using System.Threading;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
-using JetBrains.Util.PerformanceMonitoring;
-using Microsoft.CodeAnalysis.ExpressionEvaluator;
 using Mono.Debugging.Backend.TypeArguments;
 using Mono.Debugging.Backend.Values.Render;
 using Mono.Debugging.Backend.Values.ValueReferences;

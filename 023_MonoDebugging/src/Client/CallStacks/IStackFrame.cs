@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Debugger.Common.Ranges;
+using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Values;
@@ -10,7 +11,7 @@ namespace Mono.Debugging.Client.CallStacks
   /// <summary>
   /// One frame of a thread's call stack, as the session shows it: its properties, values and evaluation.
   /// </summary>
-  public interface IStackFrame
+  public interface IStackFrame : IDebuggerHierarchyObject
   {
     ICallStack CallStack { get; }
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using JetBrains.Annotations;
 using JetBrains.Application;
-using JetBrains.Application.platforms;
 using JetBrains.Collections.Synchronized;
 using JetBrains.Metadata.Utils;
 using JetBrains.Metadata.Utils.PE;

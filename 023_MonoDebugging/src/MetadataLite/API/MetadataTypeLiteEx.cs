@@ -8,7 +8,6 @@ using JetBrains.Annotations;
 using JetBrains.Diagnostics;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
-using JetBrains.Util.NullableAnalysisAnnotations;
 using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Evaluation;

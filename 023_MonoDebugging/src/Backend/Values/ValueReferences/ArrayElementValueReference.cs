@@ -2,14 +2,11 @@ using System;
 using JetBrains.Annotations;
 using JetBrains.Util;
 using Mono.Debugging.Backend.Values.ValueRoles;
-using Mono.Debugging.Backend.Values.ValueRoles.Untyped;
-using Mono.Debugging.Backend.Values.ValueRoles.Utils;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.Utils;
-using Mono.Debugging.Utils.Extensions;
 
 namespace Mono.Debugging.Backend.Values.ValueReferences
 {

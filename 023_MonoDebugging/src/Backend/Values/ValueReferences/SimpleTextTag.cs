@@ -1,5 +1,3 @@
-using Mono.Debugging.Client.Values.Presentation.Tags;
-
 namespace Mono.Debugging.Backend.Values.ValueReferences
 {
   /// <summary>

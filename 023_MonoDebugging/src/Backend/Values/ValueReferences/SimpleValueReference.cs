@@ -1,6 +1,5 @@
 using JetBrains.Annotations;
 using Mono.Debugging.Backend.Values.ValueRoles;
-using Mono.Debugging.Backend.Values.ValueRoles.Simple;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;

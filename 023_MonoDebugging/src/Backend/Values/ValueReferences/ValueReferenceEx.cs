@@ -1,14 +1,10 @@
 using JetBrains.Annotations;
-using Mono.Debugging.Backend.ExpressionEvaluation;
 using Mono.Debugging.Backend.ObjectId;
 using Mono.Debugging.Backend.SyntheticVariable;
 using Mono.Debugging.Backend.Values.Render;
 using Mono.Debugging.Backend.Values.ValueRoles;
-using Mono.Debugging.Backend.Values.ValueRoles.LocalVariable;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Values;
-using Mono.Debugging.Client.Values.ObjectSources.FieldValues;
-using Mono.Debugging.Client.Values.ObjectSources.PropertyValues;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.MetadataLite.API;

@@ -4,7 +4,6 @@ using System.Text;
 using JetBrains.Annotations;
 using JetBrains.Util;
 using Mono.Debugging.MetadataLite.API;
-using Mono.Debugging.MetadataLite.Formatting;
 
 namespace Mono.Debugging.MetadataLite.API.Formatting
 {

@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task;
-using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task.SpecificTasks;
 using Mono.Debugging.MetadataLite.Services;
 
 namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators;

@@ -6,7 +6,6 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.List;
-using Mono.Debugging.Backend.Values.ValueRoles.Untyped;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client.Values.Render;
 

@@ -5,8 +5,6 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task;
-using Mono.Debugging.Backend.Values.ValueRoles.Untyped;
-using Mono.Debugging.Backend.Values.ValueRoles.Utils;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Values.Render;

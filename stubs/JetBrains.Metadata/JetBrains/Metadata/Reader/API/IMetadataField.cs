@@ -1,0 +1,7 @@
+// Stand-in for the host metadata reader's field definition.
+namespace JetBrains.Metadata.Reader.API
+{
+  public interface IMetadataField : IMetadataTypeMember
+  {
+  }
+}

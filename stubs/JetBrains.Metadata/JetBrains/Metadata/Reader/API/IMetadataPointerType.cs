@@ -1,0 +1,8 @@
+// Stand-in for the host metadata reader's unmanaged pointer type.
+namespace JetBrains.Metadata.Reader.API
+{
+  public interface IMetadataPointerType : IMetadataType
+  {
+    IMetadataType Type { get; }
+  }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the host metadata reader's managed reference (by-ref) type.
+namespace JetBrains.Metadata.Reader.API
+{
+  public interface IMetadataReferenceType : IMetadataType
+  {
+    IMetadataType Type { get; }
+  }
+}

@@ -66,14 +66,15 @@ namespace Mono.Debugging.Autofac
         });
 
       // Open generic definitions are registered separately through RegisterGeneric, with the same
-      // sharing, property and initialization rules but without base-type services.
+      // sharing, property and initialization rules but without base-type services; only their open
+      // generic interfaces can be services of an open generic.
       var genericTypeDefinitions = types.Where(t => t.GetTypeInfo().IsClass && !t.GetTypeInfo().IsAbstract &&
         t.IsGenericTypeDefinition && ShouldRegisterType(t) && !hiddenTypes.Contains(t));
       foreach (var genTypeDefinition in genericTypeDefinitions.ToArray())
       {
         builder.RegisterGeneric(genTypeDefinition)
           .AsSelf()
-          .AsImplementedInterfaces(ShouldRegisterAsInterface)
+          .AsImplementedInterfaces(t => t.ContainsGenericParameters && ShouldRegisterAsInterface(t))
           .SingleInstance()
           .PropertiesAutowired(MarkedPropertiesSelector.Instance, true)
           .OnActivated(args =>

@@ -4,6 +4,7 @@ using JetBrains.Diagnostics.StringInterpolation;
 using JetBrains.Threading;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
+using JetBrains.Lifetimes;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
 

@@ -40,6 +40,19 @@ namespace JetBrains.Util
       catch (Exception e) { logger.Error(e); }
     }
 
+    /// <summary>Runs the action; an exception is logged as a warning and swallowed.</summary>
+    public static void CatchWarn(this ILogger logger, Action action)
+    {
+      try { action(); }
+      catch (Exception e) { logger.Log(LoggingLevel.WARN, e.Message, e); }
+    }
+
+    /// <summary>Logs the message as an error when the condition doesn't hold.</summary>
+    public static void Assert(this ILogger logger, bool condition, string message)
+    {
+      if (!condition) logger.Error(message);
+    }
+
     /// <summary>Runs the function; an exception is logged as an error and gives the default value.</summary>
     public static T Catch<T>(this ILogger logger, Func<T> func)
     {

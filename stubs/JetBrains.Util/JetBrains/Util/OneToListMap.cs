@@ -23,6 +23,10 @@ public class OneToListMap<TKey, TValue> : IEnumerable<KeyValuePair<TKey, IList<T
     foreach (var value in values) list.Add(value);
   }
 
+  public void Add(TKey key, TValue value) => AddValueRange(key, new[] { value });
+
+  public bool TryGetValues(TKey key, out IList<TValue> values) => myMap.TryGetValue(key, out values);
+
   public IEnumerator<KeyValuePair<TKey, IList<TValue>>> GetEnumerator() => myMap.GetEnumerator();
 
   IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

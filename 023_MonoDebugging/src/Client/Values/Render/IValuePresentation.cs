@@ -59,12 +59,12 @@ public class SimplePresentation : IValuePresentation
   /// A null presentationFlags means Success.
   /// </summary>
   public static SimplePresentation Create(ImmutableArray<ValuePresentationPart> parts,
-    PresentationFlags presentationFlags = null, ValueFlags flags = ValueFlags.None,
+    PresentationFlags? presentationFlags = null, ValueFlags flags = ValueFlags.None,
     IMetadataTypeLite type = null) =>
     new SimplePresentation(parts, presentationFlags ?? PresentationFlags.Success, flags, type);
 
   public static SimplePresentation Create(ValuePresentationPart singlePart,
-    PresentationFlags presentationFlags = null, ValueFlags flags = ValueFlags.None,
+    PresentationFlags? presentationFlags = null, ValueFlags flags = ValueFlags.None,
     IMetadataTypeLite type = null) =>
     new SimplePresentation(singlePart, presentationFlags ?? PresentationFlags.Success, flags, type);
 

@@ -7,5 +7,6 @@ namespace Mono.Debugging.Client.Values.Render
   {
     Default,
     Error,
+    Comment,
   }
 }

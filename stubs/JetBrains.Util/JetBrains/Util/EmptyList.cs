@@ -7,5 +7,7 @@ namespace JetBrains.Util
   public static class EmptyList<T>
   {
     public static IReadOnlyList<T> Instance { get; } = Array.Empty<T>();
+
+    public static IReadOnlyList<T> ReadOnly => Instance;
   }
 }

@@ -3,6 +3,10 @@ namespace JetBrains.Metadata.Access
 {
   public readonly record struct MetadataToken(uint Value)
   {
+    public static MetadataToken Nil => default;
+
+    public static explicit operator MetadataToken(uint value) => new MetadataToken(value);
+
     public uint Table => Value >> 24;
     public bool IsNil => (Value & 0x00FFFFFF) == 0;
     public bool IsTypeRef => Table == 0x01;

@@ -281,7 +281,7 @@ namespace Mono.Debugging.Soft.Breakpoints
           locationResolveInfo.MethodMirror.Id,
           moduleInfo.Module.Id,
           mySession,
-          isExperimental: isInternal);
+          isInternalBreakpoint: isInternal);
 
         Logger.Trace($"Creating binding event request: {(location == null ? "by mirror" : "by location")}, offset: {offset}, methodId: {locationResolveInfo.MethodMirror.Id}, moduleId: {moduleInfo.Module.Id}");
         

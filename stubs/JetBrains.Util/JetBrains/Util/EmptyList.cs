@@ -9,5 +9,6 @@ namespace JetBrains.Util
     public static IReadOnlyList<T> Instance { get; } = Array.Empty<T>();
 
     public static IList<T> InstanceList { get; } = Array.Empty<T>();
+    public static IReadOnlyList<T> ReadOnly => Instance;
   }
 }

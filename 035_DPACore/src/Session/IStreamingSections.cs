@@ -7,7 +7,6 @@ using JetBrains.Common.Util.MemoryMappedStorage;
 using JetBrains.DotTrace.Dal.Timeline.NewMetadata.Readers.ETW.Managed.Function;
 using JetBrains.DotTrace.Dal.Timeline.NewMetadata.Readers.ETW.Managed.Module;
 using JetBrains.Lifetimes;
-using JetBrains.Platform.MemoryMappedStorage;
 
 namespace DPA.Core.Session
 {

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using JetBrains.Util;
 using JetBrains.Util.DataStructures;
 using JetBrains.Util.Logging;
 using JetBrains.Annotations;
 using JetBrains.Lifetimes;
-using JetBrains.Common.Util.Metadata.LowLevelMetadata.Hashes;
 using JetBrains.Diagnostics;
 using DPA.Core.DataCollector.Dal.V2;
 using DPA.Core.Model;

@@ -16,6 +16,7 @@ using JetBrains.Metadata.Access;
 using JetBrains.Util;
 using JetBrains.Util.DataStructures;
 using JetBrains.Util.Logging;
+using SequencePoint = DPA.Core.Model.Session.SequencePoint;
 
 namespace DPA.Core.Session.Metadata
 {

@@ -5,6 +5,7 @@ using JetBrains.Common.Util.MemoryMappedStorage;
 using JetBrains.Common.Util.MemoryMappedStorage.Impl;
 using JetBrains.Lifetimes;
 using JetBrains.DotTrace.DalInterface.Timeline;
+using JetBrains.Timeline.EventLog.Converter.Events;
 
 namespace DPA.Core.DataCollector.Dal.V2
 {

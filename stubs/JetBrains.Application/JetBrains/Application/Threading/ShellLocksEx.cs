@@ -10,6 +10,8 @@ public static class ShellLocksEx
 
   public static void ExecuteOrQueue(this IShellLocks locks, string name, Action action) => locks.ExecuteOrQueue(Lifetime.Eternal, name, action);
 
+  public static void Queue(this IShellLocks locks, Lifetime lifetime, string name, Action action) => locks.ExecuteOrQueue(lifetime, name, action);
+
   public static void QueueReadLock(this IShellLocks locks, Lifetime lifetime, string name, Action action) => locks.ExecuteOrQueue(lifetime, name, action);
 
   /// <summary>The primary thread is not modelled: every thread passes.</summary>

@@ -8,5 +8,7 @@ namespace JetBrains.Metadata.Access
     public bool IsTypeRef => Table == 0x01;
     public bool IsTypeDef => Table == 0x02;
     public bool IsTypeSpec => Table == 0x1B;
+
+    public static implicit operator MetadataToken(uint value) => new MetadataToken(value);
   }
 }

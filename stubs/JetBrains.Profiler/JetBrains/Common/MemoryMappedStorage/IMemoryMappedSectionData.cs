@@ -1,0 +1,14 @@
+// Stands in for the profiler libraries' loaded section data: the bytes ready so far, read at any position.
+using System;
+
+namespace JetBrains.Common.MemoryMappedStorage
+{
+  public interface IMemoryMappedSectionData
+  {
+    /// <summary>Bytes ready to read; grows as the collector writes more.</summary>
+    long ReadyPosition { get; }
+
+    /// <summary>Fills the buffer from the position; false when not that many bytes are ready.</summary>
+    bool TryRead(long position, Span<byte> buffer);
+  }
+}

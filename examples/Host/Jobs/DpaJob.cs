@@ -1,6 +1,6 @@
 // Plays the IDE's and the collector's side of the dynamic program analysis: gives the solution scope its DPA
 // folder, builds the storage the way the solution scope registers it (ids handed out persist across runs), and
-// feeds a session's runtime events to its data events provider, which the inspections listen to.
+// feeds a session's runtime events to its inspections, and prints the suspicions they find with their stacks.
 using System;
 using System.IO;
 using BeatyBit.Armature;
@@ -16,6 +16,12 @@ using DPA.Core.Session.Impl.Inspections.Sql;
 using DPA.Core.SolutionComponents;
 using DPA.Core.Storage;
 using DPA.Core.Storage.Impl;
+using DPA.Core.DataCollector;
+using DPA.Core.Model.Issues;
+using DPA.Core.Model.Session;
+using DPA.Core.Session.Impl.Inspections.MemoryAllocations;
+using DPA.Core.Session.Impl.Stacktrace;
+using DPA.Core.Session.Metadata;
 using JetBrains.Common.ArmatureExtension;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
@@ -26,7 +32,7 @@ namespace Host.Jobs
   {
     public string Name => "dpa";
 
-    public string Usage => "<folder>: DPA storage in the folder (ids go on from the last run); a session's events as the inspections get them";
+    public string Usage => "<folder>: DPA storage in the folder (ids go on from the last run); a session's suspicions with their stacks";
 
     public int Run(string[] args)
     {
@@ -61,37 +67,85 @@ namespace Host.Jobs
       return 0;
     }
 
-    // What a collector writes for a process: allocations, and SQL commands that two providers (EF Core over
-    // SqlClient) both report.
+    // A data session as the data session scope registers it: the collector (played by DpaCollector) writes the
+    // session's streaming storage, the runtime events reach the inspections, which resolve their stacks through
+    // the call tree when streaming finishes.
     private static void FeedSession(Lifetime lifetime)
     {
-      var clrEvents = new ClrEvents();
-      var events = new DataEventsProvider(lifetime, clrEvents, new ExecutingCommandCache(), new NullSessionStatistics());
-      events.OnAllocationTick.Advise(lifetime, tick =>
-        Console.WriteLine($"allocation: {tick.Event.TypeName} {tick.Event.AllocationAmount} bytes, kind {(AllocationKind) tick.Event.AllocationKind}"));
-      events.OnCommandExecuting.AdviseWithTimestamp(lifetime, command =>
-        Console.WriteLine($"command executing at {command.Timestamp}: {command.Event.Event.SqlProviderType} `{command.Event.Event.CommandText}`"));
-      events.OnCommandExecuted.AdviseWithTimestamp(lifetime, command =>
-        Console.WriteLine($"command executed at {command.Timestamp}: {command.Event.CommandId}"));
-      events.StreamingFinished.Advise(lifetime, _ => Console.WriteLine("streaming finished"));
+      var builder = new Builder("DataSessionScope", new[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
+      builder.Treat<Lifetime>().AsInstance(lifetime);
+      builder.Treat<SessionId>().AsInstance(new SessionId(1));
+      builder.Treat<ISessionStatistics>().AsInstance(new NullSessionStatistics());
+      builder.Treat<IStreamingStorage>().AsCreated<StreamingStorage>().AsSingleton(lifetime);
+      builder.Treat<IStreamingSections>().AsCreated<StreamingSections>().AsSingleton(lifetime);
+      builder.Treat<IClrEvents>().AsCreated<ClrEvents>().AsSingleton(lifetime);
+      builder.Treat<ISessionModules>().AsCreated<SessionModules>().AsSingleton(lifetime);
+      builder.Treat<ISessionMethods>().AsCreated<SessionMethods>().AsSingleton(lifetime);
+      builder.Treat<IStackframeResolver>().AsCreated<StackframeResolver>().AsSingleton(lifetime);
+      builder.Treat<ICallTree>().AsCreated<CallTree>().AsSingleton(lifetime);
+      builder.Treat<IDataEventsProvider>().AsCreated<DataEventsProvider>().AsSingleton(lifetime);
+      builder.Treat<IExecutingCommandCache>().AsCreated<ExecutingCommandCache>().AsSingleton(lifetime);
+
+      var storage = builder.Build<IStreamingStorage>();
+      DpaCollector.WriteSections(lifetime, storage.OpenReadWrite(lifetime));
+      // The session's data provider attaches to the storage once the collector started writing.
+      var sections = builder.Build<IStreamingSections>();
+      sections.AttachStreaming(lifetime);
+      sections.LoadSections(section => Console.WriteLine($"section {section.Type} left to the event processors"));
+
+      var clrEvents = (ClrEvents) builder.Build<IClrEvents>();
+      var methods = builder.Build<ISessionMethods>();
+      var modules = builder.Build<ISessionModules>();
+      var callTree = builder.Build<ICallTree>();
+      var events = builder.Build<IDataEventsProvider>();
+      var sessionId = builder.Build<SessionId>();
+      IInspection[] inspections =
+      {
+        new ClosureInspection(lifetime, events, sessionId, callTree), new LohInspection(lifetime, events, sessionId, callTree),
+        new TopSohInspection(lifetime, events, sessionId, callTree), new SqlCommandCountInspection(lifetime, events, sessionId, callTree)
+      };
+      foreach (var inspection in inspections)
+        inspection.OnSuspicion.Advise(lifetime, suspicion => PrintSuspicion(suspicion, methods, modules));
 
       const uint thread = 7;
       clrEvents.SessionStarted.Fire(new SessionStarted(Environment.ProcessId, true, 10_000_000, DateTime.UtcNow, 0));
+      foreach (var offsets in DpaCollector.MethodOffsets())
+        clrEvents.OnMethodOffsets.Fire(offsets);
       clrEvents.OnAllocationTickWithCallstack.Fire(100, new EventWithCallstack<AllocationTick>(
-        new AllocationTick(0, 102_400, AllocationTick.SohAllocationKind, 1, "App.Orders+<>c__DisplayClass3_0"), 1));
+        new AllocationTick(0, 102_400, AllocationTick.SohAllocationKind, 1, "Host.Jobs.DpaCollector+SampleShop+<>c__DisplayClass3_0"), DpaCollector.BuildFilterNode));
       clrEvents.OnAllocationTickWithCallstack.Fire(110, new EventWithCallstack<AllocationTick>(
-        new AllocationTick(0, 2_097_152, AllocationTick.LohAllocationKind, 2, "System.Byte[]"), 2));
-      for (var i = 0; i < 2; i++)
+        new AllocationTick(0, 2_097_152, AllocationTick.LohAllocationKind, 2, "System.Byte[]"), DpaCollector.ReadReportNode));
+      for (var i = 0; i < 3; i++)
       {
         var command = Guid.NewGuid();
         const string text = "SELECT * FROM Orders WHERE Id = @id";
+        // Reported by EF Core and by SqlClient under it: the inspections see it once.
         clrEvents.OnCommandExecutingWithCallstack.Fire(200 + (ulong) i * 10, new EventWithCallstack<CommandExecuting>(
-          new CommandExecuting(SqlProviderType.EfCore, thread, command, text), 3));
+          new CommandExecuting(SqlProviderType.EfCore, thread, command, text), DpaCollector.ExecuteReaderNode));
         clrEvents.OnCommandExecutingWithCallstack.Fire(201 + (ulong) i * 10, new EventWithCallstack<CommandExecuting>(
-          new CommandExecuting(SqlProviderType.SqlClient, thread, command, text), 3));
+          new CommandExecuting(SqlProviderType.SqlClient, thread, command, text), DpaCollector.ExecuteReaderNode));
         clrEvents.OnCommandExecuted.Fire(205 + (ulong) i * 10, new CommandExecuted(thread, command, TimeSpan.FromMilliseconds(4)));
       }
       clrEvents.EventsFinished.Fire();
+    }
+
+    private static void PrintSuspicion(Suspicion suspicion, ISessionMethods methods, ISessionModules modules)
+    {
+      var payload = suspicion switch
+      {
+        Suspicion<AllocationIssuePayload, AllocationOccurrencePayload> allocation => allocation.IssuePayload.AllocatedTypeName,
+        Suspicion<SqlCommandTextIssuePayload, TotalCountOccurrencePayload> command => $"`{command.IssuePayload.CommandText}`",
+        _ => ""
+      };
+      Console.WriteLine($"suspicion {suspicion.IssueType}: {payload}, metric {suspicion.Metric}");
+      foreach (var frame in suspicion.RuntimeStackTrace.StackFrames)
+      {
+        var method = methods.GetMetadataMethod(frame.ManagedMethodIndex);
+        var where = frame.SequencePoint is { } point
+          ? $"{Path.GetFileName(modules.GetMetadataModule(method.MetadataModuleIndex).ModulePdb.GetDebugDocument(point.DocumentIndex).URL)}:{point.DocumentPositions[0].StartLine}"
+          : "library code";
+        Console.WriteLine($"    at {method.MethodNameParts} ({where})");
+      }
     }
 
     private class FolderStorageLocation : IStorageLocation

@@ -54,6 +54,18 @@ namespace JetBrains.Util
 
     public bool ExistsDirectory => !IsEmpty && System.IO.Directory.Exists(FullPath);
 
+    public void CreateDirectory() => System.IO.Directory.CreateDirectory(FullPath);
+
+    public void DeleteFile() => File.Delete(FullPath);
+
+    /// <summary>The attributes (Windows' FILE_ATTRIBUTE_*) are not applied.</summary>
+    public Microsoft.Win32.SafeHandles.SafeFileHandle OpenFileHandle(FileMode mode, FileAccess access, FileShare share, uint attributes) =>
+#if NETFRAMEWORK
+      new FileStream(FullPath, mode, access, share).SafeFileHandle;
+#else
+      File.OpenHandle(FullPath, mode, access, share);
+#endif
+
     public bool ExistsFile => !IsEmpty && File.Exists(FullPath);
 
     public static FileSystemPath Parse(string path, FileSystemPathInternStrategy internStrategy) => Parse(path);

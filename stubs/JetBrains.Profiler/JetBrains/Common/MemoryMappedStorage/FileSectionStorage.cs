@@ -14,7 +14,8 @@ namespace JetBrains.Common.MemoryMappedStorage
     private const int HeaderSize = 6, ChunkHeaderSize = 16;
 
     private readonly SafeFileHandle myHandle;
-    private readonly List<(int Type, int Version, List<(long Offset, int Length)> Chunks)> mySections = new();
+    // By index; a section another storage created shows up with its first chunk (a null until then).
+    private readonly List<SectionChunks> mySections = new();
     private long myScanned = HeaderSize;
 
     public FileSectionStorage(SafeFileHandle handle) => myHandle = handle;
@@ -24,7 +25,7 @@ namespace JetBrains.Common.MemoryMappedStorage
       lock (mySections)
       {
         Scan();
-        mySections.Add((type, version, new List<(long, int)>()));
+        mySections.Add(new SectionChunks(type, version));
         return new Section(this, mySections.Count - 1, type, version);
       }
     }
@@ -38,7 +39,8 @@ namespace JetBrains.Common.MemoryMappedStorage
         count = mySections.Count;
       }
       for (var i = 0; i < count; i++)
-        yield return new Section(this, i, mySections[i].Type, mySections[i].Version);
+        if (mySections[i] != null)
+          yield return new Section(this, i, mySections[i].Type, mySections[i].Version);
     }
 
     private void Append(int index, int type, int version, ReadOnlySpan<byte> data)
@@ -71,10 +73,16 @@ namespace JetBrains.Common.MemoryMappedStorage
         if (myScanned + ChunkHeaderSize + size > length)
           break;
         while (mySections.Count <= index)
-          mySections.Add((BinaryPrimitives.ReadInt32LittleEndian(header.Slice(4)), BinaryPrimitives.ReadInt32LittleEndian(header.Slice(8)), new List<(long, int)>()));
+          mySections.Add(null);
+        mySections[index] ??= new SectionChunks(BinaryPrimitives.ReadInt32LittleEndian(header.Slice(4)), BinaryPrimitives.ReadInt32LittleEndian(header.Slice(8)));
         mySections[index].Chunks.Add((myScanned + ChunkHeaderSize, size));
         myScanned += ChunkHeaderSize + size;
       }
+    }
+
+    private sealed record SectionChunks(int Type, int Version)
+    {
+      public readonly List<(long Offset, int Length)> Chunks = new();
     }
 
     private sealed class Section : IMemoryMappedSection, ISectionHeader, IMemoryMappedSectionData

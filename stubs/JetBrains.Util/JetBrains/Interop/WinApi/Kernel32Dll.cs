@@ -8,6 +8,13 @@ namespace JetBrains.Interop.WinApi
     [DllImport("kernel32.dll", SetLastError = true)]
     private static extern int IsWow64Process2(void* hProcess, out ushort processMachine, out ushort nativeMachine);
 
+    [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Unicode)]
+    public static extern void* CreateFileW(string fileName, uint desiredAccess, uint shareMode, void* securityAttributes,
+      uint creationDisposition, uint flagsAndAttributes, void* templateFile);
+
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern int SetFileInformationByHandle(void* file, Constants.FILE_INFO_BY_HANDLE_CLASS informationClass, void* information, uint size);
+
     public static class Helpers
     {
       private const ushort IMAGE_FILE_MACHINE_I386 = 0x014c;

@@ -12,4 +12,8 @@ public static class DataProviders
   public static IDataProvider<T> Null<T>() where T : class => new DataController<T>(null);
 
   public static IDataProvider<bool> False => new DataController<bool>(false);
+
+  public static IAsyncDataController<T> CreateAsync<T>(T value, IAsyncDataControllerGroup group = null) => new AsyncDataController<T>(value);
+
+  public static IAsyncDataControllerGroup CreateAsyncGroup() => new AsyncDataControllerGroup();
 }

@@ -2,6 +2,7 @@ using DPA.Core.Model;
 using DPA.Core.Model.Id;
 using DPA.Core.Model.Session;
 using DPA.Core.Session.Metadata;
+using SequencePoint = DPA.Core.Model.SequencePoint;
 
 namespace DPA.Core.Session
 {

@@ -29,7 +29,7 @@ namespace DPA.Core.Session.Impl
       // Starts at Ready, then each inspection's state is folded in with Combine for as long as the
       // lifetime lasts.
       IReadonlyProperty<ProcessingState> processingState =
-        new ViewableProperty<ProcessingState>(ProcessingState.Ready);
+        new ViewableProperty<ProcessingState>(DPA.Core.Processing.ProcessingState.Ready);
       foreach (var inspection in inspections.AllServices)
       {
         processingState = processingState.Combine(inspection.ProcessingState, lifetime);

@@ -1,0 +1,28 @@
+// Stands in for the profiler libraries' lifetime of asynchronous work: its token is cancelled when the parent
+// lifetime ends; tasks started through it are handed back as they run.
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using JetBrains.Lifetimes;
+
+namespace JetBrains.Common.Util.Tasks;
+
+public class AsyncLifetime
+{
+  private readonly CancellationTokenSource myCancellation = new CancellationTokenSource();
+
+  public AsyncLifetime(Lifetime parent, string id)
+  {
+    Id = id;
+    if (!parent.TryOnTermination(myCancellation.Cancel))
+      myCancellation.Cancel();
+  }
+
+  public string Id { get; }
+
+  public CancellationToken Token => myCancellation.Token;
+
+  public Task TrackTask(Func<Task> start) => Token.IsCancellationRequested ? Task.FromCanceled(Token) : start();
+
+  public Task<T> TrackTask<T>(Func<Task<T>> start) => Token.IsCancellationRequested ? Task.FromCanceled<T>(Token) : start();
+}

@@ -2,6 +2,9 @@
 // folder, builds the storage the way the solution scope registers it (ids handed out persist across runs), and
 // feeds a session's runtime events to its inspections, and prints the suspicions they find with their stacks.
 using System;
+using System.Collections.Generic;
+using DPA.Core.Assembler;
+using JetBrains.Common.Util.DataPipes;
 using System.IO;
 using BeatyBit.Armature;
 using BeatyBit.Armature.Core;
@@ -99,13 +102,17 @@ namespace Host.Jobs
       var callTree = builder.Build<ICallTree>();
       var events = builder.Build<IDataEventsProvider>();
       var sessionId = builder.Build<SessionId>();
-      IInspection[] inspections =
-      {
-        new ClosureInspection(lifetime, events, sessionId, callTree), new LohInspection(lifetime, events, sessionId, callTree),
-        new TopSohInspection(lifetime, events, sessionId, callTree), new SqlCommandCountInspection(lifetime, events, sessionId, callTree)
-      };
-      foreach (var inspection in inspections)
-        inspection.OnSuspicion.Advise(lifetime, suspicion => PrintSuspicion(suspicion, methods, modules));
+      // One inspection per issue type, joined by the session's inspector.
+      var inspector = new Inspector(lifetime, sessionId, DataProviders.CreateAsyncGroup(), new IssueTypeServiceLocator<IInspection>(
+        new Dictionary<IssueType, IInspection>
+        {
+          [IssueType.AllocationClosure] = new ClosureInspection(lifetime, events, sessionId, callTree),
+          [IssueType.AllocationLoh] = new LohInspection(lifetime, events, sessionId, callTree),
+          [IssueType.AllocationTopSoh] = new TopSohInspection(lifetime, events, sessionId, callTree),
+          [IssueType.SqlCommandCount] = new SqlCommandCountInspection(lifetime, events, sessionId, callTree)
+        }));
+      inspector.OnSuspicion.Advise(lifetime, suspicion => PrintSuspicion(suspicion, methods, modules));
+      inspector.ProcessingState.Advise(lifetime, state => Console.WriteLine($"inspections: {state}"));
 
       const uint thread = 7;
       clrEvents.SessionStarted.Fire(new SessionStarted(Environment.ProcessId, true, 10_000_000, DateTime.UtcNow, 0));

@@ -39,6 +39,9 @@ namespace JetBrains.Collections.Viewable
         if (value != null) handler(value);
       });
 
+    public static void AdviseNotNull<T>(this ISource<T?> source, Lifetime lifetime, Action<T> handler) where T : struct =>
+      source.Advise(lifetime, value => { if (value.HasValue) handler(value.Value); });
+
     /// <summary>Each value gets a lifetime that ends when the next value comes.</summary>
     public static void View<T>(this IReadonlyProperty<T> property, Lifetime lifetime, Action<Lifetime, T> handler)
     {

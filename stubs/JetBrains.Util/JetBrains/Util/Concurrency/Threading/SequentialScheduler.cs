@@ -1,0 +1,58 @@
+// Stands in for the platform's sequential task scheduler: runs its tasks one after another, in order, on the
+// scheduler it is given.
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace JetBrains.Util.Concurrency.Threading
+{
+  public class SequentialScheduler : TaskScheduler
+  {
+    private readonly TaskScheduler myUnderlying;
+    private readonly Queue<Task> myQueue = new Queue<Task>();
+    private bool myRunning;
+
+    public SequentialScheduler(string id, TaskScheduler underlying = null)
+    {
+      Id = id;
+      myUnderlying = underlying ?? Default;
+    }
+
+    public new string Id { get; }
+
+    protected override void QueueTask(Task task)
+    {
+      lock (myQueue)
+      {
+        myQueue.Enqueue(task);
+        if (myRunning) return;
+        myRunning = true;
+      }
+      Task.Factory.StartNew(RunQueued, default, TaskCreationOptions.None, myUnderlying);
+    }
+
+    private void RunQueued()
+    {
+      while (true)
+      {
+        Task next;
+        lock (myQueue)
+        {
+          if (myQueue.Count == 0)
+          {
+            myRunning = false;
+            return;
+          }
+          next = myQueue.Dequeue();
+        }
+        TryExecuteTask(next);
+      }
+    }
+
+    protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) => false;
+
+    protected override IEnumerable<Task> GetScheduledTasks()
+    {
+      lock (myQueue) return myQueue.ToArray();
+    }
+  }
+}

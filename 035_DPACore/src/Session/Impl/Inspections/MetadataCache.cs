@@ -11,6 +11,7 @@ using DPA.Core.Storage.Impl.Util;
 using JetBrains.Util;
 using JetBrains.Util.DataStructures;
 using JetBrains.Diagnostics;
+using SequencePoint = DPA.Core.Model.SequencePoint;
 namespace DPA.Core.Session.Impl.Inspections
 {
   /// <summary>

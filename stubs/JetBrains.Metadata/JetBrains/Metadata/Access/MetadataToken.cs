@@ -5,12 +5,13 @@ namespace JetBrains.Metadata.Access
   {
     public static MetadataToken Nil => default;
 
-    public static explicit operator MetadataToken(uint value) => new MetadataToken(value);
 
     public uint Table => Value >> 24;
     public bool IsNil => (Value & 0x00FFFFFF) == 0;
     public bool IsTypeRef => Table == 0x01;
     public bool IsTypeDef => Table == 0x02;
     public bool IsTypeSpec => Table == 0x1B;
+
+    public static implicit operator MetadataToken(uint value) => new MetadataToken(value);
   }
 }

@@ -54,6 +54,8 @@ public sealed class ProfilerIde : IDisposable
 
   public FrontendDialogs Frontend { get; } = new();
 
+  public JetBrains.Rider.Model.Notifications.NotificationsModel Notifications { get; } = new();
+
   /// <summary>The frontend's dialogs: each is answered with the button the test picks.</summary>
   public sealed class FrontendDialogs : IDialogHost, IOptionsDialogViewOwner, JetBrains.Profiler.Configurations.IRdCanStartProfiling
   {
@@ -76,7 +78,7 @@ public sealed class ProfilerIde : IDisposable
   public IRecentSnapshotsCollection Start() => Shell.Compose().GetComponent<IRecentSnapshotsCollection>();
 
   public HostSolution OpenSolution() =>
-    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(Frontend).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
+    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(Frontend).Register(Notifications).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
 
   // What the profiler stand-in leaves in a folder: a snapshot file of the given size and its description.
   public FileSystemPath WriteSnapshot(string name, string processName, int daysAgo, long size = 1024, FileSystemPath folder = null, SnapshotInfo info = null)

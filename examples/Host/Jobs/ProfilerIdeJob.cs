@@ -35,6 +35,7 @@ using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.StartupProjects;
 using JetBrains.Util;
 using JetBrains.Collections.Viewable;
+using JetBrains.DotTrace.Api.Viewer;
 using JetBrains.HabitatDetector;
 using JetBrains.Profiler.Configuration;
 using JetBrains.Profiler.Configurations;
@@ -117,6 +118,7 @@ namespace Host.Jobs
       Console.WriteLine($"Can start profiling after the session: {canStart.CanStart()}");
 
       StartSession(shell, host, frontend);
+      OpenSnapshot(solution, host, WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-opened", "App.exe", 0));
       return 0;
     }
 
@@ -145,6 +147,18 @@ namespace Host.Jobs
       var refused = launcher.StartNewSession(configuration).Result.Value;
       Console.WriteLine($"Web configuration: {refused.Status}: {refused.Error?.Message}; can start another: {frontend.CanStartProfiling.Value}");
       return session;
+    }
+
+    // Job 2: the viewer API opens a snapshot file in a tab of the tool window; the frontend closes the tab by its path.
+    public static void OpenSnapshot(HostSolution solution, DotTraceHost host, FileSystemPath path)
+    {
+      var viewer = solution.GetComponent<IDotTraceViewerApi>();
+      string Tabs() => $"tabs [{string.Join(", ", host.OpenedSnapshots.Select(s => s.TabName.Value))}], " +
+                       $"viewer API snapshots [{string.Join(", ", viewer.Snapshots.Select(s => s.SnapshotPath.Name))}]";
+      viewer.OpenSnapshot(path, null);
+      Console.WriteLine($"Snapshot opened: {Tabs()}, selected {Path.GetFileName(host.OpenedSnapshotPath.Value)}");
+      host.CloseSnapshotByPathRequest.Fire(path.FullPath);
+      Console.WriteLine($"Snapshot closed by path: {Tabs()}");
     }
 
     private static Os CurrentOs =>
@@ -191,7 +205,7 @@ namespace Host.Jobs
     public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell, Frontend frontend)
     {
       var solution = new HostSolution(lifetime, shell);
-      solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(frontend);
+      solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(frontend).Register(new JetBrains.Rider.Model.Notifications.NotificationsModel());
       solution.Register(Catalog().ComponentsMarkedWith(typeof(SolutionComponentAttribute)));
       return (HostSolution) solution.Compose();
     }

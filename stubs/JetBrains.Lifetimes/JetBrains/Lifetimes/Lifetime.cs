@@ -53,6 +53,9 @@ namespace JetBrains.Lifetimes
     /// <summary>A lifetime that ends with this one.</summary>
     public Lifetime CreateSubLifetime(string id) => CreateNested().Lifetime;
 
+    /// <summary>A definition of a lifetime that ends with this one or when it is terminated.</summary>
+    public LifetimeDefinition CreateSubLifetimeDefinition(string id) => CreateNested();
+
     public Lifetime CreateTerminatedAfter(TimeSpan timeout)
     {
       var definition = CreateNested();

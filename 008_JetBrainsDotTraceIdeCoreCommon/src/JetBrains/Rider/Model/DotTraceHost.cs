@@ -1,5 +1,7 @@
 using JetBrains.Collections.Viewable;
+using JetBrains.Core;
 using JetBrains.Rd.Base;
+using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model.UIAutomation;
 
 namespace JetBrains.Rider.Model
@@ -24,6 +26,18 @@ namespace JetBrains.Rider.Model
 
     /// <summary>Fired when the backend asks the frontend to show the tool window (true: and focus it).</summary>
     public ISignal<bool> ToolWindowActivation { get; } = new Signal<bool>();
+
+    /// <summary>The snapshots open in the tool window's tabs, in tab order.</summary>
+    public IViewableList<OpenedSnapshot> OpenedSnapshots { get; } = new ViewableList<OpenedSnapshot>();
+
+    /// <summary>The path of the selected snapshot tab; null when no tab is selected. Set by either side.</summary>
+    public IViewableProperty<string> OpenedSnapshotPath { get; } = new ViewableProperty<string>();
+
+    /// <summary>Asked by the frontend to open a snapshot file in a tab.</summary>
+    public RdCall<OpenSnapshotArgs, Unit> OpenSnapshot { get; } = new RdCall<OpenSnapshotArgs, Unit>(null, null, null, null);
+
+    /// <summary>Fired by the frontend when the user closes the tab of the snapshot with this path.</summary>
+    public ISignal<string> CloseSnapshotByPathRequest { get; } = new Signal<string>();
 
     public void ActivateToolWindow(bool focus) => ToolWindowActivation.Fire(focus);
   }

@@ -1,5 +1,6 @@
 // Stands in for the host platform's threading services (primary thread, groups of tasks).
 using System;
+using JetBrains.Lifetimes;
 
 namespace JetBrains.Application.Threading;
 
@@ -10,4 +11,6 @@ public interface IThreading
   ReentrancyGuard ReentrancyGuard { get; }
   // Runs the action on the primary thread: the host here plays that thread, so the action runs at once.
   void ExecuteOrQueue(string name, Action action) => action();
+  // The same, skipped once the lifetime has ended.
+  void ExecuteOrQueue(Lifetime lifetime, string name, Action action) => ReentrancyGuard.ExecuteOrQueue(lifetime, name, action);
 }

@@ -7,7 +7,6 @@ namespace JetBrains.Common.SnapshotManagement;
 
 public interface ILiveRecentSnapshot : IRecentSnapshot
 {
-  IProperty<string> Name { get; }
   // Where the index was unpacked to, when it was; the same as IndexFilePath otherwise.
   IProperty<FileSystemPath> UnpackedIndexFilePath { get; }
   IProperty<long> UnpackedSize { get; }

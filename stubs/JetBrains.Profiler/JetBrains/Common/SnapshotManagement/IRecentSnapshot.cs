@@ -9,6 +9,7 @@ namespace JetBrains.Common.SnapshotManagement;
 public interface IRecentSnapshot
 {
   string Id { get; }
+  IProperty<string> Name { get; }
   FileSystemPath SnapshotPath { get; }
   IProperty<FileSystemPath> IndexFilePath { get; }
   string ProcessName { get; }

@@ -5,5 +5,9 @@ public enum SnapshotOpenReason
 {
   Unknown,
   AfterProfiling,
-  FromList
+  FromList,
+  Rider,
+  RiderOpenFromController,
+  RiderOpenDialog,
+  RiderSnapshotList
 }

@@ -27,6 +27,30 @@ public static class DataPipeEx
       }
     });
 
+  /// <summary>Like TransformSafe; the map also gets a lifetime that lasts until the next value.</summary>
+  public static IDataProvider<TResult> TransformWithLifetimeSafe<T, TResult>(this IDataProvider<T> source, Func<Lifetime, T, TResult> map,
+    TResult onError) =>
+    new DerivedProvider<TResult>((lifetime, push) => source.Subscribe(lifetime, new LifetimedValueUpdatedHandler<T>((valueLifetime, v) =>
+    {
+      TResult result;
+      try
+      {
+        result = map(valueLifetime, v);
+      }
+      catch (Exception)
+      {
+        result = onError;
+      }
+      push(result);
+    })));
+
+  // Each value comes with a lifetime that ends when the next value comes or the subscription ends.
+  public static void Subscribe<T>(this IDataProvider<T> source, Lifetime lifetime, LifetimedValueUpdatedHandler<T> handler)
+  {
+    var sequential = new SequentialLifetimes(lifetime);
+    source.Subscribe(lifetime, v => handler.Handler(sequential.Next(), v));
+  }
+
   public static IDataProvider<bool> Invert(this IDataProvider<bool> source) => source.Transform(v => !v);
 
   public static IDataProvider<TResult> Combine<T1, T2, TResult>(this IDataProvider<T1> first, IDataProvider<T2> second,

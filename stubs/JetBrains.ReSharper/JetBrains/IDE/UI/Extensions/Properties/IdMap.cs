@@ -1,7 +1,7 @@
-// Stands in for the protocol framework's map that gives backend objects string ids the frontend can send back.
+// Stands in for the IDE UI extensions' map that gives backend objects string ids the frontend can send back.
 using System.Collections.Generic;
 
-namespace JetBrains.Platform.RdFramework.Impl
+namespace JetBrains.IDE.UI.Extensions.Properties
 {
   public class IdMap<T>
   {
@@ -16,6 +16,17 @@ namespace JetBrains.Platform.RdFramework.Impl
         myNodes[id] = node;
         return id;
       }
+    }
+
+    public void RemoveByNode(T node)
+    {
+      lock (myNodes)
+        foreach (var pair in myNodes)
+          if (Equals(pair.Value, node))
+          {
+            myNodes.Remove(pair.Key);
+            return;
+          }
     }
 
     public bool TryGetNode(string id, out T node)

@@ -1,7 +1,7 @@
 // Stands in for the IDE's protocol id of a solution's project model; one solution here.
 using JetBrains.ProjectModel;
 
-namespace JetBrains.Rider.Backend.Features;
+namespace JetBrains.ReSharper.Feature.Services.Protocol;
 
 public static class SolutionProjectIdEx
 {

@@ -1,0 +1,9 @@
+// Stands in for the host platform's message boxes: with no window to show, the text goes to the error output.
+using System;
+
+namespace JetBrains.Util;
+
+public static class MessageBox
+{
+  public static void ShowError(string text) => Console.Error.WriteLine(text);
+}

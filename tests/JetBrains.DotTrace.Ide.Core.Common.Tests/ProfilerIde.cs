@@ -33,11 +33,13 @@ namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
 public sealed class ProfilerIde : IDisposable
 {
   private readonly LifetimeDefinition myLifetime = new();
+  public ComponentCatalog Catalog => myCatalog;
+
   private readonly ComponentCatalog myCatalog = new(
-    new[] { typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
+    new[] { typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestHostProvider.PerformanceHostProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
     typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
     typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
-    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone));
+    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
 
   public ProfilerIde()
   {

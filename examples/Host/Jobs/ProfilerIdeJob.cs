@@ -36,6 +36,16 @@ using JetBrains.ProjectModel.StartupProjects;
 using JetBrains.Util;
 using JetBrains.Collections.Viewable;
 using JetBrains.DotTrace.Api.Viewer;
+using JetBrains.dotTrace.Ide.Core.UnitTesting.Core.Actions;
+using JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestHostProvider;
+using JetBrains.Application.DataContext;
+using JetBrains.ReSharper.UnitTestFramework;
+using JetBrains.ReSharper.UnitTestFramework.Criteria;
+using JetBrains.ReSharper.UnitTestFramework.Elements;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
+using JetBrains.ReSharper.UnitTestFramework.Session;
+using JetBrains.Util.Dotnet.TargetFrameworkIds;
 using JetBrains.HabitatDetector;
 using JetBrains.Profiler.Configuration;
 using JetBrains.Profiler.Configurations;
@@ -119,6 +129,7 @@ namespace Host.Jobs
 
       StartSession(shell, host, frontend);
       OpenSnapshot(solution, host, WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-opened", "App.exe", 0));
+      ProfileTests(solution, host);
       return 0;
     }
 
@@ -159,6 +170,27 @@ namespace Host.Jobs
       Console.WriteLine($"Snapshot opened: {Tabs()}, selected {Path.GetFileName(host.OpenedSnapshotPath.Value)}");
       host.CloseSnapshotByPathRequest.Fire(path.FullPath);
       Console.WriteLine($"Snapshot closed by path: {Tabs()}");
+    }
+
+    // Job 5: the IDE's test runner runs the current session's tests through the Profile host: the test runner process
+    // starts under the profiler, one run at a time, and shows in the active session.
+    public static UnitTestLaunch ProfileTests(HostSolution solution, DotTraceHost host)
+    {
+      solution.Register(Catalog().ComponentsMarkedWith(typeof(UnitTestHostProviderAttribute)));
+      var provider = solution.GetComponent<PerformanceHostProvider>();
+      UnitTestHost.Instance.Register(provider);
+      UnitTestHost.Instance.Register((IHostProviderDescriptor) provider);
+      var tests = new IUnitTestElement[] { new CoverageIde.TestElement("AppTests.Adds", new TargetFrameworkId(true, new Version(10, 0))) };
+      UnitTestLauncher.Instance.SolutionElements = tests;
+      UnitTestLauncher.Instance.Solution = solution;
+      UnitTestLauncher.Instance.RunnerStartInfo = _ => new System.Diagnostics.ProcessStartInfo("/bin/sh", "-c \"echo test runner; sleep 1\"");
+      var session = new UnitTestSession("Tests", new ElementsCriterion(tests), tests);
+      new ProfileAllTestsFromCurrentSessionAction().Execute(new DictionaryDataContext().With(UnitTestDataConstants.Session.CURRENT, session), null);
+      var launch = UnitTestLauncher.Instance.LastLaunch;
+      Console.WriteLine($"Tests profiled through host '{launch.HostId}': parallel runs {launch.Settings.MaxParallelRunsInLaunch.Value}, " +
+                        $"exit timeout {launch.Settings.TestRunner.HangingTestRunner.ExitTimeout.Value}s; " +
+                        $"runner exit codes {string.Join(", ", launch.Processes.Select(p => p.ExitCode))}; session '{host.ActiveSession.Value?.Message}' processes {Processes(host.ActiveSession.Value)}");
+      return launch;
     }
 
     private static Os CurrentOs =>
@@ -250,11 +282,11 @@ namespace Host.Jobs
     private static ComponentCatalog Catalog() =>
       new(new[]
         {
-          typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly,
+          typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(PerformanceHostProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly,
           typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly
         },
         typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
         typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
-        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone));
+        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
   }
 }

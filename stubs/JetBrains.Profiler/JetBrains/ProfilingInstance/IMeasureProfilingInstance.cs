@@ -5,4 +5,7 @@ public interface IMeasureProfilingInstance
 {
   // Ends every profiled process of the instance.
   void KillAllCores();
+
+  // The profiled processes as the engine started them.
+  System.Collections.Generic.IReadOnlyList<System.Diagnostics.Process> Processes { get; }
 }

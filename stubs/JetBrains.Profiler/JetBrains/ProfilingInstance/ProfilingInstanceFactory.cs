@@ -41,7 +41,7 @@ public class ProfilingInstanceFactory
       subscription.Connections.Remove(core);
       run.Terminate();
     };
-    return new Instance(new[] { core });
+    return new Instance(new[] { core }, new[] { process });
   }
 
   private sealed class Subscription : IHostProfileSubscription
@@ -54,7 +54,13 @@ public class ProfilingInstanceFactory
   {
     private readonly IReadOnlyList<ProfiledProcessCore> myCores;
 
-    public Instance(IReadOnlyList<ProfiledProcessCore> cores) => myCores = cores;
+    public Instance(IReadOnlyList<ProfiledProcessCore> cores, IReadOnlyList<Process> processes)
+    {
+      myCores = cores;
+      Processes = processes;
+    }
+
+    public IReadOnlyList<Process> Processes { get; }
 
     public void KillAllCores()
     {

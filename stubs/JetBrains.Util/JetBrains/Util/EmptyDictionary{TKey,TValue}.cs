@@ -6,6 +6,8 @@ namespace JetBrains.Util
 {
   public static class EmptyDictionary<TKey, TValue>
   {
+    public static readonly IDictionary<TKey, TValue> Instance = new ReadOnlyDictionary<TKey, TValue>(new Dictionary<TKey, TValue>());
+
     public static readonly IReadOnlyDictionary<TKey, TValue> InstanceReadOnly = new ReadOnlyDictionary<TKey, TValue>(new Dictionary<TKey, TValue>());
   }
 }

@@ -6,5 +6,6 @@ public enum Scheduling
 {
   MainThreadDispatcher,
   MainGuard,
+  MainDispatcher,
   FreeThreaded
 }

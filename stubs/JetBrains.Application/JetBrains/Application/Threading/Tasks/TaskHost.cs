@@ -18,6 +18,9 @@ public class TaskHost
   public Task StartNew(Lifetime lifetime, Scheduling scheduling, Action action) =>
     Task.Factory.StartNew(() => { if (lifetime.IsAlive) action(); }, default, TaskCreationOptions.None, SchedulerOf(scheduling));
 
+  public Task<T> StartNew<T>(Lifetime lifetime, Scheduling scheduling, Func<T> func) =>
+    Task.Factory.StartNew(() => lifetime.IsAlive ? func() : throw new OperationCanceledException(), default, TaskCreationOptions.None, SchedulerOf(scheduling));
+
   public Task YieldToIfNeeded(Lifetime lifetime, Scheduling scheduling = Scheduling.MainGuard) => Task.CompletedTask;
 
   public Task YieldIfNeeded(Lifetime lifetime) => Task.CompletedTask;

@@ -11,6 +11,7 @@ public class StandaloneArgument : IArgument
   public bool CreateNoWindow { get; set; }
   public bool ProfileChildProcesses { get; set; }
   public ScopeArgument Scope { get; set; }
+  public ClrEngine ClrEngine { get; set; }
 
   public IArgument Clone() => (IArgument) MemberwiseClone();
 }

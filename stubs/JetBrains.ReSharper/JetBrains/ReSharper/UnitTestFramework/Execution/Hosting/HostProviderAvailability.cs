@@ -5,5 +5,6 @@ namespace JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
 public enum HostProviderAvailability
 {
   Available,
-  Hidden
+  Hidden,
+  NotAvailable
 }

@@ -4,10 +4,8 @@ using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
 
 namespace JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
 
-public interface IHostProvider
+public interface IHostProvider : IHostProviderDescriptor
 {
-  string ID { get; }
-
   HostProviderAvailability GetAvailability();
 
   HostProviderAvailability GetAvailability(IUnitTestElement element);

@@ -17,5 +17,8 @@ public sealed class UnitTestHost
 
   public IHostProvider? GetProvider(string id) => myProviders.LastOrDefault(p => p.ID == id);
 
+  // The hosts' descriptors, the hosts registered as providers included.
+  public IEnumerable<IHostProviderDescriptor> GetProviderDescriptors() => myDescriptors.Concat(myProviders).Distinct().ToList();
+
   public IHostProviderDescriptor? GetProviderDescriptor(string id) => myDescriptors.LastOrDefault(d => d.ID == id);
 }

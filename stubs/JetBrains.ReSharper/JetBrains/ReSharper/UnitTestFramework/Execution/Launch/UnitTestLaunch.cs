@@ -6,6 +6,8 @@ using System.Linq;
 using JetBrains.Collections.Viewable;
 using JetBrains.Core;
 using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+using JetBrains.Util;
 using JetBrains.ReSharper.UnitTestFramework.Elements;
 using JetBrains.ReSharper.UnitTestFramework.Execution;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
@@ -16,16 +18,19 @@ using JetBrains.Util.Dotnet.TargetFrameworkIds;
 
 namespace JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
 
-public class UnitTestLaunch : IUnitTestLaunch
+public class UnitTestLaunch : UserDataHolder, IUnitTestLaunch
 {
+  public bool HasKey<T>(Key<T> key) where T : class => GetData(key) != null;
+
   private readonly IHostProvider myHostProvider;
   private readonly IReadOnlyList<IUnitTestElement> myElements;
   private readonly Func<TargetFrameworkId, ProcessStartInfo> myRunnerStartInfo;
   private readonly Signal<Unit> myStarted = new();
 
   public UnitTestLaunch(Lifetime lifetime, IUnitTestSession session, IReadOnlyList<IUnitTestElement> elements, IHostProvider hostProvider,
-    Func<TargetFrameworkId, ProcessStartInfo> runnerStartInfo)
+    Func<TargetFrameworkId, ProcessStartInfo> runnerStartInfo, ISolution solution = null)
   {
+    Solution = solution;
     Lifetime = lifetime;
     Session = session;
     myElements = elements;
@@ -34,6 +39,8 @@ public class UnitTestLaunch : IUnitTestLaunch
   }
 
   public Lifetime Lifetime { get; }
+
+  public ISolution Solution { get; }
 
   public IUnitTestSession Session { get; }
 

@@ -1,11 +1,14 @@
 // Stands in for the IDE's settings of one test launch (test runner, shadow copy, hang detection).
 using JetBrains.DataFlow;
+using JetBrains.ReSharper.UnitTestFramework.Settings;
 using JetBrains.ReSharper.UnitTestFramework.Execution;
 
 namespace JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
 
-public sealed class UnitTestLaunchSettings
+public sealed class UnitTestLaunchSettings : IUnitTestingSettings
 {
+  public IProperty<int> MaxParallelRunsInLaunch { get; } = new Property<int>("MaxParallelRunsInLaunch", 4);
+
   public TestRunnerSettings TestRunner { get; } = new();
 
   public sealed class TestRunnerSettings

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
 using JetBrains.ReSharper.UnitTestFramework.Elements;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
 using JetBrains.ReSharper.UnitTestFramework.Session;
@@ -18,11 +19,14 @@ public sealed class UnitTestLauncher
 
   public Func<TargetFrameworkId, ProcessStartInfo> RunnerStartInfo { get; set; } = _ => new ProcessStartInfo("dotnet", "--version");
 
+  // The open solution, whose components the run hosts may ask for.
+  public ISolution? Solution { get; set; }
+
   public UnitTestLaunch? LastLaunch { get; private set; }
 
   public UnitTestLaunch Launch(IUnitTestSession session, IReadOnlyList<IUnitTestElement> elements, IHostProvider hostProvider, Action<IUnitTestLaunch> whenCreated)
   {
-    var launch = new UnitTestLaunch(Lifetime.Eternal, session, elements, hostProvider, RunnerStartInfo);
+    var launch = new UnitTestLaunch(Lifetime.Eternal, session, elements, hostProvider, RunnerStartInfo, Solution);
     LastLaunch = launch;
     whenCreated(launch);
     launch.Run();

@@ -3,7 +3,7 @@ using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
 
 namespace JetBrains.ReSharper.UnitTestFramework.Execution.TestRunner;
 
-public class TestRunnerRunStrategy : IRunStrategy
+public class TestRunnerRunStrategy : IOutOfProcessUnitTestRunStrategy
 {
   public bool Cancelled { get; private set; }
 

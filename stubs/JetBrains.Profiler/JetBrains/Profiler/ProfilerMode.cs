@@ -1,0 +1,7 @@
+// Stands in for the profiler engine's ways of measuring a process.
+namespace JetBrains.Profiler;
+
+public enum ProfilerMode
+{
+  Sampling
+}

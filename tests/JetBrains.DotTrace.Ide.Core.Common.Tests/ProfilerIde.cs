@@ -43,7 +43,7 @@ public sealed class ProfilerIde : IDisposable
 
   public ProfilerIde()
   {
-    Shell = new ComponentContainer(myLifetime.Lifetime).Register(new InMemorySettingsStore()).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+    Shell = new ComponentContainer(myLifetime.Lifetime).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
     Settings = Shell.GetComponent<IDotTraceSnapshotsSettingsProvider>();
     Settings.SnapshotsStoragePath.Value = FileSystemPath.Parse(Path.Combine(Path.GetTempPath(), "profiler-ide-tests", Guid.NewGuid().ToString("N")));
     Directory.CreateDirectory(Storage.FullPath);

@@ -231,7 +231,7 @@ namespace Host.Jobs
     public static ComponentContainer StartShell(Lifetime lifetime)
     {
       var catalog = Catalog();
-      return new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+      return new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
     }
 
     public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell, Frontend frontend)

@@ -6,6 +6,7 @@ namespace JetBrains.Interop.WinApi
     OK = 1,
     Cancel = 2,
     Yes = 6,
-    No = 7
+    No = 7,
+    Ok = OK
   }
 }

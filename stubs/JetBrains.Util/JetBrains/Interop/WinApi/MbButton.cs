@@ -9,6 +9,9 @@ namespace JetBrains.Interop.WinApi
     OK = 0,
     OK_CANCEL = 1,
     YES_NO_CANCEL = 3,
-    YES_NO = 4
+    YES_NO = 4,
+    OKCancel = OK_CANCEL,
+    YesNoCancel = YES_NO_CANCEL,
+    YesNo = YES_NO
   }
 }

@@ -9,6 +9,7 @@ namespace JetBrains.Interop.WinApi
     Ok = 0,
     OkCancel = 1,
     YesNoCancel = 3,
-    YesNo = 4
+    YesNo = 4,
+    OKCancel = OkCancel
   }
 }

@@ -1,4 +1,4 @@
-// Stands in for the host platform's message boxes: with no window to show, the text goes to the error output.
+// Stands in for the host platform's message boxes: with no window to show, the text goes to the error output and a question is answered no.
 using System;
 
 namespace JetBrains.Util;
@@ -6,4 +6,10 @@ namespace JetBrains.Util;
 public static class MessageBox
 {
   public static void ShowError(string text) => Console.Error.WriteLine(text);
+
+  public static bool ShowYesNo(string text)
+  {
+    Console.Error.WriteLine(text);
+    return false;
+  }
 }

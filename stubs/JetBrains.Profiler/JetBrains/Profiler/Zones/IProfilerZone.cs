@@ -1,0 +1,6 @@
+// Stands in for the profiler engine libraries' zone.
+namespace JetBrains.Profiler.Zones;
+
+public interface IProfilerZone
+{
+}

@@ -1,5 +1,6 @@
 // Plays the IDE for the performance-profiler plug-in: starts its shell and solution components through the component host,
-// lets the profiler stand-in leave snapshots in the storage folder, and shows the solution's snapshots, the cleanup and the start gate.
+// lets the profiler stand-in leave snapshots in the storage folder, and shows the solution's snapshots, the cleanup, the start gate,
+// a profiling session, a snapshot opened through the viewer API and a test session profiled through the Profile host.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -57,7 +58,7 @@ namespace Host.Jobs
   {
     public string Name => "profiler-ide";
 
-    public string Usage => "<folder>: snapshots of the solution, storage cleanup and the profiling start gate, with the storage in <folder>/snapshots";
+    public string Usage => "<folder>: options, storage cleanup, snapshots of the solution, the profiling start gate, a session, a snapshot tab and profiled tests, with the storage in <folder>/snapshots";
 
     public int Run(string[] args)
     {

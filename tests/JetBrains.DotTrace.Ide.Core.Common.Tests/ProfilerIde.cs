@@ -33,15 +33,17 @@ namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
 public sealed class ProfilerIde : IDisposable
 {
   private readonly LifetimeDefinition myLifetime = new();
+  public ComponentCatalog Catalog => myCatalog;
+
   private readonly ComponentCatalog myCatalog = new(
-    new[] { typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
+    new[] { typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestHostProvider.PerformanceHostProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
     typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
     typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
-    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone));
+    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
 
   public ProfilerIde()
   {
-    Shell = new ComponentContainer(myLifetime.Lifetime).Register(new InMemorySettingsStore()).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+    Shell = new ComponentContainer(myLifetime.Lifetime).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
     Settings = Shell.GetComponent<IDotTraceSnapshotsSettingsProvider>();
     Settings.SnapshotsStoragePath.Value = FileSystemPath.Parse(Path.Combine(Path.GetTempPath(), "profiler-ide-tests", Guid.NewGuid().ToString("N")));
     Directory.CreateDirectory(Storage.FullPath);
@@ -53,6 +55,8 @@ public sealed class ProfilerIde : IDisposable
   public ComponentContainer Shell { get; }
 
   public FrontendDialogs Frontend { get; } = new();
+
+  public JetBrains.Rider.Model.Notifications.NotificationsModel Notifications { get; } = new();
 
   /// <summary>The frontend's dialogs: each is answered with the button the test picks.</summary>
   public sealed class FrontendDialogs : IDialogHost, IOptionsDialogViewOwner, JetBrains.Profiler.Configurations.IRdCanStartProfiling
@@ -76,7 +80,7 @@ public sealed class ProfilerIde : IDisposable
   public IRecentSnapshotsCollection Start() => Shell.Compose().GetComponent<IRecentSnapshotsCollection>();
 
   public HostSolution OpenSolution() =>
-    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(Frontend).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
+    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(Frontend).Register(Notifications).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
 
   // What the profiler stand-in leaves in a folder: a snapshot file of the given size and its description.
   public FileSystemPath WriteSnapshot(string name, string processName, int daysAgo, long size = 1024, FileSystemPath folder = null, SnapshotInfo info = null)

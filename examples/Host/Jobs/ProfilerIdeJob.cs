@@ -1,5 +1,6 @@
 // Plays the IDE for the performance-profiler plug-in: starts its shell and solution components through the component host,
-// lets the profiler stand-in leave snapshots in the storage folder, and shows the solution's snapshots, the cleanup and the start gate.
+// lets the profiler stand-in leave snapshots in the storage folder, and shows the solution's snapshots, the cleanup, the start gate,
+// a profiling session, a snapshot opened through the viewer API and a test session profiled through the Profile host.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +36,17 @@ using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.StartupProjects;
 using JetBrains.Util;
 using JetBrains.Collections.Viewable;
+using JetBrains.DotTrace.Api.Viewer;
+using JetBrains.dotTrace.Ide.Core.UnitTesting.Core.Actions;
+using JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestHostProvider;
+using JetBrains.Application.DataContext;
+using JetBrains.ReSharper.UnitTestFramework;
+using JetBrains.ReSharper.UnitTestFramework.Criteria;
+using JetBrains.ReSharper.UnitTestFramework.Elements;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
+using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
+using JetBrains.ReSharper.UnitTestFramework.Session;
+using JetBrains.Util.Dotnet.TargetFrameworkIds;
 using JetBrains.HabitatDetector;
 using JetBrains.Profiler.Configuration;
 using JetBrains.Profiler.Configurations;
@@ -46,7 +58,7 @@ namespace Host.Jobs
   {
     public string Name => "profiler-ide";
 
-    public string Usage => "<folder>: snapshots of the solution, storage cleanup and the profiling start gate, with the storage in <folder>/snapshots";
+    public string Usage => "<folder>: options, storage cleanup, snapshots of the solution, the profiling start gate, a session, a snapshot tab and profiled tests, with the storage in <folder>/snapshots";
 
     public int Run(string[] args)
     {
@@ -117,6 +129,8 @@ namespace Host.Jobs
       Console.WriteLine($"Can start profiling after the session: {canStart.CanStart()}");
 
       StartSession(shell, host, frontend);
+      OpenSnapshot(solution, host, WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-opened", "App.exe", 0));
+      ProfileTests(solution, host);
       return 0;
     }
 
@@ -145,6 +159,39 @@ namespace Host.Jobs
       var refused = launcher.StartNewSession(configuration).Result.Value;
       Console.WriteLine($"Web configuration: {refused.Status}: {refused.Error?.Message}; can start another: {frontend.CanStartProfiling.Value}");
       return session;
+    }
+
+    // Job 2: the viewer API opens a snapshot file in a tab of the tool window; the frontend closes the tab by its path.
+    public static void OpenSnapshot(HostSolution solution, DotTraceHost host, FileSystemPath path)
+    {
+      var viewer = solution.GetComponent<IDotTraceViewerApi>();
+      string Tabs() => $"tabs [{string.Join(", ", host.OpenedSnapshots.Select(s => s.TabName.Value))}], " +
+                       $"viewer API snapshots [{string.Join(", ", viewer.Snapshots.Select(s => s.SnapshotPath.Name))}]";
+      viewer.OpenSnapshot(path, null);
+      Console.WriteLine($"Snapshot opened: {Tabs()}, selected {Path.GetFileName(host.OpenedSnapshotPath.Value)}");
+      host.CloseSnapshotByPathRequest.Fire(path.FullPath);
+      Console.WriteLine($"Snapshot closed by path: {Tabs()}");
+    }
+
+    // Job 5: the IDE's test runner runs the current session's tests through the Profile host: the test runner process
+    // starts under the profiler, one run at a time, and shows in the active session.
+    public static UnitTestLaunch ProfileTests(HostSolution solution, DotTraceHost host)
+    {
+      solution.Register(Catalog().ComponentsMarkedWith(typeof(UnitTestHostProviderAttribute)));
+      var provider = solution.GetComponent<PerformanceHostProvider>();
+      UnitTestHost.Instance.Register(provider);
+      UnitTestHost.Instance.Register((IHostProviderDescriptor) provider);
+      var tests = new IUnitTestElement[] { new CoverageIde.TestElement("AppTests.Adds", new TargetFrameworkId(true, new Version(10, 0))) };
+      UnitTestLauncher.Instance.SolutionElements = tests;
+      UnitTestLauncher.Instance.Solution = solution;
+      UnitTestLauncher.Instance.RunnerStartInfo = _ => new System.Diagnostics.ProcessStartInfo("/bin/sh", "-c \"echo test runner; sleep 1\"");
+      var session = new UnitTestSession("Tests", new ElementsCriterion(tests), tests);
+      new ProfileAllTestsFromCurrentSessionAction().Execute(new DictionaryDataContext().With(UnitTestDataConstants.Session.CURRENT, session), null);
+      var launch = UnitTestLauncher.Instance.LastLaunch;
+      Console.WriteLine($"Tests profiled through host '{launch.HostId}': parallel runs {launch.Settings.MaxParallelRunsInLaunch.Value}, " +
+                        $"exit timeout {launch.Settings.TestRunner.HangingTestRunner.ExitTimeout.Value}s; " +
+                        $"runner exit codes {string.Join(", ", launch.Processes.Select(p => p.ExitCode))}; session '{host.ActiveSession.Value?.Message}' processes {Processes(host.ActiveSession.Value)}");
+      return launch;
     }
 
     private static Os CurrentOs =>
@@ -185,13 +232,13 @@ namespace Host.Jobs
     public static ComponentContainer StartShell(Lifetime lifetime)
     {
       var catalog = Catalog();
-      return new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+      return new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
     }
 
     public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell, Frontend frontend)
     {
       var solution = new HostSolution(lifetime, shell);
-      solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(frontend);
+      solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(frontend).Register(new JetBrains.Rider.Model.Notifications.NotificationsModel());
       solution.Register(Catalog().ComponentsMarkedWith(typeof(SolutionComponentAttribute)));
       return (HostSolution) solution.Compose();
     }
@@ -236,11 +283,11 @@ namespace Host.Jobs
     private static ComponentCatalog Catalog() =>
       new(new[]
         {
-          typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly,
+          typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(PerformanceHostProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly,
           typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly
         },
         typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
         typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
-        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone));
+        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
   }
 }

@@ -10,5 +10,6 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataAssemblyInternals Internals { get; }
     IImageBodyReader CreateImageBodyReader();
     IClrTypeName[] CustomAttributesTypeNames { get; }
+    IMetadataCustomAttribute[] GetCustomAttributes(string attributeFullName);
   }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using JetBrains.Annotations;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
@@ -8,8 +9,8 @@ using Mono.Debugging.Tools;
 namespace Mono.Debugging.Utils
 {
   /// <summary>
-  /// Collects a domain's assembly-level attributes of one type from the metadata of its modules. A
-  /// module whose metadata can't be read yet is read from its assembly file through the storage's loader.
+  /// Collects a domain's assembly-level attributes of one type over its modules, each read from the
+  /// module's metadata or, while that is incomplete, from its assembly file through the storage's loader.
   /// </summary>
   public class AssemblyAttributeCollector
   {
@@ -23,24 +24,7 @@ namespace Mono.Debugging.Utils
     }
 
     [NotNull]
-    public IEnumerable<IMetadataCustomAttribute> GetAttributes([NotNull] string attributeFullName, [NotNull] IReadOnlyList<IModuleInfo> modules)
-    {
-      var attributes = new List<IMetadataCustomAttribute>();
-      foreach (var module in modules)
-      {
-        var assembly = module.Metadata?.MetadataAssembly;
-        if (assembly == null && module.AssemblyPath.ExistsFile)
-          assembly = myMetadataStorage.MetadataLoader.TryLoadFrom(module.AssemblyPath.ToVirtualFileSystemPath());
-        if (assembly == null)
-        {
-          myLogger.Warn($"Can't obtain metadata of {module.Mvid} module");
-          continue;
-        }
-
-        attributes.AddRange(assembly.GetCustomAttributes(attributeFullName));
-      }
-
-      return attributes;
-    }
+    public IEnumerable<IMetadataCustomAttribute> GetAttributes([NotNull] string attributeFullName, [NotNull] IReadOnlyList<IModuleInfo> modules) =>
+      modules.SelectMany(module => module.GetAssemblyAttributes(attributeFullName, myLogger, myMetadataStorage)).ToArray();
   }
 }

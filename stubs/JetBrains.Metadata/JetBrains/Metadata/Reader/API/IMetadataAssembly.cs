@@ -10,6 +10,5 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataAssemblyInternals Internals { get; }
     IImageBodyReader CreateImageBodyReader();
     IClrTypeName[] CustomAttributesTypeNames { get; }
-    IMetadataCustomAttribute[] GetCustomAttributes(string attributeFullName);
   }
 }

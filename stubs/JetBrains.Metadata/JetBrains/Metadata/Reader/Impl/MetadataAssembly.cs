@@ -6,7 +6,7 @@ using JetBrains.Metadata.Reader.API;
 
 namespace JetBrains.Metadata.Reader.Impl
 {
-  public class MetadataAssembly : IMetadataAssembly, IMetadataAssemblyInternals, IMetadataEntity
+  public class MetadataAssembly : IMetadataAssembly, IMetadataAssemblyInternals
   {
     public MetadataAssembly(IMetadataAccess metadataAccess, IAssemblyLocation location)
     {
@@ -38,17 +38,6 @@ namespace JetBrains.Metadata.Reader.Impl
         return names.ToArray();
       }
     }
-
-    /// <summary>The assembly's own attributes of that type, one per application.</summary>
-    public IMetadataCustomAttribute[] GetCustomAttributes(string attributeFullName) =>
-      System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(CustomAttributesTypeNames, name => name.FullName == attributeFullName), _ => (IMetadataCustomAttribute) new MetadataCustomAttribute(this)));
-
-    /// <summary>The assembly's own row: its attributes are applied to it.</summary>
-    public MetadataToken Token => new MetadataToken(0x20000001);
-
-    IMetadataAssembly IMetadataEntity.Assembly => this;
-
-    public bool HasCustomAttribute(string attributeFullName) => GetCustomAttributes(attributeFullName).Length > 0;
 
     public IMetadataType GetTypeFromQualifiedName(string qualifiedName, bool searchReferences)
     {

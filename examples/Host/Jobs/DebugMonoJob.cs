@@ -6,11 +6,14 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Autofac;
+using System.Linq;
+using Debugger.Common.PathResolution;
 using Host.Debugger;
 using JetBrains.Lifetimes;
 using JetBrains.Util.Logging;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Soft;
+using Mono.Debugging.Soft.Utils;
 
 namespace Host.Jobs
 {
@@ -18,11 +21,12 @@ namespace Host.Jobs
   {
     public string Name => "debug-mono";
 
-    public string Usage => " <program.cs|program.exe>: runs the program under mono's debugger agent, reports the session's start, VM version, loaded assemblies and exit";
+    public string Usage => " <program.cs|program.exe>: runs the program under mono's debugger agent, reports the session's start, VM version, loaded assemblies, the types the runtime lists for the program's source file and exit";
 
     public int Run(string[] args)
     {
       var program = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "Debugger/MonoSample/Sample.cs"));
+      var sourceFile = ShortName.Create(Path.ChangeExtension(program, ".cs"));
       if (program.EndsWith(".cs")) program = BuildWithMcs(program);
 
       var port = FreePort();
@@ -48,6 +52,14 @@ namespace Host.Jobs
               Console.WriteLine($"Session started: {vm.Version.VMVersion}, protocol {vm.Version.MajorVersion}.{vm.Version.MinorVersion}");
               foreach (var assembly in vm.RootDomain.GetAssemblies())
                 Console.WriteLine("Loaded assembly: " + assembly.Location);
+              // Reported once a type with code in the program's source file loads, as breakpoints in that file are bound.
+              var typeLoad = vm.CreateTypeLoadRequest();
+              typeLoad.SourceFileFilter = new[] { sourceFile.Name };
+              typeLoad.Enable();
+              break;
+            case TypeLoadEvent:
+              var types = VirtualMachineUtil.ForceGetTypesForSourceFile(vm, sourceFile).Select(type => type.FullName);
+              Console.WriteLine($"Types in {sourceFile}: {string.Join(", ", types)}");
               break;
             case AssemblyLoadEvent load:
               Console.WriteLine("Loaded assembly: " + load.Assembly.Location);

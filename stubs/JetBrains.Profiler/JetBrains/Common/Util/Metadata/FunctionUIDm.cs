@@ -3,5 +3,11 @@ namespace JetBrains.Common.Util.Metadata
 {
   public readonly struct FunctionUIDm
   {
+    public FunctionUIDm(ulong id) => Id = id;
+
+    /// <summary>The function's number in its snapshot; 0 for no function.</summary>
+    public ulong Id { get; }
+
+    public override string ToString() => $"#{Id}";
   }
 }

@@ -28,4 +28,6 @@ public sealed class ActionAttribute : Attribute
   public string[]? IdeaShortcuts { get; set; }
 
   public int Id { get; set; }
+
+  public JetBrains.Application.Shortcuts.ShortcutManager.ShortcutScope ShortcutScope { get; set; }
 }

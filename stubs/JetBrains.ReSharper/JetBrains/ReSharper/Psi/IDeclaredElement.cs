@@ -1,0 +1,7 @@
+// Stands in for the IDE code model's declared element (a type, member or lambda of the solution).
+namespace JetBrains.ReSharper.Psi;
+
+public interface IDeclaredElement
+{
+  string ShortName { get; }
+}

@@ -1,0 +1,7 @@
+// Stands in for the IDE code model's member of a type.
+namespace JetBrains.ReSharper.Psi;
+
+public interface ITypeMember : IDeclaredElement
+{
+  ITypeElement GetContainingType();
+}

@@ -58,7 +58,7 @@ namespace Host.Jobs
   {
     public string Name => "profiler-ide";
 
-    public string Usage => "<folder>: options, storage cleanup, snapshots of the solution, the profiling start gate, a session, a snapshot tab and profiled tests, with the storage in <folder>/snapshots";
+    public string Usage => "<folder>: options, storage cleanup, snapshots of the solution, the profiling start gate, a session, a snapshot tab, profiled tests and navigation between the code and a snapshot, with the storage in <folder>/snapshots";
 
     public int Run(string[] args)
     {
@@ -131,6 +131,7 @@ namespace Host.Jobs
       StartSession(shell, host, frontend);
       OpenSnapshot(solution, host, WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-opened", "App.exe", 0));
       ProfileTests(solution, host);
+      ProfilerNavigation.Run(shell, solution, folder);
       return 0;
     }
 
@@ -232,7 +233,13 @@ namespace Host.Jobs
     public static ComponentContainer StartShell(Lifetime lifetime)
     {
       var catalog = Catalog();
-      return new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+      var shell = new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+      // Context navigation: the popup menus, and the providers with their searches (feature parts).
+      shell.Register(new JetBrains.Application.UI.Controls.JetPopupMenu.JetPopupMenus()).Register(new FeatureParts(shell))
+        .Register(catalog.ComponentsMarkedWith(typeof(JetBrains.ReSharper.Feature.Services.Navigation.ContextNavigation.ContextNavigationProviderAttribute)))
+        .Register(catalog.ComponentsMarkedWith(typeof(ShellFeaturePartAttribute)));
+      JetBrains.ReSharper.Resources.Shell.Shell.Instance = shell;
+      return shell;
     }
 
     public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell, Frontend frontend)
@@ -288,6 +295,12 @@ namespace Host.Jobs
         },
         typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
         typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
-        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
+        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone),
+        typeof(JetBrains.ReSharper.Resources.Shell.PsiFeaturesImplZone), typeof(JetBrains.ReSharper.Psi.CSharp.ILanguageCSharpZone));
+
+    private sealed class FeatureParts(ComponentContainer shell) : IFeaturePartsContainer
+    {
+      public IEnumerable<T> GetFeatureParts<T>() where T : class => shell.GetComponents<T>();
+    }
   }
 }

@@ -9,6 +9,7 @@ using JetBrains.Application.UI.PopupLayout;
 using JetBrains.Common.Util.DataPipes;
 using JetBrains.Common.Util.Metadata;
 using JetBrains.DotTrace.DataStructures.ViewModelSharedInterfaces;
+using JetBrains.DotTrace.DataStructures.CallTree.Actions;
 using JetBrains.DotTrace.Features.NamespaceTree;
 using JetBrains.DotTrace.Features.Remoting.Interfaces;
 using JetBrains.DotTrace.Ide.Core.Common.Actions.Navigation;
@@ -35,19 +36,19 @@ public class NavigationTests : System.IDisposable, IFeaturePartsContainer, ISymb
 
   public NavigationTests()
   {
-    myIde.Shell.Register(new JetPopupMenus()).Register(this).Register(new[] { typeof(NavigateToSnapshotProvider), typeof(SnapshotContextSearch) });
+    myIde.Shell.Register(this).Register(new[] { typeof(NavigateToSnapshotProvider), typeof(SnapshotContextSearch) });
     myIde.Start();
     ReSharper.Resources.Shell.Shell.Instance = myIde.Shell;
     mySolution = myIde.OpenSolution();
     mySolution.Register(new[] { typeof(FunctionViewer) });
   }
 
-  private ComponentContainer OpenSnapshot(params string[] functions)
+  private void OpenSnapshot(params string[] functions)
   {
     var snapshot = new ComponentContainer(mySolution.Lifetime, mySolution).Register(new SnapshotNamespaceTree(functions)).Register(this)
       .Register(new[] { typeof(ToSourceCodeNavigationService) });
     myIde.Shell.GetComponent<IActiveSnapshotComponentTracker>().SetContainer(DataProviders.CreateConst(ContainerBuildResult.Success(snapshot)));
-    return snapshot;
+
   }
 
   private IDataContext Caret(FakeMethod method) => new DictionaryDataContext().With(ProjectModelDataConstants.SOLUTION, (ISolution) mySolution)
@@ -56,14 +57,15 @@ public class NavigationTests : System.IDisposable, IFeaturePartsContainer, ISymb
   [Fact]
   public void LocatingAMethodSelectsItsSnapshotFunctionAndGoingToSourceOpensTheFunctionsMethod()
   {
-    var snapshot = OpenSnapshot("App.Program.Main", "App.Program.Print", "App.Program.get_Count");
+    OpenSnapshot("App.Program.Main", "App.Program.Print", "App.Program.get_Count");
     var print = myProgram.Add(new FakeMethod("Print", myProgram));
     var main = myProgram.Add(new FakeMethod("Main", myProgram));
 
     new LocateInSnapshotAction().Execute(Caret(print), null);
     Assert.Equal(2UL, mySelected?.Id);
 
-    snapshot.GetComponent<ToSourceCodeNavigationService>().Navigate(new FunctionUIDm(1), true);
+    myIde.Shell.GetComponent<Rider.ShellComponents.RiderDoubleClickAndEnterLogic>()
+      .Execute(new DictionaryDataContext().With(CallTreeSelectionEx.Selection, new CurrentSelection(new FunctionUIDm(1))));
     Assert.Same(main, myOpened.Single());
   }
 

@@ -234,8 +234,8 @@ namespace Host.Jobs
     {
       var catalog = Catalog();
       var shell = new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
-      // Context navigation: the popup menus, and the providers with their searches (feature parts).
-      shell.Register(new JetBrains.Application.UI.Controls.JetPopupMenu.JetPopupMenus()).Register(new FeatureParts(shell))
+      // Context navigation: the providers with their searches (feature parts).
+      shell.Register(new FeatureParts(shell))
         .Register(catalog.ComponentsMarkedWith(typeof(JetBrains.ReSharper.Feature.Services.Navigation.ContextNavigation.ContextNavigationProviderAttribute)))
         .Register(catalog.ComponentsMarkedWith(typeof(ShellFeaturePartAttribute)));
       JetBrains.ReSharper.Resources.Shell.Shell.Instance = shell;

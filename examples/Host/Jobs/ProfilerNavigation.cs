@@ -18,6 +18,8 @@ using JetBrains.DotTrace.Features.NamespaceTree;
 using JetBrains.DotTrace.Features.Remoting.Interfaces;
 using JetBrains.DotTrace.Ide.Core.Common.Actions.Navigation;
 using JetBrains.DotTrace.Ide.Core.Common.SnapshotComponents.Psi;
+using JetBrains.DotTrace.DataStructures.CallTree.Actions;
+using JetBrains.DotTrace.Ide.Rider.ShellComponents;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.DataContext;
 using JetBrains.ReSharper.Feature.Services.Navigation;
@@ -82,13 +84,15 @@ namespace Host.Jobs
         Console.WriteLine();
       }
 
-      var toSource = snapshot.GetComponent<ToSourceCodeNavigationService>();
+      // Enter on each function of the snapshot's call tree.
+      var jumpToSource = shell.GetComponent<RiderDoubleClickAndEnterLogic>();
       for (var id = 1UL; id <= (ulong) SnapshotFunctions.Length; id++)
       {
-        Console.Write($"To source from {SnapshotFunctions[id - 1]}: ");
+        var selection = new CurrentSelection(new FunctionUIDm(id));
+        Console.Write($"{jumpToSource.GetActionText()} from {SnapshotFunctions[id - 1]} (available: {jumpToSource.Available(selection)}): ");
         var menus = shell.GetComponent<JetPopupMenus>();
         var shown = menus.Shown;
-        toSource.Navigate(new FunctionUIDm(id), true);
+        jumpToSource.Execute(new DictionaryDataContext().With(CallTreeSelectionEx.Selection, selection));
         Console.WriteLine(menus.Shown != shown ? "popup: no source found" : "");
       }
     }

@@ -5,6 +5,7 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.Application.UI.Controls.JetPopupMenu;
 
+[ShellComponent]
 public class JetPopupMenus
 {
   /// <summary>The menu shown last, with its items described.</summary>

@@ -4,5 +4,6 @@ namespace JetBrains.Metadata.Reader.API
   public interface IMetadataArrayType : IMetadataType
   {
     IMetadataType ElementType { get; }
+    uint Rank { get; }
   }
 }

@@ -10,5 +10,7 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataAssemblyInternals Internals { get; }
     IImageBodyReader CreateImageBodyReader();
     IClrTypeName[] CustomAttributesTypeNames { get; }
+    System.Reflection.AssemblyName AssemblyName { get; }
+    System.Guid Mvid { get; }
   }
 }

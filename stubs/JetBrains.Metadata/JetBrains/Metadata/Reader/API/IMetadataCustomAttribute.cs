@@ -4,5 +4,9 @@ namespace JetBrains.Metadata.Reader.API
   public interface IMetadataCustomAttribute
   {
     IMetadataEntity Entity { get; }
+    IMetadataMethod UsedConstructor { get; }
+    MetadataAttributeValue[] ConstructorArguments { get; }
+    MetadataCustomAttributeFieldInitialization[] InitializedFields { get; }
+    MetadataCustomAttributePropertyInitialization[] InitializedProperties { get; }
   }
 }

@@ -8,5 +8,6 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataAssembly Assembly { get; }
 
     bool HasCustomAttribute(string attributeFullName);
+    IMetadataCustomAttribute[] CustomAttributes { get; }
   }
 }

@@ -3,5 +3,8 @@ namespace JetBrains.Metadata.Reader.API
 {
   public interface IMetadataField : IMetadataTypeMember
   {
+    IMetadataType Type { get; }
+    System.Reflection.FieldAttributes Attributes { get; }
+    object GetLiteralValue();
   }
 }

@@ -4,5 +4,8 @@ namespace JetBrains.Metadata.Reader.API
   public interface IMetadataMethod : IMetadataTypeMember
   {
     IMetadataParameter[] Parameters { get; }
+    IMetadataReturnValue ReturnValue { get; }
+    System.Reflection.MethodAttributes Attributes { get; }
+    IMetadataTypeParameter[] TypeParameters { get; }
   }
 }

@@ -6,5 +6,6 @@ namespace JetBrains.Metadata.Reader.API
     string Name { get; }
 
     IMetadataType Type { get; }
+    object DefaultValue { get; }
   }
 }

@@ -1,8 +1,17 @@
 // Stand-in for the host metadata reader's type definition, which gives the type that refers to it.
 namespace JetBrains.Metadata.Reader.API
 {
-  public interface IMetadataTypeInfo
+  public interface IMetadataTypeInfo : IMetadataEntity
   {
+    string Name { get; }
+    System.Reflection.TypeAttributes Attributes { get; }
+    IMetadataClassType Base { get; }
+    IMetadataClassType[] Interfaces { get; }
+    IMetadataTypeParameter[] TypeParameters { get; }
+    IMetadataTypeInfo DeclaringType { get; }
+    IMetadataField[] GetFields();
+    IMetadataMethod[] GetMethods();
+    IMetadataProperty[] GetProperties();
     string FullName { get; }
     IMetadataType ToClassType();
   }

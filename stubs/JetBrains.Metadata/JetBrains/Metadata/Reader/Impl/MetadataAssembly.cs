@@ -1,4 +1,5 @@
 // Stand-in for the host metadata reader's assembly; System.Reflection.Metadata reads the types.
+using System.Linq;
 using System.Reflection.Metadata;
 using System.Reflection.Metadata.Ecma335;
 using JetBrains.Metadata.Access;
@@ -69,7 +70,7 @@ namespace JetBrains.Metadata.Reader.Impl
       var name = token.IsTypeDef
         ? FullName(reader, MetadataTokens.TypeDefinitionHandle((int) (token.Value & 0x00FFFFFF)))
         : FullName(reader, MetadataTokens.TypeReferenceHandle((int) (token.Value & 0x00FFFFFF)));
-      return new ClassType(name);
+      return new ClassType(name, this, token);
     }
 
     private static string FullName(MetadataReader reader, TypeDefinitionHandle handle)
@@ -92,11 +93,64 @@ namespace JetBrains.Metadata.Reader.Impl
       return ns.Length == 0 ? name : ns + "." + name;
     }
 
-    private sealed class ClassType : IMetadataType, IMetadataTypeInfo, IClrTypeName
+    public System.Reflection.AssemblyName AssemblyName => MetadataAccess.Reader.GetAssemblyDefinition().GetAssemblyName();
+    public System.Guid Mvid => MetadataAccess.Reader.GetGuid(MetadataAccess.Reader.GetModuleDefinition().Mvid);
+
+    /// <summary>A type by name; one read from a definition token also gives its attributes, base, interfaces, declaring type and generic parameters.</summary>
+    private sealed class ClassType : IMetadataClassType, IMetadataTypeInfo, IClrTypeName
     {
-      public ClassType(string fullName) => FullName = fullName;
+      public ClassType(string fullName, MetadataAssembly assembly = null, MetadataToken token = default)
+      {
+        FullName = fullName;
+        Owner = assembly;
+        Token = token;
+      }
+
       public string FullName { get; }
       public IMetadataType ToClassType() => this;
+      public IMetadataTypeInfo Type => this;
+      public IMetadataType[] Arguments => System.Array.Empty<IMetadataType>();
+      public MetadataToken Token { get; }
+      private MetadataAssembly Owner { get; }
+      public IMetadataAssembly Assembly => Owner;
+      public string Name => FullName.Substring(System.Math.Max(FullName.LastIndexOf('.'), FullName.LastIndexOf('+')) + 1);
+
+      private TypeDefinition? Definition => Token.IsTypeDef && Assembly != null
+        ? Assembly.MetadataAccess.Reader.GetTypeDefinition(MetadataTokens.TypeDefinitionHandle((int) (Token.Value & 0x00FFFFFF)))
+        : null;
+
+      public System.Reflection.TypeAttributes Attributes => Definition?.Attributes ?? 0;
+
+      public IMetadataClassType Base => Definition is { BaseType.IsNil: false } definition ? Resolve(definition.BaseType) : null;
+
+      public IMetadataClassType[] Interfaces => Definition is { } definition
+        ? definition.GetInterfaceImplementations().Select(i => Resolve(Assembly.MetadataAccess.Reader.GetInterfaceImplementation(i).Interface)).Where(t => t != null).ToArray()
+        : System.Array.Empty<IMetadataClassType>();
+
+      public IMetadataTypeParameter[] TypeParameters => Definition is { } definition
+        ? definition.GetGenericParameters().Select(p => (IMetadataTypeParameter) new TypeParameter(Assembly.MetadataAccess.Reader.GetString(Assembly.MetadataAccess.Reader.GetGenericParameter(p).Name))).ToArray()
+        : System.Array.Empty<IMetadataTypeParameter>();
+
+      public IMetadataTypeInfo DeclaringType => Definition is { } definition && !definition.GetDeclaringType().IsNil
+        ? Owner.GetTypeInfoFromToken((uint) MetadataTokens.GetToken(definition.GetDeclaringType()))
+        : null;
+
+      // The stand-in reads no member or attribute tables: a type shows no fields, methods, properties or attributes.
+      public IMetadataField[] GetFields() => System.Array.Empty<IMetadataField>();
+      public IMetadataMethod[] GetMethods() => System.Array.Empty<IMetadataMethod>();
+      public IMetadataProperty[] GetProperties() => System.Array.Empty<IMetadataProperty>();
+      public IMetadataCustomAttribute[] CustomAttributes => System.Array.Empty<IMetadataCustomAttribute>();
+      public bool HasCustomAttribute(string attributeFullName) => false;
+
+      /// <summary>A definition or reference handle as a class type; a generic instantiation gives null.</summary>
+      private IMetadataClassType Resolve(EntityHandle handle) =>
+        handle.Kind is HandleKind.TypeDefinition or HandleKind.TypeReference ? (IMetadataClassType) Owner.GetTypeInfoFromToken((uint) MetadataTokens.GetToken(handle)) : null;
+    }
+
+    private sealed class TypeParameter : IMetadataTypeParameter
+    {
+      public TypeParameter(string name) => FullName = name;
+      public string FullName { get; }
     }
   }
 }

@@ -12,7 +12,6 @@ using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
-using Mono.Debugging.TargetDebugging.DebugPipes;
 using Mono.Debugging.TypeSystem;
 using Mono.Debugging.Utils;
 

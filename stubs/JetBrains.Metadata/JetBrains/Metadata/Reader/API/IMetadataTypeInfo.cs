@@ -9,6 +9,7 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataClassType[] Interfaces { get; }
     IMetadataTypeParameter[] TypeParameters { get; }
     IMetadataTypeInfo DeclaringType { get; }
+    JetBrains.Metadata.Utils.AssemblyNameInfo DeclaringAssemblyName { get; }
     IMetadataField[] GetFields();
     IMetadataMethod[] GetMethods();
     IMetadataProperty[] GetProperties();

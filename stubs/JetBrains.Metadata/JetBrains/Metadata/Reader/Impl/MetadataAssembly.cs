@@ -119,6 +119,8 @@ namespace JetBrains.Metadata.Reader.Impl
         ? Assembly.MetadataAccess.Reader.GetTypeDefinition(MetadataTokens.TypeDefinitionHandle((int) (Token.Value & 0x00FFFFFF)))
         : null;
 
+      public JetBrains.Metadata.Utils.AssemblyNameInfo DeclaringAssemblyName => JetBrains.Metadata.Utils.AssemblyNameInfo.TryParse(Owner?.AssemblyName.FullName);
+
       public System.Reflection.TypeAttributes Attributes => Definition?.Attributes ?? 0;
 
       public IMetadataClassType Base => Definition is { BaseType.IsNil: false } definition ? Resolve(definition.BaseType) : null;

@@ -17,6 +17,8 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
       FullName = fullName;
       DeclaringAssemblyName = declaringAssemblyName;
       TypeParameters = new IMetadataTypeParameter[typeParameterCount];
+      for (var i = 0; i < typeParameterCount; i++)
+        TypeParameters[i] = new ParsedTypeParameter(fullName + "!" + i, i, TypeParameterKind.TYPE);
     }
 
     public string FullName { get; }
@@ -35,5 +37,7 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
     public IMetadataField[] GetFields() => Array.Empty<IMetadataField>();
     public IMetadataMethod[] GetMethods() => Array.Empty<IMetadataMethod>();
     public IMetadataProperty[] GetProperties() => Array.Empty<IMetadataProperty>();
+
+    private sealed record ParsedTypeParameter(string FullName, int Index, TypeParameterKind Kind) : IMetadataTypeParameter;
   }
 }

@@ -143,15 +143,8 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
     /// <summary>A member's type seen through this type: its type parameters replaced by this type's arguments.</summary>
     internal IMetadataType Substitute(IMetadataType type) => type.SubstituteGenericArguments(SubstitutionOf(ClassType));
 
-    internal static IDictionary<IMetadataTypeParameter, IMetadataType> SubstitutionOf(IMetadataClassType owner)
-    {
-      var result = new Dictionary<IMetadataTypeParameter, IMetadataType>();
-      if (owner == null) return result;
-      var parameters = owner.Type.TypeParameters;
-      for (var i = 0; i < parameters.Length && i < owner.Arguments.Length; i++)
-        result[parameters[i]] = owner.Arguments[i];
-      return result;
-    }
+    internal static IDictionary<IMetadataTypeParameter, IMetadataType> SubstitutionOf(IMetadataClassType owner) =>
+      owner == null ? new Dictionary<IMetadataTypeParameter, IMetadataType>() : MetadataUtil.GetSubstitutionDictionary(owner);
 
     public bool Equals(IMetadataTypeLite other) =>
       other is JetMetadataTypeLite lite && FullName == lite.FullName && Equals(Assembly, lite.Assembly) &&

@@ -20,6 +20,6 @@ namespace JetBrains.Diagnostics
     public static T NotNull<T>(this T? value, string message = null) where T : struct =>
       value ?? throw new AssertionException(message ?? $"{typeof(T).Name} is null");
 
-    public static void AssertNotNull<T>(this T value, string message = null) where T : class => NotNull(value, message);
+    public static T AssertNotNull<T>(this T value, string message = null) where T : class => NotNull(value, message);
   }
 }

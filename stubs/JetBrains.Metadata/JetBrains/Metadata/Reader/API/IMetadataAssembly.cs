@@ -12,5 +12,6 @@ namespace JetBrains.Metadata.Reader.API
     IClrTypeName[] CustomAttributesTypeNames { get; }
     System.Reflection.AssemblyName AssemblyName { get; }
     System.Guid Mvid { get; }
+    IMetadataTypeInfo GetTypeInfoFromToken(JetBrains.Metadata.Access.MetadataToken token);
   }
 }

@@ -3,5 +3,7 @@ namespace JetBrains.Metadata.Reader.API
 {
   public interface IMetadataTypeParameter : IMetadataType
   {
+    int Index { get; }
+    TypeParameterKind Kind { get; }
   }
 }

@@ -130,7 +130,7 @@ namespace JetBrains.Metadata.Reader.Impl
         : System.Array.Empty<IMetadataClassType>();
 
       public IMetadataTypeParameter[] TypeParameters => Definition is { } definition
-        ? definition.GetGenericParameters().Select(p => (IMetadataTypeParameter) new TypeParameter(Assembly.MetadataAccess.Reader.GetString(Assembly.MetadataAccess.Reader.GetGenericParameter(p).Name))).ToArray()
+        ? definition.GetGenericParameters().Select((p, i) => (IMetadataTypeParameter) new TypeParameter(Assembly.MetadataAccess.Reader.GetString(Assembly.MetadataAccess.Reader.GetGenericParameter(p).Name), i, TypeParameterKind.TYPE, Token.Value)).ToArray()
         : System.Array.Empty<IMetadataTypeParameter>();
 
       public IMetadataTypeInfo DeclaringType => Definition is { } definition && !definition.GetDeclaringType().IsNil
@@ -149,10 +149,7 @@ namespace JetBrains.Metadata.Reader.Impl
         handle.Kind is HandleKind.TypeDefinition or HandleKind.TypeReference ? (IMetadataClassType) Owner.GetTypeInfoFromToken((uint) MetadataTokens.GetToken(handle)) : null;
     }
 
-    private sealed class TypeParameter : IMetadataTypeParameter
-    {
-      public TypeParameter(string name) => FullName = name;
-      public string FullName { get; }
-    }
+    /// <summary>Equal when it is the same parameter of the same type.</summary>
+    private sealed record TypeParameter(string FullName, int Index, TypeParameterKind Kind, uint OwnerToken) : IMetadataTypeParameter;
   }
 }

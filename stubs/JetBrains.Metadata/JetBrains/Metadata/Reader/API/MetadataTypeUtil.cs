@@ -1,0 +1,28 @@
+// Stand-in for the host metadata reader's helpers that substitute and compare type references.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace JetBrains.Metadata.Reader.API
+{
+  public static class MetadataTypeUtil
+  {
+    public static IMetadataType SubstituteGenericArguments(IMetadataType type, IDictionary<IMetadataTypeParameter, IMetadataType> substitution) =>
+      type.SubstituteGenericArguments(substitution);
+
+    /// <summary>Same shape, same names and equal arguments or element types, all the way down.</summary>
+    public static bool IsEqualTo(this IMetadataType type, IMetadataType other)
+    {
+      if (ReferenceEquals(type, other)) return true;
+      if (type == null || other == null || type.FullName != other.FullName) return false;
+      return (type, other) switch
+      {
+        (IMetadataClassType a, IMetadataClassType b) => a.Arguments.Length == b.Arguments.Length && a.Arguments.Zip(b.Arguments).All(p => p.First.IsEqualTo(p.Second)),
+        (IMetadataArrayType a, IMetadataArrayType b) => a.Rank == b.Rank && a.ElementType.IsEqualTo(b.ElementType),
+        (IMetadataPointerType a, IMetadataPointerType b) => a.Type.IsEqualTo(b.Type),
+        (IMetadataReferenceType a, IMetadataReferenceType b) => a.Type.IsEqualTo(b.Type),
+        (IMetadataTypeParameter a, IMetadataTypeParameter b) => a.Index == b.Index && a.Kind == b.Kind,
+        _ => false
+      };
+    }
+  }
+}

@@ -5,7 +5,6 @@ using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.MetadataLite.API;
-using Mono.Debugging.MetadataLite.Formatting;
 using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.TypeSystem;
 

@@ -14,5 +14,8 @@ namespace Mono.Debugging.TypeSystem.KnownTypes
     IValueRoleFactory<TValue> RoleFactory { get; }
 
     IDomainKnownTypes<TValue> ForDomain(ulong appDomainId);
+
+    /// <summary>The session whose type universe resolves the known types.</summary>
+    Mono.Debugging.Client.IDebuggerSession DebuggerSession { get; }
   }
 }

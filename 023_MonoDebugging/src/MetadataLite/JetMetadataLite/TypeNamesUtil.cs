@@ -32,7 +32,7 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
       if (position + 1 < text.Length && text[position] == '[' && text[position + 1] == '[')
       {
         position++;
-        while (text[position] == '[')
+        while (position < text.Length && text[position] == '[')
         {
           position++;
           arguments.Add(ParseType(text, ref position, ']'));

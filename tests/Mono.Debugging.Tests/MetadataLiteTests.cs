@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using JetBrains.Metadata.Reader.API;
+using JetBrains.Util;
+using Mono.Debugging.MetadataLite.API;
+using Mono.Debugging.MetadataLite.JetMetadataLite;
+
+namespace Mono.Debugging.Tests
+{
+  public class MetadataLiteTests
+  {
+    [Fact]
+    public void TypeReadFromAnAssemblyShowsItsShapeInTheLiteView()
+    {
+      var type = typeof(JetMetadataAssemblyLite);
+      var assembly = new MetadataLoader(Array.Empty<VirtualFileSystemPath>())
+        .TryLoadFrom(FileSystemPath.Parse(type.Assembly.Location).ToVirtualFileSystemPath());
+      var lite = assembly.GetTypeInfoFromToken((uint) type.MetadataToken).ToClassType().ToLite();
+
+      Assert.Equal(type.FullName, lite.FullName);
+      Assert.Equal("System.Object", lite.BaseType.FullName);
+      Assert.Contains(typeof(IMetadataAssemblyLite).FullName, lite.ImplementedInterfaces.Select(i => i.FullName));
+      Assert.True(lite.IsClass && lite.IsPublic && !lite.IsInterface && !lite.IsGenericType);
+      Assert.Equal("Mono.Debugging", lite.Assembly.Name);
+    }
+
+    [Fact]
+    public void AssemblyQualifiedGenericNameParsesWithItsArgumentsAndAssemblies()
+    {
+      var parsed = (IMetadataClassType) "System.Collections.Generic.Dictionary`2[[System.String, mscorlib],[Ns.Outer+Inner]], mscorlib, Version=4.0.0.0".ParseTypeName();
+      var lite = parsed.ToLite();
+
+      Assert.Equal("mscorlib", parsed.Type.DeclaringAssemblyName.Name);
+      Assert.Equal(new[] { "System.String", "Ns.Outer+Inner" }, lite.GenericArguments.Select(a => a.FullName));
+      Assert.Equal("mscorlib", ((IMetadataClassType) parsed.Arguments[0]).Type.DeclaringAssemblyName.Name);
+      Assert.Null(((IMetadataClassType) parsed.Arguments[1]).Type.DeclaringAssemblyName);
+      Assert.True(lite.IsConstructedGenericType);
+      Assert.Equal("Dictionary", lite.ShortName);
+      Assert.Throws<FormatException>(() => "List`1[[A]".ParseTypeName());
+    }
+  }
+}

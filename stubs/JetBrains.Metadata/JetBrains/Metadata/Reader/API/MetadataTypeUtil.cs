@@ -16,7 +16,7 @@ namespace JetBrains.Metadata.Reader.API
       if (type == null || other == null || type.FullName != other.FullName) return false;
       return (type, other) switch
       {
-        (IMetadataClassType a, IMetadataClassType b) => a.Arguments.Length == b.Arguments.Length && a.Arguments.Zip(b.Arguments).All(p => p.First.IsEqualTo(p.Second)),
+        (IMetadataClassType a, IMetadataClassType b) => a.Arguments.Length == b.Arguments.Length && a.Arguments.Zip(b.Arguments, (x, y) => x.IsEqualTo(y)).All(equal => equal),
         (IMetadataArrayType a, IMetadataArrayType b) => a.Rank == b.Rank && a.ElementType.IsEqualTo(b.ElementType),
         (IMetadataPointerType a, IMetadataPointerType b) => a.Type.IsEqualTo(b.Type),
         (IMetadataReferenceType a, IMetadataReferenceType b) => a.Type.IsEqualTo(b.Type),

@@ -20,7 +20,7 @@ namespace DPA.Core.Processing.Impl.SuspicionMatcherService
     /// Returns the stored occurrence together with a long value whose meaning the interface does
     /// not state.
     /// </summary>
-    Tuple<DalOccurrence, long> LoadDalOccurrence(OccurrenceId occurrenceId);
+    Tuple<DalBaseOccurrence, long> LoadDalOccurrence(OccurrenceId occurrenceId);
     /// <summary>
     /// Enumerator over every stored issue id of this type.
     /// </summary>

@@ -1,4 +1,5 @@
 // Stands in for the platform's persistent sorted map: loads its file when opened, writes it back on Flush.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -12,13 +13,17 @@ namespace JetBrains.Application.PersistentMap
     private readonly string myPath;
     private readonly IUnsafeMarshaller<TKey> myKeyMarshaller;
     private readonly IUnsafeMarshaller<TValue> myValueMarshaller;
-    private readonly SortedDictionary<TKey, TValue> myMap = new SortedDictionary<TKey, TValue>();
+    private readonly SortedDictionary<TKey, TValue> myMap;
 
     public PersistentSortedMap(string path, IUnsafeMarshaller<TKey> keyMarshaller, IUnsafeMarshaller<TValue> valueMarshaller)
     {
       myPath = path;
       myKeyMarshaller = keyMarshaller;
       myValueMarshaller = valueMarshaller;
+      // Keys that don't compare themselves are ordered by their marshalled bytes.
+      myMap = typeof(System.IComparable<TKey>).IsAssignableFrom(typeof(TKey)) || typeof(System.IComparable).IsAssignableFrom(typeof(TKey))
+        ? new SortedDictionary<TKey, TValue>()
+        : new SortedDictionary<TKey, TValue>(Comparer<TKey>.Create((l, r) => Bytes(l).AsSpan().SequenceCompareTo(Bytes(r))));
       if (!File.Exists(path)) return;
       var data = File.ReadAllBytes(path);
       var reader = new UnsafeReader(data);
@@ -28,6 +33,13 @@ namespace JetBrains.Application.PersistentMap
         var key = keyMarshaller.Unmarshal(reader);
         myMap[key] = valueMarshaller == null ? default : valueMarshaller.Unmarshal(reader);
       }
+    }
+
+    private byte[] Bytes(TKey key)
+    {
+      var writer = new UnsafeWriter();
+      myKeyMarshaller.Marshal(writer, key);
+      return writer.ToArray();
     }
 
     public TValue this[TKey key]

@@ -1,3 +1,4 @@
+using DPA.Core.Util;
 using System.Collections.Generic;
 using DPA.Core.Model.Id;
 
@@ -34,7 +35,7 @@ namespace DPA.Core.Model
     public override bool Equals(object obj) =>
       obj is Method other && Equals(Module, other.Module) && Equals(NameParts, other.NameParts);
 
-    public override int GetHashCode() => (Module, NameParts).GetHashCode();
+    public override int GetHashCode() => (Module?.GetHashCode() ?? 0).AddHash(NameParts?.GetHashCode() ?? 0);
     public override string ToString() => $"{NameParts} in {Module}";
 
     public static IEqualityComparer<Method> ByMethodIdComparer { get; } = new MethodIdComparer();

@@ -1,3 +1,4 @@
+using DPA.Core.Util;
 using DPA.Core.Model.Id;
 
 namespace DPA.Core.Model
@@ -35,7 +36,8 @@ namespace DPA.Core.Model
       obj is MethodNameParts other && NamespaceAndType == other.NamespaceAndType && Name == other.Name &&
       EtwSignature == other.EtwSignature;
 
-    public override int GetHashCode() => (NamespaceAndType, Name, EtwSignature).GetHashCode();
+    public override int GetHashCode() =>
+      HashEx.ComputeStringHash(NamespaceAndType).AddHash(HashEx.ComputeStringHash(Name)).AddHash(HashEx.ComputeStringHash(EtwSignature));
     public override string ToString() => Fqn;
   }
 }

@@ -1,3 +1,4 @@
+using DPA.Core.Util;
 using DPA.Core.Model.Id;
 
 namespace DPA.Core.Model
@@ -21,7 +22,7 @@ namespace DPA.Core.Model
     public string Name { get; }
 
     public override bool Equals(object obj) => obj is Module other && Name == other.Name;
-    public override int GetHashCode() => Name?.GetHashCode() ?? 0;
+    public override int GetHashCode() => HashEx.ComputeStringHash(Name);
     public override string ToString() => Name;
   }
 }

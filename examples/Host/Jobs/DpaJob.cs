@@ -1,6 +1,7 @@
 // Plays the IDE's and the collector's side of the dynamic program analysis: gives the solution scope its DPA
 // folder, builds the storage the way the solution scope registers it (ids handed out persist across runs), and
-// feeds a session's runtime events to its inspections, and prints the suspicions they find with their stacks.
+// feeds a session's runtime events to its inspections, prints the suspicions they find with their stacks, and
+// matches them against the issues stored in the folder (a second run finds the same issues again).
 using System;
 using System.Collections.Generic;
 using DPA.Core.Assembler;
@@ -22,6 +23,12 @@ using DPA.Core.Storage.Impl;
 using DPA.Core.DataCollector;
 using DPA.Core.Model.Issues;
 using DPA.Core.Model.Session;
+using DPA.Core.Processing.Impl;
+using DPA.Core.Processing.Impl.SuspicionMatcherService;
+using DPA.Core.Processing.Impl.SuspicionMatcherService.Matchers;
+using DPA.Core.Session.Impl.Inspections;
+using DPA.Core.Storage.Dal.Issues;
+using DPA.Core.Model.Issues;
 using DPA.Core.Session.Impl.Inspections.MemoryAllocations;
 using DPA.Core.Session.Impl.Stacktrace;
 using DPA.Core.Session.Metadata;
@@ -35,7 +42,7 @@ namespace Host.Jobs
   {
     public string Name => "dpa";
 
-    public string Usage => "<folder>: DPA storage in the folder (ids go on from the last run); a session's suspicions with their stacks";
+    public string Usage => "<folder>: DPA storage in the folder (ids go on from the last run); a session's suspicions with their stacks, stored as issues";
 
     public int Run(string[] args)
     {
@@ -64,7 +71,32 @@ namespace Host.Jobs
         var configurationIds = new IdGenerator(scope, lifetime);
         Console.WriteLine($"{configuration.Name}: session {configurationIds.NextSessionId()}");
 
-        FeedSession(lifetime);
+        // As the processing scope registers them for the build configuration, one matcher per issue type.
+        var strings = new StringStorage(scope, ids);
+        var metadataCache = new MetadataCache(new MetadataStorage(scope, ids), strings);
+        var suspicionCache = new SuspicionCache(metadataCache, new SuspicionStorage(scope, ids), strings);
+        var issueStorage = new IssueStorage(scope);
+        ISuspicionMatcher Allocations(IssueType type) => new SuspicionMatcher<AllocationIssuePayload, AllocationOccurrencePayload>(
+          new AllocationIssuePersistenceHelper(suspicionCache, issueStorage, new IssuePayloadStorage<AllocationDalIssuePayload>(scope, ids, type),
+            new OccurrenceStorage<AllocationDalOccurrencePayload>(scope, ids, type), strings, type));
+        var matchers = new Dictionary<IssueType, ISuspicionMatcher>
+        {
+          [IssueType.AllocationClosure] = Allocations(IssueType.AllocationClosure),
+          [IssueType.AllocationLoh] = Allocations(IssueType.AllocationLoh),
+          [IssueType.AllocationTopSoh] = Allocations(IssueType.AllocationTopSoh),
+          [IssueType.SqlCommandCount] = new SuspicionMatcher<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>(
+            new SqlCommandCountIssuePersistenceHelper(suspicionCache, issueStorage,
+              new IssuePayloadStorage<SqlCommandTextDalIssuePayload>(scope, ids, IssueType.SqlCommandCount),
+              new OccurrenceStorage<TotalCountDalOccurrencePayload>(scope, ids, IssueType.SqlCommandCount), strings,
+              IssueType.SqlCommandCount))
+        };
+        foreach (var matcher in matchers.Values)
+        {
+          matcher.OnNewIssue.Advise(lifetime, issue => PrintIssue("new issue", issue));
+          matcher.OnExistingIssue.Advise(lifetime, issue => PrintIssue("stored issue found again", issue));
+        }
+
+        FeedSession(lifetime, matchers);
       }
       Console.WriteLine($"stored in {Path.GetFullPath(args[0])}");
       return 0;
@@ -73,7 +105,7 @@ namespace Host.Jobs
     // A data session as the data session scope registers it: the collector (played by DpaCollector) writes the
     // session's streaming storage, the runtime events reach the inspections, which resolve their stacks through
     // the call tree when streaming finishes.
-    private static void FeedSession(Lifetime lifetime)
+    private static void FeedSession(Lifetime lifetime, Dictionary<IssueType, ISuspicionMatcher> matchers)
     {
       var builder = new Builder("DataSessionScope", new[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
       builder.Treat<Lifetime>().AsInstance(lifetime);
@@ -111,7 +143,12 @@ namespace Host.Jobs
           [IssueType.AllocationTopSoh] = new TopSohInspection(lifetime, events, sessionId, callTree),
           [IssueType.SqlCommandCount] = new SqlCommandCountInspection(lifetime, events, sessionId, callTree)
         }));
-      inspector.OnSuspicion.Advise(lifetime, suspicion => PrintSuspicion(suspicion, methods, modules));
+      var session = new InspectedSession(sessionId, modules, new SessionMetadata(modules, methods), inspector.OnSuspicion);
+      inspector.OnSuspicion.Advise(lifetime, suspicion =>
+      {
+        PrintSuspicion(suspicion, methods, modules);
+        matchers[suspicion.IssueType].HandleSuspicion(suspicion, session);
+      });
       inspector.ProcessingState.Advise(lifetime, state => Console.WriteLine($"inspections: {state}"));
 
       const uint thread = 7;
@@ -153,6 +190,32 @@ namespace Host.Jobs
           : "library code";
         Console.WriteLine($"    at {method.MethodNameParts} ({where})");
       }
+    }
+
+    private static void PrintIssue(string what, SessionIssue issue)
+    {
+      var frame = issue.StackTrace.StackFrames[0];
+      Console.WriteLine($"  {what}: {issue.IssueId} {issue.Type} in {frame.Method.NameParts}, stack {issue.StackTrace.Id}, " +
+                        $"last {issue.LastOccurrence.Metric}, max {issue.MaxOccurrence.Metric}");
+    }
+
+    // The session as its session scope (not built yet) hands it to the matchers.
+    private class InspectedSession : ISession
+    {
+      public InspectedSession(SessionId id, ISessionModules modules, ISessionMetadata metadata, JetBrains.Collections.Viewable.ISignal<Suspicion> onSuspicion)
+      {
+        Id = id;
+        Modules = modules;
+        Metadata = metadata;
+        OnSuspicion = onSuspicion;
+      }
+
+      public ISessionModules Modules { get; }
+      public JetBrains.Collections.Viewable.ISignal<Suspicion> OnSuspicion { get; }
+      public ISessionMetadata Metadata { get; }
+      public event Action EvSessionFinished { add { } remove { } }
+      public SessionId Id { get; }
+      public SessionInfo Info { get; } = new SessionInfo(Environment.ProcessPath, DateTime.UtcNow);
     }
 
     private class FolderStorageLocation : IStorageLocation

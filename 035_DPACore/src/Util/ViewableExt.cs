@@ -52,6 +52,40 @@ namespace DPA.Core.Util
       return prop;
     }
 
+    /// <summary>
+    /// Keeps in the target the source entries the predicate passes: entries are checked as they come and go,
+    /// and all again when the predicate changes; none pass while it is null.
+    /// </summary>
+    public static void FlowIntoFiltered<TKey, TValue>(this IDictionaryEvents<TKey, TValue> source, Lifetime lifetime,
+      IDictionaryEvents<TKey, TValue> target, IProperty<Func<TValue, bool>> predicate, ILogger logger)
+    {
+      void Update(TKey key)
+      {
+        var filter = predicate.Value;
+        bool passes;
+        try
+        {
+          passes = filter != null && source.TryGetValue(key, out var value) && filter(value);
+        }
+        catch (Exception e)
+        {
+          logger.Error(e);
+          passes = false;
+        }
+        if (!passes)
+          target.Remove(key);
+        else if (!target.TryGetValue(key, out var present) || !Equals(present, source[key]))
+          target[key] = source[key];
+      }
+
+      source.AddRemove.Advise(lifetime, change => Update(change.Value.Key));
+      predicate.Change.Advise(lifetime, _ =>
+      {
+        foreach (var key in source.Keys)
+          Update(key);
+      });
+    }
+
     public static void Advise_RaisingFront(this ISource<bool> source, Lifetime lifetime, Action handler)
     {
       // The handler fires on every true value, including the current one at advise time, not only

@@ -52,6 +52,10 @@ namespace DPA.Core.Model.Id
       return !left.Equals(right);
     }
 
+    // Session ids grow with each session, so a larger one is a later session.
+    public static bool operator >(SessionId left, SessionId right) => left.myValue > right.myValue;
+    public static bool operator <(SessionId left, SessionId right) => left.myValue < right.myValue;
+
     public override string ToString()
     {
       return myValue.ToString();

@@ -1,5 +1,6 @@
 // Stands in for the data-flow library's watched collection: each item, present or added later, gets a lifetime that ends when it is removed.
 using System;
+using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
 
 namespace JetBrains.DataFlow;
@@ -7,6 +8,8 @@ namespace JetBrains.DataFlow;
 public interface IReadonlyCollectionEvents<T>
 {
   void View(Lifetime lifetime, Action<Lifetime, T> handler);
+
+  ISource<AddRemoveEventArgs<T>> AddRemove { get; }
 }
 
 public static class ReadonlyCollectionEventsEx

@@ -8,7 +8,7 @@ namespace DPA.Core.Model
   /// </summary>
   public class Occurrence<TOccurrencePayload> : Occurrence where TOccurrencePayload : IOccurrencePayload
   {
-    public Occurrence(OccurrenceId id, SessionInfo sessionInfo, TOccurrencePayload payload) : base(id, sessionInfo)
+    public Occurrence(OccurrenceId id, TOccurrencePayload payload, SessionInfo sessionInfo) : base(id, sessionInfo)
     {
       Payload = payload;
     }

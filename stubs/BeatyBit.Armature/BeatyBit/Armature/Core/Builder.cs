@@ -112,6 +112,8 @@ namespace BeatyBit.Armature.Core
     {
       public BuildSession(Type type) => BuildingType = type;
       public Type BuildingType { get; }
+      public BuildResult BuildResult => default;
+      public BuildChain Stack => new BuildChain(new UnitId(BuildingType, null));
     }
   }
 }

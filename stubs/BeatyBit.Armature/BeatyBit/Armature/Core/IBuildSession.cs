@@ -6,5 +6,7 @@ namespace BeatyBit.Armature.Core
   public interface IBuildSession
   {
     Type BuildingType { get; }
+    BuildResult BuildResult { get; }
+    BuildChain Stack { get; }
   }
 }

@@ -1,7 +1,7 @@
 // Stands in for the Armature DI container's IfFirstUnit rule: a unit pattern with the action for its stage.
 namespace BeatyBit.Armature.Core
 {
-  public class IfFirstUnit
+  public class IfFirstUnit : IBuildStackPattern
   {
     public IfFirstUnit(IUnitPattern pattern)
     {

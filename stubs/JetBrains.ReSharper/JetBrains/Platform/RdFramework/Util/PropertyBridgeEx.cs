@@ -1,0 +1,22 @@
+// Stands in for the protocol framework's bridge between protocol (viewable) properties and data-flow properties.
+using JetBrains.Collections.Viewable;
+using JetBrains.DataFlow;
+using JetBrains.Lifetimes;
+
+namespace JetBrains.Platform.RdFramework.Util
+{
+  public static class PropertyBridgeEx
+  {
+    /// <summary>The target takes the source's value now and on each change, for the lifetime.</summary>
+    public static void FlowInto<T>(this IViewableProperty<T> source, Lifetime lifetime, IProperty<T> target) =>
+      source.Advise(lifetime, value => target.Value = value);
+
+    /// <summary>A data-flow property with the given id that follows the source's value.</summary>
+    public static IProperty<T> AsIProperty<T>(this IViewableProperty<T> source, string id)
+    {
+      var property = new Property<T>(id);
+      source.FlowInto(Lifetime.Eternal, property);
+      return property;
+    }
+  }
+}

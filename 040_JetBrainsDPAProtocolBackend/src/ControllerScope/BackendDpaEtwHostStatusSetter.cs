@@ -1,6 +1,7 @@
 using DPA.Core.DataCollector;
 using DPA.Core.DataCollector.Etw;
 using JetBrains.Annotations;
+using JetBrains.Collections.Viewable;
 using JetBrains.DPA.Protocol.Core;
 using JetBrains.Lifetimes;
 using JetBrains.Util.Concurrency.Threading;

@@ -84,5 +84,32 @@ namespace JetBrains.DPA.Protocol.Backend.ShellScope
       return new SessionStatisticsProxy(this.myProtocolRoot, statisticsSessionId, this);
     }
 
+    // The actions below happen in the IDE's UI and are counted there; the backend has no UI and the
+    // protocol's statistics carry none of them, so here they record nothing.
+    public void DpaRunCancelled(ExecutionType type, DpaCancelReason cancelReason) { }
+    public void IssuesShownInStatusBar() { }
+    public void UiShownWithIssuesDetected() { }
+    public void IssueCallStackOpenedAction(IssueType issueType) { }
+    public void IssuesSuppressed(IssueType issueType) { }
+    public void IssuesNotSuppressed(IssueType issueType) { }
+    public void EtwStartedManually() { }
+    public void HighlighterAdded() { }
+    public void ShowRelatedIssuesAction() { }
+    public void MarkAsFixedAction(IssueType issueType) { }
+    public void SuppressAction(IssueType issueType) { }
+    public void CopySummaryAction(IssueType issueType) { }
+    public void NavigateToMethodAction(IssueType issueType) { }
+    public void SetThresholdFromToolWindow(IssueType issueType, long value) { }
+    public void IgnoreByThresholdAction(IssueType issueType, long value) { }
+    public void IgnoreByFilterAction(IssueType issueType) { }
+    public void NavigateFromStacktraceAction(IssueType issueType) { }
+    public void SelectIssueAction(IssueType issueType) { }
+    public void ShowIssueHelpAction(IssueType issueType) { }
+    public void AutoDisableInspection(IssueType issueType) { }
+    public void EnableDisabledInspection(IssueType issueType) { }
+    public void IssuesNotificationShown() { }
+    public void IssuesFromNotificationOpened() { }
+    public void HelpFromNotificationOpened() { }
+
   }
 }

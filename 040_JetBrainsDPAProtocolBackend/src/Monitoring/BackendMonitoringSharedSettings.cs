@@ -1,4 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using DPA.Core;
 using DPA.Core.DataCollector;
 using DPA.Core.Settings;

@@ -11,6 +11,11 @@ namespace JetBrains.Platform.RdFramework.Util
     public static void FlowInto<T>(this IViewableProperty<T> source, Lifetime lifetime, IProperty<T> target) =>
       source.Advise(lifetime, value => target.Value = value);
 
+    /// <summary>The target takes the converted source value now and on each change, for the lifetime.</summary>
+    public static void FlowInto<TSource, TTarget>(this IViewableProperty<TSource> source, Lifetime lifetime, IProperty<TTarget> target,
+      System.Func<TSource, TTarget> convert) =>
+      source.Advise(lifetime, value => target.Value = convert(value));
+
     /// <summary>A data-flow property with the given id that follows the source's value.</summary>
     public static IProperty<T> AsIProperty<T>(this IViewableProperty<T> source, string id)
     {

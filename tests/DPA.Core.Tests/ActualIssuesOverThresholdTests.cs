@@ -39,8 +39,8 @@ namespace DPA.Core.Tests
 
     private static Issue Issue(long id, long bytes)
     {
-      var occurrence = new Occurrence<AllocationOccurrencePayload>(new OccurrenceId(id), new SessionInfo("/app/App", DateTime.UtcNow),
-        new AllocationOccurrencePayload(bytes));
+      var occurrence = new Occurrence<AllocationOccurrencePayload>(new OccurrenceId(id), new AllocationOccurrencePayload(bytes),
+        new SessionInfo("/app/App", DateTime.UtcNow));
       return new Issue<AllocationIssuePayload, AllocationOccurrencePayload>(new IssueId(id), IssueType.AllocationLoh,
         new AllocationIssuePayload("System.Byte[]"), occurrence, occurrence, occurrence, new StackTrace(Array.Empty<StackFrame>()));
     }

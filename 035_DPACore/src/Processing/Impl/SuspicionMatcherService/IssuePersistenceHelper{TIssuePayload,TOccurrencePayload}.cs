@@ -91,14 +91,14 @@ namespace DPA.Core.Processing.Impl.SuspicionMatcherService
     {
       var sessionInfo = SuspicionCache.PersistSession(occurrence.SessionInfo);
       var id = myOccurrences.Occurrences.Persist(new DalOccurrence<TDalOccurrencePayload>(sessionInfo.Id, ToDal(occurrence.Payload)));
-      return new Occurrence<TOccurrencePayload>(id, sessionInfo, occurrence.Payload);
+      return new Occurrence<TOccurrencePayload>(id, occurrence.Payload, sessionInfo);
     }
 
     public Occurrence<TOccurrencePayload> LoadOccurrence(OccurrenceId occurrenceId)
     {
       var occurrence = myOccurrences.Occurrences.Load(occurrenceId);
-      return new Occurrence<TOccurrencePayload>(occurrenceId, SuspicionCache.GetSession(occurrence.BaseOccurrence.SessionId),
-        FromDal(occurrence.Payload));
+      return new Occurrence<TOccurrencePayload>(occurrenceId, FromDal(occurrence.Payload),
+        SuspicionCache.GetSession(occurrence.BaseOccurrence.SessionId));
     }
   }
 }

@@ -33,7 +33,7 @@ namespace DPA.Core.Processing.Impl.SuspicionMatcherService.Matchers
       var stackTrace = myHelper.PersistStackTrace(suspicion.RuntimeStackTrace, session.Metadata);
       var matchData = new IssueMatchData<TIssuePayload>(suspicion.IssuePayload, stackTrace);
       var occurrence = myHelper.PersistOccurrence(
-        new Occurrence<TOccurrencePayload>(OccurrenceId.Empty, session.Info, suspicion.OccurrencePayload));
+        new Occurrence<TOccurrencePayload>(OccurrenceId.Empty, suspicion.OccurrencePayload, session.Info));
 
       foreach (var (issueId, dalIssue) in myHelper.GetDalIssues(matchData.IssueMatcherHash))
       {

@@ -5,7 +5,6 @@ namespace JetBrains.Lifetimes
 {
   public static class ListLifetimeEx
   {
-    public static void Add<T>(this IList<T> list, Lifetime lifetime, T item) =>
-      lifetime.Bracket(() => list.Add(item), () => list.Remove(item));
+    public static void Add<T>(this IList<T> list, Lifetime lifetime, T item) => JetBrains.Collections.CollectionEx.Add(list, lifetime, item);
   }
 }

@@ -38,7 +38,7 @@ namespace JetBrains.Collections.Viewable
     public void Add(T item) => Insert(myItems.Count, item);
 
     /// <summary>Adds the item for as long as the lifetime lives.</summary>
-    public void Add(Lifetime lifetime, T item) => lifetime.Bracket(() => Add(item), () => Remove(item));
+    public void Add(Lifetime lifetime, T item) => CollectionEx.Add(this, lifetime, item);
 
     public void Insert(int index, T item)
     {

@@ -1,0 +1,17 @@
+namespace Mono.Debugging.Client.Events
+{
+  /// <summary>
+  /// Why the debuggee stopped or what happened to it, as the session reports it to the IDE.
+  /// </summary>
+  public enum TargetEventType
+  {
+    TargetHitBreakpoint,
+    TargetInterrupted,
+    TargetStopped,
+    TargetExited,
+    ExceptionThrown,
+    UnhandledException,
+    /// <summary>The engines name an unhandled exception stop under both names.</summary>
+    ExceptionUnhandled = UnhandledException
+  }
+}

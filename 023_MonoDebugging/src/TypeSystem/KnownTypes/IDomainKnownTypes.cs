@@ -8,5 +8,13 @@ namespace Mono.Debugging.TypeSystem.KnownTypes
     IKnownTypes<TValue> KnownTypes { get; }
 
     ulong AppDomainId { get; }
+
+    Predefined.SystemObjectType<TValue> Object { get; }
+
+    Predefined.SystemArrayType<TValue> Array { get; }
+
+    Predefined.SystemLinqEnumerableType<TValue> Enumerable { get; }
+
+    Predefined.SystemReflectionAssemblyType<TValue> Assembly { get; }
   }
 }

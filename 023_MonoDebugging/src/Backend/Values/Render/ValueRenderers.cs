@@ -207,7 +207,7 @@ namespace Mono.Debugging.Backend.Values.Render
       // Format specifiers are kept only while an evaluation is being handled; otherwise they are
       // cleared for child rendering.
       var formatSpecifiers = token.IsHandlingEvaluation() ? options.FormatSpecifiers : null;
-      options = options.Override(o => { o.FormatSpecifiers = formatSpecifiers; });
+      options = options.WithOverridden(o => { o.FormatSpecifiers = formatSpecifiers; });
       var instanceRole = value.GetPrimaryRole(options);
       var instanceType = instanceRole.ReifiedType.MetadataType;
       using var cookie = GetHolderCookie();

@@ -14,7 +14,7 @@ namespace Mono.Debugging.Backend.Values.ValueReferences
   /// A field on an instance, read through the role of the field's declaring type so that fields
   /// declared in base types resolve.
   /// </summary>
-  public class InstanceFieldValueReference<TValue> : IFieldValueReference<TValue>
+  public class InstanceFieldValueReference<TValue> : IFieldValueReference<TValue>, ICachedValueReference<TValue>
     where TValue : class
   {
     private readonly IValueRoleFactory<TValue> myRoleFactory;

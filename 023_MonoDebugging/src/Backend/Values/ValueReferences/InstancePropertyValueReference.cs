@@ -13,7 +13,7 @@ namespace Mono.Debugging.Backend.Values.ValueReferences
   /// A property on an instance, read and written through its accessor methods and cached between
   /// calls.
   /// </summary>
-  public class InstancePropertyValueReference<TValue> : IPropertyValueReference<TValue>
+  public class InstancePropertyValueReference<TValue> : IPropertyValueReference<TValue>, ICachedValueReference<TValue>
     where TValue : class
   {
     private readonly IValueRoleFactory<TValue> myValueRoleFactory;

@@ -37,7 +37,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles
         options,
         Type,
         method,
-        methodGenericArgs: new IMetadataTypeLite[0],
+        methodTypeArguments: new IMetadataTypeLite[0],
         ValueReference.GetValue(options),
         arguments);
 

@@ -190,6 +190,10 @@ public class AggregatedPresentation : SimplePresentation
 {
   public IReadOnlyList<IValuePresentation> ValuePresentations { get; }
 
+  public AggregatedPresentation(IReadOnlyList<IValuePresentation> valuePresentations, IPresentationOptions options)
+    : base(GetValuePresentationParts(valuePresentations, options, out _, out var presentationFlags), presentationFlags) =>
+    ValuePresentations = valuePresentations;
+
   /// <summary>
   /// Joins all child parts, escaping each one. The first non-success flag found is kept; Success is
   /// returned only if every child succeeded.

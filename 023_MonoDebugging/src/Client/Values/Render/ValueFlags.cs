@@ -64,5 +64,9 @@ namespace Mono.Debugging.Client.Values.Render
 		/// This depends on debugger type (unlike WinDbgr, lldb and gdb memory read success doesn't mean it's valid value).
 		/// </summary>
 		UnreachableSnapshotValue = 0b1000000000000000000000000000,
+		/// <summary>An evaluation error whose exception object lives in the debuggee.</summary>
+		HasRealException = 0b10000000000000000000000000000,
+		/// <summary>An evaluation error the debugger made up, with no exception object behind it.</summary>
+		IsGeneratedException = 0b100000000000000000000000000000,
 	}
 }

@@ -1,0 +1,33 @@
+using System.Linq;
+
+namespace Mono.Debugging.MetadataLite.API
+{
+  public static class MetadataPropertyLiteEx
+  {
+    /// <summary>
+    /// True for an explicit interface implementation (named "Interface.Property"); gives the interface's
+    /// property it implements.
+    /// </summary>
+    public static bool IsExplicitImplementation(this IMetadataPropertyLite property, out IMetadataPropertyLite originalProperty)
+    {
+      originalProperty = null;
+      var dot = property.Name.LastIndexOf('.');
+      if (dot < 0 || property.DeclaringType == null)
+        return false;
+
+      var interfaceName = WithoutGenericPart(property.Name.Substring(0, dot), '<');
+      var propertyName = property.Name.Substring(dot + 1);
+      originalProperty = property.DeclaringType.ImplementedInterfaces
+        .Where(type => WithoutGenericPart(type.FullName, '`') == interfaceName)
+        .SelectMany(type => type.GetProperties())
+        .FirstOrDefault(candidate => candidate.Name == propertyName);
+      return originalProperty != null;
+    }
+
+    private static string WithoutGenericPart(string name, char genericStart)
+    {
+      var index = name.IndexOf(genericStart);
+      return index < 0 ? name : name.Substring(0, index);
+    }
+  }
+}

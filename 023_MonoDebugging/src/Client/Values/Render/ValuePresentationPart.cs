@@ -18,6 +18,9 @@ namespace Mono.Debugging.Client.Values.Render
 
     public static ValuePresentationPart Error(string value) => new ValuePresentationPart(value, StringPresentationKind.Error);
 
+    /// <summary>The part in braces, as object presentations show, when asked to.</summary>
+    public ValuePresentationPart WrapWithBraces(bool wrap) => wrap ? new ValuePresentationPart("{" + Value + "}", Kind) : this;
+
     public override string ToString() => Value;
   }
 }

@@ -15,6 +15,9 @@ namespace JetBrains.Util.Logging
 
     public static ILogger GetLogger(string name) => new ListenerLogger(name);
 
+    /// <summary>The logger of no particular category.</summary>
+    public static ILogger Root { get; } = GetLogger("Root");
+
     public static ILogger GetLogger<T>() => GetLogger(typeof(T));
 
     /// <summary>Logs the exception at the warning level without passing it on.</summary>

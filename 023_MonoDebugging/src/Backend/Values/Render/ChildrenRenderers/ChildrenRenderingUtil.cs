@@ -68,7 +68,7 @@ public static class ChildrenRenderingUtil
         {
             // The base node is yielded before the level's own members, so it is always the first
             // child.
-            yield return new ConcreteObjectRoleReference<TValue>(nextBaseRoleWithMembersToEnumerate, "base", false, valueOriginKind: ValueOriginKind.Base, flags: ValueFlags.None).ToValue(valueServices);
+            yield return new ConcreteObjectRoleReference<TValue>(nextBaseRoleWithMembersToEnumerate, "base", false, kind: ValueOriginKind.Base, flags: ValueFlags.None).ToValue(valueServices);
         }
 
         // Only members of this level are listed here. Members of ancestors show up under the

@@ -25,7 +25,7 @@ namespace Mono.Debugging.Client.Values
     {
       // Marked as a synthetic group rather than a plain group, so it can be shown differently from
       // ordinary groups.
-      return new ValueKeyPresentation (SimpleName, ValueOriginKind.SyntheticGroup, options: null, expression: null);
+      return new ValueKeyPresentation (SimpleName, ValueOriginKind.SyntheticGroup, ValueFlags.None, null, null);
     }
 
     public IValuePresentation GetValuePresentation(IPresentationOptions options, CancellationToken token = default)

@@ -9,7 +9,7 @@ using JetBrains.Util;
 using JetBrains.Util.Logging;
 using JetBrains.Util.Special;
 using Mono.Debugging.Backend.Values.Render.ChildrenRenderers;
-using Mono.Debugging.Backend.Values.Render.ChildrenRenderers.ChildrenRenderingUtil;
+using static Mono.Debugging.Backend.Values.Render.ChildrenRenderers.ChildrenRenderingUtil;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Client;

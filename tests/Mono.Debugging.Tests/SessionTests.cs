@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using Debugger.Common.ManagedSymbols;
+using JetBrains.Lifetimes;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Events;
+using Mono.Debugging.Client.Threads;
+using Mono.Debugging.Evaluation;
+
+namespace Mono.Debugging.Tests
+{
+  public class SessionTests
+  {
+    // An engine's session with nothing of its own.
+    private class Session : DebuggerSession<object>
+    {
+      public Session() : base(Lifetime.Eternal, JetBrains.Util.Logging.Logger.GetLogger("session"), new DebuggerSessionOptions()) { }
+      public override DebugSymbolsKind SymbolsKind => default;
+      public override bool IsMono => false;
+      public override IThread ActiveThread => null;
+      public override IEnumerable<IThread> GetThreads() => Array.Empty<IThread>();
+      public override void SetEnableCustomNotification(bool enabled) { }
+      public override void StepLine() { }
+      public override int SetNextStatement(int ilOffset, bool checkOnly) => ilOffset;
+    }
+
+    [Fact]
+    public void ValuesCachedWhileStoppedAreMadeAgainAfterTheDebuggeeRanAndAnExitIsReported()
+    {
+      var session = new Session();
+      var computed = 0;
+      var value = session.CreateTimestampedValue(() => ++computed);
+      Assert.Equal(1, value.Value);
+      Assert.Equal(1, value.Value);
+      session.IncrementDebuggeeTimestamp();
+      Assert.Equal(2, value.Value);
+
+      TargetEventArgs reported = null;
+      session.TargetEvent += (_, args) => reported = args;
+      session.OnTargetEvent(new TargetExitedEventArgs(3));
+      Assert.True(session.HasExited);
+      Assert.Equal(3, ((TargetExitedEventArgs) reported).ExitCode);
+    }
+
+    [Fact]
+    public void CompilerGeneratedNamesGiveTheUsersNames()
+    {
+      Assert.True("<count>5__2".GetHoistedLocalFieldInfo(out var local, out var scope));
+      Assert.Equal(("count", 2), (local, scope));
+      Assert.True("<count>__0".GetHoistedLocalFieldInfoMcsStyle(out var mcsLocal));
+      Assert.Equal("count", mcsLocal);
+      Assert.True(DotNetCompilerNamingUtil.TryExtractPrimaryCtorFieldName("<logger>P", out var parameter));
+      Assert.Equal("logger", parameter);
+      Assert.False(DotNetCompilerNamingUtil.TryExtractPrimaryCtorFieldName("logger", out _));
+      Assert.False("count".GetHoistedLocalFieldInfo(out _, out _));
+      Assert.True(DotNetCompilerNamingUtil.CanBeCapturedArgumentName("count"));
+      Assert.False(DotNetCompilerNamingUtil.CanBeCapturedArgumentName("<>4__this"));
+    }
+  }
+}

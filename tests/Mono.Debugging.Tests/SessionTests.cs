@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Debugger.Common.ManagedSymbols;
 using JetBrains.Lifetimes;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.AppDomainsInfo;
+using Mono.Debugging.Client.Breakpoints;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.Threads;
@@ -56,6 +59,48 @@ namespace Mono.Debugging.Tests
       Assert.False("count".GetHoistedLocalFieldInfo(out _, out _));
       Assert.True(DotNetCompilerNamingUtil.CanBeCapturedArgumentName("count"));
       Assert.False(DotNetCompilerNamingUtil.CanBeCapturedArgumentName("<>4__this"));
+    }
+  
+    private class Binding : IBindingBreakEvent<string>
+    {
+      public IDebuggerBreakEvent DebuggerBreakEvent { get; init; }
+      public bool IsInternalBreakEvent => false;
+      public bool Enabled { get; set; }
+      public bool Equals(IBindingBreakEvent<string> other) => ReferenceEquals(this, other);
+      public bool ModuleEquals(string module) => false;
+    }
+
+    // An engine that binds catchpoints by exception name and finds no types for method breakpoints.
+    private class Engine(IDebuggerSessionInternal session)
+      : BreakpointsManager<string, string, string, string>(JetBrains.Util.Logging.Logger.GetLogger("breakpoints"), Lifetime.Eternal, null, session, null)
+    {
+      protected override InsertionResult<string>[] InsertCatchpoint(Catchpoint catchpoint) =>
+        new InsertionResult<string>(new Binding { DebuggerBreakEvent = new DebuggerBreakEvent<string>(catchpoint.ExceptionName) }).WrapInArray();
+      protected override InsertionResult<string>[] InsertMethodBreakpoint(MethodBreakpoint breakpoint) =>
+        new InsertionResult<string>("Didn't find loaded types").WrapInArray();
+      protected override InsertionResult<string>[] InsertBreakpoint(LineBreakpoint breakpoint, IManagedSymbolMethod method, IManagedSequencePoint sequencePoint, IModuleInfo<string> moduleInfo) => throw new NotSupportedException();
+      protected override InsertionResult<string>[] InsertCatchpoint(Catchpoint catchpoint, string type, IModuleInfo<string> moduleInfo) => throw new NotSupportedException();
+      protected override InsertionResult<string>[] InsertCatchpoint(Catchpoint catchpoint, IModuleInfo<string> moduleInfo) => throw new NotSupportedException();
+      protected override InsertionResult<string>[] InsertMethodBreakpoint(MethodBreakpoint breakpoint, IModuleInfo<string> moduleInfo) => throw new NotSupportedException();
+    }
+
+    [Fact]
+    public void ABoundBreakEventIsFoundByItsRequestAndUnboundOnRemoval()
+    {
+      var breakpoints = new Engine(new Session());
+      var catchpoint = new Catchpoint(Lifetime.Eternal, "System.Exception", true, true, true, true, true, true);
+      var info = breakpoints.Add(catchpoint);
+      Assert.Equal(BreakEventStatus.Bound, info.Status);
+      Assert.Same(catchpoint, breakpoints.TryGetBreakEvent(new DebuggerBreakEvent<string>("System.Exception")));
+      var binding = info.BindingBreakEvents.Single();
+      Assert.True(binding.Enabled);
+
+      var method = breakpoints.Add(new MethodBreakpoint(Lifetime.Eternal, "App.Program", "Main"));
+      Assert.Equal((BreakEventStatus.NotBound, "Didn't find loaded types"), (method.Status, method.StatusMessage));
+
+      breakpoints.Remove(catchpoint);
+      Assert.False(binding.Enabled);
+      Assert.Null(breakpoints.TryGetBreakEvent(new DebuggerBreakEvent<string>("System.Exception")));
     }
   }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Debugger.Common.ManagedSymbols;
 using JetBrains.Lifetimes;
 using Mono.Debugging.Client;
@@ -10,6 +12,7 @@ using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Evaluation;
+using Mono.Debugging.Threading;
 
 namespace Mono.Debugging.Tests
 {
@@ -101,6 +104,22 @@ namespace Mono.Debugging.Tests
       breakpoints.Remove(catchpoint);
       Assert.False(binding.Enabled);
       Assert.Null(breakpoints.TryGetBreakEvent(new DebuggerBreakEvent<string>("System.Exception")));
+    }
+  
+    [Fact]
+    public void TasksQueuedFromAnotherThreadRunOnTheMainThreadWhilePumping()
+    {
+      var tasks = new QueuedTasks(Lifetime.Eternal, JetBrains.Util.Logging.Logger.GetLogger("queue"));
+      var ranOn = -1;
+      Task.Run(() => tasks.QueueRuntimeEventToMainThread("event", () => ranOn = Environment.CurrentManagedThreadId));
+      Assert.False(tasks.Pump(() => ranOn != -1, TimeSpan.FromSeconds(10)));
+      Assert.Equal(Environment.CurrentManagedThreadId, ranOn);
+      Assert.True(tasks.Pump(() => false, TimeSpan.FromMilliseconds(100)));
+      Exception offMainThread = null;
+      var other = new Thread(() => { try { tasks.Pump(() => true, TimeSpan.Zero); } catch (Exception e) { offMainThread = e; } });
+      other.Start();
+      other.Join();
+      Assert.IsType<ThreadStateException>(offMainThread);
     }
   }
 }

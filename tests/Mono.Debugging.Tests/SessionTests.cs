@@ -5,7 +5,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Debugger.Common.ManagedSymbols;
 using JetBrains.Lifetimes;
+using Mono.Debugging.Backend.Threads;
+using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.Breakpoints;
 using Mono.Debugging.Client.DebuggerOptions;
@@ -120,6 +123,57 @@ namespace Mono.Debugging.Tests
       other.Start();
       other.Join();
       Assert.IsType<ThreadStateException>(offMainThread);
+    }
+  
+    // An engine with threads "a" (id 1) and "b" (id 2) that records how it was continued.
+    private class Threads : ThreadsManager<string>, IContinueHandler
+    {
+      public readonly List<string> Calls = new List<string>();
+      public bool Intercept;
+      public Threads(IDebuggerSession session) : base(new Shims(), session) => ContinueHandlers = new IContinueHandler[] { this };
+      public bool InterceptContinue() => Intercept;
+      protected override IReadOnlyList<string> GetEngineThreads() => new[] { "a", "b" };
+      protected override void Continue() => Calls.Add("continue");
+      protected override void ContinueAllThreads() => Calls.Add("all");
+      protected override void ContinueSingleThread(IThread<string> threadToResume) => Calls.Add("single " + threadToResume.Thread);
+      public override void Pause() { }
+      public override void SetOtherThreadsToRunState(string thread) { }
+      public override bool IsThreadSuspended(string thread) => true;
+      public override ThreadState GetThreadState(string thread) => ThreadState.Suspended;
+      public override bool IsFrozen(IThread<string> thread) => false;
+      public override void SetFrozen(IThread<string> thread, bool isFrozen) { }
+      public override bool CanFreezeThreads() => false;
+
+      private class Shims : IThreadShimsFactory<string>
+      {
+        public IThreadPhysicalAdapter CreatePhysicalAdapter(IThread<string> thread) => new Adapter(thread.Thread == "a" ? 1 : 2);
+        public ICallStack CreateCallStack(IThread<string> thread) => null;
+      }
+
+      private class Adapter(long id) : IThreadPhysicalAdapter
+      {
+        public long GetId() => id;
+        public int? GetManagedId() => (int) id;
+        public string GetName() => null;
+        public bool HasActiveException => false;
+        public IValueReference GetActiveExceptionReference() => null;
+      }
+    }
+
+    [Fact]
+    public void ContinuingFollowsTheActiveThreadUnlessAHandlerTakesItOver()
+    {
+      var threads = new Threads(new Session());
+      threads.SetActiveThread(2);
+      Assert.Equal("b", threads.ActiveThread.Thread);
+      Assert.Null(threads.GetThreadToFollow());
+      threads.ContinueWithTimeStamp();
+      threads.SetIgnoreBreakpointsOnOtherThreads(true);
+      Assert.Equal(2, threads.GetThreadToFollow().Id);
+      threads.ContinueWithTimeStamp();
+      threads.Intercept = true;
+      threads.ContinueWithTimeStamp();
+      Assert.Equal(new[] { "continue", "single b" }, threads.Calls);
     }
   }
 }

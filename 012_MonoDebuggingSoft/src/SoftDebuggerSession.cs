@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using Mono.Debugger.Soft;
+using Mono.Debugging.Soft.TypeLoadHelp;
 
 namespace Mono.Debugging.Soft
 {
@@ -27,6 +28,13 @@ namespace Mono.Debugging.Soft
 
     public bool HasExited { get; private set; }
 
+    /// <summary>Asks the runtime for the type loads that break events need; null until <see cref="Connect"/>.</summary>
+    public SoftDebuggerTypeLoadManager TypeLoadManager { get; private set; }
+
+    public bool AllTypeLoadEventsEnabled => TypeLoadManager.AllTypeLoadEventsEnabled;
+
+    public void EnableAllTypeLoadEvents() => TypeLoadManager.EnableAllTypeLoadEvents();
+
     /// <summary>
     /// Connects to a runtime started with --debugger-agent=transport=dt_socket,server=y at the end point;
     /// the connection is dropped when the session's lifetime ends.
@@ -36,6 +44,7 @@ namespace Mono.Debugging.Soft
       // The library's Connect goes through a delegate's BeginInvoke, which .NET doesn't run: its socket path is called directly.
       var socket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
       VirtualMachine = VirtualMachineManager.ConnectInternal(socket, null, endPoint, null);
+      TypeLoadManager = new SoftDebuggerTypeLoadManager(VirtualMachine);
       Logger.Info($"Connected to {VirtualMachine.Version.VMVersion}, protocol {VirtualMachine.Version.MajorVersion}.{VirtualMachine.Version.MinorVersion}");
       Lifetime.OnTermination(() =>
       {

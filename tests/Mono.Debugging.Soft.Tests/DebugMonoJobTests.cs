@@ -25,7 +25,7 @@ namespace Mono.Debugging.Soft.Tests
       Assert.Matches(@"Session started: mono 6\.\S+ .*, protocol 2\.\d+", text);
       Assert.Contains("Loaded assembly: /usr/lib/mono/4.5/mscorlib.dll", text);
       Assert.Matches(@"Loaded assembly: .*Sample\.exe", text);
-      Assert.Matches(@"Types in Sample\.cs: .*Sample\+Point", text);
+      Assert.Contains("Type loaded: Sample+Point; types in Sample.cs: Sample+Point, Sample", text);
       Assert.Contains("Process exited with code 0", text);
       Assert.Contains("Program output: hello 49 3 3p", text);
     }

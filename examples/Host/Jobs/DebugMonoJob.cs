@@ -12,6 +12,7 @@ using Host.Debugger;
 using JetBrains.Lifetimes;
 using JetBrains.Util.Logging;
 using Mono.Debugger.Soft;
+using Mono.Debugging.Client;
 using Mono.Debugging.Soft;
 using Mono.Debugging.Soft.Utils;
 
@@ -21,12 +22,13 @@ namespace Host.Jobs
   {
     public string Name => "debug-mono";
 
-    public string Usage => " <program.cs|program.exe>: runs the program under mono's debugger agent, reports the session's start, VM version, loaded assemblies, the types the runtime lists for the program's source file and exit";
+    public string Usage => " [<program.cs|program.exe> [<file>:<line>]]: runs the program under mono's debugger agent, reports the session's start, VM version, loaded assemblies, the types the runtime reports for the breakpoint's file as they load, and exit";
 
     public int Run(string[] args)
     {
       var program = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "Debugger/MonoSample/Sample.cs"));
-      var sourceFile = ShortName.Create(Path.ChangeExtension(program, ".cs"));
+      var at = args.Length > 1 ? args[1] : Path.ChangeExtension(program, ".cs") + ":23";
+      var breakpoint = new LineBreakpoint(Lifetime.Eternal, new HostUserDebugPath(at.Substring(0, at.LastIndexOf(':'))), int.Parse(at.Substring(at.LastIndexOf(':') + 1)), 0, true, false);
       if (program.EndsWith(".cs")) program = BuildWithMcs(program);
 
       var port = FreePort();
@@ -52,14 +54,12 @@ namespace Host.Jobs
               Console.WriteLine($"Session started: {vm.Version.VMVersion}, protocol {vm.Version.MajorVersion}.{vm.Version.MinorVersion}");
               foreach (var assembly in vm.RootDomain.GetAssemblies())
                 Console.WriteLine("Loaded assembly: " + assembly.Location);
-              // Reported once a type with code in the program's source file loads, as breakpoints in that file are bound.
-              var typeLoad = vm.CreateTypeLoadRequest();
-              typeLoad.SourceFileFilter = new[] { sourceFile.Name };
-              typeLoad.Enable();
+              // The breakpoint's file is reported as its types load, for the breakpoint to be bound.
+              session.TypeLoadManager.UpdateTypeLoadFilter(breakpoint);
               break;
-            case TypeLoadEvent:
-              var types = VirtualMachineUtil.ForceGetTypesForSourceFile(vm, sourceFile).Select(type => type.FullName);
-              Console.WriteLine($"Types in {sourceFile}: {string.Join(", ", types)}");
+            case TypeLoadEvent typeLoad:
+              var types = VirtualMachineUtil.ForceGetTypesForSourceFile(vm, breakpoint.FileName.ShortName).Select(type => type.FullName);
+              Console.WriteLine($"Type loaded: {typeLoad.Type.FullName}; types in {breakpoint.FileName.ShortName}: {string.Join(", ", types)}");
               break;
             case AssemblyLoadEvent load:
               Console.WriteLine("Loaded assembly: " + load.Assembly.Location);

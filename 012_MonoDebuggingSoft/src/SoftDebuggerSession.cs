@@ -1,8 +1,16 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Debugger.Common.ManagedSymbols;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using Mono.Debugger.Soft;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Backend.Threads;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Soft.TypeLoadHelp;
 
 namespace Mono.Debugging.Soft
@@ -11,22 +19,15 @@ namespace Mono.Debugging.Soft
   /// One debugging session of a Mono runtime through its soft debugger agent. The session's components
   /// reach the runtime through <see cref="VirtualMachine"/>.
   /// </summary>
-  public class SoftDebuggerSession
+  public class SoftDebuggerSession : DebuggerSession<Value>
   {
-    public SoftDebuggerSession(Lifetime lifetime, ILogger logger)
+    public SoftDebuggerSession(Lifetime lifetime, ILogger logger, DebuggerSessionOptions options)
+      : base(lifetime, logger, options)
     {
-      Lifetime = lifetime;
-      Logger = logger;
     }
-
-    public Lifetime Lifetime { get; }
-
-    public ILogger Logger { get; }
 
     /// <summary>Null until <see cref="Connect"/>; the runtime stays suspended at its start event until resumed.</summary>
     public VirtualMachine VirtualMachine { get; private set; }
-
-    public bool HasExited { get; private set; }
 
     /// <summary>Asks the runtime for the type loads that break events need; null until <see cref="Connect"/>.</summary>
     public SoftDebuggerTypeLoadManager TypeLoadManager { get; private set; }
@@ -34,6 +35,42 @@ namespace Mono.Debugging.Soft
     public bool AllTypeLoadEventsEnabled => TypeLoadManager.AllTypeLoadEventsEnabled;
 
     public void EnableAllTypeLoadEvents() => TypeLoadManager.EnableAllTypeLoadEvents();
+
+    [Injected] public IThreadsManager<ThreadMirror> ThreadsManager { get; set; }
+
+    /// <summary>Symbols are read from the files next to the assemblies the runtime reports.</summary>
+    public override DebugSymbolsKind SymbolsKind => DebugSymbolsKind.Local;
+
+    public override bool IsMono => true;
+
+    public override IThread ActiveThread => ThreadsManager.ActiveThread;
+
+    public override IEnumerable<IThread> GetThreads() => ThreadsManager.Threads;
+
+    /// <summary>The soft debugger's protocol has no custom notifications to switch.</summary>
+    public override void SetEnableCustomNotification(bool enabled)
+    {
+    }
+
+    /// <summary>Steps the active thread over one source line and lets the runtime run to it.</summary>
+    public override void StepLine()
+    {
+      var request = VirtualMachine.CreateStepRequest(ThreadsManager.ActiveThread.Thread);
+      request.Depth = StepDepth.Over;
+      request.Size = StepSize.Line;
+      request.Enable();
+      Resume();
+    }
+
+    /// <summary>Moves the active thread's top frame to the code location nearest the IL offset.</summary>
+    public override int SetNextStatement(int ilOffset, bool checkOnly)
+    {
+      var thread = ThreadsManager.ActiveThread.Thread;
+      var location = thread.GetFrames().First().Method.LocationAtILOffset(ilOffset);
+      if (!checkOnly)
+        thread.SetIP(location);
+      return location.ILOffset;
+    }
 
     /// <summary>
     /// Connects to a runtime started with --debugger-agent=transport=dt_socket,server=y at the end point;
@@ -52,9 +89,10 @@ namespace Mono.Debugging.Soft
       });
     }
 
-    public void Resume() => VirtualMachine.Resume();
-
-    /// <summary>Called when the runtime reports its death or the connection drops.</summary>
-    public void OnExited() => HasExited = true;
+    public void Resume()
+    {
+      VirtualMachine.Resume();
+      OnContinued();
+    }
   }
 }

@@ -26,7 +26,7 @@ namespace Mono.Debugging.Soft.Tests
       Assert.Contains("Loaded assembly: /usr/lib/mono/4.5/mscorlib.dll", text);
       Assert.Matches(@"Loaded assembly: .*Sample\.exe", text);
       Assert.Contains("Type loaded: Sample+Point; types in Sample.cs: Sample+Point, Sample", text);
-      Assert.Contains("Process exited with code 0", text);
+      Assert.Contains("Session reports TargetExited, exit code 0", text);
       Assert.Contains("Program output: hello 49 3 3p", text);
     }
   }

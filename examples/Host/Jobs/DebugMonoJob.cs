@@ -13,6 +13,8 @@ using JetBrains.Lifetimes;
 using JetBrains.Util.Logging;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Events;
 using Mono.Debugging.Soft;
 using Mono.Debugging.Soft.Utils;
 
@@ -39,8 +41,9 @@ namespace Host.Jobs
       using var container = DebuggerContainer.Build(assemblies);
       using var lifetime = new LifetimeDefinition();
       using var scope = DebuggerContainer.BeginSession(container, assemblies, SoftDebuggerType.Instance,
-        builder => builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)))));
+        builder => builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)), new DebuggerSessionOptions())));
       var session = scope.Resolve<SoftDebuggerSession>();
+      session.TargetEvent += (_, e) => Console.WriteLine($"Session reports {e.Type}" + (e is TargetExitedEventArgs exited ? $", exit code {exited.ExitCode}" : ""));
 
       ConnectWhenListening(session, new IPEndPoint(IPAddress.Loopback, port));
       var vm = session.VirtualMachine;
@@ -65,8 +68,7 @@ namespace Host.Jobs
               Console.WriteLine("Loaded assembly: " + load.Assembly.Location);
               break;
             case VMDeathEvent death:
-              session.OnExited();
-              Console.WriteLine("Process exited with code " + death.ExitCode);
+              session.OnTargetEvent(new TargetExitedEventArgs(death.ExitCode));
               break;
           }
         if (!session.HasExited) session.Resume();

@@ -6,7 +6,7 @@ namespace Mono.Debugging.Soft.TypeLoadHelp
   {
     /// <summary>
     /// A line breakpoint needs the types with code in its file; a catchpoint its exception type; a method breakpoint
-    /// its declaring type.
+    /// its declaring type. The runtime names a nested type with '/' after its outer type, where CLR names have '+'.
     /// </summary>
     public static void ProcessBreakEvent(SoftDebuggerTypeLoadFilterBuilder builder, BreakEvent breakEvent)
     {
@@ -16,10 +16,10 @@ namespace Mono.Debugging.Soft.TypeLoadHelp
           builder.AddSourceFile(lineBreakpoint.FileName.ShortName.Name);
           break;
         case Catchpoint catchpoint:
-          builder.AddTypeName(catchpoint.ExceptionName);
+          builder.AddTypeName(catchpoint.ExceptionName.Replace('+', '/'));
           break;
         case MethodBreakpoint methodBreakpoint:
-          builder.AddTypeName(methodBreakpoint.ClrTypeName);
+          builder.AddTypeName(methodBreakpoint.ClrTypeName.Replace('+', '/'));
           break;
       }
     }

@@ -78,7 +78,7 @@ namespace Host.Jobs
       return 0;
     }
 
-    private static string BuildWithMcs(string source)
+    public static string BuildWithMcs(string source)
     {
       var exe = Path.Combine(Path.GetTempPath(), "debug-mono-" + Environment.ProcessId, Path.GetFileNameWithoutExtension(source) + ".exe");
       Directory.CreateDirectory(Path.GetDirectoryName(exe));
@@ -88,7 +88,7 @@ namespace Host.Jobs
       return exe;
     }
 
-    private static int FreePort()
+    public static int FreePort()
     {
       var listener = new TcpListener(IPAddress.Loopback, 0);
       listener.Start();
@@ -98,7 +98,7 @@ namespace Host.Jobs
     }
 
     /// <summary>The agent opens its port a moment after mono starts: retried for up to ten seconds.</summary>
-    private static void ConnectWhenListening(SoftDebuggerSession session, IPEndPoint endPoint)
+    public static void ConnectWhenListening(SoftDebuggerSession session, IPEndPoint endPoint)
     {
       for (var attempt = 0; ; attempt++)
         try

@@ -80,7 +80,7 @@ namespace Host.Jobs
 
     public static string BuildWithMcs(string source)
     {
-      var exe = Path.Combine(Path.GetTempPath(), "debug-mono-" + Environment.ProcessId, Path.GetFileNameWithoutExtension(source) + ".exe");
+      var exe = Path.Combine(Path.GetTempPath(), "debug-mono-" + Guid.NewGuid().ToString("N"), Path.GetFileNameWithoutExtension(source) + ".exe");
       Directory.CreateDirectory(Path.GetDirectoryName(exe));
       using var mcs = Process.Start("mcs", $"-debug -out:\"{exe}\" \"{source}\"");
       mcs.WaitForExit();

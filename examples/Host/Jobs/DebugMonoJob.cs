@@ -12,6 +12,9 @@ using Host.Debugger;
 using JetBrains.Lifetimes;
 using JetBrains.Util.Logging;
 using Mono.Debugger.Soft;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Events;
 using Mono.Debugging.Soft;
 using Mono.Debugging.Soft.Utils;
 
@@ -21,12 +24,13 @@ namespace Host.Jobs
   {
     public string Name => "debug-mono";
 
-    public string Usage => " <program.cs|program.exe>: runs the program under mono's debugger agent, reports the session's start, VM version, loaded assemblies, the types the runtime lists for the program's source file and exit";
+    public string Usage => " [<program.cs|program.exe> [<file>:<line>]]: runs the program under mono's debugger agent, reports the session's start, VM version, loaded assemblies, the types the runtime reports for the breakpoint's file as they load, and exit";
 
     public int Run(string[] args)
     {
       var program = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "Debugger/MonoSample/Sample.cs"));
-      var sourceFile = ShortName.Create(Path.ChangeExtension(program, ".cs"));
+      var at = args.Length > 1 ? args[1] : Path.ChangeExtension(program, ".cs") + ":23";
+      var breakpoint = new LineBreakpoint(Lifetime.Eternal, new HostUserDebugPath(at.Substring(0, at.LastIndexOf(':'))), int.Parse(at.Substring(at.LastIndexOf(':') + 1)), 0, true, false);
       if (program.EndsWith(".cs")) program = BuildWithMcs(program);
 
       var port = FreePort();
@@ -37,8 +41,9 @@ namespace Host.Jobs
       using var container = DebuggerContainer.Build(assemblies);
       using var lifetime = new LifetimeDefinition();
       using var scope = DebuggerContainer.BeginSession(container, assemblies, SoftDebuggerType.Instance,
-        builder => builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)))));
+        builder => builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)), new DebuggerSessionOptions())));
       var session = scope.Resolve<SoftDebuggerSession>();
+      session.TargetEvent += (_, e) => Console.WriteLine($"Session reports {e.Type}" + (e is TargetExitedEventArgs exited ? $", exit code {exited.ExitCode}" : ""));
 
       ConnectWhenListening(session, new IPEndPoint(IPAddress.Loopback, port));
       var vm = session.VirtualMachine;
@@ -52,21 +57,18 @@ namespace Host.Jobs
               Console.WriteLine($"Session started: {vm.Version.VMVersion}, protocol {vm.Version.MajorVersion}.{vm.Version.MinorVersion}");
               foreach (var assembly in vm.RootDomain.GetAssemblies())
                 Console.WriteLine("Loaded assembly: " + assembly.Location);
-              // Reported once a type with code in the program's source file loads, as breakpoints in that file are bound.
-              var typeLoad = vm.CreateTypeLoadRequest();
-              typeLoad.SourceFileFilter = new[] { sourceFile.Name };
-              typeLoad.Enable();
+              // The breakpoint's file is reported as its types load, for the breakpoint to be bound.
+              session.TypeLoadManager.UpdateTypeLoadFilter(breakpoint);
               break;
-            case TypeLoadEvent:
-              var types = VirtualMachineUtil.ForceGetTypesForSourceFile(vm, sourceFile).Select(type => type.FullName);
-              Console.WriteLine($"Types in {sourceFile}: {string.Join(", ", types)}");
+            case TypeLoadEvent typeLoad:
+              var types = VirtualMachineUtil.ForceGetTypesForSourceFile(vm, breakpoint.FileName.ShortName).Select(type => type.FullName);
+              Console.WriteLine($"Type loaded: {typeLoad.Type.FullName}; types in {breakpoint.FileName.ShortName}: {string.Join(", ", types)}");
               break;
             case AssemblyLoadEvent load:
               Console.WriteLine("Loaded assembly: " + load.Assembly.Location);
               break;
             case VMDeathEvent death:
-              session.OnExited();
-              Console.WriteLine("Process exited with code " + death.ExitCode);
+              session.OnTargetEvent(new TargetExitedEventArgs(death.ExitCode));
               break;
           }
         if (!session.HasExited) session.Resume();
@@ -76,9 +78,9 @@ namespace Host.Jobs
       return 0;
     }
 
-    private static string BuildWithMcs(string source)
+    public static string BuildWithMcs(string source)
     {
-      var exe = Path.Combine(Path.GetTempPath(), "debug-mono-" + Environment.ProcessId, Path.GetFileNameWithoutExtension(source) + ".exe");
+      var exe = Path.Combine(Path.GetTempPath(), "debug-mono-" + Guid.NewGuid().ToString("N"), Path.GetFileNameWithoutExtension(source) + ".exe");
       Directory.CreateDirectory(Path.GetDirectoryName(exe));
       using var mcs = Process.Start("mcs", $"-debug -out:\"{exe}\" \"{source}\"");
       mcs.WaitForExit();
@@ -86,7 +88,7 @@ namespace Host.Jobs
       return exe;
     }
 
-    private static int FreePort()
+    public static int FreePort()
     {
       var listener = new TcpListener(IPAddress.Loopback, 0);
       listener.Start();
@@ -96,7 +98,7 @@ namespace Host.Jobs
     }
 
     /// <summary>The agent opens its port a moment after mono starts: retried for up to ten seconds.</summary>
-    private static void ConnectWhenListening(SoftDebuggerSession session, IPEndPoint endPoint)
+    public static void ConnectWhenListening(SoftDebuggerSession session, IPEndPoint endPoint)
     {
       for (var attempt = 0; ; attempt++)
         try

@@ -1,9 +1,13 @@
+using Debugger.Common;
 using JetBrains.Collections.Viewable;
+using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
 using Mono.Debugging.Debugee;
+using Mono.Debugging.Tools;
+using Mono.Debugging.Win32.CorDebugThreadTools;
 using Mono.Debugging.Win32.RazorPathResolution;
 
 namespace Mono.Debugging.Win32
@@ -14,11 +18,16 @@ namespace Mono.Debugging.Win32
   /// </summary>
   public abstract class CorDebuggerSession
   {
-    protected CorDebuggerSession(Lifetime lifetime, ILogger logger, IRazorFilePathResolverManager razorPathResolverManager)
+    protected CorDebuggerSession(Lifetime lifetime, ILogger logger, IExpressionRangeProvider expressionRangeProvider,
+      ISourceHashCheckerProvider hashCheckerProvider, IRazorFilePathResolverManager razorPathResolverManager,
+      IStackWalkerFactory stackWalkerFactory)
     {
       Lifetime = lifetime;
       Logger = logger;
+      ExpressionRangeProvider = expressionRangeProvider;
+      HashCheckerProvider = hashCheckerProvider;
       RazorPathResolverManager = razorPathResolverManager;
+      StackWalkerFactory = stackWalkerFactory;
     }
 
     public Lifetime Lifetime { get; }
@@ -28,6 +37,12 @@ namespace Mono.Debugging.Win32
     public abstract bool IsNetCore { get; }
 
     public IRazorFilePathResolverManager RazorPathResolverManager { get; }
+
+    public IExpressionRangeProvider ExpressionRangeProvider { get; }
+
+    public ISourceHashCheckerProvider HashCheckerProvider { get; }
+
+    public IStackWalkerFactory StackWalkerFactory { get; }
 
     /// <summary>The debuggee process id, once the session has started or attached; null before and for dumps.</summary>
     public long? ProcessId { get; protected set; }
@@ -49,6 +64,10 @@ namespace Mono.Debugging.Win32
 
     [Injected]
     public SosHost SosHost { get; set; }
+
+    /// <summary>The metadata of the debuggee's modules.</summary>
+    [Injected]
+    public IMetadataStorage<ICorDebugModule> MetadataStorage { get; set; }
 
     public ProcessInfo GetProcessInfo() => new ProcessInfo(ProcessId, ProcessName);
   }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugClass
   {
+    int GetToken(out uint token);
   }
 }

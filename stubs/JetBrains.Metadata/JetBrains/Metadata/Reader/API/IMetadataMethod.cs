@@ -7,5 +7,7 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataReturnValue ReturnValue { get; }
     System.Reflection.MethodAttributes Attributes { get; }
     IMetadataTypeParameter[] TypeParameters { get; }
+    /// <summary>The interface methods this method implements explicitly (its MethodImpl rows).</summary>
+    System.Collections.Generic.IList<MethodSpecification> ImplementedMethods { get; }
   }
 }

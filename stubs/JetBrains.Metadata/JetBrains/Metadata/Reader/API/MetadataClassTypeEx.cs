@@ -1,0 +1,15 @@
+// Stand-in for the host metadata reader's checks on a type reference.
+namespace JetBrains.Metadata.Reader.API
+{
+  public static class MetadataClassTypeEx
+  {
+    /// <summary>True if the type or a type enclosing it is compiler generated (by its attribute or its unspeakable name).</summary>
+    public static bool IsHereditaryCompilerGenerated(this IMetadataClassType type)
+    {
+      for (var info = type?.Type; info != null; info = info.DeclaringType)
+        if (info.Name.StartsWith("<") || info.HasCustomAttribute("System.Runtime.CompilerServices.CompilerGeneratedAttribute"))
+          return true;
+      return false;
+    }
+  }
+}

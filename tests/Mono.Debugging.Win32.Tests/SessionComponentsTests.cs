@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Autofac;
+using Debugger.Common;
+using Mono.Debugging.Client;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.CorDebugThreadTools;
@@ -9,20 +11,40 @@ namespace Mono.Debugging.Win32.Tests
 {
   public class SessionComponentsTests
   {
+    /// <summary>The services the debugger worker hands into each session.</summary>
+    private class WorkerServices : ITypeDebugInfoProvider, IExpressionRangeProvider, ISourceHashCheckerProvider
+    {
+    }
+
     private static ILifetimeScope BeginSession(IContainer container, DebuggerType debuggerType) =>
       container.BeginLifetimeScope(builder =>
-        builder.RegisterModule(new SessionComponentsModule(debuggerType, new HashSet<Assembly> { typeof(CorDebuggerSession).Assembly })));
+      {
+        builder.RegisterModule(new SessionComponentsModule(debuggerType, new HashSet<Assembly> { typeof(CorDebuggerSession).Assembly }));
+        builder.RegisterType<WorkerServices>().AsImplementedInterfaces();
+      });
+
+    private static IContainer BuildContainer()
+    {
+      var builder = new ContainerBuilder();
+      builder.RegisterModule(new JetLifetimeModule());
+      builder.RegisterModule(JetLoggingModule.Instance);
+      return builder.Build();
+    }
 
     [Fact]
     public void CoreClrSessionCreatesTheEngineComponents()
     {
-      using var container = new ContainerBuilder().Build();
+      using var container = BuildContainer();
       using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
 
+      var corSession = Assert.IsType<GenericCoreClrDebuggerSession>(session.Resolve<CorDebuggerSession>());
+      Assert.True(corSession.IsNetCore);
+      Assert.Same(session.Resolve<SosHost>(), corSession.SosHost);
       var factory = session.Resolve<IStackWalkerFactory>();
       Assert.IsType<CorLiveStackWalker>(factory.CreateStackWalker(StackWalkerType.Live));
       Assert.IsType<CorDumpStackWalker>(factory.CreateStackWalker(StackWalkerType.Dump));
       Assert.Same(factory, session.Resolve<IStackWalkerFactory>());
+      Assert.Same(factory, corSession.StackWalkerFactory);
     }
 
     [Fact]

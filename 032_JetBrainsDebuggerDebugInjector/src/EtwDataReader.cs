@@ -36,7 +36,7 @@ public class DataReader
     myStorage = myEtwStreamingStorage.TakeStorage(myLifetime);
     // Only the service section is opened here; the runtime section is looked up later, once
     // session metadata has arrived.
-    myServiceSectionReader = new OptionalSectionParserStreamReader<ServiceEvents.OneEventBuffer, ServiceEvents.Parser>(myLifetime, myStorage, TimelineSectionTypes.MetadataBasedEvents, 1);
+    myServiceSectionReader = new OptionalSectionParserStreamReader<ServiceEvents.OneEventBuffer, ServiceEvents.Parser>(myLifetime, myStorage, TimelineSectionTypes.SERVICE, 1);
   }
 
   private bool FindRuntimeSection()
@@ -81,6 +81,31 @@ public class DataReader
       }
     }
     return false;
+  }
+
+  /// <summary>
+  /// The next debugger IPC start or end event of the runtime section, or null when none is ready yet. The end
+  /// is reached when the runtime section is drained and the collector has reported its session's stop.
+  /// </summary>
+  public DebuggerEvent? TryReadEvent(out bool reachedEnd)
+  {
+    reachedEnd = false;
+    while (myDotNetRuntimeSectionReader.TryReadNextEvent())
+    {
+      var buffer = myDotNetRuntimeSectionReader.Buffer;
+      switch (buffer.EventId)
+      {
+        case EventId.DebugIPCEvent_StartId23:
+          return new DebuggerEvent(buffer.SystemData.Tick, buffer.EventId, buffer.SystemData.ThreadId, buffer.DebugIPCEvent_StartId23.ActivityId);
+        case EventId.DebugIPCEvent_StopId24:
+          return new DebuggerEvent(buffer.SystemData.Tick, buffer.EventId, buffer.SystemData.ThreadId, buffer.DebugIPCEvent_StopId24.ActivityId);
+      }
+    }
+    while (myServiceSectionReader.TryProcessEvent())
+      if (myServiceSectionReader.Buffer.EventId is Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider.EventId.SessionStopId3
+          or Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider.EventId.SessionStopId12V1)
+        reachedEnd = true;
+    return null;
   }
 
   private static readonly ILogger ourLogger = Logger.GetLogger<DataReader>();

@@ -101,7 +101,7 @@ public class EtwDebuggerStoppageIntervalsProvider : DebugIntervalsProvider
   {
     // A start and its matching end must give the same Guid, so that the interval closes; the
     // timestamp is passed on unchanged as ticks.
-    return new IntervalBorder(new IntervalId(GetGuid(debuggerEvent), DebugIntervalType.BeforeLineTime), (long)debuggerEvent.Timestamp);
+    return new IntervalBorder(new IntervalId(GetGuid(debuggerEvent), DebugIntervalType.StoppageEtw), (long)debuggerEvent.Timestamp);
   }
 
   private static Guid GetGuid(DebuggerEvent debuggerEvent)

@@ -66,10 +66,10 @@ public class EtwEventsProvider
       switch (Options.DpaCollectorMode)
       {
         case DebuggerWorkerOptions.CollectorControllerMode.Server:
-          collectorControllerMode = CollectorControllerMode.EmbeddedServer;
+          collectorControllerMode = CollectorControllerMode.ETW;
           break;
         case DebuggerWorkerOptions.CollectorControllerMode.Client:
-          collectorControllerMode = CollectorControllerMode.EmbeddedClient;
+          collectorControllerMode = CollectorControllerMode.EventPipe;
           break;
         default:
           // Only server and client modes map to a collector mode; any other value throws, and

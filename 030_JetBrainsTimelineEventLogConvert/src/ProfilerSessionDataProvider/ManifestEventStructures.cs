@@ -22,7 +22,12 @@ namespace JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSes
     LogReportId14V1 = 14,
     LostEventsBeginId8 = 8,
     LostEventsEndId9 = 9,
-    ProviderInUseId10 = 10
+    ProviderInUseId10 = 10,
+    SessionOptions = 15,
+    SessionStartInfo = 16,
+    SessionMetadataTelemetryV3 = 17,
+    SessionMetadataTelemetryProcessCommandLineV1 = 18,
+    SessionMetadataTelemetryDeviceCharacteristicsV1 = 19
   }
 
   [StructLayout(LayoutKind.Sequential, Pack = 1)]

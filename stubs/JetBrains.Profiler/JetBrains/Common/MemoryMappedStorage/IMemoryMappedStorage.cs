@@ -3,7 +3,7 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.Common.MemoryMappedStorage
 {
-  public interface IMemoryMappedStorage
+  public interface IMemoryMappedStorage : ISectionsContainer
   {
     IMemoryMappedSection CreateSection(Lifetime lifetime, int type, int version);
   }

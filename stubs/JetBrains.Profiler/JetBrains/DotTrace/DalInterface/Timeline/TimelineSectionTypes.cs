@@ -63,5 +63,6 @@ namespace JetBrains.DotTrace.DalInterface.Timeline
     TIMESTAMPDATA = 58,
     ThreadPerformanceKernel = 59,
     UnresolvedCallTree = 60,
+    DotNetRuntime = 2121,
   }
 }

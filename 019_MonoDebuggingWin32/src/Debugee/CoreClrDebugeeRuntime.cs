@@ -29,7 +29,7 @@ public class CoreClrDebugeeRuntime(
   private readonly UsingSosVersionProvider myUsingSosVersionProvider = new(debuggerSession);
 
   protected override DebugeeRuntimeFlavour GetFlavour() {
-    return DebugeeRuntimeFlavour.CoreClr;
+    return DebugeeRuntimeFlavour.DotNetCore;
   }
 
   /// <remarks>

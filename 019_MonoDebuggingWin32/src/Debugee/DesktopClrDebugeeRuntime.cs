@@ -9,6 +9,6 @@ public class DesktopClrDebugeeRuntime : DebugeeRuntime {
   /// This type reports only the flavour. It has no version logic.
   /// </summary>
   protected override DebugeeRuntimeFlavour GetFlavour() {
-    return DebugeeRuntimeFlavour.DesktopClr;
+    return DebugeeRuntimeFlavour.DotNetFramework;
   }
 }

@@ -9,6 +9,9 @@ namespace JetBrains.Util
     /// <summary>The separator of paths in the given context; every context is this machine here.</summary>
     public static string GetPathSeparator(InteractionContext context) => Path.DirectorySeparatorChar.ToString();
 
+    /// <summary>This machine's folder for temporary files.</summary>
+    public static FileSystemPath GetTempPath() => FileSystemPath.Parse(Path.GetTempPath());
+
     /// <summary>Creates a file, empty unless content is given, named prefix + unique id + extension in the folder (the temporary folder when null).</summary>
     public static FileSystemPath CreateTemporaryFile(FileSystemPath? folder, string extension, string prefix, byte[]? content)
     {

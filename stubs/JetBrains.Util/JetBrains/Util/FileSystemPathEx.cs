@@ -9,6 +9,16 @@ namespace JetBrains.Util
 
     public static bool IsNullOrEmpty(this FileSystemPath? path) => path == null || path.IsEmpty;
 
+    public static void AssertIsAbsolute(this FileSystemPath path)
+    {
+      if (!path.IsAbsolute) throw new System.InvalidOperationException($"The path '{path.FullPath}' is not absolute");
+    }
+
+    public static void AssertIsOSCompatible(this FileSystemPath path)
+    {
+      if (!path.IsValidOnCurrentOS) throw new System.InvalidOperationException($"The path '{path.FullPath}' is not valid on this system");
+    }
+
     /// <summary>Paths like "\\dir" that start at the root of the current drive.</summary>
     public static bool IsRelativeToDriveRoot(this FileSystemPath path) =>
 #if NETFRAMEWORK

@@ -1,6 +1,7 @@
 using System;
 using JetBrains.Annotations;
 using Mono.Debugging.Client;
+using DebuggerOptions = Mono.Debugging.Client.DebuggerOptions;
 
 namespace Mono.Debugging.Win32.Utils
 {

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugILFrame2
   {
+    int EnumerateTypeParameters(out ICorDebugTypeEnum typeParameters);
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugInternalFrame : ICorDebugFrame
   {
+    int GetFrameType(out CorDebugInternalFrameType type);
   }
 }

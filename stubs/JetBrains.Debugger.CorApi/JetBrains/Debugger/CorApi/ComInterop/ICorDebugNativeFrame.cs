@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugNativeFrame : ICorDebugFrame
   {
+    int GetIP(out uint offset);
   }
 }

@@ -5,5 +5,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorEventArgs : EventArgs
   {
+    /// <summary>The thread the callback names; null for events of no thread.</summary>
+    public ICorDebugThread Thread { get; set; }
   }
 }

@@ -14,7 +14,7 @@ namespace DPA.Monitoring.Services
       switch (dataKind)
       {
         case MonitoringDataKind.UiFreeze: return MonitoringIssueKind.UiFreeze;
-        case MonitoringDataKind.Hotspot: return MonitoringIssueKind.Hotspot;
+        case MonitoringDataKind.Hotspot: return MonitoringIssueKind.PerformanceHotspot;
         case MonitoringDataKind.GcPressure: return MonitoringIssueKind.GcPressure;
         default: return null;
       }

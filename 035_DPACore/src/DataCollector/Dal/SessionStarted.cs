@@ -4,5 +4,5 @@ namespace DPA.Core.DataCollector.Dal;
 /// The start of a session's event stream: the process, whether its events come in order, and the
 /// timer the timestamps count in (ticks per second, and one tick paired with its wall-clock time).
 /// </summary>
-public readonly record struct SessionStarted(
+public record SessionStarted(
   int ProcessId, bool IsEventsOrdered, ulong TimerResolution, System.DateTime SyncTime, ulong SyncTick);

@@ -6,8 +6,8 @@ using DPA.Core.DataCollector.Dal;
 using DPA.Core.DataCollector.Dal.Sql;
 using DPA.Core.Session;
 using DPA.Core.Settings;
-using JetBrains.Platform.RdProtocol.Framework;
 using JetBrains.Util;
+using JetBrains.Util.Logging;
 
 namespace DPA.Monitoring.Services.EventHandlers
 {

@@ -6,6 +6,14 @@ namespace JetBrains.Collections
 {
   public static class CollectionEx
   {
+    /// <summary>The dictionary's entries in the comparison's order.</summary>
+    public static List<KeyValuePair<TKey, TValue>> Sort<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, System.Comparison<KeyValuePair<TKey, TValue>> comparison)
+    {
+      var list = new List<KeyValuePair<TKey, TValue>>(dictionary);
+      list.Sort(comparison);
+      return list;
+    }
+
     public static int ContentHashCode<T>(this IEnumerable<T> items)
     {
       unchecked

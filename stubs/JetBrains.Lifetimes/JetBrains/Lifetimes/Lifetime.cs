@@ -151,6 +151,13 @@ namespace JetBrains.Lifetimes
     public Task StartAsync(TaskScheduler scheduler, Func<Task> action) =>
       Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler).Unwrap();
 
+    /// <summary>Runs <paramref name="action"/> as a task that this lifetime's termination waits for.</summary>
+    public Task StartAttachedAsync(TaskScheduler scheduler, Func<Task> action, TaskCreationOptions options)
+    {
+      var lifetime = this;
+      return Task.Factory.StartNew(() => lifetime.ExecuteAsync(action), ToCancellationToken(), options, scheduler).Unwrap();
+    }
+
     public static void Using(Action<Lifetime> action)
     {
       using var definition = new LifetimeDefinition();

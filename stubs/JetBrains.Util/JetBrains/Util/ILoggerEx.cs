@@ -14,6 +14,8 @@ namespace JetBrains.Util
     /// <summary>The logger when it writes warnings, else null.</summary>
     public static ILogger? WhenWarn(this ILogger logger) => logger.IsEnabled(LoggingLevel.WARN) ? logger : null;
 
+    public static void Warn(this ILogger logger, Exception exception, string message = null) => logger.Log(LoggingLevel.WARN, message ?? exception.Message, exception);
+
     public static void Warn(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.WARN, string.Format(format, args));
 
     public static void Verbose(this ILogger logger, string message) => logger.Log(LoggingLevel.VERBOSE, message);

@@ -5,6 +5,9 @@ namespace JetBrains.Common.Util.Metadata
   {
     public FunctionUIDm(ulong id) => Id = id;
 
+    /// <summary>The identity of a function of the given kind by its number (the module is not part of it here).</summary>
+    public static FunctionUIDm Create(FunctionType type, ulong id, ulong module) => new FunctionUIDm(id);
+
     /// <summary>The function's number in its snapshot; 0 for no function.</summary>
     public ulong Id { get; }
 

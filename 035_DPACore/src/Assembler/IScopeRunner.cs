@@ -11,7 +11,7 @@ namespace DPA.Core.Assembler
         /// <summary>
         /// Wraps a source signal so subscribers receive its values on the main thread.
         /// </summary>
-        ISignal<T> GetMainThreadSignal<T>(ISignal<T> sourceSignal);
+        JetBrains.Collections.Viewable.ISignal<T> GetMainThreadSignal<T>(JetBrains.Collections.Viewable.ISignal<T> sourceSignal);
 
         IViewableProperty<T> GetMainThreadProperty<T>(IViewableProperty<T> sourceProperty);
 

@@ -197,7 +197,7 @@ public static class IssueTypeScopesRegistrations
   public static void RegisterSessionScopeIssueComponents(
     this SessionScope sessionScope,
     Lifetime lifetime,
-    [NotNull] ICollection<IssueType> enabledInspections)
+    [JetBrains.Annotations.NotNull] ICollection<IssueType> enabledInspections)
   {
     foreach (IssueType issueType in enabledInspections)
       switch (issueType)

@@ -11,7 +11,7 @@ namespace DPA.Core.Assembler
   {
     public void Run() => throw new NotImplementedException();
 
-    public ISignal<T> GetMainThreadSignal<T>(ISignal<T> sourceSignal) => throw new NotImplementedException();
+    public JetBrains.Collections.Viewable.ISignal<T> GetMainThreadSignal<T>(JetBrains.Collections.Viewable.ISignal<T> sourceSignal) => throw new NotImplementedException();
 
     public IViewableProperty<T> GetMainThreadProperty<T>(IViewableProperty<T> sourceProperty) => throw new NotImplementedException();
 
@@ -31,7 +31,7 @@ namespace DPA.Core.Assembler
     /// </summary>
     public void Run() => throw new NotImplementedException();
 
-    public ISignal<T> GetMainThreadSignal<T>(ISignal<T> sourceSignal) => sourceSignal;
+    public JetBrains.Collections.Viewable.ISignal<T> GetMainThreadSignal<T>(JetBrains.Collections.Viewable.ISignal<T> sourceSignal) => sourceSignal;
 
     public IViewableProperty<T> GetMainThreadProperty<T>(IViewableProperty<T> sourceProperty) => sourceProperty;
 
@@ -69,12 +69,12 @@ namespace DPA.Core.Assembler
     {
     }
 
-    public ISignal<T> GetMainThreadSignal<T>(ISignal<T> sourceSignal)
+    public JetBrains.Collections.Viewable.ISignal<T> GetMainThreadSignal<T>(JetBrains.Collections.Viewable.ISignal<T> sourceSignal)
     {
       AssertNotRun();
       // The returned signal stays silent until Run; values fired by the source before then are not
       // forwarded.
-      var result = new Signal<T>();
+      var result = new JetBrains.Collections.Viewable.Signal<T>();
       myStartSignal.Advise(myLifetime, (_) => sourceSignal.FlowInto(myLifetime, result));
       return result;
     }

@@ -1,8 +1,6 @@
 using DPA.Core.ControllerScope;
 using DPA.Core.DataCollector;
 using DPA.Core.Session;
-using DPA.Core.Session.Log.LogWindow;
-using DPA.Core.Session.Log.StatisticsWindow;
 using DPA.Core.Session.Metadata;
 using JetBrains.Collections.Viewable;
 using JetBrains.Diagnostics;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DPA.Core.Model;
-using DPA.Core.Model.DataModel.V1;
 using DPA.Core.Model.Session;
 using DPA.Core.Processing;
 using DPA.Core.Util;

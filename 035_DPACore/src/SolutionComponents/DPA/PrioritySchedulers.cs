@@ -31,7 +31,7 @@ namespace DPA.Core.SolutionComponents.DPA
 
     private static ITaskScheduler AddSchedulerWithHighestPriority(Lifetime lifetime, ITaskSchedulerManager manager, string moniker, [CanBeNull] Func<IDisposable>? taskBracketsFactory = null)
     {
-      return manager.CreateTaskScheduler(new AsyncLifetime(lifetime, moniker), taskBracketsFactory, moniker);
+      return manager.CreateTaskScheduler(lifetime, taskBracketsFactory, moniker);
     }
   }
 }

@@ -83,6 +83,13 @@ public static class DataFlowPropertyEx
   public static void FlowInto<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, ISimpleSignal target) =>
     change.Advise(lifetime, _ => target.Fire());
 
+  // The target takes the source's value now and follows it for the lifetime.
+  public static void FlowInto<T>(this IProperty<T> source, Lifetime lifetime, IProperty<T> target)
+  {
+    target.Value = source.Value;
+    source.Change.Advise(lifetime, args => target.Value = args.New);
+  }
+
   public static void FlowInto(this ISource<Unit> source, Lifetime lifetime, ISimpleSignal target) => source.Advise(lifetime, _ => target.Fire());
 
   public static void Advise(this ISimpleSignal signal, Lifetime lifetime, Action handler) => signal.Advise(lifetime, _ => handler());

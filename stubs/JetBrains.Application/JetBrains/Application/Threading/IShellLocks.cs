@@ -1,5 +1,6 @@
 // Stands in for the host platform's read/write locks and primary-thread access.
 using System;
+using System.Threading.Tasks;
 using JetBrains.Application.Threading.Tasks;
 using JetBrains.Lifetimes;
 
@@ -14,4 +15,13 @@ public interface IShellLocks : IThreading
   void ExecuteOrQueue(Lifetime lifetime, string name, Action action);
 
   JetBrains.Threading.GroupingEvent CreateGroupingEvent(Lifetime lifetime, string name, TimeSpan waitTime, Action action);
+
+  // Runs the action on the primary thread (played by the caller's thread here) while the lifetime lives.
+  Task StartMainUnguarded(Lifetime lifetime, Action action, string name = null) =>
+    lifetime.TryExecute(action) ? Task.CompletedTask : Task.FromCanceled(new System.Threading.CancellationToken(true));
+
+  // The same under the read lock, which is not modelled.
+  Task StartMainRead(Lifetime lifetime, Action action) => StartMainUnguarded(lifetime, action);
+
+  void Queue(Lifetime lifetime, string name, Action action) => ExecuteOrQueue(lifetime, name, action);
 }

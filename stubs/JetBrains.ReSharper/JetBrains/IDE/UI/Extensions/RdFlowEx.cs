@@ -1,4 +1,5 @@
 // Stands in for the IDE's binding of a property to a UI model property.
+using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
 
@@ -9,4 +10,7 @@ public static class RdFlowEx
   // The target follows the source for the lifetime.
   public static void FlowIntoRd<T>(this IProperty<T> source, Lifetime lifetime, IProperty<T> target) =>
     source.Change.Advise(lifetime, args => target.Value = args.New);
+
+  public static void FlowIntoRd<T>(this IViewableProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
+    source.Advise(lifetime, value => target.Value = value);
 }

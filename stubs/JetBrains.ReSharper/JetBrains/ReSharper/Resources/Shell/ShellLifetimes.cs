@@ -13,6 +13,10 @@ public static class ShellLifetimes
     return true;
   }, false);
 
+  // The primary thread is played by the caller's thread: the action runs at once while the lifetime lives.
+  public static Task StartMainUnguarded(Lifetime lifetime, Action action) =>
+    lifetime.TryExecute(action) ? Task.CompletedTask : Task.FromCanceled(new System.Threading.CancellationToken(true));
+
   public static Task<T> StartBackgroundRead<T>(Lifetime lifetime, Func<T> function, bool retryOnWriteLock) =>
     Task.Run(() =>
     {

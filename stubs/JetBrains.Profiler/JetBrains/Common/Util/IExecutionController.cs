@@ -1,0 +1,7 @@
+// Stands in for the profiler libraries' control handed to a scheduled task.
+
+namespace JetBrains.Common.Util;
+
+public interface IExecutionController
+{
+}

@@ -67,7 +67,7 @@ namespace DPA.Monitoring.Services
       if (sessionStartingArgs.IsChild)
       {
         ourLogger.Verbose($"Don't monitor childs sessionId: {sessionId}");
-        dataSession.SessionStatistics.MonitoringProcessFiltered(MonitoringFilterReason.Child);
+        dataSession.SessionStatistics.MonitoringProcessFiltered(MonitoringFilterReason.ChildProcess);
         return default;
       }
       
@@ -78,8 +78,8 @@ namespace DPA.Monitoring.Services
       {
         ourLogger.Verbose($"Monitoring disabled sessionId: {sessionId}");
         dataSession.SessionStatistics.MonitoringProcessFiltered(sessionStartingArgs.UnderDebug
-          ? MonitoringFilterReason.DisabledUnderDebug
-          : MonitoringFilterReason.SettingsDisabled);
+          ? MonitoringFilterReason.NoDebugMonitoring
+          : MonitoringFilterReason.NoRunMonitoring);
         return default;
       }
       
@@ -144,19 +144,19 @@ namespace DPA.Monitoring.Services
         
       
       // Debugger listener and thread switches are always collected; the rest is added per setting.
-      var flags = CollectFlags.DebuggerListener | CollectFlags.ThreadSwitches;
+      var flags = CollectFlags.DispatchDebugger | CollectFlags.CSwitch;
       
       if (mySettingsService.IsEnabledKernelProvider.Value)
-        flags |= CollectFlags.KernelEvents;
+        flags |= CollectFlags.AllKernelFlags;
 
       if (mySettingsService.IsEnabledUiFreezeInspection.Value)
-        flags |= CollectFlags.MonitorUiHangs;
+        flags |= CollectFlags.Win32k;
 
       if (mySettingsService.IsEnabledGcPressureInspection.Value)
-        flags |= CollectFlags.GcPressureEvents;
+        flags |= CollectFlags.Gc;
 
       if (mySettingsService.IsEnabledSqlCommandDurationInspection.Value)
-        flags |= CollectFlags.Sql;
+        flags |= CollectFlags.AllSqlFlags;
       
       var collectResult = new CollectorParameters(flags, mySettingsService.RefreshInterval.Value, mySettingsService.MetricsProviderInfo.Value, mySettingsService.EventCountersProviders.Value);
       

@@ -128,6 +128,9 @@ namespace JetBrains.Lifetimes
       return true;
     }
 
+    /// <summary>Runs <paramref name="opening"/> and schedules <paramref name="closing"/> unless this lifetime has ended; false when it has.</summary>
+    public bool TryBracket<T>(Func<T> opening, Action closing, bool wrapExceptions) => TryBracket(() => opening(), closing);
+
     /// <summary>Runs <paramref name="action"/> unless this lifetime has ended; termination waits for it.</summary>
     public bool TryExecute(Action action)
     {

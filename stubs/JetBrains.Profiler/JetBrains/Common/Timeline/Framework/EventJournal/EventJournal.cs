@@ -42,7 +42,7 @@ namespace JetBrains.Common.Timeline.Framework.EventJournal
       }
     }
 
-    public void Remove(EventKind kind, EventValue value, TimeSpan start, TimeSpan end)
+    public void Remove(EventKind kind, EventValue value, TimeSpan start, TimeSpan? end)
     {
       lock (myEvents)
         myEvents.GetValueOrDefault(kind.Id)?.RemoveAll(x => x.Value.Equals(value) && x.Start == Round(start));

@@ -10,7 +10,7 @@ namespace JetBrains.Common.Timeline.Framework.Interface.EventJournal
     TimeSpan Now { get; }
     void Register(EventKind kind, EventValue value, TimeSpan start, TimeSpan? end);
     void StopRunning(EventKind kind, EventValue value, TimeSpan start, TimeSpan end);
-    void Remove(EventKind kind, EventValue value, TimeSpan start, TimeSpan end);
+    void Remove(EventKind kind, EventValue value, TimeSpan start, TimeSpan? end);
     IReadOnlyList<JournalEvent> GetEvents(EventKind kind);
   }
 }

@@ -1,11 +1,12 @@
 namespace DPA.Core.Processing
 {
   /// <summary>
-  /// Two-state progress flag shared by the pipeline stages.
+  /// Progress flag shared by the pipeline stages; Idle when processing stopped with no process left.
   /// </summary>
   public enum ProcessingState
   {
     Processing,
-    Ready
+    Ready,
+    Idle
   }
 }

@@ -5,7 +5,7 @@ using JetBrains.Annotations;
 
 namespace DPA.Core.Util
 {
-  public class SizeConverter
+  public static class SizeConverter
   {
     private const long BytesInKilobyte = 1024L;
     private const long BytesInMegabyte = BytesInKilobyte * 1024L;
@@ -79,12 +79,12 @@ namespace DPA.Core.Util
       return null;
     }
 
-    public static int ToMsCeiling(TimeSpan duration)
+    public static int ToMsCeiling(this TimeSpan duration)
     {
       return (int)Math.Ceiling(duration.TotalMilliseconds);
     }
 
-    public static int ToMsFloor(TimeSpan duration)
+    public static int ToMsFloor(this TimeSpan duration)
     {
       return (int)Math.Floor(duration.TotalMilliseconds);
     }
@@ -106,18 +106,18 @@ namespace DPA.Core.Util
       return $"{ToMsFloor(duration)} {Strings.MillisecondsShort}";
     }
 
-    public static int BytesToMBCeiling(long bytes)
+    public static int BytesToMBCeiling(this long bytes)
     {
       // Partial megabytes round up, so 1 byte gives 1 and 0 gives 0.
       return (int)Math.Ceiling(bytes / 1024d / 1024d);
     }
     
-    public static int BytesToMBFloor(long bytes)
+    public static int BytesToMBFloor(this long bytes)
     {
       return (int)Math.Floor(bytes / 1024d / 1024d);
     }
     
-    public static long MBToBytes(int megabytes)
+    public static long MBToBytes(this int megabytes)
     {
       // Widening to long before multiplying avoids int overflow for sizes of 2048 MB and above.
       return megabytes * 1024L * 1024L;

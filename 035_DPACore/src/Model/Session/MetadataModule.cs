@@ -34,6 +34,7 @@ namespace DPA.Core.Model.Session
     public FileSystemPath Path { get; }
     public FileSystemPath ManagedPdbBuildPath { get; }
     public Guid Mvid => myMvid.Value;
+    public bool IsIlAvailable => Path.ExistsFile && Mvid != Guid.Empty;
     public Dictionary<MetadataToken, int> Methods { get; }
     public EngineType Engine { get; }
     public IModulePdb ModulePdb => myModulePdb.Value;

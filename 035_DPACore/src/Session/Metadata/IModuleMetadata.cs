@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DPA.Core.Model;
+using DPA.Core.Model.Id;
 using DPA.Core.Processing.Impl;
 using DPA.Core.Storage.Dal;
 using JetBrains.Annotations;
@@ -12,7 +13,7 @@ namespace DPA.Core.Session.Metadata
   /// <summary>
   /// Metadata of one loaded module, keyed by its path and MVID.
   /// </summary>
-  public interface IModuleMetadata
+  public interface IModuleMetadata : IDisposable
   {
     [NotNull]
     FileSystemPath ModulePath { get; }
@@ -32,6 +33,6 @@ namespace DPA.Core.Session.Metadata
     /// Hashes of every method matching the type name and method name, so overloads give several
     /// entries.
     /// </summary>
-    List<KeyValuePair<MetadataToken, MethodBodyHash>> GetMethodsHashes(ActualIssuesService.TypeFqnAndMethodName typeFqnAndMethodName);
+    List<KeyValuePair<MetadataToken, MethodBodyHash>> GetMethodsHashes(TypeFqnAndMethodName typeFqnAndMethodName);
   }
 }

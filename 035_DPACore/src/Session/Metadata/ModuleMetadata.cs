@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using JetBrains.Common.Util.Metadata.LowLevelMetadata;
 using JetBrains.Common.Util.Metadata.LowLevelMetadata.Hashes;
 using JetBrains.Metadata.Access;
+using JetBrains.Metadata.Reader.Impl;
 using JetBrains.Metadata.Utils;
 using JetBrains.Metadata.Utils.PE;
 using JetBrains.Util;
@@ -12,6 +13,7 @@ using JetBrains.Util.Logging;
 using JetBrains.Annotations;
 using JetBrains.Diagnostics;
 using DPA.Core.Processing.Impl;
+using DPA.Core.Model.Id;
 using DPA.Core.Storage.Dal;
 using DPA.Core.Util;
 
@@ -23,7 +25,7 @@ namespace DPA.Core.Session.Metadata
     [CanBeNull] private readonly IMetadataAccess myMetadataAccess;
     private readonly LowLevelMetadataWithoutCache myLowLevelMetadata;
     private readonly System.IO.FileStream myPeFile;
-    private readonly Lazy<Dictionary<ActualIssuesService.TypeFqnAndMethodName, List<MetadataToken>>> myMetadataMethodsByName;
+    private readonly Lazy<Dictionary<TypeFqnAndMethodName, List<MetadataToken>>> myMetadataMethodsByName;
     private readonly MethodBodyHashesCalculator myMethodBodyHashesCalculator;
 
     public FileSystemPath ModulePath { get; }
@@ -41,11 +43,11 @@ namespace DPA.Core.Session.Metadata
         myLowLevelMetadata = null;
         myPeFile = null;
         MVID = Guid.Empty;
-        myMetadataMethodsByName = new Lazy<Dictionary<ActualIssuesService.TypeFqnAndMethodName, List<MetadataToken>>>(() => new Dictionary<ActualIssuesService.TypeFqnAndMethodName, List<MetadataToken>>());
+        myMetadataMethodsByName = new Lazy<Dictionary<TypeFqnAndMethodName, List<MetadataToken>>>(() => new Dictionary<TypeFqnAndMethodName, List<MetadataToken>>());
         return;
       }
 
-      myMetadataMethodsByName = new Lazy<Dictionary<ActualIssuesService.TypeFqnAndMethodName, List<MetadataToken>>>(GetMethodsByNames);
+      myMetadataMethodsByName = new Lazy<Dictionary<TypeFqnAndMethodName, List<MetadataToken>>>(GetMethodsByNames);
 
       // Compared after loading, so a file changed mid-read is rejected. FileShare.ReadWrite lets
       // other writers keep the file open.
@@ -77,9 +79,9 @@ namespace DPA.Core.Session.Metadata
     /// Keys use "Outer+Inner" type names. The last chain element is the outermost type and
     /// contributes its full name. Overloads share a key, so a key can map to several tokens.
     /// </summary>
-    private Dictionary<ActualIssuesService.TypeFqnAndMethodName, List<MetadataToken>> GetMethodsByNames()
+    private Dictionary<TypeFqnAndMethodName, List<MetadataToken>> GetMethodsByNames()
     {
-      var dictionary = new Dictionary<ActualIssuesService.TypeFqnAndMethodName, List<MetadataToken>>();
+      var dictionary = new Dictionary<TypeFqnAndMethodName, List<MetadataToken>>();
       foreach (var methodDef in myLowLevelMetadata.MethodDefs)
       {
         var methodAttrs = myLowLevelMetadata.GetMethodProperties(methodDef);
@@ -92,7 +94,7 @@ namespace DPA.Core.Session.Metadata
           typeNameBuilder.Append(myLowLevelMetadata.GetTypeDefProperties(nestedChain[i]).TypeName);
         }
 
-        var key = new ActualIssuesService.TypeFqnAndMethodName(typeNameBuilder.ToString(), methodAttrs.Name);
+        var key = new TypeFqnAndMethodName(typeNameBuilder.ToString(), methodAttrs.Name);
         if (!dictionary.TryGetValue(key, out var list))
         {
           list = new List<MetadataToken>();
@@ -160,7 +162,7 @@ namespace DPA.Core.Session.Metadata
       }
     }
 
-    public List<KeyValuePair<MetadataToken, MethodBodyHash>> GetMethodsHashes(ActualIssuesService.TypeFqnAndMethodName typeFqnAndMethodName)
+    public List<KeyValuePair<MetadataToken, MethodBodyHash>> GetMethodsHashes(TypeFqnAndMethodName typeFqnAndMethodName)
     {
       // Must precede the lazy map access, because building the map reads low-level metadata that
       // is null when loading failed.

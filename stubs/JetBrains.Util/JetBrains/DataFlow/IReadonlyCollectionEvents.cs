@@ -16,4 +16,16 @@ public static class ReadonlyCollectionEventsEx
 {
   public static void ForEachItem<T>(this IReadonlyCollectionEvents<T> collection, Lifetime lifetime, Action<Lifetime, T> handler) =>
     collection.View(lifetime, handler);
+
+  // A property that follows the number of items in the collection for the lifetime.
+  public static IProperty<int> CreateCount<T>(this IReadonlyCollectionEvents<T> collection, Lifetime lifetime)
+  {
+    var count = new Property<int>("Count") { Value = 0 };
+    collection.View(lifetime, (itemLifetime, _) =>
+    {
+      count.Value++;
+      itemLifetime.OnTermination(() => count.Value--);
+    });
+    return count;
+  }
 }

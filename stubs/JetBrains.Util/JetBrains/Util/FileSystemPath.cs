@@ -68,6 +68,8 @@ namespace JetBrains.Util
 
     public bool ExistsFile => !IsEmpty && File.Exists(FullPath);
 
+    public DateTime FileModificationTimeUtc => File.GetLastWriteTimeUtc(FullPath);
+
     public static FileSystemPath Parse(string path, FileSystemPathInternStrategy internStrategy) => Parse(path);
 
     public string NameWithoutExtension => Path.GetFileNameWithoutExtension(FullPath);

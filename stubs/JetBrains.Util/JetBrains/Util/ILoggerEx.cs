@@ -9,6 +9,9 @@ namespace JetBrains.Util
     /// <summary>A logger whose category is this one's with the name added.</summary>
     public static ILogger GetSublogger(this ILogger logger, string name) => JetBrains.Util.Logging.Logger.GetLogger($"{logger.Category} [{name}]");
 
+    public static void Warn(this ILogger logger, Exception exception, ExceptionOrigin origin, string message) =>
+      JetBrains.Diagnostics.LogEx.Warn(logger, exception, message);
+
     public static void Warn(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
 
     /// <summary>The logger when it writes warnings, else null.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using DPA.Core.Model;
@@ -28,6 +29,13 @@ namespace DPA.Core.Storage.Impl.Util
     public static readonly IUnsafeMarshaller<DalDocument> Document = new Marshaller<DalDocument>(
       (w, v) => { Write(w, v.Url); Write(w, v.ChecksumAlgorithmId); WriteArray(w, v.Checksum ?? Array.Empty<byte>()); },
       r => new DalDocument(Read<StringId>(r), Read<Guid>(r), ReadArray<byte>(r)));
+
+    public static readonly IUnsafeMarshaller<MethodInstanceId[]> MethodInstanceIds =
+      new Marshaller<MethodInstanceId[]>(WriteArray, ReadArray<MethodInstanceId>);
+
+    public static readonly IUnsafeMarshaller<KeyValuePair<JetBrains.Metadata.Access.MetadataToken, MethodBodyHash>[]> MethodBodyHashes =
+      new Marshaller<KeyValuePair<JetBrains.Metadata.Access.MetadataToken, MethodBodyHash>[]>(WriteArray,
+        ReadArray<KeyValuePair<JetBrains.Metadata.Access.MetadataToken, MethodBodyHash>>);
 
     private static void Write<T>(UnsafeWriter writer, T value) where T : unmanaged
     {

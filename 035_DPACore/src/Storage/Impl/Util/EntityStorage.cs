@@ -59,6 +59,17 @@ namespace DPA.Core.Storage.Impl.Util
         return myMap[id];
     }
 
+    public void Update(TId id, TValue value)
+    {
+      lock (myMap)
+      {
+        if (myMap.TryGetValue(id, out var old))
+          myIdsByValue.Remove(Key(old));
+        myMap[id] = value;
+        myIdsByValue[Key(value)] = id;
+      }
+    }
+
     public void Remove(TId id)
     {
       lock (myMap)

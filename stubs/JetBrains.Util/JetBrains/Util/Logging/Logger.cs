@@ -20,6 +20,8 @@ namespace JetBrains.Util.Logging
     /// <summary>Logs the exception at the warning level without passing it on.</summary>
     public static void LogExceptionSilently(Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.WARN, exception.Message, exception);
 
+    public static void LogException(Exception exception) => LogException(exception.Message, exception);
+
     public static void LogException(string message, Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.ERROR, message, exception);
     /// <summary>Runs the action; an exception is logged as an error and swallowed.</summary>
     public static void Catch(Action action)

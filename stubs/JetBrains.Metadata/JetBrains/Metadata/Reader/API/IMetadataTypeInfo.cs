@@ -14,6 +14,7 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataMethod[] GetMethods();
     IMetadataProperty[] GetProperties();
     string FullName { get; }
+    string FullyQualifiedName { get; }
     IMetadataType ToClassType();
   }
 }

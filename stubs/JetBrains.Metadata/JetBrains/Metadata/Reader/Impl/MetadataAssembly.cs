@@ -107,6 +107,7 @@ namespace JetBrains.Metadata.Reader.Impl
       }
 
       public string FullName { get; }
+      public string FullyQualifiedName => FullName;
       public IMetadataType ToClassType() => this;
       public IMetadataTypeInfo Type => this;
       public IMetadataType[] Arguments => System.Array.Empty<IMetadataType>();

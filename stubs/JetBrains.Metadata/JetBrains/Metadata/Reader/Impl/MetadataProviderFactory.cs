@@ -1,8 +1,8 @@
-// Stand-in for the host metadata reader's provider factory; this stand-in reads each file alone and needs no provider.
+// Stand-in for the host metadata reader's provider factory; this stand-in reads each file alone.
 namespace JetBrains.Metadata.Reader.Impl
 {
   public static class MetadataProviderFactory
   {
-    public static readonly object DefaultProvider = new object();
+    public static readonly MetadataProvider DefaultProvider = new MetadataProvider();
   }
 }

@@ -13,6 +13,11 @@ public static class CombineEx
   public static IDataProvider<TResult> Combine<T1, T2, TResult>(IDataProvider<T1> first, IDataProvider<T2> second,
     Func<T1, T2, TResult> combine) => first.Combine(second, combine);
 
+  public static IAsyncDataProvider<TResult> Combine<T1, T2, T3, T4, TResult>(IAsyncDataProvider<T1> first, IAsyncDataProvider<T2> second,
+    IAsyncDataProvider<T3> third, IAsyncDataProvider<T4> fourth, Func<T1, T2, T3, T4, TResult> combine) =>
+    first.Combine(second, (a, b) => (a, b)).Combine(third.Combine(fourth, (c, d) => (c, d)),
+      (ab, cd) => combine(ab.a, ab.b, cd.c, cd.d));
+
   /// <summary>The source as an asynchronous pipe.</summary>
   public static IAsyncDataProvider<T> Switch<T>(this IDataProvider<T> source) => source as IAsyncDataProvider<T> ?? new AsyncProvider<T>(source);
 

@@ -1,0 +1,29 @@
+// Stand-in for the host metadata reader's provider of assemblies' metadata; System.Reflection.Metadata reads each file.
+using System.IO;
+using System.Reflection.Metadata;
+using System.Reflection.PortableExecutable;
+using JetBrains.Metadata.Access;
+using JetBrains.Util;
+
+namespace JetBrains.Metadata.Reader.Impl
+{
+  public class MetadataProvider
+  {
+    public IMetadataAccess GetFromFile(VirtualFileSystemPath path) => new FileAccess(File.OpenRead(path.FullPath));
+
+    private sealed class FileAccess : IMetadataAccess
+    {
+      private readonly PEReader myPeReader;
+
+      public FileAccess(Stream stream)
+      {
+        myPeReader = new PEReader(stream);
+        Reader = myPeReader.GetMetadataReader();
+      }
+
+      public MetadataReader Reader { get; }
+
+      public void Dispose() => myPeReader.Dispose();
+    }
+  }
+}

@@ -6,12 +6,13 @@ namespace JetBrains.Collections
 {
   public static class CollectionEx
   {
-    /// <summary>The dictionary's entries in the comparison's order.</summary>
-    public static List<KeyValuePair<TKey, TValue>> Sort<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, System.Comparison<KeyValuePair<TKey, TValue>> comparison)
+    /// <summary>The sum of unsigned 64-bit values, which the standard Sum lacks.</summary>
+    public static ulong Sum<T>(this IEnumerable<T> source, System.Func<T, ulong> selector)
     {
-      var list = new List<KeyValuePair<TKey, TValue>>(dictionary);
-      list.Sort(comparison);
-      return list;
+      ulong sum = 0;
+      foreach (var item in source)
+        sum = checked(sum + selector(item));
+      return sum;
     }
 
     public static int ContentHashCode<T>(this IEnumerable<T> items)

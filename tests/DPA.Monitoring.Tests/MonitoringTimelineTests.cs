@@ -1,0 +1,48 @@
+using System;
+using Stopwatch = System.Diagnostics.Stopwatch;
+using System.Threading;
+using DPA.Core.ControllerScope;
+using DPA.Core.Processing.Impl.ProcessTree;
+using DPA.Core.Session;
+using DPA.Core.Settings;
+using DPA.Core.SolutionComponents;
+using DPA.Monitoring.DataTypes;
+using DPA.Monitoring.Services;
+using DPA.Monitoring.Services.EventHandlers;
+using JetBrains.Lifetimes;
+using JetBrains.Rider.Model;
+
+namespace DPA.Monitoring.Tests
+{
+  public class MonitoringTimelineTests
+  {
+    // Job 4: a monitored process's CPU and memory arrive in the session's timeline at the timer's pace.
+    [Fact]
+    public void CpuAndMemoryArriveInTheTimelineAtTheTimersPace()
+    {
+      using var lifetime = new LifetimeDefinition();
+      var pid = Environment.ProcessId;
+      var processLifetime = new ProcessLifetime(lifetime.Lifetime, new ProcessStartInfo(pid, DateTime.Now, 1, "app", false, null, default));
+      var timer = new TimerService(lifetime.Lifetime);
+      var controlEvents = new ControlEvents();
+      var container = new MonitoringSessionDataContainer(lifetime.Lifetime, default, Fake<IMonitoringSharedSettings>.Create(), processLifetime,
+        new MonitoringDataContainer(lifetime.Lifetime, new DpaRiderModel()), new ProtocolSession(1, false),
+        new ClrSessionTickCalculator(lifetime.Lifetime, controlEvents), Fake<IMonitoringSessionStatistics>.Create(), controlEvents, timer,
+        Fake<IStreamingStorage>.Create());
+      new CpuAndMemoryEventHandler(lifetime.Lifetime, container, processLifetime, timer);
+
+      var stopwatch = Stopwatch.StartNew();
+      while (container.Timeline.GetEvents(EventKinds.MemoryUsage).Count < 3 && stopwatch.Elapsed < TimeSpan.FromSeconds(10))
+        Thread.Sleep(50);
+      var elapsed = stopwatch.Elapsed;
+
+      var memory = container.Timeline.GetEvents(EventKinds.MemoryUsage);
+      Assert.True(memory.Count >= 3);
+      Assert.True(memory[^1].Value.Value > 0);
+      Assert.True(memory[^1].Start > memory[0].Start);
+      Assert.True(container.Timeline.GetEvents(EventKinds.CpuUsage).Count >= 3);
+      // 30 ticks a second, so three samples take at least two tick intervals
+      Assert.True(elapsed >= TimeSpan.FromSeconds(2.0 / 30));
+    }
+  }
+}

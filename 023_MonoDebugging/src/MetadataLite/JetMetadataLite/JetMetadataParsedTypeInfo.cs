@@ -22,6 +22,7 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
     }
 
     public string FullName { get; }
+    public string FullyQualifiedName => FullName;
     public AssemblyNameInfo DeclaringAssemblyName { get; }
     public IMetadataTypeParameter[] TypeParameters { get; }
     public string Name => FullName.Substring(Math.Max(FullName.LastIndexOf('.'), FullName.LastIndexOf('+')) + 1);

@@ -1,12 +1,23 @@
-// Plays the IDE's and the collector's side of the dynamic program analysis: gives the solution scope its DPA
-// folder, builds the storage the way the solution scope registers it (ids handed out persist across runs), and
-// feeds a session's runtime events to its inspections, prints the suspicions they find with their stacks, and
-// matches them against the issues stored in the folder (a second run finds the same issues again).
+// Plays the IDE's and the collector's side of the dynamic program analysis: builds the solution scope over its DPA
+// folder (ids handed out persist across runs) and the processing scope of a build configuration, feeds a session's
+// runtime events to its inspections, prints the suspicions they find with their stacks and the issues they match
+// in the folder (a second run finds the same issues again), then the ready issues over the thresholds, with a
+// threshold lowered and a method filtered out.
 using System;
 using System.Collections.Generic;
 using DPA.Core.Assembler;
 using JetBrains.Common.Util.DataPipes;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using DPA.Core.ShellComponents;
+using System.Threading;
+using DPA.Core.Presentation;
+using DPA.Core.Processing;
+using DPA.Core.SolutionComponents.DPA;
+using DPA.Core.Util;
+using DPA.Core.Util.Tasks;
+using JetBrains.Collections.Viewable;
 using BeatyBit.Armature;
 using BeatyBit.Armature.Core;
 using DPA.Core.DataCollector.Dal;
@@ -27,6 +38,7 @@ using DPA.Core.Processing.Impl;
 using DPA.Core.Processing.Impl.SuspicionMatcherService;
 using DPA.Core.Processing.Impl.SuspicionMatcherService.Matchers;
 using DPA.Core.Session.Impl.Inspections;
+using DPA.Core.Storage.Dal;
 using DPA.Core.Storage.Dal.Issues;
 using DPA.Core.Model.Issues;
 using DPA.Core.Session.Impl.Inspections.MemoryAllocations;
@@ -55,57 +67,60 @@ namespace Host.Jobs
       using (var definition = new LifetimeDefinition())
       {
         var lifetime = definition.Lifetime;
-        var builder = new Builder("SolutionScope", new[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
-        builder.Treat<Lifetime>().AsInstance(lifetime);
-        builder.Treat<IStorageLocation>().AsInstance(new FolderStorageLocation(Path.GetFullPath(args[0])));
-        // As the solution scope registers them.
-        builder.Treat<IStorage>().AsCreated<DPA.Core.Storage.Impl.Storage>().AsSingleton(lifetime);
-        builder.Treat<IStorageScope>().AsCreatedWith(() => builder.Build<IStorage>());
-        builder.Treat<IIdGenerator>().AsCreated<IdGenerator>().AsSingleton(lifetime);
+        // The shell's part: the schedulers the DPA scopes run their work on.
+        var shell = new Builder("Shell", new object[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
+        shell.Treat<Lifetime>().AsInstance(lifetime);
+        shell.Treat<ITaskSchedulerManager>().AsCreated<TaskSchedulerManager>().AsSingleton(lifetime);
+        shell.Treat<PrioritySchedulers>().AsIs().AsSingleton(lifetime);
+        shell.Treat<ISolutionStatistics>().AsInstance(new SolutionStatistics(DispatchProxy.Create<IDpaUsagesCollector, UsagesNotCollected>()));
+        var settings = new HostDpaSettings();
+        var solution = new SolutionScope(lifetime, new MainThreadLifetime(lifetime),
+          new HostDpaScopeConfigurator(Path.GetFullPath(args[0]), settings), shell);
 
-        var ids = builder.Build<IIdGenerator>();
+        var ids = solution.Builder.Build<IIdGenerator>();
         Console.WriteLine($"session {ids.NextSessionId()}, issue {ids.NextIssueId()}, occurrence {ids.NextSuspicionId()}");
 
         var configuration = new BuildConfigurationInfo(new BuildConfigurationId("Debug|Any CPU"), "Debug");
-        var scope = builder.Build<IStorage>().GetBuildConfigurationStorageScope(configuration);
-        var configurationIds = new IdGenerator(scope, lifetime);
-        Console.WriteLine($"{configuration.Name}: session {configurationIds.NextSessionId()}");
+        var processing = solution.GetOrCreateProcessingScopeImpl(configuration).Result.Builder;
+        var matchers = processing.Build<ISuspicionMatcherService>();
+        matchers.OnNewIssue.Advise(lifetime, issue => PrintIssue("new issue", issue));
+        matchers.OnExistingIssue.Advise(lifetime, issue => PrintIssue("stored issue found again", issue));
 
-        // As the processing scope registers them for the build configuration, one matcher per issue type.
-        var strings = new StringStorage(scope, ids);
-        var metadataCache = new MetadataCache(new MetadataStorage(scope, ids), strings);
-        var suspicionCache = new SuspicionCache(metadataCache, new SuspicionStorage(scope, ids), strings);
-        var issueStorage = new IssueStorage(scope);
-        ISuspicionMatcher Allocations(IssueType type) => new SuspicionMatcher<AllocationIssuePayload, AllocationOccurrencePayload>(
-          new AllocationIssuePersistenceHelper(suspicionCache, issueStorage, new IssuePayloadStorage<AllocationDalIssuePayload>(scope, ids, type),
-            new OccurrenceStorage<AllocationDalOccurrencePayload>(scope, ids, type), strings, type));
-        var matchers = new Dictionary<IssueType, ISuspicionMatcher>
-        {
-          [IssueType.AllocationClosure] = Allocations(IssueType.AllocationClosure),
-          [IssueType.AllocationLoh] = Allocations(IssueType.AllocationLoh),
-          [IssueType.AllocationTopSoh] = Allocations(IssueType.AllocationTopSoh),
-          [IssueType.SqlCommandCount] = new SuspicionMatcher<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>(
-            new SqlCommandCountIssuePersistenceHelper(suspicionCache, issueStorage,
-              new IssuePayloadStorage<SqlCommandTextDalIssuePayload>(scope, ids, IssueType.SqlCommandCount),
-              new OccurrenceStorage<TotalCountDalOccurrencePayload>(scope, ids, IssueType.SqlCommandCount), strings,
-              IssueType.SqlCommandCount))
-        };
-        foreach (var matcher in matchers.Values)
-        {
-          matcher.OnNewIssue.Advise(lifetime, issue => PrintIssue("new issue", issue));
-          matcher.OnExistingIssue.Advise(lifetime, issue => PrintIssue("stored issue found again", issue));
-        }
+        // As the backend starts its processing scope: the stored issues load, then the scope is ready.
+        var ready = processing.Build<IReadyIssuesProvider>();
+        processing.Build<IActualIssuesService>().LoadActualIssues(CancellationToken.None);
+        processing.Build<IAsyncDataController<ProcessingState>>().Value = ProcessingState.Ready;
+        PrintReadyIssues("ready issues stored by earlier runs", ready, 0);
 
-        FeedSession(lifetime, matchers);
+        FeedSession(lifetime, processing.Build<IActiveSessionsEvents>());
+        PrintReadyIssues($"ready issues over the thresholds (closure {settings.Thresholds.Value[IssueType.AllocationClosure]} bytes)", ready, 2);
+
+        settings.SetThreshold(IssueType.AllocationClosure, 100 * 1024);
+        PrintReadyIssues("closure threshold lowered to 100 KB", ready, 3);
+
+        settings.Filter.Value = new FilterState(new List<IssueFilter>(), new List<IssueFilter> { new IssueFilter("*", "*", "*", "ReadReport") });
+        PrintReadyIssues("methods named ReadReport filtered out", ready, 2);
       }
       Console.WriteLine($"stored in {Path.GetFullPath(args[0])}");
       return 0;
     }
 
+    // The ready issues once the provider is ready and holds the expected count (their filters run on the schedulers).
+    private static void PrintReadyIssues(string what, IReadyIssuesProvider ready, int expected)
+    {
+      var state = ProcessingState.Processing;
+      ready.State.Subscribe(Lifetime.Eternal, value => state = value);
+      for (var i = 0; i < 250 && (state != ProcessingState.Ready || ready.ActualIssues.Count != expected); i++)
+        Thread.Sleep(20);
+      Console.WriteLine($"{what}: {ready.ActualIssues.Count} ({state})");
+      foreach (var issue in ready.ActualIssues.Values.OrderBy(issue => issue.Type.ToString()))
+        Console.WriteLine($"  {issue.IssueId} {issue.Type} in {issue.StackTrace.StackFrames[0].Method.NameParts}, last {issue.LastOccurrence.Metric}");
+    }
+
     // A data session as the data session scope registers it: the collector (played by DpaCollector) writes the
     // session's streaming storage, the runtime events reach the inspections, which resolve their stacks through
     // the call tree when streaming finishes.
-    private static void FeedSession(Lifetime lifetime, Dictionary<IssueType, ISuspicionMatcher> matchers)
+    private static void FeedSession(Lifetime lifetime, IActiveSessionsEvents activeSessions)
     {
       var builder = new Builder("DataSessionScope", new[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
       builder.Treat<Lifetime>().AsInstance(lifetime);
@@ -144,12 +159,16 @@ namespace Host.Jobs
           [IssueType.SqlCommandCount] = new SqlCommandCountInspection(lifetime, events, sessionId, callTree)
         }));
       var session = new InspectedSession(sessionId, modules, new SessionMetadata(modules, methods), inspector.OnSuspicion);
-      inspector.OnSuspicion.Advise(lifetime, suspicion =>
+      inspector.OnSuspicion.Advise(lifetime, suspicion => PrintSuspicion(suspicion, methods, modules));
+      // As the processing scope keeps its sessions: active until their inspections are done.
+      activeSessions.Sessions.Add(session);
+      inspector.ProcessingState.Advise(lifetime, state =>
       {
-        PrintSuspicion(suspicion, methods, modules);
-        matchers[suspicion.IssueType].HandleSuspicion(suspicion, session);
+        Console.WriteLine($"inspections: {state}");
+        if (state != ProcessingState.Ready) return;
+        session.Finish();
+        activeSessions.Sessions.Remove(session);
       });
-      inspector.ProcessingState.Advise(lifetime, state => Console.WriteLine($"inspections: {state}"));
 
       const uint thread = 7;
       clrEvents.SessionStarted.Fire(new SessionStarted(Environment.ProcessId, true, 10_000_000, DateTime.UtcNow, 0));
@@ -213,9 +232,128 @@ namespace Host.Jobs
       public ISessionModules Modules { get; }
       public JetBrains.Collections.Viewable.ISignal<Suspicion> OnSuspicion { get; }
       public ISessionMetadata Metadata { get; }
-      public event Action EvSessionFinished { add { } remove { } }
+      public event Action EvSessionFinished;
+      public void Finish() => EvSessionFinished?.Invoke();
       public SessionId Id { get; }
       public SessionInfo Info { get; } = new SessionInfo(Environment.ProcessPath, DateTime.UtcNow);
+    }
+
+    // Plays the backend's scope configurator: the DPA folder and the settings the IDE holds, and the processing
+    // scope's components as the backend registers them, with matchers and persistence for the issue types fed here.
+    private class HostDpaScopeConfigurator : IDpaScopeConfigurator
+    {
+      private static readonly IssueType[] ourIssueTypes =
+        { IssueType.AllocationClosure, IssueType.AllocationLoh, IssueType.AllocationTopSoh, IssueType.SqlCommandCount };
+      private readonly string myFolder;
+      private readonly HostDpaSettings mySettings;
+
+      public HostDpaScopeConfigurator(string folder, HostDpaSettings settings)
+      {
+        myFolder = folder;
+        mySettings = settings;
+      }
+
+      public void SetupSolutionScope(SolutionScope scope, Lifetime lifetime)
+      {
+        scope.Builder.TreatOverride<IScopeRunner>().AsCreated<OnPlaceScopeRunner>().AsSingleton(lifetime);
+        scope.Builder.Treat<IStorageLocation>().AsInstance(new FolderStorageLocation(myFolder));
+        scope.Builder.Treat<IThresholdSettings>().AsInstance(mySettings);
+        scope.Builder.Treat<IOutdateSettings>().AsInstance(mySettings);
+        scope.Builder.Treat<IEnableInspectionsSettings>().AsInstance(mySettings);
+        scope.Builder.Treat<IFilterSettings>().AsInstance(mySettings);
+      }
+
+      public void SetupProcessingScope(ProcessingScope scope, Lifetime lifetime)
+      {
+        var builder = scope.Builder;
+        var high = ForParameter.OfType<ITaskScheduler>().UseTag(SchedulerPriorityTokens.SchedulerHighPriorityToken);
+        builder.Treat<IMetadataStorage>().AsCreated<MetadataStorage>().AsSingleton(lifetime);
+        builder.Treat<IMetadataCache>().AsCreated<MetadataCache>().AsSingleton(lifetime);
+        builder.Treat<ISuspicionStorage>().AsCreated<SuspicionStorage>().AsSingleton(lifetime);
+        builder.Treat<ISuspicionCache>().AsCreated<SuspicionCache>().AsSingleton(lifetime);
+        builder.Treat<IIssueStorage>().AsCreated<IssueStorage>().AsSingleton(lifetime);
+        builder.Treat<IOutdaterArchiveStorage>().AsCreated<OutdaterArchiveStorage>().AsSingleton(lifetime);
+        builder.Treat<IStorageScope>().AsCreatedWith<IStorage, BuildConfigurationInfo>((storage, info) =>
+          storage.GetBuildConfigurationStorageScope(info)).AsSingleton(lifetime);
+        builder.Treat<IAsyncDataController<ProcessingState>>().AsInstance(DataProviders.CreateAsync(ProcessingState.Processing));
+        builder.Treat<SuspicionMatcherService>().AsIs().AsSingleton(lifetime);
+        builder.Treat<ISuspicionMatcherService>().As<SuspicionMatcherService>();
+        builder.Treat<IEnabledInspectionsService>().AsCreated<EnabledInspectionsService>().UsingArguments(high).AsSingleton(lifetime);
+        builder.Treat<IActualIssuesOverThreshold>().AsCreated<ActualIssuesOverThreshold>().UsingArguments(high).AsSingleton(lifetime);
+        builder.Treat<IIssuesFilterService>().AsCreated<IssuesFilterService>().UsingArguments(high).AsSingleton(lifetime);
+        builder.Treat<IActualIssuesService>().AsCreated<DPA.Core.Processing.Impl.ActualIssuesService.ActualIssuesService>().AsSingleton(lifetime);
+        builder.Treat<IReadyIssuesProvider>().AsCreated<ReadyIssuesProvider>().UsingArguments(high).AsSingleton(lifetime);
+        builder.Treat<IInspectingRelevanceThreshold>().As<RelevanceThreshold>();
+        builder.Treat<IPresentingRelevanceThreshold>().As<RelevanceThreshold>();
+        builder.Treat<RelevanceThreshold>().AsIs().AsSingleton(lifetime);
+        builder.Treat<IActiveSessionsFacade>().As<ActiveSessions>();
+        builder.Treat<IActiveSessionsEvents>().As<ActiveSessions>();
+        builder.Treat<ActiveSessions>().AsCreated<ActiveSessions>().AsSingleton(lifetime);
+
+        foreach (var type in ourIssueTypes)
+        {
+          var typeBuilder = scope.GetIssueTypeScopeBuilder(type).Builder;
+          if (type == IssueType.SqlCommandCount)
+          {
+            typeBuilder.Treat<IIssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsCreated<IssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsSingleton(lifetime);
+            typeBuilder.Treat<IOccurrenceStorage<DalOccurrence<TotalCountDalOccurrencePayload>>>().AsCreated<OccurrenceStorage<TotalCountDalOccurrencePayload>>().AsSingleton(lifetime);
+            typeBuilder.Treat<IIssuePersistenceHelper<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>>().AsCreated<SqlCommandCountIssuePersistenceHelper>().AsSingleton(lifetime);
+            typeBuilder.Treat<IIssuePersistenceHelper>().As<IIssuePersistenceHelper<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>>();
+            typeBuilder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>>().AsSingleton(lifetime);
+            continue;
+          }
+          typeBuilder.Treat<IIssuePayloadStorage<AllocationDalIssuePayload>>().AsCreated<IssuePayloadStorage<AllocationDalIssuePayload>>().AsSingleton(lifetime);
+          typeBuilder.Treat<IOccurrenceStorage<DalOccurrence<AllocationDalOccurrencePayload>>>().AsCreated<OccurrenceStorage<AllocationDalOccurrencePayload>>().AsSingleton(lifetime);
+          typeBuilder.Treat<IIssuePersistenceHelper<AllocationIssuePayload, AllocationOccurrencePayload>>().AsCreated<AllocationIssuePersistenceHelper>().AsSingleton(lifetime);
+          typeBuilder.Treat<IIssuePersistenceHelper>().As<IIssuePersistenceHelper<AllocationIssuePayload, AllocationOccurrencePayload>>();
+          typeBuilder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher<AllocationIssuePayload, AllocationOccurrencePayload>>().AsSingleton(lifetime);
+        }
+        builder.Treat<IIssueTypeServiceLocator<ISuspicionMatcher>>().AsCreatedWith(() => Locator<ISuspicionMatcher>(scope)).AsSingleton(lifetime);
+        builder.Treat<IIssueTypeServiceLocator<IIssuePersistenceHelper>>().AsCreatedWith(() => Locator<IIssuePersistenceHelper>(scope)).AsSingleton(lifetime);
+      }
+
+      private static IssueTypeServiceLocator<T> Locator<T>(ProcessingScope scope) =>
+        new IssueTypeServiceLocator<T>(ourIssueTypes.ToDictionary(type => type, type => scope.GetIssueTypeScopeBuilder(type).Builder.Build<T>()));
+
+      public void SetupPresentationScope(PresentationScope scope, Lifetime lifetime) => throw new NotSupportedException();
+    }
+
+    // The IDE's usage statistics, which this host does not collect.
+    public class UsagesNotCollected : DispatchProxy
+    {
+      protected override object Invoke(MethodInfo method, object[] args) =>
+        method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+    }
+
+    // The DPA settings as the IDE's settings pages hold them.
+    private class HostDpaSettings : IThresholdSettings, IOutdateSettings, IEnableInspectionsSettings, IFilterSettings
+    {
+      private readonly ViewableProperty<IReadOnlyDictionary<IssueType, long>> myThresholds = new(new Dictionary<IssueType, long>
+      {
+        [IssueType.AllocationClosure] = 1024 * 1024, [IssueType.AllocationLoh] = 1024 * 1024,
+        [IssueType.AllocationTopSoh] = 1024 * 1024, [IssueType.SqlCommandCount] = 3
+      });
+
+      public readonly ViewableProperty<FilterState> Filter = new(new FilterState(new List<IssueFilter>(), new List<IssueFilter>()));
+
+      public IReadonlyProperty<IReadOnlyDictionary<IssueType, long>> Thresholds => myThresholds;
+      public void SetThreshold(IssueType type, long modelValue) =>
+        myThresholds.Value = new Dictionary<IssueType, long>(myThresholds.Value) { [type] = modelValue };
+
+      public IReadonlyProperty<TimeSpan?> AspIssuesOutdateTimeout { get; } = new ViewableProperty<TimeSpan?>(null);
+      public bool TryGetOutdateTimeout(IssueType issueType, out TimeSpan timeout)
+      {
+        timeout = default;
+        return false;
+      }
+
+      public IReadonlyProperty<IReadOnlyDictionary<IssueType, bool>> RequestedInspections => EnabledInspections;
+      public IReadonlyProperty<IReadOnlyDictionary<IssueType, bool>> EnabledInspections { get; } =
+        new ViewableProperty<IReadOnlyDictionary<IssueType, bool>>(Enum.GetValues<IssueType>().ToDictionary(type => type, _ => true));
+      public IReadonlyProperty<bool> EnableAllocationsUnderDebugging { get; } = new ViewableProperty<bool>(true);
+      public void SetEnable(IssueType type, bool value) => throw new NotSupportedException();
+
+      IReadonlyProperty<FilterState> IFilterSettings.FilterState => Filter;
     }
 
     private class FolderStorageLocation : IStorageLocation

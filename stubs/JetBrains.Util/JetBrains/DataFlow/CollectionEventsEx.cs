@@ -24,6 +24,10 @@ namespace JetBrains.DataFlow
       });
     }
 
+    // The same for every item of source.
+    public static void FlowInto<TSource, TTarget>(this ICollectionEvents<TSource> source, Lifetime lifetime,
+      ICollection<TTarget> target, Func<TSource, TTarget> convert) => source.FlowInto(lifetime, target, convert, _ => true);
+
     /// <summary>Runs the handler for each item, present and added later, with a lifetime that ends when the item is removed; from any thread.</summary>
     public static void ForEachItemFreeThreaded<T>(this ICollectionEvents<T> collection, Lifetime lifetime, Action<Lifetime, T> handler)
     {

@@ -23,5 +23,8 @@ public interface IShellLocks : IThreading
   // The same under the read lock, which is not modelled.
   Task StartMainRead(Lifetime lifetime, Action action) => StartMainUnguarded(lifetime, action);
 
+  // Runs the asynchronous action on the thread pool while the lifetime lives.
+  Task StartBackgroundAsync(Lifetime lifetime, Func<Task> action) => lifetime.StartAsync(TaskScheduler.Default, action);
+
   void Queue(Lifetime lifetime, string name, Action action) => ExecuteOrQueue(lifetime, name, action);
 }

@@ -2,7 +2,7 @@ using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using BeatyBit.Armature;
 using DPA.Core.Assembler;
-using DPA.Core.Constants;
+using BeatyBit.Armature.Core;
 using DPA.Core.ControllerScope;
 using DPA.Core.DataSessionScope;
 using DPA.Core.Processing;

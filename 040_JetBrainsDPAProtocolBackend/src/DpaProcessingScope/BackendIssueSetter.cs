@@ -3,7 +3,6 @@ using System.Threading;
 using DPA.Core.Assembler;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
-using DPA.Core.Monitoring.Issues;
 using DPA.Core.Processing;
 using DPA.Core.Util.Tasks;
 using JetBrains.Annotations;

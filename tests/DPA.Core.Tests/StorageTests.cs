@@ -3,6 +3,7 @@ using System.IO;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
 using DPA.Core.Storage;
+using DPA.Core.Storage.Dal;
 using DPA.Core.Storage.Impl;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
@@ -74,6 +75,27 @@ namespace DPA.Core.Tests
           .GetMap("Map", UnsafeMarshallers.UnicodeStringMarshaller, UnsafeMarshallers.LongMarshaller).ContainsKey("a")));
       Assert.True(inDebug);
       Assert.False(inRelease);
+    }
+    [Fact]
+    public void ActiveIssuesAndTheirMethodInstancesStayUntilOutdated()
+    {
+      Run((storage, lifetime) =>
+      {
+        var archive = new OutdaterArchiveStorage(storage, new IdGenerator(storage, lifetime));
+        var module = archive.CreateModuleInstance(new DalModuleInstance(Guid.NewGuid(), new StringId(1)));
+        var instance = archive.CreateMethodInstance(new DalMethodInstance(new StringId(2), new StringId(3), module, new MethodBodyHash(42)));
+        archive.AddActiveIssue(new IssueId(7), IssueType.AllocationLoh, new[] { instance });
+        return 0;
+      });
+      Run((storage, lifetime) =>
+      {
+        var archive = new OutdaterArchiveStorage(storage, new IdGenerator(storage, lifetime));
+        Assert.Equal(IssueType.AllocationLoh, Assert.Single(archive.EnumerateActiveIssues()).Value);
+        Assert.Equal(new MethodBodyHash(42), archive.GetMethodInstance(Assert.Single(archive.GetMethodInstances(new IssueId(7)))).MethodBodyHash);
+        archive.OutdateIssue(new IssueId(7));
+        return 0;
+      });
+      Assert.Empty(Run((storage, lifetime) => new OutdaterArchiveStorage(storage, new IdGenerator(storage, lifetime)).EnumerateActiveIssues()));
     }
   }
 }

@@ -6,6 +6,15 @@ namespace JetBrains.Collections
 {
   public static class CollectionEx
   {
+    /// <summary>The sum of unsigned 64-bit values, which the standard Sum lacks.</summary>
+    public static ulong Sum<T>(this IEnumerable<T> source, System.Func<T, ulong> selector)
+    {
+      ulong sum = 0;
+      foreach (var item in source)
+        sum = checked(sum + selector(item));
+      return sum;
+    }
+
     public static int ContentHashCode<T>(this IEnumerable<T> items)
     {
       unchecked

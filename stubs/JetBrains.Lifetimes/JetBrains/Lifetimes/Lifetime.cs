@@ -128,6 +128,9 @@ namespace JetBrains.Lifetimes
       return true;
     }
 
+    /// <summary>Runs <paramref name="opening"/> and schedules <paramref name="closing"/> unless this lifetime has ended; false when it has.</summary>
+    public bool TryBracket<T>(Func<T> opening, Action closing, bool wrapExceptions) => TryBracket(() => opening(), closing);
+
     /// <summary>Runs <paramref name="action"/> unless this lifetime has ended; termination waits for it.</summary>
     public bool TryExecute(Action action)
     {
@@ -150,6 +153,13 @@ namespace JetBrains.Lifetimes
 
     public Task StartAsync(TaskScheduler scheduler, Func<Task> action) =>
       Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler).Unwrap();
+
+    /// <summary>Runs <paramref name="action"/> as a task that this lifetime's termination waits for.</summary>
+    public Task StartAttachedAsync(TaskScheduler scheduler, Func<Task> action, TaskCreationOptions options)
+    {
+      var lifetime = this;
+      return Task.Factory.StartNew(() => lifetime.ExecuteAsync(action), ToCancellationToken(), options, scheduler).Unwrap();
+    }
 
     public static void Using(Action<Lifetime> action)
     {

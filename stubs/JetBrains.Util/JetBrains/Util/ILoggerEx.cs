@@ -9,10 +9,15 @@ namespace JetBrains.Util
     /// <summary>A logger whose category is this one's with the name added.</summary>
     public static ILogger GetSublogger(this ILogger logger, string name) => JetBrains.Util.Logging.Logger.GetLogger($"{logger.Category} [{name}]");
 
+    public static void Warn(this ILogger logger, Exception exception, ExceptionOrigin origin, string message) =>
+      JetBrains.Diagnostics.LogEx.Warn(logger, exception, message);
+
     public static void Warn(this ILogger logger, string message) => JetBrains.Diagnostics.LogEx.Warn(logger, message);
 
     /// <summary>The logger when it writes warnings, else null.</summary>
     public static ILogger? WhenWarn(this ILogger logger) => logger.IsEnabled(LoggingLevel.WARN) ? logger : null;
+
+    public static void Warn(this ILogger logger, Exception exception, string message = null) => logger.Log(LoggingLevel.WARN, message ?? exception.Message, exception);
 
     public static void Warn(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.WARN, string.Format(format, args));
 

@@ -54,7 +54,7 @@ namespace Host.Jobs
   {
     public string Name => "dpa";
 
-    public string Usage => "<folder>: DPA storage in the folder (ids go on from the last run); a session's suspicions with their stacks, stored as issues";
+    public string Usage => "<folder>: DPA storage in the folder (ids go on from the last run); a session's suspicions with their stacks, stored as issues; the ready issues over the thresholds, a threshold lowered, a method filtered out";
 
     public int Run(string[] args)
     {

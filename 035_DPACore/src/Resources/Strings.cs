@@ -71,5 +71,12 @@ namespace DPA.Core.Resources
     public static string EnableHighlightingsActionText => Get(nameof(EnableHighlightingsActionText));
     public static string DisableHighlightingsActionText => Get(nameof(DisableHighlightingsActionText));
     public static string DynamicProgramAnalysisHighlighterIssue_Text => Get(nameof(DynamicProgramAnalysisHighlighterIssue_Text));
+    public static string DynamicProgramAnalysis => Get(nameof(DynamicProgramAnalysis));
+    public static string DpaStatus_IsReady_Template => Get(nameof(DpaStatus_IsReady_Template));
+    public static string DpaStatus_IsDisabled_Template => Get(nameof(DpaStatus_IsDisabled_Template));
+    public static string DpaStatus_FoundIssues_Template => Get(nameof(DpaStatus_FoundIssues_Template));
+    public static string DpaStatus_InProgress_Template => Get(nameof(DpaStatus_InProgress_Template));
+    public static string DpaStatus_Inactive_Template => Get(nameof(DpaStatus_Inactive_Template));
+    public static string DpaStatus_InactiveEtw_Template => Get(nameof(DpaStatus_InactiveEtw_Template));
   }
 }

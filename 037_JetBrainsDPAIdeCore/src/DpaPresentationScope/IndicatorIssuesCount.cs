@@ -10,7 +10,6 @@ using JetBrains.Application.Settings;
 using JetBrains.Application.Threading;
 using JetBrains.Collections.Viewable;
 using JetBrains.Common.Util.DataPipes;
-using JetBrains.DataFlow.Collections.Sets;
 using JetBrains.DPA.Ide.Core.DpaSolutionScope;
 using JetBrains.Lifetimes;
 using JetBrains.Util;

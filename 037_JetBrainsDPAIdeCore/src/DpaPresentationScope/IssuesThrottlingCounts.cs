@@ -80,7 +80,7 @@ namespace JetBrains.DPA.Ide.Core.DpaPresentationScope
 
       // When processing reaches INDEXED, schedule a flush so counts reflect the finished state;
       // the 200 ms defer lets a burst of state changes settle first.
-      codebaseFilterService.State.Filter(processingState => processingState == ProcessingState.INDEXED)
+      codebaseFilterService.State.Filter(processingState => processingState == ProcessingState.Ready)
         .SwitchToMainThread(false)
         .DeferUpdate(TimeSpan.FromMilliseconds(200))
         .Subscribe(lifetime, processingState =>

@@ -22,7 +22,7 @@ namespace JetBrains.DPA.Ide.Core.DpaPresentationScope
       ProcessingState = scopeProcessingState.State.SwitchToMainThread(false)
         .Combine(
           isShowProcessingProperty.ToDataProvider(),
-          (state, isShowProcessing) => state == ProcessingState.INITIAL && !isShowProcessing ? ProcessingState.INDEXED : state)
+          (state, isShowProcessing) => state == global::DPA.Core.Processing.ProcessingState.Processing && !isShowProcessing ? global::DPA.Core.Processing.ProcessingState.Ready : state)
         .DeferUpdate(TimeSpan.FromMilliseconds(200));
     }
 

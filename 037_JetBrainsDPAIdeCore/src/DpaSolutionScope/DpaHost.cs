@@ -75,7 +75,7 @@ namespace JetBrains.DPA.Ide.Core.DpaSolutionScope
           // animation plays either way.
           return (issuesCount > 0 ? IssuesFound(issuesCount) : InProgress(),
             DpaIndicatorRoundImages.ourProgressAnimationImages, StatusBarState.Running);
-        case ProcessingState.Completed:
+        case ProcessingState.Ready:
           // When the ETW host is not running, a completed run is shown as inactive with the error
           // state, whatever the issue count is.
           if (!etwHostIsRunning)

@@ -30,6 +30,13 @@ public class GroupingEvent
 
   public void FireIncoming() => Incoming.Fire();
 
+  public void FireIncomingDontProlongate() => Incoming.Fire();
+
+  // Nothing waits to go out here.
+  public void CancelIncoming()
+  {
+  }
+
   public void FireOutgoing(bool sync = false, bool force = false)
   {
     if (myLifetime.IsAlive) Outgoing.Fire();

@@ -18,4 +18,6 @@ public static class EnumerableCollectionEx
     if (!dictionary.TryGetValue(key, out var value)) dictionary[key] = value = create();
     return value;
   }
+
+  public static List<TResult> ToList<T, TResult>(this IEnumerable<T> items, Func<T, TResult> selector) => items.Select(selector).ToList();
 }

@@ -12,6 +12,10 @@ public sealed class SettingsIndexedEntryAttribute : Attribute
     DescriptionResourceName = descriptionResourceName;
   }
 
+  public SettingsIndexedEntryAttribute(string description) => Description = description;
+
+  public string? Description { get; }
+
   public Type ResourceType { get; }
 
   public string DescriptionResourceName { get; }

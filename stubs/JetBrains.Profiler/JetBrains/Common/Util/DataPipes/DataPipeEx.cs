@@ -5,6 +5,7 @@ using System.Linq;
 using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
+using JetBrains.Util;
 
 namespace JetBrains.Common.Util.DataPipes;
 
@@ -114,6 +115,41 @@ public static class DataPipeEx
   }
 
   // A provider computed from others: each subscriber gets its own chain, ended with its lifetime.
+  public static IDataProvider<TResult> Combine<T1, T2, T3, TResult>(this IDataProvider<T1> first, IDataProvider<T2> second,
+    IDataProvider<T3> third, Func<T1, T2, T3, TResult> combine) =>
+    first.Combine(second, (a, b) => Pair.Of(a, b)).Combine(third, (ab, c) => combine(ab.First, ab.Second, c));
+
+  public static IDataProvider<TResult> Combine<T1, T2, T3, T4, TResult>(this IDataProvider<T1> first, IDataProvider<T2> second,
+    IDataProvider<T3> third, IDataProvider<T4> fourth, Func<T1, T2, T3, T4, TResult> combine) =>
+    first.Combine(second, third, (a, b, c) => Pair.Of(Pair.Of(a, b), c)).Combine(fourth, (abc, d) => combine(abc.First.First, abc.First.Second, abc.Second, d));
+
+  // Combines the providers' latest values, once each has one.
+  public static IDataProvider<TResult> Combine<T, TResult>(this IDataProvider<T>[] sources, Func<T[], TResult> combine) =>
+    sources.Aggregate(DataProviders.Create(Array.Empty<T>()) as IDataProvider<T[]>,
+      (all, source) => all.Combine(source, (values, value) => values.Append(value).ToArray())).Transform(combine);
+
+  // Takes apart the nested pairs that a three-way combination was folded into.
+  public static void Subscribe<T1, T2, T3>(this IDataProvider<Pair<Pair<T1, T2>, T3>> source, Lifetime lifetime, Action<T1, T2, T3> handler) =>
+    source.Subscribe(lifetime, v => handler(v.First.First, v.First.Second, v.Second));
+
+  public static IDataProvider<T> Filter<T>(this IDataProvider<T> source, Func<T, bool> predicate) =>
+    new DerivedProvider<T>((lifetime, push) => source.Subscribe(lifetime, v => { if (predicate(v)) push(v); }));
+
+  // Values already reach subscribers on the thread that sets them.
+  public static IDataProvider<T> SwitchToMainThread<T>(this IDataProvider<T> source, bool sync) => source;
+
+  public static IDataController<T> AsDataController<T>(this T value) => DataProviders.Create(value);
+
+  public static IDataProvider<T> ToDataProvider<T>(this IReadonlyProperty<T> property, Lifetime lifetime)
+  {
+    var provider = new DataController<T>(property.Value);
+    property.Change.Advise(lifetime, v => provider.Value = v);
+    return provider;
+  }
+
+  public static IDataProvider<T> ToDataProvider<T>(this IProperty<T> property) =>
+    new DerivedProvider<T>((lifetime, push) => property.Change.Advise(lifetime, args => { if (args.HasNew) push(args.New); }));
+
   private sealed class DerivedProvider<T> : IDataProvider<T>
   {
     private readonly Action<Lifetime, Action<T>> mySubscribe;

@@ -1,0 +1,136 @@
+// Plays the IDE for the DPA plug-ins (037, 038): registers their presentation scope's indicator components as the
+// scope configurators do, binds the solution's DpaModel, and plays the frontend's side of it (prints the status bar
+// it is sent). The backend process (040) does not start yet, so the issues a run finds are fed in-process.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BeatyBit.Armature;
+using BeatyBit.Armature.Core;
+using DPA.Core.DataCollector;
+using DPA.Core.Model;
+using DPA.Core.Model.Id;
+using DPA.Core.Model.Issues;
+using DPA.Core.Processing;
+using JetBrains.Application.Settings;
+using JetBrains.Application.Threading;
+using JetBrains.Collections.Viewable;
+using JetBrains.Common.ArmatureExtension;
+using JetBrains.Common.Util.DataPipes;
+using JetBrains.DataFlow;
+using JetBrains.DPA.Ide.Core.DpaPresentationScope;
+using JetBrains.DPA.Ide.Core.DpaSolutionScope;
+using JetBrains.DPA.Ide.Rider.DpaSolutionScope;
+using JetBrains.IDE.UI;
+using JetBrains.Lifetimes;
+using JetBrains.Rider.Model;
+using StackTrace = DPA.Core.Model.StackTrace;
+
+namespace Host.Jobs
+{
+  public class DpaIdeJob : IHostJob
+  {
+    public string Name => "dpa-ide";
+
+    public string Usage => "<folder>: the DPA plug-ins for the solution in the folder; the status indicator follows the issues a run finds";
+
+    public int Run(string[] args)
+    {
+      if (args.Length != 1)
+      {
+        Console.Error.WriteLine($"usage: Host {Name} {Usage}");
+        return 1;
+      }
+      Console.WriteLine($"solution {Path.GetFullPath(args[0])}");
+      var frontend = new List<StatusBarInfo>();
+      using (var definition = new LifetimeDefinition())
+      {
+        var model = RunIndicator(definition.Lifetime, frontend);
+        var issues = (FedIssues) Builder.Build<ICodebaseFilterService>();
+        issues.Run((1, IssueType.AllocationLoh), (2, IssueType.AllocationClosure), (3, IssueType.SqlCommandCount));
+        issues.Fix(1, 2, 3);
+      }
+      return 0;
+    }
+
+    internal Builder Builder { get; private set; }
+
+    // The solution and presentation scopes' registrations for the indicator, as 037's and 038's scope configurators
+    // make them; the frontend prints each status bar it is sent.
+    internal DpaModel RunIndicator(Lifetime lifetime, List<StatusBarInfo> frontend)
+    {
+      var model = new Solution().GetDpaModel();
+      model.StatusBarInfo.Advise(lifetime, info =>
+      {
+        frontend.Add(info);
+        Console.WriteLine($"status bar: {info.State}, \"{info.Tooltip}\", issues {info.IssuesCount} " +
+                          $"(allocations {info.AllocationIssuesCount}, SQL {info.SqlIssuesCount}, ASP.NET {info.AspIssuesCount}), icon {info.Icons[0].Id}");
+      });
+      var builder = Builder = new Builder("PresentationScope", new[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
+      var issues = new FedIssues();
+      builder.Treat<Lifetime>().AsInstance(lifetime);
+      builder.Treat<DpaModel>().AsInstance(model);
+      builder.Treat<IShellLocks>().AsInstance(new JetBrains.Application.Threading.Threading());
+      builder.Treat<ISettingsStore>().AsInstance(new InMemorySettingsStore());
+      builder.Treat<IconHostBase>().AsInstance(new IconHostBase());
+      builder.Treat<ICodebaseFilterService>().AsInstance(issues);
+      builder.Treat<IReadyIssuesProvider>().AsInstance(issues);
+      builder.Treat<IPresentationCollectorHost>().AsInstance(issues);
+      builder.Treat<ScopeProcessingState>().AsIs().AsSingleton(lifetime);
+      builder.Treat<IStatusBarInfoPresenter>().AsCreated<RiderStatusBarInfoPresenter>().AsSingleton(lifetime);
+      builder.Treat<DpaHost>().AsIs().AsSingleton(lifetime);
+      builder.Treat<IssuesThrottlingCounts>().AsIs().AsSingleton(lifetime);
+      builder.Treat<IndicatorIssuesCount>().AsIs().AsSingleton(lifetime);
+      builder.Treat<IndicatorUpdater>().AsIs().AsSingleton(lifetime);
+      builder.Treat<PresentingProcessingStateProvider>().AsIs().AsSingleton(lifetime);
+      builder.Build<DpaHost>();
+      builder.Build<IndicatorUpdater>();
+      return model;
+    }
+
+    // The issues a run finds, as the processing scope's filter service hands them on once the backend sent them.
+    internal sealed class FedIssues : ICodebaseFilterService, IReadyIssuesProvider, IPresentationCollectorHost
+    {
+      private readonly DictionaryEvents<IssueId, Issue> myIssues = new("issues");
+      private readonly IAsyncDataController<ProcessingState> myState = new AsyncDataController<ProcessingState>(ProcessingState.Ready);
+
+      public IDictionaryEvents<IssueId, Issue> ActiveIssues => myIssues;
+      public IDictionaryEvents<IssueId, Issue> ActualIssues => myIssues;
+      public IAsyncDataProvider<ProcessingState> State => myState;
+      public IReadonlyProperty<bool> HostIsRunning { get; } = new ViewableProperty<bool>(true);
+
+      public void Run(params (long Id, IssueType Type)[] found)
+      {
+        Console.WriteLine("run started");
+        myState.Value = ProcessingState.Processing;
+        foreach (var (id, type) in found)
+          myIssues.Add(new IssueId(id), NewIssue(id, type));
+        Console.WriteLine($"run finished with {found.Length} issues");
+        myState.Value = ProcessingState.Ready;
+      }
+
+      public void Fix(params long[] ids)
+      {
+        foreach (var id in ids) myIssues.Remove(new IssueId(id));
+        Console.WriteLine($"{ids.Length} issues fixed");
+      }
+
+      private static Issue NewIssue(long id, IssueType type)
+      {
+        var session = new SessionInfo(new SessionId(1), "App", "/app/App.dll", DateTime.UtcNow);
+        var stack = new StackTrace(new StackTraceId(id), Array.Empty<StackFrame>());
+        if (type == IssueType.SqlCommandCount)
+        {
+          var count = new Occurrence<TotalCountOccurrencePayload>(new OccurrenceId(id), new TotalCountOccurrencePayload(40), session);
+          return new Issue<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>(new IssueId(id), type, new SqlCommandTextIssuePayload("SELECT * FROM Orders"), count, count, count, stack);
+        }
+        var amount = new Occurrence<AllocationOccurrencePayload>(new OccurrenceId(id), new AllocationOccurrencePayload(2_097_152), session);
+        return new Issue<AllocationIssuePayload, AllocationOccurrencePayload>(new IssueId(id), type, new AllocationIssuePayload("System.Byte[]"), amount, amount, amount, stack);
+      }
+
+      public void Reanalyze() { }
+      public void OutdateIssue(IssueId issueId) => myIssues.Remove(issueId);
+      public void RunEtwHost() { }
+      public void ScheduleStatusUpdates() { }
+    }
+  }
+}

@@ -52,11 +52,11 @@ namespace Host.Jobs
       return 0;
     }
 
-    internal Builder Builder { get; private set; }
+    public Builder Builder { get; private set; }
 
     // The solution and presentation scopes' registrations for the indicator, as 037's and 038's scope configurators
     // make them; the frontend prints each status bar it is sent.
-    internal DpaModel RunIndicator(Lifetime lifetime, List<StatusBarInfo> frontend)
+    public DpaModel RunIndicator(Lifetime lifetime, List<StatusBarInfo> frontend)
     {
       var model = new Solution().GetDpaModel();
       model.StatusBarInfo.Advise(lifetime, info =>
@@ -88,7 +88,7 @@ namespace Host.Jobs
     }
 
     // The issues a run finds, as the processing scope's filter service hands them on once the backend sent them.
-    internal sealed class FedIssues : ICodebaseFilterService, IReadyIssuesProvider, IPresentationCollectorHost
+    public sealed class FedIssues : ICodebaseFilterService, IReadyIssuesProvider, IPresentationCollectorHost
     {
       private readonly DictionaryEvents<IssueId, Issue> myIssues = new("issues");
       private readonly IAsyncDataController<ProcessingState> myState = new AsyncDataController<ProcessingState>(ProcessingState.Ready);

@@ -15,6 +15,8 @@ namespace JetBrains.Rider.Model
 
     public RdProperty<bool> IsToolWindowVisible { get; }
 
+    public RdSignal<ToolWindowTab> ActivateToolWindow { get; }
+
     public RdProperty<bool> Enabled { get; }
 
     public RdSignal<bool> SetEnabled { get; }

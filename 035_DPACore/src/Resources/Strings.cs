@@ -71,5 +71,7 @@ namespace DPA.Core.Resources
     public static string EnableHighlightingsActionText => Get(nameof(EnableHighlightingsActionText));
     public static string DisableHighlightingsActionText => Get(nameof(DisableHighlightingsActionText));
     public static string DynamicProgramAnalysisHighlighterIssue_Text => Get(nameof(DynamicProgramAnalysisHighlighterIssue_Text));
+    public static string AiAssistant_CodeNotFoundTitle => Get(nameof(AiAssistant_CodeNotFoundTitle));
+    public static string AiAssistant_CodeNotFoundMsg => Get(nameof(AiAssistant_CodeNotFoundMsg));
   }
 }

@@ -113,7 +113,7 @@ public class NavigationTests : System.IDisposable, IFeaturePartsContainer, ISymb
   {
     public IDeclaredElement DeclaredElement => element;
     public ITreeNode Parent => null;
-    public IReadOnlyList<ITreeNode> Children => new ITreeNode[0];
+    public IReadOnlyList<ITreeNode> Children() => new ITreeNode[0];
     public PsiLanguageType Language => ReSharper.Psi.CSharp.CSharpLanguage.Instance;
     public string GetText() => element.ShortName;
     public TreeOffset GetTreeStartOffset() => new(0);

@@ -177,7 +177,7 @@ namespace Host.Jobs
       }
 
       public ITreeNode? Parent => Model.ToNode(Syntax.Parent);
-      public IReadOnlyList<ITreeNode> Children => Syntax.ChildNodes().Select(n => (ITreeNode) Model.ToNode(n)!).ToList();
+      public IReadOnlyList<ITreeNode> Children() => Syntax.ChildNodes().Select(n => (ITreeNode) Model.ToNode(n)!).ToList();
       public PsiLanguageType Language => CSharpLanguage.Instance;
       public string GetText() => Syntax.ToString();
       public TreeOffset GetTreeStartOffset() => new(Syntax.SpanStart);

@@ -15,4 +15,7 @@ public class HostSolution : ComponentContainer, ISolution
   public IShellLocks Locks => TryGetComponent<IShellLocks>() ?? (myLocks ??= new JetBrains.Application.Threading.Threading());
 
   private IShellLocks? myLocks;
+
+  /// <summary>The folder the solution was opened from; the current one unless the host says.</summary>
+  public JetBrains.Util.VirtualFileSystemPath SolutionDirectory { get; set; } = JetBrains.Util.VirtualFileSystemPath.Parse(System.Environment.CurrentDirectory, JetBrains.Util.InteractionContext.Local);
 }

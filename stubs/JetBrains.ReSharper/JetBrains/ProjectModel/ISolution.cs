@@ -6,4 +6,7 @@ namespace JetBrains.ProjectModel;
 public interface ISolution
 {
   IShellLocks Locks { get; }
+
+  /// <summary>The folder of the solution's files.</summary>
+  JetBrains.Util.VirtualFileSystemPath SolutionDirectory { get; }
 }

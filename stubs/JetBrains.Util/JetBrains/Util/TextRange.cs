@@ -6,6 +6,8 @@ public readonly record struct TextRange(int StartOffset, int EndOffset)
 {
   public bool IsEmpty => StartOffset == EndOffset;
 
+  public int Length => EndOffset - StartOffset;
+
   public bool IsValid => StartOffset >= 0 && StartOffset <= EndOffset;
 
   public override string ToString() => $"({StartOffset}-{EndOffset})";

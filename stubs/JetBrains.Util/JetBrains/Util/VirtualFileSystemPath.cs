@@ -9,6 +9,11 @@ namespace JetBrains.Util
 
     public string FullPath => Path.FullPath;
 
+    public static VirtualFileSystemPath Parse(string path, InteractionContext context) => new(FileSystemPath.Parse(path));
+
+    /// <summary>Paths here are all on this machine.</summary>
+    public InteractionContext InteractionContext => InteractionContext.Local;
+
     public bool ExistsFile => Path.ExistsFile;
 
     public FileSystemPath ToNativeFileSystemPath() => Path;

@@ -7,4 +7,6 @@ namespace JetBrains.ReSharper.Psi;
 public static class CompilationContextCookie
 {
   public static IDisposable GetExplicitUniversalContextIfNotSet() => ReadLockCookie.Create();
+
+  public static IDisposable GetOrCreate(JetBrains.Metadata.Reader.API.IModuleReferenceResolveContext? context) => ReadLockCookie.Create();
 }

@@ -4,4 +4,6 @@ namespace JetBrains.ReSharper.Psi;
 public interface IDeclaredElement
 {
   string ShortName { get; }
+
+  System.Collections.Generic.IList<Tree.IDeclaration> GetDeclarations() => [];
 }

@@ -4,4 +4,6 @@ namespace JetBrains.ReSharper.Psi;
 public interface ITypeMember : IDeclaredElement
 {
   ITypeElement GetContainingType();
+
+  bool IsStatic => false;
 }

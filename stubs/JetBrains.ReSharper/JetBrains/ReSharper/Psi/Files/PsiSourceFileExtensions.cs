@@ -19,6 +19,11 @@ public static class PsiSourceFileExtensions
 
   public static IFile? GetPsiFile(this IPsiSourceFile sourceFile, PsiLanguageType language, DocumentOffset offset) => GetPsiFile(sourceFile, language);
 
+  /// <summary>The tree of the file's primary language: the one its code model gave it, else a Razor tree.</summary>
+  public static IFile? GetPrimaryPsiFile(this IPsiSourceFile sourceFile) => sourceFile.PsiStorage.PrimaryFile ?? GetPsiFile(sourceFile, sourceFile.PrimaryPsiLanguage);
+
+  public static JetBrains.Metadata.Reader.API.IModuleReferenceResolveContext? GetResolveContext(this IFile file) => file.SourceFile?.ResolveContext;
+
   private static IFile? GetPsiFile(IPsiSourceFile sourceFile, PsiLanguageType language)
   {
     if (language != sourceFile.PrimaryPsiLanguage || language is not RazorLanguage)

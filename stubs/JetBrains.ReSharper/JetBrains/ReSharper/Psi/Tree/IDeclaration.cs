@@ -4,4 +4,7 @@ namespace JetBrains.ReSharper.Psi.Tree;
 public interface IDeclaration : ITreeNode
 {
   IDeclaredElement? DeclaredElement { get; }
+
+  /// <summary>The range of the declared name; the whole declaration where the tree doesn't tell.</summary>
+  DocumentModel.DocumentRange GetNameRange() => this.GetDocumentRange();
 }

@@ -7,7 +7,7 @@ public interface ITreeNode
 {
   ITreeNode? Parent { get; }
 
-  IReadOnlyList<ITreeNode> Children { get; }
+  IReadOnlyList<ITreeNode> Children();
 
   PsiLanguageType Language { get; }
 

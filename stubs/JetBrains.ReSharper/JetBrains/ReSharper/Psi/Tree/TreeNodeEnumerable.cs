@@ -17,5 +17,5 @@ public sealed class TreeNodeEnumerable<T> : IEnumerable<T> where T : ITreeNode
 
   IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
-  private static IEnumerable<ITreeNode> All(ITreeNode node) => node.Children.SelectMany(child => All(child).Prepend(child));
+  private static IEnumerable<ITreeNode> All(ITreeNode node) => node.Children().SelectMany(child => All(child).Prepend(child));
 }

@@ -31,10 +31,10 @@ public static class TreeNodeExtensions
   }
 
   public static ITokenNode? FindFirstTokenIn(this ITreeNode node) =>
-    node as ITokenNode ?? node.Children.Select(FindFirstTokenIn).FirstOrDefault(token => token != null);
+    node as ITokenNode ?? node.Children().Select(FindFirstTokenIn).FirstOrDefault(token => token != null);
 
   public static ITokenNode? FindLastTokenIn(this ITreeNode node) =>
-    node as ITokenNode ?? node.Children.Reverse().Select(FindLastTokenIn).FirstOrDefault(token => token != null);
+    node as ITokenNode ?? node.Children().Reverse().Select(FindLastTokenIn).FirstOrDefault(token => token != null);
 
   public static ITokenNode GetFirstTokenIn(this ITreeNode node) => node.FindFirstTokenIn()!;
 
@@ -43,7 +43,7 @@ public static class TreeNodeExtensions
   public static ITokenNode? GetNextToken(this ITreeNode node)
   {
     for (var current = node; current.Parent is { } parent; current = parent)
-      foreach (var sibling in parent.Children.SkipWhile(child => child != current).Skip(1))
+      foreach (var sibling in parent.Children().SkipWhile(child => child != current).Skip(1))
         if (sibling.FindFirstTokenIn() is { } token)
           return token;
     return null;
@@ -52,7 +52,7 @@ public static class TreeNodeExtensions
   public static ITokenNode? GetPreviousToken(this ITreeNode node)
   {
     for (var current = node; current.Parent is { } parent; current = parent)
-      foreach (var sibling in parent.Children.Reverse().SkipWhile(child => child != current).Skip(1))
+      foreach (var sibling in parent.Children().Reverse().SkipWhile(child => child != current).Skip(1))
         if (sibling.FindLastTokenIn() is { } token)
           return token;
     return null;

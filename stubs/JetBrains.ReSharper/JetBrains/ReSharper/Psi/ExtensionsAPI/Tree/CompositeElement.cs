@@ -13,7 +13,7 @@ public class CompositeElement : TreeElement
   {
   }
 
-  public override IReadOnlyList<ITreeNode> Children => myChildren;
+  public override IReadOnlyList<ITreeNode> Children() => myChildren;
 
   public void AddChild(TreeElement child)
   {

@@ -12,7 +12,7 @@ public abstract class TreeElement : ITreeNode
 
   public ITreeNode? Parent { get; internal set; }
 
-  public virtual IReadOnlyList<ITreeNode> Children => Array.Empty<ITreeNode>();
+  public virtual IReadOnlyList<ITreeNode> Children() => Array.Empty<ITreeNode>();
 
   public PsiLanguageType Language { get; }
 
@@ -20,7 +20,7 @@ public abstract class TreeElement : ITreeNode
 
   public TreeOffset GetTreeStartOffset() => Parent == null
     ? new TreeOffset(0)
-    : Parent.GetTreeStartOffset() + Parent.Children.TakeWhile(child => child != this).Sum(child => child.GetText().Length);
+    : Parent.GetTreeStartOffset() + Parent.Children().TakeWhile(child => child != this).Sum(child => child.GetText().Length);
 
   public override string ToString() => $"{GetType().Name} \"{GetText()}\"";
 }

@@ -2,7 +2,11 @@
 
 namespace JetBrains.ReSharper.Feature.Services.AI.CodeSetsProviding;
 
+[System.Flags]
 public enum EdgeDirection
 {
   Bidirectional,
+  Body = 1,
+  Callers = 2,
+  Callees = 4,
 }

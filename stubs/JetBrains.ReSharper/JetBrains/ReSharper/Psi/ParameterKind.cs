@@ -1,0 +1,10 @@
+// Stands in for the IDE's kind of a parameter.
+
+namespace JetBrains.ReSharper.Psi;
+
+public enum ParameterKind
+{
+  VALUE,
+  REFERENCE,
+  OUTPUT
+}

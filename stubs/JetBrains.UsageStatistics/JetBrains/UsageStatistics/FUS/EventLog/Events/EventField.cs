@@ -1,0 +1,16 @@
+// Stands in for the IDE's typed field of a usage statistics event.
+
+namespace JetBrains.UsageStatistics.FUS.EventLog.Events;
+
+public class EventField<T>
+{
+  public EventField(string name, string description)
+  {
+    Name = name;
+    Description = description;
+  }
+
+  public string Name { get; }
+
+  public string Description { get; }
+}

@@ -18,4 +18,12 @@ public class DataContexts
       lock (myRules) myRules.Remove(rule);
     });
   }
+
+  /// <summary>A context holding the rules' values, for as long as the lifetime lasts.</summary>
+  public IDataContext CreateWithDataRules(Lifetime lifetime, IList<IDataRule> rules)
+  {
+    var context = new DictionaryDataContext();
+    foreach (var rule in rules) rule.AddTo(context);
+    return context;
+  }
 }

@@ -7,10 +7,10 @@ namespace JetBrains.Application.DataContext;
 
 public static class DataRules
 {
-  public static IEnumerable<IDataRule> AddRule<T>(string name, DataConstant<T> constant, Func<IDataContext, T> value) where T : class =>
+  public static IList<IDataRule> AddRule<T>(string name, DataConstant<T> constant, Func<IDataContext, T> value) where T : class =>
     new IDataRule[] { new Rule<T>(name, constant, value) };
 
-  public static IEnumerable<IDataRule> AddRule<T>(string name, DataConstant<T> constant, T value) where T : class => AddRule(name, constant, _ => value);
+  public static IList<IDataRule> AddRule<T>(string name, DataConstant<T> constant, T value) where T : class => AddRule(name, constant, _ => value);
 
   public static IEnumerable<IDataRule> AddRule<T>(this IEnumerable<IDataRule> rules, string name, DataConstant<T> constant, Func<IDataContext, T> value)
     where T : class => rules.Concat(AddRule(name, constant, value)).ToList();

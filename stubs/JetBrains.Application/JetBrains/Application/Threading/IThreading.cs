@@ -9,6 +9,8 @@ public interface IThreading
   GroupingEvents GroupingEvents { get; }
 
   ReentrancyGuard ReentrancyGuard { get; }
+
+  PrimaryThreadDispatcher Dispatcher => PrimaryThreadDispatcher.Instance;
   // Runs the action on the primary thread: the host here plays that thread, so the action runs at once.
   void ExecuteOrQueue(string name, Action action) => action();
   // The same, skipped once the lifetime has ended.

@@ -10,6 +10,17 @@ public class ReentrancyGuard
   {
   }
 
+  /// <summary>True while an action runs under the guard.</summary>
+  public bool IsExecuting { get; private set; }
+
+  public void Execute(string name, Action action)
+  {
+    var outer = IsExecuting;
+    IsExecuting = true;
+    try { action(); }
+    finally { IsExecuting = outer; }
+  }
+
   public void ExecuteOrQueue(Lifetime lifetime, string name, Action action)
   {
     if (lifetime.IsAlive) action();

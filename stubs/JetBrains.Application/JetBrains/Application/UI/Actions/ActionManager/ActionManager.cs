@@ -1,0 +1,10 @@
+// Stands in for the host platform's action manager: here only its data contexts.
+using JetBrains.Application.DataContext;
+
+namespace JetBrains.Application.UI.Actions.ActionManager;
+
+[ShellComponent]
+public class ActionManager : IActionManager
+{
+  public DataContexts DataContexts { get; } = new();
+}

@@ -1,0 +1,11 @@
+// Stands in for the IDE's syntax trees of the solution's files, kept in step with their documents: here they always are.
+using System;
+
+namespace JetBrains.ReSharper.Psi.Files;
+
+public interface IPsiFiles
+{
+  bool AllDocumentsAreCommitted => true;
+
+  void ExecuteAfterCommitAllDocuments(Action action, bool allowReentrancy) => action();
+}

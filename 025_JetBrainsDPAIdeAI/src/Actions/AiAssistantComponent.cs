@@ -63,8 +63,8 @@ namespace JetBrains.DPA.Ide.AI.Actions
     /// </summary>
     private bool HaveHints(IssueType issueType)
     {
-      return issueType == IssueType.ClosureAllocation || issueType == IssueType.HeapAllocation ||
-             issueType == IssueType.SgenHeapAllocation;
+      return issueType == IssueType.AllocationClosure || issueType == IssueType.AllocationLoh ||
+             issueType == IssueType.AllocationTopSoh;
     }
     
     /// <summary>
@@ -74,7 +74,7 @@ namespace JetBrains.DPA.Ide.AI.Actions
     private string GetIssueSpecificHints(IssueNode issueNode)
     {
       var issueType = issueNode.IssueType;
-      if (issueType == IssueType.ClosureAllocation)
+      if (issueType == IssueType.AllocationClosure)
       {
         return @"Let's think step by step.
 1. Identify variables, fields or method parameters that has been captured in lambda expression or anonymous method to form a closure.
@@ -124,7 +124,7 @@ someInstance.DoAction((o, sVal) =>
 4. Do not extract captured variable, field or parameter to a variable because this way lambda captures extracted variable and it still forms a closure.";
       }
 
-      if (issueType == IssueType.SgenHeapAllocation || issueType == IssueType.HeapAllocation) return @"Examples when object allocation might happen:
+      if (issueType == IssueType.AllocationTopSoh || issueType == IssueType.AllocationLoh) return @"Examples when object allocation might happen:
 
 Boxing cases:
 
@@ -219,10 +219,10 @@ class Closures {
     {
       switch (issueNode.IssueType)
       {
-        case IssueType.ClosureAllocation:
+        case IssueType.AllocationClosure:
           return DpaPrompts.ClosureAllocationRelatedQuestion;
-        case IssueType.HeapAllocation:
-        case IssueType.SgenHeapAllocation: {
+        case IssueType.AllocationLoh:
+        case IssueType.AllocationTopSoh: {
           // When the node knows the allocated type, the question names it so the model can focus
           // on that type.
           if (issueNode is AllocationIssueNode node) {
@@ -231,7 +231,7 @@ class Closures {
           }
           return $"Why provided source code allocates such amount of memory? How to resolve that?";
         }
-        case IssueType.SqlCommandsCount:
+        case IssueType.SqlCommandCount:
           if (!(issueNode is SqlCommandCountIssueNode commandCountIssueNode))
             throw new ArgumentException(
               "Sql issue was provided but it's type doesn't correspond to issue node");
@@ -246,7 +246,7 @@ class Closures {
           return string.Format(DpaPrompts.SqlCommandDurationQuestion, durationIssueNode.CommandText);
         // Connection-count issues reuse the command-count question without formatting, so its
         // placeholder stays unfilled.
-        case IssueType.SqlConnectionsCount:
+        case IssueType.SqlConnectionCount:
           return DpaPrompts.SqlCommandCountQuestion;
       }
 

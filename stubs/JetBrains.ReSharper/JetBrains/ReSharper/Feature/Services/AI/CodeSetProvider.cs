@@ -1,7 +1,9 @@
-// Stands in for the IDE AI assistant's code provider: the declarations that hold the ranges (the bodies; callers and callees are not followed), as their file has them, with the marks printed in, within the token budget.
+// Stands in for the IDE AI assistant's code provider: the lines of the declarations that hold the ranges (the bodies; callers and callees are not followed), with the marks printed in, within the token budget.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using JetBrains.DocumentModel;
 using JetBrains.ProjectModel;
 using JetBrains.ReSharper.Feature.Services.AI.AIConfiguration;
 using JetBrains.ReSharper.Feature.Services.AI.CodeSetsProviding;
@@ -26,7 +28,12 @@ public class CodeSetProvider : ICodeSetProvider
     var code = new StringBuilder();
     foreach (var declaration in declarations.OrderBy(node => node.GetTreeStartOffset().Offset))
     {
-      var text = Print(declaration, markers);
+      // Whole lines: what comes before the declaration on its first line and after it on its last.
+      var fileText = sourceFile.Document.GetText();
+      var (start, end) = (declaration.GetTreeStartOffset().Offset, declaration.GetTreeStartOffset().Offset + declaration.GetTextLength());
+      var lineStart = fileText.LastIndexOf('\n', Math.Max(start - 1, 0)) + 1;
+      var lineEnd = fileText.IndexOf('\n', end) is var newline and >= 0 ? newline : fileText.Length;
+      var text = fileText[lineStart..start] + Print(declaration, markers) + fileText[end..lineEnd];
       if (options.TokenCounter.Count(code + text) > options.MaxCost)
         break;
       code.Append(code.Length == 0 ? "" : "\n\n").Append(text);

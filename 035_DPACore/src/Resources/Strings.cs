@@ -71,6 +71,8 @@ namespace DPA.Core.Resources
     public static string EnableHighlightingsActionText => Get(nameof(EnableHighlightingsActionText));
     public static string DisableHighlightingsActionText => Get(nameof(DisableHighlightingsActionText));
     public static string DynamicProgramAnalysisHighlighterIssue_Text => Get(nameof(DynamicProgramAnalysisHighlighterIssue_Text));
+    public static string AiAssistant_CodeNotFoundTitle => Get(nameof(AiAssistant_CodeNotFoundTitle));
+    public static string AiAssistant_CodeNotFoundMsg => Get(nameof(AiAssistant_CodeNotFoundMsg));
     public static string DynamicProgramAnalysis => Get(nameof(DynamicProgramAnalysis));
     public static string DpaStatus_IsReady_Template => Get(nameof(DpaStatus_IsReady_Template));
     public static string DpaStatus_IsDisabled_Template => Get(nameof(DpaStatus_IsDisabled_Template));

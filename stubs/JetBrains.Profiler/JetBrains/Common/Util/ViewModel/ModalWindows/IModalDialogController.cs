@@ -1,6 +1,6 @@
 // Stands in for the profiler libraries' controller that shows modal windows.
 using System.Threading.Tasks;
-using JetBrains.Common.UI.Avalonia.Wrappers;
+using JetBrains.Application.UI.UIAutomation;
 using JetBrains.Lifetimes;
 
 namespace JetBrains.Common.Util.ViewModel.ModalWindows

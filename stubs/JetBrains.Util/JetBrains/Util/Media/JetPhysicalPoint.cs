@@ -1,0 +1,7 @@
+// Stands in for the platform's point in physical screen pixels.
+namespace JetBrains.Util.Media
+{
+  public struct JetPhysicalPoint
+  {
+  }
+}

@@ -13,6 +13,12 @@ public sealed class NotificationModel
     Type = type;
   }
 
+  public NotificationModel(object? projectId, string title, string body, bool isError, RdNotificationEntryType type, List<NotificationHyperlink> hyperlinks,
+    NotificationAction? notificationAction) : this(projectId, title, body, isError, type, hyperlinks, null, null) =>
+    NotificationAction = notificationAction;
+
+  public NotificationAction? NotificationAction { get; }
+
   public string Title { get; }
 
   public string Body { get; }

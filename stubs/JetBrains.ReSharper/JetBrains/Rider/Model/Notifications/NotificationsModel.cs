@@ -1,5 +1,7 @@
 // Stands in for the IDE frontend's notifications protocol model; notifications shown are kept in a list here.
 using System.Collections.Generic;
+using JetBrains.Collections.Viewable;
+using JetBrains.Lifetimes;
 using JetBrains.Rd.Base;
 using JetBrains.Rd.Reflection;
 
@@ -7,7 +9,14 @@ namespace JetBrains.Rider.Model.Notifications;
 
 public class NotificationsModel : RdExtBase
 {
-  public NotificationsModel() => new ReflectionRdActivator(new ReflectionSerializers()).ReflectionInit(this);
+  public NotificationsModel()
+  {
+    new ReflectionRdActivator(new ReflectionSerializers()).ReflectionInit(this);
+    NotificationSignal.Advise(Lifetime.Eternal, Notification);
+  }
+
+  /// <summary>A notification fired here is shown like one passed to <see cref="Notification"/>.</summary>
+  public Signal<NotificationModel> NotificationSignal { get; } = new();
 
   public List<NotificationModel> Shown { get; } = new();
 

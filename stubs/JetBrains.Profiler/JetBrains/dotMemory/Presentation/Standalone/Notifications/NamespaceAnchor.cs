@@ -1,7 +1,0 @@
-// Stands in for a namespace of the memory profiler's libraries that the memory profiler's UI process imports.
-namespace JetBrains.dotMemory.Presentation.Standalone.Notifications
-{
-  internal static class NamespaceAnchor
-  {
-  }
-}

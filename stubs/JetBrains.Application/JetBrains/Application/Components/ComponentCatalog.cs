@@ -20,7 +20,7 @@ public class ComponentCatalog
   public ComponentCatalog(IEnumerable<Assembly> assemblies, params Type[] hostZones)
   {
     myTypes = assemblies.Distinct().SelectMany(a => a.GetTypes()).Where(t => t.IsClass).ToArray();
-    myMarkers = myTypes.Where(t => t.GetCustomAttribute<ZoneMarkerAttribute>(false) is { Zones.Length: 0 })
+    myMarkers = myTypes.Where(t => t.GetCustomAttributes<ZoneMarkerAttribute>(false).Any(m => m.Zones.Length == 0))
       .Select(t => (t.Namespace ?? "", ZonesOf(t, typeof(IRequire<>)).ToArray()))
       .ToList();
     foreach (var zone in hostZones) Activate(zone);
@@ -47,7 +47,7 @@ public class ComponentCatalog
   public bool IsEnabled(Type type)
   {
     var ns = type.Namespace ?? "";
-    return (type.GetCustomAttribute<ZoneMarkerAttribute>(false)?.Zones ?? Type.EmptyTypes).All(IsZoneActive) && myMarkers.Where(m => m.Namespace.Length == 0 || ns == m.Namespace || ns.StartsWith(m.Namespace + ".", StringComparison.Ordinal))
+    return type.GetCustomAttributes<ZoneMarkerAttribute>(false).SelectMany(m => m.Zones).All(IsZoneActive) && myMarkers.Where(m => m.Namespace.Length == 0 || ns == m.Namespace || ns.StartsWith(m.Namespace + ".", StringComparison.Ordinal))
       .All(m => m.Zones.All(IsZoneActive));
   }
 

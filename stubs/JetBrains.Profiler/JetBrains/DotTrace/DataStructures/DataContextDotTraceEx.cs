@@ -8,4 +8,7 @@ public static class DataContextDotTraceEx
 {
   public static T? TryGetDotTraceComponent<T>(this IDataContext context) where T : class =>
     context.TryGetComponent<T>() ?? context.TryGetComponent<IActiveSnapshotComponentTracker>()?.Value?.TryGetComponent<T>();
+
+  public static T GetDotTraceComponent<T>(this IDataContext context) where T : class =>
+    context.TryGetDotTraceComponent<T>() ?? throw new System.InvalidOperationException($"No component of type {typeof(T)} in the action's context");
 }

@@ -29,5 +29,7 @@ public sealed class ActionAttribute : Attribute
 
   public int Id { get; set; }
 
+  public string? DefaultShortcutText { get; set; }
+
   public JetBrains.Application.Shortcuts.ShortcutManager.ShortcutScope ShortcutScope { get; set; }
 }

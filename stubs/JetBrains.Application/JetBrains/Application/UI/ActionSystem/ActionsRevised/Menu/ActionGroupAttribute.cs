@@ -1,0 +1,9 @@
+// Stands in for the host platform's attribute that registers a class as a group of actions (a menu).
+using System;
+
+namespace JetBrains.Application.UI.ActionSystem.ActionsRevised.Menu;
+
+[AttributeUsage(AttributeTargets.Class)]
+public sealed class ActionGroupAttribute : Attribute
+{
+}

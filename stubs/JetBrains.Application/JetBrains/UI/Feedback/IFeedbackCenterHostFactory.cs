@@ -1,5 +1,4 @@
 // Stands in for the host platform's factory of the feedback center's window host.
-using JetBrains.Application.BuildScript.Application;
 using JetBrains.Application.Settings;
 using JetBrains.Application.StdApplicationUI;
 using JetBrains.Application.UI.Help.Feedback;

@@ -12,4 +12,6 @@ public static class MessageBox
     Console.Error.WriteLine(text);
     return false;
   }
+
+  public static bool ShowYesNo(string text, string caption, bool defaultButton = true) => ShowYesNo(text);
 }

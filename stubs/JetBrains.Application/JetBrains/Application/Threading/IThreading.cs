@@ -13,4 +13,9 @@ public interface IThreading
   void ExecuteOrQueue(string name, Action action) => action();
   // The same, skipped once the lifetime has ended.
   void ExecuteOrQueue(Lifetime lifetime, string name, Action action) => ReentrancyGuard.ExecuteOrQueue(lifetime, name, action);
+
+  // The primary thread's dispatcher: the host plays that thread, so what it is asked to invoke runs at once.
+  IThreading Dispatcher => this;
+
+  void Invoke(string name, Action action) => action();
 }

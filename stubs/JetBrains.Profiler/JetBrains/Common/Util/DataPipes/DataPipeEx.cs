@@ -103,7 +103,7 @@ public static class DataPipeEx
   public static void BindToRd<T>(this IDataProvider<T> source, Lifetime lifetime, IProperty<T> target) =>
     source.Subscribe(lifetime, v => target.Value = v);
 
-  public static void BindToRd<T>(this IDataProvider<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
+  public static void BindToRd<T>(this IDataProviderBase<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
     source.Subscribe(lifetime, v => target.Value = v);
 
   // Each side follows the other for the lifetime; the pipe's value wins at the start.

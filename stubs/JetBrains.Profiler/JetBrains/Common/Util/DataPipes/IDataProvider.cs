@@ -4,8 +4,6 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.Common.Util.DataPipes;
 
-public interface IDataProvider<out T>
+public interface IDataProvider<out T> : IDataProviderBase<T>
 {
-  // The handler sees the current value at once (if there is one) and every later change, while the lifetime lives.
-  void Subscribe(Lifetime lifetime, Action<T> handler);
 }

@@ -28,6 +28,8 @@ public static class BeControls
 
   public static BeLabel GetRichText(string text) => new(text);
 
+  public static BeProgress GetIndefiniteProgress() => new();
+
   public static BeIcon GetBeIcon(IconId icon, IconHostBase iconHost) => new(icon);
 
   /// <summary>A label that shows the property's current text.</summary>

@@ -19,6 +19,10 @@ namespace JetBrains.DataFlow
       myItems = items;
     }
 
+    public CollectionEvents(string id) : this(id, new List<T>())
+    {
+    }
+
     public string Id { get; }
     public ISource<AddRemoveEventArgs<T>> AddRemove => this;
 

@@ -76,7 +76,7 @@ namespace Host.Jobs
       var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(folder, InteractionContext.Local) };
       foreach (var file in new DpaAiCodeModel(folder).Files) solution.Register(file);
       solution.Register(new[] { typeof(FqnNavigator), typeof(CodeSetProvider), typeof(ChatToolWindowHost), typeof(PsiServices) })
-        .Register(catalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute)).Where(t => t.Namespace != "DPA.Core.SolutionComponents" || t == typeof(SolutionScopeComponent))).Compose();
+        .Register(catalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute)).Where(t => t.Namespace?.StartsWith("DPA.Core.SolutionComponents") != true || t == typeof(SolutionScopeComponent))).Compose();
       // What the IDE's entry point (038) hands the solution scope: here the frontend's message box prints.
       if (solution.TryGetComponent<SolutionScopeComponent>() is { } scope) scope.NotificationsPublisher = new MessageBoxes();
       return (catalog, solution);

@@ -17,6 +17,12 @@ public class OneToListMap<TKey, TValue> : IEnumerable<KeyValuePair<TKey, IList<T
   /// <summary>All values of all keys.</summary>
   public IEnumerable<TValue> Values => myMap.Values.SelectMany(values => values);
 
+  public int Count => myMap.Count;
+
+  public IList<TValue> GetValuesSafe(TKey key) => this[key];
+
+  public IReadOnlyCollection<TValue> GetValuesCollection(TKey key) => (IReadOnlyCollection<TValue>) this[key];
+
   public void AddValueRange(TKey key, IEnumerable<TValue> values)
   {
     if (!myMap.TryGetValue(key, out var list)) myMap[key] = list = new List<TValue>();

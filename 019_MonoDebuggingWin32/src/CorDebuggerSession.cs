@@ -1,14 +1,20 @@
+using System.Collections.Generic;
 using Debugger.Common;
+using Debugger.Common.ManagedSymbols;
 using JetBrains.Collections.Viewable;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Debugee;
 using Mono.Debugging.Tools;
 using Mono.Debugging.Win32.CorDebugThreadTools;
 using Mono.Debugging.Win32.RazorPathResolution;
+using Mono.Debugging.Win32.Threads;
 
 namespace Mono.Debugging.Win32
 {
@@ -16,23 +22,18 @@ namespace Mono.Debugging.Win32
   /// The session of the CLR debugging API engine: the debuggee process (live or a dump), its run state and the
   /// session's SOS host. Desktop and CoreCLR sessions derive from it.
   /// </summary>
-  public abstract class CorDebuggerSession
+  public abstract class CorDebuggerSession : DebuggerSession<ICorValue>
   {
-    protected CorDebuggerSession(Lifetime lifetime, ILogger logger, IExpressionRangeProvider expressionRangeProvider,
-      ISourceHashCheckerProvider hashCheckerProvider, IRazorFilePathResolverManager razorPathResolverManager,
-      IStackWalkerFactory stackWalkerFactory)
+    protected CorDebuggerSession(Lifetime lifetime, ILogger logger, DebuggerSessionOptions options,
+      IExpressionRangeProvider expressionRangeProvider, ISourceHashCheckerProvider hashCheckerProvider,
+      IRazorFilePathResolverManager razorPathResolverManager, IStackWalkerFactory stackWalkerFactory)
+      : base(lifetime, logger, options)
     {
-      Lifetime = lifetime;
-      Logger = logger;
       ExpressionRangeProvider = expressionRangeProvider;
       HashCheckerProvider = hashCheckerProvider;
       RazorPathResolverManager = razorPathResolverManager;
       StackWalkerFactory = stackWalkerFactory;
     }
-
-    public Lifetime Lifetime { get; }
-
-    public ILogger Logger { get; }
 
     public abstract bool IsNetCore { get; }
 
@@ -44,10 +45,44 @@ namespace Mono.Debugging.Win32
 
     public IStackWalkerFactory StackWalkerFactory { get; }
 
-    /// <summary>The debuggee process id, once the session has started or attached; null before and for dumps.</summary>
-    public long? ProcessId { get; protected set; }
+    /// <summary>The debuggee process; null until the session has started or attached.</summary>
+    public ICorDebugProcess CorProcess { get; protected set; }
 
-    public string ProcessName { get; protected set; }
+    [Injected]
+    public IThreadsManager<ICorThread> ThreadsManager { get; set; }
+
+    /// <summary>Symbols are read from the files next to the modules the runtime reports.</summary>
+    public override DebugSymbolsKind SymbolsKind => DebugSymbolsKind.Local;
+
+    public override bool IsMono => false;
+
+    public override IThread ActiveThread => ThreadsManager.ActiveThread;
+
+    public override IEnumerable<IThread> GetThreads() => ThreadsManager.Threads;
+
+    /// <summary>Custom notifications need the notification's class, which the API stand-in cannot look up: nothing to switch.</summary>
+    public override void SetEnableCustomNotification(bool enabled)
+    {
+    }
+
+    /// <summary>Steps the active thread over one source line and lets the debuggee run to it.</summary>
+    public override void StepLine()
+    {
+      ThreadsManager.ActiveThread.Thread.CorDebugThread.CreateStepper(out var stepper);
+      stepper.Step(0);
+      ThreadsManager.ContinueWithTimeStamp();
+    }
+
+    /// <summary>Moves the active thread's IL frame to the offset; with <paramref name="checkOnly"/> only asks whether it can.</summary>
+    public override int SetNextStatement(int ilOffset, bool checkOnly)
+    {
+      ThreadsManager.ActiveThread.Thread.CorDebugThread.GetActiveFrame(out var frame);
+      var ilFrame = (ICorDebugILFrame) frame;
+      var hr = checkOnly ? ilFrame.CanSetIP((uint) ilOffset) : ilFrame.SetIP((uint) ilOffset);
+      if (hr < 0)
+        throw new InvalidOperationException($"Cannot set the next statement to IL offset {ilOffset} (0x{hr:X8})");
+      return ilOffset;
+    }
 
     /// <summary>The dump file a dump session reads; null for a live process.</summary>
     public string DumpLocation { get; protected set; }
@@ -68,7 +103,5 @@ namespace Mono.Debugging.Win32
     /// <summary>The metadata of the debuggee's modules.</summary>
     [Injected]
     public IMetadataStorage<ICorDebugModule> MetadataStorage { get; set; }
-
-    public ProcessInfo GetProcessInfo() => new ProcessInfo(ProcessId, ProcessName);
   }
 }

@@ -2,6 +2,7 @@ using Debugger.Common;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Win32.CorDebugThreadTools;
 using Mono.Debugging.Win32.RazorPathResolution;
 
@@ -13,10 +14,10 @@ namespace Mono.Debugging.Win32
   /// </summary>
   public abstract class CoreClrDebuggerSession : CorDebuggerSession
   {
-    protected CoreClrDebuggerSession(Lifetime lifetime, ILogger logger, IExpressionRangeProvider expressionRangeProvider,
+    protected CoreClrDebuggerSession(Lifetime lifetime, ILogger logger, DebuggerSessionOptions options, IExpressionRangeProvider expressionRangeProvider,
       ISourceHashCheckerProvider hashCheckerProvider, IRazorFilePathResolverManager razorPathResolverManager,
       IStackWalkerFactory stackWalkerFactory)
-      : base(lifetime, logger, expressionRangeProvider, hashCheckerProvider, razorPathResolverManager, stackWalkerFactory)
+      : base(lifetime, logger, options, expressionRangeProvider, hashCheckerProvider, razorPathResolverManager, stackWalkerFactory)
     {
     }
 

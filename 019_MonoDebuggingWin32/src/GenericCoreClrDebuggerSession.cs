@@ -3,6 +3,7 @@ using JetBrains.Util;
 using Mono.Debugging.Autofac;
 using Debugger.Common;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
 using JetBrains.Lifetimes;
 using JetBrains.Annotations;
 using Mono.Debugging.Win32.CorDebugThreadTools;
@@ -17,13 +18,13 @@ namespace Mono.Debugging.Win32 {
   /// </summary>
   [DebuggerSessionComponent(typeof(GenericCoreClrDebuggerType))]
   public class GenericCoreClrDebuggerSession : CoreClrDebuggerSession {
-    public GenericCoreClrDebuggerSession(Lifetime lifetime, [NotNull] ILogger logger,
+    public GenericCoreClrDebuggerSession(Lifetime lifetime, [NotNull] ILogger logger, DebuggerSessionOptions options,
                                   ITypeDebugInfoProvider typeDebugInfoProvider,
                                   IExpressionRangeProvider expressionRangeProvider,
                                   ISourceHashCheckerProvider hashCheckerProvider,
                                   IRazorFilePathResolverManager razorPathResolverManager,
                                   IStackWalkerFactory stackWalkerFactory)
-      : base(lifetime, logger, expressionRangeProvider, hashCheckerProvider, razorPathResolverManager, stackWalkerFactory) { }
+      : base(lifetime, logger, options, expressionRangeProvider, hashCheckerProvider, razorPathResolverManager, stackWalkerFactory) { }
 
     /// <summary>
     /// Locates dbgshim from the local dotnet installation rather than from the target process, so

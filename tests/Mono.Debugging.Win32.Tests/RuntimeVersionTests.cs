@@ -17,7 +17,7 @@ namespace Mono.Debugging.Win32.Tests
     /// <summary>A stopped CoreCLR session attached to a process: what the engine's session gives once the debuggee is up.</summary>
     private class StoppedSession : CorDebuggerSession
     {
-      public StoppedSession(long? processId) : base(Lifetime.Eternal, JetBrains.Util.Logging.Logger.GetLogger<StoppedSession>(), null, null, new RazorFilePathResolverManager(), null)
+      public StoppedSession(long? processId) : base(Lifetime.Eternal, JetBrains.Util.Logging.Logger.GetLogger<StoppedSession>(), new Mono.Debugging.Client.DebuggerOptions.DebuggerSessionOptions(), null, null, new RazorFilePathResolverManager(), null)
       {
         ProcessId = processId;
         SosHost = new SosHost(this);

@@ -3,6 +3,7 @@ using System.Reflection;
 using Autofac;
 using Debugger.Common;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.CorDebugThreadTools;
@@ -21,6 +22,7 @@ namespace Mono.Debugging.Win32.Tests
       {
         builder.RegisterModule(new SessionComponentsModule(debuggerType, new HashSet<Assembly> { typeof(CorDebuggerSession).Assembly }));
         builder.RegisterType<WorkerServices>().AsImplementedInterfaces();
+        builder.RegisterInstance(new DebuggerSessionOptions());
       });
 
     private static IContainer BuildContainer()

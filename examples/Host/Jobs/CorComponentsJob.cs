@@ -4,6 +4,7 @@ using System.Linq;
 using Autofac;
 using Autofac.Core;
 using Host.Debugger;
+using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Win32;
 
 namespace Host.Jobs
@@ -19,7 +20,8 @@ namespace Host.Jobs
       var assemblies = DebuggerContainer.FindAssemblies();
       var engines = new[] { typeof(CorDebuggerSession).Assembly.GetName().Name, "JetBrains.Debugger.DebugInjector" };
       using var container = DebuggerContainer.Build(assemblies);
-      using var session = DebuggerContainer.BeginSession(container, assemblies, GenericCoreClrDebuggerType.Instance);
+      using var session = DebuggerContainer.BeginSession(container, assemblies, GenericCoreClrDebuggerType.Instance,
+        builder => builder.RegisterInstance(new DebuggerSessionOptions()));
 
       var components = session.ComponentRegistry.Registrations
         .Select(r => r.Activator.LimitType)

@@ -8,5 +8,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetIP(out uint offset, out CorDebugMappingResult mappingResult);
     int EnumerateLocalVariables(out ICorDebugValueEnum values);
     int EnumerateArguments(out ICorDebugValueEnum values);
+    int CanSetIP(uint offset);
+    int SetIP(uint offset);
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugStepper
   {
+    int Step(int stepIn);
   }
 }

@@ -7,5 +7,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int EnumerateChains(out ICorDebugChainEnum chains);
     int GetDebugState(out CorDebugThreadState state);
     int GetUserState(out CorDebugUserState state);
+    int CreateStepper(out ICorDebugStepper stepper);
+    int GetActiveFrame(out ICorDebugFrame frame);
   }
 }

@@ -2,11 +2,20 @@
 using Debugger.Common;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
+using Mono.Debugging.Tools;
 
 namespace Host.Debugger
 {
   [DebuggerSessionComponent]
-  public class HostSessionServices : ITypeDebugInfoProvider, IExpressionRangeProvider, ISourceHashCheckerProvider
+  public class HostSessionServices : ITypeDebugInfoProvider, IExpressionRangeProvider, ISourceHashCheckerProvider, IGlobalCancellable
   {
+    /// <summary>The host starts no evaluations of its own: nothing to cancel.</summary>
+    public void Cancel(bool needToCompleteImmediateEvaluations)
+    {
+    }
+
+    public void CancelEvaluations()
+    {
+    }
   }
 }

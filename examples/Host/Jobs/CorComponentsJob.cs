@@ -5,6 +5,7 @@ using Autofac;
 using Autofac.Core;
 using Host.Debugger;
 using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Threading;
 using Mono.Debugging.Win32;
 
 namespace Host.Jobs
@@ -21,7 +22,12 @@ namespace Host.Jobs
       var engines = new[] { typeof(CorDebuggerSession).Assembly.GetName().Name, "JetBrains.Debugger.DebugInjector" };
       using var container = DebuggerContainer.Build(assemblies);
       using var session = DebuggerContainer.BeginSession(container, assemblies, GenericCoreClrDebuggerType.Instance,
-        builder => builder.RegisterInstance(new DebuggerSessionOptions()));
+        builder =>
+        {
+          // What the worker hands each session: its options and the queue its main thread pumps.
+          builder.RegisterInstance(new DebuggerSessionOptions());
+          builder.RegisterType<QueuedTasks>().As<IQueuedTasks>().InstancePerLifetimeScope();
+        });
 
       var components = session.ComponentRegistry.Registrations
         .Select(r => r.Activator.LimitType)

@@ -57,7 +57,7 @@ namespace DPA.Core.DataSessionScope
       if (myMetadata.TryGetValue(methodIndex, out var methodMetadata))
         return methodMetadata;
       
-      methodMetadata = mySessionMetadata.SessionMethods.GetMetadataMethod(methodIndex).MethodNameParts.NamespaceAndTypeAndName;
+      methodMetadata = mySessionMetadata.SessionMethods.GetMetadataMethod(methodIndex).MethodNameParts.Fqn;
       myMetadata[methodIndex] = methodMetadata;
       return methodMetadata;
     }

@@ -13,7 +13,7 @@ namespace DPA.Core.Util
     private const long BytesInTerabyte = BytesInGigabyte * 1024L;
     
     [NotNull]
-    public static string ConvertToMB(long value)
+    public static string ConvertToMB(this long value)
     {
       // Values under one kilobyte are shown as raw bytes. Anything larger is shown in megabytes,
       // so 2048 becomes "0.0 MB".

@@ -93,7 +93,7 @@ namespace DPA.Core.Session.Impl
     /// The state starts as Processing and moves to Ready once, at the end of OnSuspicionsFinished.
     /// </summary>
     private readonly ViewableProperty<ProcessingState> myProcessingState =
-      new ViewableProperty<ProcessingState>(ProcessingState.Processing);
+      new ViewableProperty<ProcessingState>(DPA.Core.Processing.ProcessingState.Processing);
 
     private void OnFrame(AsyncFrameReference frameReference)
     {
@@ -128,7 +128,7 @@ namespace DPA.Core.Session.Impl
         // Only one frame reference is kept per method index. The marker check above returns early
         // on repeat sightings, so a later frame for the same method is never recorded.
         myUnresolvedAsyncFrames[methodIndex] = frameReference;
-        GetModuleUnresolvedData(method).UnresolvedDeclarations.Add(method.MethodNameParts.NamespaceAndTypeAndName);
+        GetModuleUnresolvedData(method).UnresolvedDeclarations.Add(method.MethodNameParts.Fqn);
       }
     }
 
@@ -199,7 +199,7 @@ namespace DPA.Core.Session.Impl
         var method = mySessionMethods.GetMetadataMethod(methodIndex);
 
         if (matchedMethodsByName.TryGetValue(
-              method.MethodNameParts.NamespaceAndTypeAndName, out var metadataMethod))
+              method.MethodNameParts.Fqn, out var metadataMethod))
         {
           metadataMethod.Declarations.Add(new MetadataMethodWithIndex(methodIndex, method));
         }
@@ -343,7 +343,7 @@ namespace DPA.Core.Session.Impl
       // only after they have all been fired.
       RaiseSuspicions();
       
-      myProcessingState.Value = ProcessingState.Ready;
+      myProcessingState.Value = DPA.Core.Processing.ProcessingState.Ready;
     }
 
     private void RaiseSuspicions()

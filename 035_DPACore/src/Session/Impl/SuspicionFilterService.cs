@@ -30,7 +30,7 @@ namespace DPA.Core.Session.Impl
 
     public ISignal<Suspicion> OnSuspicion { get; } = new Signal<Suspicion>();
 
-    private readonly ViewableProperty<ProcessingState> myProcessingState = new(ProcessingState.Processing);
+    private readonly ViewableProperty<ProcessingState> myProcessingState = new(DPA.Core.Processing.ProcessingState.Processing);
     public SuspicionFilterService(
       Lifetime lifetime,
       [NotNull] ISession session,
@@ -67,7 +67,7 @@ namespace DPA.Core.Session.Impl
         mySession.Id, mySuspicionsTotalCount, mySuspicionsOverThresholdCount, mySuspicionsUnderThresholdCount,
         mySuspicionsPrefilteredCount);
 
-      myProcessingState.Value = ProcessingState.Ready;
+      myProcessingState.Value = DPA.Core.Processing.ProcessingState.Ready;
     }
 
     private void OnIncomingSuspicion(Suspicion suspicion)

@@ -12,5 +12,7 @@ public sealed class RichText
 
   public string Text { get; }
 
+  public static implicit operator RichText(string text) => new RichText(text);
+
   public override string ToString() => Text;
 }

@@ -58,7 +58,7 @@ namespace DPA.Core.Assembler
       Builder.Build<ISuspicionFilterService>().ProcessingState.WhenReady(lifetime, RaiseSessionFinished);
     }
 
-    public void RegisterIssueTypeServices<TInspection>(Lifetime lifetime, IssueType issueType)
+    public void RegisterIssueTypeServices<TInspection>(Lifetime lifetime, IssueType issueType) where TInspection : IInspection
     {
       // Throws for an issue type that is not among the enabled inspections.
       GetIssueTypeScopeBuilder(issueType).Builder.Treat<IInspection>()

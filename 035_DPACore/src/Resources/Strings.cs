@@ -42,6 +42,9 @@ namespace DPA.Core.Resources
     public static string Tooltip_SqlConnectionCountIssue_Template => Get(nameof(Tooltip_SqlConnectionCountIssue_Template));
     public static string Tooltip_SohAllocationIssue_Template => Get(nameof(Tooltip_SohAllocationIssue_Template));
     public static string Tooltip_LohAllocationIssue_Template => Get(nameof(Tooltip_LohAllocationIssue_Template));
+    public static string Tooltip_SqlCommandCountIssue_Template => Get(nameof(Tooltip_SqlCommandCountIssue_Template));
+    public static string Tooltip_SqlCommandDurationIssue_Template => Get(nameof(Tooltip_SqlCommandDurationIssue_Template));
+    public static string Tooltip_AspViewComponentDurationIssue_Template => Get(nameof(Tooltip_AspViewComponentDurationIssue_Template));
     public static string Tooltip_ClosureAllocationIssue_Template => Get(nameof(Tooltip_ClosureAllocationIssue_Template));
     public static string Tooltip_AspHandlerDurationIssue_Template => Get(nameof(Tooltip_AspHandlerDurationIssue_Template));
     public static string Tooltip_AspControllerActionDurationIssue_Template => Get(nameof(Tooltip_AspControllerActionDurationIssue_Template));

@@ -92,14 +92,14 @@ namespace Host.Jobs
         processing.Build<IAsyncDataController<ProcessingState>>().Value = ProcessingState.Ready;
         PrintReadyIssues("ready issues stored by earlier runs", ready, 0);
 
-        FeedSession(lifetime, processing.Build<IActiveSessionsEvents>());
-        PrintReadyIssues($"ready issues over the thresholds (closure {settings.Thresholds.Value[IssueType.AllocationClosure]} bytes)", ready, 2);
+        FeedSession(lifetime, processing.Build<IActiveSessionsEvents>(), processing.Build<IInspectingRelevanceThreshold>());
+        PrintReadyIssues($"ready issues over the thresholds (closure {settings.Thresholds.Value[IssueType.AllocationClosure]} bytes)", ready, 3);
 
         settings.SetThreshold(IssueType.AllocationClosure, 100 * 1024);
-        PrintReadyIssues("closure threshold lowered to 100 KB", ready, 3);
+        PrintReadyIssues("closure threshold lowered to 100 KB", ready, 4);
 
         settings.Filter.Value = new FilterState(new List<IssueFilter>(), new List<IssueFilter> { new IssueFilter("*", "*", "*", "ReadReport") });
-        PrintReadyIssues("methods named ReadReport filtered out", ready, 2);
+        PrintReadyIssues("methods named ReadReport filtered out", ready, 3);
       }
       Console.WriteLine($"stored in {Path.GetFullPath(args[0])}");
       return 0;
@@ -120,7 +120,7 @@ namespace Host.Jobs
     // A data session as the data session scope registers it: the collector (played by DpaCollector) writes the
     // session's streaming storage, the runtime events reach the inspections, which resolve their stacks through
     // the call tree when streaming finishes.
-    private static void FeedSession(Lifetime lifetime, IActiveSessionsEvents activeSessions)
+    private static void FeedSession(Lifetime lifetime, IActiveSessionsEvents activeSessions, IInspectingRelevanceThreshold thresholds)
     {
       var builder = new Builder("DataSessionScope", new[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
       builder.Treat<Lifetime>().AsInstance(lifetime);
@@ -156,7 +156,8 @@ namespace Host.Jobs
           [IssueType.AllocationClosure] = new ClosureInspection(lifetime, events, sessionId, callTree),
           [IssueType.AllocationLoh] = new LohInspection(lifetime, events, sessionId, callTree),
           [IssueType.AllocationTopSoh] = new TopSohInspection(lifetime, events, sessionId, callTree),
-          [IssueType.SqlCommandCount] = new SqlCommandCountInspection(lifetime, events, sessionId, callTree)
+          [IssueType.SqlCommandCount] = new SqlCommandCountInspection(lifetime, events, sessionId, callTree),
+          [IssueType.SqlCommandDuration] = new SqlCommandDurationInspection(lifetime, events, sessionId, builder.Build<IExecutingCommandCache>(), callTree, thresholds)
         }));
       var session = new InspectedSession(sessionId, modules, new SessionMetadata(modules, methods), inspector.OnSuspicion);
       inspector.OnSuspicion.Advise(lifetime, suspicion => PrintSuspicion(suspicion, methods, modules));
@@ -189,6 +190,11 @@ namespace Host.Jobs
           new CommandExecuting(SqlProviderType.SqlClient, thread, command, text), DpaCollector.ExecuteReaderNode));
         clrEvents.OnCommandExecuted.Fire(205 + (ulong) i * 10, new CommandExecuted(thread, command, TimeSpan.FromMilliseconds(4)));
       }
+      // One slow command, over the duration threshold.
+      var slow = Guid.NewGuid();
+      clrEvents.OnCommandExecutingWithCallstack.Fire(300, new EventWithCallstack<CommandExecuting>(
+        new CommandExecuting(SqlProviderType.SqlClient, thread, slow, "UPDATE Stock SET Count = Count - 1"), DpaCollector.ExecuteReaderNode));
+      clrEvents.OnCommandExecuted.Fire(310, new CommandExecuted(thread, slow, TimeSpan.FromMilliseconds(750)));
       clrEvents.EventsFinished.Fire();
     }
 
@@ -198,6 +204,7 @@ namespace Host.Jobs
       {
         Suspicion<AllocationIssuePayload, AllocationOccurrencePayload> allocation => allocation.IssuePayload.AllocatedTypeName,
         Suspicion<SqlCommandTextIssuePayload, TotalCountOccurrencePayload> command => $"`{command.IssuePayload.CommandText}`",
+        Suspicion<SqlCommandTextIssuePayload, DurationOccurrencePayload> duration => $"`{duration.IssuePayload.CommandText}`, up to {duration.OccurrencePayload.MaxDuration.TotalMilliseconds} ms",
         _ => ""
       };
       Console.WriteLine($"suspicion {suspicion.IssueType}: {payload}, metric {suspicion.Metric}");
@@ -243,7 +250,7 @@ namespace Host.Jobs
     private class HostDpaScopeConfigurator : IDpaScopeConfigurator
     {
       private static readonly IssueType[] ourIssueTypes =
-        { IssueType.AllocationClosure, IssueType.AllocationLoh, IssueType.AllocationTopSoh, IssueType.SqlCommandCount };
+        { IssueType.AllocationClosure, IssueType.AllocationLoh, IssueType.AllocationTopSoh, IssueType.SqlCommandCount, IssueType.SqlCommandDuration };
       private readonly string myFolder;
       private readonly HostDpaSettings mySettings;
 
@@ -293,6 +300,15 @@ namespace Host.Jobs
         foreach (var type in ourIssueTypes)
         {
           var typeBuilder = scope.GetIssueTypeScopeBuilder(type).Builder;
+          if (type == IssueType.SqlCommandDuration)
+          {
+            typeBuilder.Treat<IIssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsCreated<IssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsSingleton(lifetime);
+            typeBuilder.Treat<IOccurrenceStorage<DalOccurrence<DurationDalOccurrencePayload>>>().AsCreated<OccurrenceStorage<DurationDalOccurrencePayload>>().AsSingleton(lifetime);
+            typeBuilder.Treat<IIssuePersistenceHelper<SqlCommandTextIssuePayload, DurationOccurrencePayload>>().AsCreated<SqlCommandDurationIssuePersistenceHelper>().AsSingleton(lifetime);
+            typeBuilder.Treat<IIssuePersistenceHelper>().As<IIssuePersistenceHelper<SqlCommandTextIssuePayload, DurationOccurrencePayload>>();
+            typeBuilder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher<SqlCommandTextIssuePayload, DurationOccurrencePayload>>().AsSingleton(lifetime);
+            continue;
+          }
           if (type == IssueType.SqlCommandCount)
           {
             typeBuilder.Treat<IIssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsCreated<IssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsSingleton(lifetime);
@@ -331,7 +347,8 @@ namespace Host.Jobs
       private readonly ViewableProperty<IReadOnlyDictionary<IssueType, long>> myThresholds = new(new Dictionary<IssueType, long>
       {
         [IssueType.AllocationClosure] = 1024 * 1024, [IssueType.AllocationLoh] = 1024 * 1024,
-        [IssueType.AllocationTopSoh] = 1024 * 1024, [IssueType.SqlCommandCount] = 3
+        [IssueType.AllocationTopSoh] = 1024 * 1024, [IssueType.SqlCommandCount] = 3,
+        [IssueType.SqlCommandDuration] = TimeSpan.FromMilliseconds(500).Ticks
       });
 
       public readonly ViewableProperty<FilterState> Filter = new(new FilterState(new List<IssueFilter>(), new List<IssueFilter>()));

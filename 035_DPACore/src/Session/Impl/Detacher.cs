@@ -23,7 +23,7 @@ namespace DPA.Core.Session.Impl
       myScopeLifetime = scopeLifetime;
       EventName = GetName(sessionId);
       // If creating the handle throws, the error is logged and myEvent stays null, so
-      // DetachAllSessions returns null.
+      // Detach does nothing.
       myEvent = ourLogger.Catch(() =>
       {
         var eventWaitHandle = new EventWaitHandle(
@@ -49,9 +49,9 @@ namespace DPA.Core.Session.Impl
     private static readonly ILogger ourLogger = Logger.GetLogger<Detacher>();
 
     /// <summary>
-    /// Null means no handle was created; otherwise the result of Set is returned.
+    /// Does nothing when no handle was created.
     /// </summary>
-    bool? IDetacher.DetachAllSessions() =>
+    public void Detach() =>
       myEvent?.Set();
   }
 }

@@ -19,5 +19,7 @@ namespace JetBrains.Util
       }
       return builder.ToString();
     }
+
+    public static string AggregateString(this IEnumerable<string> items, string separator) => string.Join(separator, items);
   }
 }

@@ -11,6 +11,8 @@ namespace JetBrains.Util
 
     public static IEnumerable<T> EmptyIfNull<T>(this IEnumerable<T>? items) => items ?? System.Linq.Enumerable.Empty<T>();
 
+    public static System.Collections.Immutable.ImmutableArray<T> EmptyIfNull<T>(this System.Collections.Immutable.ImmutableArray<T> items) => items.IsDefault ? System.Collections.Immutable.ImmutableArray<T>.Empty : items;
+
     public static T[] AsArray<T>(this IEnumerable<T> items) => items as T[] ?? System.Linq.Enumerable.ToArray(items);
 
     public static IReadOnlyList<T> ToIReadOnlyList<T>(this IEnumerable<T> items) => System.Linq.Enumerable.ToList(items);

@@ -7,5 +7,7 @@ namespace JetBrains.Util
   public static class EnumerableWhereNotNullEx
   {
     public static ICollection<T> WhereNotNull<T>(this ICollection<T> items) => items.Where(i => i != null).ToList();
+
+    public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> items) => items.Where(i => i != null);
   }
 }

@@ -39,6 +39,7 @@ namespace JetBrains.Util
 
     public static void Error(this ILogger logger, Exception exception, string message = null) => logger.Log(LoggingLevel.ERROR, message ?? exception.Message, exception);
     public static void LogException(this ILogger logger, Exception exception) => logger.Error(exception);
+    public static void LogAssertion(this ILogger logger, string message) => logger.Error("Assertion failed: " + message);
 
 
     /// <summary>Runs the action; an exception is logged as an error and swallowed.</summary>

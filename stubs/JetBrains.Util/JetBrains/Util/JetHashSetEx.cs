@@ -7,7 +7,7 @@ namespace JetBrains.Util
 {
   public static class JetHashSetEx
   {
-    public static HashSet<T> ToJetHashSet<T>(this IEnumerable<T> items) => new HashSet<T>(items);
+    public static JetHashSet<T> ToJetHashSet<T>(this IEnumerable<T> items) => new JetHashSet<T>(items);
 
     public static HashSet<TKey> ToJetHashSet<T, TKey>(this IEnumerable<T> items, Func<T, TKey> key) =>
       new HashSet<TKey>(items.Select(key));

@@ -4,7 +4,7 @@ using JetBrains.HabitatDetector;
 
 namespace JetBrains.Util
 {
-  public sealed class JetRuntimeId
+  public sealed class JetRuntimeId : System.IComparable<JetRuntimeId>
   {
     public JetRuntimeId(JetPlatform platform, Architecture architecture)
     {
@@ -21,5 +21,24 @@ namespace JetBrains.Util
       RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? JetPlatform.Windows :
       RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? JetPlatform.MacOsX : JetPlatform.Linux,
       RuntimeInformation.OSArchitecture);
+
+    public static JetRuntimeId LinuxGlibcArm64 { get; } = new JetRuntimeId(JetPlatform.Linux, Architecture.Arm64);
+    public static JetRuntimeId LinuxGlibcX64 { get; } = new JetRuntimeId(JetPlatform.Linux, Architecture.X64);
+    public static JetRuntimeId MacOsArm64 { get; } = new JetRuntimeId(JetPlatform.MacOsX, Architecture.Arm64);
+    public static JetRuntimeId MacOsX64 { get; } = new JetRuntimeId(JetPlatform.MacOsX, Architecture.X64);
+    public static JetRuntimeId WindowsArm64 { get; } = new JetRuntimeId(JetPlatform.Windows, Architecture.Arm64);
+    public static JetRuntimeId WindowsX64 { get; } = new JetRuntimeId(JetPlatform.Windows, Architecture.X64);
+
+    public override bool Equals(object? obj) => obj is JetRuntimeId other && other.Platform == Platform && other.Architecture == Architecture;
+
+    public override int GetHashCode() => ((int)Platform * 397) ^ (int)Architecture;
+
+    public static bool operator ==(JetRuntimeId? left, JetRuntimeId? right) => Equals(left, right);
+
+    public static bool operator !=(JetRuntimeId? left, JetRuntimeId? right) => !Equals(left, right);
+
+    public int CompareTo(JetRuntimeId? other) => other == null ? 1 : string.CompareOrdinal(ToString(), other.ToString());
+
+    public override string ToString() => $"{Platform}{Architecture}";
   }
 }

@@ -40,4 +40,6 @@ public class OneToSetMap<TKey, TValue> where TKey : notnull
   public ISet<TValue> GetValuesSafe(TKey key) => myMap.TryGetValue(key, out var values) ? new HashSet<TValue>(values) : new HashSet<TValue>();
 
   public void Clear() => myMap.Clear();
+
+  public Dictionary<TKey, HashSet<TValue>>.Enumerator GetEnumerator() => myMap.GetEnumerator();
 }

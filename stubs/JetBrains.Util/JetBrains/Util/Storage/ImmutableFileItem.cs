@@ -15,6 +15,8 @@ namespace JetBrains.Util.Storage
 
     public byte[] Bytes { get; }
 
+    public static ImmutableFileItem CreateFromBytes(FileSystemPath origin, byte[] bytes) => new ImmutableFileItem(origin, bytes);
+
     public static ImmutableFileItem CreateFromDisk(FileSystemPath path) => new ImmutableFileItem(path, File.ReadAllBytes(path.FullPath));
   }
 }

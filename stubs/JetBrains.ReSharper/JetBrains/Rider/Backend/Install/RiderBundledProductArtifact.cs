@@ -4,7 +4,7 @@ using JetBrains.Util;
 
 namespace JetBrains.Rider.Backend.Install;
 
-public class RiderBundledProductArtifact
+public class RiderBundledProductArtifact : System.IComparable<RiderBundledProductArtifact>
 {
   public RiderBundledProductArtifact(string productTechnicalName, SubplatformName subplatformName, RelativePath dotFilesFolder, bool isRequired)
   {
@@ -27,6 +27,15 @@ public class RiderBundledProductArtifact
   /// When false, packaging goes on without this product if it is absent.
   /// </summary>
   public bool IsRequired { get; }
+
+  public string ProductName => ProductTechnicalName;
+
+  /// <summary>
+  /// Whether packages the product shares with other bundled products may go into one common plugins folder.
+  /// </summary>
+  public bool AllowCommonPluginFiles { get; init; } = true;
+
+  public int CompareTo(RiderBundledProductArtifact? other) => string.CompareOrdinal(ProductTechnicalName, other?.ProductTechnicalName);
 
   public override string ToString() => ProductTechnicalName;
 }

@@ -1,0 +1,7 @@
+// Stands in for the host build script's artifact telling whether assertion-enabled binaries are built.
+
+namespace JetBrains.Application.BuildScript.PreCompile.ManagedProjectsStuffing.DevKit;
+
+public class IsModeAssert
+{
+}

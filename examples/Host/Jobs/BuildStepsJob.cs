@@ -1,13 +1,17 @@
 // Plays the build engine for the plug-ins' build steps: runs them over a scratch folder and prints what each produced.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using JetBrains.Application.BuildScript;
 using JetBrains.Application.BuildScript.Application.Eula;
+using JetBrains.Application.BuildScript.NuGetHelpers;
 using JetBrains.Application.BuildScript.Solution;
 using JetBrains.Build;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
+using JetBrains.Util.Storage;
+using JetBrains.Util.Storage.Packages;
 
 namespace Host.Jobs
 {
@@ -43,23 +47,42 @@ namespace Host.Jobs
       var subplatforms = ZonesJob.PlugIns.Select(a => new SubplatformOnSources(
         new SubplatformName(a == typeof(JetBrains.Rider.Plugins.Verse.ZoneMarker).Assembly
           ? JetBrains.Rider.Plugins.Verse.BuildScript.VerseInRiderProduct.ThisSubplatformName.RelativePath
-          : (RelativePath)a.GetName().Name), new[] { a.GetName().Name! })).ToList();
-      return new BuildStepRunner(lifetime, ZonesJob.PlugIns,
+          : a == typeof(JetBrains.DPA.Ide.RiderActivator.BuildScript.DPAInRiderProduct).Assembly
+            ? JetBrains.DPA.Ide.RiderActivator.BuildScript.DPAInRiderProduct.ShippedWithRiderSubplatform.RelativePath
+            : (RelativePath)a.GetName().Name), new[] { a.GetName().Name! })).ToList();
+      return new BuildStepRunner(lifetime, ZonesJob.PlugIns, new object[]
+      {
         new AllAssembliesOnSources(subplatforms), new AllAssembliesOnEverything(subplatforms),
         new ProductHomeDirArtifact(FileSystemPath.Parse(scratch)), new BuiltOn(DateTime.UtcNow),
-        new ToolboxSubscriptionAgreementArtifact("subscription agreement"));
+        new ToolboxSubscriptionAgreementArtifact("subscription agreement"), JetBrains.Util.Logging.Logger.GetLogger("build-steps"),
+      }.Concat(InputPackages(subplatforms)).ToArray());
+    }
+
+    /// <summary>
+    /// The build's input packages: each subplatform's package, depending on the packages of the platform's assemblies
+    /// its assembly references, and those packages too.
+    /// </summary>
+    private static IEnumerable<InputPackage> InputPackages(IReadOnlyList<SubplatformOnSources> subplatforms)
+    {
+      static IJetNugetPackage Package(string id, IEnumerable<string> dependencies) =>
+        new JetNugetPackage(new JetPackageIdentity(id, "1.0.0"), dependencies.ToList(), Array.Empty<ImmutableFileItem>());
+      var references = ZonesJob.PlugIns.Select(a => a.GetReferencedAssemblies().Select(r => r.Name!).Where(n => n.StartsWith("JetBrains.")).ToList()).ToList();
+      return subplatforms.Select((s, i) => Package(AllAssembliesLocator.GetSubplatformPackageId(s.Name, "JetBrains"), references[i]))
+        .Concat(references.SelectMany(r => r).Select(n => Package(n, Array.Empty<string>())))
+        .GroupBy(p => p.Identity.Id).Select(g => new InputPackage(g.First()));
     }
 
     private static string Describe(object? value) => value switch
     {
       null => "null",
       string text when text.Length > 80 => $"{text[..80].ReplaceLineEndings(" ")}... ({text.Length} chars)",
-      string or Enum or DateTime or SubplatformName or RelativePath => value.ToString()!,
+      string or Enum or DateTime or SubplatformName or RelativePath or JetRuntimeId or JetPackageIdentity => value.ToString()!,
       _ when value.GetType().IsPrimitive => value.ToString()!,
       JetBrains.Util.Storage.ImmutableFileItem file => $"file {file.Origin} ({file.Bytes.Length} bytes)",
       System.Collections.IEnumerable items => $"[{string.Join(", ", items.Cast<object>().Select(Describe))}]",
       _ => $"{value.GetType().Name} {{ {string.Join(", ", value.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0)
-        .Select(p => (p.Name, Value: p.GetValue(value))).Where(p => p.Value != null).Select(p => $"{p.Name} = {Describe(p.Value)}"))} }}"
+        .Select(p => (p.Name, Value: p.GetValue(value))).Concat(value.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).Select(f => (f.Name, Value: f.GetValue(value))))
+        .Where(p => p.Value != null).Select(p => $"{p.Name} = {Describe(p.Value)}"))} }}"
     };
   }
 }

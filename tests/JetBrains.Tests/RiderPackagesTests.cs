@@ -1,0 +1,52 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host.Jobs;
+using JetBrains.Application.BuildScript.NuGetHelpers;
+using JetBrains.Application.BuildScript.Solution;
+using JetBrains.Lifetimes;
+using JetBrains.Rider.Backend.Install;
+using JetBrains.Rider.Product.Installer;
+using JetBrains.Util;
+using JetBrains.Util.Storage;
+using JetBrains.Util.Storage.Packages;
+
+public class RiderPackagesTests
+{
+  [Fact]
+  public void BuildStepsSplitTheInputPackagesIntoTheIdesAndTheBundledPlugInsSets()
+  {
+    using var definition = new LifetimeDefinition();
+    var steps = BuildStepsJob.Runner(definition.Lifetime, Path.GetTempPath()).Run();
+    var artifacts = steps.SelectMany(s => s.Produced).ToList();
+
+    var main = artifacts.OfType<RiderProductPackagesArtifact>().ToList();
+    Assert.Equal(6, main.Select(m => m.RuntimeId).Distinct().Count());
+    Assert.All(main, m => Assert.Contains(m.PackageIdentities, p => p.Id == "JetBrains.Rider.Product"));
+    var bundled = artifacts.OfType<RiderBundledProductsPackagesArtifact>().ToList();
+    Assert.Equal(new[] { "DpaRider", "Verse" }, bundled.Select(b => b.OwnersSorted.Single().ProductTechnicalName).OrderBy(n => n));
+    Assert.All(bundled, b => Assert.Null(b.RuntimeId));
+    Assert.All(bundled, b => Assert.Empty(b.PackageIdentities.Intersect(main[0].PackageIdentities)));
+    if (!PlatformUtil.IsRunningUnderWindows)
+      Assert.Empty(steps.Single(s => s.Step.Name == nameof(RiderBundledProductTasks.ShuffleBundledProductsInstallableWindowsPackages)).Produced);
+  }
+
+  [Fact]
+  public void APackageTwoPlugInsNeedGoesIntoOneSharedSetOwnedByBoth()
+  {
+    static InputPackage Package(string id, params string[] dependencies) =>
+      new(new JetNugetPackage(new JetPackageIdentity(id, "1.0.0"), dependencies, Array.Empty<ImmutableFileItem>()));
+    var main = new Subplatform(new SubplatformName("JetBrains.Rider.Product"), new[] { "JetBrains.Rider.Product" });
+    var inputs = new[] { Package("JetBrains.Rider.Product", "Core"), Package("Core"), Package("JetBrains.A", "Core", "Shared"),
+      Package("JetBrains.B", "Shared"), Package("Shared") };
+    var a = new RiderBundledProductArtifact("A", new SubplatformName("A"), "plugins/a", true);
+    var b = new RiderBundledProductArtifact("B", new SubplatformName("B"), "plugins/b", true);
+
+    var (bundles, _) = RiderBundledProductTasks.ShuffleBundledProductsPackages(inputs, new[] { a, b },
+      new AllAssembliesOnEverything(new[] { main }), JetBrains.Util.Logging.Logger.GetLogger("test"), Array.Empty<RiderProductWindowsPackagesArtifact>());
+    var merged = RiderBundledProductTasks.MergeRuntimeSpecificBundledProductsPackages(bundles, JetBrains.Util.Logging.Logger.GetLogger("test"));
+
+    Assert.Equal(new[] { "Shared" }, merged.Single(m => m.OwnersSorted.Length == 2).PackageIdentities.Select(p => p.Id));
+    Assert.Equal(new[] { "JetBrains.A" }, merged.Single(m => m.OwnersSorted.SequenceEqual(new[] { a })).PackageIdentities.Select(p => p.Id));
+  }
+}

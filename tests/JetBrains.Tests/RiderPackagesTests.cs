@@ -2,10 +2,14 @@ using System;
 using System.IO;
 using System.Linq;
 using Host.Jobs;
+using JetBrains.Application.BuildScript.Install;
+using JetBrains.Application.BuildScript.Install.Hacks;
 using JetBrains.Application.BuildScript.NuGetHelpers;
+using JetBrains.Application.Components;
 using JetBrains.Application.BuildScript.Solution;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Backend.Install;
+using JetBrains.Rider.Product.Install;
 using JetBrains.Rider.Product.Installer;
 using JetBrains.Util;
 using JetBrains.Util.Storage;
@@ -48,5 +52,26 @@ public class RiderPackagesTests
 
     Assert.Equal(new[] { "Shared" }, merged.Single(m => m.OwnersSorted.Length == 2).PackageIdentities.Select(p => p.Id));
     Assert.Equal(new[] { "JetBrains.A" }, merged.Single(m => m.OwnersSorted.SequenceEqual(new[] { a })).PackageIdentities.Select(p => p.Id));
+  }
+
+  [Fact]
+  public void DepsJsonOfAPlugInPointsAtTheIdesSharedLibraryWhenTheInstallerFixesPaths()
+  {
+    var bin = FileSystemPath.Parse(Directory.CreateTempSubdirectory().FullName);
+    Directory.CreateDirectory((bin / "lib/ReSharperHost/NetCore/a").FullPath);
+    File.WriteAllText((bin / "lib/ReSharperHost/NetCore/a/Shared.dll").FullPath, "");
+    Directory.CreateDirectory((bin / "plugins/dpa/DotFiles/NetCore").FullPath);
+    File.WriteAllText((bin / "plugins/dpa/DotFiles/NetCore/Local.dll").FullPath, "");
+    Directory.CreateDirectory((bin / "tools/profiler").FullPath);
+    var deps = bin / "plugins/dpa/DotFiles/x.deps.json";
+    File.WriteAllText(deps.FullPath, "\"NetCore/a/Shared.dll\",\n\"NetCore/Local.dll\",\n");
+    var logger = JetBrains.Util.Logging.Logger.GetLogger("test");
+
+    RiderInstallTasks.HackDepsJson(new ExtractPackagesToBinDir(), new ProductBinariesDirArtifact(bin), default, logger);
+    Assert.Equal("\"NetCore/a/Shared.dll\",\n\"NetCore/Local.dll\",\n", File.ReadAllText(deps.FullPath));
+
+    RiderInstallTasks.HackDepsJson(new ExtractPackagesToBinDir(), new ProductBinariesDirArtifact(bin),
+      new Optional<ExtractPackagesToBinDirBehaviorArtifact>(new ExtractPackagesToBinDirBehaviorArtifact(HackBehavior.FixPathsInsteadOfExtraction)), logger);
+    Assert.Equal("\"../../../lib/ReSharperHost/NetCore/a/Shared.dll\",\n\"NetCore/Local.dll\",\n", File.ReadAllText(deps.FullPath));
   }
 }

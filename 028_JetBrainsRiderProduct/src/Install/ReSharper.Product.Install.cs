@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using JetBrains;
 using JetBrains.Application.BuildScript;
+using JetBrains.Application.BuildScript.Application;
 using JetBrains.Application.BuildScript.Install;
 using JetBrains.Application.BuildScript.Install.Hacks;
 using JetBrains.Application.BuildScript.Install.Launcher;

@@ -1,6 +1,7 @@
 // Stand-in for the platform's file system path: an absolute or relative path with file helpers.
 using System;
 using System.IO;
+using System.Linq;
 
 namespace JetBrains.Util
 {
@@ -121,6 +122,21 @@ namespace JetBrains.Util
     public void WriteAllBytes(byte[] bytes) => File.WriteAllBytes(FullPath, bytes);
 
     public void WriteAllText(string text) => File.WriteAllText(FullPath, text);
+
+    public void WriteAllText(string text, System.Text.Encoding encoding) => File.WriteAllText(FullPath, text, encoding);
+
+    /// <summary>The text and the encoding it was read with (from its byte order mark, UTF-8 without one).</summary>
+    public TextWithEncoding ReadAllText2()
+    {
+      using var reader = new StreamReader(FullPath, new System.Text.UTF8Encoding(false), true);
+      var text = reader.ReadToEnd();
+      return new TextWithEncoding(text, reader.CurrentEncoding);
+    }
+
+    public FileSystemPathEntry[] GetDirectoryEntries() =>
+      ExistsDirectory ? System.IO.Directory.GetFileSystemEntries(FullPath).Select(p => new FileSystemPathEntry(new FileSystemPath(p))).ToArray() : new FileSystemPathEntry[0];
+
+    public bool StartsWith(FileSystemPath prefix) => prefix.IsPrefixOf(this);
 
     public string PathWithCurrentPlatformSeparators() => FullPath.Replace(Path.DirectorySeparatorChar == '/' ? '\\' : '/', Path.DirectorySeparatorChar);
 

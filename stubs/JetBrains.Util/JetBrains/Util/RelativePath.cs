@@ -12,6 +12,8 @@ namespace JetBrains.Util
 
     public static implicit operator RelativePath(string path) => new RelativePath(path);
 
+    public static RelativePath Parse(string path) => new RelativePath(path);
+
     public static RelativePath operator /(RelativePath dir, string name) => new RelativePath(dir.Path.Length == 0 ? name : dir.Path + "/" + name);
 
     public override bool Equals(object? obj) => obj is RelativePath other && other.Path == Path;

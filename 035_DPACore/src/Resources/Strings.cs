@@ -80,5 +80,22 @@ namespace DPA.Core.Resources
     public static string DpaStatus_InProgress_Template => Get(nameof(DpaStatus_InProgress_Template));
     public static string DpaStatus_Inactive_Template => Get(nameof(DpaStatus_Inactive_Template));
     public static string DpaStatus_InactiveEtw_Template => Get(nameof(DpaStatus_InactiveEtw_Template));
+    public static string IssueTypeDescription_ClosureAllocation => Get(nameof(IssueTypeDescription_ClosureAllocation));
+    public static string IssueTypeDescription_LohAllocation => Get(nameof(IssueTypeDescription_LohAllocation));
+    public static string IssueTypeDescription_SohAllocation => Get(nameof(IssueTypeDescription_SohAllocation));
+    public static string IssueTypeDescription_SqlCommandCount => Get(nameof(IssueTypeDescription_SqlCommandCount));
+    public static string IssueTypeDescription_SqlRecordCount => Get(nameof(IssueTypeDescription_SqlRecordCount));
+    public static string IssueTypeDescription_SqlConnectionCount => Get(nameof(IssueTypeDescription_SqlConnectionCount));
+    public static string IssueTypeDescription_SqlCommandDuration => Get(nameof(IssueTypeDescription_SqlCommandDuration));
+    public static string IssueTypeDescription_AspControllerActionDuration => Get(nameof(IssueTypeDescription_AspControllerActionDuration));
+    public static string IssueTypeDescription_AspHandlerDuration => Get(nameof(IssueTypeDescription_AspHandlerDuration));
+    public static string IssueTypeDescription_AspViewComponentDuration => Get(nameof(IssueTypeDescription_AspViewComponentDuration));
+    public static string IssueNode_Details_LastObserved => Get(nameof(IssueNode_Details_LastObserved));
+    public static string IssueNode_Details_MaxObserved => Get(nameof(IssueNode_Details_MaxObserved));
+    public static string IssueNode_Details_CommandsCount => Get(nameof(IssueNode_Details_CommandsCount));
+    public static string IssueNode_Details_RecordsCount => Get(nameof(IssueNode_Details_RecordsCount));
+    public static string IssueNode_Details_MaxExecutionTime => Get(nameof(IssueNode_Details_MaxExecutionTime));
+    public static string IssueNode_Max => Get(nameof(IssueNode_Max));
+    public static string IssueNode_By => Get(nameof(IssueNode_By));
   }
 }

@@ -17,11 +17,11 @@ namespace JetBrains.DPA.Ide.Core.Utlis
         {
             switch (type)
             {
-                case IssueType.ClosureAllocation:
+                case IssueType.AllocationClosure:
                     return Strings.IssueTypeDescription_ClosureAllocation;
-                case IssueType.LohAllocation:
+                case IssueType.AllocationLoh:
                     return Strings.IssueTypeDescription_LohAllocation;
-                case IssueType.SohAllocation:
+                case IssueType.AllocationTopSoh:
                     return Strings.IssueTypeDescription_SohAllocation;
                 case IssueType.SqlCommandCount:
                     return Strings.IssueTypeDescription_SqlCommandCount;
@@ -50,11 +50,11 @@ namespace JetBrains.DPA.Ide.Core.Utlis
         {
             switch (type)
             {
-                case IssueType.ClosureAllocation:
+                case IssueType.AllocationClosure:
                     return HelpId.RiderProfiler_Session_ClosureAllocation;
-                case IssueType.LohAllocation:
+                case IssueType.AllocationLoh:
                     return HelpId.RiderProfiler_Session_LohAllocation;
-                case IssueType.SohAllocation:
+                case IssueType.AllocationTopSoh:
                     return HelpId.RiderProfiler_Session_SohAllocation;
                 case IssueType.SqlCommandCount:
                     return HelpId.RiderProfiler_Session_SqlCommandCount;
@@ -82,11 +82,11 @@ namespace JetBrains.DPA.Ide.Core.Utlis
         {
             switch (type)
             {
-                case IssueType.ClosureAllocation:
+                case IssueType.AllocationClosure:
                     return DpaCoreThemedIcons.Closure.Id;
-                case IssueType.LohAllocation:
+                case IssueType.AllocationLoh:
                     return DpaCoreThemedIcons.Loh.Id;
-                case IssueType.SohAllocation:
+                case IssueType.AllocationTopSoh:
                     return DpaCoreThemedIcons.Soh.Id;
                 case IssueType.SqlCommandCount:
                     return DpaCoreThemedIcons.SqlCommandCount.Id;

@@ -2,8 +2,26 @@
 
 namespace JetBrains.Application.Help;
 
-public static class HelpId
+public sealed class HelpId
 {
+  private HelpId(string value) => Value = value;
+
+  public string Value { get; }
+
+  public static implicit operator HelpId(string value) => new(value);
+
+  public override string ToString() => Value;
+
+  public const string RiderProfiler_Session_ClosureAllocation = "Dpa_ClosureAllocation";
+  public const string RiderProfiler_Session_LohAllocation = "Dpa_LohAllocation";
+  public const string RiderProfiler_Session_SohAllocation = "Dpa_SohAllocation";
+  public const string RiderProfiler_Session_SqlCommandCount = "Dpa_SqlCommandCount";
+  public const string RiderProfiler_Session_SqlRecordCount = "Dpa_SqlRecordCount";
+  public const string RiderProfiler_Session_SqlConnectionsCount = "Dpa_SqlConnectionsCount";
+  public const string RiderProfiler_Session_SqlCommandDuration = "Dpa_SqlCommandDuration";
+  public const string RiderProfiler_Session_AspControllerActionDuration = "Dpa_AspControllerActionDuration";
+  public const string RiderProfiler_Session_AspHandlerDuration = "Dpa_AspHandlerDuration";
+  public const string RiderProfiler_Session_AspViewComponentDuration = "Dpa_AspViewComponentDuration";
   public const string DotCoverContinuousTesting = "Continuous_Testing";
   public const string DotCoverEditor = "Coverage_Editor";
   public const string DotCover_Options_Filtering = "Coverage_Filtering";

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Rider.Model;
+using JetBrains.Rider.Model.UIAutomation;
 using JetBrains.UI.RichText;
 
 namespace JetBrains.IDE.UI.Extensions;
@@ -15,4 +16,6 @@ public static class RichTextModelEx
   /// </summary>
   public static RichTextBlockModel ToModelRichTextBlock(this RichText text) =>
     new(text.Text.Split('\n').Select(line => new RichTextModel(new List<RichStringModel> { new(line) })).ToList());
+
+  public static BeRichText GetBeRichText(this RichTextModel text, IconModel icon) => new(text, icon);
 }

@@ -97,5 +97,7 @@ namespace DPA.Core.Resources
     public static string IssueNode_Details_MaxExecutionTime => Get(nameof(IssueNode_Details_MaxExecutionTime));
     public static string IssueNode_Max => Get(nameof(IssueNode_Max));
     public static string IssueNode_By => Get(nameof(IssueNode_By));
+    public static string DotTraceApi_UnavailableTitle => Get(nameof(DotTraceApi_UnavailableTitle));
+    public static string DotTraceApi_UnavailableMessage => Get(nameof(DotTraceApi_UnavailableMessage));
   }
 }

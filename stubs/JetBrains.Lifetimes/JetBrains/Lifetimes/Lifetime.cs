@@ -131,6 +131,8 @@ namespace JetBrains.Lifetimes
     /// <summary>Runs <paramref name="opening"/> and schedules <paramref name="closing"/> unless this lifetime has ended; false when it has.</summary>
     public bool TryBracket<T>(Func<T> opening, Action closing, bool wrapExceptions) => TryBracket(() => opening(), closing);
 
+    public bool TryBracket<T>(Func<T> opening, Action closing) => TryBracket(new Action(() => opening()), closing);
+
     /// <summary>Runs <paramref name="action"/> unless this lifetime has ended; termination waits for it.</summary>
     public bool TryExecute(Action action)
     {
@@ -152,6 +154,9 @@ namespace JetBrains.Lifetimes
       Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler);
 
     public Task StartAsync(TaskScheduler scheduler, Func<Task> action) =>
+      Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler).Unwrap();
+
+    public Task<T> StartAsync<T>(TaskScheduler scheduler, Func<Task<T>> action) =>
       Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler).Unwrap();
 
     /// <summary>Runs <paramref name="action"/> as a task that this lifetime's termination waits for.</summary>

@@ -1,11 +1,13 @@
 // Stands in for the platform's sequential task scheduler: runs its tasks one after another, in order, on the
 // scheduler it is given.
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using JetBrains.Collections.Viewable;
 
 namespace JetBrains.Util.Concurrency.Threading
 {
-  public class SequentialScheduler : TaskScheduler
+  public class SequentialScheduler : TaskScheduler, IScheduler
   {
     private readonly TaskScheduler myUnderlying;
     private readonly Queue<Task> myQueue = new Queue<Task>();
@@ -18,6 +20,13 @@ namespace JetBrains.Util.Concurrency.Threading
     }
 
     public new string Id { get; }
+
+    /// <summary>True inside one of its own tasks.</summary>
+    public bool IsActive => Current == this;
+
+    public bool OutOfOrderExecution => false;
+
+    public void Queue(Action action) => Task.Factory.StartNew(action, default, TaskCreationOptions.None, this);
 
     protected override void QueueTask(Task task)
     {

@@ -5,6 +5,8 @@ public static class DataProviders
 {
   public static IDataController<T> Create<T>(T value) => new DataController<T>(value);
 
+  public static IDataController<T> Create<T>() => new DataController<T>(default);
+
   public static IDataProxy<T> CreateProxy<T>(bool threadSafe) => new DataProxy<T>();
 
   public static IDataProvider<T> CreateConst<T>(T value) => new DataController<T>(value);

@@ -1,6 +1,7 @@
 // Plays the IDE for the DPA plug-ins (037, 038): registers their presentation scope's indicator components as the
 // scope configurators do, binds the solution's DpaModel, and plays the frontend's side of it (prints the status bar
-// it is sent). The backend process (040) does not start yet, so the issues a run finds are fed in-process.
+// it is sent), and starts the backend process (040) through 037's starter; 040's Main is still out, so the process
+// ends in Error and the issues a run finds are fed in-process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,7 +12,12 @@ using DPA.Core.Model;
 using DPA.Core.Model.Id;
 using DPA.Core.Model.Issues;
 using DPA.Core.Processing;
+using JetBrains.Application.Processes;
 using JetBrains.Application.Settings;
+using JetBrains.AvaloniaExternal.Backend;
+using JetBrains.DPA.Ide.Core.FrontendControllerScope;
+using JetBrains.Rd.Reflection;
+using JetBrains.Util.Concurrency.Threading;
 using JetBrains.Application.Threading;
 using JetBrains.Collections.Viewable;
 using JetBrains.Common.ArmatureExtension;
@@ -45,6 +51,7 @@ namespace Host.Jobs
       using (var definition = new LifetimeDefinition())
       {
         var model = RunIndicator(definition.Lifetime, frontend);
+        StartBackend(definition.Lifetime, model);
         var issues = (FedIssues) Builder.Build<ICodebaseFilterService>();
         issues.Run((1, IssueType.AllocationLoh), (2, IssueType.AllocationClosure), (3, IssueType.SqlCommandCount));
         issues.Fix(1, 2, 3);
@@ -53,6 +60,33 @@ namespace Host.Jobs
     }
 
     public Builder Builder { get; private set; }
+
+    // The controller scope's start of the backend process (040) through 037's starter and facade; prints its state once it
+    // has connected or failed.
+    public static DpaExternalProcess StartBackend(Lifetime lifetime, DpaModel model)
+    {
+      var facade = new DpaExternalProcess(new ReflectionSerializersFacade(), new EventPipeMode(),
+        new ViewableProperty<string[]>(Array.Empty<string>()), lifetime);
+      new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
+        ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), facade, lifetime)
+        .Start(lifetime, new ExternalProcessFrontendPorts(0, 0));
+      var stopwatch = System.Diagnostics.Stopwatch.StartNew();
+      while (facade.AppState.Value == RemoteApplicationState.Initializing && stopwatch.Elapsed < TimeSpan.FromSeconds(60))
+        System.Threading.Thread.Sleep(20);
+      Console.WriteLine($"backend process: {facade.AppState.Value}");
+      return facade;
+    }
+
+    // The collector mode the IDE's model would give; 038's RiderCollectorControllerMode is still out.
+    private sealed class EventPipeMode : ICollectorControllerMode
+    {
+      public CollectorControllerMode Mode => CollectorControllerMode.EventPipe;
+    }
+
+    private sealed class KeepEnvironment : IExternalProcessEnvironmentMutator
+    {
+      public void Mutate(IDictionary<string, string> environment) { }
+    }
 
     // The solution and presentation scopes' registrations for the indicator, as 037's and 038's scope configurators
     // make them; the frontend prints each status bar it is sent.

@@ -23,6 +23,7 @@ namespace Mono.Debugging.Soft.Tests
 
       var text = output.ToString();
       Assert.Matches(@"Session started: mono 6\.\S+ .*, protocol 2\.\d+", text);
+      Assert.Matches(@"Active thread: \d+, state Running", text);
       Assert.Contains("Loaded assembly: /usr/lib/mono/4.5/mscorlib.dll", text);
       Assert.Matches(@"Loaded assembly: .*Sample\.exe", text);
       Assert.Contains("Type loaded: Sample+Point; types in Sample.cs: Sample+Point, Sample", text);

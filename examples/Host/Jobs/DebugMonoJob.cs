@@ -24,7 +24,7 @@ namespace Host.Jobs
   {
     public string Name => "debug-mono";
 
-    public string Usage => " [<program.cs|program.exe> [<file>:<line>]]: runs the program under mono's debugger agent, reports the session's start, VM version, loaded assemblies, the types the runtime reports for the breakpoint's file as they load, and exit";
+    public string Usage => " [<program.cs|program.exe> [<file>:<line>]]: runs the program under mono's debugger agent, reports the session's start, VM version, active thread, loaded assemblies, the types the runtime reports for the breakpoint's file as they load, and exit";
 
     public int Run(string[] args)
     {
@@ -43,6 +43,7 @@ namespace Host.Jobs
       using var scope = DebuggerContainer.BeginSession(container, assemblies, SoftDebuggerType.Instance,
         builder => builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)), new DebuggerSessionOptions())));
       var session = scope.Resolve<SoftDebuggerSession>();
+      session.ThreadsManager = scope.Resolve<Mono.Debugging.Backend.Threads.IThreadsManager<ThreadMirror>>();
       session.TargetEvent += (_, e) => Console.WriteLine($"Session reports {e.Type}" + (e is TargetExitedEventArgs exited ? $", exit code {exited.ExitCode}" : ""));
 
       ConnectWhenListening(session, new IPEndPoint(IPAddress.Loopback, port));
@@ -53,8 +54,10 @@ namespace Host.Jobs
         foreach (var e in vm.GetNextEventSet().Events)
           switch (e)
           {
-            case VMStartEvent:
+            case VMStartEvent start:
               Console.WriteLine($"Session started: {vm.Version.VMVersion}, protocol {vm.Version.MajorVersion}.{vm.Version.MinorVersion}");
+              session.ThreadsManager.SetActiveThread(start.Thread);
+              Console.WriteLine($"Active thread: {session.ActiveThread.Id}, state {session.ActiveThread.GetState()}");
               foreach (var assembly in vm.RootDomain.GetAssemblies())
                 Console.WriteLine("Loaded assembly: " + assembly.Location);
               // The breakpoint's file is reported as its types load, for the breakpoint to be bound.

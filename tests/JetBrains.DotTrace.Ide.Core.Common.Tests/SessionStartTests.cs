@@ -36,6 +36,7 @@ public class SessionStartTests
     Assert.Equal(RdControllerProcessStatus.Profiling, session.SessionProcesses.Single().Status.Value);
     session.SessionCommand.Fire(ProfilerCoreCommand.GetSnapshot);
     var snapshot = session.SessionSnapshots.Single();
+    for (var i = 0; i < 100 && snapshot.Status.Value == RdControllerSnapshotStatus.Pending; i++) Thread.Sleep(100);
     Assert.Equal(RdControllerSnapshotStatus.Succeeded, snapshot.Status.Value);
     Assert.True(File.Exists(snapshot.Path.Value));
     for (var i = 0; i < 100 && !session.SessionIsFinished.Value; i++) Thread.Sleep(100);

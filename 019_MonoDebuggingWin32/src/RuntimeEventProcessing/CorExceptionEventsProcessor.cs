@@ -564,7 +564,7 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
       ourLogger.Trace($"Catchpoint for unhandled exception = {catchpoint}, in user code = {exceptionOccursInUserCode}");
 
       return new ExceptionTargetEventArgs(
-        TargetEventType.ExceptionUnhandled,
+        TargetEventType.UnhandledException,
         false,
         exceptionOccursInUserCode,
         catchpoint.ExceptionName,

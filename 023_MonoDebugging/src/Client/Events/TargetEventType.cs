@@ -10,8 +10,6 @@ namespace Mono.Debugging.Client.Events
     TargetStopped,
     TargetExited,
     ExceptionThrown,
-    UnhandledException,
-    /// <summary>The engines name an unhandled exception stop under both names.</summary>
-    ExceptionUnhandled = UnhandledException
+    UnhandledException
   }
 }

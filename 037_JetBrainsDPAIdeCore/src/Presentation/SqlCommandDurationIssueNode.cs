@@ -1,65 +1,24 @@
-using System.Collections.Generic;
-using System.Text;
 using DPA.Core.Model;
 using DPA.Core.Model.Issues;
 using DPA.Core.Resources;
 using DPA.Core.Util;
-using JetBrains.DPA.Ide.Core.Utlis;
-using JetBrains.IDE.UI;
-using JetBrains.IDE.UI.Extensions;
-using JetBrains.Rider.Model;
-using JetBrains.Rider.Model.UIAutomation;
 
 namespace JetBrains.DPA.Ide.Core.Presentation {
   /// <summary>
-  /// Grid row and details of a command running too long; the value of the last and of the max occurrence are kept, as
-  /// they may come from different sessions.
+  /// Grid row and details of a command running too long.
   /// </summary>
-  public class SqlCommandDurationIssueNode : SqlCommandIssueNode {
-    private System.TimeSpan LastValue { get; }
-    private System.TimeSpan MaxValue { get; }
-
+  public class SqlCommandDurationIssueNode : SqlCommandMetricIssueNode<System.TimeSpan> {
     public SqlCommandDurationIssueNode(Issue<SqlCommandTextIssuePayload, DurationOccurrencePayload> issue) :
-      base(issue, issue.ConcretePayload.CommandText) {
-      LastValue = issue.LastConcreteOccurrence.Payload.MaxDuration;
-      MaxValue = issue.MaxConcreteOccurrence.Payload.MaxDuration;
+      base(issue, issue.ConcretePayload.CommandText, issue.LastConcreteOccurrence.Payload.MaxDuration, issue.MaxConcreteOccurrence.Payload.MaxDuration) {
+      MaxMetric = issue.MaxConcreteOccurrence.Payload.MaxDuration.Ticks;
     }
 
-    public override long MaxMetric => MaxValue.Ticks;
+    public override long MaxMetric { get; }
 
-    public override string StackTraceTabName => UnitPresenter.Duration(LastValue);
+    protected override string ValueCaption => Strings.IssueNode_Details_MaxExecutionTime;
 
-    public override IssueDetailsInfo GetDetailsInfo() {
-      var highlightings = new List<IssueInfoHiglighting>();
-      var sb = new StringBuilder();
-      AppendObserved(Strings.IssueNode_Details_LastObserved, LastSessionInfo, LastValue);
-      // The max block is shown only when the peak came from another session.
-      if (LastSessionInfo.Id != MaxSessionInfo.Id)
-        AppendObserved(Strings.IssueNode_Details_MaxObserved, MaxSessionInfo, MaxValue);
-      return new IssueDetailsInfo(sb.ToString(), highlightings);
+    protected override string Present(System.TimeSpan value, bool withUnits = true) => UnitPresenter.Duration(value, withUnits);
 
-      void AppendObserved(string caption, SessionInfo session, System.TimeSpan value) {
-        AppendHighlighting($"{caption}: {session.StartTimestampLocal:g} {session.Name}\n", IssueInfoHighlightingId.VALUE, sb, highlightings);
-        AppendHighlighting("  " + Strings.IssueNode_Details_MaxExecutionTime + ": ", IssueInfoHighlightingId.UNKNOWN, sb, highlightings);
-        AppendHighlighting(UnitPresenter.Duration(value), IssueInfoHighlightingId.WARNING, sb, highlightings);
-        AppendHighlighting("\n", IssueInfoHighlightingId.UNKNOWN, sb, highlightings);
-      }
-    }
-
-    /// <summary>
-    /// The row reads "last (Max max) by Type.Method (command text on one line)".
-    /// </summary>
-    public override BeControl GetGridRow(IconHostBase iconHostBase) =>
-      new RichTextModel(new List<RichStringModel> {
-        new RichStringModel(UnitPresenter.Duration(LastValue)),
-        new RichStringModel(" (" + Strings.IssueNode_Max + UnitPresenter.Duration(MaxValue) + ") " + Strings.IssueNode_By + " "),
-        new RichStringModel(MethodNameParts.NamespaceAndType + "." + MethodNameParts.Name),
-        new RichStringModel(" (" + OneLineCommandText + ")")
-      }).GetBeRichText(iconHostBase.Transform(IssueType.IconId()));
-
-    /// <summary>
-    /// Sorts by the last value; the SQL tool window compares only nodes of the same issue type.
-    /// </summary>
-    public override int CompareTo(GridIssueNode other) => LastValue.CompareTo(((SqlCommandDurationIssueNode)other).LastValue);
+    protected override bool MaxWithUnits => true;
   }
 }

@@ -27,7 +27,16 @@ namespace JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSes
     SessionStartInfo = 16,
     SessionMetadataTelemetryV3 = 17,
     SessionMetadataTelemetryProcessCommandLineV1 = 18,
-    SessionMetadataTelemetryDeviceCharacteristicsV1 = 19
+    SessionMetadataTelemetryDeviceCharacteristicsV1 = 19,
+    // Service events that carry no payload the readers use.
+    ProfilerSessionStartIdV0 = 20,
+    ProfilerSessionStopId = 21,
+    ProfilerMainThreadId = 22,
+    ProfilerDecimalFrequency = 23,
+    ProfilerConsoleTimelineMarker = 24,
+    ProfilerTriggerWindowTimelineMarker = 25,
+    ProfilerCheckInstancesTimelineMarker = 26,
+    ProfilerMonotonicFrequency = 27
   }
 
   [StructLayout(LayoutKind.Sequential, Pack = 1)]

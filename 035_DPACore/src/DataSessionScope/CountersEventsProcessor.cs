@@ -51,7 +51,7 @@ namespace DPA.Core.DataSessionScope
       // unknown records; Undefined records are dropped silently.
       switch (myReader.Buffer.EventId)
       {
-        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DotNet_Event_Counters.V16.EventId.Sum:
+        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DotNet_Event_Counters.V16.EventId.SumCounterId1:
           var s = myReader.Buffer.SumCounterId1;
           // Each event is fired with the record's own tick, not the wall clock, so listeners see
           // timeline order.
@@ -60,14 +60,14 @@ namespace DPA.Core.DataSessionScope
             new SumEventCounter(s.ProviderName, s.Name, s.DisplayName, s.DisplayUnits, s.Increment,
               (float)s.IntervalSec));
           break;
-        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DotNet_Event_Counters.V16.EventId.Mean:
+        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DotNet_Event_Counters.V16.EventId.MeanCounterId2:
           var m = myReader.Buffer.MeanCounterId2;
           myClrEvents.OnMeanEventCounter.Fire(
             myReader.Buffer.SystemData.Tick,
             new MeanEventCounter(m.ProviderName, m.Name, m.DisplayName, m.DisplayUnits, m.Mean,
               (float)m.IntervalSec));
           break;
-        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DotNet_Event_Counters.V16.EventId.Undefined:
+        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DotNet_Event_Counters.V16.EventId.StackWalk:
           break;
         default:
           throw new ArgumentOutOfRangeException();

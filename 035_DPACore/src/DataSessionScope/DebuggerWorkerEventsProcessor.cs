@@ -51,17 +51,17 @@ namespace DPA.Core.DataSessionScope
       {
         // The record's timestamp is treated as a count of 100-nanosecond TimeSpan ticks, e.g.
         // 10,000,000 becomes one second; values above long.MaxValue turn negative in the cast.
-        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DebuggerWorker_Events.V16.EventId.Break:
+        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DebuggerWorker_Events.V16.EventId.DebuggerBreakId1:
           var breakS = myReader.Buffer.DebuggerBreakId1;
           // Fired at the timeline tick of the record, while the payload also carries the
           // debugger's own timestamp.
           myClrEvents.OnDebuggerBreak.Fire(myReader.Buffer.SystemData.Tick, new DebuggerBreak(breakS.processId, new TimeSpan((long)breakS.timestamp)));
           break;
-        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DebuggerWorker_Events.V16.EventId.Continue:
+        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DebuggerWorker_Events.V16.EventId.DebuggerContinueId2:
           var continueS = myReader.Buffer.DebuggerContinueId2;
           myClrEvents.OnDebuggerContinue.Fire(myReader.Buffer.SystemData.Tick, new DebuggerContinue(continueS.processId, new TimeSpan((long)continueS.timestamp)));
           break;
-        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DebuggerWorker_Events.V16.EventId.Undefined:
+        case JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DebuggerWorker_Events.V16.EventId.StackWalk:
           break;
         default:
           // An id other than Break, Continue or Undefined throws and stops processing.

@@ -44,7 +44,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
     // A stack-walk record carries no payload of its own; it belongs to the event read just before
     // it (BufferPrev), so the signal is built from BufferPrev's tick, thread and fields and only
     // the call tree comes from the stack walk.
-    if (myReader.Buffer.EventId == EventId.StackWalkV1)
+    if (myReader.Buffer.EventId == EventId.StackWalk)
     {
       // Every event id that can precede a stack walk must be listed here; an id missing from both
       // groups reaches the default and throws, stopping processing of the section.
@@ -52,41 +52,41 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
       {
         // For these predecessors the stack is dropped: their signals are fired without a callstack
         // when they are themselves the current event, or they are not turned into signals at all.
-        case EventId.StackWalkV1:
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseConnectionErrorV1:
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseClosingConnectionV1:
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseClosedConnectionV1:
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandCreatedV1:
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandExecutedV1:
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandErrorV1:
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandDataReaderDisposingV1:
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseTransactionStartedV1:
-        case EventId.VsMicrosoftSqlServerSqlConnectionOpenErrorV1:
-        case EventId.VsMicrosoftSqlServerSqlConnectionClosingV1:
-        case EventId.VsMicrosoftSqlServerSqlConnectionCloseErrorV1:
-        case EventId.VsMicrosoftSqlServerSqlConnectionClosedV1:
-        case EventId.VsMicrosoftSqlServerSqlCommandExecutedV1:
-        case EventId.VsMicrosoftSqlServerSqlCommandErrorV1:
-        case EventId.MicrosoftSqlClientSqlCommandExecutedV1:
-        case EventId.MicrosoftSqlClientSqlCommandErrorV1:
-        case EventId.MicrosoftSqlClientSqlConnectionOpeningV1:
-        case EventId.MicrosoftSqlClientSqlConnectionOpenErrorV1:
-        case EventId.MicrosoftSqlClientSqlConnectionClosingV1:
-        case EventId.MicrosoftSqlClientSqlConnectionClosedV1:
-        case EventId.MicrosoftSqlClientSqlConnectionCloseErrorV1:
-        case EventId.DpaDataCollectorEventsSqlSqlConnectionClosedV1:
-        case EventId.DpaDataCollectorEventsSqlSqlCommandExecutedV1:
-        case EventId.DpaDataCollectorEventsSqlSqlCommandDataReaderDisposingV1:
-        case EventId.MicrosoftAspNetCoreMvcAfterActionV4:
-        case EventId.MicrosoftAspNetCoreMvcBeforeActionV4:
-        case EventId.MicrosoftAspNetCoreMvcAfterOnResultExecutionV2:
-        case EventId.MicrosoftAspNetCoreMvcBeforeOnResultExecutionV2:
-        case EventId.MicrosoftAspNetCoreMvcViewComponentAfterMethodV2:
-        case EventId.MicrosoftAspNetCoreMvcViewComponentBeforeMethodV2:
+        case EventId.StackWalk:
+        case EventId.EfCoreSqlConnectionErrorId5V1:
+        case EventId.EfCoreSqlConnectionClosingId3V1:
+        case EventId.EfCoreSqlConnectionClosedId4:
+        case EventId.EfCoreSqlCommandCreatedId39V1:
+        case EventId.EfCoreSqlCommandExecutedId7:
+        case EventId.EfCoreSqlCommandErrorId8V1:
+        case EventId.EfCoreSqlCommandDataReaderDisposingId9:
+        case EventId.EfCoreSqlTransactionStartedId40V1:
+        case EventId.SqlClientSqlConnectionOpenErrorId12V1:
+        case EventId.SqlClientSqlConnectionClosingId14V1:
+        case EventId.SqlClientSqlConnectionCloseErrorId13V1:
+        case EventId.SqlClientSqlConnectionClosedId15:
+        case EventId.SqlClientSqlCommandExecutedId17:
+        case EventId.SqlClientSqlCommandErrorId18V1:
+        case EventId.MicrosoftSqlClientSqlCommandExecutedId21:
+        case EventId.MicrosoftSqlClientSqlCommandErrorId27V1:
+        case EventId.MicrosoftSqlClientSqlConnectionOpeningId22V1:
+        case EventId.MicrosoftSqlClientSqlConnectionOpenErrorId23V1:
+        case EventId.MicrosoftSqlClientSqlConnectionClosingId25V1:
+        case EventId.MicrosoftSqlClientSqlConnectionClosedId26:
+        case EventId.MicrosoftSqlClientSqlConnectionCloseErrorId24V1:
+        case EventId.DpaSqlConnectionClosedId29:
+        case EventId.DpaSqlCommandExecutedId31:
+        case EventId.DpaSqlCommandDataReaderDisposingId32:
+        case EventId.AspNetCoreAfterControllerActionMethodId33:
+        case EventId.AspNetCoreBeforeControllerActionMethodId34:
+        case EventId.AspNetCoreAfterHandlerMethodId35:
+        case EventId.AspNetCoreBeforeHandlerMethodId36:
+        case EventId.AspNetCoreAfterViewComponentId37:
+        case EventId.AspNetCoreBeforeViewComponentId38:
           return;
 
         //connection opened
-        case EventId.VsMicrosoftSqlServerSqlConnectionOpenedV1:
+        case EventId.SqlClientSqlConnectionOpenedId11:
           // The tick is the opening event's own, not the stack walk's, so the timeline position
           // matches when the connection opened.
           myClrEvents.OnConnectionOpenedWithCallstack.Fire(myReader.BufferPrev.SystemData.Tick,
@@ -105,7 +105,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
           return;
 
         // Same mapping as the case above, read from this library's own payload layout.
-        case EventId.MicrosoftSqlClientSqlConnectionOpenedV1:
+        case EventId.MicrosoftSqlClientSqlConnectionOpenedId19:
           myClrEvents.OnConnectionOpenedWithCallstack.Fire(myReader.BufferPrev.SystemData.Tick,
             new EventWithCallstack<ConnectionOpened>(
               new ConnectionOpened
@@ -123,7 +123,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
 
         // An EF Core "opening" event is reported as opened; no separate opened event is handled
         // for EF Core.
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseOpeningConnectionV1:
+        case EventId.EfCoreSqlConnectionOpeningId1V1:
           myClrEvents.OnConnectionOpenedWithCallstack.Fire(myReader.BufferPrev.SystemData.Tick,
             new EventWithCallstack<ConnectionOpened>(
               new ConnectionOpened
@@ -141,7 +141,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
           return;
 
         // These events are tagged with the EfCore provider type, not SqlClient.
-        case EventId.DpaDataCollectorEventsSqlSqlConnectionOpenedV1:
+        case EventId.DpaSqlConnectionOpenedId28:
           myClrEvents.OnConnectionOpenedWithCallstack.Fire(myReader.BufferPrev.SystemData.Tick,
             new EventWithCallstack<ConnectionOpened>(
               new ConnectionOpened
@@ -159,7 +159,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
           return;
 
         //command executing
-        case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandExecutingV1:
+        case EventId.EfCoreSqlCommandExecutingId6V1:
           myClrEvents.OnCommandExecutingWithCallstack.Fire(myReader.BufferPrev.SystemData.Tick,
             new EventWithCallstack<CommandExecuting>(
               CommandExecuting.CreateInstance
@@ -175,7 +175,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
             ));
           return;
 
-        case EventId.DpaDataCollectorEventsSqlSqlCommandExecutingV1:
+        case EventId.DpaSqlCommandExecutingId30:
           myClrEvents.OnCommandExecutingWithCallstack.Fire(myReader.BufferPrev.SystemData.Tick,
             new EventWithCallstack<CommandExecuting>(
               CommandExecuting.CreateInstance
@@ -193,7 +193,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
 
         // For SqlClient the operation id plays the role of the command id, so it must match the
         // OperationId read from the executed event further down.
-        case EventId.VsMicrosoftSqlServerSqlCommandExecutingV1:
+        case EventId.SqlClientSqlCommandExecutingId16V1:
           myClrEvents.OnCommandExecutingWithCallstack.Fire(myReader.BufferPrev.SystemData.Tick,
             new EventWithCallstack<CommandExecuting>(
               CommandExecuting.CreateInstance
@@ -209,7 +209,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
             ));
           return;
 
-        case EventId.MicrosoftSqlClientSqlCommandExecutingV1:
+        case EventId.MicrosoftSqlClientSqlCommandExecutingId20V1:
           myClrEvents.OnCommandExecutingWithCallstack.Fire(myReader.BufferPrev.SystemData.Tick,
             new EventWithCallstack<CommandExecuting>(
               CommandExecuting.CreateInstance
@@ -239,7 +239,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
     {
       // клиент передаёт id соединения
       //connection closed v1
-      case EventId.VsMicrosoftSqlServerSqlConnectionClosedV1:
+      case EventId.SqlClientSqlConnectionClosedId15:
         myClrEvents.OnConnectionClosed.Fire(myReader.Buffer.SystemData.Tick,
           new ConnectionClosed
           (
@@ -249,7 +249,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
               : Guid.Empty
           ));
         break;
-      case EventId.MicrosoftSqlClientSqlConnectionClosedV1:
+      case EventId.MicrosoftSqlClientSqlConnectionClosedId26:
         myClrEvents.OnConnectionClosed.Fire(myReader.Buffer.SystemData.Tick,
           new ConnectionClosed
           (
@@ -260,7 +260,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
               : Guid.Empty
           ));
         break;
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseClosedConnectionV1:
+      case EventId.EfCoreSqlConnectionClosedId4:
         myClrEvents.OnConnectionClosed.Fire(myReader.Buffer.SystemData.Tick,
           new ConnectionClosed
           (
@@ -270,7 +270,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
               : Guid.Empty
           ));
         break;
-      case EventId.DpaDataCollectorEventsSqlSqlConnectionClosedV1:
+      case EventId.DpaSqlConnectionClosedId29:
         myClrEvents.OnConnectionClosed.Fire(myReader.Buffer.SystemData.Tick,
           new ConnectionClosed
           (
@@ -282,7 +282,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
       
         break;
       //command executed v1
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandExecutedV1:
+      case EventId.EfCoreSqlCommandExecutedId7:
         myClrEvents.OnCommandExecuted.Fire(myReader.Buffer.SystemData.Tick,
           new CommandExecuted
           (
@@ -296,7 +296,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
             
           ));
         break;
-      case EventId.DpaDataCollectorEventsSqlSqlCommandExecutedV1:
+      case EventId.DpaSqlCommandExecutedId31:
         myClrEvents.OnCommandExecuted.Fire(myReader.Buffer.SystemData.Tick,
           new CommandExecuted
           (
@@ -311,7 +311,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
         break;
       // SqlClient executed events carry no duration in the payload used here, so it is always
       // null.
-      case EventId.VsMicrosoftSqlServerSqlCommandExecutedV1:
+      case EventId.SqlClientSqlCommandExecutedId17:
         myClrEvents.OnCommandExecuted.Fire(myReader.Buffer.SystemData.Tick,
           new CommandExecuted
           (
@@ -322,7 +322,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
             null
           ));
         break;
-      case EventId.MicrosoftSqlClientSqlCommandExecutedV1:
+      case EventId.MicrosoftSqlClientSqlCommandExecutedId21:
         myClrEvents.OnCommandExecuted.Fire(myReader.Buffer.SystemData.Tick,
           new CommandExecuted
           (
@@ -335,7 +335,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
           ));
         break;
       //command data reader disposing
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandDataReaderDisposingV1:
+      case EventId.EfCoreSqlCommandDataReaderDisposingId9:
         myClrEvents.OnCommandDataReaderDisposing.Fire(myReader.Buffer.SystemData.Tick,
           new CommandDataReaderDisposing
             (
@@ -349,7 +349,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
             )
           );
         break;
-      case EventId.DpaDataCollectorEventsSqlSqlCommandDataReaderDisposingV1:
+      case EventId.DpaSqlCommandDataReaderDisposingId32:
         myClrEvents.OnCommandDataReaderDisposing.Fire(myReader.Buffer.SystemData.Tick,
           new CommandDataReaderDisposing
             (
@@ -365,7 +365,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
         break;
       // asp netcore
       // http req after controller action
-      case EventId.MicrosoftAspNetCoreMvcAfterActionV4:
+      case EventId.AspNetCoreAfterControllerActionMethodId33:
         myClrEvents.OnAfterControllerActionMethod.Fire(
           myReader.Buffer.SystemData.Tick,
           new AfterControllerActionMethod
@@ -381,7 +381,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
           ));
         break;
       // http req before controller action
-      case EventId.MicrosoftAspNetCoreMvcBeforeActionV4:
+      case EventId.AspNetCoreBeforeControllerActionMethodId34:
         myClrEvents.OnAspBeforeEvent.Fire(
           myReader.Buffer.SystemData.Tick,
           new AspBeforeEvent
@@ -390,7 +390,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
           ));
         break;
       // http req after api handler
-      case EventId.MicrosoftAspNetCoreMvcAfterOnResultExecutionV2:
+      case EventId.AspNetCoreAfterHandlerMethodId35:
         myClrEvents.OnAfterHandlerMethod.Fire(
           myReader.Buffer.SystemData.Tick,
           new AfterHandlerMethod
@@ -406,7 +406,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
           ));
         break;
       // http req before api handler
-      case EventId.MicrosoftAspNetCoreMvcBeforeOnResultExecutionV2:
+      case EventId.AspNetCoreBeforeHandlerMethodId36:
         myClrEvents.OnAspBeforeEvent.Fire(
           myReader.Buffer.SystemData.Tick,
           new AspBeforeEvent
@@ -415,7 +415,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
           ));
         break;
       // http req after view component
-      case EventId.MicrosoftAspNetCoreMvcViewComponentAfterMethodV2:
+      case EventId.AspNetCoreAfterViewComponentId37:
         myClrEvents.OnAfterViewComponent.Fire(
           myReader.Buffer.SystemData.Tick,
           new AfterViewComponent
@@ -430,7 +430,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
           ));
         break;
       // http req before view component
-      case EventId.MicrosoftAspNetCoreMvcViewComponentBeforeMethodV2:
+      case EventId.AspNetCoreBeforeViewComponentId38:
         myClrEvents.OnAspBeforeEvent.Fire(
           myReader.Buffer.SystemData.Tick,
           new AspBeforeEvent
@@ -440,28 +440,28 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
         break;
       // These ids are known but produce nothing here: the open and executing events were already
       // reported with their stack in the first switch, and the others are dropped.
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseConnectionErrorV1:
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseOpeningConnectionV1:
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseClosingConnectionV1:
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandCreatedV1:
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandExecutingV1:
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseCommandErrorV1:
-      case EventId.MicrosoftEntityFrameworkCoreDatabaseTransactionStartedV1:
-      case EventId.VsMicrosoftSqlServerSqlConnectionOpenedV1:
-      case EventId.VsMicrosoftSqlServerSqlConnectionOpenErrorV1:
-      case EventId.VsMicrosoftSqlServerSqlConnectionClosingV1:
-      case EventId.VsMicrosoftSqlServerSqlConnectionCloseErrorV1:
-      case EventId.VsMicrosoftSqlServerSqlCommandExecutingV1:
-      case EventId.VsMicrosoftSqlServerSqlCommandErrorV1:
-      case EventId.MicrosoftSqlClientSqlConnectionOpenedV1:
-      case EventId.MicrosoftSqlClientSqlCommandExecutingV1:
-      case EventId.MicrosoftSqlClientSqlCommandErrorV1:
-      case EventId.MicrosoftSqlClientSqlConnectionOpeningV1:
-      case EventId.MicrosoftSqlClientSqlConnectionOpenErrorV1:
-      case EventId.MicrosoftSqlClientSqlConnectionClosingV1:
-      case EventId.MicrosoftSqlClientSqlConnectionCloseErrorV1:
-      case EventId.DpaDataCollectorEventsSqlSqlConnectionOpenedV1:
-      case EventId.DpaDataCollectorEventsSqlSqlCommandExecutingV1:
+      case EventId.EfCoreSqlConnectionErrorId5V1:
+      case EventId.EfCoreSqlConnectionOpeningId1V1:
+      case EventId.EfCoreSqlConnectionClosingId3V1:
+      case EventId.EfCoreSqlCommandCreatedId39V1:
+      case EventId.EfCoreSqlCommandExecutingId6V1:
+      case EventId.EfCoreSqlCommandErrorId8V1:
+      case EventId.EfCoreSqlTransactionStartedId40V1:
+      case EventId.SqlClientSqlConnectionOpenedId11:
+      case EventId.SqlClientSqlConnectionOpenErrorId12V1:
+      case EventId.SqlClientSqlConnectionClosingId14V1:
+      case EventId.SqlClientSqlConnectionCloseErrorId13V1:
+      case EventId.SqlClientSqlCommandExecutingId16V1:
+      case EventId.SqlClientSqlCommandErrorId18V1:
+      case EventId.MicrosoftSqlClientSqlConnectionOpenedId19:
+      case EventId.MicrosoftSqlClientSqlCommandExecutingId20V1:
+      case EventId.MicrosoftSqlClientSqlCommandErrorId27V1:
+      case EventId.MicrosoftSqlClientSqlConnectionOpeningId22V1:
+      case EventId.MicrosoftSqlClientSqlConnectionOpenErrorId23V1:
+      case EventId.MicrosoftSqlClientSqlConnectionClosingId25V1:
+      case EventId.MicrosoftSqlClientSqlConnectionCloseErrorId24V1:
+      case EventId.DpaSqlConnectionOpenedId28:
+      case EventId.DpaSqlCommandExecutingId30:
         break;
       // An unknown event id throws rather than being skipped.
       default:

@@ -72,15 +72,15 @@ namespace DPA.Core.DataSessionScope
         {
           // Once this event arrives, no further events are read. Identities or maps still waiting
           // for their other half are never published.
-          case EventId.MethodDCStartComplete4:
+          case EventId.CLRMethodRundownDCStartCompleteId4V1:
             myLogger.Trace("CompleteRundown event arrived. Stop processing rundown");
             return SectionReadStatus.Finished;
-          case EventId.MethodDCStartInit5:
+          case EventId.CLRMethodRundownDCStartInitId5V1:
             myLogger.Trace("InitRundown event arrived. Start reading rundown");
             // Every handled event ends by jumping to the Verbose1 case. That way ReadEvent returns
             // after exactly one event, and ReadEvents can count it against its batch limit.
-            goto case EventId.MethodDCStartVerbose1;
-          case EventId.MethodDCStartVerbose3:
+            goto case EventId.StackWalk;
+          case EventId.CLRMethodRundownMethodDCStartVerboseId3:
           {
             // The uint-to-int cast is unchecked, so an index above int.MaxValue becomes negative
             // rather than throwing.
@@ -96,16 +96,16 @@ namespace DPA.Core.DataSessionScope
               out result))
             {
               myClrEvents.OnMethodOffsets.Fire(result with {ManagedMethodIndex = managedMethodIndex});
-              goto case EventId.MethodDCStartVerbose1;
+              goto case EventId.StackWalk;
             }
 
             // The identity has arrived before its map, so the index is kept until the matching
             // IL-to-native map event removes it. A repeated ID overwrites the stored index.
             myRuntimeMethodId2ManagedMethodIndex[
               myReader.Buffer.CLRMethodRundownMethodDCStartVerboseId3.MethodID] = managedMethodIndex;
-            goto case EventId.MethodDCStartVerbose1;
+            goto case EventId.StackWalk;
           }
-          case EventId.MethodDCStartILToNativeMapId1:
+          case EventId.CLRMethodRundownMethodDCStartILToNativeMapId1:
           {
             var methodId = myReader.Buffer.CLRMethodRundownMethodDCStartILToNativeMapId1.MethodID;
             myLogger.Trace($"CLRMethodRundownMethodDCStartILToNativeMapId1: {methodId}");
@@ -116,7 +116,7 @@ namespace DPA.Core.DataSessionScope
                   (Converter<uint, int>) (item => (int) item)),
                 Array.ConvertAll(myReader.Buffer.CLRMethodRundownMethodDCStartILToNativeMapId1.NativeOffsets,
                   (Converter<uint, int>) (item => (int) item))));
-              goto case EventId.MethodDCStartVerbose1;
+              goto case EventId.StackWalk;
             }
 
             // The map has arrived before the method's identity, so it is parked under the runtime
@@ -127,9 +127,9 @@ namespace DPA.Core.DataSessionScope
                 (Converter<uint, int>) (item => (int) item)),
               Array.ConvertAll(myReader.Buffer.CLRMethodRundownMethodDCStartILToNativeMapId1.NativeOffsets,
                 (Converter<uint, int>) (item => (int) item)));
-            goto case EventId.MethodDCStartVerbose1;
+            goto case EventId.StackWalk;
           }
-          case EventId.MethodDCStartILToNativeMapId2V1:
+          case EventId.CLRMethodRundownMethodDCStartILToNativeMapId2V1:
           {
             var methodId = myReader.Buffer.CLRMethodRundownMethodDCStartILToNativeMapId2V1.MethodID;
             myLogger.Trace($"CLRMethodRundownMethodDCStartILToNativeMapId2V1: {methodId}");
@@ -140,7 +140,7 @@ namespace DPA.Core.DataSessionScope
                   (Converter<uint, int>) (item => (int) item)),
                 Array.ConvertAll(myReader.Buffer.CLRMethodRundownMethodDCStartILToNativeMapId2V1.NativeOffsets,
                   (Converter<uint, int>) (item => (int) item))));
-              goto case EventId.MethodDCStartVerbose1;
+              goto case EventId.StackWalk;
             }
 
             myUnresolvedMethodOffsets[methodId] = new MethodOffsets(0,
@@ -148,9 +148,9 @@ namespace DPA.Core.DataSessionScope
                 (Converter<uint, int>) (item => (int) item)),
               Array.ConvertAll(myReader.Buffer.CLRMethodRundownMethodDCStartILToNativeMapId2V1.NativeOffsets,
                 (Converter<uint, int>) (item => (int) item)));
-            goto case EventId.MethodDCStartVerbose1;
+            goto case EventId.StackWalk;
           }
-          case EventId.MethodDCStartVerbose1:
+          case EventId.StackWalk:
             return SectionReadStatus.MoreEvents;
           default:
             // Any event ID not listed above aborts reading. The section is expected to contain

@@ -74,33 +74,33 @@ namespace DPA.Core.DataSessionScope
       this.myLogger.Trace($"{this.myReader.Buffer.EventId} {this.myReader.Buffer.SystemData.Tick}");
       switch (this.myReader.Buffer.EventId)
       {
-        case EventId.AllocationTickV1Event:
+        case EventId.GarbageCollectionGCAllocationTickId6:
           // V1 ticks carry no CLR instance, type id or type name, so zero and empty values fill
           // those fields.
           AllocationTick allocationTick1 = new AllocationTick(0, this.myReader.Buffer.GarbageCollectionGCAllocationTickId6.AllocationAmount, this.myReader.Buffer.GarbageCollectionGCAllocationTickId6.AllocationKind, 0UL, string.Empty);
           this.myAllocationTicks[this.myReader.Buffer.SystemData.Tick] = allocationTick1;
           break;
-        case EventId.AllocationTickV3Event:
+        case EventId.GarbageCollectionGCAllocationTickId21V1:
           AllocationTick allocationTick2 = new AllocationTick(this.myReader.Buffer.GarbageCollectionGCAllocationTickId21V1.ClrInstanceID, this.myReader.Buffer.GarbageCollectionGCAllocationTickId21V1.AllocationAmount, this.myReader.Buffer.GarbageCollectionGCAllocationTickId21V1.AllocationKind, 0UL, string.Empty);
           this.myAllocationTicks[this.myReader.Buffer.SystemData.Tick] = allocationTick2;
           break;
-        case EventId.AllocationTickV4Event:
+        case EventId.GarbageCollectionGCAllocationTickId22V2:
           AllocationTick allocationTick3 = new AllocationTick(this.myReader.Buffer.GarbageCollectionGCAllocationTickId22V2.ClrInstanceID, this.myReader.Buffer.GarbageCollectionGCAllocationTickId22V2.AllocationAmount, this.myReader.Buffer.GarbageCollectionGCAllocationTickId22V2.AllocationKind, this.myReader.Buffer.GarbageCollectionGCAllocationTickId22V2.TypeID, this.myReader.Buffer.GarbageCollectionGCAllocationTickId22V2.TypeName);
           this.myAllocationTicks[this.myReader.Buffer.SystemData.Tick] = allocationTick3;
           break;
-        case EventId.GCStartV1_V2:
+        case EventId.GarbageCollectionStartId1V1:
           this.myClrEvents.OnGcStart.Fire(this.myReader.Buffer.SystemData.Tick, new GcStart((int) this.myReader.Buffer.GarbageCollectionStartId1V1.Count, (int) this.myReader.Buffer.GarbageCollectionStartId1V1.Depth, (int) this.myReader.Buffer.GarbageCollectionStartId1V1.Reason, (int) this.myReader.Buffer.GarbageCollectionStartId1V1.Type, 0));
           break;
-        case EventId.GCStopV1_V2:
+        case EventId.GarbageCollectionStopId2:
           this.myClrEvents.OnGcStop.Fire(this.myReader.Buffer.SystemData.Tick, new GcStop((int) this.myReader.Buffer.GarbageCollectionStopId2.Count, 0));
           break;
-        case EventId.GCHeapStatsV1:
+        case EventId.GarbageCollectionGCHeapStatsId18:
           this.myClrEvents.OnGcHeapStat.Fire(this.myReader.Buffer.SystemData.Tick, new GcHeapStat(0, this.myReader.Buffer.GarbageCollectionGCHeapStatsId18.GenerationSize0, this.myReader.Buffer.GarbageCollectionGCHeapStatsId18.GenerationSize1, this.myReader.Buffer.GarbageCollectionGCHeapStatsId18.GenerationSize2, this.myReader.Buffer.GarbageCollectionGCHeapStatsId18.GenerationSize3, 0UL));
           break;
-        case EventId.GCHeapStatsV2:
+        case EventId.GarbageCollectionGCHeapStatsId19V1:
           this.myClrEvents.OnGcHeapStat.Fire(this.myReader.Buffer.SystemData.Tick, new GcHeapStat(this.myReader.Buffer.GarbageCollectionGCHeapStatsId19V1.ClrInstanceID, this.myReader.Buffer.GarbageCollectionGCHeapStatsId19V1.GenerationSize0, this.myReader.Buffer.GarbageCollectionGCHeapStatsId19V1.GenerationSize1, this.myReader.Buffer.GarbageCollectionGCHeapStatsId19V1.GenerationSize2, this.myReader.Buffer.GarbageCollectionGCHeapStatsId19V1.GenerationSize3, 0UL));
           break;
-        case EventId.GCHeapStatsV3:
+        case EventId.GarbageCollectionGCHeapStatsId20V2:
           this.myClrEvents.OnGcHeapStat.Fire(this.myReader.Buffer.SystemData.Tick, new GcHeapStat(this.myReader.Buffer.GarbageCollectionGCHeapStatsId20V2.ClrInstanceID, this.myReader.Buffer.GarbageCollectionGCHeapStatsId20V2.GenerationSize0, this.myReader.Buffer.GarbageCollectionGCHeapStatsId20V2.GenerationSize1, this.myReader.Buffer.GarbageCollectionGCHeapStatsId20V2.GenerationSize2, this.myReader.Buffer.GarbageCollectionGCHeapStatsId20V2.GenerationSize3, this.myReader.Buffer.GarbageCollectionGCHeapStatsId20V2.GenerationSize4));
           break;
         case EventId.StackWalk:
@@ -114,7 +114,7 @@ namespace DPA.Core.DataSessionScope
             break;
           }
           break;
-        case EventId.CLRMethodMethodLoadVerbose:
+        case EventId.CLRMethodMethodLoadVerboseId13:
           // The managed method index comes from the module id, not the method id.
           int index = (int) FunctionUID.Create(this.myReader.Buffer.CLRMethodMethodLoadVerboseId13.ModuleID).Index;
           this.myLogger.Trace($"CLRMethodMethodLoadVerboseId13: {this.myReader.Buffer.CLRMethodMethodLoadVerboseId13.MethodID} -> {index}");
@@ -123,13 +123,12 @@ namespace DPA.Core.DataSessionScope
           // the trace does not matter.
           if (this.myUnresolvedMethodOffsets.Remove(this.myReader.Buffer.CLRMethodMethodLoadVerboseId13.MethodID, out methodOffsets))
           {
-            methodOffsets.ManagedMethodIndex = index;
-            this.myClrEvents.OnMethodOffsets.Fire(methodOffsets);
+            this.myClrEvents.OnMethodOffsets.Fire(methodOffsets with { ManagedMethodIndex = index });
             break;
           }
           this.myRuntimeMethodId2ManagedMethodIndex[this.myReader.Buffer.CLRMethodMethodLoadVerboseId13.MethodID] = index;
           break;
-        case EventId.CLRMethodMethodILToNativeMap:
+        case EventId.CLRMethodMethodILToNativeMapId15:
           ulong methodID1 = this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.MethodID;
           int num1;
           if (this.myRuntimeMethodId2ManagedMethodIndex.Remove(methodID1, out num1))
@@ -143,7 +142,7 @@ namespace DPA.Core.DataSessionScope
           // fired.
           this.myUnresolvedMethodOffsets[methodID1] = new MethodOffsets(0, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.NativeOffsets, item => (int) item));
           break;
-        case EventId.CLRMethodMethodILToNativeMapV1:
+        case EventId.CLRMethodMethodILToNativeMapId16V1:
           ulong methodID2 = this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.MethodID;
           int num2;
           if (this.myRuntimeMethodId2ManagedMethodIndex.Remove(methodID2, out num2))
@@ -154,10 +153,10 @@ namespace DPA.Core.DataSessionScope
           // Same pairing as the unversioned map event, read from the V1 payload.
           this.myUnresolvedMethodOffsets[methodID2] = new MethodOffsets(0, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.NativeOffsets, item => (int) item));
           break;
-        case EventId.DebugIPCEventStart:
+        case EventId.DebugIPCEvent_StartId23:
           this.myClrEvents.OnDebugIpcStart.Fire(this.myReader.Buffer.SystemData.Tick, new DebugIpcStart(this.myReader.Buffer.SystemData.ThreadId));
           break;
-        case EventId.DebugIPCEventEnd:
+        case EventId.DebugIPCEvent_StopId24:
           this.myClrEvents.OnDebugIpcStop.Fire(this.myReader.Buffer.SystemData.Tick, new DebugIpcStop(this.myReader.Buffer.SystemData.ThreadId));
           break;
         // These event ids are recognised and deliberately ignored; any other unknown id throws

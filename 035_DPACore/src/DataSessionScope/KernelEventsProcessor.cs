@@ -17,6 +17,7 @@ using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.MSNT_SystemTrac
 using JetBrains.DotTrace.Features.Processing.Timeline.Layers.Base;
 using JetBrains.DotTrace.Features.Processing.Timeline.V2;
 using JetBrains.DotTrace.Features.Processing.Timeline.V2.EventCSwitch;
+using ThreadState = JetBrains.DotTrace.Features.Processing.Timeline.V2.ThreadState;
 using JetBrains.DotTrace.DalInterface.Timeline;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
@@ -93,7 +94,7 @@ namespace DPA.Core.DataSessionScope
       while (!myLastParsedKernelCallStack.HasValue && myKernelCallStacksReader.TryReadNextEvent())
         switch (myKernelCallStacksReader.Buffer.EventId)
         {
-          case EventId.SampledProfile:
+          case EventId.StackWalk:
           {
             var threadId = myKernelCallStacksReader.Buffer.SystemData.ThreadId;
             var timestamp = myKernelCallStacksReader.Buffer.StackWalk.TargetTimeStamp;
@@ -110,7 +111,7 @@ namespace DPA.Core.DataSessionScope
       while (!myLastParsedPerfInfo.HasValue && myKernelPerfInfoReader.TryReadNextEvent())
         switch (myKernelPerfInfoReader.Buffer.EventId)
         {
-          case EventId.PerfInfoSample:
+          case EventId.PerfInfoSampleProfId49V2:
           {
             var threadId = myKernelPerfInfoReader.Buffer.SystemData.ThreadId;
             var timestamp = myKernelPerfInfoReader.Buffer.SystemData.Tick;
@@ -126,7 +127,7 @@ namespace DPA.Core.DataSessionScope
       while (!myLastParsedThreadInfo.HasValue && myKernelThreadReader.TryReadNextEvent())
         switch (myKernelThreadReader.Buffer.EventId)
         {
-          case EventId.ThreadCSwitch:
+          case EventId.ThreadCSwitchId83V4:
           {
             var timestamp = myKernelThreadReader.Buffer.SystemData.Tick;
             var threadCSwitch = myKernelThreadReader.Buffer.ThreadCSwitchId83V4;
@@ -135,7 +136,7 @@ namespace DPA.Core.DataSessionScope
             myLastParsedThreadInfo = new EventWithTimestamp<ThreadsInfo>(new CSwitch(threadCSwitch.CoreId, threadCSwitch.NewThreadId, threadCSwitch.OldThreadId, threadCSwitch.OldThreadWaitReason, threadCSwitch.OldThreadState), timestamp);
             break;
           }
-          case EventId.ThreadReadyThread:
+          case EventId.ThreadReadyThreadId84V2:
           {
             var timestamp = myKernelThreadReader.Buffer.SystemData.Tick;
             var tid = myKernelThreadReader.Buffer.ThreadReadyThreadId84V2.TThreadId;
@@ -144,9 +145,9 @@ namespace DPA.Core.DataSessionScope
             myLastParsedThreadInfo = new EventWithTimestamp<ThreadsInfo>(new ThreadReady(tid), timestamp);
             break;
           }
-          case EventId.ThreadStart:
-          case EventId.ThreadDCStart:
-          case EventId.ThreadEnd:
+          case EventId.ThreadStartId78V3:
+          case EventId.ThreadDCStartId68V3:
+          case EventId.ThreadEndId73V3:
             break;
           default:
             throw new ArgumentOutOfRangeException();

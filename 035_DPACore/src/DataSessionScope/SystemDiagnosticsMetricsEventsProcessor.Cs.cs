@@ -1,12 +1,18 @@
+using System;
+using BeatyBit.Armature;
+using DPA.Core.Session;
+using DPA.Core.Session.Impl;
+using JetBrains.Annotations;
+using JetBrains.Common.MemoryMappedStorage;
+using JetBrains.Lifetimes;
+using JetBrains.Util;
+using JetBrains.Util.Logging;
 using System.Runtime.CompilerServices;
 using DPA.Core.ControllerScope;
 using DPA.Core.DataCollector.Dal.Metrics;
 using DPA.Core.DataCollector.Dal.V2;
 using DPA.Core.DataCollector.Dal.V2.SystemDiagnosticsMetrics;
-using DPA.Core.DataCollector.VendorAdapter.Metrics;
 using JetBrains.DotTrace.DalInterface.Timeline;
-using JetBrains.Timeline.EventLog.Converter.Definition;
-using JetBrains.Timeline.EventLog.Converter.Events.Infrastructure;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.System_Diagnostics_Metrics.V16;
 
@@ -50,9 +56,9 @@ public class SystemDiagnosticsMetricsEventsProcessor : IEventsProcessor
         myLogger.Trace($"{myReader.Buffer.EventId} {myReader.Buffer.SystemData.Tick}");
         switch (myReader.Buffer.EventId)
         {
-            // An undefined id fires nothing.
-            case EventId.__Undefined: break;
-            case EventId.MeterInstrumentEvents_CounterRateValuePublished:
+            // A stack walk (id 0) fires nothing.
+            case EventId.StackWalk: break;
+            case EventId.CounterRateValuePublishedId1:
                 // The tick is passed apart from the payload and serves as the event time.
                 myClrEvents.OnCounterRateValuePublished.Fire(myReader.Buffer.SystemData.Tick, new CounterRateValuePublished(
                     myReader.Buffer.CounterRateValuePublishedId1.sessionId,
@@ -63,7 +69,7 @@ public class SystemDiagnosticsMetricsEventsProcessor : IEventsProcessor
                     myReader.Buffer.CounterRateValuePublishedId1.rate
                     ));
                 break;
-            case EventId.MeterInstrumentEvents_GaugeValuePublished:
+            case EventId.GaugeValuePublishedId2:
                 myClrEvents.OnGaugeValuePublished.Fire(myReader.Buffer.SystemData.Tick, new GaugeValuePublished(
                     myReader.Buffer.GaugeValuePublishedId2.sessionId,
                     myReader.Buffer.GaugeValuePublishedId2.meterName,
@@ -73,7 +79,7 @@ public class SystemDiagnosticsMetricsEventsProcessor : IEventsProcessor
                     myReader.Buffer.GaugeValuePublishedId2.lastValue
                 ));
                 break;
-            case EventId.MeterInstrumentEvents_HistogramValuePublished:
+            case EventId.HistogramValuePublishedId3:
                 myClrEvents.OnHistogramValuePublished.Fire(myReader.Buffer.SystemData.Tick, new HistogramValuePublished(
                     myReader.Buffer.HistogramValuePublishedId3.sessionId,
                     myReader.Buffer.HistogramValuePublishedId3.meterName,
@@ -83,7 +89,7 @@ public class SystemDiagnosticsMetricsEventsProcessor : IEventsProcessor
                     myReader.Buffer.HistogramValuePublishedId3.quantiles
                     ));
                 break;
-            case EventId.MeterInstrumentEvents_UpDownCounterRateValuePublished:
+            case EventId.UpDownCounterRateValuePublishedId4V1:
                 // This event is read through the V1 payload layout.
                 myClrEvents.OnUpDownCounterRateValuePublished.Fire(myReader.Buffer.SystemData.Tick, new UpDownCounterRateValuePublished(
                     myReader.Buffer.UpDownCounterRateValuePublishedId4V1.sessionId,

@@ -1,12 +1,17 @@
+using BeatyBit.Armature;
+using DPA.Core.Session;
+using DPA.Core.Session.Impl;
+using JetBrains.Annotations;
+using JetBrains.Common.MemoryMappedStorage;
+using JetBrains.Lifetimes;
+using JetBrains.Util;
+using JetBrains.Util.Logging;
 using System;
 using System.Runtime.CompilerServices;
 using DPA.Core.ControllerScope;
 using DPA.Core.DataCollector.Dal.V2;
 using DPA.Core.DataCollector.Dal.V2.Win32k;
-using DPA.Core.DataCollector.VendorAdapter.Win32k;
 using JetBrains.DotTrace.DalInterface.Timeline;
-using JetBrains.Timeline.EventLog.Converter.Definition;
-using JetBrains.Timeline.EventLog.Converter.Events.Infrastructure;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windows_Win32k.V16;
 using EventId = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windows_Win32k.V16.EventId;
@@ -48,11 +53,11 @@ public class Win32kEventsProcessor : IEventsProcessor
         myLogger.Trace($"{myReader.Buffer.EventId} {myReader.Buffer.SystemData.Tick}");
         switch (myReader.Buffer.EventId)
         {
-            // An undefined id fires nothing.
-            case EventId.__Undefined: break;
+            // A stack walk (id 0) fires nothing.
+            case EventId.StackWalk: break;
             // The thread id comes from the system header, not the payload. The same holds for
             // MessageCheckDelay.
-            case EventId.InputProcessDelay_8031:
+            case EventId.InputProcessDelayId1:
                 myClrEvents.OnInputProcessDelay.Fire(myReader.Buffer.SystemData.Tick, new InputProcessDelay(
                     myReader.Buffer.SystemData.ThreadId,
                     myReader.Buffer.InputProcessDelayId1.Flags,
@@ -60,7 +65,7 @@ public class Win32kEventsProcessor : IEventsProcessor
                     myReader.Buffer.InputProcessDelayId1.TimeSinceOldestInputMs
                 ));
                 break;
-            case EventId.MessageCheckDelay_8032:
+            case EventId.MessageCheckDelayId2:
                 myClrEvents.OnMessageCheckDelay.Fire(myReader.Buffer.SystemData.Tick, new MessageCheckDelay(
                     myReader.Buffer.SystemData.ThreadId,
                     myReader.Buffer.MessageCheckDelayId2.Flags,

@@ -55,7 +55,10 @@ namespace JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_D
     EfCoreSqlConnectionOpeningId1V1 = 1,
     EfCoreSqlConnectionOpenedId2 = 2,
     EfCoreSqlConnectionClosingId3V1 = 3,
-    EfCoreSqlConnectionClosedId4 = 4
+    EfCoreSqlConnectionClosedId4 = 4,
+    // Entity Framework events without a payload of their own.
+    EfCoreSqlCommandCreatedId39V1 = 39,
+    EfCoreSqlTransactionStartedId40V1 = 40
   }
 
   /// <summary>

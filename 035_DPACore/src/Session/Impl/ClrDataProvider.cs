@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using BeatyBit.Armature;
-using DPA.Core.Capabilities.Logging;
 using DPA.Core.ControllerScope;
 using DPA.Core.DataCollector;
 using DPA.Core.DataCollector.Dal;
@@ -13,12 +12,7 @@ using DPA.Core.DataCollector.Dal.Sampling;
 using DPA.Core.DataCollector.Dal.V2;
 using DPA.Core.DataCollector.Dal.V2.Service;
 using DPA.Core.DataSessionScope;
-using DPA.Core.DataSessionScope.CheckInstances;
-using DPA.Core.DataSessionScope.DotNet;
-using DPA.Core.DataSessionScope.Kernel;
 using DPA.Core.DataSessionScope.Parsing;
-using DPA.Core.DataSessionScope.Parsing.Event;
-using DPA.Core.DataSessionScope.Parsing.Event.Impl;
 using DPA.Core.Processing;
 using DPA.Core.Util.Tasks;
 using JetBrains.Annotations;
@@ -34,10 +28,7 @@ using JetBrains.Threading;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased;
 using JetBrains.Util;
 using JetBrains.Common.Util.Tasks;
-using JetBrains.Util.Conditions;
-using JetBrains.Util.Diag;
 using JetBrains.Util.Logging;
-using JetBrains.Util.Util;
 using ILogger = JetBrains.Util.ILogger;
 using EventId = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider.EventId;
 
@@ -136,7 +127,7 @@ namespace DPA.Core.Session.Impl
 
       StreamingFinished = new SimpleSignal(nameof(StreamingFinished));
       RundownFinished = new SimpleSignal(nameof(RundownFinished));
-      OnEventPipeSequencePoint = new Signal<ulong>(nameof(OnEventPipeSequencePoint));
+      OnEventPipeSequencePoint = new JetBrains.DataFlow.Signal<ulong>(nameof(OnEventPipeSequencePoint));
 
       var streamingLifetimeDefinition = Lifetime.Define($"Session {mediatorSessionId} streaming");
       var dataAccessLifetimeDefinition = Lifetime.Define($"Session {mediatorSessionId} dataAccess");
@@ -221,6 +212,15 @@ namespace DPA.Core.Session.Impl
       TaskEx.NoAwait(HandleStreamingAsync());
     }
 
+    /// <summary>
+    /// A process that terminates before its session start arrives sends none: the wait for it ends.
+    /// </summary>
+    public void OnProcessTerminating()
+    {
+      if (myProcessingLifetime.Token.IsCancellationRequested) return;
+      mySessionStartWaitCancellationTokenSource.Cancel();
+    }
+
     public void AbortProcessingAsync(CollectorSessionStopReason errorCode)
     {
       // Runs on the data processing scheduler under the processing lifetime, so it stops being
@@ -237,7 +237,7 @@ namespace DPA.Core.Session.Impl
     public ISimpleSignal StreamingFinished { get; }
     public IReadonlyProperty<CollectorSessionStopReason?> StopReason => myStopReason;
     public ISimpleSignal RundownFinished { get; }
-    public ISignal<ulong> OnEventPipeSequencePoint { get; }
+    public JetBrains.DataFlow.ISignal<ulong> OnEventPipeSequencePoint { get; }
     public IReadonlyProperty<SessionStarted> SessionStarted => mySessionStarted;
     public IReadonlyProperty<IClrEvents> RawClrEvents => myRawClrEvents;
 
@@ -249,7 +249,7 @@ namespace DPA.Core.Session.Impl
         myLogger.Verbose("Start process streaming");
 
         var (done, result, sessionStopReason) = await ProcessSessionStartAsync();
-        if (done && result.HasValue)
+        if (done && result != null)
         {
           myStatistics?.StreamingSessionStartedReceived();
           sessionStarted = result;
@@ -666,7 +666,7 @@ namespace DPA.Core.Session.Impl
       {
         switch (myServiceSectionReader.Buffer.EventId)
         {
-          case EventId.ProfilerSessionStartId1:
+          case EventId.SessionStartId1:
           {
             // This start event version carries no sync time or ordering flag. Local now is used as
             // the sync time and events are treated as unordered.
@@ -679,7 +679,7 @@ namespace DPA.Core.Session.Impl
               myServiceSectionReader.Buffer.SessionStartId1.Tick);
             return new SessionStartResult(true, sessionStarted);
           }
-          case EventId.ProfilerSessionStartIdV1:
+          case EventId.SessionStartId11V1:
           {
             var utcSyncTime = new DateTime(
               (int)myServiceSectionReader.Buffer.SessionStartId11V1.Year,
@@ -707,19 +707,19 @@ namespace DPA.Core.Session.Impl
           // A stop before any start ends the wait with no session. HandleStreamingAsync treats a
           // done result without a start as an aborted session.
           case EventId.ProfilerSessionStopId:
-          case EventId.ProfilerSessionStopIdV1:
+          case EventId.SessionStopId3:
             return new SessionStartResult(true);
 
-          case EventId.ProfilerSessionStopIdV1V2:
+          case EventId.SessionStopId12V1:
             myStopReason.Value = (CollectorSessionStopReason)myServiceSectionReader.Buffer.SessionStopId12V1.StopReason;
             return new SessionStartResult(true, null, (CollectorSessionStopReason)myServiceSectionReader.Buffer.SessionStopId12V1.StopReason);
 
           // Known events that are not expected before the start are logged and skipped, and the
           // wait continues.
           case EventId.ProfilerSessionStartIdV0:
-          case EventId.ProfilerMainThreadV0:
+          case EventId.MainThreadId4:
           case EventId.ProfilerMainThreadId:
-          case EventId.ProfilerThreadNaming:
+          case EventId.ThreadNameId5:
           case EventId.ProfilerDecimalFrequency:
           case EventId.ProfilerConsoleTimelineMarker:
           case EventId.ProfilerTriggerWindowTimelineMarker:
@@ -988,16 +988,16 @@ namespace DPA.Core.Session.Impl
       {
         switch (myServiceSectionReader.Buffer.EventId)
         {
-          case EventId.ProfilerSessionStartId1:
-          case EventId.ProfilerSessionStartIdV1:
+          case EventId.SessionStartId1:
+          case EventId.SessionStartId11V1:
             myLogger.Error($"Unexpected service event: {myServiceSectionReader.Buffer.EventId}");
             break;
 
-          case EventId.ProfilerSessionStopIdV1:
+          case EventId.SessionStopId3:
             myLogger.Verbose("SessionStop event arrived");
             return SectionReadStatus.Finished;
 
-          case EventId.ProfilerSessionStopIdV1V2:
+          case EventId.SessionStopId12V1:
             {
               myStopReason.Value =
                 (CollectorSessionStopReason)myServiceSectionReader.Buffer.SessionStopId12V1.StopReason;
@@ -1007,7 +1007,7 @@ namespace DPA.Core.Session.Impl
               return SectionReadStatus.Finished;
             }
 
-          case EventId.ProfilerMainThreadV0:
+          case EventId.MainThreadId4:
             myLogger.Verbose("MainThreadId4 event arrived");
             myEventsTarget.OnMainThread.Fire(myServiceSectionReader.Buffer.SystemData.Tick,
               new MainThreadEvent(myServiceSectionReader.Buffer.MainThreadId4.ThreadId));
@@ -1015,7 +1015,7 @@ namespace DPA.Core.Session.Impl
           case EventId.ProfilerSessionStartIdV0:
           case EventId.ProfilerSessionStopId:
           case EventId.ProfilerMainThreadId:
-          case EventId.ProfilerThreadNaming:
+          case EventId.ThreadNameId5:
           case EventId.ProfilerDecimalFrequency:
           case EventId.ProfilerConsoleTimelineMarker:
           case EventId.ProfilerTriggerWindowTimelineMarker:

@@ -86,6 +86,59 @@ namespace DPA.Core.Session.Impl
 
     private ISimpleSignal StreamingFinished { get; }
 
+    /// <summary>
+    /// Takes the events fired into source and delivers them into target in timestamp order, up to each
+    /// sequence point and all of them when the stream finishes; events without a timestamp pass straight on.
+    /// </summary>
+    public ClrEventsArranger(Lifetime lifetime, IClrEvents target, IClrEvents source)
+    {
+      myCurrentBatch = new SortedDictionary<ulong, FrugalLocalList<IFireable>>();
+      StreamingFinished = target.EventsFinished;
+
+      source.SessionStarted.Advise(lifetime, target.SessionStarted.Fire);
+      source.RundownFinished.Advise(lifetime, _ => target.RundownFinished.Fire());
+      source.OnModuleLoad.Advise(lifetime, target.OnModuleLoad.Fire);
+      source.OnMethodLoad.Advise(lifetime, target.OnMethodLoad.Fire);
+      source.OnMethodOffsets.Advise(lifetime, target.OnMethodOffsets.Fire);
+      source.OnSortedSampling.Advise(lifetime, target.OnSortedSampling.Fire);
+      source.OnEventPipeSequencePoint.Advise(lifetime, OnEventPipeSequencePoint);
+      source.EventsFinished.Advise(lifetime, _ => OnStreamingFinished());
+
+      Arrange(lifetime, source.OnAllocationTickWithCallstack, target.OnAllocationTickWithCallstack);
+      Arrange(lifetime, source.OnGcStart, target.OnGcStart);
+      Arrange(lifetime, source.OnGcStop, target.OnGcStop);
+      Arrange(lifetime, source.OnGcHeapStat, target.OnGcHeapStat);
+      Arrange(lifetime, source.OnSumEventCounter, target.OnSumEventCounter);
+      Arrange(lifetime, source.OnMeanEventCounter, target.OnMeanEventCounter);
+      Arrange(lifetime, source.OnCounterRateValuePublished, target.OnCounterRateValuePublished);
+      Arrange(lifetime, source.OnGaugeValuePublished, target.OnGaugeValuePublished);
+      Arrange(lifetime, source.OnHistogramValuePublished, target.OnHistogramValuePublished);
+      Arrange(lifetime, source.OnUpDownCounterRateValuePublished, target.OnUpDownCounterRateValuePublished);
+      Arrange(lifetime, source.OnCommandExecutingWithCallstack, target.OnCommandExecutingWithCallstack);
+      Arrange(lifetime, source.OnCommandExecuted, target.OnCommandExecuted);
+      Arrange(lifetime, source.OnConnectionOpenedWithCallstack, target.OnConnectionOpenedWithCallstack);
+      Arrange(lifetime, source.OnConnectionClosed, target.OnConnectionClosed);
+      Arrange(lifetime, source.OnCommandDataReaderDisposing, target.OnCommandDataReaderDisposing);
+      Arrange(lifetime, source.OnAspBeforeEvent, target.OnAspBeforeEvent);
+      Arrange(lifetime, source.OnAfterControllerActionMethod, target.OnAfterControllerActionMethod);
+      Arrange(lifetime, source.OnAfterHandlerMethod, target.OnAfterHandlerMethod);
+      Arrange(lifetime, source.OnAfterViewComponent, target.OnAfterViewComponent);
+      Arrange(lifetime, source.OnDebuggerBreak, target.OnDebuggerBreak);
+      Arrange(lifetime, source.OnDebuggerContinue, target.OnDebuggerContinue);
+      Arrange(lifetime, source.OnMainThread, target.OnMainThread);
+      Arrange(lifetime, source.OnThreadReady, target.OnThreadReady);
+      Arrange(lifetime, source.OnDebugIpcStart, target.OnDebugIpcStart);
+      Arrange(lifetime, source.OnDebugIpcStop, target.OnDebugIpcStop);
+      Arrange(lifetime, source.OnMessageCheckDelay, target.OnMessageCheckDelay);
+      Arrange(lifetime, source.OnInputProcessDelay, target.OnInputProcessDelay);
+    }
+
+    private void Arrange<T>(Lifetime lifetime, ISignalWithTimestamp<T> source, ISignalWithTimestamp<T> target)
+    {
+      var group = new EventGroup<T>(target);
+      source.AdviseWithTimestamp(lifetime, e => OnEvent(e.Timestamp, group.Allocate(e.Event)));
+    }
+
     private void ProcessEvent(ulong currentTimestamp, IFireable fire)
     {
       // An event older than the last one delivered is logged and still delivered, but

@@ -3,6 +3,7 @@ using DPA.Core.DataCollector.Dal;
 using DPA.Core.DataCollector.Dal.Clr;
 using DPA.Core.DataCollector.Dal.Debugger;
 using DPA.Core.Processing;
+using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.Diagnostics;
 using JetBrains.Lifetimes;

@@ -9,5 +9,9 @@ namespace JetBrains.Threading
     public static void NoAwait(this Task task) =>
       task.ContinueWith(t => Log.GetLog(typeof(TaskEx)).Error(t.Exception, "Unobserved task failed"),
         TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);
+
+    public static bool IsSucceededEx(this Task task) => task.Status == TaskStatus.RanToCompletion;
+
+    public static bool IsCancelledEx(this Task task) => task.IsCanceled;
   }
 }

@@ -13,5 +13,6 @@ namespace JetBrains.Metadata.Access
     public bool IsTypeSpec => Table == 0x1B;
 
     public static implicit operator MetadataToken(uint value) => new MetadataToken(value);
+    public static explicit operator MetadataToken(int value) => new MetadataToken((uint) value);
   }
 }

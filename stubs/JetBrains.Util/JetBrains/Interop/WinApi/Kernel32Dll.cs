@@ -12,6 +12,9 @@ namespace JetBrains.Interop.WinApi
     public static extern void* CreateFileW(string fileName, uint desiredAccess, uint shareMode, void* securityAttributes,
       uint creationDisposition, uint flagsAndAttributes, void* templateFile);
 
+    [DllImport("kernel32.dll")]
+    public static extern int QueryPerformanceCounter(ulong* performanceCount);
+
     [DllImport("kernel32.dll", SetLastError = true)]
     public static extern int SetFileInformationByHandle(void* file, Constants.FILE_INFO_BY_HANDLE_CLASS informationClass, void* information, uint size);
 

@@ -1,6 +1,5 @@
 using System;
 using JetBrains.Common.Util.MemoryMappedStorage;
-using JetBrains.DotTrace.DalInterface.V24;
 using JetBrains.Timeline.EventLog.Converter.Events;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased;
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.System_Diagnostics_Metrics.V16;

@@ -10,15 +10,20 @@ namespace JetBrains.Common.Util.Tasks;
 public class AsyncLifetime
 {
   private readonly CancellationTokenSource myCancellation = new CancellationTokenSource();
+  private readonly Lifetime myParent;
 
   public AsyncLifetime(Lifetime parent, string id)
   {
     Id = id;
+    myParent = parent;
     if (!parent.TryOnTermination(myCancellation.Cancel))
       myCancellation.Cancel();
   }
 
   public string Id { get; }
+
+  /// <summary>Work bound to the plain lifetime ends with the parent, as the token is cancelled.</summary>
+  public static implicit operator Lifetime(AsyncLifetime lifetime) => lifetime.myParent;
 
   public CancellationToken Token => myCancellation.Token;
 

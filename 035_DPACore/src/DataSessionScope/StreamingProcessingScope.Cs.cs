@@ -54,6 +54,6 @@ public class StreamingProcessingScope : StandardScope
     void RegisterSection(IMemoryMappedSection section)
     {
         ourLogger.Trace($"{nameof(DiscoverSections)} {section.Type}:{section.Version}");
-        Builder.Treat<IMemoryMappedSection>(section.Type).AsInstance(section);
+        Builder.Treat<IMemoryMappedSection>((JetBrains.DotTrace.DalInterface.Timeline.TimelineSectionTypes) section.Type).AsInstance(section);
     }
 }

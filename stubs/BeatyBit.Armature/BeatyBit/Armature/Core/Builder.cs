@@ -103,7 +103,14 @@ namespace BeatyBit.Armature.Core
       var inject = parameter.GetCustomAttribute<BeatyBit.Armature.InjectAttribute>();
       if (inject?.InjectionPointId != null && TryBuild(parameter.ParameterType, inject.InjectionPointId, out var tagged))
         return tagged;
-      if (TryBuild(parameter.ParameterType, null, out var result)) return result;
+      try
+      {
+        if (TryBuild(parameter.ParameterType, null, out var result)) return result;
+      }
+      // An optional argument that can't be built, as one of its own arguments is missing, takes its default.
+      catch (ArmatureException) when (parameter.HasDefaultValue)
+      {
+      }
       if (parameter.HasDefaultValue) return parameter.DefaultValue;
       throw new ArmatureException($"{Name}: can't build argument {parameter.Name} of type {parameter.ParameterType.FullName} for {parameter.Member.DeclaringType?.FullName}");
     }

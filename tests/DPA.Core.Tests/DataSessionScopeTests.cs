@@ -1,0 +1,68 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Threading;
+using BeatyBit.Armature;
+using BeatyBit.Armature.Core;
+using DPA.Core.ControllerScope;
+using DPA.Core.DataCollector.Dal.Clr;
+using DPA.Core.Processing;
+using DPA.Core.Processing.Impl;
+using DPA.Core.SolutionComponents;
+using DPA.Core.SolutionComponents.DPA;
+using DPA.Core.Util.Tasks;
+using JetBrains.Common.ArmatureExtension;
+using JetBrains.Common.MemoryMappedStorage;
+using JetBrains.DotTrace.DalInterface.Timeline;
+using JetBrains.Lifetimes;
+using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased;
+using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windows_DotNETRuntime.V16;
+using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider;
+using JetBrains.Util.Concurrency.Threading;
+using ServiceEventId = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider.EventId;
+using RuntimeEventId = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windows_DotNETRuntime.V16.EventId;
+
+namespace DPA.Core.Tests
+{
+  public class DataSessionScopeTests
+  {
+    [Fact]
+    public void StartedSessionReadsTheCollectorsStreamingStorageUntilItsStop()
+    {
+      using var definition = new LifetimeDefinition();
+      var lifetime = definition.Lifetime;
+      var shell = new Builder("Shell", new object[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
+      shell.Treat<Lifetime>().AsInstance(lifetime);
+      shell.Treat<ITaskSchedulerManager>().AsCreated<TaskSchedulerManager>().AsSingleton(lifetime);
+      shell.Treat<PrioritySchedulers>().AsIs().AsSingleton(lifetime);
+      shell.Treat<ISessionSignals>().AsInstance(new SessionSignals());
+      shell.Treat<SequentialScheduler>().AsInstance(new SequentialScheduler("session"));
+      var scope = new DataSessionScope.DataSessionScope(lifetime, new MediatorSessionId(1), new NullSessionStatistics(), shell);
+
+      // The collector's part: the service section (start, stop) and the runtime section (one GC start).
+      var storage = scope.StreamingStorage.OpenReadWrite(lifetime);
+      var service = storage.CreateSection(lifetime, (int) TimelineSectionTypes.SERVICE, 2);
+      var runtime = storage.CreateSection(lifetime, 2121, 1);
+      Write(runtime, 20, (byte) RuntimeEventId.GarbageCollectionStartId1V1, new GarbageCollectionStartId1V1 { Count = 3, Depth = 2 });
+      Write(service, 10, (byte) ServiceEventId.SessionStartId1, new SessionStartId1 { ProcessId = 42, TimerResolution = 1000, Tick = 10 });
+      Write(service, 30, (byte) ServiceEventId.SessionStopId3, new SessionStopId3 { Tick = 30 });
+
+      var collections = new List<(ulong, GcStart)>();
+      scope.ClrEvents.OnGcStart.AdviseWithTimestamp(lifetime, e => collections.Add((e.Timestamp, e.Event)));
+      scope.StartSession();
+      for (var i = 0; i < 200 && !scope.SessionFinished.Value; i++)
+        Thread.Sleep(50);
+
+      Assert.True(scope.SessionFinished.Value);
+      Assert.Equal(42, ((DataSessionScope.IDataSession) scope).Builder.Build<Session.IClrDataProvider>().SessionStarted.Value.ProcessId);
+      Assert.Equal(new[] { (20UL, new GcStart(3, 2, 0, 0, 0)) }, collections);
+    }
+
+    private static void Write<T>(IMemoryMappedSection section, ulong tick, byte eventId, T payload) where T : unmanaged
+    {
+      var header = new SystemData { Tick = tick, ThreadId = 1, EventId = eventId };
+      section.Write(MemoryMarshal.AsBytes(MemoryMarshal.CreateReadOnlySpan(ref header, 1)));
+      section.Write(MemoryMarshal.AsBytes(MemoryMarshal.CreateReadOnlySpan(ref payload, 1)));
+    }
+  }
+}

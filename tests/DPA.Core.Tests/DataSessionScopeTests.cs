@@ -5,6 +5,7 @@ using System.Threading;
 using BeatyBit.Armature;
 using BeatyBit.Armature.Core;
 using DPA.Core.ControllerScope;
+using DPA.Core.DataCollector;
 using DPA.Core.DataCollector.Dal.Clr;
 using DPA.Core.Processing;
 using DPA.Core.Processing.Impl;
@@ -31,13 +32,7 @@ namespace DPA.Core.Tests
     {
       using var definition = new LifetimeDefinition();
       var lifetime = definition.Lifetime;
-      var shell = new Builder("Shell", new object[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
-      shell.Treat<Lifetime>().AsInstance(lifetime);
-      shell.Treat<ITaskSchedulerManager>().AsCreated<TaskSchedulerManager>().AsSingleton(lifetime);
-      shell.Treat<PrioritySchedulers>().AsIs().AsSingleton(lifetime);
-      shell.Treat<ISessionSignals>().AsInstance(new SessionSignals());
-      shell.Treat<SequentialScheduler>().AsInstance(new SequentialScheduler("session"));
-      var scope = new DataSessionScope.DataSessionScope(lifetime, new MediatorSessionId(1), new NullSessionStatistics(), shell);
+      var scope = CreateScope(lifetime, new SessionSignals());
 
       // The collector's part: the service section (start, stop) and the runtime section (one GC start).
       var storage = scope.StreamingStorage.OpenReadWrite(lifetime);
@@ -50,12 +45,46 @@ namespace DPA.Core.Tests
       var collections = new List<(ulong, GcStart)>();
       scope.ClrEvents.OnGcStart.AdviseWithTimestamp(lifetime, e => collections.Add((e.Timestamp, e.Event)));
       scope.StartSession();
-      for (var i = 0; i < 200 && !scope.SessionFinished.Value; i++)
-        Thread.Sleep(50);
+      WaitForFinish(scope);
 
-      Assert.True(scope.SessionFinished.Value);
       Assert.Equal(42, ((DataSessionScope.IDataSession) scope).Builder.Build<Session.IClrDataProvider>().SessionStarted.Value.ProcessId);
       Assert.Equal(new[] { (20UL, new GcStart(3, 2, 0, 0, 0)) }, collections);
+    }
+
+    [Fact]
+    public void StopBeforeTheStartAbortsTheSessionWithTheCollectorsReason()
+    {
+      using var definition = new LifetimeDefinition();
+      var signals = new SessionSignals();
+      var reasons = new List<CollectorSessionStopReason>();
+      signals.SessionStartErrorSignal.Advise(definition.Lifetime, reasons.Add);
+      var scope = CreateScope(definition.Lifetime, signals);
+      var service = scope.StreamingStorage.OpenReadWrite(definition.Lifetime).CreateSection(definition.Lifetime, (int) TimelineSectionTypes.SERVICE, 2);
+      Write(service, 10, (byte) ServiceEventId.SessionStopId12V1, new SessionStopId12V1 { StopReason = (uint) CollectorSessionStopReason.MonitoringProcessExited });
+
+      scope.StartSession();
+      WaitForFinish(scope);
+
+      Assert.Equal(new[] { CollectorSessionStopReason.MonitoringProcessExited }, reasons);
+      Assert.Equal(CollectorSessionStopReason.MonitoringProcessExited, ((DataSessionScope.IDataSession) scope).Builder.Build<Session.IClrDataProvider>().StopReason.Value);
+    }
+
+    private static DataSessionScope.DataSessionScope CreateScope(Lifetime lifetime, ISessionSignals signals)
+    {
+      var shell = new Builder("Shell", new object[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
+      shell.Treat<Lifetime>().AsInstance(lifetime);
+      shell.Treat<ITaskSchedulerManager>().AsCreated<TaskSchedulerManager>().AsSingleton(lifetime);
+      shell.Treat<PrioritySchedulers>().AsIs().AsSingleton(lifetime);
+      shell.Treat<ISessionSignals>().AsInstance(signals);
+      shell.Treat<SequentialScheduler>().AsInstance(new SequentialScheduler("session"));
+      return new DataSessionScope.DataSessionScope(lifetime, new MediatorSessionId(1), new NullSessionStatistics(), shell);
+    }
+
+    private static void WaitForFinish(DataSessionScope.DataSessionScope scope)
+    {
+      for (var i = 0; i < 200 && !scope.SessionFinished.Value; i++)
+        Thread.Sleep(50);
+      Assert.True(scope.SessionFinished.Value);
     }
 
     private static void Write<T>(IMemoryMappedSection section, ulong tick, byte eventId, T payload) where T : unmanaged

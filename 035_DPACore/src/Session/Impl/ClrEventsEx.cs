@@ -26,8 +26,8 @@ namespace DPA.Core.Session.Impl
     }
 
     /// <summary>
-    /// Returns a new event set that an arranger feeds from target while the lifetime lasts. Callers
-    /// subscribe to the result, never to target, to get events in the arranger's order.
+    /// Returns a new event set whose events an arranger delivers into target in timestamp order while
+    /// the lifetime lasts. Producers fire into the result; target's subscribers get the arranged order.
     /// </summary>
     public static IClrEvents OrderEvents(this IClrEvents target, Lifetime lifetime)
     {

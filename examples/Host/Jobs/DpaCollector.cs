@@ -1,14 +1,23 @@
 // Plays the DPA collector's part (a device of the host, not rebuilt): writes into a session's streaming storage
 // the sections the runtime's events fill — the modules and methods it loaded and the call tree of the stacks it
-// saw — for the methods of a sample shop (never run: only their metadata and PDB are used).
+// saw — and the events of one session: its start and stop, method loads, allocations and SQL commands with their
+// stacks, for the methods of a sample shop (never run: only their metadata and PDB are used).
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Text;
 using DPA.Core.DataCollector.Dal.Clr;
 using DPA.Core.DataCollector.Dal.V2;
+using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased;
+using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windows_DotNETRuntime.V16;
+using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider;
+using ServiceEvent = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider.EventId;
+using RuntimeEvent = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windows_DotNETRuntime.V16.EventId;
+using SqlEvent = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Diagnostics_DiagnosticSource_Parsed.V16.EventId;
 using JetBrains.Common.MemoryMappedStorage;
 using JetBrains.DotTrace.Dal.Timeline.NewMetadata.Readers.ETW.Managed.Function;
 using JetBrains.DotTrace.Dal.Timeline.NewMetadata.Readers.ETW.Managed.Module;
@@ -70,6 +79,93 @@ namespace Host.Jobs
         Write(callTree, new CallTreeNode(Start(i) + (ulong) NativeOffset(IlLength(method) / 2), ourParents[i], true));
       }
     }
+
+    /// <summary>
+    /// The events of the session, as the collector writes them: its start and stop in the service section, the
+    /// runtime's method loads and allocation ticks (each followed by its stack walk) in the runtime section, and the
+    /// SQL commands that EF Core and SqlClient under it report (with their stacks) in the diagnostic source section.
+    /// </summary>
+    public static void WriteEvents(Lifetime lifetime, IMemoryMappedStorage storage)
+    {
+      var service = storage.CreateSection(lifetime, (int) TimelineSectionTypes.SERVICE, 2);
+      var now = DateTime.UtcNow;
+      Event(service, 0, (byte) ServiceEvent.SessionStartId11V1, Bytes(new SessionStartId11V1 { ProcessId = (uint) Environment.ProcessId, TimerResolution = 10_000_000,
+        Year = (ushort) now.Year, Month = (ushort) now.Month, Day = (ushort) now.Day, IsEventsOrdered = 1 }));
+
+      var runtime = storage.CreateSection(lifetime, 2121, 1);
+      foreach (var offsets in MethodOffsets())
+      {
+        var id = 0x1000UL + (ulong) offsets.ManagedMethodIndex;
+        // The runtime's method id and, in the module id's place, the method's index in the session.
+        Event(runtime, 1, (byte) RuntimeEvent.CLRMethodMethodLoadVerboseId13, Bytes(new CLRMethodMethodLoadVerboseId13 { MethodID = id, ModuleID = (ulong) offsets.ManagedMethodIndex }));
+        var map = new List<byte>();
+        map.AddRange(BitConverter.GetBytes((ushort) 1)); // size, not read
+        map.AddRange(BitConverter.GetBytes(id));
+        map.AddRange(BitConverter.GetBytes(0UL));
+        map.Add(0);
+        map.AddRange(BitConverter.GetBytes((ushort) offsets.IlOffsets.Length));
+        foreach (var offset in offsets.IlOffsets.Concat(offsets.NativeOffsets))
+          map.AddRange(BitConverter.GetBytes((uint) offset));
+        map.AddRange(BitConverter.GetBytes((ushort) 0));
+        Event(runtime, 1, (byte) RuntimeEvent.CLRMethodMethodILToNativeMapId15, map.ToArray());
+      }
+      Allocation(runtime, 100, 102_400, AllocationTick.SohAllocationKind, "Host.Jobs.DpaCollector+SampleShop+<>c__DisplayClass3_0", BuildFilterNode);
+      Allocation(runtime, 110, 2_097_152, AllocationTick.LohAllocationKind, "System.Byte[]", ReadReportNode);
+
+      var sql = storage.CreateSection(lifetime, (int) TimelineSectionTypes.DiagnosticSourceParsed, 1);
+      for (var i = 0; i < 3; i++)
+        Command(sql, 200 + (ulong) i * 10, "SELECT * FROM Orders WHERE Id = @id", "00:00:00.004", true);
+      Command(sql, 300, "UPDATE Stock SET Count = Count - 1", "00:00:00.750", false);
+
+      Event(service, 1000, (byte) ServiceEvent.SessionStopId3, Bytes(new SessionStopId3 { Tick = 1000 }));
+    }
+
+    // EF Core's executing and executed events; SqlClient under it reports the same command once more.
+    private static void Command(IMemoryMappedSection section, ulong tick, string text, string duration, bool withSqlClient)
+    {
+      var command = Guid.NewGuid().ToString();
+      Event(section, tick, (byte) SqlEvent.EfCoreSqlCommandExecutingId6V1, Strings(command, text, "connection"));
+      Stack(section, tick, ExecuteReaderNode);
+      if (withSqlClient)
+      {
+        Event(section, tick + 1, (byte) SqlEvent.SqlClientSqlCommandExecutingId16V1, Strings(command, text, "connection"));
+        Stack(section, tick + 1, ExecuteReaderNode);
+      }
+      Event(section, tick + 5, (byte) SqlEvent.EfCoreSqlCommandExecutedId7, Strings(command, duration));
+    }
+
+    private static void Allocation(IMemoryMappedSection section, ulong tick, uint amount, uint kind, string type, int node)
+    {
+      var name = Encoding.Unicode.GetBytes(type + "\0");
+      var payload = new List<byte> { 8 };
+      payload.AddRange(BitConverter.GetBytes((ushort) (4 + 4 + 2 + 8 + name.Length)));
+      payload.AddRange(BitConverter.GetBytes(amount));
+      payload.AddRange(BitConverter.GetBytes(kind));
+      payload.AddRange(BitConverter.GetBytes((ushort) 0));
+      payload.AddRange(BitConverter.GetBytes(0UL));
+      payload.AddRange(name);
+      Event(section, tick, (byte) RuntimeEvent.GarbageCollectionGCAllocationTickId22V2, payload.ToArray());
+      Stack(section, tick, node);
+    }
+
+    // The stack of the event just before it: that event's tick and its call tree node.
+    private static void Stack(IMemoryMappedSection section, ulong tick, int node) =>
+      Event(section, tick + 1, (byte) RuntimeEvent.StackWalk, Bytes(new StackWalk { TargetTimeStamp = tick, CallTreePtr = (uint) (node * Unsafe.SizeOf<CallTreeNode>()) }));
+
+    private static void Event(IMemoryMappedSection section, ulong tick, byte id, byte[] payload)
+    {
+      Write(section, new SystemData { Tick = tick, ThreadId = 7, EventId = id });
+      section.Write(payload);
+    }
+
+    // A size and null-terminated UTF-16 strings.
+    private static byte[] Strings(params string[] values)
+    {
+      var text = Encoding.Unicode.GetBytes(string.Concat(values.Select(value => value + "\0")));
+      return BitConverter.GetBytes((ushort) text.Length).Concat(text).ToArray();
+    }
+
+    private static byte[] Bytes<T>(T value) where T : unmanaged => MemoryMarshal.AsBytes(MemoryMarshal.CreateReadOnlySpan(ref value, 1)).ToArray();
 
     /// <summary>The runtime's IL-to-native maps of the methods, in their order of load (a made-up 4 bytes per IL byte).</summary>
     public static IEnumerable<MethodOffsets> MethodOffsets()

@@ -47,6 +47,9 @@ using DPA.Core.Session.Metadata;
 using JetBrains.Common.ArmatureExtension;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
+using JetBrains.Util.Concurrency.Threading;
+using DPA.Core.ControllerScope;
+using DPA.Core.DataSessionScope;
 
 namespace Host.Jobs
 {
@@ -92,7 +95,7 @@ namespace Host.Jobs
         processing.Build<IAsyncDataController<ProcessingState>>().Value = ProcessingState.Ready;
         PrintReadyIssues("ready issues stored by earlier runs", ready, 0);
 
-        FeedSession(lifetime, processing.Build<IActiveSessionsEvents>(), processing.Build<IInspectingRelevanceThreshold>());
+        FeedSession(lifetime, shell, processing.Build<IActiveSessionsEvents>(), processing.Build<IInspectingRelevanceThreshold>());
         PrintReadyIssues($"ready issues over the thresholds (closure {settings.Thresholds.Value[IssueType.AllocationClosure]} bytes)", ready, 3);
 
         settings.SetThreshold(IssueType.AllocationClosure, 100 * 1024);
@@ -117,33 +120,22 @@ namespace Host.Jobs
         Console.WriteLine($"  {issue.IssueId} {issue.Type} in {issue.StackTrace.StackFrames[0].Method.NameParts}, last {issue.LastOccurrence.Metric}");
     }
 
-    // A data session as the data session scope registers it: the collector (played by DpaCollector) writes the
-    // session's streaming storage, the runtime events reach the inspections, which resolve their stacks through
-    // the call tree when streaming finishes.
-    private static void FeedSession(Lifetime lifetime, IActiveSessionsEvents activeSessions, IInspectingRelevanceThreshold thresholds)
+    // A data session scope: the collector (played by DpaCollector) writes the session's streaming storage, the
+    // session's data provider decodes its events once started and they reach the inspections, which resolve their
+    // stacks through the call tree when streaming finishes.
+    private static void FeedSession(Lifetime lifetime, Builder shell, IActiveSessionsEvents activeSessions, IInspectingRelevanceThreshold thresholds)
     {
-      var builder = new Builder("DataSessionScope", new[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
-      builder.Treat<Lifetime>().AsInstance(lifetime);
-      builder.Treat<SessionId>().AsInstance(new SessionId(1));
-      builder.Treat<ISessionStatistics>().AsInstance(new NullSessionStatistics());
-      builder.Treat<IStreamingStorage>().AsCreated<StreamingStorage>().AsSingleton(lifetime);
-      builder.Treat<IStreamingSections>().AsCreated<StreamingSections>().AsSingleton(lifetime);
-      builder.Treat<IClrEvents>().AsCreated<ClrEvents>().AsSingleton(lifetime);
-      builder.Treat<ISessionModules>().AsCreated<SessionModules>().AsSingleton(lifetime);
-      builder.Treat<ISessionMethods>().AsCreated<SessionMethods>().AsSingleton(lifetime);
-      builder.Treat<IStackframeResolver>().AsCreated<StackframeResolver>().AsSingleton(lifetime);
-      builder.Treat<ICallTree>().AsCreated<CallTree>().AsSingleton(lifetime);
-      builder.Treat<IDataEventsProvider>().AsCreated<DataEventsProvider>().AsSingleton(lifetime);
-      builder.Treat<IExecutingCommandCache>().AsCreated<ExecutingCommandCache>().AsSingleton(lifetime);
+      var parent = new Builder("Session", new object[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create }, shell);
+      parent.Treat<SessionId>().AsInstance(new SessionId(1));
+      parent.Treat<ISessionSignals>().AsInstance(new SessionSignals());
+      parent.Treat<SequentialScheduler>().AsInstance(new SequentialScheduler("DpaSession"));
+      var scope = new DPA.Core.DataSessionScope.DataSessionScope(lifetime, new MediatorSessionId(1), new NullSessionStatistics(), parent);
+      var builder = ((IDataSession) scope).Builder;
 
-      var storage = builder.Build<IStreamingStorage>();
-      DpaCollector.WriteSections(lifetime, storage.OpenReadWrite(lifetime));
-      // The session's data provider attaches to the storage once the collector started writing.
-      var sections = builder.Build<IStreamingSections>();
-      sections.AttachStreaming(lifetime);
-      sections.LoadSections(section => Console.WriteLine($"section {section.Type} left to the event processors"));
+      var storage = scope.StreamingStorage.OpenReadWrite(lifetime);
+      DpaCollector.WriteSections(lifetime, storage);
+      DpaCollector.WriteEvents(lifetime, storage);
 
-      var clrEvents = (ClrEvents) builder.Build<IClrEvents>();
       var methods = builder.Build<ISessionMethods>();
       var modules = builder.Build<ISessionModules>();
       var callTree = builder.Build<ICallTree>();
@@ -163,39 +155,20 @@ namespace Host.Jobs
       inspector.OnSuspicion.Advise(lifetime, suspicion => PrintSuspicion(suspicion, methods, modules));
       // As the processing scope keeps its sessions: active until their inspections are done.
       activeSessions.Sessions.Add(session);
+      using var inspected = new ManualResetEventSlim();
       inspector.ProcessingState.Advise(lifetime, state =>
       {
         Console.WriteLine($"inspections: {state}");
         if (state != ProcessingState.Ready) return;
         session.Finish();
         activeSessions.Sessions.Remove(session);
+        inspected.Set();
       });
 
-      const uint thread = 7;
-      clrEvents.SessionStarted.Fire(new SessionStarted(Environment.ProcessId, true, 10_000_000, DateTime.UtcNow, 0));
-      foreach (var offsets in DpaCollector.MethodOffsets())
-        clrEvents.OnMethodOffsets.Fire(offsets);
-      clrEvents.OnAllocationTickWithCallstack.Fire(100, new EventWithCallstack<AllocationTick>(
-        new AllocationTick(0, 102_400, AllocationTick.SohAllocationKind, 1, "Host.Jobs.DpaCollector+SampleShop+<>c__DisplayClass3_0"), DpaCollector.BuildFilterNode));
-      clrEvents.OnAllocationTickWithCallstack.Fire(110, new EventWithCallstack<AllocationTick>(
-        new AllocationTick(0, 2_097_152, AllocationTick.LohAllocationKind, 2, "System.Byte[]"), DpaCollector.ReadReportNode));
-      for (var i = 0; i < 3; i++)
-      {
-        var command = Guid.NewGuid();
-        const string text = "SELECT * FROM Orders WHERE Id = @id";
-        // Reported by EF Core and by SqlClient under it: the inspections see it once.
-        clrEvents.OnCommandExecutingWithCallstack.Fire(200 + (ulong) i * 10, new EventWithCallstack<CommandExecuting>(
-          new CommandExecuting(SqlProviderType.EfCore, thread, command, text), DpaCollector.ExecuteReaderNode));
-        clrEvents.OnCommandExecutingWithCallstack.Fire(201 + (ulong) i * 10, new EventWithCallstack<CommandExecuting>(
-          new CommandExecuting(SqlProviderType.SqlClient, thread, command, text), DpaCollector.ExecuteReaderNode));
-        clrEvents.OnCommandExecuted.Fire(205 + (ulong) i * 10, new CommandExecuted(thread, command, TimeSpan.FromMilliseconds(4)));
-      }
-      // One slow command, over the duration threshold.
-      var slow = Guid.NewGuid();
-      clrEvents.OnCommandExecutingWithCallstack.Fire(300, new EventWithCallstack<CommandExecuting>(
-        new CommandExecuting(SqlProviderType.SqlClient, thread, slow, "UPDATE Stock SET Count = Count - 1"), DpaCollector.ExecuteReaderNode));
-      clrEvents.OnCommandExecuted.Fire(310, new CommandExecuted(thread, slow, TimeSpan.FromMilliseconds(750)));
-      clrEvents.EventsFinished.Fire();
+      // The session's data provider reads what the collector wrote until its stop event.
+      scope.StartSession();
+      if (!inspected.Wait(TimeSpan.FromSeconds(30)))
+        Console.WriteLine("the session's events were not all inspected in time");
     }
 
     private static void PrintSuspicion(Suspicion suspicion, ISessionMethods methods, ISessionModules modules)

@@ -69,6 +69,36 @@ namespace DPA.Core.Tests
       Assert.Equal(CollectorSessionStopReason.MonitoringProcessExited, ((DataSessionScope.IDataSession) scope).Builder.Build<Session.IClrDataProvider>().StopReason.Value);
     }
 
+    [Fact]
+    public void ProcessTerminatingBeforeItsSessionStartEndsTheWait()
+    {
+      using var definition = new LifetimeDefinition();
+      var scope = CreateScope(definition.Lifetime, new SessionSignals());
+      scope.StreamingStorage.OpenReadWrite(definition.Lifetime);
+
+      scope.StartSession();
+      ((DataSessionScope.IDataSession) scope).Builder.Build<Session.IClrDataProvider>().OnProcessTerminating();
+      WaitForFinish(scope);
+    }
+
+    [Fact]
+    public void UnorderedEventsReachTheTargetInTimestampOrderUpToEachSequencePoint()
+    {
+      using var definition = new LifetimeDefinition();
+      var target = new Session.Impl.ClrEvents();
+      var seen = new List<ulong>();
+      target.OnGcStart.AdviseWithTimestamp(definition.Lifetime, e => seen.Add(e.Timestamp));
+      var source = Session.Impl.ClrEventsEx.OrderEvents(target, definition.Lifetime);
+
+      foreach (var tick in new ulong[] { 30, 10, 20 })
+        source.OnGcStart.Fire(tick, new GcStart());
+      Assert.Empty(seen);
+      source.OnEventPipeSequencePoint.Fire(20);
+      Assert.Equal(new ulong[] { 10, 20 }, seen);
+      source.EventsFinished.Fire();
+      Assert.Equal(new ulong[] { 10, 20, 30 }, seen);
+    }
+
     private static DataSessionScope.DataSessionScope CreateScope(Lifetime lifetime, ISessionSignals signals)
     {
       var shell = new Builder("Shell", new object[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });

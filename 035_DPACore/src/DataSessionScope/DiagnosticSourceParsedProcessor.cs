@@ -123,7 +123,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
 
         // An EF Core "opening" event is reported as opened; no separate opened event is handled
         // for EF Core.
-        case EventId.EfCoreSqlConnectionOpeningId1V1:
+        case EventId.EfCoreSqlConnectionOpenedId2:
           myClrEvents.OnConnectionOpenedWithCallstack.Fire(myReader.BufferPrev.SystemData.Tick,
             new EventWithCallstack<ConnectionOpened>(
               new ConnectionOpened
@@ -441,7 +441,7 @@ public class DiagnosticSourceParsedProcessor : IEventsProcessor
       // These ids are known but produce nothing here: the open and executing events were already
       // reported with their stack in the first switch, and the others are dropped.
       case EventId.EfCoreSqlConnectionErrorId5V1:
-      case EventId.EfCoreSqlConnectionOpeningId1V1:
+      case EventId.EfCoreSqlConnectionOpenedId2:
       case EventId.EfCoreSqlConnectionClosingId3V1:
       case EventId.EfCoreSqlCommandCreatedId39V1:
       case EventId.EfCoreSqlCommandExecutingId6V1:

@@ -1,5 +1,6 @@
 // Plays the IDE and debugger worker for the Mono soft debugger engine: starts a program under mono's debugger agent and opens a session on it.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -13,9 +14,11 @@ using JetBrains.Lifetimes;
 using JetBrains.Util.Logging;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.Breakpoints;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.Soft;
+using Mono.Debugging.Soft.Breakpoints;
 using Mono.Debugging.Soft.Utils;
 
 namespace Host.Jobs
@@ -24,18 +27,24 @@ namespace Host.Jobs
   {
     public string Name => "debug-mono";
 
-    public string Usage => " [<program.cs|program.exe> [<file>:<line>]]: runs the program under mono's debugger agent, reports the session's start, VM version, active thread, loaded assemblies, the types the runtime reports for the breakpoint's file as they load, and exit";
+    public string Usage => " [<program.cs|program.exe> [<file>:<line>[,<file>:<line>...]] [-- <program args>]]: runs the program under mono's debugger agent, reports the session's start, VM version, active thread, loaded assemblies, the types the runtime reports for the breakpoints' file as they load, each breakpoint bound or not, the stopped thread's frames with their arguments and locals at each hit, an unhandled exception's type and message, and exit";
 
     public int Run(string[] args)
     {
+      var dashes = Array.IndexOf(args, "--");
+      var programArgs = dashes < 0 ? "" : string.Join(" ", args.Skip(dashes + 1));
+      if (dashes >= 0) args = args.Take(dashes).ToArray();
       var program = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "Debugger/MonoSample/Sample.cs"));
-      var at = args.Length > 1 ? args[1] : Path.ChangeExtension(program, ".cs") + ":23";
-      var breakpoint = new LineBreakpoint(Lifetime.Eternal, new HostUserDebugPath(at.Substring(0, at.LastIndexOf(':'))), int.Parse(at.Substring(at.LastIndexOf(':') + 1)), 0, true, false);
+      var source = Path.ChangeExtension(program, ".cs");
+      var at = args.Length > 1 ? args[1] : source + ":14," + source + ":16";
+      var breakpoints = at.Split(',').Select(point => new LineBreakpoint(Lifetime.Eternal,
+        new HostUserDebugPath(Path.GetFullPath(point.Substring(0, point.LastIndexOf(':')))), int.Parse(point.Substring(point.LastIndexOf(':') + 1)), 0, true, false)).ToArray();
+      var breakpoint = breakpoints[0];
       if (program.EndsWith(".cs")) program = BuildWithMcs(program);
 
       var port = FreePort();
       using var mono = Process.Start(new ProcessStartInfo("mono",
-        $"--debug --debugger-agent=transport=dt_socket,server=y,address=127.0.0.1:{port} \"{program}\"") { RedirectStandardOutput = true });
+        $"--debug --debugger-agent=transport=dt_socket,server=y,address=127.0.0.1:{port} \"{program}\" {programArgs}") { RedirectStandardOutput = true });
 
       var assemblies = DebuggerContainer.FindAssemblies();
       using var container = DebuggerContainer.Build(assemblies);
@@ -45,10 +54,13 @@ namespace Host.Jobs
       var session = scope.Resolve<SoftDebuggerSession>();
       session.ThreadsManager = scope.Resolve<Mono.Debugging.Backend.Threads.IThreadsManager<ThreadMirror>>();
       session.TargetEvent += (_, e) => Console.WriteLine($"Session reports {e.Type}" + (e is TargetExitedEventArgs exited ? $", exit code {exited.ExitCode}" : ""));
+      var infos = breakpoints.Select(point => new BreakEventInfo<ModuleMirror>(session, point)).ToArray();
 
       ConnectWhenListening(session, new IPEndPoint(IPAddress.Loopback, port));
       var vm = session.VirtualMachine;
       vm.EnableEvents(EventType.AssemblyLoad);
+      // The runtime reports the exceptions that nothing catches.
+      vm.CreateExceptionRequest(null, false, true).Enable();
       while (!session.HasExited)
       {
         foreach (var e in vm.GetNextEventSet().Events)
@@ -60,18 +72,37 @@ namespace Host.Jobs
               Console.WriteLine($"Active thread: {session.ActiveThread.Id}, state {session.ActiveThread.GetState()}");
               foreach (var assembly in vm.RootDomain.GetAssemblies())
                 Console.WriteLine("Loaded assembly: " + assembly.Location);
-              // The breakpoint's file is reported as its types load, for the breakpoint to be bound.
-              session.TypeLoadManager.UpdateTypeLoadFilter(breakpoint);
+              // The breakpoints' files are reported as their types load, for the breakpoints to be bound; types loaded before are bound now.
+              foreach (var point in breakpoints)
+                session.TypeLoadManager.UpdateTypeLoadFilter(point);
+              Bind(session, infos, session.TypeLoadManager.AlreadyLoadedTypes);
               break;
             case TypeLoadEvent typeLoad:
               var types = VirtualMachineUtil.ForceGetTypesForSourceFile(vm, breakpoint.FileName.ShortName).Select(type => type.FullName);
               Console.WriteLine($"Type loaded: {typeLoad.Type.FullName}; types in {breakpoint.FileName.ShortName}: {string.Join(", ", types)}");
+              Bind(session, infos, new[] { typeLoad.Type });
               break;
             case AssemblyLoadEvent load:
               Console.WriteLine("Loaded assembly: " + load.Assembly.Location);
               break;
+            case BreakpointEvent hit:
+              var hitInfo = infos.First(info => info.BindingBreakEvents.Any(binding => Equals(binding.DebuggerBreakEvent, new DebuggerBreakEvent<EventRequest>(hit.Request))));
+              session.OnTargetEvent(new TargetEventArgs(TargetEventType.TargetHitBreakpoint) { BreakEvent = hitInfo.BreakEvent });
+              Console.WriteLine($"Breakpoint hit: {((LineBreakpoint) hitInfo.BreakEvent).FileName.ShortName}:{((LineBreakpoint) hitInfo.BreakEvent).Line}, thread {hit.Thread.Id}");
+              PrintFrames(hit.Thread);
+              break;
+            case ExceptionEvent thrown:
+              session.OnTargetEvent(new TargetEventArgs(TargetEventType.UnhandledException));
+              Console.WriteLine($"Unhandled exception: {thrown.Exception.Type.FullName}: {(thrown.Exception.GetValue(FindField(thrown.Exception.Type, "_message")) as StringMirror)?.Value}");
+              PrintFrames(thrown.Thread);
+              break;
             case VMDeathEvent death:
               session.OnTargetEvent(new TargetExitedEventArgs(death.ExitCode));
+              break;
+            case VMDisconnectEvent:
+              // The runtime went away without its death event (after an unhandled exception): the process tells its exit code.
+              mono.WaitForExit();
+              session.OnTargetEvent(new TargetExitedEventArgs(mono.ExitCode));
               break;
           }
         if (!session.HasExited) session.Resume();
@@ -80,6 +111,61 @@ namespace Host.Jobs
       mono.WaitForExit();
       return 0;
     }
+
+    /// <summary>
+    /// Binds each line breakpoint into the loaded types with code of its file: a request at the runtime's location of its line in each
+    /// method that has one. A breakpoint whose file's types have no code at its line is reported as not bound.
+    /// </summary>
+    private static void Bind(SoftDebuggerSession session, BreakEventInfo<ModuleMirror>[] infos, IEnumerable<TypeMirror> loaded)
+    {
+      foreach (var info in infos)
+      {
+        var breakpoint = (LineBreakpoint) info.BreakEvent;
+        var types = loaded.Where(type => type.GetSourceFiles(true).Any(breakpoint.FileName.Match)).ToArray();
+        if (types.Length == 0) continue;
+        var locations = types.SelectMany(type => type.GetMethods())
+          .Select(method => method.Locations.FirstOrDefault(location => location.LineNumber == breakpoint.Line && breakpoint.FileName.Match(location.SourceFile)))
+          .Where(location => location != null).ToArray();
+        foreach (var location in locations)
+        {
+          var request = session.VirtualMachine.CreateBreakpointRequest(location);
+          info.AddBindingBreakEvent(new SoftDebuggerBindingLineBreakpointRequest(breakpoint.Lifetime, request, location.ILOffset,
+            location.Method.Id, location.Method.DeclaringType.Module.Id, session, false));
+          request.Enable();
+          info.SetStatus(BreakEventStatus.Bound, null);
+          Console.WriteLine($"Breakpoint {breakpoint.FileName.ShortName}:{breakpoint.Line} bound in {location.Method.DeclaringType.FullName}.{location.Method.Name} at IL offset {location.ILOffset}");
+        }
+        if (locations.Length == 0 && info.Status == 0)
+        {
+          info.SetStatus(BreakEventStatus.NotBound, $"No executable code at line {breakpoint.Line}");
+          Console.WriteLine($"Breakpoint {breakpoint.FileName.ShortName}:{breakpoint.Line} not bound: {info.StatusMessage}");
+        }
+      }
+    }
+
+    /// <summary>The stopped thread's frames, each with its method, file and line, arguments and locals.</summary>
+    private static void PrintFrames(ThreadMirror thread)
+    {
+      foreach (var (frame, index) in thread.GetFramesDirectly().Select((frame, index) => (frame, index)))
+      {
+        Console.WriteLine($"Frame {index}: {frame.Method.DeclaringType.FullName}.{frame.Method.Name} at {frame.FileName}:{frame.LineNumber}");
+        foreach (var parameter in frame.Method.GetParameters())
+          Console.WriteLine($"  argument {parameter.Name} = {Render(frame.GetValue(parameter))}");
+        foreach (var local in frame.Method.GetLocals().Where(local => !local.IsArg && !string.IsNullOrEmpty(local.Name)))
+          Console.WriteLine($"  local {local.Name} = {Render(frame.GetValue(local))}");
+      }
+    }
+
+    private static string Render(Value value) => value switch
+    {
+      StringMirror text => $"\"{text.Value}\"",
+      PrimitiveValue primitive => primitive.Value?.ToString() ?? "null",
+      ArrayMirror array => $"{array.Type.GetElementType().FullName}[{array.Length}] {{{string.Join(", ", array.GetValues(0, array.Length).Select(Render))}}}",
+      ObjectMirror obj => $"{obj.Type.FullName} {{{string.Join(", ", obj.Type.GetFields().Where(field => !field.IsStatic).Select(field => $"{field.Name} = {Render(obj.GetValue(field))}"))}}}",
+      _ => value?.ToString() ?? "null"
+    };
+
+    private static FieldInfoMirror FindField(TypeMirror type, string name) => type.GetField(name) ?? FindField(type.BaseType, name);
 
     public static string BuildWithMcs(string source)
     {

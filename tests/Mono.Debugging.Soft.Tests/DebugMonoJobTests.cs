@@ -6,22 +6,28 @@ namespace Mono.Debugging.Soft.Tests
 {
   public class DebugMonoJobTests
   {
-    [Fact]
-    public void SessionStartsReportsVersionAssembliesAndExit()
+    private static readonly string ourSample = Path.Combine(AppContext.BaseDirectory, "Debugger/MonoSample/Sample.cs");
+
+    private static string RunJob(params string[] args)
     {
       var output = new StringWriter();
       var console = Console.Out;
       Console.SetOut(output);
       try
       {
-        Assert.Equal(0, new DebugMonoJob().Run(Array.Empty<string>()));
+        Assert.Equal(0, new DebugMonoJob().Run(args));
       }
       finally
       {
         Console.SetOut(console);
       }
+      return output.ToString();
+    }
 
-      var text = output.ToString();
+    [Fact]
+    public void SessionStartsReportsVersionAssembliesAndExit()
+    {
+      var text = RunJob();
       Assert.Matches(@"Session started: mono 6\.\S+ .*, protocol 2\.\d+", text);
       Assert.Matches(@"Active thread: \d+, state Running", text);
       Assert.Contains("Loaded assembly: /usr/lib/mono/4.5/mscorlib.dll", text);
@@ -29,6 +35,59 @@ namespace Mono.Debugging.Soft.Tests
       Assert.Contains("Type loaded: Sample+Point; types in Sample.cs: Sample+Point, Sample", text);
       Assert.Contains("Session reports TargetExited, exit code 0", text);
       Assert.Contains("Program output: hello 49 3 3p", text);
+    }
+
+    [Fact]
+    public void LineBreakpointBindsAndIsHitAndALineWithoutCodeIsNotBound()
+    {
+      var text = RunJob(ourSample, ourSample + ":14," + ourSample + ":16");
+      Assert.Contains("Breakpoint Sample.cs:14 bound in Sample.Square at IL offset 1", text);
+      Assert.Contains("Breakpoint Sample.cs:16 not bound: No executable code at line 16", text);
+      Assert.Contains("Session reports TargetHitBreakpoint", text);
+      Assert.Contains("Breakpoint hit: Sample.cs:14, thread 1", text);
+      Assert.DoesNotContain("Breakpoint hit: Sample.cs:16", text);
+    }
+
+    [Fact]
+    public void StoppedThreadShowsItsFramesWithMethodFileAndLine()
+    {
+      var text = RunJob(ourSample, ourSample + ":14");
+      Assert.Matches(@"Frame 0: Sample\.Square at .*Sample\.cs:14\r?\n", text);
+      Assert.Matches(@"Frame 1: Sample\.Main at .*Sample\.cs:23\r?\n", text);
+      Assert.DoesNotContain("Frame 2:", text);
+    }
+
+    [Fact]
+    public void FrameShowsItsArgumentsAndLocalsRendered()
+    {
+      var text = RunJob(ourSample, ourSample + ":14");
+      Assert.Contains("  argument n = 7", text);
+      Assert.Contains("  argument args = System.String[0] {}", text);
+      Assert.Contains("  local text = \"hello\"", text);
+      Assert.Contains("  local items = System.Int32[3] {1, 2, 3}", text);
+      Assert.Contains("  local point = Sample+Point {X = 3, Name = \"p\"}", text);
+      Assert.Contains("  local result = 0", text);
+    }
+
+    [Fact]
+    public void UnhandledExceptionStopsWithItsTypeAndMessageThenTheProcessExits()
+    {
+      var text = RunJob(ourSample, ourSample + ":16", "--", "fail");
+      Assert.Contains("Session reports UnhandledException", text);
+      Assert.Contains("Unhandled exception: System.InvalidOperationException: sample failure", text);
+      Assert.Matches(@"Frame 0: Sample\.Main at .*Sample\.cs:26", text);
+      Assert.Contains("Session reports TargetExited, exit code 1", text);
+    }
+
+    [Fact]
+    public void BreakpointInATypeLoadedLaterBindsWhenItLoadsAndIsHit()
+    {
+      // Sample+Point loads at line 22: its field initializer (line 8) has no loaded type before then.
+      var text = RunJob(ourSample, ourSample + ":8");
+      var bound = text.IndexOf("Breakpoint Sample.cs:8 bound in Sample+Point..ctor", StringComparison.Ordinal);
+      Assert.True(bound > text.IndexOf("Type loaded: Sample+Point", StringComparison.Ordinal), text);
+      Assert.Contains("Breakpoint hit: Sample.cs:8", text);
+      Assert.Matches(@"Frame 1: Sample\.Main at .*Sample\.cs:22", text);
     }
   }
 }

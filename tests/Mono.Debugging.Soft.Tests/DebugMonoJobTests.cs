@@ -70,6 +70,17 @@ namespace Mono.Debugging.Soft.Tests
     }
 
     [Fact]
+    public void StepIntoAndOverMoveToTheExpectedLines()
+    {
+      var text = RunJob(ourSample, ourSample + ":23", "--step", "into,over,over,over");
+      Assert.Matches(@"Step into\r?\nStepped to Sample\.Square at Sample\.cs:13\r?\n" +
+        @"Step over\r?\nStepped to Sample\.Square at Sample\.cs:14\r?\n" +
+        @"Step over\r?\nStepped to Sample\.Square at Sample\.cs:15\r?\n" +
+        @"Step over\r?\nStepped to Sample\.Main at Sample\.cs:24\r?\n", text);
+      Assert.Contains("Program output: hello 49 3 3p", text);
+    }
+
+    [Fact]
     public void UnhandledExceptionStopsWithItsTypeAndMessageThenTheProcessExits()
     {
       var text = RunJob(ourSample, ourSample + ":16", "--", "fail");

@@ -27,13 +27,16 @@ namespace Host.Jobs
   {
     public string Name => "debug-mono";
 
-    public string Usage => " [<program.cs|program.exe> [<file>:<line>[,<file>:<line>...]] [-- <program args>]]: runs the program under mono's debugger agent, reports the session's start, VM version, active thread, loaded assemblies, the types the runtime reports for the breakpoints' file as they load, each breakpoint bound or not, the stopped thread's frames with their arguments and locals at each hit, an unhandled exception's type and message, and exit";
+    public string Usage => " [<program.cs|program.exe> [<file>:<line>[,<file>:<line>...]] [--step <into|over>[,...]] [-- <program args>]]: runs the program under mono's debugger agent, reports the session's start, VM version, active thread, loaded assemblies, the types the runtime reports for the breakpoints' file as they load, each breakpoint bound or not, the stopped thread's frames with their arguments and locals at each hit, the lines that steps after the first hit reach, an unhandled exception's type and message, and exit";
 
     public int Run(string[] args)
     {
       var dashes = Array.IndexOf(args, "--");
       var programArgs = dashes < 0 ? "" : string.Join(" ", args.Skip(dashes + 1));
       if (dashes >= 0) args = args.Take(dashes).ToArray();
+      var step = Array.IndexOf(args, "--step");
+      var steps = new Queue<string>(step < 0 ? Array.Empty<string>() : args[step + 1].Split(','));
+      if (step >= 0) args = args.Take(step).ToArray();
       var program = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "Debugger/MonoSample/Sample.cs"));
       var source = Path.ChangeExtension(program, ".cs");
       var at = args.Length > 1 ? args[1] : source + ":14," + source + ":16";
@@ -63,6 +66,7 @@ namespace Host.Jobs
       vm.CreateExceptionRequest(null, false, true).Enable();
       while (!session.HasExited)
       {
+        var stepping = false;
         foreach (var e in vm.GetNextEventSet().Events)
           switch (e)
           {
@@ -90,6 +94,13 @@ namespace Host.Jobs
               session.OnTargetEvent(new TargetEventArgs(TargetEventType.TargetHitBreakpoint) { BreakEvent = hitInfo.BreakEvent });
               Console.WriteLine($"Breakpoint hit: {((LineBreakpoint) hitInfo.BreakEvent).FileName.ShortName}:{((LineBreakpoint) hitInfo.BreakEvent).Line}, thread {hit.Thread.Id}");
               PrintFrames(hit.Thread);
+              stepping = Step(session, hit.Thread, steps);
+              break;
+            case StepEvent stepped:
+              stepped.Request.Disable();
+              var top = stepped.Thread.GetFramesDirectly()[0];
+              Console.WriteLine($"Stepped to {top.Method.DeclaringType.FullName}.{top.Method.Name} at {Path.GetFileName(top.FileName)}:{top.LineNumber}");
+              stepping = Step(session, stepped.Thread, steps);
               break;
             case ExceptionEvent thrown:
               session.OnTargetEvent(new TargetEventArgs(TargetEventType.UnhandledException));
@@ -105,7 +116,7 @@ namespace Host.Jobs
               session.OnTargetEvent(new TargetExitedEventArgs(mono.ExitCode));
               break;
           }
-        if (!session.HasExited) session.Resume();
+        if (!session.HasExited && !stepping) session.Resume();
       }
       Console.Write("Program output: " + mono.StandardOutput.ReadToEnd());
       mono.WaitForExit();
@@ -141,6 +152,26 @@ namespace Host.Jobs
           Console.WriteLine($"Breakpoint {breakpoint.FileName.ShortName}:{breakpoint.Line} not bound: {info.StatusMessage}");
         }
       }
+    }
+
+    /// <summary>Takes the next step, if any is left, on the stopped thread and lets the runtime run to it: over through the session, into with a request of its own.</summary>
+    private static bool Step(SoftDebuggerSession session, ThreadMirror thread, Queue<string> steps)
+    {
+      if (steps.Count == 0) return false;
+      var kind = steps.Dequeue();
+      Console.WriteLine($"Step {kind}");
+      session.ThreadsManager.SetActiveThread(thread);
+      if (kind == "over")
+        session.StepLine();
+      else
+      {
+        var request = session.VirtualMachine.CreateStepRequest(thread);
+        request.Depth = StepDepth.Into;
+        request.Size = StepSize.Line;
+        request.Enable();
+        session.Resume();
+      }
+      return true;
     }
 
     /// <summary>The stopped thread's frames, each with its method, file and line, arguments and locals.</summary>

@@ -52,6 +52,7 @@ namespace Mono.Debugging.Soft.Tests
     public void StoppedThreadShowsItsFramesWithMethodFileAndLine()
     {
       var text = RunJob(ourSample, ourSample + ":14");
+      Assert.Matches(@"Threads: \d+ \(active\)\r?\n", text);
       Assert.Matches(@"Frame 0: Sample\.Square at .*Sample\.cs:14\r?\n", text);
       Assert.Matches(@"Frame 1: Sample\.Main at .*Sample\.cs:23\r?\n", text);
       Assert.DoesNotContain("Frame 2:", text);

@@ -32,7 +32,7 @@ namespace Mono.Debugging.Soft.Threads
     /// <summary>Lets the runtime run on after an event set that stopped it.</summary>
     public void PumpThreads() => ContinueAllThreadsWithTimeStamp();
 
-    protected override IReadOnlyList<ThreadMirror> GetEngineThreads() => mySession.VirtualMachine.GetThreads().ToArray();
+    protected override IReadOnlyList<ThreadMirror> GetEngineThreads() => mySession.VirtualMachine.GetThreadsDirectly().ToArray();
 
     public override void Pause() => mySession.VirtualMachine.Suspend();
 

@@ -93,6 +93,8 @@ namespace Host.Jobs
               var hitInfo = infos.First(info => info.BindingBreakEvents.Any(binding => Equals(binding.DebuggerBreakEvent, new DebuggerBreakEvent<EventRequest>(hit.Request))));
               session.OnTargetEvent(new TargetEventArgs(TargetEventType.TargetHitBreakpoint) { BreakEvent = hitInfo.BreakEvent });
               Console.WriteLine($"Breakpoint hit: {((LineBreakpoint) hitInfo.BreakEvent).FileName.ShortName}:{((LineBreakpoint) hitInfo.BreakEvent).Line}, thread {hit.Thread.Id}");
+              session.ThreadsManager.SetActiveThread(hit.Thread);
+              Console.WriteLine("Threads: " + string.Join(", ", session.GetThreads().Select(thread => $"{thread.Id}" + (thread == session.ActiveThread ? " (active)" : ""))));
               PrintFrames(hit.Thread);
               stepping = Step(session, hit.Thread, steps);
               break;

@@ -53,6 +53,12 @@ public abstract class CorBindingBreakpoint : IBindingBreakEvent<ICorDebugModule>
   /// </summary>
   IDebuggerBreakEvent IBindingBreakEvent<ICorDebugModule>.DebuggerBreakEvent => myDebuggerBreakEvent ??= new DebuggerBreakEvent<ICorDebugBreakpoint>(myBreakpoint);
 
+  bool IBindingBreakEvent<ICorDebugModule>.Enabled
+  {
+    get => myBreakpoint.IsActive(out var active) >= 0 && active != 0;
+    set => SetEnabled(value);
+  }
+
   private void SetEnabled(bool value)
   {
     myLogger.Verbose($"{(value ? "activate" : "deactivate")} breakpoint: {myID}");

@@ -3,5 +3,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugBreakpoint
   {
+    int Activate(bool active);
+
+    int IsActive(out int active);
   }
 }

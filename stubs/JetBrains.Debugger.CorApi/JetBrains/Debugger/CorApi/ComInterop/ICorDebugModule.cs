@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugModule
   {
+    int GetName(uint cchName, out uint pcchName, char[] szName);
   }
 }

@@ -9,5 +9,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetUserState(out CorDebugUserState state);
     int CreateStepper(out ICorDebugStepper stepper);
     int GetActiveFrame(out ICorDebugFrame frame);
+    int SetDebugState(CorDebugThreadState state);
   }
 }

@@ -18,9 +18,6 @@ namespace JetBrains.Debugger.CorApi.SharpGenUtil
       return hr < 0 ? (hr, new List<ICorDebugFrame>()) : Drain<ICorDebugFrame>((n, a) => (frames.Next(n, a, out var f), f));
     }
 
-    /// <summary>The thread's operating-system id, 0 when the API cannot give it.</summary>
-    public static uint GetThreadId(this ICorDebugThread thread) => thread.GetID(out var id) < 0 ? 0 : id;
-
     private static (int, IList<T>) Drain<T>(System.Func<uint, T[], (int hr, uint fetched)> next)
     {
       var result = new List<T>();

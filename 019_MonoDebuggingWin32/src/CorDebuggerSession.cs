@@ -92,8 +92,6 @@ namespace Mono.Debugging.Win32
     /// <summary>True while the debuggee runs; SOS can inspect it only while it is stopped.</summary>
     public bool IsRunning { get; protected set; }
 
-    public DebugeeRuntime DebugeeRuntime { get; protected set; }
-
     /// <summary>The evaluations running now; each lives in the list while it runs.</summary>
     public IViewableList<EvaluationInfo> EvaluationInfos { get; } = new ViewableList<EvaluationInfo>();
 

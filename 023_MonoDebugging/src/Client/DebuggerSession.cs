@@ -67,6 +67,13 @@ namespace Mono.Debugging.Client
 
     public virtual bool IsIl2Cpp => false;
 
+    private Debugee.DebugeeRuntime myDebugeeRuntime;
+
+    /// <summary>Worked out on first use, once the debuggee is up.</summary>
+    public Debugee.DebugeeRuntime DebugeeRuntime => myDebugeeRuntime ??= CalculateDebugeeRuntime();
+
+    protected virtual Debugee.DebugeeRuntime CalculateDebugeeRuntime() => null;
+
     public bool TargetProcessCouldBeLocatedOnAnotherMachine => Options.IsRemoteDebug;
 
     public DebugKind DebugKind => Options.DebugKind;

@@ -43,6 +43,11 @@ namespace Mono.Debugging.Client
 
     IThread ActiveThread { get; }
 
+    ProcessInfo GetProcessInfo();
+
+    /// <summary>The debuggee's runtime; null where the engine can't tell it.</summary>
+    Debugee.DebugeeRuntime DebugeeRuntime { get; }
+
     IEnumerable<IThread> GetThreads();
 
     /// <summary>Fires after the debuggee was told to continue.</summary>

@@ -26,5 +26,8 @@ namespace Mono.Debugging.Client.DebuggerOptions
 
     /// <summary>While true, the time between debugger stops is tracked.</summary>
     public IViewableProperty<bool> ShowElapsedTimeBetweenDebuggerStops { get; } = new ViewableProperty<bool>(false);
+
+    /// <summary>While true, the time between debugger stops is read from the runtime's events even where that slows the debuggee.</summary>
+    public IViewableProperty<bool> ForceEventPipesForTimeBetweenDebuggerStops { get; } = new ViewableProperty<bool>(false);
   }
 }

@@ -2,7 +2,7 @@ using System;
 using DPA.Core.DataCollector.Etw;
 using DPA.Core.DataCollector.EventPipe;
 using DPA.Core.Util;
-using JetBrains.Etw.ProcessElevatorApi;
+using static JetBrains.Util.ProcessElevatorApi;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
@@ -17,7 +17,7 @@ public static class CollectorControllerUtil {
   public static ICollectorController CreateCollectorController(Lifetime lifetime, CollectorControllerMode collectorMode, int timeout = 60_000, ILogsCollector logsCollector = null) {
     using var cookie = PerfStatCookie.MeasureScope("CreateCollectorController");
     return collectorMode switch {
-             CollectorControllerMode.ETW => new EtwCollectorController(lifetime, new(lifetime, GetLogDirectory(), HostLaunchMode.AlwaysElevate, logsCollector: logsCollector), timeout),
+             CollectorControllerMode.ETW => new EtwCollectorController(lifetime, new EtwCollectorHost(lifetime, GetLogDirectory(), HostLaunchMode.AlwaysElevate, logsCollector: logsCollector), timeout),
              CollectorControllerMode.EventPipe => new EventPipeCollectorController(lifetime, GetLogDirectory(), logsCollector),
              _ => throw new ArgumentOutOfRangeException(nameof(collectorMode), collectorMode, null),
            };
@@ -30,7 +30,7 @@ public static class CollectorControllerUtil {
   public static ICollectorController CreateCollectorController(Lifetime lifetime, CollectorControllerMode collectorMode,
                                                                HostLaunchMode launchMode, bool tryWaitHostExit, ILogsCollector logsCollector = null) {
     return collectorMode switch {
-             CollectorControllerMode.ETW => new EtwCollectorController(lifetime, new(lifetime, GetLogDirectory(), launchMode, tryWaitHostExit, logsCollector), 60_000),
+             CollectorControllerMode.ETW => new EtwCollectorController(lifetime, new EtwCollectorHost(lifetime, GetLogDirectory(), launchMode, tryWaitHostExit, logsCollector), 60_000),
              CollectorControllerMode.EventPipe => new EventPipeCollectorController(lifetime, GetLogDirectory(), logsCollector),
              _ => throw new ArgumentOutOfRangeException(nameof(collectorMode), collectorMode, null),
            };

@@ -12,6 +12,7 @@ using JetBrains.Annotations;
 using JetBrains.Core;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
+using JetBrains.Threading;
 using JetBrains.Util;
 
 namespace DPA.Core.DataCollector.Etw
@@ -70,6 +71,59 @@ namespace DPA.Core.DataCollector.Etw
       myCancellationToken = pipeCancellationTokenSource.Token;
 
       IsAvailable = new Property<bool>("AsyncEtwCollectorProtocol.IsAvailable", true);
+    }
+
+    /// <summary>
+    /// With startReading false the caller starts the read loop itself (Start) after the first commands.
+    /// </summary>
+    public AsyncEtwCollectorProtocol(Lifetime lifetime, [NotNull] NamedPipeClientStream stream, bool startReading) : this(lifetime, stream)
+    {
+      if (startReading)
+        Start().NoAwait();
+    }
+
+    /// <summary>
+    /// Runs the read loop.
+    /// </summary>
+    public Task Start() => StartReadAsync();
+
+    /// <summary>
+    /// The handshake: the collector answers with its process id.
+    /// </summary>
+    public Task<int> Ping() => HandshakeAsync();
+
+    /// <summary>
+    /// Sets who gets the collector's data; it takes effect at once.
+    /// </summary>
+    public Response SetDataReceiver(Action<Response> receiver)
+    {
+      myDataReceiver = receiver;
+      return Response.Done;
+    }
+
+    private Action<Response> myDataReceiver;
+
+    /// <summary>
+    /// Starts a sequence of commands that ExecuteAsync runs in order, each awaited when it gives a task.
+    /// </summary>
+    public CommandSequence LastCommand<T>(Func<AsyncEtwCollectorProtocol, T> command) => new CommandSequence(this).LastCommand(command);
+
+    public sealed class CommandSequence(AsyncEtwCollectorProtocol protocol)
+    {
+      private readonly List<Func<AsyncEtwCollectorProtocol, object>> myCommands = new();
+
+      public CommandSequence LastCommand<T>(Func<AsyncEtwCollectorProtocol, T> command)
+      {
+        myCommands.Add(p => command(p));
+        return this;
+      }
+
+      public async Task ExecuteAsync()
+      {
+        foreach (var command in myCommands)
+          if (command(protocol) is Task task)
+            await task;
+      }
     }
 
     public async Task<int> HandshakeAsync()

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
 using JetBrains.Collections.Viewable;
+using JetBrains.DataFlow;
 using JetBrains.Common.Util.Tasks;
 using JetBrains.Diagnostics;
 using JetBrains.Diagnostics.StringInterpolation;
@@ -14,6 +15,8 @@ using JetBrains.Threading;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
 using Microsoft.Win32.SafeHandles;
+using DPA.Core.Assembler;
+using DPA.Core.Processing;
 
 namespace DPA.Core.DataCollector.Etw
 {

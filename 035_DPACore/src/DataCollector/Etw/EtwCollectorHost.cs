@@ -103,6 +103,23 @@ public class EtwCollectorHost : IEtwCollectorHost
 
     public IProperty<bool> IsAvailable { get; private set; }
 
+    private readonly JetBrains.Collections.Viewable.ViewableProperty<bool> myHostIsRunning = new(false);
+    private int myCollectorPid;
+
+    public JetBrains.Collections.Viewable.IReadonlyProperty<bool> HostIsRunning => myHostIsRunning;
+
+    public int TryConnectToRunningInstance(Lifetime lifetime) => myCollectorPid;
+
+    /// <summary>
+    /// The elevator's connection to the collector it started is that collector's process id.
+    /// </summary>
+    public System.Threading.Tasks.Task<int> TryRunCollectorAndConnectAsync(Lifetime lifetime) => System.Threading.Tasks.Task.Run(() =>
+    {
+        myCollectorPid = int.Parse(RunCollector(60000));
+        myHostIsRunning.Value = true;
+        return myCollectorPid;
+    }, lifetime.ToCancellationToken());
+
     /// <summary>
     /// Fails fast with NoHostException once the host is known to be gone, without contacting it.
     /// </summary>

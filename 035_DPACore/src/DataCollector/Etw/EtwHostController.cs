@@ -2,6 +2,7 @@ using System;
 using JetBrains.Annotations;
 using JetBrains.Application.Threading;
 using JetBrains.Collections.Viewable;
+using JetBrains.DataFlow;
 using JetBrains.Core;
 using JetBrains.Diagnostics;
 using JetBrains.Lifetimes;
@@ -66,7 +67,7 @@ public class EtwHostController : IEtwHostController, IHostController
     try
     {
       ourLogger.Verbose("Running etw host");
-      var host = new EtwCollectorHost(hostLifetime, logDir: LoggerEx.GetLogDirectory(), logsCollector: myLogsCollector);
+      var host = new EtwCollectorHost(hostLifetime, logDir: CollectorControllerUtil.GetLogDirectory(), logsCollector: myLogsCollector);
       ourLogger.Verbose("Etw host started");
 
       return host;

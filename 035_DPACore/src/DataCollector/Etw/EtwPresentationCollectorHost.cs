@@ -46,9 +46,11 @@ public class EtwPresentationCollectorHost : IPresentationCollectorHost
   /// Records the start as manual before asking the controller, which does nothing if a host already
   /// exists.
   /// </summary>
-  private void RunEtwHost()
+  public void RunEtwHost()
   {
     mySolutionStatistics.EtwStartedManually();
     myHostController.RunEtwHost();
   }
+
+  public void ScheduleStatusUpdates() => myHostController.ScheduleStatusUpdates();
 }

@@ -4,5 +4,13 @@ namespace JetBrains.Threading
   public static class JetDispatcher
   {
     public static void PumpMessagesOnce() => System.Threading.Thread.Yield();
+
+    /// <summary>Waits for the task up to the timeout; says whether it ended, or throws a TimeoutException when asked to.</summary>
+    public static bool Run(System.Threading.Tasks.Task task, System.TimeSpan timeout, bool throwOnTimeout)
+    {
+      var completed = ((System.IAsyncResult)task).AsyncWaitHandle.WaitOne(timeout);
+      if (!completed && throwOnTimeout) throw new System.TimeoutException($"The task did not end in {timeout}");
+      return completed;
+    }
   }
 }

@@ -17,6 +17,8 @@ namespace JetBrains.Util
 
     public bool IsEmpty => FullPath.Length == 0;
 
+    public bool IsNotEmpty => !IsEmpty;
+
     public string Name => Path.GetFileName(FullPath);
 
     public FileSystemPath Parent => new FileSystemPath(Path.GetDirectoryName(FullPath) ?? "");

@@ -39,6 +39,10 @@ namespace JetBrains.Util
 
     public static void Error(this ILogger logger, Exception exception, string message = null) => logger.Log(LoggingLevel.ERROR, message ?? exception.Message, exception);
     public static void LogException(this ILogger logger, Exception exception) => logger.Error(exception);
+
+    public static void LogException(this ILogger logger, LoggingLevel level, Exception exception, string message = null) => logger.Log(level, message ?? exception.Message, exception);
+
+    public static void Error(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.ERROR, string.Format(format, args));
     public static void LogAssertion(this ILogger logger, string message) => logger.Error("Assertion failed: " + message);
 
 

@@ -22,6 +22,9 @@ namespace JetBrains.Util
       RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? JetPlatform.MacOsX : JetPlatform.Linux,
       RuntimeInformation.OSArchitecture);
 
+    /// <summary>The runtime this process runs on (its own architecture).</summary>
+    public static JetRuntimeId ProcessRuntimeId { get; } = new JetRuntimeId(OSRuntimeId.Platform, RuntimeInformation.ProcessArchitecture);
+
     public static JetRuntimeId LinuxGlibcArm64 { get; } = new JetRuntimeId(JetPlatform.Linux, Architecture.Arm64);
     public static JetRuntimeId LinuxGlibcX64 { get; } = new JetRuntimeId(JetPlatform.Linux, Architecture.X64);
     public static JetRuntimeId MacOsArm64 { get; } = new JetRuntimeId(JetPlatform.MacOsX, Architecture.Arm64);

@@ -27,4 +27,6 @@ public interface IShellLocks : IThreading
   Task StartBackgroundAsync(Lifetime lifetime, Func<Task> action) => lifetime.StartAsync(TaskScheduler.Default, action);
 
   void Queue(Lifetime lifetime, string name, Action action) => ExecuteOrQueue(lifetime, name, action);
+
+  TimedActions TimedActions => new TimedActions();
 }

@@ -1,9 +1,11 @@
-// Stands in for the viewable-collections library's SynchronousScheduler: runs each queued action at once on the caller's thread.
+// Stands in for the viewable-collections library's SynchronousScheduler: runs each queued action (or task) at once on the caller's thread.
 using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace JetBrains.Collections.Viewable
 {
-  public sealed class SynchronousScheduler : IScheduler
+  public sealed class SynchronousScheduler : TaskScheduler, IScheduler
   {
     public static readonly SynchronousScheduler Instance = new SynchronousScheduler();
 
@@ -16,5 +18,11 @@ namespace JetBrains.Collections.Viewable
     public bool OutOfOrderExecution => false;
 
     public void Queue(Action action) => action();
+
+    protected override void QueueTask(Task task) => TryExecuteTask(task);
+
+    protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued) => TryExecuteTask(task);
+
+    protected override IEnumerable<Task> GetScheduledTasks() => Array.Empty<Task>();
   }
 }

@@ -20,6 +20,12 @@ namespace JetBrains.Util.Logging
 
     public static ILogger GetLogger<T>() => GetLogger(typeof(T));
 
+    /// <summary>The current log file: none, as the listeners here write where they were set up.</summary>
+    public static FileSystemPath LogFileName => FileSystemPath.Empty;
+
+    /// <summary>The folder for log files: the system's temporary folder.</summary>
+    public static FileSystemPath LogFolderPath => FileSystemPath.Parse(System.IO.Path.GetTempPath());
+
     /// <summary>Logs the exception at the warning level without passing it on.</summary>
     public static void LogExceptionSilently(Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.WARN, exception.Message, exception);
 

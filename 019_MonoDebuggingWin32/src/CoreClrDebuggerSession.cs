@@ -23,6 +23,8 @@ namespace Mono.Debugging.Win32
 
     public override bool IsNetCore => true;
 
+    protected override Debugging.Debugee.DebugeeRuntime CalculateDebugeeRuntime() => new Debugee.CoreClrDebugeeRuntime(this);
+
     /// <summary>The debugging shim for the runtime of the process <paramref name="procId"/>.</summary>
     protected abstract FileSystemPath GetDbgShimPath(int procId);
   }

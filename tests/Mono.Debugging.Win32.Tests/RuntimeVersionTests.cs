@@ -6,6 +6,11 @@ using System.Threading;
 using JetBrains.Lifetimes;
 using JetBrains.Util.DataStructures;
 using JetBrains.Util.Logging;
+using Debugger.Common.MetadataAndPdb;
+using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Metadata.Reader.API;
+using Mono.Debugging.Debugee;
+using Mono.Debugging.Tools;
 using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.Debugee;
 using Mono.Debugging.Win32.RazorPathResolution;
@@ -47,6 +52,31 @@ namespace Mono.Debugging.Win32.Tests
       {
         debuggee.Kill();
       }
+    }
+
+    /// <summary>The metadata the session has read of the debuggee's modules: here, of its core library.</summary>
+    private class LoadedCoreLibrary : IMetadataStorage<ICorDebugModule>
+    {
+      public MetadataLoader MetadataLoader { get; } = new(Array.Empty<JetBrains.Util.VirtualFileSystemPath>());
+      public DebuggerModuleMetadata GetModuleMetadata(ICorDebugModule module) => null;
+      public void ClearMetadataForModule(ICorDebugModule module) { }
+    }
+
+    [Fact]
+    public void ACoreClrSessionTellsItsRuntimeVersionFromTheCoreLibrarysAssemblyName()
+    {
+      var storage = new LoadedCoreLibrary();
+      storage.MetadataLoader.TryLoadFrom(JetBrains.Util.VirtualFileSystemPath.Parse(typeof(object).Assembly.Location, JetBrains.Util.InteractionContext.SolutionContext));
+      var session = new GenericCoreClrDebuggerSession(Lifetime.Eternal, JetBrains.Util.Logging.Logger.GetLogger<RuntimeVersionTests>(),
+        new Mono.Debugging.Client.DebuggerOptions.DebuggerSessionOptions(), null, null, null, new RazorFilePathResolverManager(), null) { MetadataStorage = storage };
+
+      var runtime = Assert.IsAssignableFrom<IDotNetCoreDebugeeRuntime>(session.DebugeeRuntime);
+      Assert.True(session.DebugeeRuntime.IsDotNetCore());
+      Assert.Equal(typeof(object).Assembly.GetName().Version, runtime.GetVersion());
+      var major = Environment.Version.Major;
+      Assert.Equal(TriState.Yes, session.DebugeeRuntime.IsDotNetCoreAtLeast(major));
+      Assert.Equal(TriState.No, session.DebugeeRuntime.IsDotNetCoreAtLeast(major + 1));
+      Assert.Equal(TriState.No, session.DebugeeRuntime.IsDotNetCoreUpTo(major - 1));
     }
 
     [Fact]

@@ -5,7 +5,6 @@ using JetBrains.Util.Logging;
 using Mono.Debugging.Debugee;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
-using Mono.Debugging.Win32.TypeSystem;
 
 namespace Mono.Debugging.Win32.Debugee;
 

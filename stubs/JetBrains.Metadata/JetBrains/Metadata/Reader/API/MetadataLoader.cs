@@ -23,7 +23,31 @@ namespace JetBrains.Metadata.Reader.API
       using var pe = new PEReader(File.OpenRead(path.FullPath));
       if (!pe.HasMetadata) return null;
       var metadata = pe.GetMetadata().GetContent();
-      return new MetadataAssembly(ILReaderMetadataAccess.FromBytes(System.Linq.ImmutableArrayExtensions.ToArray(metadata)), new AssemblyLocation(path));
+      var assembly = new MetadataAssembly(ILReaderMetadataAccess.FromBytes(System.Linq.ImmutableArrayExtensions.ToArray(metadata)), new AssemblyLocation(path));
+      lock (myLoaded)
+        myLoaded.Add(assembly);
+      return assembly;
+    }
+
+    private readonly System.Collections.Generic.List<MetadataAssembly> myLoaded = new();
+
+    /// <summary>The definition of a primitive type (System.Int32 for I4, ...) in the loaded assembly that defines it: the core library.</summary>
+    public IMetadataTypeInfo GetWellKnownType(ElementType type)
+    {
+      var name = "System." + type switch
+      {
+        ElementType.Void => "Void", ElementType.Boolean => "Boolean", ElementType.Char => "Char",
+        ElementType.I1 => "SByte", ElementType.U1 => "Byte", ElementType.I2 => "Int16", ElementType.U2 => "UInt16",
+        ElementType.I4 => "Int32", ElementType.U4 => "UInt32", ElementType.I8 => "Int64", ElementType.U8 => "UInt64",
+        ElementType.R4 => "Single", ElementType.R8 => "Double", ElementType.String => "String",
+        ElementType.I => "IntPtr", ElementType.U => "UIntPtr", ElementType.Object => "Object",
+        _ => throw new ArgumentOutOfRangeException(nameof(type), type, null)
+      };
+      lock (myLoaded)
+        foreach (var assembly in myLoaded)
+          if (assembly.TryGetTypeInfo(name) is { } info)
+            return info;
+      return null;
     }
 
     public IMetadataAssembly TryLoadFrom(VirtualFileSystemPath path) => TryLoadFrom(path, _ => false);

@@ -73,6 +73,16 @@ namespace JetBrains.Metadata.Reader.Impl
       return new ClassType(name, this, token);
     }
 
+    /// <summary>The definition of the type of this name in this assembly; null when it defines none.</summary>
+    public IMetadataTypeInfo TryGetTypeInfo(string fullName)
+    {
+      var reader = MetadataAccess.Reader;
+      foreach (var handle in reader.TypeDefinitions)
+        if (FullName(reader, handle) == fullName)
+          return GetTypeInfoFromToken((uint) MetadataTokens.GetToken(handle));
+      return null;
+    }
+
     private static string FullName(MetadataReader reader, TypeDefinitionHandle handle)
     {
       var type = reader.GetTypeDefinition(handle);

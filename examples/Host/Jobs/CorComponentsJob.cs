@@ -4,6 +4,7 @@ using System.Linq;
 using Autofac;
 using Autofac.Core;
 using Host.Debugger;
+using JetBrains.Debugger.Worker;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Threading;
 using Mono.Debugging.Win32;
@@ -19,13 +20,14 @@ namespace Host.Jobs
     public int Run(string[] args)
     {
       var assemblies = DebuggerContainer.FindAssemblies();
-      var engines = new[] { typeof(CorDebuggerSession).Assembly.GetName().Name, "JetBrains.Debugger.DebugInjector" };
+      var engines = new[] { typeof(CorDebuggerSession).Assembly.GetName().Name, typeof(JetBrains.Debugger.DebugInjector.EtwDebuggerStoppageIntervalsProvider).Assembly.GetName().Name };
       using var container = DebuggerContainer.Build(assemblies);
       using var session = DebuggerContainer.BeginSession(container, assemblies, GenericCoreClrDebuggerType.Instance,
         builder =>
         {
-          // What the worker hands each session: its options and the queue its main thread pumps.
+          // What the worker hands each session: its options, its own options and the queue its main thread pumps.
           builder.RegisterInstance(new DebuggerSessionOptions());
+          builder.RegisterInstance(new DebuggerWorkerOptions()).As<IDebuggerWorkerOptions>();
           builder.RegisterType<QueuedTasks>().As<IQueuedTasks>().InstancePerLifetimeScope();
         });
 

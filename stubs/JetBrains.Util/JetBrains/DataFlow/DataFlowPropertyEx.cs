@@ -53,8 +53,9 @@ public static class DataFlowPropertyEx
   public static void SetValue<T>(this IProperty<T> property, T value) => property.Value = value;
 
   /// <summary>
-  /// Changes after the current value only.
+  /// Changes after the current value only. A handler that fits both forms (an anonymous method with no parameter list) takes this one.
   /// </summary>
+  [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
   public static void Advise_NoAcknowledgement<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, Action handler)
   {
     var acknowledged = false;

@@ -7,7 +7,12 @@ namespace JetBrains.Util;
 
 public class OneToListMap<TKey, TValue> : IEnumerable<KeyValuePair<TKey, IList<TValue>>> where TKey : notnull
 {
-  private readonly Dictionary<TKey, IList<TValue>> myMap = new();
+  private readonly Dictionary<TKey, IList<TValue>> myMap;
+
+  public OneToListMap() => myMap = new();
+
+  /// <summary>Keys equal under the comparer share one list.</summary>
+  public OneToListMap(IEqualityComparer<TKey> comparer) => myMap = new(comparer);
 
   public ICollection<TKey> Keys => myMap.Keys;
 

@@ -39,7 +39,7 @@ public sealed class ProfilerIde : IDisposable
     new[] { typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestHostProvider.PerformanceHostProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
     typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
     typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
-    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
+    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.DotTrace.Common.DalInterface.Zones.ISnapshotFeaturesZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
 
   public ProfilerIde()
   {

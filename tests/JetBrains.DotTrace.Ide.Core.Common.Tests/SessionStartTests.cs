@@ -28,7 +28,7 @@ public class SessionStartTests
     ide.Start();
     var host = ide.OpenSolution().GetComponent<RiderDotTraceHost>().RdHost;
 
-    var started = ide.Shell.GetComponent<RiderSessionLauncher>().StartNewSession(StoreConfiguration(new StandaloneArgument { FileName = "sleep", Arguments = "1" }));
+    var started = ide.Shell.GetComponent<RiderSessionLauncher>().StartNewSession(StoreConfiguration(new StandaloneArgument { FileName = "sleep", Arguments = "3" }));
 
     Assert.Equal(JetBrains.Rd.Tasks.RdTaskStatus.Success, started.Result.Value.Status);
     Assert.False(ide.Frontend.CanStartProfiling.Value);

@@ -295,7 +295,7 @@ namespace Host.Jobs
         },
         typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
         typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
-        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone),
+        typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.DotTrace.Common.DalInterface.Zones.ISnapshotFeaturesZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone),
         typeof(JetBrains.ReSharper.Resources.Shell.PsiFeaturesImplZone), typeof(JetBrains.ReSharper.Psi.CSharp.ILanguageCSharpZone));
 
     private sealed class FeatureParts(ComponentContainer shell) : IFeaturePartsContainer

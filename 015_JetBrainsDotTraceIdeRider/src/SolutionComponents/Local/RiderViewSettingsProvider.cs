@@ -12,6 +12,7 @@ using JetBrains.Rider.Model.UIAutomation;
 
 namespace JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local
 {
+  using Common = JetBrains.Common; // 'Common.Util...' below means the platform's, not the profiler's JetBrains.DotTrace.Common
   [SolutionComponent]
   public class RiderViewSettingsProvider : IRiderViewSettingsProvider
   {

@@ -1,6 +1,8 @@
 using System.IO;
+using System.Linq;
 using JetBrains.Common.SnapshotManagement;
 using JetBrains.DotTrace.Ide.Core.Common.Interfaces;
+using JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local;
 using JetBrains.Profiler.Configuration;
 using JetBrains.Profiler.Windows.Argument;
 using JetBrains.ProjectModel;
@@ -57,11 +59,20 @@ public class SolutionSnapshotsTests
   }
 
   [Fact]
-  public void SnapshotsCannotBeReadBeforeTheyAreInitialized()
+  public void TheToolWindowsListShowsTheSolutionsSnapshotsNewestFirstAndAllOnceTheFilterIsOff()
   {
     using var ide = new ProfilerIde();
+    ide.WriteSnapshot("old", "App.exe", 3);
+    ide.WriteSnapshot("new", "App.exe", 1);
+    ide.WriteSnapshot("other", "Other.exe", 0);
     ide.Start();
-    var sessions = ide.OpenSolution().GetComponent<ISolutionSessionsProvider>();
-    Assert.Throws<System.NullReferenceException>(() => sessions.Snapshots);
+    var solution = ide.OpenSolution();
+    solution.GetComponent<StartupProjectPathNotifier>().SetOutputs(Outputs("App.exe"), false);
+    var list = solution.GetComponent<RiderDotTraceHost>().RdHost.SnapshotsView.Value;
+    string[] Shown() => list.ViewToModelMap.Value.Select(i => list.Items[i].Application).ToArray();
+
+    Assert.Equal(new[] { "new", "old" }, Shown());
+    list.FilterBySolution.Value = false;
+    Assert.Equal(new[] { "other", "new", "old" }, Shown());
   }
 }

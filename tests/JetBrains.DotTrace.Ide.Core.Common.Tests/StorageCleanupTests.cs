@@ -1,4 +1,7 @@
 using System.IO;
+using System.Linq;
+using JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local;
+using JetBrains.Rider.Model.UIAutomation;
 using JetBrains.Util;
 
 namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
@@ -29,6 +32,22 @@ public class StorageCleanupTests
     Assert.Equal(new[] { "fresh", "saved-old" }, ProfilerIde.Names(snapshots.Snapshots));
     ide.Settings.IsAutoCleanupByDateEnabled.Value = true;
     Assert.Equal(new[] { "saved-old" }, ProfilerIde.Names(snapshots.Snapshots));
+  }
+
+  [Fact]
+  public void TheDiskTabShowsTheTemporarySnapshotsTheCleanupLeaves()
+  {
+    using var ide = new ProfilerIde();
+    ide.Settings.CleanupByDateThreshold.Value = 7;
+    ide.WriteSnapshot("fresh", "App.exe", 1);
+    ide.WriteSnapshot("old", "App.exe", 10);
+    ide.Start();
+    var tab = (BeGrid) ide.OpenSolution().GetComponent<RiderDotTraceHost>().RdHost.DiskManagementTab.Value;
+    string[] Rows() => tab.Children.OfType<BeTreeGrid>().Single().Rows.Select(r => ((BeLiveLabel) r.Cells[1]).Text).ToArray();
+
+    Assert.Equal(new[] { "fresh" }, Rows());
+    ide.Settings.CleanupByDateThreshold.Value = 0;
+    Assert.Empty(Rows());
   }
 
   [Fact]

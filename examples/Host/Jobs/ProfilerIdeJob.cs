@@ -245,7 +245,7 @@ namespace Host.Jobs
     public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell, Frontend frontend)
     {
       var solution = new HostSolution(lifetime, shell);
-      solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(frontend).Register(new JetBrains.Rider.Model.Notifications.NotificationsModel());
+      solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(new JetBrains.IDE.UI.IconHost()).Register(frontend).Register(new JetBrains.Rider.Model.Notifications.NotificationsModel());
       solution.Register(Catalog().ComponentsMarkedWith(typeof(SolutionComponentAttribute)));
       return (HostSolution) solution.Compose();
     }

@@ -118,6 +118,34 @@ public static class DataFlowPropertyEx
     });
   }
 
+  public static void View<T>(this ICollectionEvents<T> collection, Lifetime lifetime, Action<Lifetime, T> handler) =>
+    collection.ForEachItem(lifetime, handler);
+
+  /// <summary>
+  /// The target holds the source's items and follows its adds and removes for the lifetime; the items leave the
+  /// target when the lifetime ends.
+  /// </summary>
+  public static void BridgeInto<T>(this ICollectionEvents<T> target, ICollectionEvents<T> source, Lifetime lifetime)
+  {
+    source.AddRemove.Advise(lifetime, args =>
+    {
+      if (args.IsAdding) target.Add(args.Value);
+      else target.Remove(args.Value);
+    });
+    lifetime.OnTermination(() =>
+    {
+      foreach (var item in source) target.Remove(item);
+    });
+  }
+
+  /// <summary>A property that holds the function of the source's value and follows it for the lifetime.</summary>
+  public static IProperty<TResult> Select<T, TResult>(this IProperty<T> source, Lifetime lifetime, string id, Func<T, TResult> map)
+  {
+    var result = new Property<TResult>(id);
+    source.Change.Advise(lifetime, args => result.Value = map(args.New));
+    return result;
+  }
+
   public static IProperty<bool> CreateIsNotEmpty<T>(this ICollectionEvents<T> collection, Lifetime lifetime)
   {
     var flag = new Property<bool>("IsNotEmpty", collection.Count > 0);

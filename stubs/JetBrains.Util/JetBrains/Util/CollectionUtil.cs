@@ -1,4 +1,5 @@
 // Stand-in for the platform's collection helpers.
+using System;
 using System.Collections.Generic;
 
 namespace JetBrains.Util
@@ -8,6 +9,15 @@ namespace JetBrains.Util
     public static bool IsNullOrEmpty<T>(this IReadOnlyCollection<T>? collection) => collection == null || collection.Count == 0;
 
     public static bool IsEmpty<T>(this ICollection<T> collection) => collection.Count == 0;
+
+    /// <summary>Removes the items that match; returns how many went.</summary>
+    public static int RemoveAll<T>(this ICollection<T> collection, Func<T, bool> match)
+    {
+      var removed = 0;
+      foreach (var item in System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(collection, match)))
+        if (collection.Remove(item)) removed++;
+      return removed;
+    }
 
     public static IEnumerable<T> EmptyIfNull<T>(this IEnumerable<T>? items) => items ?? System.Linq.Enumerable.Empty<T>();
 

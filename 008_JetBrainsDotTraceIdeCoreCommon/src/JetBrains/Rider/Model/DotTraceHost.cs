@@ -18,6 +18,14 @@ namespace JetBrains.Rider.Model
     /// <summary>The disk-usage toolbar of the snapshot list; null while the tool window is hidden.</summary>
     public IViewableProperty<BeControl> DiskManagementToolbar { get; } = new ViewableProperty<BeControl>();
 
+    /// <summary>The snapshot list of the tool window.</summary>
+    public IViewableProperty<SnapshotsView> SnapshotsView { get; } = new ViewableProperty<SnapshotsView>();
+
+    /// <summary>Whether the frontend shows the disk tab, and the tab's content while it does.</summary>
+    public IViewableProperty<bool> DiskManagementTabIsEnabled { get; } = new ViewableProperty<bool>(false);
+
+    public IViewableProperty<BeControl> DiskManagementTab { get; } = new ViewableProperty<BeControl>();
+
     /// <summary>The running profiling session; null while none runs.</summary>
     public IViewableProperty<DotTraceActiveSession> ActiveSession { get; } = new ViewableProperty<DotTraceActiveSession>();
 

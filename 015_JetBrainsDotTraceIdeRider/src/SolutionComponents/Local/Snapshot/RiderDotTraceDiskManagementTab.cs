@@ -76,7 +76,7 @@ namespace JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local.Snapshot
           Comparer<SnapshotNode>.Create((x, y) => string.Compare(x.ProfilingType, y.ProfilingType, StringComparison.Ordinal)),
           Comparer<SnapshotNode>.Create((x, y) => x.CreationDate.CompareTo(y.CreationDate)),
           Comparer<SnapshotNode>.Create((x, y) => x.Size.Value.CompareTo(y.Size.Value))
-        }, new SortKey(0, OrderBy.Descencing))
+        }, new SortKey(0, OrderBy.Desc))
         .WithContextMenu(actionHost, actionDefs.GetActionId<RiderDiskManagementContextMenu>(),
           actionDefs.GetActionId<RiderOpenSnapshotFromList>());
 

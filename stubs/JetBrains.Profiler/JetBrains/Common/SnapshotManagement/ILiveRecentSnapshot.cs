@@ -14,4 +14,7 @@ public interface ILiveRecentSnapshot : IRecentSnapshot
   IProperty<long> Size { get; }
   IProperty<bool> IsTemporary { get; }
   IProperty<bool> IsIndexFileExists { get; }
+  DateTime StartTimeUtc { get; }
+  // The profiling type that the profiler wrote into the snapshot; null when it is not known.
+  string ProfilingType { get; }
 }

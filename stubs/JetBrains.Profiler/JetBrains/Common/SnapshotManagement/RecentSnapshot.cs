@@ -30,6 +30,7 @@ public class RecentSnapshot : ILiveRecentSnapshot
     Size.Value = file.Exists ? file.Length : 0;
     IsTemporary.Value = isTemporary;
     IsIndexFileExists.Value = file.Exists;
+    StartTimeUtc = file.Exists ? file.CreationTimeUtc : DateTime.MinValue;
   }
 
   public static void Write(FileSystemPath snapshotPath, SnapshotInfo info, byte[] data)
@@ -42,6 +43,8 @@ public class RecentSnapshot : ILiveRecentSnapshot
   public FileSystemPath SnapshotPath { get; }
   public string ProcessName => myInfo.ProcessName;
   public ProfileConfiguration Configuration => myInfo.Configuration;
+  public string ProfilingType => myInfo.ProfilingType;
+  public DateTime StartTimeUtc { get; }
 
   public bool ContainsModuleFrom(IReadOnlySet<string> moduleFileNames) =>
     myInfo.Modules.Any(m => moduleFileNames.Contains(Path.GetFileName(m)));

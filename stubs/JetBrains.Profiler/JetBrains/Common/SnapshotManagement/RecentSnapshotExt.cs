@@ -1,7 +1,8 @@
-// Stands in for the profiler libraries' naming of a profiled application.
+// Stands in for the profiler libraries' naming of a profiled application and of a snapshot's kind.
 using System;
 using System.Linq;
 using JetBrains.Profiler.Configuration;
+using JetBrains.UI.Icons;
 
 namespace JetBrains.Common.SnapshotManagement;
 
@@ -14,4 +15,9 @@ public static class RecentSnapshotExt
       .FirstOrDefault(a => a.EndsWith(".dll", StringComparison.OrdinalIgnoreCase));
     return hosted != null && processName.StartsWith("dotnet", StringComparison.OrdinalIgnoreCase) ? System.IO.Path.GetFileName(hosted) : processName;
   }
+
+  public static string GetProfilingTypeString(this ILiveRecentSnapshot snapshot) => snapshot.ProfilingType;
+
+  // One icon per profiling type; the frontend draws it.
+  public static IconId GetSmallAppTypeIcon(this ILiveRecentSnapshot snapshot) => new("Snapshot" + snapshot.ProfilingType);
 }

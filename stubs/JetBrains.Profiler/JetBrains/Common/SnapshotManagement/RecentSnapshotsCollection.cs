@@ -28,6 +28,11 @@ public class RecentSnapshotsCollection : IRecentSnapshotsCollection
 
   public IListEvents<ILiveRecentSnapshot> TempSnapshots { get; }
 
+  // The storage folder's snapshots are read when the collection is made.
+  public void ForceInitializeAsync()
+  {
+  }
+
   // A snapshot inside the storage folder is temporary: the cleanup may delete it.
   public ILiveRecentSnapshot AddSnapshot(FileSystemPath snapshotPath)
   {

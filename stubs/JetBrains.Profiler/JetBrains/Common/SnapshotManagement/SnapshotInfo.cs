@@ -9,4 +9,5 @@ public class SnapshotInfo
   public string ProcessName { get; set; }
   public List<string> Modules { get; set; } = new();
   public ProfileConfiguration Configuration { get; set; }
+  public string ProfilingType { get; set; }
 }

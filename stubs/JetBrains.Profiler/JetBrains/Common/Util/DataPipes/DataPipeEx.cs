@@ -52,6 +52,19 @@ public static class DataPipeEx
     source.Subscribe(lifetime, v => handler.Handler(sequential.Next(), v));
   }
 
+  /// <summary>Like Subscribe with a lifetime per value; a handler that fails does not stop the next values.</summary>
+  public static void SubscribeWithLifetimeSafe<T>(this IDataProvider<T> source, Lifetime lifetime, Action<Lifetime, T> handler) =>
+    source.Subscribe(lifetime, new LifetimedValueUpdatedHandler<T>((valueLifetime, v) =>
+    {
+      try
+      {
+        handler(valueLifetime, v);
+      }
+      catch (Exception)
+      {
+      }
+    }));
+
   public static IDataProvider<bool> Invert(this IDataProvider<bool> source) => source.Transform(v => !v);
 
   public static IDataProvider<TResult> Combine<T1, T2, TResult>(this IDataProvider<T1> first, IDataProvider<T2> second,

@@ -100,6 +100,8 @@ public static class UIResources
 
   public static string RiderIntegrationPresentableName => "IDE integration";
 
+  public static string SnapshotList_Open_ActionText => "Open";
+
   public static string SnapshotList_UnknownProfilingType => "Snapshot list unknown profiling type";
 
   public static string SnapshotOpening_DownloadDotTrace241 => "Download a newer profiler";

@@ -9,6 +9,8 @@ public static class BeControlExtensions
 {
   public static BeLabel GetBeLabel(this string text) => new(text);
 
+  public static BeLiveLabel GetBeLabel(this IProperty<string> text, Lifetime lifetime) => new(text);
+
   public static BeCheckbox GetBeCheckBox(this IProperty<bool> property, Lifetime lifetime, string text) => new(property, text);
 
   public static BeSpinner GetBeSpinner(this IProperty<int> value, Lifetime lifetime, int min, int max) => new(value, min, max, 1);

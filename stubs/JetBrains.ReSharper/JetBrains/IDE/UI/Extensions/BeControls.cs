@@ -28,6 +28,8 @@ public static class BeControls
 
   public static BeLabel GetRichText(string text) => new(text);
 
+  public static BeLabel GetHeader(string text) => new(text);
+
   public static BeProgress GetIndefiniteProgress() => new();
 
   public static BeIcon GetBeIcon(IconId icon, IconHostBase iconHost) => new(icon);

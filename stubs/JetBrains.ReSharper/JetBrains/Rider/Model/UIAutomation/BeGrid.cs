@@ -18,4 +18,6 @@ public class BeGrid : BeControl
   public IReadOnlyList<BeControl> Children => myChildren;
 
   public void AddElement(BeControl control) => myChildren.Add(control);
+
+  public void AddElement(BeControl control, BeSizingType sizing) => myChildren.Add(control);
 }

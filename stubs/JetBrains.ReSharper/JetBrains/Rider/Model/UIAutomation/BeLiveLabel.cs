@@ -6,9 +6,11 @@ namespace JetBrains.Rider.Model.UIAutomation;
 
 public class BeLiveLabel : BeControl
 {
-  private readonly IProperty<RichText> myText;
+  private readonly System.Func<string> myText;
 
-  public BeLiveLabel(IProperty<RichText> text) => myText = text;
+  public BeLiveLabel(IProperty<RichText> text) => myText = () => text.Value?.Text ?? "";
 
-  public string Text => myText.Value?.Text ?? "";
+  public BeLiveLabel(IProperty<string> text) => myText = () => text.Value ?? "";
+
+  public string Text => myText();
 }

@@ -5,4 +5,5 @@ namespace JetBrains.Rider.Model.UIAutomation;
 public enum BeMarginType
 {
   Small,
+  Pixels,
 }

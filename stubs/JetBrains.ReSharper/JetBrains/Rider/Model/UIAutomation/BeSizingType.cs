@@ -6,5 +6,7 @@ public enum BeSizingType
 {
   FIT,
   STAR,
-  Auto
+  Auto,
+  Fit,
+  Fill
 }

@@ -1,0 +1,7 @@
+// Stands in for the IDE's UI model of which borders a tree grid draws.
+namespace JetBrains.Rider.Model.UIAutomation;
+
+public enum BeShowBorders
+{
+  Outside
+}

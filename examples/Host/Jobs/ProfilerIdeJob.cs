@@ -103,6 +103,7 @@ namespace Host.Jobs
       var sessions = solution.GetComponent<ISolutionSessionsProvider>();
       sessions.InitializeSnapshotsIfNeeded();
       Console.WriteLine($"Snapshots of the solution: {string.Join(", ", sessions.Snapshots.Select(s => s.Name.Value))}");
+      Console.WriteLine($"Snapshot list (the solution's): {SnapshotList(host)}; disk tab: {DiskTab(host)}");
 
       // Options again: the cleanup by size, with 0 GB allowed.
       page = OpenGeneralOptionsPage(shell);
@@ -110,7 +111,7 @@ namespace Host.Jobs
       Find<BeSpinner>(page).Last().Value.Value = 0;
       page.OnOk();
       Console.WriteLine($"Disk toolbar: {Toolbar(host)}");
-      Console.WriteLine($"Disk tab after the cleanup by size (0 GB): [{string.Join(", ", snapshots.Snapshots.Select(s => s.Name.Value))}], " +
+      Console.WriteLine($"Disk tab after the cleanup by size (0 GB): [{DiskTab(host)}], " +
                         $"files left: {Directory.GetFiles(settings.SnapshotsStoragePath.Value.FullPath, "*.dtp").Length}");
 
       // A new snapshot, then the toolbar's cleanup link, confirmed in its dialog.
@@ -129,7 +130,7 @@ namespace Host.Jobs
       Console.WriteLine($"Can start profiling after the session: {canStart.CanStart()}");
 
       StartSession(shell, host, frontend);
-      OpenSnapshot(solution, host, WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-opened", "App.exe", 0));
+      OpenSnapshot(solution, host, snapshots.AddSnapshot(WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-opened", "App.exe", 0)).SnapshotPath);
       ProfileTests(solution, host);
       ProfilerNavigation.Run(shell, solution, folder);
       return 0;
@@ -170,6 +171,7 @@ namespace Host.Jobs
                        $"viewer API snapshots [{string.Join(", ", viewer.Snapshots.Select(s => s.SnapshotPath.Name))}]";
       viewer.OpenSnapshot(path, null);
       Console.WriteLine($"Snapshot opened: {Tabs()}, selected {Path.GetFileName(host.OpenedSnapshotPath.Value)}");
+      Console.WriteLine($"Snapshot list: {SnapshotList(host)}");
       host.CloseSnapshotByPathRequest.Fire(path.FullPath);
       Console.WriteLine($"Snapshot closed by path: {Tabs()}");
     }
@@ -250,6 +252,18 @@ namespace Host.Jobs
       return (HostSolution) solution.Compose();
     }
 
+    // What the frontend shows of the snapshot list, in the order the backend gives: application and size.
+    public static string SnapshotList(DotTraceHost host)
+    {
+      var list = host.SnapshotsView.Value;
+      return string.Join(", ", list.ViewToModelMap.Value.Select(i => $"{list.Items[i].Application} ({list.Items[i].SizeText})"));
+    }
+
+    // What the frontend shows of the disk tab's rows: snapshot, profiling type and size.
+    public static string DiskTab(DotTraceHost host) =>
+      string.Join(", ", ((BeGrid) host.DiskManagementTab.Value).Children.OfType<BeTreeGrid>().Single().Rows
+        .Select(r => $"{((BeLiveLabel) r.Cells[1]).Text} {((BeLabel) r.Cells[2]).Text} {((BeLiveLabel) r.Cells[4]).Text}"));
+
     // What the frontend shows of the disk toolbar.
     private static string Toolbar(DotTraceHost host) =>
       host.DiskManagementToolbar.Value is BeGrid grid
@@ -282,7 +296,7 @@ namespace Host.Jobs
     public static FileSystemPath WriteSnapshot(FileSystemPath storage, string name, string processName, int daysAgo, params string[] modules)
     {
       var path = storage / (name + RecentSnapshotsStorage.SnapshotExtension);
-      RecentSnapshot.Write(path, new SnapshotInfo { ProcessName = processName, Modules = modules.ToList() }, new byte[1024]);
+      RecentSnapshot.Write(path, new SnapshotInfo { ProcessName = processName, Modules = modules.ToList(), ProfilingType = "Sampling" }, new byte[1024]);
       File.SetLastWriteTime(path.FullPath, DateTime.Now.AddDays(-daysAgo));
       return path;
     }

@@ -6,6 +6,8 @@ public sealed class BackgroundProgressBuilder
 {
   public static BackgroundProgressBuilder Create() => new();
 
+  public static BackgroundProgressBuilder FromProgressIndicator(JetBrains.Application.Progress.IProgressIndicatorModel progress) => new();
+
   public string? Title { get; private set; }
 
   public string? Header { get; private set; }

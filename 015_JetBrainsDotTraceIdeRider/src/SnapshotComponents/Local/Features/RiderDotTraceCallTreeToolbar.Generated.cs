@@ -75,7 +75,7 @@ namespace JetBrains.DotTrace.Ide.Rider.SnapshotComponents.Local.Features
     {
       var text = DataStructures.Resources.UIResources.Backtraces_Header;
       var backTracesToggle = BeControls.GetToggleButton(
-        BeCreationExtensions.GetBeLabel(" " + text + " ", BeControls.GetIcon(ThemedIcons.DotTraceCoreThemedIcons.BackTraces.Id, myIconHost)), 
+        BeCreationExtensions.GetBeLabel(" " + text + " ", BeControls.GetIcon(DataStructures.resources.DotTraceCore.ThemedIcons.DotTraceCoreThemedIcons.BackTraces.Id, myIconHost)), 
         lifetime, text, "");
       // A disabled toggle is never bound to the roots stack, so it stays off and unchecked for
       // this toolbar's lifetime.

@@ -65,6 +65,8 @@ public static class DataPipeEx
       }
     }));
 
+  public static IDataProvider<bool> And(this IDataProvider<bool> first, IDataProvider<bool> second) => first.Combine(second, (a, b) => a && b);
+
   public static IDataProvider<bool> Invert(this IDataProvider<bool> source) => source.Transform(v => !v);
 
   public static IDataProvider<TResult> Combine<T1, T2, TResult>(this IDataProvider<T1> first, IDataProvider<T2> second,

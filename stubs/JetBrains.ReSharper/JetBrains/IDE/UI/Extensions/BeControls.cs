@@ -30,6 +30,14 @@ public static class BeControls
 
   public static BeLabel GetHeader(string text) => new(text);
 
+  public static BeGrid GetEmptyGrid(GridOrientation orientation) => new(orientation, new List<BeControl>());
+
+  public static BeActionButton GetActionButton(string actionGroupId, string actionId, string id) => new(actionGroupId, actionId);
+
+  public static BeToggleButton GetToggleButton(BeControl label, Lifetime lifetime, string tooltip, string id) => new(label, tooltip);
+
+  public static BeIcon GetIcon(IconId icon, IIconHost iconHost) => new(icon);
+
   public static BeProgress GetIndefiniteProgress() => new();
 
   public static BeIcon GetBeIcon(IconId icon, IconHostBase iconHost) => new(icon);

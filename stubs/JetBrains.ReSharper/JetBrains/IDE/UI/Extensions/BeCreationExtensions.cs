@@ -9,5 +9,8 @@ public static class BeCreationExtensions
 {
   public static BeLabel GetBeLabel(string text) => new(text);
 
+  // The frontend here shows the text only.
+  public static BeLabel GetBeLabel(string text, BeIcon icon) => new(text);
+
   public static BeSpinner GetBeSpinner(IProperty<int> value, Lifetime lifetime, int min, int max, int step) => new(value, min, max, step);
 }

@@ -1,4 +1,5 @@
-// Stands in for the profiler libraries' context menu of the call tree.
+// Stands in for the profiler engine's action: the call tree's context menu.
+
 namespace JetBrains.DotTrace.Features.Actions.CallTree;
 
 public class CallTreeContextMenu

@@ -1,4 +1,5 @@
-// Stands in for the profiler libraries' snapshot-view action that goes back in the call tree's navigation.
+// Stands in for the profiler engine's action: the call tree's step back to the previous root.
+
 namespace JetBrains.DotTrace.Features.Actions.CallTree;
 
 public class CallTreeNavigateBackAction

@@ -1,0 +1,7 @@
+// Stands in for a namespace of the profiler libraries that part 015 imports without taking a type from it.
+namespace JetBrains.DotTrace.DataStructures.Payloads.Synchronization.Queries
+{
+  internal static class NamespaceAnchor
+  {
+  }
+}

@@ -39,7 +39,7 @@ public sealed class ProfilerIde : IDisposable
     new[] { typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestHostProvider.PerformanceHostProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
     typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
     typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
-    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
+    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.DotTrace.Common.DalInterface.Zones.ISnapshotFeaturesZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
 
   public ProfilerIde()
   {
@@ -80,7 +80,7 @@ public sealed class ProfilerIde : IDisposable
   public IRecentSnapshotsCollection Start() => Shell.Compose().GetComponent<IRecentSnapshotsCollection>();
 
   public HostSolution OpenSolution() =>
-    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(Frontend).Register(Notifications).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
+    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(new JetBrains.IDE.UI.IconHost()).Register(Frontend).Register(Notifications).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
 
   // What the profiler stand-in leaves in a folder: a snapshot file of the given size and its description.
   public FileSystemPath WriteSnapshot(string name, string processName, int daysAgo, long size = 1024, FileSystemPath folder = null, SnapshotInfo info = null)

@@ -51,6 +51,10 @@ namespace DPA.Core.Resources
     public static string Suppress_SqlRecordCountActionText_Template => Get(nameof(Suppress_SqlRecordCountActionText_Template));
     public static string Suppress_RootMenuActionText => Get(nameof(Suppress_RootMenuActionText));
     public static string Suppress_IssueTypeActionText_Template => Get(nameof(Suppress_IssueTypeActionText_Template));
+    public static string Suppress_Group_All => Get(nameof(Suppress_Group_All));
+    public static string Suppress_Group_Memory => Get(nameof(Suppress_Group_Memory));
+    public static string Suppress_Group_Database => Get(nameof(Suppress_Group_Database));
+    public static string Suppress_Group_Web => Get(nameof(Suppress_Group_Web));
     public static string IssueTypeOptionsName_SqlRecordCount => Get(nameof(IssueTypeOptionsName_SqlRecordCount));
     public static string IssueTypeOptionsName_SqlConnectionCount => Get(nameof(IssueTypeOptionsName_SqlConnectionCount));
     public static string IssueTypeOptionsName_SqlCommandDuration => Get(nameof(IssueTypeOptionsName_SqlCommandDuration));

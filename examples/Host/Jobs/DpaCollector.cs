@@ -2,7 +2,10 @@
 // the sections the runtime's events fill — the modules and methods it loaded and the call tree of the stacks it
 // saw — and the events of one session: its start and stop, method loads, allocations and SQL commands with their
 // stacks, for the methods of a sample shop (never run: only their metadata and PDB are used).
+// The sample shop keeps its code analysis attributes (the DPA suppression on LoadOrders) in its metadata.
+#define CODE_ANALYSIS
 using System;
+using System.Diagnostics.CodeAnalysis;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
@@ -200,6 +203,7 @@ namespace Host.Jobs
         Console.WriteLine(filter("x") ? ReadReport().Length : 0);
       }
 
+      [SuppressMessage("ReSharper.DPA", "DPA0009: SQL command duration", MessageId = "Command: UPDATE Stock")]
       public static List<string> LoadOrders()
       {
         var orders = new List<string>();

@@ -2,9 +2,11 @@
 // folder (ids handed out persist across runs) and the processing scope of a build configuration, feeds a session's
 // runtime events to its inspections, prints the suspicions they find with their stacks and the issues they match
 // in the folder (a second run finds the same issues again), then the ready issues over the thresholds, with a
-// threshold lowered and a method filtered out.
+// threshold lowered, a method filtered out and an issue suppressed by an attribute on its method.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using DPA.Core.Processing.Impl.CodebaseFilterService;
 using DPA.Core.Assembler;
 using JetBrains.Common.Util.DataPipes;
 using System.IO;
@@ -57,7 +59,7 @@ namespace Host.Jobs
   {
     public string Name => "dpa";
 
-    public string Usage => "<folder>: DPA storage in the folder (ids go on from the last run); a session's suspicions with their stacks, stored as issues; the ready issues over the thresholds, a threshold lowered, a method filtered out";
+    public string Usage => "<folder>: DPA storage in the folder (ids go on from the last run); a session's suspicions with their stacks, stored as issues; the ready issues over the thresholds, a threshold lowered, a method filtered out, an issue suppressed for its method left out";
 
     public int Run(string[] args)
     {
@@ -103,10 +105,27 @@ namespace Host.Jobs
 
         settings.Filter.Value = new FilterState(new List<IssueFilter>(), new List<IssueFilter> { new IssueFilter("*", "*", "*", "ReadReport") });
         PrintReadyIssues("methods named ReadReport filtered out", ready, 3);
+
+        // The IDE's code model finds the suppress-message attribute on LoadOrders: its SQL command duration issue
+        // for the UPDATE command stays out of the ready issues, the SELECT command's count issue stays in.
+        var suppressor = processing.Build<IIssueSuppressor>();
+        var active = ready.ActualIssues.Values.Where(issue => !SuppressedForItsMethod(issue, suppressor)).ToList();
+        Console.WriteLine($"issues suppressed for their methods left out: {active.Count}");
+        foreach (var issue in active.OrderBy(issue => issue.Type.ToString()))
+          Console.WriteLine($"  {issue.IssueId} {issue.Type} in {issue.StackTrace.StackFrames[0].Method.NameParts}");
       }
       Console.WriteLine($"stored in {Path.GetFullPath(args[0])}");
       return 0;
     }
+
+    // Plays the IDE's code model: an issue is suppressed when a method of its stack in the solution's code (here the
+    // host's own sample program) carries a suppress-message attribute of the DPA category that suppresses it.
+    private static bool SuppressedForItsMethod(Issue issue, IIssueSuppressor suppressor) =>
+      issue.StackTrace.StackFrames.Where(frame => frame.IsUserCode)
+        .Select(frame => typeof(DpaJob).Assembly.GetType(frame.UserMethod.NameParts.NamespaceAndType)?.GetMethod(frame.UserMethod.NameParts.Name))
+        .SelectMany(method => method?.GetCustomAttributes<SuppressMessageAttribute>() ?? Enumerable.Empty<SuppressMessageAttribute>())
+        .Any(attribute => attribute.Category == "ReSharper.DPA" && attribute.CheckId.StartsWith("DPA") &&
+                          suppressor.SuppressedByAttributeFilter(issue, attribute.CheckId, attribute.MessageId));
 
     // The ready issues once the provider is ready and holds the expected count (their filters run on the schedulers).
     private static void PrintReadyIssues(string what, IReadyIssuesProvider ready, int expected)
@@ -280,6 +299,7 @@ namespace Host.Jobs
             typeBuilder.Treat<IIssuePersistenceHelper<SqlCommandTextIssuePayload, DurationOccurrencePayload>>().AsCreated<SqlCommandDurationIssuePersistenceHelper>().AsSingleton(lifetime);
             typeBuilder.Treat<IIssuePersistenceHelper>().As<IIssuePersistenceHelper<SqlCommandTextIssuePayload, DurationOccurrencePayload>>();
             typeBuilder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher<SqlCommandTextIssuePayload, DurationOccurrencePayload>>().AsSingleton(lifetime);
+            typeBuilder.Treat<IIssueTypeSuppressor>().AsCreated<SqlCommandDurationIssueTypeSuppressor>().AsSingleton(lifetime);
             continue;
           }
           if (type == IssueType.SqlCommandCount)
@@ -289,8 +309,10 @@ namespace Host.Jobs
             typeBuilder.Treat<IIssuePersistenceHelper<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>>().AsCreated<SqlCommandCountIssuePersistenceHelper>().AsSingleton(lifetime);
             typeBuilder.Treat<IIssuePersistenceHelper>().As<IIssuePersistenceHelper<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>>();
             typeBuilder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>>().AsSingleton(lifetime);
+            typeBuilder.Treat<IIssueTypeSuppressor>().AsCreated<SqlCommandCountIssueTypeSuppressor>().AsSingleton(lifetime);
             continue;
           }
+          typeBuilder.Treat<IIssueTypeSuppressor>().AsInstance(type == IssueType.AllocationClosure ? new ClosureAllocationIssueTypeSuppressor() : new AllocationIssueTypeSuppressor());
           typeBuilder.Treat<IIssuePayloadStorage<AllocationDalIssuePayload>>().AsCreated<IssuePayloadStorage<AllocationDalIssuePayload>>().AsSingleton(lifetime);
           typeBuilder.Treat<IOccurrenceStorage<DalOccurrence<AllocationDalOccurrencePayload>>>().AsCreated<OccurrenceStorage<AllocationDalOccurrencePayload>>().AsSingleton(lifetime);
           typeBuilder.Treat<IIssuePersistenceHelper<AllocationIssuePayload, AllocationOccurrencePayload>>().AsCreated<AllocationIssuePersistenceHelper>().AsSingleton(lifetime);
@@ -298,6 +320,8 @@ namespace Host.Jobs
           typeBuilder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher<AllocationIssuePayload, AllocationOccurrencePayload>>().AsSingleton(lifetime);
         }
         builder.Treat<IIssueTypeServiceLocator<ISuspicionMatcher>>().AsCreatedWith(() => Locator<ISuspicionMatcher>(scope)).AsSingleton(lifetime);
+        builder.Treat<IIssueTypeServiceLocator<IIssueTypeSuppressor>>().AsCreatedWith(() => Locator<IIssueTypeSuppressor>(scope)).AsSingleton(lifetime);
+        builder.Treat<IIssueSuppressor>().AsCreated<IssueSuppressor>().AsSingleton(lifetime);
         builder.Treat<IIssueTypeServiceLocator<IIssuePersistenceHelper>>().AsCreatedWith(() => Locator<IIssuePersistenceHelper>(scope)).AsSingleton(lifetime);
       }
 

@@ -110,7 +110,7 @@ namespace Host.Jobs
         // for the UPDATE command stays out of the ready issues, the SELECT command's count issue stays in.
         var suppressor = processing.Build<IIssueSuppressor>();
         var active = ready.ActualIssues.Values.Where(issue => !SuppressedForItsMethod(issue, suppressor)).ToList();
-        Console.WriteLine($"issues suppressed for their methods left out: {active.Count}");
+        Console.WriteLine($"ready issues with those suppressed for their methods left out: {active.Count}");
         foreach (var issue in active.OrderBy(issue => issue.Type.ToString()))
           Console.WriteLine($"  {issue.IssueId} {issue.Type} in {issue.StackTrace.StackFrames[0].Method.NameParts}");
       }

@@ -128,7 +128,7 @@ namespace Mono.Debugging.Async.Graph
     }
 
     [NotNull]
-    public AsyncGraphNode AssignThreadIfNoCurrent([NotNull] IThread<TThread> thread)
+    public AsyncGraphNode AssignThreadIfNoCurrent([NotNull] IThread thread)
     {
       NodesOnThread nodesOnThread = myNodesOnThreads.Get(thread);
       AsyncGraphNode currentNode = nodesOnThread.Current;
@@ -138,7 +138,7 @@ namespace Mono.Debugging.Async.Graph
         return currentNode;
       }
 
-      ThreadNode<TThread> threadNode = myNodesStorage.GetOrCreate(thread);
+      ThreadNode<TThread> threadNode = myNodesStorage.GetOrCreate((IThread<TThread>) thread);
 
       // Frame indices run from 0 at the innermost frame, so the last index is the bottom of the
       // stack.
@@ -146,7 +146,7 @@ namespace Mono.Debugging.Async.Graph
       return threadNode;
     }
 
-    public void AssignTaskToThread([NotNull] TaskDecorator<TValue> task, [NotNull] IThread<TThread> thread, [NotNull] IStackFrame stackFrame)
+    public void AssignTaskToThread([NotNull] TaskDecorator<TValue> task, [NotNull] IThread thread, [NotNull] IStackFrame stackFrame)
     {
       TaskNode<TValue> taskNode = myNodesStorage.GetOrCreate(task);
       // The task owns frames from this frame toward the top of the stack, until a later node takes

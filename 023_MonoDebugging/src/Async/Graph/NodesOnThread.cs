@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using JetBrains.Util;
+using JetBrains.Util.DataStructures;
 using Mono.Debugging.Async.Graph.Nodes;
 using Mono.Debugging.Client.CallStacks;
 

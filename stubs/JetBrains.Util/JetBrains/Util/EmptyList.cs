@@ -10,5 +10,6 @@ namespace JetBrains.Util
 
     public static IList<T> InstanceList { get; } = Array.Empty<T>();
     public static IReadOnlyList<T> ReadOnly => Instance;
+    public static IReadOnlyCollection<T> Collection => Instance;
   }
 }

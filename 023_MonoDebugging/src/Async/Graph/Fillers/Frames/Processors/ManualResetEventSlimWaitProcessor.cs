@@ -44,7 +44,7 @@ namespace Mono.Debugging.Async.Graph.Fillers.Frames.Processors
         return;
 
       var mresWaitingNodes = graphBuilder.GetWaitingNodes(mreFromFrame);
-      if (CollectionUtil.IsEmpty(mresWaitingNodes))
+      if (mresWaitingNodes.Count == 0)
         return;
 
       var stackFrameNode = graphBuilder.GetNodeForFrameOrThrow(stackFrame);

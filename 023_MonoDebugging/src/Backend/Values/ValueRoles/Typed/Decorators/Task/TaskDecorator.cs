@@ -141,7 +141,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
       [NotNull] ITypeUniverse typeUniverse)
     {
       // Resolves Task in the frame's app domain and throws if it cannot be reified there.
-      var taskType = typeUniverse.GetReifiedTypeStrict(frame.GetAppDomainId(), "System.Threading.Tasks.Task");
+      var taskType = (IReifiedType<TValue>) typeUniverse.GetReifiedTypeStrict(frame.GetAppDomainId(), "System.Threading.Tasks.Task");
       var idCounterFieldReference = taskType.GetStaticFieldReferenceOrThrow(frame, "s_taskIdCounter");
       return idCounterFieldReference;
     }

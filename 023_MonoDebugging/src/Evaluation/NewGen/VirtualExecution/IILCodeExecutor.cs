@@ -3,7 +3,6 @@ using JetBrains.Annotations;
 using JetBrains.Lifetimes;
 using JetBrains.Metadata.Reader.API;
 using Mono.Debugging.Backend;
-using Mono.Debugging.Backend.PrimitiveTypes;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Values.Render;

@@ -12,7 +12,6 @@ using JetBrains.Util;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using Microsoft.CodeAnalysis.Emit;
-using Microsoft.CodeAnalysis.ExpressionEvaluator;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.DfaHelpers;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterDiagnostic;

@@ -87,5 +87,25 @@ namespace JetBrains.Metadata.IL
     public static readonly Opcode Clt = new Opcode(OpcodeValue.Clt);
     public static readonly Opcode Cgt = new Opcode(OpcodeValue.Cgt);
     public static readonly Opcode Neg = new Opcode(OpcodeValue.Neg);
+
+    private static System.Collections.Generic.Dictionary<OpcodeValue, Opcode> ourByValue;
+
+    /// <summary>The shared instance for a code; codes without a named field get one made once.</summary>
+    public static Opcode Get(OpcodeValue value)
+    {
+      if (ourByValue == null)
+      {
+        var byValue = new System.Collections.Generic.Dictionary<OpcodeValue, Opcode>();
+        foreach (var field in typeof(Opcodes).GetFields())
+          if (field.GetValue(null) is Opcode opcode) byValue[opcode.Value] = opcode;
+        ourByValue = byValue;
+      }
+      lock (ourByValue)
+      {
+        if (!ourByValue.TryGetValue(value, out var result))
+          ourByValue[value] = result = new Opcode(value);
+        return result;
+      }
+    }
   }
 }

@@ -5,5 +5,7 @@ namespace JetBrains.Metadata.Reader.API
   {
     IMetadataType ElementType { get; }
     uint Rank { get; }
+    /// <summary>The lower bounds the signature gives, one per dimension that has one; empty for a vector.</summary>
+    int[] LBounds { get; }
   }
 }

@@ -9,5 +9,10 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataTypeParameter[] TypeParameters { get; }
     /// <summary>The interface methods this method implements explicitly (its MethodImpl rows).</summary>
     System.Collections.Generic.IList<MethodSpecification> ImplementedMethods { get; }
+#if NETCOREAPP
+    bool IsStatic => (Attributes & System.Reflection.MethodAttributes.Static) != 0;
+    bool IsVirtual => (Attributes & System.Reflection.MethodAttributes.Virtual) != 0;
+    MethodSignature Signature => new MethodSignature(Parameters.Length);
+#endif
   }
 }

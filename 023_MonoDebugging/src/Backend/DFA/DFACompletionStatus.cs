@@ -1,4 +1,3 @@
-using JetBrains.Decompiler.Tools.InstructionSequences;
 using JetBrains.Metadata.IL;
 using JetBrains.Metadata.Reader.API;
 using Mono.Debugging.Client.CallStacks;
@@ -19,6 +18,9 @@ namespace Mono.Debugging.Backend.DFA
         InternalException_TypeArgumentsReplacement,
         InternalException_Interpretation,
         InternalException_NotSpecified,
+        ExceptionEmittedToIL_PredictedFailsOfPositiveResult_NativeLocalOrParam,
+        ExceptionEmittedToIL_PredictedFailsOfPositiveResult_ToolchainFeature,
+        ExceptionEmittedToIL_PredictedFailsOfPositiveResult_ConstVar,
         Success
     }
 }

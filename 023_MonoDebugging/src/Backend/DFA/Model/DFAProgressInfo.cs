@@ -1,0 +1,9 @@
+namespace Mono.Debugging.Backend.DFA
+{
+  /// <summary>
+  /// Progress of a prediction run.
+  /// </summary>
+  public class DFAProgressInfo
+  {
+  }
+}

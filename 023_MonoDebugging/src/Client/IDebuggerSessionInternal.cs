@@ -13,6 +13,9 @@ namespace Mono.Debugging.Client
   {
     ILogger Logger { get; }
 
+    /// <summary>Live process or dump: only a live session writes to the program.</summary>
+    DebuggerOptions.DebugKind DebugKind { get; }
+
     IManagedSymbolReaderFactory SymbolReaderFactory { get; }
 
     IPathResolutionManager PathResolutionManager { get; }

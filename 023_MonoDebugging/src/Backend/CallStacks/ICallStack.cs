@@ -10,6 +10,7 @@ namespace Mono.Debugging.Backend.CallStacks;
 public interface ICallStack<out TFrame> : Client.CallStacks.ICallStack
 {
     IReadOnlyList<IStackFrame<TFrame>> Frames { get; }
+    IReadOnlyList<Client.CallStacks.IStackFrame> Client.CallStacks.ICallStack.Frames => Frames;
     /// <summary>
     /// Null when the stack has no frames.
     /// </summary>

@@ -9,6 +9,9 @@ namespace Mono.Debugging.Client.CallStacks
   {
     IThread Thread { get; }
 
+    /// <summary>The frames from the top (innermost) one down.</summary>
+    System.Collections.Generic.IReadOnlyList<IStackFrame> Frames { get; }
+
     /// <summary>Null when the thread has no frames.</summary>
     IStackFrame TopFrame { get; }
   }

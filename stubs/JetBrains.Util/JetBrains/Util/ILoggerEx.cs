@@ -17,7 +17,7 @@ namespace JetBrains.Util
     /// <summary>The logger when it writes warnings, else null.</summary>
     public static ILogger? WhenWarn(this ILogger logger) => logger.IsEnabled(LoggingLevel.WARN) ? logger : null;
 
-    public static void Warn(this ILogger logger, Exception exception, string message = null) => logger.Log(LoggingLevel.WARN, message ?? exception.Message, exception);
+    public static void Warn(this ILogger logger, Exception exception, string mes = null) => logger.Log(LoggingLevel.WARN, mes ?? exception.Message, exception);
 
     public static void Warn(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.WARN, string.Format(format, args));
 

@@ -21,6 +21,8 @@ namespace JetBrains.Util
 
     public TFailure GetFailure() => !IsSuccess ? myFailure : throw new InvalidOperationException("The result is a value");
 
+    public static OneOf<TValue, TFailure> Success(TValue value) => new OneOf<TValue, TFailure>(true, value, default);
+
     public static implicit operator OneOf<TValue, TFailure>(TValue value) => new OneOf<TValue, TFailure>(true, value, default);
 
     public static implicit operator OneOf<TValue, TFailure>(TFailure failure) => new OneOf<TValue, TFailure>(false, default, failure);

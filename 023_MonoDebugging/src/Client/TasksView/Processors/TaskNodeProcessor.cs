@@ -200,7 +200,7 @@ namespace Mono.Debugging.Client.TasksView.Processors
       // Without a sequence point at the await, the file name is null and all positions are 0.
       var sourceLocation = new SourceLocation(
         methodName: methodInfo.MethodName,
-        fileName: awaitPoint?.Document.Url,
+        symbolUrl: awaitPoint?.Document.Url as Debugger.Common.ManagedSymbols.IManagedSymbolUrl,
         line: awaitPoint?.StartLine ?? 0,
         column: awaitPoint?.StartColumn ?? 0,
         endLine: awaitPoint?.EndLine ?? 0,

@@ -7,6 +7,13 @@ namespace Mono.Debugging.Client.TasksView.Nodes.Execution
   /// </summary>
   public class AsyncDelegateExecutionInfo : NoFrameExecutionInfo
   {
+    /// <summary>A delegate whose method has source (symbols) counts as user code.</summary>
+    public AsyncDelegateExecutionInfo(System.Guid? mvid, uint? methodToken, string methodQualifiedName, DelegateSourceInfo? delegateSourceInfo)
+      : base(mvid, methodToken, methodQualifiedName, delegateSourceInfo != null)
+    {
+      DelegateSourceInfo = delegateSourceInfo;
+    }
+
     public DelegateSourceInfo? DelegateSourceInfo { get; }
   }
 }

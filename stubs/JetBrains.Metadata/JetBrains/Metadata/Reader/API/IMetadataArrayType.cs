@@ -7,5 +7,10 @@ namespace JetBrains.Metadata.Reader.API
     uint Rank { get; }
     /// <summary>The lower bounds the signature gives, one per dimension that has one; empty for a vector.</summary>
     int[] LBounds { get; }
+    /// <summary>The sizes the signature gives, one per dimension that has one.</summary>
+    uint[] Sizes { get; }
+    IMetadataTypeModifier[] TypeModifiers { get; }
+    /// <summary>Whether a local of this type is pinned.</summary>
+    bool Pinned { get; }
   }
 }

@@ -4,5 +4,8 @@ namespace JetBrains.Metadata.Reader.API
   public interface IMetadataPointerType : IMetadataType
   {
     IMetadataType Type { get; }
+    IMetadataTypeModifier[] TypeModifiers { get; }
+    /// <summary>Whether a local of this type is pinned.</summary>
+    bool Pinned { get; }
   }
 }

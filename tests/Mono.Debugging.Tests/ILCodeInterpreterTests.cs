@@ -4,6 +4,7 @@ using JetBrains.Lifetimes;
 using JetBrains.Metadata.IL;
 using JetBrains.Metadata.IL.Visitor;
 using JetBrains.Metadata.Reader.API;
+using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.Arithmeticals;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValues;
@@ -23,9 +24,13 @@ namespace Mono.Debugging.Tests
 
     private class Body : IMethodBody
     {
-      public Body(byte[] il, params IMetadataType[] locals)
+      public Body(byte[] il, params IMetadataType[] locals) : this(ILDecoder.Decode(il), locals)
       {
-        Instructions = ILDecoder.Decode(il);
+      }
+
+      public Body(Instruction[] instructions, params IMetadataType[] locals)
+      {
+        Instructions = instructions;
         LocalVariables = locals;
       }
 
@@ -35,25 +40,39 @@ namespace Mono.Debugging.Tests
       public IMethodBodyExceptionHandler[] ExceptionHandlers => Array.Empty<IMethodBodyExceptionHandler>();
     }
 
-    /// <summary>A context that answers only what running a body without calls needs.</summary>
-    public class Context : DispatchProxy
+    /// <summary>Answers the members a test names; any other gives null.</summary>
+    public class Answers : DispatchProxy
     {
-      protected override object Invoke(MethodInfo targetMethod, object[] args) => targetMethod.Name switch
+      public Func<string, object> Answer;
+
+      protected override object Invoke(MethodInfo targetMethod, object[] args) =>
+        Answer(targetMethod.Name);
+
+      public static T Create<T>(Func<string, object> answer)
       {
-        "get_ClrArithmetic" => ClrArithmetic.Instance,
-        "get_TargetIs64Bit" => true,
-        _ => throw new NotSupportedException(targetMethod.Name)
-      };
+        var proxy = DispatchProxy.Create<T, Answers>();
+        ((Answers) (object) proxy).Answer = answer;
+        return proxy;
+      }
     }
 
-    private static IInterpreterStackValue Run(byte[] il, params object[] arguments)
+    private static readonly TestType Int32 = new TestType("System.Int32");
+
+    /// <summary>A context for bodies run without the target: arithmetic, options, and the bodies of called methods.</summary>
+    private static IInterpreterContext Context(IMethodBody calleeBody = null) => Answers.Create<IInterpreterContext>(name => name switch
     {
-      var context = DispatchProxy.Create<IInterpreterContext, Context>();
-      var int32 = new TestType("System.Int32");
-      var interpreter = new ILCodeInterpreter(context, new KnownTypes(), Lifetime.Eternal);
-      return interpreter.Execute(new Body(il, int32, int32),
-        Array.ConvertAll(arguments, value => (IInterpreterStackValue) new PrimitiveStackValue(value, int32)));
-    }
+      "get_ClrArithmetic" => ClrArithmetic.Instance,
+      "get_TargetIs64Bit" => true,
+      "get_Options" => new EvaluationOptions { AllowTargetInvoke = false, InterpreterOptions = InterpreterOptions.Default },
+      "GetMethodBody" => calleeBody,
+      _ => null
+    });
+
+    private static IInterpreterStackValue Run(IMethodBody body, IMethodBody calleeBody, params object[] arguments) =>
+      new ILCodeInterpreter(Context(calleeBody), new KnownTypes(), Lifetime.Eternal).Execute(body,
+        Array.ConvertAll(arguments, value => (IInterpreterStackValue) new PrimitiveStackValue(value, Int32)));
+
+    private static IInterpreterStackValue Run(byte[] il, params object[] arguments) => Run(new Body(il, Int32, Int32), null, arguments);
 
     [Fact]
     public void LoopOverLocalsAndArgumentSumsToN()
@@ -82,6 +101,33 @@ namespace Mono.Debugging.Tests
       };
       Assert.Equal(-1.0, ((PrimitiveStackValue) Run(il, -1)).Value);
       Assert.Equal(0.75, ((PrimitiveStackValue) Run(il, 1)).Value);
+    }
+
+    [Fact]
+    public void StaticCallWithoutTargetRunsInANewInterpretedFrame()
+    {
+      // Twice(x) => Callee(x) * 2, Callee(a) => a + 1
+      var parameter = Answers.Create<IMetadataParameter>(name => name == "get_Type" ? Int32 : null);
+      var callee = Answers.Create<IMetadataMethod>(name => name switch
+      {
+        "get_Name" => "Callee",
+        "get_Parameters" => new[] { parameter },
+        "get_TypeParameters" => Array.Empty<IMetadataTypeParameter>(),
+        "get_IsStatic" => true,
+        "get_IsVirtual" => false,
+        "get_Signature" => new MethodSignature(1),
+        _ => null
+      });
+      var owner = Answers.Create<IMetadataClassType>(name => name == "get_FullName" ? "Tests.Calculator" : null);
+      var body = new Body(new[]
+      {
+        new Instruction(0, Opcodes.Ldarg_0),
+        new Instruction(1, Opcodes.Get(OpcodeValue.Call), new MethodSpecification(callee, owner)),
+        new Instruction(6, Opcodes.Ldc_i4_2),
+        new Instruction(7, Opcodes.Mul),
+        new Instruction(8, Opcodes.Get(OpcodeValue.Ret))
+      });
+      Assert.Equal(42, ((PrimitiveStackValue) Run(body, new Body(new byte[] { 0x02, 0x17, 0x58, 0x2A }), 20)).Value);
     }
 
     [Fact]

@@ -24,5 +24,16 @@ namespace JetBrains.Metadata.Reader.API
         _ => false
       };
     }
+
+    /// <summary>Whether the other type is this one, or derives from it or implements it through its bases.</summary>
+    public static bool IsBaseOf(this IMetadataType baseType, IMetadataType type)
+    {
+      for (var current = type; current != null; current = (current as IMetadataClassType)?.Type?.Base)
+      {
+        if (current.IsEqualTo(baseType)) return true;
+        if ((current as IMetadataClassType)?.Type?.Interfaces?.Any(face => face.IsEqualTo(baseType)) == true) return true;
+      }
+      return false;
+    }
   }
 }

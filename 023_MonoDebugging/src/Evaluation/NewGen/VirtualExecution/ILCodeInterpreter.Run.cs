@@ -91,8 +91,9 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
         if (!returned)
           continue;
 
-        var hasResult = Sp > myCallStack.FirstOrDefault()?.Sp + 0 || (myCallStack.Count == 0 && Sp > 0);
-        var result = hasResult ? PopStackValue().GetStackValue() : null;
+        // A value above the caller's stack (the bottom for the first frame) is the return value.
+        var stackBase = myCallStack.Count > 0 ? myCallStack.Peek().Sp : 0;
+        var result = Sp > stackBase ? PopStackValue().GetStackValue() : null;
         myDiagnostics.LeaveMethod(result, false);
         if (myCallStack.Count == 0)
           return result;
@@ -213,7 +214,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
         }
         case OpcodeValue.Neg: case OpcodeValue.Not:
         {
-          var operand = ((PrimitiveStackValue) PopStackValue().GetStackValue()).Value;
+          var operand = PopPrimitive();
           if (TryArithmetic(() => myClrArithmetic.EvaluateUnary(code, operand, true), out var thrown))
             return thrown;
           break;
@@ -225,7 +226,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
         case >= OpcodeValue.Conv_U2 and <= OpcodeValue.Conv_Ovf_U:
         case OpcodeValue.Conv_U:
         {
-          var (value, _) = (Pop2PrimitivesForOpSingle(), 0);
+          var value = PopPrimitive();
           if (TryArithmetic(() => myClrArithmetic.Conv(code, value), out var thrown))
             return thrown;
           break;
@@ -254,7 +255,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
       return null;
     }
 
-    private object Pop2PrimitivesForOpSingle() => ((PrimitiveStackValue) PopStackValue().GetStackValue()).Value;
+    private object PopPrimitive() => ((PrimitiveStackValue) PopStackValue().GetStackValue()).Value;
 
     /// <summary>
     /// Pushes the result of an arithmetic operation; an overflow or a division by zero becomes the

@@ -32,7 +32,7 @@ namespace DPA.Core.DataCollector
             CollectorParameters collectorParameters,
             int targetPid,
             InterProcessHandle streamingFileHandle,
-            uint? debuggerWorkerPid);
+            uint? debuggerWorkerPid = null);
 
         
         /// <summary>

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using DPA.Core.Session;
 using JetBrains.Util;
+using JetBrains.Diagnostics;
 using JetBrains.Util.Interop;
 using JetBrains.Util.Logging;
 using Microsoft.Win32;

@@ -6,8 +6,6 @@ namespace JetBrains.Threading
 {
   public static class TaskEx
   {
-    public static bool IsSucceededEx(this Task task) => task.Status == TaskStatus.RanToCompletion;
-
     public static void NoAwait(this Task task) =>
       task.ContinueWith(t => Log.GetLog(typeof(TaskEx)).Error(t.Exception, "Unobserved task failed"),
         TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously);

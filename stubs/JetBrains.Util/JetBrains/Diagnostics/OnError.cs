@@ -12,6 +12,8 @@ public sealed class OnError
 
   public static OnError Throw { get; } = new(message => throw new InvalidOperationException(message));
 
+  public static OnError Ignore { get; } = new(_ => { });
+
   public static OnError Verbose(ILogger logger) => new(logger.Verbose);
 
   public void Report(string message) => myReport(message);

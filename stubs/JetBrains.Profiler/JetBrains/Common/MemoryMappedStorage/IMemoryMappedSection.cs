@@ -4,13 +4,18 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.Common.MemoryMappedStorage
 {
-  public interface IMemoryMappedSection
+  public interface IMemoryMappedSection : IReadonlyMemoryMappedSection
   {
+    /// <summary>A header block of the given size, zeroed, for the section's writer.</summary>
+    IMemoryMappedHeader CreateHeader(Lifetime lifetime, int size) => new UnmanagedHeader(lifetime, size);
+
+    IReadonlyMemoryMappedSectionData IReadonlyMemoryMappedSection.LoadSectionData(Lifetime lifetime) => LoadSectionData(lifetime);
+
     int Type { get; }
     int Version { get; }
 
     /// <summary>The data written so far; null when the section has none.</summary>
-    IMemoryMappedSectionData LoadSectionData(Lifetime lifetime);
+    new IMemoryMappedSectionData LoadSectionData(Lifetime lifetime);
 
     void Write(ReadOnlySpan<byte> data);
   }

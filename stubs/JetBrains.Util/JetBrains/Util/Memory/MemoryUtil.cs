@@ -6,6 +6,8 @@ namespace JetBrains.Util.Memory
 {
   public static class MemoryUtil
   {
+    public static unsafe void CopyMemoryNormal(void* source, void* destination, uint count) => Buffer.MemoryCopy(source, destination, count, count);
+
     /// <summary>Full blocking collection that also compacts the large object heap.</summary>
     public static void CollectGarbageAggressively()
     {

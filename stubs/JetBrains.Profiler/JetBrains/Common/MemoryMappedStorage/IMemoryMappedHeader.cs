@@ -1,0 +1,7 @@
+// Stands in for the profiler libraries' header block of a section, written in place.
+namespace JetBrains.Common.MemoryMappedStorage
+{
+  public interface IMemoryMappedHeader : IReadonlyMemoryMappedHeader
+  {
+  }
+}

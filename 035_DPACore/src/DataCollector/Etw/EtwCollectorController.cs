@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using JetBrains.Annotations;
 using JetBrains.Collections.Viewable;
-using JetBrains.DataFlow;
 using JetBrains.Common.Util.Tasks;
 using JetBrains.Diagnostics;
 using JetBrains.Diagnostics.StringInterpolation;

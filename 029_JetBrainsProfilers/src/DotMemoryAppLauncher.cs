@@ -112,6 +112,7 @@ public class DotMemoryAppLauncher:OffscreenApplicationLauncherWithRenderer<DotMe
     StaticUiElements.IsInRider = true;
     StaticUiElements.ActionRunner = myGlobalScope.Create<IAvaloniaActionRunner>();
     StaticUiElements.ThemeLoader = myGlobalScope.Create<IThemeLoader>();
+    myGlobalScope.Builder.Treat<IDialogService>().AsCreated<Components.RiderDialog>();
     StaticUiElements.DialogService = myGlobalScope.Create<IDialogService>();
 
     var openedWorkspaces = myGlobalScope.Create<CurrentDmInstanceOpenedWorkspaces>();

@@ -5,6 +5,7 @@ using JetBrains.AvaloniaExternal.Core;
 using JetBrains.Collections.Viewable;
 using JetBrains.Interop.WinApi;
 using JetBrains.Lifetimes;
+using JetBrains.Profiler.Home.Presentation.Common.Controls.Dialogs;
 using JetBrains.Profilers.Components;
 using JetBrains.Profilers.Settings;
 using JetBrains.Rd;
@@ -74,5 +75,10 @@ public class DialogTests
     });
     Assert.True(answered.Wait(5000));
     Assert.Equal(DialogBoxCommandId.Cancel, result);
+
+    IDialogService dialogs = new RiderDialog(process, lifetimeDefinition.Lifetime);
+    var closing = dialogs.ShowMessageDialog("Close the workspace?", "dotMemory", MessageBoxOptions.YesNo);
+    Assert.True(closing.Wait(5000));
+    Assert.False(closing.Result);
   }
 }

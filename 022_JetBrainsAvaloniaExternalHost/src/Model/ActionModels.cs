@@ -16,9 +16,14 @@ namespace JetBrains.Rider.Model
   public sealed record ActionMessage(string ActionId, IntContextVal[] IntValues, StringContextVal[] StringValues,
     BooleanContextVal[] BooleanValues, ContextMenuValue ContextMenu);
 
-  public abstract record IconModel;
   public sealed record ImageIconModelId(long Identity, string Name, string Theme, string Scale);
-  public sealed record IconSource(string Name, string SvgData);
+  public sealed record IconSource(string Name, string SvgData)
+  {
+    public IconSource(string name, byte[] svgData) : this(name, System.Text.Encoding.UTF8.GetString(svgData)) { }
+  }
   public sealed record ImageIconSources(long Identity, string Name, List<IconSource> Sources, int DefaultIndex);
-  public sealed record ImageIconModel(ImageIconModelId Id, int Width, int Height, ImageIconSources Sources) : IconModel;
+  public sealed record ImageIconModel(ImageIconModelId Id, int Width, int Height, ImageIconSources Sources) : IconModel
+  {
+    public new ImageIconModelId Id { get; } = Id;
+  }
 }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using JetBrains.Annotations;
+using JetBrains.Application;
 using JetBrains.Application.Icons;
 using JetBrains.Application.Icons.Animation;
 using JetBrains.Application.Icons.CompiledIconsCs;

@@ -65,6 +65,16 @@ public static class DataFlowPropertyEx
     acknowledged = true;
   }
 
+  public static void Advise_NoAcknowledgement<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, Action<PropertyChangedEventArgs<T>> handler)
+  {
+    var acknowledged = false;
+    change.Advise(lifetime, args =>
+    {
+      if (acknowledged) handler(args);
+    });
+    acknowledged = true;
+  }
+
   public static void Advise_HasNew<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, Action<PropertyChangedEventArgs<T>> handler) =>
     change.Advise(lifetime, args =>
     {

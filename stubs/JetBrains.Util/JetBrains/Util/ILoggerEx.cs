@@ -25,6 +25,8 @@ namespace JetBrains.Util
 
     public static void Trace(this ILogger logger, string message) => logger.Log(LoggingLevel.TRACE, message);
 
+    public static void Trace(this ILogger logger, Exception exception) => logger.Log(LoggingLevel.TRACE, exception.Message, exception);
+
     public static void Info(this ILogger logger, string message) => logger.Log(LoggingLevel.INFO, message);
 
     public static void Info(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.INFO, string.Format(format, args));

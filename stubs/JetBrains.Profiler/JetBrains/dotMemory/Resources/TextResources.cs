@@ -13,4 +13,8 @@ public static class TextResources
   public static string Options_StorageLocation_Label => "Storage location:";
   public static string Options_StorageLocation_PathIsNotWriteable => "The folder {0} is not writable";
   public static string Options_OtherSection_RiderLabel => "Other";
+  public static string Automation_Title => "Get Snapshots by Condition";
+  public static string DacNotFoundDialog_Title => "Debugger Access Library Not Found";
+  public static string DebuggerLibsInfoDialog_Title => "Debugger Libraries";
+  public static string NavigateToDeclaration_Dialog_Title => "Navigate to Declaration";
 }

@@ -2,9 +2,14 @@
 
 namespace JetBrains.Rider.Model;
 
-public sealed class IconModel
+public record IconModel
 {
   public IconModel(string id) => Id = id;
+
+  /// <summary>For the kinds of icon model that carry their own data instead of a name.</summary>
+  protected IconModel()
+  {
+  }
 
   public string Id { get; }
 }

@@ -6,7 +6,11 @@ namespace JetBrains.Application.Icons.CompiledIconsCs;
 
 public sealed class CompiledIconCsId : IconId
 {
-  public CompiledIconCsId(Type iconClass) : base(iconClass.Name)
-  {
-  }
+  public CompiledIconCsId(Type iconClass) : base(iconClass.Name) => IconClass = iconClass;
+
+  private Type IconClass { get; }
+
+  public string FullName => IconClass.FullName ?? IconClass.Name;
+
+  public Type BindToIconClassRuntimeType() => IconClass;
 }

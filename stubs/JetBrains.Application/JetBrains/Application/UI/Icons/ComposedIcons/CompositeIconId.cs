@@ -10,5 +10,7 @@ public sealed class CompositeIconId : IconId
 
   public IconId[] Icons { get; }
 
+  public IconId[] Parts => Icons;
+
   public static IconId Compose(params IconId[] icons) => icons.Length == 1 ? icons[0] : new CompositeIconId(icons);
 }

@@ -1,0 +1,6 @@
+// Stands in for the profiler home's options of an open folder dialog.
+namespace JetBrains.Profiler.Home.Presentation.Common.Controls.Dialogs;
+
+public class OpenFolderDialogOptions
+{
+}

@@ -2,6 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using Host.Jobs;
+using System.Collections.Generic;
+using JetBrains.Application.BuildScript;
+using JetBrains.Application.BuildScript.Application.Eula;
+using JetBrains.Application.BuildScript.Compile;
 using JetBrains.Application.BuildScript.Install;
 using JetBrains.Application.BuildScript.Install.Hacks;
 using JetBrains.Application.BuildScript.NuGetHelpers;
@@ -33,6 +37,37 @@ public class RiderPackagesTests
     Assert.All(bundled, b => Assert.Empty(b.PackageIdentities.Intersect(main[0].PackageIdentities)));
     if (!PlatformUtil.IsRunningUnderWindows)
       Assert.Empty(steps.Single(s => s.Step.Name == nameof(RiderBundledProductTasks.ShuffleBundledProductsInstallableWindowsPackages)).Produced);
+  }
+
+  [Fact]
+  public void FrontendFilesArePackedIntoASharedPackageAndOnePerProcessor()
+  {
+    using var definition = new LifetimeDefinition();
+    var packages = BuildStepsJob.Runner(definition.Lifetime, Directory.CreateTempSubdirectory().FullName).Run()
+      .SelectMany(s => s.Produced).OfType<ProductBinaryPackageArtifact>().Select(p => (BuiltNugetPackage)p.Package).ToList();
+
+    Assert.Equal(new[] { "JetBrains.Rider.Frontend.SupplementaryPackages", "JetBrains.Rider.Frontend.WindowsArm64", "JetBrains.Rider.Frontend.WindowsX64" },
+      packages.Select(p => p.Identity.Id).OrderBy(id => id));
+    var shared = packages.Single(p => p.Identity.Id.EndsWith("SupplementaryPackages"));
+    Assert.Equal(new[] { "LICENSE.txt", "assets/executables/lib/app.jar" }, shared.Files.Select(f => f.RelativePath.Path).OrderBy(p => p, StringComparer.Ordinal));
+    Assert.Equal("x64 launcher", System.Text.Encoding.UTF8.GetString(packages.Single(p => p.Identity.Id.EndsWith("X64")).Files
+      .Single(f => f.RelativePath.Path == "assets/executables/launcher.exe").Bytes));
+  }
+
+  [Fact]
+  public void FrontendIsNotPackedWithoutItsFilesOrWhenOneProcessorHasNone()
+  {
+    using var definition = new LifetimeDefinition();
+    var empty = FileSystemPath.Parse(Directory.CreateTempSubdirectory().FullName);
+    var full = FileSystemPath.Parse(Directory.CreateTempSubdirectory().FullName);
+    File.WriteAllText((full / "a.txt").FullPath, "a");
+    var logger = JetBrains.Util.Logging.Logger.GetLogger("test");
+    ICollection<ProductBinaryPackageArtifact> Pack(RiderJavaPartLocation? location) => RiderFrontendPack.PackRiderFrontendBinaries(definition.Lifetime,
+      new BuildVersionSuffix(""), new Optional<RiderJavaPartLocation>(location), new RiderSdkLicenseAgreementArtifact("agreement"),
+      Array.Empty<InputPackage>(), Array.Empty<ExtractPackageRelativePath>(), null!, logger).Result;
+
+    Assert.Empty(Pack(null));
+    Assert.Empty(Pack(new RiderJavaPartLocation($"{full};{empty}")));
   }
 
   [Fact]

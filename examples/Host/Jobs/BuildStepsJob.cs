@@ -7,6 +7,7 @@ using JetBrains.Application.BuildScript;
 using JetBrains.Application.BuildScript.Application.Eula;
 using JetBrains.Application.BuildScript.NuGetHelpers;
 using JetBrains.Application.BuildScript.Solution;
+using JetBrains.Application.Threading.Tasks;
 using JetBrains.Build;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
@@ -52,10 +53,31 @@ namespace Host.Jobs
             : (RelativePath)a.GetName().Name), new[] { a.GetName().Name! })).ToList();
       return new BuildStepRunner(lifetime, ZonesJob.PlugIns, new object[]
       {
+        FrontendParts(scratch), new RiderSdkLicenseAgreementArtifact("SDK licence agreement"), new BuildVersionSuffix(""), new TaskHost(),
         new AllAssembliesOnSources(subplatforms), new AllAssembliesOnEverything(subplatforms),
         new ProductHomeDirArtifact(FileSystemPath.Parse(scratch)), new BuiltOn(DateTime.UtcNow),
         new ToolboxSubscriptionAgreementArtifact("subscription agreement"), JetBrains.Util.Logging.Logger.GetLogger("build-steps"),
       }.Concat(InputPackages(subplatforms)).ToArray());
+    }
+
+    /// <summary>
+    /// The IDE frontend's built files, one folder per Windows processor: a file both share, and one of each processor's own.
+    /// </summary>
+    private static JetBrains.Rider.Product.Installer.RiderJavaPartLocation FrontendParts(string scratch)
+    {
+      FileSystemPath Folder(string processor)
+      {
+        var folder = Path.Combine(scratch, "frontend", processor);
+        Directory.CreateDirectory(Path.Combine(folder, "lib"));
+        File.WriteAllText(Path.Combine(folder, "lib", "app.jar"), "shared");
+        File.WriteAllText(Path.Combine(folder, "launcher.exe"), processor + " launcher");
+        return FileSystemPath.Parse(folder);
+      }
+      return new JetBrains.Rider.Product.Installer.RiderJavaPartLocation($"{Folder("x64")};{Folder("arm64")}");
+    }
+
+    private sealed class TaskHost : ITaskHost
+    {
     }
 
     /// <summary>

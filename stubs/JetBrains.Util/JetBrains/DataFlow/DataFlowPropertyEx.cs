@@ -65,6 +65,10 @@ public static class DataFlowPropertyEx
     acknowledged = true;
   }
 
+#if NETCOREAPP
+  // A parameterless anonymous method fits both forms: it means the one without the change.
+  [System.Runtime.CompilerServices.OverloadResolutionPriority(-1)]
+#endif
   public static void Advise_NoAcknowledgement<T>(this ISource<PropertyChangedEventArgs<T>> change, Lifetime lifetime, Action<PropertyChangedEventArgs<T>> handler)
   {
     var acknowledged = false;

@@ -5,7 +5,8 @@ namespace JetBrains.Util
 {
   public static class CollectionAddRangeEx
   {
-    public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+    // Items of any type the collection takes, so that where NuGet's AddRange is imported too this one is the better fit.
+    public static void AddRange<T, TItem>(this ICollection<T> collection, IEnumerable<TItem> items) where TItem : T
     {
       foreach (var item in items) collection.Add(item);
     }

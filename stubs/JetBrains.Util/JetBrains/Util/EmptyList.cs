@@ -6,7 +6,8 @@ namespace JetBrains.Util
 {
   public static class EmptyList<T>
   {
-    public static IReadOnlyList<T> Instance { get; } = Array.Empty<T>();
+    // An array, so that it serves as any kind of read-only list or collection.
+    public static T[] Instance { get; } = Array.Empty<T>();
 
     public static IList<T> InstanceList { get; } = Array.Empty<T>();
     public static IReadOnlyList<T> ReadOnly => Instance;

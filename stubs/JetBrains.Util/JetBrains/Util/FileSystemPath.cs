@@ -105,6 +105,14 @@ namespace JetBrains.Util
     public FileSystemPath[] GetChildFiles(string mask = "*") =>
       ExistsDirectory ? Array.ConvertAll(System.IO.Directory.GetFiles(FullPath, mask), f => new FileSystemPath(f)) : Array.Empty<FileSystemPath>();
 
+    /// <summary>The files and folders in this folder (and below it, with RecurseIntoSubdirectories), matching the mask (all for null), relative to it.</summary>
+    public FileSystemPathEntry[] GetChildren(string? mask, PathSearchFlags flags) =>
+      ExistsDirectory
+        ? System.IO.Directory.GetFileSystemEntries(FullPath, mask ?? "*",
+            (flags & PathSearchFlags.RecurseIntoSubdirectories) != 0 ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly)
+          .Select(p => new FileSystemPathEntry(new FileSystemPath(p), new FileSystemPath(p).MakeRelativeTo(this))).ToArray()
+        : new FileSystemPathEntry[0];
+
     public VirtualFileSystemPath ToVirtualFileSystemPath() => new VirtualFileSystemPath(this);
 
     public string QuoteIfNeeded() => FullPath.IndexOf(' ') >= 0 ? "\"" + FullPath + "\"" : FullPath;

@@ -8,6 +8,13 @@ public sealed class FileSystemPathEntry
 
   public FileSystemPathEntry(FileSystemPath path) => myPath = path;
 
+  public FileSystemPathEntry(FileSystemPath path, RelativePath relativePath) : this(path) => RelativePath = relativePath;
+
+  /// <summary>The path relative to the folder that was listed.</summary>
+  public RelativePath? RelativePath { get; }
+
+  public bool IsFile => System.IO.File.Exists(myPath.FullPath);
+
   public FileSystemPath GetAbsolutePath() => myPath;
 
   public override string ToString() => myPath.ToString();

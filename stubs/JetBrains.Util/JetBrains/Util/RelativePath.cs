@@ -1,7 +1,7 @@
 // Stand-in for the platform's relative path.
 namespace JetBrains.Util
 {
-  public sealed class RelativePath
+  public sealed class RelativePath : System.IComparable<RelativePath>
   {
     // Either separator may be written; '/' is kept, so equal paths compare equal.
     private RelativePath(string path) => Path = path.Replace('\\', '/');
@@ -15,6 +15,10 @@ namespace JetBrains.Util
     public static RelativePath Parse(string path) => new RelativePath(path);
 
     public static RelativePath operator /(RelativePath dir, string name) => new RelativePath(dir.Path.Length == 0 ? name : dir.Path + "/" + name);
+
+    public static RelativePath operator /(RelativePath dir, RelativePath path) => dir / path.Path;
+
+    public int CompareTo(RelativePath? other) => other == null ? 1 : string.CompareOrdinal(Path, other.Path);
 
     public override bool Equals(object? obj) => obj is RelativePath other && other.Path == Path;
 

@@ -15,4 +15,10 @@ public class JetSubplatformSpec
   public string[] VsHosts { get; set; }
 
   public ProductInstallSpec InstallOptions { get; set; }
+
+  /// <summary>For a package of binaries built elsewhere: the product they belong to.</summary>
+  public string BinaryPackageFor { get; set; }
+
+  /// <summary>The runtimes the binaries are for; none for all.</summary>
+  public string[] BinaryPackageRuntimeIds { get; set; }
 }

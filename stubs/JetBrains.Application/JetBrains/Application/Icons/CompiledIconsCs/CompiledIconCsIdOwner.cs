@@ -4,6 +4,7 @@ using JetBrains.Util.Icons;
 
 namespace JetBrains.Application.Icons.CompiledIconsCs;
 
+[ShellComponent]
 public class CompiledIconCsIdOwner : IIconIdOwner2
 {
   public TiImage TryGetImage2(IconId icon, IconTheme theme, object? options) =>

@@ -5,4 +5,6 @@ namespace JetBrains.Util.Storage.Packages;
 public sealed record JetPackageIdentity(string Id, string Version)
 {
   public override string ToString() => $"{Id}.{Version}";
+
+  public string ToSlashString() => $"{Id}/{Version}";
 }

@@ -14,6 +14,10 @@ public readonly struct ObjectId : IEquatable<ObjectId>
 
     public bool IsNull => Id == 0U;
 
+    public ObjectId(int objectId) : this((uint)objectId)
+    {
+    }
+
     public ObjectId(uint id)
     {
         this.Id = id;

@@ -9,11 +9,18 @@ public readonly struct SessionId : IEquatable<SessionId>
 {
     public static SessionId Null => new SessionId(0);
 
+    public static SessionId Zero => Null;
+
     public int? ProcessId { get; }
 
     public uint Id { get; }
 
     public bool IsNull => Id == 0U;
+
+    /// <summary>A session id as the pipe carries it in nested data: its number as text.</summary>
+    public SessionId(string sessionId) : this(uint.Parse(sessionId))
+    {
+    }
 
     public SessionId(uint id, int? processId = default)
     {

@@ -638,7 +638,7 @@ namespace Microsoft.DotNet.DesignTools.Protocol.DataPipe
             return new SessionId(sessionId: sessionIdReader.ReadString(PropertyNames.SessionId));
         }
 
-        public static SessionId ReadSessionIdOrNull(
+        public static SessionId? ReadSessionIdOrNull(
             this IDataPipeReader reader,
             string propertyName)
         {
@@ -670,7 +670,7 @@ namespace Microsoft.DotNet.DesignTools.Protocol.DataPipe
             return new ObjectId(objectId: objectIdReader.ReadInt32(PropertyNames.ObjectId));
         }
 
-        public static ObjectId ReadObjectIdOrNull(
+        public static ObjectId? ReadObjectIdOrNull(
             this IDataPipeReader reader,
             string propertyName)
         {

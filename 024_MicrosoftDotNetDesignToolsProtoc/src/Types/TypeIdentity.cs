@@ -150,6 +150,11 @@ public partial class TypeIdentity : IEquatable<TypeIdentity>
 	{
 	}
 
+	/// <summary>The type of the given full name in the given assembly, as the pipe carries it.</summary>
+	public TypeIdentity(string assemblyName, string fullName) : this(fullName, null, assemblyName, null)
+	{
+	}
+
 	public static TypeIdentity FromType(Type type)
 	{
 		StringBuilder builder = new ();

@@ -13,6 +13,9 @@ public abstract class Value
 
     public object? RawValue { get; set;  }
 
+    /// <summary>The object this value stands for.</summary>
+    public object? ToInstance() => RawValue;
+
 	protected Value()
 	{
 		// Type is left null here; the null-forgiving assignment only silences the non-null

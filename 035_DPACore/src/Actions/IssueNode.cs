@@ -28,6 +28,11 @@ namespace DPA.Core.Actions
     /// </summary>
     public MethodNameParts MethodNameParts => StackTrace.StackFrames[0].UserMethod.NameParts;
 
+    /// <summary>
+    /// The module of the method the issue was raised in.
+    /// </summary>
+    public Module Module => StackTrace.StackFrames[0].UserMethod.Module;
+
     public SessionInfo LastSessionInfo => Issue.LastOccurrence.SessionInfo;
 
     public SessionInfo MaxSessionInfo => Issue.MaxOccurrence.SessionInfo;

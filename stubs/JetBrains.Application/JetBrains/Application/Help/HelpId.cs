@@ -28,4 +28,6 @@ public sealed class HelpId
   public const string DotCover_GeneralSettings = "Coverage_General";
   public const string dotTrace = "Profiler";
   public const string dotTracePreferences = "Profiler_Preferences";
+  public const string DpaHelpFiltering = "Dpa_Filtering";
+  public const string DpaIssuesToolWindow = "Dpa_IssuesToolWindow";
 }

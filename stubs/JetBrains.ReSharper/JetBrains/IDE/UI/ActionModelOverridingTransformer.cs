@@ -4,7 +4,7 @@ using JetBrains.Rider.Model;
 
 namespace JetBrains.IDE.UI;
 
-public class ActionModelOverridingTransformer
+public class ActionModelOverridingTransformer : ActionModelTransformer
 {
   public ActionModelOverridingTransformer(IconHostBase iconHost)
   {

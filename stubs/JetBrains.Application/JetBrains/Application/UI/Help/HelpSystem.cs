@@ -1,7 +1,12 @@
 // Stands in for the host platform's help viewer.
+using JetBrains.Application.Help;
 
 namespace JetBrains.Application.UI.Help;
 
 public class HelpSystem
 {
+  // The IDE opens the topic in its help viewer; there is none here.
+  public void ShowProductHelp(HelpId helpId, string anchor = "")
+  {
+  }
 }

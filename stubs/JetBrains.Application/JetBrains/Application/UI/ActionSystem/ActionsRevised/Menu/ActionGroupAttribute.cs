@@ -6,4 +6,15 @@ namespace JetBrains.Application.UI.ActionSystem.ActionsRevised.Menu;
 [AttributeUsage(AttributeTargets.Class)]
 public sealed class ActionGroupAttribute : Attribute
 {
+  public ActionGroupAttribute()
+  {
+  }
+
+  public ActionGroupAttribute(ActionGroupInsertStyles insertStyles) => InsertStyles = insertStyles;
+
+  public ActionGroupInsertStyles InsertStyles { get; }
+
+  public Type? TextResourceType { get; set; }
+
+  public string? TextResourceName { get; set; }
 }

@@ -6,5 +6,6 @@ public enum Rgc
 {
   Guarded,
   Invisible,
-  Invalidation
+  Invalidation,
+  Invariant
 }

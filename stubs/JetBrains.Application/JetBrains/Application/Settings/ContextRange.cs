@@ -8,5 +8,7 @@ public sealed class ContextRange
 
   public static ContextRange ApplicationWide { get; } = new("ApplicationWide");
 
+  public static ContextRange Custom(JetBrains.Application.DataContext.IDataContext first, JetBrains.Application.DataContext.IDataContext last) => new("Custom");
+
   public string Name { get; }
 }

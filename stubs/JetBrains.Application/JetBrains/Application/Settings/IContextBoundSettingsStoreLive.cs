@@ -1,6 +1,10 @@
 // Stands in for the host platform's bound settings store whose values can be watched.
 using System;
+using System.Collections.Generic;
 using System.Linq.Expressions;
+using JetBrains.Application.Settings.ContextBoundSettings;
+using JetBrains.Application.Threading;
+using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
 
@@ -12,4 +16,20 @@ public interface IContextBoundSettingsStoreLive : IContextBoundSettingsStore
   /// A property holding the entry's value, kept up to date for the lifetime.
   /// </summary>
   IProperty<TValue> GetValueProperty<TKey, TValue>(Lifetime lifetime, Expression<Func<TKey, TValue>> entry);
+
+  IProperty<TValue> GetValueProperty2<TKey, TValue>(Lifetime lifetime, Expression<Func<TKey, TValue>> entry, ApartmentForNotifications apartment) =>
+    GetValueProperty(lifetime, entry);
+
+  SettingsSchema Schema => SettingsStore.Schema;
+
+  /// <summary>
+  /// Fires with the entries each change touched.
+  /// </summary>
+  JetBrains.Collections.Viewable.Signal<SettingsStoreChangeArgs> Changed { get; }
+
+  void SetIndexedValue<TKey, TIndex, TValue>(Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> entry, TIndex index, TValue value);
+
+  IDictionary<object, object> EnumIndexedValues(SettingsIndexedEntry entry);
+
+  TKey GetKey<TKey>(SettingsOptimization optimization);
 }

@@ -4,4 +4,8 @@ namespace JetBrains.Application.Settings;
 
 public interface IIndexedEntry<TKey, TValue>
 {
+  /// <summary>
+  /// The value stored under the index, or the given default when none is.
+  /// </summary>
+  TValue Get(TKey key, TValue defaultValue);
 }

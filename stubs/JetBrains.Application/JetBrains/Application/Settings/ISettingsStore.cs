@@ -11,4 +11,6 @@ public interface ISettingsStore
   IContextBoundSettingsStore BindToContextTransient(ContextRange range);
 
   IContextBoundSettingsStore BindToMountPointsTransient(ImmutableContextBoundMountPoints mountPoints);
+
+  SettingsSchema Schema => new();
 }

@@ -36,6 +36,7 @@ public class InMemorySettingsStore : ISettingsStore, IContextBoundSettingsStoreL
     var id = (typeof(TKey), GetMember(entry).Name);
     myValues[id] = value;
     myChanged.Fire(id);
+    myIndexed.Fire(new SettingsEntry(id.Item1, id.Item2));
   }
 
   public void ResetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry)
@@ -58,4 +59,19 @@ public class InMemorySettingsStore : ISettingsStore, IContextBoundSettingsStoreL
 
   private static MemberInfo GetMember(LambdaExpression entry) =>
     (entry.Body as MemberExpression)?.Member ?? throw new ArgumentException("Not a settings entry: " + entry);
+  private readonly IndexedSettingsValues myIndexed = new();
+
+  public JetBrains.Collections.Viewable.Signal<ContextBoundSettings.SettingsStoreChangeArgs> Changed => myIndexed.Changed;
+
+  public void SetIndexedValue<TKey, TIndex, TValue>(Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> entry, TIndex index, TValue value) =>
+    myIndexed.Set(entry, index, value);
+
+  public IDictionary<object, object> EnumIndexedValues(SettingsIndexedEntry entry) => myIndexed.Enum(entry);
+
+  public TKey GetKey<TKey>(SettingsOptimization optimization) => myIndexed.GetKey<TKey>(field =>
+  {
+    var parameter = Expression.Parameter(typeof(TKey));
+    var lambda = Expression.Lambda(Expression.Field(parameter, field), parameter);
+    return GetType().GetMethod(nameof(GetValue))!.MakeGenericMethod(typeof(TKey), field.FieldType).Invoke(this, new object[] { lambda });
+  });
 }

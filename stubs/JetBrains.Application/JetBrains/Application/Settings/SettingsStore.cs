@@ -38,6 +38,7 @@ public class SettingsStore : ISettingsStore, IContextBoundSettingsStoreLive
     var id = typeof(TKey).FullName + "." + ((MemberExpression) entry.Body).Member.Name;
     myValues[id] = value!;
     myChanged.Fire(id);
+    myIndexed.Fire(new SettingsEntry(typeof(TKey), ((MemberExpression) entry.Body).Member.Name));
   }
 
   public void ResetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry)
@@ -62,4 +63,19 @@ public class SettingsStore : ISettingsStore, IContextBoundSettingsStoreLive
     });
     return property;
   }
+  private readonly IndexedSettingsValues myIndexed = new();
+
+  public JetBrains.Collections.Viewable.Signal<ContextBoundSettings.SettingsStoreChangeArgs> Changed => myIndexed.Changed;
+
+  public void SetIndexedValue<TKey, TIndex, TValue>(Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> entry, TIndex index, TValue value) =>
+    myIndexed.Set(entry, index, value);
+
+  public IDictionary<object, object> EnumIndexedValues(SettingsIndexedEntry entry) => myIndexed.Enum(entry);
+
+  public TKey GetKey<TKey>(SettingsOptimization optimization) => myIndexed.GetKey<TKey>(field =>
+  {
+    var parameter = Expression.Parameter(typeof(TKey));
+    var lambda = Expression.Lambda(Expression.Field(parameter, field), parameter);
+    return GetType().GetMethod(nameof(GetValue))!.MakeGenericMethod(typeof(TKey), field.FieldType).Invoke(this, new object[] { lambda });
+  });
 }

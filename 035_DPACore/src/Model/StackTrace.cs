@@ -1,3 +1,4 @@
+using System;
 using DPA.Core.Model.Id;
 
 namespace DPA.Core.Model
@@ -19,6 +20,11 @@ namespace DPA.Core.Model
 
     public StackTraceId Id { get; }
     public StackFrame[] StackFrames { get; }
+
+    /// <summary>
+    /// The topmost frame in the user's code, or null when no frame is.
+    /// </summary>
+    public StackFrame FirstUserFrame => Array.Find(StackFrames, frame => frame != null && frame.IsUserCode);
 
     public override string ToString() => string.Join(" <- ", (object[]) StackFrames);
   }

@@ -73,7 +73,7 @@ namespace JetBrains.DPA.Ide.Core.Presentation
             new RichStringModel(UnitPresenter.Megabytes(MaxTotalAmount),
               new ThemeColorId(ColorIds.REPackageSource)),
             new RichStringModel(") " + Strings.IssueNode_By + " ", new ThemeColorId(ColorIds.REPackageSource)),
-            new RichStringModel(MethodNameParts.Type + "."),
+            new RichStringModel(MethodNameParts.NamespaceAndType + "."),
             new RichStringModel(MethodNameParts.Name, new ThemeColorId(ColorIds.REDebugMethodCall)),
             new RichStringModel(" (" + Strings.IssueNode_MemoryAllocation_AllocatedType + ": ",
               new ThemeColorId(ColorIds.REPackageSource)),
@@ -91,7 +91,7 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       {
         // Closure allocations get their own caption. Every other issue type uses the generic
         // allocated-type caption.
-        if (IssueType != IssueType.MemoryAllocationByClosure)
+        if (IssueType != IssueType.AllocationClosure)
           return Strings.IssueNode_Details_AllocatedType;
         return Strings.IssueNode_Details_AllocatedClosureType;
       }

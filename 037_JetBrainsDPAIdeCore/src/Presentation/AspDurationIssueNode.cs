@@ -64,35 +64,35 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       var highlightings = new List<IssueInfoHiglighting>();
       // Every fragment goes through this helper, so the plain text and its highlighting ranges are
       // built together.
-      void Db(string text, IssueInfoHighlightingId issueInfoHighlightingId = IssueInfoHighlightingId.Other) =>
+      void Db(string text, IssueInfoHighlightingId issueInfoHighlightingId = IssueInfoHighlightingId.UNKNOWN) =>
         AppendHighlighting(text, issueInfoHighlightingId, sb, highlightings);
 
       Db($"{Strings.IssueNode_Details_LastObserved}: {LastSessionInfo.StartTimestampLocal:g} {LastSessionInfo.Name}\n",
-         IssueInfoHighlightingId.Metrics);
+         IssueInfoHighlightingId.VALUE);
       Db($"  {myExecutionSubject} ");
       // The line reads roughly "subject N times, M times above T threshold", where N counts all
       // calls and M counts only those over the threshold.
-      Db(UnitPresenter.Times((long)LastPayload.Count, true), IssueInfoHighlightingId.Numeric);
+      Db(UnitPresenter.Times((long)LastPayload.Count, true), IssueInfoHighlightingId.WARNING);
 
       Db(", ");
-      Db(UnitPresenter.Times((long)LastPayload.CountOverThreshold, true), IssueInfoHighlightingId.Numeric);
+      Db(UnitPresenter.Times((long)LastPayload.CountOverThreshold, true), IssueInfoHighlightingId.WARNING);
 
       Db(" " + Strings.IssueNode_Details_Above + " ");
-      Db(UnitPresenter.Duration(LastPayload.ActualThreshold, true), IssueInfoHighlightingId.Numeric);
+      Db(UnitPresenter.Duration(LastPayload.ActualThreshold, true), IssueInfoHighlightingId.WARNING);
       Db(" " + Strings.IssueNode_Details_Threshold + "\n");
 
       Db("  " + Strings.IssueNode_Details_TotalExecutionTime + ": ");
       // Durations are tagged with the Bytes highlighting id, not Numeric. This only affects how
       // they are colored.
-      Db(UnitPresenter.Duration(LastPayload.TotalDuration, true), IssueInfoHighlightingId.Bytes);
+      Db(UnitPresenter.Duration(LastPayload.TotalDuration, true), IssueInfoHighlightingId.WARNING);
       Db("\n");
 
       Db("  " + Strings.IssueNode_Details_MaxExecutionTime + ": ");
-      Db(UnitPresenter.Duration(LastPayload.MaxDuration, true), IssueInfoHighlightingId.Bytes);
+      Db(UnitPresenter.Duration(LastPayload.MaxDuration, true), IssueInfoHighlightingId.WARNING);
       Db("\n");
 
       Db("  " + Strings.IssueNode_Details_AvgExecutionTime + ": ");
-      Db(UnitPresenter.Duration(LastPayload.AverageDuration, true), IssueInfoHighlightingId.Bytes);
+      Db(UnitPresenter.Duration(LastPayload.AverageDuration, true), IssueInfoHighlightingId.WARNING);
       Db("\n");
 
       // The max-observed block is added only when the worst occurrence came from a different
@@ -100,27 +100,27 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       if (LastSessionInfo.Id != MaxSessionInfo.Id)
       {
         Db($"{Strings.IssueNode_Details_MaxObserved}: {MaxSessionInfo.StartTimestampLocal:g} {MaxSessionInfo.Name}\n",
-           IssueInfoHighlightingId.Metrics);
+           IssueInfoHighlightingId.VALUE);
         Db($"  {myExecutionSubject} ");
-        Db(UnitPresenter.Times((long)MaxPayload.Count, true), IssueInfoHighlightingId.Numeric);
+        Db(UnitPresenter.Times((long)MaxPayload.Count, true), IssueInfoHighlightingId.WARNING);
 
         Db(", ");
-        Db(UnitPresenter.Times((long)MaxPayload.CountOverThreshold, true), IssueInfoHighlightingId.Numeric);
+        Db(UnitPresenter.Times((long)MaxPayload.CountOverThreshold, true), IssueInfoHighlightingId.WARNING);
 
         Db(" " + Strings.IssueNode_Details_Above + " ");
-        Db(UnitPresenter.Duration(MaxPayload.ActualThreshold, true), IssueInfoHighlightingId.Numeric);
+        Db(UnitPresenter.Duration(MaxPayload.ActualThreshold, true), IssueInfoHighlightingId.WARNING);
         Db(" " + Strings.IssueNode_Details_Threshold + "\n");
 
         Db("  " + Strings.IssueNode_Details_TotalExecutionTime + ": ");
-        Db(UnitPresenter.Duration(MaxPayload.TotalDuration, true), IssueInfoHighlightingId.Bytes);
+        Db(UnitPresenter.Duration(MaxPayload.TotalDuration, true), IssueInfoHighlightingId.WARNING);
         Db("\n");
 
         Db("  " + Strings.IssueNode_Details_MaxExecutionTime + ": ");
-        Db(UnitPresenter.Duration(MaxPayload.MaxDuration, true), IssueInfoHighlightingId.Bytes);
+        Db(UnitPresenter.Duration(MaxPayload.MaxDuration, true), IssueInfoHighlightingId.WARNING);
         Db("\n");
 
         Db("  " + Strings.IssueNode_Details_AvgExecutionTime + ": ");
-        Db(UnitPresenter.Duration(MaxPayload.AverageDuration, true), IssueInfoHighlightingId.Bytes);
+        Db(UnitPresenter.Duration(MaxPayload.AverageDuration, true), IssueInfoHighlightingId.WARNING);
         Db("\n");
       }
 
@@ -133,13 +133,13 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       // The row shows the latest maximum duration first, then the all-time maximum in inactive
       // color, then the method with its name highlighted.
       richTextModels.Add(new RichStringModel(UnitPresenter.Duration(LastPayload.MaxDuration, true)));
-      richTextModels.Add(new RichStringModel(" (" + Strings.IssueNode_Max, new ThemeColorId(ColorId.TextInactive)));
+      richTextModels.Add(new RichStringModel(" (" + Strings.IssueNode_Max, new ThemeColorId(ColorIds.REPackageSource)));
       richTextModels.Add(new RichStringModel(UnitPresenter.Duration(MaxPayload.MaxDuration, true),
-                                             new ThemeColorId(ColorId.TextInactive)));
+                                             new ThemeColorId(ColorIds.REPackageSource)));
       richTextModels.Add(new RichStringModel(") " + Strings.IssueNode_By + " ",
-                                             new ThemeColorId(ColorId.TextInactive)));
-      richTextModels.Add(new RichStringModel(MethodNameParts.Type + "."));
-      richTextModels.Add(new RichStringModel(MethodNameParts.Name, new ThemeColorId(ColorId.TextHighlight)));
+                                             new ThemeColorId(ColorIds.REPackageSource)));
+      richTextModels.Add(new RichStringModel(MethodNameParts.NamespaceAndType + "."));
+      richTextModels.Add(new RichStringModel(MethodNameParts.Name, new ThemeColorId(ColorIds.REDebugMethodCall)));
       var icon = iconHostBase.Transform(IssueType.IconId());
       return new RichTextModel(richTextModels).GetBeRichText(icon).WithMargin(IssuesToolWindowBase.CreateMargin());
     }

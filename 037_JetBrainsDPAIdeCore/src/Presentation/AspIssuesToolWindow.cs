@@ -4,7 +4,6 @@ using System.Text;
 using DPA.Core;
 using DPA.Core.Actions;
 using DPA.Core.DataCollector;
-using DPA.Core.DataCollector.Impl.Etw.Host;
 using DPA.Core.Model;
 using DPA.Core.Model.Issues;
 using DPA.Core.Presentation;
@@ -222,13 +221,13 @@ namespace JetBrains.DPA.Ide.Core.Presentation
         {
             switch (issue.Type)
             {
-                case IssueType.AspControllerAction:
+                case IssueType.AspControllerActionDuration:
                     return new AspDurationIssueNode((Issue<EmptyIssuePayload, DurationOccurrencePayload>) issue,
                         Strings.IssueNode_Details_TheAspControllerActionCommandWasExecuted);
-                case IssueType.AspHandler:
+                case IssueType.AspHandlerDuration:
                     return new AspDurationIssueNode((Issue<EmptyIssuePayload, DurationOccurrencePayload>) issue,
                         Strings.IssueNode_Details_TheAspHandlerWasExecuted);
-                case IssueType.AspViewComponent:
+                case IssueType.AspViewComponentDuration:
                     return new AspDurationIssueNode((Issue<EmptyIssuePayload, DurationOccurrencePayload>) issue,
                         Strings.IssueNode_Details_TheAspViewComponentWasExecuted);
             }

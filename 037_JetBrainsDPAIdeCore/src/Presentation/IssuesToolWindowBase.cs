@@ -271,7 +271,7 @@ namespace JetBrains.DPA.Ide.Core.Presentation
 
       BeToolbar toolbar = BeControls.GetEmptyGrid(GridOrientation.Vertical).InToolbar();
       var refreshButton = BeControls.GetButton(BeControls.GetIcon(DpaCoreThemedIcons.Refresh.Id, iconHostBase), lifetime,
-                                               () => (codebaseFilterService as CodebaseFilterService)?.Reanalyze(), "Reanalyze" + toolWindowId);
+                                               () => codebaseFilterService.Reanalyze(), "Reanalyze" + toolWindowId);
       refreshButton.Tooltip.Value = Strings.IssuesToolWindow_Refresh;
       var highlightToggle = BeControls.GetToggleButton(BeControls.GetIcon(DpaCoreThemedIcons.Highlighting.Id, iconHostBase), lifetime,
                                                        Strings.IssuesToolWindowBase_HighlightIssuesInCode);
@@ -382,7 +382,7 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       sqlDisableDevartWarning.ShowWarning.Bind(lifetime, devartWarningPanel.IsPanelVisible);
       
       var aspNetActionInspectionPanel = new BeNotificationPanel(
-        string.Format(Strings.IssuesToolWindowBase_AutoDisabledInspectionWarning, IssueType.AspDotnetControllerAction.PresentName()), new List<BeButton>
+        string.Format(Strings.IssuesToolWindowBase_AutoDisabledInspectionWarning, IssueType.AspControllerActionDuration.PresentName()), new List<BeButton>
         {
           CreateButton(Strings.IssuesToolWindowBase_EnableInspection, lifetime, () => aspAutoDisabledSettings.SetIsAutoDisabledAspControllerActionDurationInspection(false))
         }, new List<BeHyperLink>
@@ -392,7 +392,7 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       aspAutoDisabledSettings.IsAutoDisabledAspControllerActionDurationInspection.FlowInto(lifetime, aspNetActionInspectionPanel.IsPanelVisible);
       
       var aspNetHandlerInspectionPanel = new BeNotificationPanel(
-        string.Format(Strings.IssuesToolWindowBase_AutoDisabledInspectionWarning, IssueType.AspDotnetHandler.PresentName()), new List<BeButton>
+        string.Format(Strings.IssuesToolWindowBase_AutoDisabledInspectionWarning, IssueType.AspHandlerDuration.PresentName()), new List<BeButton>
         {
           CreateButton(Strings.IssuesToolWindowBase_EnableInspection, lifetime, () => aspAutoDisabledSettings.SetIsAutoDisabledAspHandlerDurationInspection(false))
         }, new List<BeHyperLink>
@@ -402,7 +402,7 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       aspAutoDisabledSettings.IsAutoDisabledAspHandlerDurationInspection.FlowInto(lifetime, aspNetHandlerInspectionPanel.IsPanelVisible);
       
       var aspNetViewComponentInspectionPanel = new BeNotificationPanel(
-        string.Format(Strings.IssuesToolWindowBase_AutoDisabledInspectionWarning, IssueType.AspDotnetViewComponent.PresentName()), new List<BeButton>
+        string.Format(Strings.IssuesToolWindowBase_AutoDisabledInspectionWarning, IssueType.AspViewComponentDuration.PresentName()), new List<BeButton>
         {
           CreateButton(Strings.IssuesToolWindowBase_EnableInspection, lifetime, () => aspAutoDisabledSettings.SetIsAutoDisabledAspViewComponentDurationInspection(false))
         }, new List<BeHyperLink>
@@ -545,6 +545,12 @@ namespace JetBrains.DPA.Ide.Core.Presentation
     {
       return GetScrollToButton(lifetime, scrollToProperty, BeControls.GetIcon(DpaCoreThemedIcons.ScrollMiddle.Id, iconHostBase), tooltip, IssueDetailsScrollTo.Other);
     }
+
+    protected BeButton GetPreviousOccurenceButton(Lifetime lifetime, IconHostBase iconHostBase, IdeCustomization ideCustomization, SimpleSignal stacktracePrevious) =>
+      BeControls.GetButton(BeControls.GetIcon(CommonThemedIcons.Previous.Id, iconHostBase), lifetime, stacktracePrevious.Fire, "StacktracePrevious");
+
+    protected BeButton GetNextOccurenceButton(Lifetime lifetime, IconHostBase iconHostBase, IdeCustomization ideCustomization, SimpleSignal stacktraceNext) =>
+      BeControls.GetButton(BeControls.GetIcon(CommonThemedIcons.Next.Id, iconHostBase), lifetime, stacktraceNext.Fire, "StacktraceNext");
 
     protected abstract BeControl GetDetailsView(Lifetime lifetime, IconHostBase iconHostBase, IconModel wordWrapIconModel, IdeCustomization ideCustomization);
 

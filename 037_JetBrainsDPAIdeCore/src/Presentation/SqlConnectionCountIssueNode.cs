@@ -5,7 +5,6 @@ using DPA.Core.Model;
 using DPA.Core.Model.Issues;
 using DPA.Core.Resources;
 using DPA.Core.Util;
-using DPA.Core.Util.Text;
 using JetBrains.Annotations;
 using JetBrains.Diagnostics;
 using JetBrains.DPA.Ide.Core.Utlis;
@@ -65,26 +64,26 @@ namespace JetBrains.DPA.Ide.Core.Presentation {
       // The details text is built in one buffer, and every piece goes through Append, so each
       // highlighting's range lines up with the text added alongside it.
       Append($"{Strings.IssueNode_Details_LastObserved}: {LastSessionInfo.StartTimestampLocal:g} {LastSessionInfo.Name}\n",
-        IssueInfoHighlightingId.DimmedInfo);
-      Append("  " + Strings.IssueNode_Details_ConnectionsCount + ": ", IssueInfoHighlightingId.DefaultInfo);
-      Append(UnitPresenter.Connections(LastCount), IssueInfoHighlightingId.ValueInfo);
-      Append("\n", IssueInfoHighlightingId.DefaultInfo);
+        IssueInfoHighlightingId.VALUE);
+      Append("  " + Strings.IssueNode_Details_ConnectionsCount + ": ", IssueInfoHighlightingId.UNKNOWN);
+      Append(UnitPresenter.Connections(LastCount), IssueInfoHighlightingId.WARNING);
+      Append("\n", IssueInfoHighlightingId.UNKNOWN);
 
       // The max block is shown only when the peak came from another session; if the same session
       // holds both, repeating it would duplicate the last block.
       if (LastSessionInfo.Id != MaxSessionInfo.Id) {
         Append($"{Strings.IssueNode_Details_MaxObserved}: {MaxSessionInfo.StartTimestampLocal:g} {MaxSessionInfo.Name}\n",
-          IssueInfoHighlightingId.DimmedInfo);
-        Append("  " + Strings.IssueNode_Details_ConnectionsCount + ": ", IssueInfoHighlightingId.DefaultInfo);
-        Append(UnitPresenter.Connections(MaxCount), IssueInfoHighlightingId.ValueInfo);
-        Append("\n", IssueInfoHighlightingId.DefaultInfo);
+          IssueInfoHighlightingId.VALUE);
+        Append("  " + Strings.IssueNode_Details_ConnectionsCount + ": ", IssueInfoHighlightingId.UNKNOWN);
+        Append(UnitPresenter.Connections(MaxCount), IssueInfoHighlightingId.WARNING);
+        Append("\n", IssueInfoHighlightingId.UNKNOWN);
       }
 
       return new IssueDetailsInfo(sb.ToString(), highlightings);
 
       // Every piece of text must pass through here; appending to sb directly would shift every
       // highlighting range that follows.
-      void Append(string text, IssueInfoHighlightingId issueInfoHighlightingId = IssueInfoHighlightingId.DefaultInfo) {
+      void Append(string text, IssueInfoHighlightingId issueInfoHighlightingId = IssueInfoHighlightingId.UNKNOWN) {
         AppendHighlighting(text, issueInfoHighlightingId, sb, highlightings);
       }
     }
@@ -94,14 +93,14 @@ namespace JetBrains.DPA.Ide.Core.Presentation {
       // max count and the connection string.
       List<RichStringModel> strings = new List<RichStringModel> {
         new RichStringModel(UnitPresenter.Connections(LastCount)),
-        new RichStringModel(" (" + Strings.IssueNode_Max, new ThemeColorId(ThemedColors.TextBoxWatermark)),
-        new RichStringModel(UnitPresenter.Connections(MaxCount, false), new ThemeColorId(ThemedColors.TextBoxWatermark)),
-        new RichStringModel(") " + Strings.IssueNode_By + " ", new ThemeColorId(ThemedColors.TextBoxWatermark)),
-        new RichStringModel(MethodNameParts.Type + "."),
-        new RichStringModel(MethodNameParts.Name, new ThemeColorId(ThemedColors.InfoTextEmphasized)),
-        new RichStringModel(" (" + Strings.Connection + ": ", new ThemeColorId(ThemedColors.TextBoxWatermark)),
+        new RichStringModel(" (" + Strings.IssueNode_Max, new ThemeColorId(ColorIds.REPackageSource)),
+        new RichStringModel(UnitPresenter.Connections(MaxCount, false), new ThemeColorId(ColorIds.REPackageSource)),
+        new RichStringModel(") " + Strings.IssueNode_By + " ", new ThemeColorId(ColorIds.REPackageSource)),
+        new RichStringModel(MethodNameParts.NamespaceAndType + "."),
+        new RichStringModel(MethodNameParts.Name, new ThemeColorId(ColorIds.REDebugMethodCall)),
+        new RichStringModel(" (" + Strings.Connection + ": ", new ThemeColorId(ColorIds.REPackageSource)),
         new RichStringModel(ConnectionString),
-        new RichStringModel(")", new ThemeColorId(ThemedColors.TextBoxWatermark))
+        new RichStringModel(")", new ThemeColorId(ColorIds.REPackageSource))
       };
 
       IconModel iconModel = iconHostBase.Transform(IssueType.IconId());

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using DPA.Core.Actions;
-using DPA.Core.Actions.Impl;
 using DPA.Core.DataCollector;
 using DPA.Core.Model;
+using DPA.Core.Model.Issues;
 using DPA.Core.Presentation;
 using DPA.Core.Presentation.Impl;
 using DPA.Core.Processing;
@@ -18,7 +18,6 @@ using JetBrains.Application.Help;
 using JetBrains.Application.UI.ActionsRevised.Loader;
 using JetBrains.Application.UI.Help;
 using JetBrains.Application.UI.Options.OptionsDialog;
-using JetBrains.Application.UI.Toolbox;
 using JetBrains.Application.Threading;
 using JetBrains.DataFlow;
 using JetBrains.DocumentModel;
@@ -40,9 +39,7 @@ using JetBrains.DPA.Ide.Core.DpaPresentationScope;
 using JetBrains.DPA.Ide.Core.FrontendControllerScope;
 using JetBrains.DPA.Ide.Core.SolutionComponents;
 using JetBrains.DPA.Ide.Core.Utlis;
-using DPA.Core.Util.Text;
 using JetBrains.Diagnostics;
-using JetBrains.ReSharper.Host.Features.TextControls;
 
 namespace JetBrains.DPA.Ide.Core.Presentation {
   [UsedImplicitly]
@@ -193,14 +190,14 @@ namespace JetBrains.DPA.Ide.Core.Presentation {
     /// </summary>
     protected override GridIssueNode GetIssueNode(Issue issue) {
       switch (issue.Type) {
-        case IssueType.SqlCommand:
+        case IssueType.SqlCommandCount:
           return new SqlCommandCountIssueNode((Issue<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>)issue);
-        case IssueType.SqlRecord:
+        case IssueType.SqlRecordCount:
           return new SqlRecordCountIssueNode((Issue<SqlCommandTextIssuePayload, SqlRecordCountOccurrencePayload>)issue);
-        case IssueType.SqlConnection:
+        case IssueType.SqlConnectionCount:
           return new SqlConnectionCountIssueNode(
             (Issue<SqlConnectionStringIssuePayload, TotalCountOccurrencePayload>)issue);
-        case IssueType.SqlDuration:
+        case IssueType.SqlCommandDuration:
           return new SqlCommandDurationIssueNode((Issue<SqlCommandTextIssuePayload, DurationOccurrencePayload>)issue);
         default:
           // Only the four SQL issue types are listed in IssueTypes, so any other type reaching

@@ -5,6 +5,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using DPA.Core.Processing.Impl;
+using DPA.Core.Session;
+using DPA.Core.ShellComponents;
+using DPA.Core.SolutionComponents;
+using JetBrains.Application.UI.Components;
+using JetBrains.DPA.Ide.Core.Actions;
+using JetBrains.DPA.Ide.Core.Presentation;
+using JetBrains.ReSharper.Resources.Shell;
 using BeatyBit.Armature;
 using BeatyBit.Armature.Core;
 using DPA.Core.DataCollector;
@@ -37,7 +46,7 @@ namespace Host.Jobs
   {
     public string Name => "dpa-ide";
 
-    public string Usage => "<folder>: the DPA plug-ins for the solution in the folder; the status indicator follows the issues a run finds";
+    public string Usage => "<folder>: the DPA plug-ins for the solution in the folder; the status indicator and the issue tool windows follow the issues a run finds, and the grid's actions change them";
 
     public int Run(string[] args)
     {
@@ -53,7 +62,20 @@ namespace Host.Jobs
         var model = RunIndicator(definition.Lifetime, frontend);
         StartBackend(definition.Lifetime, model);
         var issues = (FedIssues) Builder.Build<ICodebaseFilterService>();
+        var solution = DpaIdeToolWindows.Register(definition.Lifetime, Builder,
+          new SolutionStatistics(System.Reflection.DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>()));
+        issues.Follow(definition.Lifetime, solution.GetComponent<FilterSettings>().FilterState);
+        var allocations = Builder.Build<AllocationIssuesToolWindow>();
+        var sql = Builder.Build<SqlIssuesToolWindow>();
         issues.Run((1, IssueType.AllocationLoh), (2, IssueType.AllocationClosure), (3, IssueType.SqlCommandCount));
+        DpaIdeToolWindows.Print("allocation tool window", allocations);
+        DpaIdeToolWindows.Print("SQL tool window", sql);
+        DpaIdeToolWindows.Execute(new(new CopySummaryAction()), solution, allocations, new IssueId(2));
+        Console.WriteLine("clipboard:\n" + Shell.Instance.GetComponent<Clipboard>().Text);
+        DpaIdeToolWindows.Execute(new(new ExcludeByMethodAction()), solution, allocations, new IssueId(2));
+        DpaIdeToolWindows.Print("allocation tool window", allocations);
+        DpaIdeToolWindows.Execute(new(new MarkAsFixedAction()), solution, sql, new IssueId(3));
+        DpaIdeToolWindows.Print("SQL tool window", sql);
         issues.Fix(1, 2, 3);
       }
       return 0;
@@ -132,12 +154,23 @@ namespace Host.Jobs
       public IAsyncDataProvider<ProcessingState> State => myState;
       public IReadonlyProperty<bool> HostIsRunning { get; } = new ViewableProperty<bool>(true);
 
+      private FilterState myFilter = new(new List<IssueFilter>(), new List<IssueFilter>());
+
+      // As the filter service does: an issue outside the solution's filters is no longer active.
+      public void Follow(Lifetime lifetime, IReadonlyProperty<FilterState> filter) => filter.Advise(lifetime, state =>
+      {
+        myFilter = state;
+        foreach (var issue in myIssues.Values.Where(issue => !IssuesFilterLogic.PassFilter(state, issue)).ToList())
+          myIssues.Remove(issue.IssueId);
+      });
+
       public void Run(params (long Id, IssueType Type)[] found)
       {
         Console.WriteLine("run started");
         myState.Value = ProcessingState.Processing;
         foreach (var (id, type) in found)
-          myIssues.Add(new IssueId(id), NewIssue(id, type));
+          if (NewIssue(id, type) is var issue && IssuesFilterLogic.PassFilter(myFilter, issue))
+            myIssues.Add(new IssueId(id), issue);
         Console.WriteLine($"run finished with {found.Length} issues");
         myState.Value = ProcessingState.Ready;
       }
@@ -148,17 +181,19 @@ namespace Host.Jobs
         Console.WriteLine($"{ids.Length} issues fixed");
       }
 
-      private static Issue NewIssue(long id, IssueType type)
+      private static Issue NewIssue(long id, IssueType issueType)
       {
         var session = new SessionInfo(new SessionId(1), "App", "/app/App.dll", DateTime.UtcNow);
-        var stack = new StackTrace(new StackTraceId(id), Array.Empty<StackFrame>());
-        if (type == IssueType.SqlCommandCount)
+        var (type, method) = id switch { 1 => ("Shop.OrderService", "Report"), 2 => ("Shop.OrderService", "Total"), _ => ("Shop.OrderRepository", "Load") };
+        var stack = new StackTrace(new StackTraceId(id), new[] { new StackFrame(new Method(new Module("Shop.dll"), new MethodNameParts(type, method, "")),
+          new SequencePoint(new SequencePointId(id), new[] { new DocumentPosition(10, 5, 10, 40) }, new Document("/shop/" + type + ".cs", Guid.Empty, null)), 0) });
+        if (issueType == IssueType.SqlCommandCount)
         {
           var count = new Occurrence<TotalCountOccurrencePayload>(new OccurrenceId(id), new TotalCountOccurrencePayload(40), session);
-          return new Issue<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>(new IssueId(id), type, new SqlCommandTextIssuePayload("SELECT * FROM Orders"), count, count, count, stack);
+          return new Issue<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>(new IssueId(id), issueType, new SqlCommandTextIssuePayload("SELECT * FROM Orders"), count, count, count, stack);
         }
         var amount = new Occurrence<AllocationOccurrencePayload>(new OccurrenceId(id), new AllocationOccurrencePayload(2_097_152), session);
-        return new Issue<AllocationIssuePayload, AllocationOccurrencePayload>(new IssueId(id), type, new AllocationIssuePayload("System.Byte[]"), amount, amount, amount, stack);
+        return new Issue<AllocationIssuePayload, AllocationOccurrencePayload>(new IssueId(id), issueType, new AllocationIssuePayload("System.Byte[]"), amount, amount, amount, stack);
       }
 
       public void Reanalyze() { }

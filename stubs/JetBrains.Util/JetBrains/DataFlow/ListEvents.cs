@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
 
@@ -55,6 +56,21 @@ namespace JetBrains.DataFlow
     }
 
     public void RemoveAt(int index) => Remove(this[index]);
+
+    /// <summary>
+    /// The item's index in the list sorted by the comparison, or the bitwise complement of where it would go.
+    /// </summary>
+    public int BinarySearch(T item, Comparison<T> compare)
+    {
+      lock (myItems) return myItems.BinarySearch(item, Comparer<T>.Create(compare));
+    }
+
+    public int RemoveAll(Predicate<T> match)
+    {
+      var removed = ToArray().Where(item => match(item)).ToList();
+      foreach (var item in removed) Remove(item);
+      return removed.Count;
+    }
 
     public void Clear()
     {

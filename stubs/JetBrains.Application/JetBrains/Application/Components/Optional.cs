@@ -12,5 +12,7 @@ public readonly struct Optional<T> where T : class
 
   public bool IsNotNull => CanBeNull != null;
 
+  public static Optional<T> Null => default;
+
   public T NotNull => CanBeNull ?? throw new System.InvalidOperationException($"No component of type {typeof(T)}");
 }

@@ -30,4 +30,5 @@ public sealed class HelpId
   public const string dotTracePreferences = "Profiler_Preferences";
   public const string DpaHelpFiltering = "Dpa_Filtering";
   public const string DpaIssuesToolWindow = "Dpa_IssuesToolWindow";
+  public const string Dpa_Sql = "Dpa_Sql";
 }

@@ -14,4 +14,6 @@ public class GroupingEvents
   public GroupingEvents this[Rgc guard] => this;
 
   public GroupingEvent CreateEvent(Lifetime lifetime, string name, TimeSpan waitTime, Action? action) => new(lifetime, name, waitTime, action);
+
+  public GroupingEvent CreateEvent(Lifetime lifetime, string name, TimeSpan waitTime) => new(lifetime, name, waitTime, null);
 }

@@ -8,7 +8,7 @@ using JetBrains.UI.RichText;
 
 namespace JetBrains.IDE.UI.Extensions;
 
-public static class BeControls
+public static partial class BeControls
 {
   public static BeControl GetLinkButton(string text, Lifetime lifetime, System.Action onClick) => new BeLink(text, onClick);
 

@@ -5,7 +5,7 @@ using JetBrains.Rider.Model.UIAutomation;
 
 namespace JetBrains.IDE.UI.Extensions;
 
-public static class BeCreationExtensions
+public static partial class BeCreationExtensions
 {
   public static BeLabel GetBeLabel(string text) => new(text);
 

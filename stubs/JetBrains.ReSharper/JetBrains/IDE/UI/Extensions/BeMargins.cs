@@ -6,4 +6,8 @@ namespace JetBrains.IDE.UI.Extensions;
 public static class BeMargins
 {
   public static BeMargin Create(int left, int top, int right, int bottom) => new(new BeUnit(left), new BeUnit(top), new BeUnit(right), new BeUnit(bottom));
+
+  public static BeMargin Create(BeMarginType type, MarginSize marginLeft = MarginSize.Small, MarginSize marginTop = MarginSize.Small,
+    MarginSize marginRight = MarginSize.Small, MarginSize marginBottom = MarginSize.Small) =>
+    new(new BeUnit((int) marginLeft), new BeUnit((int) marginTop), new BeUnit((int) marginRight), new BeUnit((int) marginBottom));
 }

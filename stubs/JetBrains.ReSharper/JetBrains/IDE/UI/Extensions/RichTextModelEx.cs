@@ -7,7 +7,7 @@ using JetBrains.UI.RichText;
 
 namespace JetBrains.IDE.UI.Extensions;
 
-public static class RichTextModelEx
+public static partial class RichTextModelEx
 {
   public static RichTextModel ToModelRichText(this RichText text) => new(new List<RichStringModel> { new(text.Text) });
 

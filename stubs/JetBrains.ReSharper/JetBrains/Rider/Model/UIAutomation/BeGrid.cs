@@ -17,5 +17,27 @@ public class BeGrid : BeControl
 
   public IReadOnlyList<BeControl> Children => myChildren;
 
-  public void AddElement(BeControl control) => myChildren.Add(control);
+  public BeGrid AddElement(BeControl control)
+  {
+    myChildren.Add(control);
+    return this;
+  }
+
+  public BeGrid AddElement(BeControl control, BeSizingType sizing)
+  {
+    myChildren.Add(control);
+    return this;
+  }
+
+  public BeGrid AddElements(params BeControl[] controls)
+  {
+    myChildren.AddRange(controls);
+    return this;
+  }
+
+  public BeGrid AddElements(params (BeControl Control, BeSizingType Sizing)[] controls)
+  {
+    foreach (var (control, _) in controls) myChildren.Add(control);
+    return this;
+  }
 }

@@ -5,4 +5,6 @@ namespace JetBrains.Rider.Model.UIAutomation;
 public enum BeMarginType
 {
   Small,
+  Margin,
+  AlphaTop,
 }

@@ -6,5 +6,11 @@ public enum BeSizingType
 {
   FIT,
   STAR,
-  Auto
+  Auto,
+  Star,
+  Fill,
+  Main,
+  Measure,
+  Minimum,
+  Content
 }

@@ -8,10 +8,9 @@ public class BeToggleButton : BeControl
   public BeToggleButton(BeControl label, string tooltip)
   {
     Label = label;
-    Tooltip = tooltip;
+    Tooltip.Value = tooltip;
   }
 
   public BeControl Label { get; }
-  public string Tooltip { get; }
   public IViewableProperty<bool> IsChecked { get; } = new ViewableProperty<bool>(false);
 }

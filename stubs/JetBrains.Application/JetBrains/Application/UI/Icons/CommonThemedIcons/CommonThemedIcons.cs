@@ -1,0 +1,23 @@
+// Stands in for the host platform's common icons.
+using JetBrains.Application.Icons.CompiledIconsCs;
+using JetBrains.UI.Icons;
+
+namespace JetBrains.Application.UI.Icons.CommonThemedIcons;
+
+public sealed class CommonThemedIcons
+{
+  public sealed class AIOptions16 : CompiledIconCsClass
+  {
+    public static IconId Id = new CompiledIconCsId(typeof(AIOptions16));
+  }
+
+  public sealed class Previous : CompiledIconCsClass
+  {
+    public static IconId Id = new CompiledIconCsId(typeof(Previous));
+  }
+
+  public sealed class Next : CompiledIconCsClass
+  {
+    public static IconId Id = new CompiledIconCsId(typeof(Next));
+  }
+}

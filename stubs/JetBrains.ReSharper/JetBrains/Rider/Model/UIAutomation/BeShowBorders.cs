@@ -1,0 +1,8 @@
+// Stands in for the IDE's UI model of which borders a grid draws.
+namespace JetBrains.Rider.Model.UIAutomation;
+
+public enum BeShowBorders
+{
+  None,
+  Rows,
+}

@@ -192,7 +192,7 @@ namespace Host.Jobs
           var count = new Occurrence<TotalCountOccurrencePayload>(new OccurrenceId(id), new TotalCountOccurrencePayload(40), session);
           return new Issue<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>(new IssueId(id), issueType, new SqlCommandTextIssuePayload("SELECT * FROM Orders"), count, count, count, stack);
         }
-        var amount = new Occurrence<AllocationOccurrencePayload>(new OccurrenceId(id), new AllocationOccurrencePayload(2_097_152), session);
+        var amount = new Occurrence<AllocationOccurrencePayload>(new OccurrenceId(id), new AllocationOccurrencePayload(id * 1_048_576), session);
         return new Issue<AllocationIssuePayload, AllocationOccurrencePayload>(new IssueId(id), issueType, new AllocationIssuePayload("System.Byte[]"), amount, amount, amount, stack);
       }
 

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using BeatyBit.Armature;
+using DPA.Core.Model;
+using DPA.Core.Model.Id;
+using DPA.Core.Processing;
+using DPA.Core.ShellComponents;
+using DPA.Core.SolutionComponents;
+using Host.Jobs;
+using JetBrains.Application.UI.Components;
+using JetBrains.DPA.Ide.Core.Actions;
+using JetBrains.DPA.Ide.Core.Presentation;
+using JetBrains.Lifetimes;
+using JetBrains.ReSharper.Resources.Shell;
+using JetBrains.Rider.Model;
+
+namespace JetBrains.DPA.Ide.Rider.Tests
+{
+  public class IssueToolWindowsTests
+  {
+    private static (DpaIdeJob.FedIssues, JetBrains.ProjectModel.HostSolution, AllocationIssuesToolWindow, SqlIssuesToolWindow) Start(Lifetime lifetime)
+    {
+      var job = new DpaIdeJob();
+      job.RunIndicator(lifetime, new List<StatusBarInfo>());
+      var issues = (DpaIdeJob.FedIssues) job.Builder.Build<ICodebaseFilterService>();
+      var solution = DpaIdeToolWindows.Register(lifetime, job.Builder,
+        new SolutionStatistics(DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>()));
+      issues.Follow(lifetime, solution.GetComponent<FilterSettings>().FilterState);
+      return (issues, solution, job.Builder.Build<AllocationIssuesToolWindow>(), job.Builder.Build<SqlIssuesToolWindow>());
+    }
+
+    private static long[] Rows(IssuesToolWindowBase window) =>
+      DpaIdeToolWindows.Grid(window).Rows.Select(row => long.Parse(((GridIssueNode) row.Node).IssueId.ToString())).ToArray();
+
+    [Fact]
+    public void ToolWindowsShowTheirIssuesAndTheGridsActionsChangeThem()
+    {
+      using var definition = new LifetimeDefinition();
+      var (issues, solution, allocations, sql) = Start(definition.Lifetime);
+      issues.Run((1, IssueType.AllocationLoh), (2, IssueType.AllocationClosure), (3, IssueType.SqlCommandCount));
+      // The larger allocation first; each window takes only its own issue types.
+      Assert.Equal(new long[] { 2, 1 }, Rows(allocations));
+      Assert.Equal(new long[] { 3 }, Rows(sql));
+
+      DpaIdeToolWindows.Execute(new(new CopySummaryAction()), solution, allocations, new IssueId(2));
+      Assert.Contains("2.0 MB", Shell.Instance.GetComponent<Clipboard>().Text);
+
+      DpaIdeToolWindows.Execute(new(new ExcludeByMethodAction()), solution, allocations, new IssueId(2));
+      Assert.Equal(new long[] { 1 }, Rows(allocations));
+
+      DpaIdeToolWindows.Execute(new(new MarkAsFixedAction()), solution, sql, new IssueId(3));
+      Assert.Empty(Rows(sql));
+    }
+
+    [Fact]
+    public void IssuesRemovedFromTheRunLeaveTheWindowAndNewOnesKeepItsOrder()
+    {
+      using var definition = new LifetimeDefinition();
+      var (issues, _, allocations, _) = Start(definition.Lifetime);
+      issues.Run((1, IssueType.AllocationLoh), (3, IssueType.AllocationTopSoh));
+      issues.Run((2, IssueType.AllocationClosure));
+      Assert.Equal(new long[] { 3, 2, 1 }, Rows(allocations));
+
+      issues.Fix(2);
+      Assert.Equal(new long[] { 3, 1 }, Rows(allocations));
+    }
+  }
+}

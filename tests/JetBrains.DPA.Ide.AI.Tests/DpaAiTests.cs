@@ -38,6 +38,22 @@ public class DpaAiTests
   }
 
   [Fact]
+  public void ExplainHandsTheIssuesPromptAndCodeToTheChatAndUnknownCodeNothing()
+  {
+    using var definition = new LifetimeDefinition();
+    var (_, solution) = DpaAiJob.Start(definition.Lifetime, Folder, DpaAiJob.IdeZones);
+    var chat = solution.GetComponent<ChatToolWindowHost>();
+    DpaAiJob.Attach(solution, new StackTrace(DpaAiJob.StackOf(Folder)));
+    var (_, _, message) = Assert.Single(chat.Sessions);
+    Assert.Contains("Allocated closure type", message.UserMessage);
+    Assert.Contains("at Shop.OrderService.Total", message.SystemPrompt);
+    Assert.Contains(message.Attachments, attachment => attachment.Path.EndsWith("OrderService.cs") && attachment.Text.Contains("CLOSURE_STARTS_HERE"));
+
+    DpaAiJob.Attach(solution, new StackTrace([DpaAiJob.StackOf(Folder)[2]]));
+    Assert.Single(chat.Sessions);
+  }
+
+  [Fact]
   public void StackFramesCodeIsAttachedWithMarksAndUnknownCodeGivesNone()
   {
     using var definition = new LifetimeDefinition();

@@ -16,7 +16,10 @@ using JetBrains.Application.Threading;
 using JetBrains.Application.UI.Actions.ActionManager;
 using JetBrains.DocumentModel;
 using JetBrains.DPA.Ide.AI.Actions;
+using JetBrains.DPA.Ide.Core;
 using JetBrains.DPA.Ide.Core.FrontendControllerScope;
+using JetBrains.DPA.Ide.Core.Presentation;
+using DPA.Core.Model.Issues;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ReSharper.Feature.Services.AI;
@@ -83,20 +86,24 @@ namespace Host.Jobs
     }
 
     /// <summary>
-    /// The code ranges of the stack's frames in the solution's files and the attachments made of them, as 025's explain action
-    /// takes them (its prompt builder waits for 037's issue nodes); no attachments is the part's not-found case.
+    /// The "explain with AI" of a closure allocation issue with the stack, as the issue tool window's button asks 025's assistant:
+    /// the prompt with the code ranges of the stack's frames goes to the chat stand-in, or the part's not-found text shows.
     /// </summary>
     public static void Attach(HostSolution solution, StackTrace stackTrace)
     {
-      var (frames, ranges, resolved) = DpaAiAttachments.SelectCodeRanges(solution, stackTrace, solution.GetComponent<FqnNavigator>(), new ModifiedRangeStorage(solution.Locks));
-      Console.WriteLine($"Frames in the solution's code: {frames.Length} (top frame resolved: {resolved})");
-      foreach (var range in ranges)
-        Console.WriteLine($"  {range.SourceFile.Name}: {string.Join(", ", range.TextRanges.Select(r => $"\"{range.SourceFile.Document.GetText(r)}\""))}");
-      var attachments = DpaAiAttachments.FindByStacktrace(ranges, solution.GetComponent<ICodeSetProvider>(), 0);
-      if (attachments.Length == 0)
-        Console.WriteLine($"Message box \"{DPA.Core.Resources.Strings.AiAssistant_CodeNotFoundTitle}\": {DPA.Core.Resources.Strings.AiAssistant_CodeNotFoundMsg}");
-      foreach (var attachment in attachments)
-        Console.WriteLine($"Attachment {attachment.Path}:{attachment.Text}");
+      var session = new SessionInfo(new SessionId(1), "Shop", "/shop/Shop.dll", DateTime.UtcNow);
+      var occurrence = new Occurrence<AllocationOccurrencePayload>(new OccurrenceId(1), new AllocationOccurrencePayload(3_145_728), session);
+      var issue = new Issue<AllocationIssuePayload, AllocationOccurrencePayload>(new IssueId(1), IssueType.AllocationClosure,
+        new AllocationIssuePayload("Shop.OrderService+<>c__DisplayClass2_0"), occurrence, occurrence, occurrence, stackTrace);
+      var chat = solution.GetComponent<ChatToolWindowHost>();
+      var asked = chat.Sessions.Count;
+      solution.GetComponent<IDpaAiAssistant>().Ask(new AllocationIssueNode(issue), new ModifiedRangeStorage(solution.Locks));
+      foreach (var (_, _, message) in chat.Sessions.Skip(asked))
+      {
+        Console.WriteLine($"Chat: user message:\n{message.UserMessage}\nChat: system prompt ({message.SystemPrompt.Length} chars):\n{message.SystemPrompt}");
+        foreach (var attachment in message.Attachments)
+          Console.WriteLine($"Chat: attachment {attachment.Path}:{attachment.Text}");
+      }
     }
 
     /// <summary>The stack of the closure allocated in the sample's OrderService.Total, called from Report, with the frames' places in the source.</summary>

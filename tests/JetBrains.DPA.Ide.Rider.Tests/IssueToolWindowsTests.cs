@@ -2,11 +2,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using BeatyBit.Armature;
+using BeatyBit.Armature.Core;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
 using DPA.Core.Processing;
 using DPA.Core.ShellComponents;
+using DPA.Core.Settings;
 using DPA.Core.SolutionComponents;
+using JetBrains.Application.Settings;
 using Host.Jobs;
 using JetBrains.Application.UI.Components;
 using JetBrains.DPA.Ide.Core.Actions;
@@ -19,7 +22,7 @@ namespace JetBrains.DPA.Ide.Rider.Tests
 {
   public class IssueToolWindowsTests
   {
-    private static (DpaIdeJob.FedIssues, JetBrains.ProjectModel.HostSolution, AllocationIssuesToolWindow, SqlIssuesToolWindow) Start(Lifetime lifetime)
+    private static (DpaIdeJob.FedIssues, JetBrains.ProjectModel.HostSolution, AllocationIssuesToolWindow, SqlIssuesToolWindow, Builder) Start(Lifetime lifetime)
     {
       var job = new DpaIdeJob();
       job.RunIndicator(lifetime, new List<StatusBarInfo>());
@@ -27,7 +30,7 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       var solution = DpaIdeToolWindows.Register(lifetime, job.Builder,
         new SolutionStatistics(DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>()));
       issues.Follow(lifetime, solution.GetComponent<FilterSettings>().FilterState);
-      return (issues, solution, job.Builder.Build<AllocationIssuesToolWindow>(), job.Builder.Build<SqlIssuesToolWindow>());
+      return (issues, solution, job.Builder.Build<AllocationIssuesToolWindow>(), job.Builder.Build<SqlIssuesToolWindow>(), job.Builder);
     }
 
     private static long[] Rows(IssuesToolWindowBase window) =>
@@ -37,7 +40,7 @@ namespace JetBrains.DPA.Ide.Rider.Tests
     public void ToolWindowsShowTheirIssuesAndTheGridsActionsChangeThem()
     {
       using var definition = new LifetimeDefinition();
-      var (issues, solution, allocations, sql) = Start(definition.Lifetime);
+      var (issues, solution, allocations, sql, _) = Start(definition.Lifetime);
       issues.Run((1, IssueType.AllocationLoh), (2, IssueType.AllocationClosure), (3, IssueType.SqlCommandCount));
       // The larger allocation first; each window takes only its own issue types.
       Assert.Equal(new long[] { 2, 1 }, Rows(allocations));
@@ -57,13 +60,29 @@ namespace JetBrains.DPA.Ide.Rider.Tests
     public void IssuesRemovedFromTheRunLeaveTheWindowAndNewOnesKeepItsOrder()
     {
       using var definition = new LifetimeDefinition();
-      var (issues, _, allocations, _) = Start(definition.Lifetime);
+      var (issues, _, allocations, _, _) = Start(definition.Lifetime);
       issues.Run((1, IssueType.AllocationLoh), (3, IssueType.AllocationTopSoh));
       issues.Run((2, IssueType.AllocationClosure));
       Assert.Equal(new long[] { 3, 2, 1 }, Rows(allocations));
 
       issues.Fix(2);
       Assert.Equal(new long[] { 3, 1 }, Rows(allocations));
+    }
+  
+    [Fact]
+    public void ThresholdStoredByTheOptionsPageReachesTheBackendThroughTheSetter()
+    {
+      using var definition = new LifetimeDefinition();
+      var (issues, _, allocations, _, builder) = Start(definition.Lifetime);
+      issues.Run((1, IssueType.AllocationLoh), (2, IssueType.AllocationClosure));
+      var (_, backend) = DpaIdeSettings.Connect(definition.Lifetime, builder);
+      issues.FollowThresholds(definition.Lifetime, backend);
+      Assert.Equal(50L * 1024 * 1024, backend.Thresholds.Value[IssueType.AllocationLoh]);
+
+      builder.Build<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide)
+        .SetIndexedValue(DpaSettings.ThresholdsExpr, IssueType.AllocationLoh, 1_572_864L);
+      Assert.Equal(1_572_864L, backend.Thresholds.Value[IssueType.AllocationLoh]);
+      Assert.Equal(new long[] { 2 }, Rows(allocations));
     }
   }
 }

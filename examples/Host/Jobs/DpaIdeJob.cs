@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DPA.Core.Presentation;
 using DPA.Core.Processing.Impl;
 using DPA.Core.Session;
 using DPA.Core.ShellComponents;
@@ -76,6 +77,14 @@ namespace Host.Jobs
         DpaIdeToolWindows.Print("allocation tool window", allocations);
         DpaIdeToolWindows.Execute(new(new MarkAsFixedAction()), solution, sql, new IssueId(3));
         DpaIdeToolWindows.Print("SQL tool window", sql);
+        var (_, backend) = DpaIdeSettings.Connect(definition.Lifetime, Builder);
+        issues.FollowThresholds(definition.Lifetime, backend);
+        Console.WriteLine($"backend LOH threshold: {backend.Thresholds.Value[IssueType.AllocationLoh]} bytes");
+        // The memory allocations options page stores a lower LOH threshold in the solution's settings.
+        Builder.Build<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide)
+          .SetIndexedValue(DPA.Core.Settings.DpaSettings.ThresholdsExpr, IssueType.AllocationLoh, 1_572_864L);
+        Console.WriteLine($"options page: LOH threshold 1.5 MB -> backend LOH threshold: {backend.Thresholds.Value[IssueType.AllocationLoh]} bytes");
+        DpaIdeToolWindows.Print("allocation tool window", allocations);
         issues.Fix(1, 2, 3);
       }
       return 0;
@@ -163,6 +172,19 @@ namespace Host.Jobs
         foreach (var issue in myIssues.Values.Where(issue => !IssuesFilterLogic.PassFilter(state, issue)).ToList())
           myIssues.Remove(issue.IssueId);
       });
+
+      // As the backend's issues over threshold: a type's threshold raised above an issue's metric drops the issue.
+      public void FollowThresholds(Lifetime lifetime, IThresholdSettings thresholds)
+      {
+        IReadOnlyDictionary<IssueType, long> last = null;
+        thresholds.Thresholds.Advise(lifetime, current =>
+        {
+          foreach (var issue in myIssues.Values.Where(issue => last != null && current.TryGetValue(issue.Type, out var threshold) &&
+                     (!last.TryGetValue(issue.Type, out var before) || before != threshold) && issue.LastOccurrence.Metric < threshold).ToList())
+            myIssues.Remove(issue.IssueId);
+          last = current;
+        });
+      }
 
       public void Run(params (long Id, IssueType Type)[] found)
       {

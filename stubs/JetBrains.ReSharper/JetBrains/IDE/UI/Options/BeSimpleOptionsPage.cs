@@ -64,6 +64,8 @@ public class BeSimpleOptionsPage
 
   public BeControl AddSpacer() => AddControl(new BeLabel(""));
 
+  public BeControl AddLinkButton(string id, string text, System.Action onClick) => AddControl(BeControls.GetLinkButton(text, Lifetime, onClick));
+
   /// <summary>
   /// Words the options search finds this page by.
   /// </summary>

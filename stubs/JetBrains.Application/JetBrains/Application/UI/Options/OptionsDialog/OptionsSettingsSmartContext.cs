@@ -12,7 +12,7 @@ public class OptionsSettingsSmartContext : IContextBoundSettingsStore
 
   public OptionsSettingsSmartContext(IContextBoundSettingsStore store) => myStore = store;
 
-  public object StoreOptionsTransactionContext => myStore;
+  public IContextBoundSettingsStore StoreOptionsTransactionContext => myStore;
 
   public IContextBoundSettingsStore StoreUnchangedSnapshotContext => myStore;
 

@@ -1,0 +1,12 @@
+namespace DPA.Core
+{
+  /// <summary>
+  /// The help topics of the analysis' options pages.
+  /// </summary>
+  public static class DpaHelpIds
+  {
+    public const string MemoryAllocationsId = "Dpa_MemoryAllocations_Options";
+    public const string SqlId = "Dpa_Sql_Options";
+    public const string ProfilingOptionsDebuggingId = "Dpa_Options_Debugging";
+  }
+}

@@ -1,0 +1,18 @@
+namespace DPA.Core.resources.DpaCore.ThemedIcons
+{
+  /// <summary>
+  /// The icons of the analysis' options pages.
+  /// </summary>
+  public sealed partial class DpaCoreThemedIcons
+  {
+    public sealed class MemoryAllocation : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
+    {
+      public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(MemoryAllocation));
+    }
+
+    public sealed class Sql : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
+    {
+      public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(Sql));
+    }
+  }
+}

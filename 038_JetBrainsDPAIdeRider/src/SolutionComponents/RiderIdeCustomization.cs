@@ -37,7 +37,7 @@ namespace JetBrains.DPA.Ide.Rider.SolutionComponents
       protected override ActionDescriptionModel TransformAction(IActionDefWithId actionWithId)
       {
         if (actionWithId.ActionId == ActionDefEx.GetActionId<NavigateToMethodAction>(myActionDefs))
-          return Override(actionWithId, shortcut: "F4");
+          return Override(actionWithId, shortcutText: "F4");
         return base.TransformAction(actionWithId);
       }
     }

@@ -9,4 +9,7 @@ public class HelpSystem
   public void ShowProductHelp(HelpId helpId, string anchor = "")
   {
   }
+
+  // The topic the keyword names, or the product's help when it names none.
+  public static void TryShowHelpOrFallbackToProductHelp(HelpSystem helpSystem, string keyword) => helpSystem.ShowProductHelp(keyword);
 }

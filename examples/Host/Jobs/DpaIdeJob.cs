@@ -1,7 +1,8 @@
 // Plays the IDE for the DPA plug-ins (037, 038): registers their presentation scope's indicator components as the
 // scope configurators do, binds the solution's DpaModel, and plays the frontend's side of it (prints the status bar
 // it is sent), and starts the backend process (040) through 037's starter; 040's Main is still out, so the process
-// ends in Error and the issues a run finds are fed in-process.
+// ends in Error and the issues a run finds are fed in-process. 037's issue tool windows show them (DpaIdeToolWindows),
+// and a threshold the options page stores reaches the backend's model through 037's setter (DpaIdeSettings).
 using System;
 using System.Collections.Generic;
 using System.IO;

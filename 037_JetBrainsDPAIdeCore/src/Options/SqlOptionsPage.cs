@@ -9,19 +9,15 @@ using JetBrains.Application.BuildScript.Application;
 using JetBrains.Application.BuildScript.Application.Zones;
 using JetBrains.Application.Help;
 using JetBrains.Application.Settings.Calculated.Interface;
-using JetBrains.Application.Shortcuts.OpenBrowserHelper;
 using JetBrains.Application.StdApplicationUI;
 using JetBrains.Application.Threading;
 using JetBrains.Application.UI.Help;
 using JetBrains.Application.UI.Options;
 using JetBrains.Application.UI.Options.OptionsDialog;
-using JetBrains.Application.UI.Validation;
 using JetBrains.IDE.UI;
-using JetBrains.IDE.UI.Components;
 using JetBrains.IDE.UI.Options;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
-using JetBrains.UI.ActionSystem.ActionsRevised.Custom;
 
 namespace JetBrains.DPA.Ide.Core.Options
 {

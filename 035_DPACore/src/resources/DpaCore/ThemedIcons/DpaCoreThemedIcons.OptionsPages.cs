@@ -10,6 +10,11 @@ namespace DPA.Core.resources.DpaCore.ThemedIcons
       public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(MemoryAllocation));
     }
 
+    public sealed class Asp : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
+    {
+      public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(Asp));
+    }
+
     public sealed class Sql : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
     {
       public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(Sql));

@@ -31,4 +31,5 @@ public sealed class HelpId
   public const string DpaHelpFiltering = "Dpa_Filtering";
   public const string DpaIssuesToolWindow = "Dpa_IssuesToolWindow";
   public const string Dpa_Sql = "Dpa_Sql";
+  public const string DpaAspAnalysisSettings = "Dpa_Asp_Options";
 }

@@ -28,4 +28,8 @@ public sealed class HelpId
   public const string DotCover_GeneralSettings = "Coverage_General";
   public const string dotTrace = "Profiler";
   public const string dotTracePreferences = "Profiler_Preferences";
+  public const string DpaHelpFiltering = "Dpa_Filtering";
+  public const string DpaIssuesToolWindow = "Dpa_IssuesToolWindow";
+  public const string Dpa_Sql = "Dpa_Sql";
+  public const string DpaAspAnalysisSettings = "Dpa_Asp_Options";
 }

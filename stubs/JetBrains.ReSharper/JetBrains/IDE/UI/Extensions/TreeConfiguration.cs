@@ -1,6 +1,7 @@
-// Stands in for the IDE's description of a tree grid (columns, selection, borders, context menu); the frontend draws it.
+// Stands in for the IDE's description of a tree grid (columns, selection, borders, throttled updates, context menu); the frontend draws it.
 using System;
 using System.Collections.Generic;
+using JetBrains.Application.Threading;
 using JetBrains.IDE.UI.Extensions.Properties;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model.UIAutomation;
@@ -17,14 +18,24 @@ public class TreeConfiguration
     Selection = selection;
   }
 
+  public TreeConfiguration(BeTreeSelection selection, ChildOffsetSize childOffset, bool showRoot, BeShowBorders borders, object? contextMenu = null)
+    : this(Array.Empty<(string, BeUnitSize, BeAlignment)>(), selection, childOffset, false, borders, showRoot)
+  {
+  }
+
   public IReadOnlyList<(string Header, BeUnitSize Width, BeAlignment Alignment)> Columns { get; }
+
   public BeTreeSelection Selection { get; }
-  public string? ContextMenuActionId { get; private set; }
+
+  public string? ContextMenuId { get; private set; }
+
   public string? DefaultActionId { get; private set; }
 
-  public TreeConfiguration WithContextMenu(ActionGroupHost actionHost, string contextMenuActionId, string defaultActionId)
+  public TreeConfiguration EnableThrottling(Func<Lifetime, GroupingEvent> createEvent) => this;
+
+  public TreeConfiguration WithContextMenu(ActionGroupHost host, string contextMenuId, string defaultActionId, ActionModelTransformer? transformer = null)
   {
-    ContextMenuActionId = contextMenuActionId;
+    ContextMenuId = contextMenuId;
     DefaultActionId = defaultActionId;
     return this;
   }

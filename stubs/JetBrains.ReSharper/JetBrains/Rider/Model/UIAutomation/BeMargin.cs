@@ -4,7 +4,7 @@ namespace JetBrains.Rider.Model.UIAutomation;
 public record BeMargin(BeUnit Left, BeUnit Top, BeUnit Right, BeUnit Bottom)
 {
   public BeMargin(BeMarginItem left, BeMarginItem top, BeMarginItem right, BeMarginItem bottom)
-    : this(new BeUnit(left.Value), new BeUnit(top.Value), new BeUnit(right.Value), new BeUnit(bottom.Value))
+    : this(new BeUnit(left.Size), new BeUnit(top.Size), new BeUnit(right.Size), new BeUnit(bottom.Size))
   {
   }
 }

@@ -6,4 +6,6 @@ public enum BeMarginType
 {
   Small,
   Pixels,
+  Margin,
+  AlphaTop,
 }

@@ -1,7 +1,9 @@
-// Stands in for the IDE's UI model of which borders a tree grid draws.
+// Stands in for the IDE's UI model of which borders a grid draws.
 namespace JetBrains.Rider.Model.UIAutomation;
 
 public enum BeShowBorders
 {
-  Outside
+  Outside,
+  None,
+  Rows,
 }

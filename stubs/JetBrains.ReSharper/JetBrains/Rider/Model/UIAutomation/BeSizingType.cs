@@ -8,5 +8,10 @@ public enum BeSizingType
   STAR,
   Auto,
   Fit,
-  Fill
+  Fill,
+  Star,
+  Main,
+  Measure,
+  Minimum,
+  Content
 }

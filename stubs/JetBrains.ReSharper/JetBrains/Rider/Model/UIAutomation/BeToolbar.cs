@@ -7,9 +7,16 @@ public class BeToolbar : BeControl
 {
   private readonly List<BeControl> myItems = new();
 
-  public BeToolbar(BeControl content) => Content = content;
+  public BeToolbar(BeControl? content = null, BeDock dock = BeDock.Top)
+  {
+    Content = content;
+    if (content != null) myItems.Add(content);
+    Dock = dock;
+  }
 
-  public BeControl Content { get; }
+  public BeControl? Content { get; }
+
+  public BeDock Dock { get; }
 
   public IReadOnlyList<BeControl> Items => myItems;
 

@@ -3,5 +3,7 @@ namespace JetBrains.Rider.Model.UIAutomation;
 
 public enum BeTreeSelection
 {
-  None
+  None,
+  Single,
+  Multiple,
 }

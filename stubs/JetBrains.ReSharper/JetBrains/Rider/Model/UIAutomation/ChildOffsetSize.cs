@@ -1,7 +1,9 @@
-// Stands in for the IDE's UI model of a tree grid's child indent.
+// Stands in for the IDE's UI model of how far a tree's child rows are indented.
 namespace JetBrains.Rider.Model.UIAutomation;
 
 public enum ChildOffsetSize
 {
-  None
+  None,
+  Small,
+  Normal,
 }

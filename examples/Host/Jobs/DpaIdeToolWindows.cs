@@ -32,6 +32,7 @@ using JetBrains.DPA.Ide.Core.Presentation;
 using JetBrains.DPA.Ide.Core.SolutionComponents;
 using JetBrains.IDE.UI;
 using JetBrains.IDE.UI.Extensions;
+using JetBrains.IDE.UI.Extensions.Properties;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.DataContext;
@@ -96,7 +97,7 @@ namespace Host.Jobs
       var rows = Grid(window).Rows;
       Console.WriteLine($"{title}: {rows.Count} rows");
       foreach (var row in rows)
-        Console.WriteLine($"  {((GridIssueNode) row.Node).IssueType}: {Text(row.Controls[0])}");
+        Console.WriteLine($"  {((GridIssueNode) row.Node).IssueType}: {Text(row.Cells[0])}");
     }
 
     /// <summary>Selects the grid's row of the issue and runs the action on it, as the grid's context menu does.</summary>

@@ -1,4 +1,4 @@
-// Stands in for the profiler libraries' data pipes combined from many, and subscriptions whose lifetime ends at the next value.
+// Stands in for the profiler libraries' data pipes combined from many.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,16 +12,4 @@ public static class DataPipeSafeEx
 
   public static IDataProvider<TResult> CombineSafe<T1, T2, TResult>(this IDataProvider<T1> first, IDataProvider<T2> second,
     Func<T1, T2, TResult> combine) => first.Combine(second, combine);
-
-  /// <summary>Each value gets a lifetime that ends when the next value comes or the subscription's lifetime ends.</summary>
-  public static void SubscribeWithLifetimeSafe<T>(this IDataProvider<T> source, Lifetime lifetime, Action<Lifetime, T> handler)
-  {
-    LifetimeDefinition? current = null;
-    source.Subscribe(lifetime, value =>
-    {
-      current?.Terminate();
-      current = new LifetimeDefinition(lifetime);
-      handler(current.Lifetime, value);
-    });
-  }
 }

@@ -30,8 +30,6 @@ public static partial class BeControls
 
   public static BeLabel GetHeader(string text) => new(text);
 
-  public static BeGrid GetEmptyGrid(GridOrientation orientation) => new(orientation, new List<BeControl>());
-
   public static BeActionButton GetActionButton(string actionGroupId, string actionId, string id) => new(actionGroupId, actionId);
 
   public static BeToggleButton GetToggleButton(BeControl label, Lifetime lifetime, string tooltip, string id) => new(label, tooltip);

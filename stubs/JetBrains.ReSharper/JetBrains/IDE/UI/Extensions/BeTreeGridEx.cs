@@ -1,9 +1,7 @@
 // Stands in for the IDE's making of a tree grid from a live list: one row per item, built when the item comes and dropped when it goes.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using JetBrains.DataFlow;
-using JetBrains.IDE.UI.Extensions.Properties;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model.UIAutomation;
 
@@ -35,9 +33,4 @@ public static class BeTreeGridEx
     });
     return grid;
   }
-
-  /// <summary>Actions invoked on the grid get the provider's rules for the selected rows' nodes.</summary>
-  public static void RegisterDataRulesProvider<T>(this BeTreeGrid grid, Lifetime lifetime, BeControlsDataRuleProvider rootProvider,
-    BeTreeGridDataRuleProvider<T> provider) =>
-    rootProvider.Register(lifetime, grid, () => provider.GetDataRules(grid.Rows.Where(r => r.Selected.Value).Select(r => (T) r.Node)));
 }

@@ -5,6 +5,7 @@ using JetBrains.Application.DataContext;
 using JetBrains.Collections.Viewable;
 using JetBrains.IDE.UI;
 using JetBrains.IDE.UI.Extensions;
+using JetBrains.IDE.UI.Extensions.Properties;
 using JetBrains.Lifetimes;
 
 namespace JetBrains.Rider.Model.UIAutomation;

@@ -1,5 +1,6 @@
 using System;
 using DPA.Core.DataCollector;
+using ChunkedRingBufferStreamingSection = DPA.Core.DataCollector.ChunkedRingBufferStreamingSection;
 
 namespace JetBrains.Debugger.DebugInjector;
 

@@ -284,9 +284,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
       PushValue(new AddressStackValue(slot, slot.GetStackValue()?.Type));
 
     private IInterpreterStackValue ThrowIfNullReference(IInterpreterStackValue value) =>
-      value is NullStackValue || value is AddressStackValue { IsNull: true }
-        ? new ThrownExceptionStackValue(new ObjectStackValue(KnownTypesProvider.GetKnownType("System.NullReferenceException")))
-        : null;
+      value is NullStackValue ? AddressStackValue.NullReferenceException(KnownTypesProvider) : (value as AddressStackValue)?.CheckNullReferenceException(KnownTypesProvider);
 
     private void InitTypeBeforeMethodCallIfNeeded(IMetadataClassType ownerType)
     {
@@ -316,7 +314,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
       if (HasValue(nullable).GetPrimitiveValue<bool>())
         return GetNullableValue(ownerType, (ObjectStackValue) nullable);
       var valueType = ownerType.GetGenericArgumentsForType().FirstOrDefault();
-      return new ILInterpreterStackFrame(new DefaultValueBody(valueType), Array.Empty<IInterpreterStackValue>()).GetLocal(0).GetStackValue();
+      return ILInterpreterStackFrame.DefaultValue(valueType);
     }
 
     private class CallState
@@ -331,16 +329,6 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
       public IILInterpreterStackFrame Frame { get; }
       public int Ip { get; }
       public int Sp { get; }
-    }
-
-    /// <summary>A body with one local of the given type, to get that type's default value.</summary>
-    private class DefaultValueBody : IMethodBody
-    {
-      public DefaultValueBody(IMetadataType type) => LocalVariables = new[] { type };
-      public IMetadataMethod Method => null;
-      public Instruction[] Instructions => Array.Empty<Instruction>();
-      public IMetadataType[] LocalVariables { get; }
-      public IMethodBodyExceptionHandler[] ExceptionHandlers => Array.Empty<IMethodBodyExceptionHandler>();
     }
 
     private partial class MethodHooks

@@ -28,7 +28,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackFram
 
     public IInterpreterStackValueOrigin GetArgument(int index) => myArguments[index];
 
-    private static IInterpreterStackValue DefaultValue(IMetadataType type)
+    internal static IInterpreterStackValue DefaultValue(IMetadataType type)
     {
       object zero = type.ToElementType() switch
       {

@@ -63,7 +63,11 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValu
 
     /// <summary>A null pointer gives the NullReferenceException to throw; any other gives null.</summary>
     public IInterpreterStackValue CheckNullReferenceException(IInterpreterKnownTypes knownTypes) =>
-      IsNull ? new ThrownExceptionStackValue(new ObjectStackValue(knownTypes.GetKnownType("System.NullReferenceException"))) : null;
+      IsNull ? NullReferenceException(knownTypes) : null;
+
+    /// <summary>The NullReferenceException the interpreter throws for a null reference or pointer.</summary>
+    public static IInterpreterStackValue NullReferenceException(IInterpreterKnownTypes knownTypes) =>
+      new ThrownExceptionStackValue(new ObjectStackValue(knownTypes.GetKnownType("System.NullReferenceException")));
 
     private class ArrayElementOrigin : IInterpreterStackValueOrigin
     {

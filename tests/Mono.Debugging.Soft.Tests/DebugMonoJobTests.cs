@@ -49,19 +49,13 @@ namespace Mono.Debugging.Soft.Tests
     }
 
     [Fact]
-    public void StoppedThreadShowsItsFramesWithMethodFileAndLine()
+    public void StoppedThreadShowsItsFramesWithMethodFileLineAndTheirArgumentsAndLocalsRendered()
     {
       var text = RunJob(ourSample, ourSample + ":14");
       Assert.Matches(@"Threads: \d+ \(active\)\r?\n", text);
       Assert.Matches(@"Frame 0: Sample\.Square at .*Sample\.cs:14\r?\n", text);
       Assert.Matches(@"Frame 1: Sample\.Main at .*Sample\.cs:23\r?\n", text);
       Assert.DoesNotContain("Frame 2:", text);
-    }
-
-    [Fact]
-    public void FrameShowsItsArgumentsAndLocalsRendered()
-    {
-      var text = RunJob(ourSample, ourSample + ":14");
       Assert.Contains("  argument n = 7", text);
       Assert.Contains("  argument args = System.String[0] {}", text);
       Assert.Contains("  local text = \"hello\"", text);

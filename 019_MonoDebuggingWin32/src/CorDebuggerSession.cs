@@ -29,8 +29,6 @@ namespace Mono.Debugging.Win32
       IRazorFilePathResolverManager razorPathResolverManager, IStackWalkerFactory stackWalkerFactory)
       : base(lifetime, logger, options)
     {
-      ExpressionRangeProvider = expressionRangeProvider;
-      HashCheckerProvider = hashCheckerProvider;
       RazorPathResolverManager = razorPathResolverManager;
       StackWalkerFactory = stackWalkerFactory;
     }
@@ -38,10 +36,6 @@ namespace Mono.Debugging.Win32
     public abstract bool IsNetCore { get; }
 
     public IRazorFilePathResolverManager RazorPathResolverManager { get; }
-
-    public IExpressionRangeProvider ExpressionRangeProvider { get; }
-
-    public ISourceHashCheckerProvider HashCheckerProvider { get; }
 
     public IStackWalkerFactory StackWalkerFactory { get; }
 

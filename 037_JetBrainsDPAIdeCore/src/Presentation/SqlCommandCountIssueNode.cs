@@ -10,10 +10,9 @@ namespace JetBrains.DPA.Ide.Core.Presentation {
   public class SqlCommandCountIssueNode : SqlCommandMetricIssueNode<long> {
     public SqlCommandCountIssueNode(Issue<SqlCommandTextIssuePayload, TotalCountOccurrencePayload> issue) :
       base(issue, issue.ConcretePayload.CommandText, issue.LastConcreteOccurrence.Payload.TotalCount, issue.MaxConcreteOccurrence.Payload.TotalCount) {
-      MaxMetric = issue.MaxConcreteOccurrence.Payload.TotalCount;
     }
 
-    public override long MaxMetric { get; }
+    public override long MaxMetric => MaxValue;
 
     protected override string ValueCaption => Strings.IssueNode_Details_CommandsCount;
 

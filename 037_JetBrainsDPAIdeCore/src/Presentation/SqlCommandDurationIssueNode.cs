@@ -10,10 +10,9 @@ namespace JetBrains.DPA.Ide.Core.Presentation {
   public class SqlCommandDurationIssueNode : SqlCommandMetricIssueNode<System.TimeSpan> {
     public SqlCommandDurationIssueNode(Issue<SqlCommandTextIssuePayload, DurationOccurrencePayload> issue) :
       base(issue, issue.ConcretePayload.CommandText, issue.LastConcreteOccurrence.Payload.MaxDuration, issue.MaxConcreteOccurrence.Payload.MaxDuration) {
-      MaxMetric = issue.MaxConcreteOccurrence.Payload.MaxDuration.Ticks;
     }
 
-    public override long MaxMetric { get; }
+    public override long MaxMetric => MaxValue.Ticks;
 
     protected override string ValueCaption => Strings.IssueNode_Details_MaxExecutionTime;
 

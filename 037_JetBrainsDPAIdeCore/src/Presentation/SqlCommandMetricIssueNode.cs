@@ -16,7 +16,7 @@ namespace JetBrains.DPA.Ide.Core.Presentation {
   /// </summary>
   public abstract class SqlCommandMetricIssueNode<TValue> : SqlCommandIssueNode where TValue : IComparable<TValue> {
     private TValue LastValue { get; }
-    private TValue MaxValue { get; }
+    protected TValue MaxValue { get; }
 
     protected SqlCommandMetricIssueNode(Issue issue, string commandText, TValue lastValue, TValue maxValue) : base(issue, commandText) {
       LastValue = lastValue;

@@ -10,10 +10,9 @@ namespace JetBrains.DPA.Ide.Core.Presentation {
   public class SqlRecordCountIssueNode : SqlCommandMetricIssueNode<long> {
     public SqlRecordCountIssueNode(Issue<SqlCommandTextIssuePayload, SqlRecordCountOccurrencePayload> issue) :
       base(issue, issue.ConcretePayload.CommandText, issue.LastConcreteOccurrence.Payload.MaxRecordCount, issue.MaxConcreteOccurrence.Payload.MaxRecordCount) {
-      MaxMetric = issue.MaxConcreteOccurrence.Payload.MaxRecordCount;
     }
 
-    public override long MaxMetric { get; }
+    public override long MaxMetric => MaxValue;
 
     protected override string ValueCaption => Strings.IssueNode_Details_RecordsCount;
 

@@ -7,10 +7,6 @@ namespace JetBrains.Platform.RdFramework.Util
   public static class RdFrameworkViewableEx
   {
     /// <summary>The target takes the source's value now and on each change, for the lifetime.</summary>
-    public static void FlowInto<T>(this IViewableProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
-      source.Advise(lifetime, value => target.Value = value);
-
-    /// <summary>The same for a property that only its owner changes.</summary>
     public static void FlowInto<T>(this IReadonlyProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
       source.Advise(lifetime, value => target.Value = value);
   }

@@ -12,5 +12,5 @@ public static class RdFlowEx
     source.Change.Advise(lifetime, args => target.Value = args.New);
 
   public static void FlowIntoRd<T>(this IViewableProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
-    source.Advise(lifetime, value => target.Value = value);
+    source.FlowInto(lifetime, target);
 }

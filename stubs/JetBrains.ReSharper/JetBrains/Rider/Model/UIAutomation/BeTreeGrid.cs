@@ -25,10 +25,6 @@ public class BeTreeGrid : BeControl
   /// <summary>The rows in the order their nodes came; sorting is the frontend's.</summary>
   public IReadOnlyList<BeTreeGridRow> Rows { get { lock (myRows) return myRows.ToList(); } }
 
-  public void AddRow(BeTreeGridRow row) { lock (myRows) myRows.Add(row); }
-
-  public void RemoveRow(BeTreeGridRow row) { lock (myRows) myRows.Remove(row); }
-
   public void SetRows(IReadOnlyList<BeTreeGridRow> rows)
   {
     lock (myRows)

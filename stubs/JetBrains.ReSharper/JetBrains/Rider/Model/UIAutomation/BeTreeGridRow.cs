@@ -6,10 +6,6 @@ namespace JetBrains.Rider.Model.UIAutomation;
 
 public class BeTreeGridRow
 {
-  public BeTreeGridRow(object node) : this(node, new BeTreeNodeProperties(), new List<BeControl>())
-  {
-  }
-
   public BeTreeGridRow(object node, BeTreeNodeProperties properties, List<BeControl> cells)
   {
     Node = node;
@@ -19,5 +15,5 @@ public class BeTreeGridRow
 
   public object Node { get; }
   public BeTreeNodeProperties Properties { get; }
-  public IReadOnlyList<BeControl> Cells { get; set; }
+  public IReadOnlyList<BeControl> Cells { get; }
 }

@@ -57,7 +57,7 @@ namespace DPA.Core.Tests
       public IAsyncDataProvider<ProcessingState> State => null;
     }
 
-    private class InlineScheduler : ITaskScheduler
+    internal class InlineScheduler : ITaskScheduler
     {
       public Task Schedule(AsyncLifetime taskLifetime, Action<CancellationToken> task, string taskName = null) => throw new NotSupportedException();
       public Task<T> Schedule<T>(AsyncLifetime taskLifetime, Func<CancellationToken, T> task, string taskName = null) => Task.FromResult(task(default));

@@ -34,8 +34,8 @@ namespace DPA.Core.Tests
       var filter = new ViewableProperty<FilterState>(new FilterState(new List<IssueFilter>(), new List<IssueFilter>()));
       var sessions = new ActiveSessions();
       var initialization = DataProviders.CreateAsync(ProcessingState.Processing);
-      var ready = new ReadyIssuesProvider(new InlineScheduler(), null,
-        new IssuesFilterService(source, new Filter(filter), new InlineScheduler(), lifetime), sessions, initialization, lifetime);
+      var ready = new ReadyIssuesProvider(new ActualIssuesOverThresholdTests.InlineScheduler(), null,
+        new IssuesFilterService(source, new Filter(filter), new ActualIssuesOverThresholdTests.InlineScheduler(), lifetime), sessions, initialization, lifetime);
       source.ActualIssues.Add(new IssueId(1), Issue(1, "LoadOrders"));
       source.ActualIssues.Add(new IssueId(2), Issue(2, "ReadReport"));
       var state = ProcessingState.Processing;
@@ -131,15 +131,6 @@ namespace DPA.Core.Tests
       public event Action EvSessionFinished { add { } remove { } }
       public SessionId Id { get; }
       public SessionInfo Info => null;
-    }
-
-    private class InlineScheduler : ITaskScheduler
-    {
-      public Task Schedule(AsyncLifetime taskLifetime, Action<CancellationToken> task, string taskName = null) => throw new NotSupportedException();
-      public Task<T> Schedule<T>(AsyncLifetime taskLifetime, Func<CancellationToken, T> task, string taskName = null) => Task.FromResult(task(default));
-      public Task ScheduleWithGlobalLifetime(Action<CancellationToken> task, string taskName) => throw new NotSupportedException();
-      public Task<T> ScheduleWithGlobalLifetime<T>(Func<CancellationToken, T> task, string taskName) => throw new NotSupportedException();
-      public ITaskSchedulerManager SchedulerManager => throw new NotSupportedException();
     }
   }
 }

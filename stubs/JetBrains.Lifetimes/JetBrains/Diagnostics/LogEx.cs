@@ -28,11 +28,7 @@ namespace JetBrains.Diagnostics
     public static void Error(this ILog log, string message) => log.Log(LoggingLevel.ERROR, message);
 
     /// <summary>Runs the action; an exception is logged as a warning and swallowed.</summary>
-    public static void CatchWarn(this ILog log, Action action)
-    {
-      try { action(); }
-      catch (Exception e) { log.Log(LoggingLevel.WARN, e.Message, e); }
-    }
+    public static void CatchWarn(this ILog log, Action action) => log.CatchSilent(action);
 
     public static void Error(this ILog log, Exception exception, string message = null) => log.Log(LoggingLevel.ERROR, message ?? exception.Message, exception);
 

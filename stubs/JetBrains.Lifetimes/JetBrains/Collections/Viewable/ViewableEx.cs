@@ -51,10 +51,7 @@ namespace JetBrains.Collections.Viewable
 
     /// <summary>As View, for the values that are not null.</summary>
     public static void ViewNotNull<T>(this IReadonlyProperty<T> property, Lifetime lifetime, Action<Lifetime, T> handler) where T : class =>
-      property.View(lifetime, (valueLifetime, value) =>
-      {
-        if (value != null) handler(valueLifetime, value);
-      });
+      property.WhenNotNull(lifetime, handler);
 
     public static void WhenTrue(this IReadonlyProperty<bool> property, Lifetime lifetime, Action<Lifetime> handler) =>
       property.View(lifetime, (valueLifetime, value) =>

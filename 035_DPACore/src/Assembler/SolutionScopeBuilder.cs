@@ -1,6 +1,5 @@
 using BeatyBit.Armature;
 using DPA.Core.DataSessionScope;
-using DPA.Core.DataSessionScope.Impl;
 using DPA.Core.Model;
 using DPA.Core.Model.Session;
 using DPA.Core.Presentation;
@@ -15,7 +14,6 @@ using DPA.Core.Processing.Impl.SuspicionMatcherService.Matchers;
 using DPA.Core.Session;
 using DPA.Core.Session.Impl.Inspections;
 using DPA.Core.Settings;
-using DPA.Core.Settings.Impl;
 using DPA.Core.Storage;
 using DPA.Core.Storage.Dal;
 using DPA.Core.Storage.Impl;

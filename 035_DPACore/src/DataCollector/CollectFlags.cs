@@ -23,6 +23,8 @@ namespace DPA.Core.DataCollector
         CollectDebugger   = DispatchDebugger | WriteDebugger,
         RuntimeMetadata   = 0x8,
         RundownMetadata   = 0x10,
+        // A session of a child process forked by a monitored one.
+        IsChildSession    = 0x20,
         /// <summary>
         /// The values jump from 0x10 to 0x100, so bits 0x20 to 0x80 are free.
         /// </summary>

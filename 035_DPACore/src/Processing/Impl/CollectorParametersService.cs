@@ -109,15 +109,15 @@ namespace DPA.Core.Processing.Impl
       // Without monitoring settings, or when the start mode rules monitoring out, no refresh
       // interval or providers are passed.
       if (myMonitoringSharedSettings == null || !IsMonitoringEnabled(underDebugging))
-        return new CollectorParameters(collectFlags: parameters);
+        return new CollectorParameters(Flags: parameters);
 
       // Monitoring forces AllocationSampling on even if every allocation inspection is disabled or
       // skipped under debugging.
       return new CollectorParameters(
-        collectFlags: parameters | CollectFlags.AllocationSampling,
-        refreshIntervalMs: myMonitoringSharedSettings.RefreshInterval.Value,  
-        metricsProviderInfo: myMonitoringSharedSettings.MetricsProviderInfo.Value, 
-        eventCounterProviders: myMonitoringSharedSettings.EventCountersProviders.Value);
+        Flags: parameters | CollectFlags.AllocationSampling,
+        RefreshInterval: myMonitoringSharedSettings.RefreshInterval.Value,  
+        MetricsProviderInfo: myMonitoringSharedSettings.MetricsProviderInfo.Value, 
+        EventCountersProviders: myMonitoringSharedSettings.EventCountersProviders.Value);
     }
 
     private bool IsMonitoringEnabled(bool underDebugging)
@@ -128,13 +128,13 @@ namespace DPA.Core.Processing.Impl
         case null:
           return false;
 
-        case JetBrains.Rider.Model.MonitoringStartMode.Enabled:
+        case MonitoringStartMode.Active:
           return true;
 
-        case JetBrains.Rider.Model.MonitoringStartMode.Disabled:
+        case MonitoringStartMode.Disabled:
           return false;
 
-        case JetBrains.Rider.Model.MonitoringStartMode.OnlyUnderDebug:
+        case MonitoringStartMode.StartWithoutDebugging:
           return underDebugging;
 
         default:

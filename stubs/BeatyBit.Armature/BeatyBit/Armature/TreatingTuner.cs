@@ -21,7 +21,7 @@ namespace BeatyBit.Armature
       return new FinalTuner(myRegistration);
     }
 
-    public FinalTuner AsCreated<TImpl>() where TImpl : T => Use(b => b.Construct(typeof(TImpl), myRegistration));
+    public FinalTuner AsCreated<TImpl>() => Use(b => b.Construct(typeof(TImpl), myRegistration));
 
     public FinalTuner AsIs() => Use(b => b.Construct(typeof(T), myRegistration));
 

@@ -142,6 +142,8 @@ namespace JetBrains.Lifetimes
       return true;
     }
 
+    public bool TryExecute<T>(Func<T> action) => TryExecute(new Action(() => action()));
+
     /// <summary>Runs <paramref name="action"/> as a task; termination waits for the whole of it.</summary>
     public async Task ExecuteAsync(Func<Task> action)
     {

@@ -7,27 +7,27 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.Threading
 {
-  public class Actor<T>
+  public class Actor<T> : ISendChannel<T>
   {
     private readonly Channel<T> myChannel;
     private readonly Func<T, Task> myHandler;
 
-    public Actor(string name, Lifetime lifetime, Action<T> handler, TaskScheduler scheduler = null, int maxQueueSize = int.MaxValue)
+    public Actor(string name, Lifetime lifetime, Action<T> handler, TaskScheduler masterLock = null, int queueLimit = int.MaxValue)
       : this(name, lifetime, value =>
       {
         handler(value);
         return Task.CompletedTask;
-      }, scheduler, maxQueueSize)
+      }, masterLock, queueLimit)
     {
     }
 
-    public Actor(string name, Lifetime lifetime, Func<T, Task> handler, TaskScheduler scheduler = null, int maxQueueSize = int.MaxValue)
+    public Actor(string name, Lifetime lifetime, Func<T, Task> handler, TaskScheduler masterLock = null, int queueLimit = int.MaxValue)
     {
       Name = name;
       myHandler = handler;
-      myChannel = maxQueueSize == int.MaxValue ? Channel.CreateUnbounded<T>() : Channel.CreateBounded<T>(maxQueueSize);
+      myChannel = queueLimit == int.MaxValue ? Channel.CreateUnbounded<T>() : Channel.CreateBounded<T>(queueLimit);
       lifetime.OnTermination(() => myChannel.Writer.TryComplete());
-      Task.Factory.StartNew(Process, System.Threading.CancellationToken.None, TaskCreationOptions.None, scheduler ?? TaskScheduler.Default).Unwrap().NoAwait();
+      Task.Factory.StartNew(Process, System.Threading.CancellationToken.None, TaskCreationOptions.None, masterLock ?? TaskScheduler.Default).Unwrap().NoAwait();
     }
 
     public string Name { get; }

@@ -7,4 +7,7 @@ public interface IRangeMarker
   IDocument Document { get; }
 
   DocumentRange DocumentRange { get; }
+
+  // The stand-in's documents are not edited under their markers, so a marker stays valid.
+  bool IsValid => true;
 }

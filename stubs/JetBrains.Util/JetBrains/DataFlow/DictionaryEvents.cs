@@ -17,6 +17,8 @@ namespace JetBrains.DataFlow
 
     public DictionaryEvents(string id) => Id = id;
 
+    public DictionaryEvents(string id, IEqualityComparer<TKey> comparer) : this(id) => myItems = new Dictionary<TKey, TValue>(comparer);
+
     public string Id { get; }
 
     // When set, a subscriber's exception is not passed on to the one who changed the dictionary, and adding a present key is ignored.
@@ -78,6 +80,9 @@ namespace JetBrains.DataFlow
 
     // Removes the entry when there is one; no error when there is none.
     public bool RemoveIfExist(TKey key) => Remove(key);
+
+    // Removes the entry only when it holds this value.
+    public bool RemoveIfExist(TKey key, TValue value) => TryGetValue(key, out var present) && Equals(present, value) && Remove(key);
 
     public bool TryGetValue(TKey key, out TValue value)
     {

@@ -21,5 +21,7 @@ namespace JetBrains.Util
     }
 
     public static string AggregateString(this IEnumerable<string> items, string separator) => string.Join(separator, items);
+
+    public static string AggregateString<T>(this IEnumerable<T> items) => string.Join(", ", items);
   }
 }

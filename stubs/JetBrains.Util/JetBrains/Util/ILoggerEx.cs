@@ -68,6 +68,8 @@ namespace JetBrains.Util
       if (!condition) logger.Error(message);
     }
 
+    public static void LogExceptionSilently(this ILogger logger, Exception exception) => logger.Log(LoggingLevel.WARN, exception.Message, exception);
+
     /// <summary>Runs the function; an exception is logged as an error and gives the default value.</summary>
     public static T Catch<T>(this ILogger logger, Func<T> func)
     {

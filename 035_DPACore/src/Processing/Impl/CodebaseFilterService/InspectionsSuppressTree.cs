@@ -21,6 +21,7 @@ namespace DPA.Core.Processing.Impl.CodebaseFilterService
 
       public string Key { get; }
       public string Description { get; }
+      public JetBrains.UI.Icons.IconId Icon => DPA.Core.resources.DpaCore.ThemedIcons.DpaCoreThemedIcons.ToolWindowIcon.Id;
 
       public abstract IEnumerable<IssueType> IssueTypes { get; }
 

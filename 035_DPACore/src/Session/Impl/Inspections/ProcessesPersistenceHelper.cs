@@ -4,6 +4,7 @@ using System.Linq;
 using JetBrains.Annotations;
 using DPA.Core.Storage;
 using JetBrains.Common.Util;
+using JetBrains.Util;
 
 namespace DPA.Core.Session.Impl.Inspections
 {

@@ -5,6 +5,11 @@ namespace DPA.Core.resources.DpaCore.ThemedIcons
   /// </summary>
   public sealed partial class DpaCoreThemedIcons
   {
+    public sealed class ToolWindowIcon : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
+    {
+      public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(ToolWindowIcon));
+    }
+
     public sealed class Refresh : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
     {
       public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(Refresh));

@@ -16,6 +16,16 @@ namespace JetBrains.Collections.Viewable
       else scheduler.Queue(() => { if (lifetime.IsAlive) action(); });
     }
 
+    /// <summary>A scheduler that queues actions as tasks on the task scheduler.</summary>
+    public static IScheduler AsIScheduler(this TaskScheduler scheduler, bool outOfOrderExecution) => new TaskSchedulerScheduler(scheduler, outOfOrderExecution);
+
+    private sealed class TaskSchedulerScheduler(TaskScheduler scheduler, bool outOfOrderExecution) : IScheduler
+    {
+      public bool IsActive => TaskScheduler.Current == scheduler;
+      public bool OutOfOrderExecution => outOfOrderExecution;
+      public void Queue(Action action) => Task.Factory.StartNew(action, System.Threading.CancellationToken.None, TaskCreationOptions.None, scheduler);
+    }
+
     public static TaskScheduler AsTaskScheduler(this IScheduler scheduler) => new SchedulerTaskScheduler(scheduler);
 
     private sealed class SchedulerTaskScheduler : TaskScheduler

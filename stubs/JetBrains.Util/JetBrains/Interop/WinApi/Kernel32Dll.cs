@@ -12,6 +12,10 @@ namespace JetBrains.Interop.WinApi
     public static extern void* CreateFileW(string fileName, uint desiredAccess, uint shareMode, void* securityAttributes,
       uint creationDisposition, uint flagsAndAttributes, void* templateFile);
 
+    [DllImport("kernel32.dll", SetLastError = true)]
+    public static extern int DuplicateHandle(void* sourceProcess, void* sourceHandle, void* targetProcess, void** targetHandle,
+      uint desiredAccess, int inheritHandle, uint options);
+
     [DllImport("kernel32.dll")]
     public static extern int QueryPerformanceCounter(ulong* performanceCount);
 

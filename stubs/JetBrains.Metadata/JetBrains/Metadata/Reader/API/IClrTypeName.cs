@@ -4,5 +4,7 @@ namespace JetBrains.Metadata.Reader.API
   public interface IClrTypeName
   {
     string FullName { get; }
+
+    string ShortName => FullName.Substring(FullName.LastIndexOf('.') + 1);
   }
 }

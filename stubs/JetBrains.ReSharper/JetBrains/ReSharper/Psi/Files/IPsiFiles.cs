@@ -8,4 +8,11 @@ public interface IPsiFiles
   bool AllDocumentsAreCommitted => true;
 
   void ExecuteAfterCommitAllDocuments(Action action, bool allowReentrancy) => action();
+
+  System.Threading.Tasks.Task StartBackgroundReadOnCommit(JetBrains.Lifetimes.Lifetime lifetime, Action action) =>
+    JetBrains.ReSharper.Resources.Shell.ShellLifetimes.StartBackgroundRead(lifetime, () => { action(); return true; }, true);
+
+  void AssertAllDocumentAreCommitted()
+  {
+  }
 }

@@ -7,7 +7,7 @@ namespace JetBrains.ReSharper.Resources.Shell;
 
 public static class ShellLifetimes
 {
-  public static Task StartMainRead(Lifetime lifetime, Action action) => StartBackgroundRead(lifetime, () =>
+  public static Task StartMainRead(this Lifetime lifetime, Action action) => StartBackgroundRead(lifetime, () =>
   {
     action();
     return true;

@@ -19,4 +19,6 @@ public sealed class StaticSeverityHighlightingAttribute : Attribute
   public OverlapResolveKind OverlapResolve { get; set; }
 
   public string? AttributeId { get; set; }
+
+  public string? ToolTipFormatString { get; set; }
 }

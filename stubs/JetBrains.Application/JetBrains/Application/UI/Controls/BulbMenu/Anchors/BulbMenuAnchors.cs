@@ -6,6 +6,8 @@ public static class BulbMenuAnchors
 {
   public static readonly IAnchor FirstClassContextItems = new Anchor();
 
+  public static readonly InvisibleAnchor SecondClassContextItems = new(null, new AnchorPosition(2));
+
   private sealed class Anchor : IAnchor
   {
   }

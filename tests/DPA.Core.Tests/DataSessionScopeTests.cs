@@ -52,6 +52,31 @@ namespace DPA.Core.Tests
     }
 
     [Fact]
+    public void EventPipeSessionReadsTheRuntimeSectionsItsSequencePointsCover()
+    {
+      using var definition = new LifetimeDefinition();
+      var lifetime = definition.Lifetime;
+      var scope = CreateScope(lifetime, new SessionSignals());
+      var storage = scope.StreamingStorage.OpenReadWrite(lifetime);
+      var service = storage.CreateSection(lifetime, (int) TimelineSectionTypes.SERVICE, 2);
+      var runtime = storage.CreateSection(lifetime, 2121, 1);
+      var sequencePoints = storage.CreateSection(lifetime, (int) TimelineSectionTypes.EventPipeWeakSequencePoints, 1);
+      Write(runtime, 20, (byte) RuntimeEventId.GarbageCollectionStartId1V1, new GarbageCollectionStartId1V1 { Count = 3, Depth = 2 });
+      // The header: one section covered, the runtime's; then one sequence point (timestamp, the runtime section's end).
+      sequencePoints.Write(MemoryMarshal.AsBytes(new uint[] { 1, 2121 }.AsSpan()));
+      sequencePoints.Write(MemoryMarshal.AsBytes(new ulong[] { 25, (ulong) (Marshal.SizeOf<SystemData>() + Marshal.SizeOf<GarbageCollectionStartId1V1>()) }.AsSpan()));
+      Write(service, 10, (byte) ServiceEventId.SessionStartId1, new SessionStartId1 { ProcessId = 42, TimerResolution = 1000, Tick = 10 });
+      Write(service, 30, (byte) ServiceEventId.SessionStopId3, new SessionStopId3 { Tick = 30 });
+
+      var collections = new List<ulong>();
+      scope.ClrEvents.OnGcStart.AdviseWithTimestamp(lifetime, e => collections.Add(e.Timestamp));
+      scope.StartSession();
+      WaitForFinish(scope);
+
+      Assert.Equal(new[] { 20UL }, collections);
+    }
+
+    [Fact]
     public void StopBeforeTheStartAbortsTheSessionWithTheCollectorsReason()
     {
       using var definition = new LifetimeDefinition();

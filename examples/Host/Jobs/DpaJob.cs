@@ -77,6 +77,7 @@ namespace Host.Jobs
         shell.Treat<Lifetime>().AsInstance(lifetime);
         shell.Treat<ITaskSchedulerManager>().AsCreated<TaskSchedulerManager>().AsSingleton(lifetime);
         shell.Treat<PrioritySchedulers>().AsIs().AsSingleton(lifetime);
+        shell.Treat<ILogger>().AsInstance(JetBrains.Util.Logging.Logger.GetLogger("DPA"));
         shell.Treat<ISolutionStatistics>().AsInstance(new SolutionStatistics(DispatchProxy.Create<IDpaUsagesCollector, UsagesNotCollected>()));
         var settings = new HostDpaSettings();
         var solution = new SolutionScope(lifetime, new MainThreadLifetime(lifetime),
@@ -86,15 +87,15 @@ namespace Host.Jobs
         Console.WriteLine($"session {ids.NextSessionId()}, issue {ids.NextIssueId()}, occurrence {ids.NextSuspicionId()}");
 
         var configuration = new BuildConfigurationInfo(new BuildConfigurationId("Debug|Any CPU"), "Debug");
-        var processing = solution.GetOrCreateProcessingScopeImpl(configuration).Result.Builder;
+        var processingScope = solution.GetOrCreateProcessingScopeImpl(configuration).Result;
+        var processing = processingScope.Builder;
         var matchers = processing.Build<ISuspicionMatcherService>();
         matchers.OnNewIssue.Advise(lifetime, issue => PrintIssue("new issue", issue));
         matchers.OnExistingIssue.Advise(lifetime, issue => PrintIssue("stored issue found again", issue));
 
-        // As the backend starts its processing scope: the stored issues load, then the scope is ready.
+        // As the backend starts its processing scope: the stored issues load, the storage is cleaned, then the scope is ready.
         var ready = processing.Build<IReadyIssuesProvider>();
-        processing.Build<IActualIssuesService>().LoadActualIssues(CancellationToken.None);
-        processing.Build<IAsyncDataController<ProcessingState>>().Value = ProcessingState.Ready;
+        processingScope.InitBackend();
         PrintReadyIssues("ready issues stored by earlier runs", ready, 0);
 
         FeedSession(lifetime, shell, processing.Build<IActiveSessionsEvents>(), processing.Build<IInspectingRelevanceThreshold>());
@@ -237,12 +238,10 @@ namespace Host.Jobs
       public SessionInfo Info { get; } = new SessionInfo(Environment.ProcessPath, DateTime.UtcNow);
     }
 
-    // Plays the backend's scope configurator: the DPA folder and the settings the IDE holds, and the processing
-    // scope's components as the backend registers them, with matchers and persistence for the issue types fed here.
+    // Plays the backend's scope configurator: the DPA folder and the settings the IDE holds; the processing scope gets
+    // the components the backend and the IDE frontend register.
     private class HostDpaScopeConfigurator : IDpaScopeConfigurator
     {
-      private static readonly IssueType[] ourIssueTypes =
-        { IssueType.AllocationClosure, IssueType.AllocationLoh, IssueType.AllocationTopSoh, IssueType.SqlCommandCount, IssueType.SqlCommandDuration };
       private readonly string myFolder;
       private readonly HostDpaSettings mySettings;
 
@@ -264,69 +263,9 @@ namespace Host.Jobs
 
       public void SetupProcessingScope(ProcessingScope scope, Lifetime lifetime)
       {
-        var builder = scope.Builder;
-        var high = ForParameter.OfType<ITaskScheduler>().UseTag(SchedulerPriorityTokens.SchedulerHighPriorityToken);
-        builder.Treat<IMetadataStorage>().AsCreated<MetadataStorage>().AsSingleton(lifetime);
-        builder.Treat<IMetadataCache>().AsCreated<MetadataCache>().AsSingleton(lifetime);
-        builder.Treat<ISuspicionStorage>().AsCreated<SuspicionStorage>().AsSingleton(lifetime);
-        builder.Treat<ISuspicionCache>().AsCreated<SuspicionCache>().AsSingleton(lifetime);
-        builder.Treat<IIssueStorage>().AsCreated<IssueStorage>().AsSingleton(lifetime);
-        builder.Treat<IOutdaterArchiveStorage>().AsCreated<OutdaterArchiveStorage>().AsSingleton(lifetime);
-        builder.Treat<IStorageScope>().AsCreatedWith<IStorage, BuildConfigurationInfo>((storage, info) =>
-          storage.GetBuildConfigurationStorageScope(info)).AsSingleton(lifetime);
-        builder.Treat<IAsyncDataController<ProcessingState>>().AsInstance(DataProviders.CreateAsync(ProcessingState.Processing));
-        builder.Treat<SuspicionMatcherService>().AsIs().AsSingleton(lifetime);
-        builder.Treat<ISuspicionMatcherService>().As<SuspicionMatcherService>();
-        builder.Treat<IEnabledInspectionsService>().AsCreated<EnabledInspectionsService>().UsingArguments(high).AsSingleton(lifetime);
-        builder.Treat<IActualIssuesOverThreshold>().AsCreated<ActualIssuesOverThreshold>().UsingArguments(high).AsSingleton(lifetime);
-        builder.Treat<IIssuesFilterService>().AsCreated<IssuesFilterService>().UsingArguments(high).AsSingleton(lifetime);
-        builder.Treat<IActualIssuesService>().AsCreated<DPA.Core.Processing.Impl.ActualIssuesService.ActualIssuesService>().AsSingleton(lifetime);
-        builder.Treat<IReadyIssuesProvider>().AsCreated<ReadyIssuesProvider>().UsingArguments(high).AsSingleton(lifetime);
-        builder.Treat<IInspectingRelevanceThreshold>().As<RelevanceThreshold>();
-        builder.Treat<IPresentingRelevanceThreshold>().As<RelevanceThreshold>();
-        builder.Treat<RelevanceThreshold>().AsIs().AsSingleton(lifetime);
-        builder.Treat<IActiveSessionsFacade>().As<ActiveSessions>();
-        builder.Treat<IActiveSessionsEvents>().As<ActiveSessions>();
-        builder.Treat<ActiveSessions>().AsCreated<ActiveSessions>().AsSingleton(lifetime);
-
-        foreach (var type in ourIssueTypes)
-        {
-          var typeBuilder = scope.GetIssueTypeScopeBuilder(type).Builder;
-          if (type == IssueType.SqlCommandDuration)
-          {
-            typeBuilder.Treat<IIssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsCreated<IssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsSingleton(lifetime);
-            typeBuilder.Treat<IOccurrenceStorage<DalOccurrence<DurationDalOccurrencePayload>>>().AsCreated<OccurrenceStorage<DurationDalOccurrencePayload>>().AsSingleton(lifetime);
-            typeBuilder.Treat<IIssuePersistenceHelper<SqlCommandTextIssuePayload, DurationOccurrencePayload>>().AsCreated<SqlCommandDurationIssuePersistenceHelper>().AsSingleton(lifetime);
-            typeBuilder.Treat<IIssuePersistenceHelper>().As<IIssuePersistenceHelper<SqlCommandTextIssuePayload, DurationOccurrencePayload>>();
-            typeBuilder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher<SqlCommandTextIssuePayload, DurationOccurrencePayload>>().AsSingleton(lifetime);
-            typeBuilder.Treat<IIssueTypeSuppressor>().AsCreated<SqlCommandDurationIssueTypeSuppressor>().AsSingleton(lifetime);
-            continue;
-          }
-          if (type == IssueType.SqlCommandCount)
-          {
-            typeBuilder.Treat<IIssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsCreated<IssuePayloadStorage<SqlCommandTextDalIssuePayload>>().AsSingleton(lifetime);
-            typeBuilder.Treat<IOccurrenceStorage<DalOccurrence<TotalCountDalOccurrencePayload>>>().AsCreated<OccurrenceStorage<TotalCountDalOccurrencePayload>>().AsSingleton(lifetime);
-            typeBuilder.Treat<IIssuePersistenceHelper<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>>().AsCreated<SqlCommandCountIssuePersistenceHelper>().AsSingleton(lifetime);
-            typeBuilder.Treat<IIssuePersistenceHelper>().As<IIssuePersistenceHelper<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>>();
-            typeBuilder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher<SqlCommandTextIssuePayload, TotalCountOccurrencePayload>>().AsSingleton(lifetime);
-            typeBuilder.Treat<IIssueTypeSuppressor>().AsCreated<SqlCommandCountIssueTypeSuppressor>().AsSingleton(lifetime);
-            continue;
-          }
-          typeBuilder.Treat<IIssueTypeSuppressor>().AsInstance(type == IssueType.AllocationClosure ? new ClosureAllocationIssueTypeSuppressor() : new AllocationIssueTypeSuppressor());
-          typeBuilder.Treat<IIssuePayloadStorage<AllocationDalIssuePayload>>().AsCreated<IssuePayloadStorage<AllocationDalIssuePayload>>().AsSingleton(lifetime);
-          typeBuilder.Treat<IOccurrenceStorage<DalOccurrence<AllocationDalOccurrencePayload>>>().AsCreated<OccurrenceStorage<AllocationDalOccurrencePayload>>().AsSingleton(lifetime);
-          typeBuilder.Treat<IIssuePersistenceHelper<AllocationIssuePayload, AllocationOccurrencePayload>>().AsCreated<AllocationIssuePersistenceHelper>().AsSingleton(lifetime);
-          typeBuilder.Treat<IIssuePersistenceHelper>().As<IIssuePersistenceHelper<AllocationIssuePayload, AllocationOccurrencePayload>>();
-          typeBuilder.Treat<ISuspicionMatcher>().AsCreated<SuspicionMatcher<AllocationIssuePayload, AllocationOccurrencePayload>>().AsSingleton(lifetime);
-        }
-        builder.Treat<IIssueTypeServiceLocator<ISuspicionMatcher>>().AsCreatedWith(() => Locator<ISuspicionMatcher>(scope)).AsSingleton(lifetime);
-        builder.Treat<IIssueTypeServiceLocator<IIssueTypeSuppressor>>().AsCreatedWith(() => Locator<IIssueTypeSuppressor>(scope)).AsSingleton(lifetime);
-        builder.Treat<IIssueSuppressor>().AsCreated<IssueSuppressor>().AsSingleton(lifetime);
-        builder.Treat<IIssueTypeServiceLocator<IIssuePersistenceHelper>>().AsCreatedWith(() => Locator<IIssuePersistenceHelper>(scope)).AsSingleton(lifetime);
+        scope.RegisterBackendProcessingScopeComponents(lifetime);
+        scope.RegisterFrontendProcessingScopeComponents(lifetime);
       }
-
-      private static IssueTypeServiceLocator<T> Locator<T>(ProcessingScope scope) =>
-        new IssueTypeServiceLocator<T>(ourIssueTypes.ToDictionary(type => type, type => scope.GetIssueTypeScopeBuilder(type).Builder.Build<T>()));
 
       public void SetupPresentationScope(PresentationScope scope, Lifetime lifetime) => throw new NotSupportedException();
     }

@@ -193,7 +193,11 @@ namespace DPA.Core.DataCollector.Etw
             ourLogger.Verbose("Received answer correlationId: {0}, answer: {1}", correlationId, answer);
             if (!myTransactionsMap.TryGetValue(correlationId, out var transaction))
             {
-              ourLogger.Error("Unknown correlation id: {0}", correlationId);
+              // A packet that no request waits for is the collector's data.
+              if (myDataReceiver != null)
+                myDataReceiver(new Response((int) answer, ((MemoryStream) reader.BaseStream).ToArray()));
+              else
+                ourLogger.Error("Unknown correlation id: {0}", correlationId);
               continue;
             }
 

@@ -15,7 +15,7 @@ namespace DPA.Core.DataCollector.Etw;
 
 /// <summary>
 /// Owns one elevation host session, started in the constructor. IsAvailable starts true and turns
-/// false when the host is reported stopped or the lifetime ends; nothing here sets it back to true.
+/// false when the host is reported stopped or the lifetime ends (HostIsRunning with it); nothing here sets it back to true.
 /// </summary>
 public class EtwCollectorHost : IEtwCollectorHost
 {
@@ -44,6 +44,8 @@ public class EtwCollectorHost : IEtwCollectorHost
         IsAvailable = new Property<bool>("EtwCollectorHost.IsAvailable", value: true);
         // Ending the lifetime marks the host unavailable for anyone watching IsAvailable.
         lifetime.OnTermination(() => { IsAvailable.Value = false; });
+        // A lost host runs no collector any more.
+        IsAvailable.Change.Advise(lifetime, args => { if (!args.New) myHostIsRunning.Value = false; });
 
         myLogDir = logDir;
         myLogsCollector = logsCollector;

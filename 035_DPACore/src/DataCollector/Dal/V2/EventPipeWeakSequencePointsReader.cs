@@ -21,7 +21,17 @@ namespace DPA.Core.DataCollector.Dal.V2
       myReader = new StreamContentReader(lifetime, section.LoadSectionData(lifetime), 0);
     }
 
-    public List<TimelineSectionTypes> Types { get; } = new List<TimelineSectionTypes>();
+    private readonly List<TimelineSectionTypes> myTypes = new List<TimelineSectionTypes>();
+
+    /// <summary>The event sections covered, read from the section's header at first use.</summary>
+    public List<TimelineSectionTypes> Types
+    {
+      get
+      {
+        TryReadHeader();
+        return myTypes;
+      }
+    }
 
     /// <summary>The offsets of the last sequence point read, in the order of <see cref="Types"/>.</summary>
     public ulong[] Data { get; private set; }
@@ -31,19 +41,22 @@ namespace DPA.Core.DataCollector.Dal.V2
     /// <summary>Reads the next sequence point once the collector has written it whole.</summary>
     public bool TryProcessEvent()
     {
-      if (Data == null)
-      {
-        if (myReader.Length - myReader.CurrentPosition < sizeof(uint)) return false;
-        var count = myReader.ReadUInt32();
-        for (var i = 0; i < count; i++)
-          Types.Add((TimelineSectionTypes) myReader.ReadUInt32());
-        Data = new ulong[count];
-      }
-
+      if (!TryReadHeader()) return false;
       if (myReader.Length - myReader.CurrentPosition < sizeof(ulong) * (Data.Length + 1)) return false;
       Timestamp = myReader.ReadUInt64();
       for (var i = 0; i < Data.Length; i++)
         Data[i] = myReader.ReadUInt64();
+      return true;
+    }
+
+    private bool TryReadHeader()
+    {
+      if (Data != null) return true;
+      if (myReader.Length - myReader.CurrentPosition < sizeof(uint)) return false;
+      var count = myReader.ReadUInt32();
+      for (var i = 0; i < count; i++)
+        myTypes.Add((TimelineSectionTypes) myReader.ReadUInt32());
+      Data = new ulong[count];
       return true;
     }
   }

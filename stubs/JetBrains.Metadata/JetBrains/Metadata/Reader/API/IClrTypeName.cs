@@ -5,6 +5,6 @@ namespace JetBrains.Metadata.Reader.API
   {
     string FullName { get; }
 
-    string ShortName => FullName.Substring(FullName.LastIndexOf('.') + 1);
+    string ShortName { get; }
   }
 }

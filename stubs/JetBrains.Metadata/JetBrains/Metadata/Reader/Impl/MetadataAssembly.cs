@@ -118,6 +118,7 @@ namespace JetBrains.Metadata.Reader.Impl
 
       public string FullName { get; }
       public string FullyQualifiedName => FullName;
+      public string ShortName => Name;
       public IMetadataType ToClassType() => this;
       public IMetadataTypeInfo Type => this;
       public IMetadataType[] Arguments => System.Array.Empty<IMetadataType>();

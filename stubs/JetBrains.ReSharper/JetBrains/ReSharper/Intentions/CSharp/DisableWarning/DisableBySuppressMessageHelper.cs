@@ -7,5 +7,8 @@ public static class DisableBySuppressMessageHelper
 {
   public static readonly IClrTypeName SuppressMessageAttributeFqn = new TypeName("System.Diagnostics.CodeAnalysis.SuppressMessageAttribute");
 
-  private sealed record TypeName(string FullName) : IClrTypeName;
+  private sealed record TypeName(string FullName) : IClrTypeName
+  {
+    public string ShortName => FullName.Substring(FullName.LastIndexOf('.') + 1);
+  }
 }

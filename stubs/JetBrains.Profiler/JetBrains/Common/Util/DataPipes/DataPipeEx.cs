@@ -14,6 +14,14 @@ public static class DataPipeEx
   public static IDataProvider<TResult> Transform<T, TResult>(this IDataProvider<T> source, Func<T, TResult> map) =>
     new DerivedProvider<TResult>((lifetime, push) => source.Subscribe(lifetime, v => push(map(v))));
 
+  /// <summary>The same values; the tracker sees each one before the subscribers do.</summary>
+  public static IDataProvider<T> TrackBeforeChange<T>(this IDataProvider<T> source, Action<Maybe<T>> track) =>
+    new DerivedProvider<T>((lifetime, push) => source.Subscribe(lifetime, v =>
+    {
+      track(v);
+      push(v);
+    }));
+
   /// <summary>Like Transform; a value the map fails on becomes <paramref name="onError"/>.</summary>
   public static IDataProvider<TResult> TransformSafe<T, TResult>(this IDataProvider<T> source, Func<T, TResult> map, TResult onError = default) =>
     source.Transform(v =>

@@ -6,5 +6,6 @@ public enum EffectType
 {
   DOTTED_LINE,
   GUTTER_MARK,
-  NONE
+  NONE,
+  RECTANGLE
 }

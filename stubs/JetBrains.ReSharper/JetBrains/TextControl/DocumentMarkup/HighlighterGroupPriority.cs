@@ -4,5 +4,6 @@ namespace JetBrains.TextControl.DocumentMarkup;
 
 public enum HighlighterGroupPriority
 {
-  COMA_MARKER_GROUP
+  COMA_MARKER_GROUP,
+  NORMAL_ATTRIBUTE
 }

@@ -18,6 +18,14 @@ public sealed class RegisterHighlighterAttribute : Attribute
 
   public string? DarkForegroundColor { get; set; }
 
+  public string? BackgroundColor { get; set; }
+
+  public string? DarkBackgroundColor { get; set; }
+
+  public Type? RiderPresentableNameResourceType { get; set; }
+
+  public string? RiderPresentableNameResourceName { get; set; }
+
   public Type? GutterMarkType { get; set; }
 
   public string? GroupId { get; set; }

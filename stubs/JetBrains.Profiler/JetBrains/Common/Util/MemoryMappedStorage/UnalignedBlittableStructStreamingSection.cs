@@ -16,6 +16,11 @@ namespace JetBrains.Common.Util.MemoryMappedStorage
       mySection = section;
     }
 
+    // The stand-in's storage hands out writable sections only.
+    public UnalignedBlittableStructStreamingSection(Lifetime lifetime, IReadonlyMemoryMappedSection section) : this(lifetime, (IMemoryMappedSection) section)
+    {
+    }
+
     public IStreamingSectionEnumerator<T> GetEnumerator() => new Enumerator(mySection.LoadSectionData(myLifetime) ?? (IMemoryMappedSectionData) new EmptyData(), mySection, myLifetime);
 
     internal static bool TryRead(IMemoryMappedSectionData data, long position, out T value)

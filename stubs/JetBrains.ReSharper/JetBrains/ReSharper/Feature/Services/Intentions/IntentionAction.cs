@@ -14,6 +14,10 @@ public class IntentionAction
     Icon = icon;
   }
 
+  public IntentionAction(IBulbAction bulbAction, IconId? icon, IAnchor anchor) : this(bulbAction, anchor, icon)
+  {
+  }
+
   public IBulbAction BulbAction { get; }
 
   public IAnchor Anchor { get; }

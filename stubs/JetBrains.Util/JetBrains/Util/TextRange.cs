@@ -4,6 +4,11 @@ namespace JetBrains.Util;
 
 public readonly record struct TextRange(int StartOffset, int EndOffset)
 {
+  /// <summary>The empty range at the offset.</summary>
+  public TextRange(int offset) : this(offset, offset)
+  {
+  }
+
   public bool IsEmpty => StartOffset == EndOffset;
 
   public int Length => EndOffset - StartOffset;

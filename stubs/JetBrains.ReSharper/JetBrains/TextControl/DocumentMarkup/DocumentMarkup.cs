@@ -23,6 +23,12 @@ public class DocumentMarkup : IDocumentMarkup
     lock (myHighlighters) return myHighlighters.Where(h => h.Key == key).ToList();
   }
 
+  public IEnumerable<IHighlighter> GetHighlightersOver(TextRange range)
+  {
+    lock (myHighlighters)
+      return myHighlighters.Where(h => h.Range.StartOffset <= range.EndOffset && range.StartOffset <= h.Range.EndOffset).ToList();
+  }
+
   public IDisposable BatchChangeCookie(string name) => new Batch();
 
   public IHighlighter AddHighlighterRegistered(string key, TextRange range, AreaType areaType, int? layer, string attributeId,

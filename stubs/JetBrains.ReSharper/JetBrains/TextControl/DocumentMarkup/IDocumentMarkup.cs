@@ -18,5 +18,8 @@ public interface IDocumentMarkup
 
   void RemoveHighlighter(IHighlighter highlighter);
 
+  /// <summary>The highlighters whose ranges meet the range (an empty range: those over its offset).</summary>
+  System.Collections.Generic.IEnumerable<IHighlighter> GetHighlightersOver(TextRange range);
+
   void RemoveHighlighters(string key);
 }

@@ -6,4 +6,6 @@ namespace JetBrains.TextControl.DocumentMarkup;
 public interface IDocumentMarkupManager
 {
   IDocumentMarkup? TryGetMarkupModel(IDocument document);
+
+  IDocumentMarkup GetMarkupModel(IDocument document) => TryGetMarkupModel(document)!;
 }

@@ -16,4 +16,7 @@ public interface IHighlighter
 
   /// <summary>What the highlighter's owner put on it: for an analysis highlighter, its highlighting.</summary>
   object UserData { get; }
+
+  /// <summary>The key it was registered under; highlighters made outside a markup have none.</summary>
+  string Key => string.Empty;
 }

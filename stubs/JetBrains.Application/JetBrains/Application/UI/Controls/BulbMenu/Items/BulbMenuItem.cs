@@ -4,4 +4,17 @@ namespace JetBrains.Application.UI.Controls.BulbMenu.Items;
 
 public class BulbMenuItem
 {
+  public BulbMenuItem()
+  {
+  }
+
+  public BulbMenuItem(string text, System.Action execute)
+  {
+    Text = text;
+    Execute = execute;
+  }
+
+  public string? Text { get; }
+
+  public System.Action? Execute { get; }
 }

@@ -25,7 +25,7 @@ namespace JetBrains.DPA.Protocol.Backend
   public class Program
   {
     [STAThread]
-    public static void Main(string[] args)
+    public static int Main(string[] args)
     {
       // Bootstrap loading of our assemblies placed in Plugins directory (we have it in backend's probing paths too)
       AppDomain.CurrentDomain.AssemblyResolve += RiderPluginAssemblyResolver.Resolve;
@@ -33,7 +33,7 @@ namespace JetBrains.DPA.Protocol.Backend
       // probing paths can load; the handler is detached before Run.
       Init();
       AppDomain.CurrentDomain.AssemblyResolve -= RiderPluginAssemblyResolver.Resolve;
-      Run(args);
+      return Run(args);
     }
     
     /// <summary>

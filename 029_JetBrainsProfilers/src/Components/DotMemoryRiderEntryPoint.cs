@@ -88,7 +88,7 @@ public sealed class DotMemoryRiderEntryPoint
     GC.KeepAlive((object) themedIconManagerComponent);
     logger.Info("Launch Rider DotMemory components");
     // Runs before launch so InternalSettings are in place when the UI reads them.
-    DotMemoryRiderEntryPoint.HandleCommandLine((ICommandLine) commandLine);
+    DotMemoryRiderEntryPoint.HandleCommandLine((JetBrains.Util.CommandLineMapper.ICommandLine) commandLine);
     contexts.RegisterDataRule(lifetime, (IDataRule) new DataRule<IDmClipboard>("DotMemoryClipboard", DmDataConstants.Clipboard, (IDmClipboard) new DotMemoryAvaloniaClipboard()));
     // The global scope gets a child lifetime, ended together with the entry point's lifetime.
     RiderGlobalScope riderGlobalScope = new RiderGlobalScope(Lifetime.Define(lifetime, "DotMemoryRiderEntryPoint.Global").Lifetime, platformComponentContainer, (IStandaloneDotMemory) new DotMemoryShutdown(shutdowner), (IGuiScope) new DotMemoryRiderGuiScope());
@@ -125,7 +125,7 @@ public sealed class DotMemoryRiderEntryPoint
   /// <summary>
   /// Parsing errors are logged and ignored, leaving InternalSettings unchanged.
   /// </summary>
-  private static void HandleCommandLine(ICommandLine commandLine)
+  private static void HandleCommandLine(JetBrains.Util.CommandLineMapper.ICommandLine commandLine)
   {
     try
     {

@@ -17,6 +17,13 @@ namespace DPA.Core.ControllerScope
             bool IsChild, 
             bool MonitoringOnly,
             bool IsNative,
-            bool IsDuplicate);
+            bool IsDuplicate)
+        {
+            /// <summary>A process the environment started, neither debugged nor a child, native or duplicate.</summary>
+            public SessionStartingArgs(DPA.Core.Model.BuildConfigurationInfo buildConfigurationInfo, DPA.Core.Processing.Impl.ProcessTree.ProcessStartInfo startInfo)
+                : this(buildConfigurationInfo, new DPA.Core.Session.ProcessInfo(startInfo.ImageName, startInfo.ProcessId), false, false, false, false, false)
+            {
+            }
+        }
     }
 }

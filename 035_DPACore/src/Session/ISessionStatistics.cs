@@ -8,6 +8,8 @@ namespace DPA.Core.Session
   public interface ISessionStatistics
   {
     void RunInitiated(ExecutionType type, ExecutionMode executionMode);
+    // The usages collector counts sessions from RunInitiated; the mediator's session id adds nothing it records.
+    void SessionCreated(int sessionId) { }
     /// <summary>
     /// Returns a new statistics object for the child session, so the parent's counters stay
     /// separate.

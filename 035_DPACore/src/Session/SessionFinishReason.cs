@@ -15,6 +15,7 @@ namespace DPA.Core.Session
     VsConfigurationNotFound,
     ProcessNotStarted,
     DebuggerDispatch,
-    RdCallFault
+    RdCallFault,
+    EnvironmentError
   }
 }

@@ -8,6 +8,7 @@ namespace DPA.Core.ShellComponents
     Start,
     Attach,
     AttachMonitoring,
-    VS
+    VS,
+    Manual
   }
 }

@@ -6,6 +6,7 @@ namespace DPA.Core.ShellComponents
   public enum ExecutionType
   {
     Run,
-    Debug
+    Debug,
+    Profiler
   }
 }

@@ -15,6 +15,7 @@ using JetBrains.AvaloniaExternal.Core;
 using JetBrains.AvaloniaExternal.Core.Arguments;
 using JetBrains.AvaloniaExternal.Core.Startup;
 using JetBrains.AvaloniaExternal.Host.Actions;
+using JetBrains.Application;
 using JetBrains.Application.Environment;
 using JetBrains.Application.Hosting;
 using JetBrains.Application.Threading;

@@ -21,36 +21,40 @@ namespace JetBrains.DPA.Protocol.Backend.Assembler
     {
       processingScope
         .RegisterIssueTypeServices<ClosureAllocationIssueProtocolPersistence>(lifetime,
-          IssueType.ClosureAllocationIssue);
+          IssueType.AllocationClosure);
       processingScope
         .RegisterIssueTypeServices<LohAllocationIssueProtocolPersistence>(lifetime,
-          IssueType.LohAllocationIssue);
+          IssueType.AllocationLoh);
       processingScope
         .RegisterIssueTypeServices<TopSohAllocationIssueProtocolPersistence>(lifetime,
-          IssueType.TopSohAllocationIssue);
+          IssueType.AllocationTopSoh);
       processingScope
         .RegisterIssueTypeServices<SqlCommandCountIssueProtocolPersistence>(lifetime,
-          IssueType.SqlCommandCountIssue);
+          IssueType.SqlCommandCount);
       processingScope
         .RegisterIssueTypeServices<SqlRecordCountIssueProtocolPersistence>(lifetime,
-          IssueType.SqlRecordCountIssue);
-      // The connection-count persistence is paired with IssueType.DbConnectionCountIssue, so its
+          IssueType.SqlRecordCount);
+      // The connection-count persistence is paired with IssueType.SqlConnectionCount, so its
       // name does not follow the Sql prefix of the issue type.
       processingScope
         .RegisterIssueTypeServices<SqlConnectionCountIssueProtocolPersistence>(lifetime,
-          IssueType.DbConnectionCountIssue);
+          IssueType.SqlConnectionCount);
       processingScope
         .RegisterIssueTypeServices<SqlCommandDurationIssueProtocolPersistence>(lifetime,
-          IssueType.SqlCommandDurationIssue);
+          IssueType.SqlCommandDuration);
       processingScope
         .RegisterIssueTypeServices<AspControllerActionDurationIssueProtocolPersistence>(lifetime,
-          IssueType.AspControllerActionDurationIssue);
+          IssueType.AspControllerActionDuration);
       processingScope
         .RegisterIssueTypeServices<AspHandlerDurationIssueProtocolPersistence>(lifetime,
-          IssueType.AspHandlerDurationIssue);
+          IssueType.AspHandlerDuration);
       processingScope
         .RegisterIssueTypeServices<AspViewComponentDurationIssueProtocolPersistence>(lifetime,
-          IssueType.AspViewComponentDurationIssue);
+          IssueType.AspViewComponentDuration);
     }
+
+    private static void RegisterIssueTypeServices<TIssueProtocolPersistence>(this ProcessingScope processingScope, Lifetime lifetime,
+      IssueType issueType) =>
+      BackendDpaScopeConfigurator.RegisterIssueTypeServices<TIssueProtocolPersistence>(processingScope, lifetime, issueType);
   }
 }

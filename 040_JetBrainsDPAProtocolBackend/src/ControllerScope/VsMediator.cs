@@ -152,13 +152,13 @@ public class VsMediator
 		});
 		dataSession.StartSession();
 
-		var stopReason = new ViewableProperty<CollectorSessionStopReason>(CollectorSessionStopReason.None);
+		var stopReason = new ViewableProperty<CollectorSessionStopReason>(CollectorSessionStopReason.Unknown);
 
 		var collectorParameters = await CollectParameters(new IProcessorFacade.SessionStartingArgs(buildConfigurationInfo, processStartInfo),
-			dataSession, ProcessLifetime.ReSharper(processLifetime));
+			dataSession, new ProcessLifetime(processLifetime, processStartInfo));
 		logger.Verbose($"Applied collector parameters: {collectorParameters}");
 		
-		await collectorController.CreateClrSessionAsync(processLifetime, processExited, stopReason, collectorParameters, processStartInfo.Pid,
+		await collectorController.CreateClrSessionAsync(processLifetime, processExited, stopReason, collectorParameters, processStartInfo.ProcessId,
 				InterProcessHandle.CreateForCurrentProcess(dataSession.StreamingStorage.StorageFileHandle), null);
 
 		// Subscribed only after the collector session is created. Process exit then terminates the
@@ -239,10 +239,9 @@ public class VsMediator
 		var sessionLifetime = sessionLifetimeDefinition.Lifetime;
 		var logger = ourLogger.GetSublogger($"Mediator_Local_{sessionId}");
 
-		var processHandler = monitoringProcessInfo.ProcessHandler;
-		// The process counts as exited once its exit code is non-null.
-		var processExited = processHandler.Exited.Select(ec => ec != null).AsReadonly();
-		var isProfilerAttached = monitoringProcessInfo.Metadata.IsProfilerAttachedProperty;
+		var processExited = monitoringProcessInfo.IsProcessExited;
+		// A process already under a profiler when it started is stopped at once.
+		var isProfilerAttached = monitoringProcessInfo.ProcessStartInfo.IsUnderProfiling ? new ViewableProperty<bool>(true) : null;
 
 		var collectorController = myCollectorControllerProvider.CollectorController.Value;
 
@@ -270,11 +269,11 @@ public class VsMediator
 		});
 		dataSessionInfo.StartSession();
 
-		var stopReason = new ViewableProperty<CollectorSessionStopReason>(CollectorSessionStopReason.None);
+		var stopReason = new ViewableProperty<CollectorSessionStopReason>(CollectorSessionStopReason.Unknown);
 		var collectorParameters = await CollectParameters(
-			new IProcessorFacade.SessionStartingArgs(buildConfigurationInfo, monitoringProcessInfo.StartInfo),
+			new IProcessorFacade.SessionStartingArgs(buildConfigurationInfo, monitoringProcessInfo.ProcessStartInfo),
 			dataSessionInfo,
-			ProcessLifetime.Build(processLifetime));
+			new ProcessLifetime(processLifetime, monitoringProcessInfo.ProcessStartInfo));
 		
 		logger.Verbose($"Applied collector parameters: {collectorParameters}");
 
@@ -289,7 +288,7 @@ public class VsMediator
 		isProfilerAttached?.AdviseOnce(sessionLifetime, _ =>
 		{
 			logger.Verbose("Disabled by disable monitor");
-			stopReason.Value = CollectorSessionStopReason.DisabledByProfilingStopper;
+			stopReason.Value = CollectorSessionStopReason.ProcessUnderProfiling;
 			processLifetimeDefinition.Terminate();
 		});
 
@@ -352,7 +351,7 @@ public class VsMediator
 		});
 		dataSession.StartSession();
 
-		var stopReason = new ViewableProperty<CollectorSessionStopReason>(CollectorSessionStopReason.None);
+		var stopReason = new ViewableProperty<CollectorSessionStopReason>(CollectorSessionStopReason.Unknown);
 		logger.Verbose($"Applied collector parameters: {collectorParameters}");
 		
 		await collectorController.CreateClrSessionAsync(processLifetime, processExited, stopReason, collectorParameters, processId,
@@ -361,7 +360,7 @@ public class VsMediator
 		isProfilerAttached?.AdviseOnce(sessionLifetime, _ =>
 		{
 			logger.Verbose("Disabled by disable monitor");
-			stopReason.Value = CollectorSessionStopReason.DisabledByProfilingStopper;
+			stopReason.Value = CollectorSessionStopReason.ProcessUnderProfiling;
 			processLifetimeDefinition.Terminate();
 		});
 

@@ -70,11 +70,11 @@ namespace JetBrains.DPA.Protocol.Backend.DpaProcessingScope
             {
               if (args.IsAdding)
               {
-                this.AddIssue(args.Value.Value.Value);
+                this.AddIssue(args.Value.Value);
               }
               else
               {
-                this.RemoveIssue(args.Value.Value.Value);
+                this.RemoveIssue(args.Value.Value);
               }
             });
           });

@@ -11,6 +11,7 @@ using JetBrains.Rd.Base;
 using JetBrains.Rider.Model;
 using JetBrains.Threading;
 using JetBrains.Util;
+using JetBrains.Util.Logging;
 using JetBrains.Util.Concurrency.Threading;
 
 namespace JetBrains.DPA.Protocol.Backend.ShellScope;

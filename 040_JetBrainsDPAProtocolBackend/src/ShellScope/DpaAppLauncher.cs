@@ -1,4 +1,5 @@
 using JetBrains.Annotations;
+using JetBrains.Application;
 using JetBrains.Application.Environment;
 using JetBrains.Application.Hosting;
 using JetBrains.Application.Threading;

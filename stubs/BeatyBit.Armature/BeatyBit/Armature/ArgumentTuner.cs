@@ -21,6 +21,15 @@ namespace BeatyBit.Armature
       return this;
     }
 
+    /// <summary>The parameter takes this value instead of one built.</summary>
+    public ArgumentTuner UseValue(object value)
+    {
+      Tag = new ValueTag(value);
+      return this;
+    }
+
+    public sealed record ValueTag(object Value);
+
     public (bool, object) Match(ParameterInfo parameter) => (myMatches(parameter), Tag);
   }
 }

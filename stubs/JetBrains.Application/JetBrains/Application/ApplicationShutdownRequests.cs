@@ -7,7 +7,12 @@ public class ApplicationShutdownRequests
 {
   private readonly LifetimeDefinition myHostLifetime;
 
+  /// <summary>Ends a lifetime of its own, nested in the given one, which the host's run follows.</summary>
+  public ApplicationShutdownRequests(Lifetime lifetime) => myHostLifetime = lifetime.CreateNested();
+
   public ApplicationShutdownRequests(LifetimeDefinition hostLifetime) => myHostLifetime = hostLifetime;
+
+  public Lifetime HostLifetime => myHostLifetime.Lifetime;
 
   public ShutdownErrorStatus? RequestedStatus { get; private set; }
 
@@ -20,6 +25,7 @@ public class ApplicationShutdownRequests
   public enum ShutdownErrorStatus
   {
     Success,
-    Error
+    Error,
+    Unspecified
   }
 }

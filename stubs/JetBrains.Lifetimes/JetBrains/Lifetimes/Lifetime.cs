@@ -133,6 +133,13 @@ namespace JetBrains.Lifetimes
 
     public bool TryBracket<T>(Func<T> opening, Action closing) => TryBracket(new Action(() => opening()), closing);
 
+    /// <summary>The closing gets what the opening gave.</summary>
+    public bool TryBracket<T>(Func<T> opening, Action<T> closing)
+    {
+      T opened = default;
+      return TryBracket(() => { opened = opening(); }, () => closing(opened));
+    }
+
     /// <summary>Runs <paramref name="action"/> unless this lifetime has ended; termination waits for it.</summary>
     public bool TryExecute(Action action)
     {
@@ -155,8 +162,8 @@ namespace JetBrains.Lifetimes
     public Task Start(TaskScheduler scheduler, Action action) =>
       Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler);
 
-    public Task StartAsync(TaskScheduler scheduler, Func<Task> action) =>
-      Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler).Unwrap();
+    public Task StartAsync(TaskScheduler scheduler, Func<Task> action, TaskCreationOptions options = TaskCreationOptions.None) =>
+      Task.Factory.StartNew(action, ToCancellationToken(), options, scheduler).Unwrap();
 
     public Task<T> StartAsync<T>(TaskScheduler scheduler, Func<Task<T>> action) =>
       Task.Factory.StartNew(action, ToCancellationToken(), TaskCreationOptions.None, scheduler).Unwrap();

@@ -17,6 +17,16 @@ public static class ReadonlyCollectionEventsEx
   public static void ForEachItem<T>(this IReadonlyCollectionEvents<T> collection, Lifetime lifetime, Action<Lifetime, T> handler) =>
     collection.View(lifetime, handler);
 
+  // Keeps target holding the converted items of the collection, for as long as the lifetime lives.
+  public static void FlowInto<TSource, TTarget>(this IReadonlyCollectionEvents<TSource> source, Lifetime lifetime,
+    System.Collections.Generic.ICollection<TTarget> target, Func<TSource, TTarget> convert) =>
+    source.View(lifetime, (itemLifetime, item) =>
+    {
+      var converted = convert(item);
+      target.Add(converted);
+      itemLifetime.OnTermination(() => target.Remove(converted));
+    });
+
   // A property that follows the number of items in the collection for the lifetime.
   public static IProperty<int> CreateCount<T>(this IReadonlyCollectionEvents<T> collection, Lifetime lifetime)
   {

@@ -34,6 +34,8 @@ namespace BeatyBit.Armature.Core
       }
     }
 
+    public T Build<T>() => (T) BuildUnit(typeof(T));
+
     public object BuildUnit(Type type, object tag = null)
     {
       if (TryBuild(type, tag, out var result)) return result;
@@ -98,7 +100,7 @@ namespace BeatyBit.Armature.Core
       foreach (var rule in registration?.ArgumentRules ?? Array.Empty<Func<ParameterInfo, (bool, object)>>())
       {
         var (matched, tag) = rule(parameter);
-        if (matched) return BuildUnit(parameter.ParameterType, tag);
+        if (matched) return tag is ArgumentTuner.ValueTag value ? value.Value : BuildUnit(parameter.ParameterType, tag);
       }
       var inject = parameter.GetCustomAttribute<BeatyBit.Armature.InjectAttribute>();
       if (inject?.InjectionPointId != null && TryBuild(parameter.ParameterType, inject.InjectionPointId, out var tagged))

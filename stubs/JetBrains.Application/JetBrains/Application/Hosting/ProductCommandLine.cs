@@ -11,6 +11,12 @@ public sealed class ProductCommandLine : IProductCommandLine, JetBrains.Util.Com
 
   public ProductCommandLine(string[] arguments) => myArguments = arguments;
 
+  /// <summary>The product's own view of the host's arguments.</summary>
+  public ProductCommandLine(JetBrains.Lifetimes.Lifetime lifetime, IHostCommandLine hostCommandLine, string productName, bool isProductStandalone)
+    : this(hostCommandLine.Arguments)
+  {
+  }
+
   public string CommandLine => string.Join(" ", myArguments.Select(a => a.Contains(' ') ? $"\"{a}\"" : a));
 
   public string? TryGetKeyValue(string key, bool caseSensitive)

@@ -65,7 +65,7 @@ public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TMod
     var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), myProcessName);
     var protocol = new Protocol(myProcessName, new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime);
     var model = myFacade.CreateModel(lifetime, new ProtocolBinder(protocol, scheduler));
-    model.BindProtocolModel(protocol, model.GetType().Name, lifetime, myLogger);
+    model.BindProtocolModel(protocol, ProtocolModelEx.LinkOf(model.GetType()), lifetime, myLogger);
     myFacade.OnModelCreated(lifetime, model);
     wire.Connected.WhenTrue(lifetime, connected =>
     {
@@ -77,7 +77,7 @@ public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TMod
     startInfo.ArgumentList.Add(program.FullPath);
     startInfo.ArgumentList.Add("--backend-port=" + wire.Port);
     startInfo.ArgumentList.Add("--frontend-port=" + frontendPorts.RiderPort);
-    startInfo.ArgumentList.Add("--render-port=" + frontendPorts.RenderPort);
+    if (frontendPorts.RenderPort != 0) startInfo.ArgumentList.Add("--render-port=" + frontendPorts.RenderPort);
     if (myKind.HasFlag(ExternalProcessKind.AllowGpuRenderer)) startInfo.ArgumentList.Add("--force-gpu");
     foreach (var argument in myCommandLineArguments.Split(' ', StringSplitOptions.RemoveEmptyEntries)) startInfo.ArgumentList.Add(argument);
     myMutator.Mutate(startInfo.Environment);

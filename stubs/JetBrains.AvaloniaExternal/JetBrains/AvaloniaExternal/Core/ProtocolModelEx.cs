@@ -14,5 +14,9 @@ namespace JetBrains.AvaloniaExternal.Core
       model.Bind(lifetime, protocol, link);
       JetBrains.Diagnostics.LogEx.Verbose(logger, $"{model.GetType().Name} bound as {link} on {protocol.Name}");
     }
+
+    /// <summary>The link a model is bound under on both ends: the name of the [RdRpc] interface it implements, else its type's name.</summary>
+    public static string LinkOf(System.Type modelType) =>
+      System.Array.Find(modelType.GetInterfaces(), i => System.Attribute.IsDefined(i, typeof(JetBrains.Rd.Reflection.RdRpcAttribute)))?.Name ?? modelType.Name;
   }
 }

@@ -30,6 +30,9 @@ namespace JetBrains.Rd.Impl
 
     public bool OptimizeNested { get; set; }
 
+    /// <summary>Whether the entries may be sent from any thread; every thread may send here.</summary>
+    public bool Async { get; set; }
+
     protected override void Init(Lifetime lifetime)
     {
       base.Init(lifetime);

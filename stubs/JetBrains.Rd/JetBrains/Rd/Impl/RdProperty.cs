@@ -59,6 +59,9 @@ namespace JetBrains.Rd.Impl
 
     public void Advise(Lifetime lifetime, Action<T> handler) => myProperty.Advise(lifetime, handler);
 
+    /// <summary>Runs the handler for each value, with a lifetime that ends when the value changes.</summary>
+    public void View(Lifetime lifetime, Action<Lifetime, T> handler) => ViewableEx.View(this, lifetime, handler);
+
     protected override void Init(Lifetime lifetime)
     {
       base.Init(lifetime);

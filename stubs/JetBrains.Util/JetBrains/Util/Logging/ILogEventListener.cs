@@ -1,10 +1,14 @@
-// Stand-in for the platform's log event listener: receives formatted log lines.
+// Stand-in for the platform's log event listener: receives each log event, or its formatted line.
 using System;
 
 namespace JetBrains.Util.Logging
 {
   public interface ILogEventListener : IDisposable
   {
-    void OnLogEvent(string text);
+    void OnLogEvent(string text) { }
+
+    void OnLogEvent(LogEvent logEvent) => OnLogEvent(logEvent.ToString());
+
+    void IDisposable.Dispose() { }
   }
 }

@@ -29,6 +29,8 @@ namespace JetBrains.Util.Logging
     /// <summary>Logs the exception at the warning level without passing it on.</summary>
     public static void LogExceptionSilently(Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.WARN, exception.Message, exception);
 
+    public static void LogMessage(LoggingLevel level, string message) => Root.Log(level, message);
+
     public static void LogException(Exception exception) => LogException(exception.Message, exception);
 
     public static void LogException(string message, Exception exception) => GetLogger("Exceptions").Log(LoggingLevel.ERROR, message, exception);
@@ -64,10 +66,11 @@ namespace JetBrains.Util.Logging
       public void Log(LoggingLevel level, string message, Exception exception = null)
       {
         var text = $"{DateTime.Now:HH:mm:ss.fff} |{level.ToString()[0]}| {Category} | {message}{(exception == null ? "" : Environment.NewLine + exception)}";
+        var logEvent = LogEvent.Create(Category, level, message, exception, text);
         lock (ourListeners)
           foreach (var (listener, listenerLevel) in ourListeners)
             if (level != LoggingLevel.OFF && level <= listenerLevel)
-              listener.OnLogEvent(text);
+              listener.OnLogEvent(logEvent);
       }
     }
   }

@@ -59,15 +59,27 @@ namespace JetBrains.AvaloniaExternal.Core.Startup
         return;
       }
 
+      Connect(null);
+    }
+
+    /// <summary>Connects with the given protocol scheduler, without the UI thread: at once when <paramref name="synchronous"/>, so a failure reaches the caller, else queued on the scheduler.</summary>
+    public void Launch(IScheduler scheduler, bool synchronous)
+    {
+      if (synchronous) Connect(scheduler);
+      else scheduler.Queue(() => Connect(scheduler));
+    }
+
+    private void Connect(IScheduler? protocolScheduler)
+    {
       var processDefinition = myLifetime.CreateNested();
       var processLifetime = processDefinition.Lifetime;
       var initFinished = new Signal<Unit>();
       var processTerminated = new Signal<Unit>();
-      var scheduler = CreateScheduler(processLifetime, "ProtocolScheduler");
+      var scheduler = protocolScheduler ?? CreateScheduler(processLifetime, "ProtocolScheduler");
 
       var riderProtocol = CreateProtocol("Rider Protocol", myProcessArgs.RiderPort, scheduler, processLifetime, myRootProvider?.FrontendSerializers ?? GetRiderSerializers());
       var riderModel = myRootProvider?.FrontendRoot ?? new TRiderAppModel();
-      riderModel.BindProtocolModel(riderProtocol, typeof(TRiderAppModel).Name, processLifetime, Logger);
+      riderModel.BindProtocolModel(riderProtocol, ProtocolModelEx.LinkOf(typeof(TRiderAppModel)), processLifetime, Logger);
       var dialogModel = Bound(new DialogModel(), riderProtocol, processLifetime);
       var notificationsModel = Bound(new NotificationsModel(), riderProtocol, processLifetime);
       var messageBoxModel = Bound(new MessageBoxModel(), riderProtocol, processLifetime);
@@ -77,7 +89,7 @@ namespace JetBrains.AvaloniaExternal.Core.Startup
 
       var backendProtocol = CreateProtocol("Backend Protocol", myProcessArgs.BackendPort, scheduler, processLifetime, myRootProvider?.BackendSerializers ?? new Serializers());
       var backendModel = myRootProvider?.BackendRoot ?? new TBackendAppModel();
-      backendModel.BindProtocolModel(backendProtocol, typeof(TBackendAppModel).Name, processLifetime, Logger);
+      backendModel.BindProtocolModel(backendProtocol, ProtocolModelEx.LinkOf(typeof(TBackendAppModel)), processLifetime, Logger);
       ConfigureBackendModel(backendModel, processLifetime);
       InitBackendProtocolEntities(processLifetime, backendProtocol, initFinished, processTerminated);
 
@@ -85,7 +97,7 @@ namespace JetBrains.AvaloniaExternal.Core.Startup
       backendProtocol.Wire.Connected.Advise(processLifetime, connected =>
       {
         if (wasConnected && !connected)
-          Dispatcher.UIThread.Post(() =>
+          (protocolScheduler == null ? a => Dispatcher.UIThread.Post(a) : (Action<Action>) scheduler.Queue)(() =>
           {
             Logger.Info("The IDE backend has disconnected: terminating");
             processTerminated.Fire(Unit.Instance);

@@ -3,6 +3,11 @@ namespace JetBrains.Common.Util.DataPipes;
 
 public static class DataProviders
 {
+  /// <summary>Prepares the data pipes of the process: the stand-in's need nothing.</summary>
+  public static void Init()
+  {
+  }
+
   public static IDataController<T> Create<T>(T value) => new DataController<T>(value);
 
   public static IDataController<T> Create<T>() => new DataController<T>(default);

@@ -4,7 +4,7 @@ using JetBrains.Collections.Viewable;
 
 namespace JetBrains.UI.Avalonia.OldTheming
 {
-  public sealed class ThemeLoader : IThemeLoader
+  public class ThemeLoader : IThemeLoader
   {
     public IViewableProperty<SupportedThemes> ThemeSelected { get; } = new ViewableProperty<SupportedThemes>();
 

@@ -5,10 +5,14 @@ namespace JetBrains.Util.Logging
 {
   public interface ILogEventListener : IDisposable
   {
+#if NETCOREAPP
     void OnLogEvent(string text) { }
 
     void OnLogEvent(LogEvent logEvent) => OnLogEvent(logEvent.ToString());
 
     void IDisposable.Dispose() { }
+#else
+    void OnLogEvent(string text);
+#endif
   }
 }

@@ -70,7 +70,11 @@ namespace JetBrains.Util.Logging
         lock (ourListeners)
           foreach (var (listener, listenerLevel) in ourListeners)
             if (level != LoggingLevel.OFF && level <= listenerLevel)
+              #if NETCOREAPP
               listener.OnLogEvent(logEvent);
+#else
+              listener.OnLogEvent(text);
+#endif
       }
     }
   }

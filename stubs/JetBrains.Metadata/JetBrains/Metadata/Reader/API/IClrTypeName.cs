@@ -5,6 +5,8 @@ namespace JetBrains.Metadata.Reader.API
   {
     string FullName { get; }
 
+#if NETCOREAPP
     string ShortName => FullName.Substring(FullName.LastIndexOf('.') + 1);
+#endif
   }
 }

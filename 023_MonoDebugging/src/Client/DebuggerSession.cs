@@ -98,6 +98,7 @@ namespace Mono.Debugging.Client
     /// <summary>The engine calls it after it told the debuggee to continue.</summary>
     protected void OnContinued()
     {
+      BeforeTargetStart?.Invoke(this, EventArgs.Empty);
       IncrementDebuggeeTimestamp();
       myAfterContinueCalled.Fire(Unit.Instance);
     }
@@ -125,7 +126,26 @@ namespace Mono.Debugging.Client
       if (args.Type == TargetEventType.TargetExited)
         HasExited = true;
       TargetEvent?.Invoke(this, args);
+      (args.Type switch
+      {
+        TargetEventType.TargetHitBreakpoint => TargetHitBreakpoint,
+        TargetEventType.TargetExited => TargetExited,
+        TargetEventType.ExceptionThrown or TargetEventType.UnhandledException => TargetExceptionThrown,
+        _ => TargetStopped
+      })?.Invoke(this, args);
     }
+
+    public bool AttachedToProcess => DebugKind == DebugKind.Attach;
+
+    public event EventHandler<EventArgs> TargetReady;
+    public event EventHandler<TargetEventArgs> TargetStopped;
+    public event EventHandler<TargetEventArgs> TargetHitBreakpoint;
+    public event EventHandler<TargetEventArgs> TargetExceptionThrown;
+    public event EventHandler<TargetEventArgs> TargetExited;
+    public event EventHandler<EventArgs> BeforeTargetStart;
+
+    /// <summary>The engine calls it once the debuggee process exists and runs.</summary>
+    public void OnStarted() => TargetReady?.Invoke(this, EventArgs.Empty);
 
     /// <summary>A line of the debugger's own output (isStdErr, text).</summary>
     public event Action<bool, string> DebuggerOutput;

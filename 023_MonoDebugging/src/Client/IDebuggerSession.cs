@@ -55,6 +55,23 @@ namespace Mono.Debugging.Client
 
     event EventHandler<ModuleLoadedEventArgs> ModuleLoaded;
 
+    /// <summary>True when the session attached to a running process instead of starting it.</summary>
+    bool AttachedToProcess { get; }
+
+    /// <summary>The debuggee process was created or attached to and runs.</summary>
+    event EventHandler<EventArgs> TargetReady;
+
+    event EventHandler<TargetEventArgs> TargetStopped;
+
+    event EventHandler<TargetEventArgs> TargetHitBreakpoint;
+
+    event EventHandler<TargetEventArgs> TargetExceptionThrown;
+
+    event EventHandler<TargetEventArgs> TargetExited;
+
+    /// <summary>The debuggee is let run again after a stop.</summary>
+    event EventHandler<EventArgs> BeforeTargetStart;
+
     void SetEnableCustomNotification(bool enabled);
 
     void StepLine();

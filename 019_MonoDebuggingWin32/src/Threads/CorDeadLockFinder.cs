@@ -7,7 +7,6 @@ using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Util;
 using Mono.Debugging.Backend.Threads;
-using Mono.Debugging.Win32.Caches;
 
 namespace Mono.Debugging.Win32.Threads {
   /// <summary>

@@ -13,6 +13,8 @@ namespace Mono.Debugging.Win32.TasksView.FramesProcessing;
 internal class CorManualResetEventSlimWaitProcessor : ManualResetEventSlimWaitProcessor<ICorValue, ICorThread, ICorFrame>
 {
   private readonly CorDebuggerSession myCorDebuggerSession;
+
+  public CorManualResetEventSlimWaitProcessor(CorDebuggerSession session) : base(session) => myCorDebuggerSession = session;
   
   /// <summary>
   /// Recognises a frame running ManualResetEventSlim.Wait. A frame without a resolvable function

@@ -13,6 +13,8 @@ namespace Mono.Debugging.Win32.TasksView.FramesProcessing;
 internal class CorMoveNextRunnerRunProcessor : MoveNextRunnerRunProcessor<ICorValue, ICorThread, ICorFrame>
 {
   private readonly CorDebuggerSession myCorDebuggerSession;
+
+  public CorMoveNextRunnerRunProcessor(CorDebuggerSession session) : base(session) => myCorDebuggerSession = session;
   
   /// <summary>
   /// Recognises the MoveNextRunner.Run frame nested in AsyncMethodBuilderCore. The nested type is

@@ -13,6 +13,8 @@ namespace Mono.Debugging.Win32.TasksView.FramesProcessing;
 internal class CorStateMachineBoxMoveNextFramesProcessor : StateMachineBoxMoveNextProcessor<ICorValue, ICorThread, ICorFrame>
 {
   private readonly CorDebuggerSession myCorDebuggerSession;
+
+  public CorStateMachineBoxMoveNextFramesProcessor(CorDebuggerSession session) : base(session) => myCorDebuggerSession = session;
   
   /// <summary>
   /// Matches MoveNext on the generic nested AsyncStateMachineBox. The names use the metadata

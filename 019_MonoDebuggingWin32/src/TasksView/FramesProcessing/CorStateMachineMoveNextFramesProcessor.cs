@@ -14,6 +14,8 @@ internal class CorStateMachineMoveNextFramesProcessor : StateMachineMoveNextProc
 {
   private readonly CorDebuggerSession myCorDebuggerSession;
 
+  public CorStateMachineMoveNextFramesProcessor(CorDebuggerSession session) : base(session) => myCorDebuggerSession = session;
+
   /// <summary>
   /// A frame counts as a state machine MoveNext only when its function resolves and the utility
   /// recognises it as such.

@@ -13,6 +13,8 @@ namespace Mono.Debugging.Win32.TasksView.FramesProcessing;
 internal class CorTaskRunSynchronouslyProcessor : TaskRunSynchronouslyProcessor<ICorValue, ICorThread, ICorFrame>
 {
   private readonly CorDebuggerSession myCorDebuggerSession;
+
+  public CorTaskRunSynchronouslyProcessor(CorDebuggerSession session) : base(session) => myCorDebuggerSession = session;
   
   /// <summary>
   /// Recognises Task.InternalRunSynchronously. Frames without a function are never matched.

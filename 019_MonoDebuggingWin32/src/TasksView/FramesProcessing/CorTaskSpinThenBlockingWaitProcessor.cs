@@ -13,6 +13,8 @@ namespace Mono.Debugging.Win32.TasksView.FramesProcessing;
 internal class CorTaskSpinThenBlockingWaitProcessor : TaskSpinThenBlockingWaitProcessor<ICorValue, ICorThread, ICorFrame>
 {
   private readonly CorDebuggerSession myCorDebuggerSession;
+
+  public CorTaskSpinThenBlockingWaitProcessor(CorDebuggerSession session) : base(session) => myCorDebuggerSession = session;
   
   /// <summary>
   /// Recognises the Task.SpinThenBlockingWait frame. It returns false when the frame's function

@@ -14,6 +14,8 @@ internal class CorTaskStartFramesProcessor : TaskStartFramesProcessor<ICorValue,
 {
   private readonly CorDebuggerSession myCorDebuggerSession;
 
+  public CorTaskStartFramesProcessor(CorDebuggerSession session) : base(session) => myCorDebuggerSession = session;
+
   /// <summary>
   /// The start of a task's execution is detected through Task.ExecuteWithThreadLocal.
   /// </summary>

@@ -15,6 +15,8 @@ namespace Mono.Debugging.Win32.TasksView.FramesProcessing;
 internal class CorTaskWaitProcessor : TaskWaitProcessor<ICorValue, ICorThread, ICorFrame>
 {
   private readonly CorDebuggerSession myCorDebuggerSession;
+
+  public CorTaskWaitProcessor(CorDebuggerSession session) : base(session) => myCorDebuggerSession = session;
   
   /// <summary>
   /// The Task wait method name depends on the runtime. .NET Framework, and the default TriState

@@ -32,6 +32,31 @@ namespace Mono.Debugging.Tests
       public override void SetEnableCustomNotification(bool enabled) { }
       public override void StepLine() { }
       public override int SetNextStatement(int ilOffset, bool checkOnly) => ilOffset;
+      public void Continue() => OnContinued();
+    }
+
+    [Fact]
+    public void EachChangeOfTheDebuggeesStateReachesItsOwnEvent()
+    {
+      var session = new Session();
+      var seen = new List<string>();
+      session.TargetReady += (_, _) => seen.Add("ready");
+      session.TargetStopped += (_, a) => seen.Add("stopped " + a.Type);
+      session.TargetHitBreakpoint += (_, _) => seen.Add("breakpoint");
+      session.TargetExceptionThrown += (_, a) => seen.Add("exception " + a.Type);
+      session.BeforeTargetStart += (_, _) => seen.Add("start");
+      session.TargetExited += (_, _) => seen.Add("exited");
+
+      session.OnStarted();
+      session.OnTargetEvent(new TargetEventArgs(TargetEventType.TargetHitBreakpoint));
+      session.Continue();
+      session.OnTargetEvent(new TargetEventArgs(TargetEventType.TargetInterrupted));
+      session.OnTargetEvent(new TargetEventArgs(TargetEventType.UnhandledException));
+      session.OnTargetEvent(new TargetExitedEventArgs(0));
+
+      Assert.Equal(new[] { "ready", "breakpoint", "start", "stopped TargetInterrupted", "exception UnhandledException", "exited" }, seen);
+      Assert.False(session.AttachedToProcess);
+      Assert.Equal(1, session.DebuggeeTimestamp);
     }
 
     [Fact]

@@ -26,6 +26,8 @@ namespace DPA.Core.DataCollector
         /// <summary>
         /// The values jump from 0x10 to 0x100, so bits 0x20 to 0x80 are free.
         /// </summary>
+        /// <summary>The session is not stopped when a profiler attaches to the process.</summary>
+        DpaIgnoreProfiling = 0x20,
         AllocationSampling= 0x100,
         // For Ef.Core == 5
         EfSqlCommandExecuting = 0x200,

@@ -4,6 +4,7 @@ namespace JetBrains.Util
   public enum ExceptionOrigin
   {
     Unknown,
-    BackgroundOrAsync
+    BackgroundOrAsync,
+    UserCode
   }
 }

@@ -19,6 +19,7 @@ namespace JetBrains.DPA.DebugInjector
   using JetBrains.Lifetimes;
   using JetBrains.Util;
   using JetBrains.Util.Diagnostics;
+  using JetBrains.Util.Interop;
   using Mono.Debugging.Autofac;
   using Mono.Debugging.Client;
   using Mono.Debugging.Client.Events;
@@ -64,8 +65,8 @@ namespace JetBrains.DPA.DebugInjector
         var controller = Logger.Catch(() => CollectorControllerUtil.CreateCollectorController(Lifetime,
           Options.DpaCollectorMode switch
           {
-            DebuggerWorkerOptions.CollectorControllerMode.Standalone => CollectorControllerMode.Standalone,
-            DebuggerWorkerOptions.CollectorControllerMode.JetBrainsSessionService => CollectorControllerMode.JetBrainsSessionService,
+            DebuggerWorkerOptions.CollectorControllerMode.Standalone => CollectorControllerMode.EventPipe,
+            DebuggerWorkerOptions.CollectorControllerMode.JetBrainsSessionService => CollectorControllerMode.ETW,
             _ => throw new ArgumentOutOfRangeException(nameof(Options.DpaCollectorMode), Options.DpaCollectorMode, null)
           }, 10000, null));
 
@@ -76,7 +77,7 @@ namespace JetBrains.DPA.DebugInjector
         }
 
         var processTerminating = new ViewableProperty<bool>();
-        var stopReason = new ViewableProperty<CollectorSessionStopReason>(CollectorSessionStopReason.None);
+        var stopReason = new ViewableProperty<CollectorSessionStopReason>(CollectorSessionStopReason.Unknown);
 
         // Set before TargetReady so the collector session sees the exit even if it starts late.
         Session.TargetExited += (_, _) => { processTerminating.Value = true; };
@@ -87,7 +88,7 @@ namespace JetBrains.DPA.DebugInjector
         var flags = (CollectFlags)Options.DpaFlags;
         // Pure sampling with no counters or metrics only records the pid; the pause and resume
         // events carry the samples, and no CLR session is created here.
-        if (flags == CollectFlags.SamplingProfile && string.IsNullOrEmpty(Options.DpaCounters) && string.IsNullOrEmpty(Options.DpaMetrics))
+        if (flags == CollectFlags.Sampling && string.IsNullOrEmpty(Options.DpaCounters) && string.IsNullOrEmpty(Options.DpaMetrics))
         {
           Session.TargetReady += (c, w) =>
           {
@@ -127,14 +128,14 @@ namespace JetBrains.DPA.DebugInjector
 
             Logger.Catch(() =>
             {
-              if (flags == CollectFlags.SamplingProfile || flags == CollectFlags.AttachToDebugging)
+              if (flags == CollectFlags.Sampling || flags == CollectFlags.CollectDebugger)
               {
                 if (string.IsNullOrEmpty(Options.DpaCounters) &&
                     string.IsNullOrEmpty(Options.DpaMetrics))
                 {
                   controller.CreateClrSession(etwSessionLifetime,
                     processTerminating, stopReason,
-                    new CollectorParameters(CollectFlags.SamplingProfile, null, null, null),
+                    new CollectorParameters(CollectFlags.Sampling, null, null, null),
                     (int)pid.Value, Options.DpaBackendPid, Options.DpaHandle,
                     (uint)Process.GetCurrentProcess().Id);
                   Logger.Verbose("DPA profiler attached for debugger monitoring");
@@ -143,7 +144,7 @@ namespace JetBrains.DPA.DebugInjector
               }
 
               // Attaching or using the session service marks the session with DpaIgnoreProfiling.
-              if (Session.AttachedToProcess || (controller.Mode == CollectorControllerMode.JetBrainsSessionService))
+              if (Session.AttachedToProcess || (controller.Mode == CollectorControllerMode.ETW))
               {
                 flags |= CollectFlags.DpaIgnoreProfiling;
               }
@@ -166,7 +167,7 @@ namespace JetBrains.DPA.DebugInjector
               {
                 Logger.Warn(e, ExceptionOrigin.UserCode, "Can't get debugging process info");
 
-                controller.AbortCollecting(CollectorSessionStopReason.ProfilingProcessStartupFail, (int)pid.Value, Options.DpaBackendPid, Options.DpaHandle, flags);
+                controller.AbortCollecting((int)CollectorSessionStopReason.CantGetEnvironmentVariables, (int)pid.Value, Options.DpaBackendPid, Options.DpaHandle, flags);
                 return;
               }
 
@@ -175,16 +176,16 @@ namespace JetBrains.DPA.DebugInjector
 
               // Another collector already targets this process through its environment, so this
               // session is aborted and left for that later attachment.
-              if (dpaAppliedMode == DpaAppliedMode.ExternalSessionAttached)
+              if (dpaAppliedMode == DpaAppliedMode.Disabled)
               {
                 Logger.Info($"Process profiling environment variable found, don't start {controller.Mode} session");
 
-                controller.AbortCollecting(CollectorSessionStopReason.ProcessForLaterAttachment, (int)pid.Value, Options.DpaBackendPid,
+                controller.AbortCollecting((int)CollectorSessionStopReason.ProcessUnderProfiling, (int)pid.Value, Options.DpaBackendPid,
                   Options.DpaHandle, flags);
                 return;
               }
 
-              if (!Options.DpaIgnoreProfiling && dpaAppliedMode == DpaAppliedMode.ProfilingEnvironmentVariablesSet)
+              if (!Options.DpaIgnoreProfiling && dpaAppliedMode == DpaAppliedMode.EnabledAwaitProfiler)
               {
                 var monitor = new ProfilerEventMonitor(etwSessionLifetime, (int)pid.Value);
                 // Kept alive so the monitor is not collected while its event is still being
@@ -196,7 +197,7 @@ namespace JetBrains.DPA.DebugInjector
                 if (monitor.IsDpaDisableRequested.Maybe.ValueOrDefault)
                 {
                   Logger.Info($"Process profiling event found, don't start {controller.Mode} session");
-                  controller.AbortCollecting(CollectorSessionStopReason.ProfilingSetFromAnotherThread, (int)pid.Value, Options.DpaBackendPid,
+                  controller.AbortCollecting((int)CollectorSessionStopReason.Profiler, (int)pid.Value, Options.DpaBackendPid,
                     Options.DpaHandle, flags);
                   return;
                 }
@@ -204,7 +205,7 @@ namespace JetBrains.DPA.DebugInjector
                 void OnDpaDisabled(bool _)
                 {
                   Logger.Info($"Profiler attached, stop {controller.Mode} session");
-                  stopReason.Value = CollectorSessionStopReason.DpaDisabled;
+                  stopReason.Value = CollectorSessionStopReason.DpaDisabledForProcess;
                   etwSessionLifetimeDefinition.Terminate();
                 }
                 monitor.IsDpaDisableRequested.AdviseOnce(etwSessionLifetime, OnDpaDisabled);
@@ -223,10 +224,10 @@ namespace JetBrains.DPA.DebugInjector
 
                 void Continuation(Task task)
                 {
-                  if (task.IsCompletedSuccessfully())
+                  if (task.IsCompletedSuccessfully)
                   {
                     Logger.Info($"Detach event actived");
-                    stopReason.Value = CollectorSessionStopReason.DpaDisabled;
+                    stopReason.Value = CollectorSessionStopReason.DpaDisabledForProcess;
                     etwSessionLifetimeDefinition.Terminate();
                   }
                 }
@@ -253,7 +254,7 @@ namespace JetBrains.DPA.DebugInjector
 
         // Pause and resume are reported only when sampling is on, so samples can be split at
         // debugger breaks.
-        if (flags.HasFlag(CollectFlags.SamplingProfile))
+        if (flags.HasFlag(CollectFlags.Sampling))
         {
           Session.TargetStopped += (c, w) =>
           {

@@ -20,7 +20,7 @@ namespace JetBrains.Debugger.Worker
 
     public int DpaBackendPid { get; set; }
 
-    public long DpaHandle { get; set; }
+    public int DpaHandle { get; set; }
 
     public int DpaFlags { get; set; }
 

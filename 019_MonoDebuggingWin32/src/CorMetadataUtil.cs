@@ -3,6 +3,7 @@ using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Metadata.Access;
 using JetBrains.Metadata.Reader.API;
+using Mono.Debugging.Win32.Frames;
 
 namespace Mono.Debugging.Win32
 {
@@ -26,5 +27,10 @@ namespace Mono.Debugging.Win32
       var method = owner.Type.GetMethods().FirstOrDefault(m => m.Token.Value == methodToken);
       return method == null ? null : new MethodSpecification(method, owner);
     }
+
+    /// <summary>The method the frame runs; null for no frame, a frame without a function or a module without metadata.</summary>
+    [CanBeNull]
+    public static IMetadataMethod GetMetadataMethod([NotNull] CorDebuggerSession session, [CanBeNull] ICorFrame frame) =>
+      frame?.GetFunctionSafe() is { } function ? GetMethodInfo(function, session)?.Method : null;
   }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Autofac;
 using Debugger.Common;
@@ -7,6 +8,11 @@ using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.CorDebugThreadTools;
+using Mono.Debugging.Win32.Steppers.Impl;
+using Mono.Debugging.Win32.TasksView.FramesProcessing;
+using Mono.Debugging.Async.Graph.Fillers.Frames.Processors;
+using Mono.Debugging.Win32.Frames;
+using Mono.Debugging.Win32.Threads;
 
 namespace Mono.Debugging.Win32.Tests
 {
@@ -47,6 +53,10 @@ namespace Mono.Debugging.Win32.Tests
       Assert.IsType<CorDumpStackWalker>(factory.CreateStackWalker(StackWalkerType.Dump));
       Assert.Same(factory, session.Resolve<IStackWalkerFactory>());
       Assert.Same(factory, corSession.StackWalkerFactory);
+      // The task graph's frame processors and the async stepping filter come with the session too.
+      Assert.NotNull(session.Resolve<CorStackFramesProcessorManager>());
+      Assert.Equal(9, session.Resolve<IEnumerable<IStackFramesProcessor<ICorValue, ICorThread, ICorFrame>>>().Count());
+      Assert.IsType<CSharpAsyncFrameFilter>(Assert.Single(session.Resolve<IEnumerable<IFrameFilter>>()));
     }
 
     [Fact]

@@ -60,6 +60,33 @@ namespace Mono.Debugging.Win32.Tests
     }
 
     [Fact]
+    public void EachEvaluationIsAnIntervalOfItsOwnFromItsStartToItsEnd()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
+      var corSession = session.Resolve<CorDebuggerSession>();
+      var provider = session.Resolve<Mono.Debugging.Win32.DebugTime.EvaluationIntervalsProvider>();
+      var borders = new List<string>();
+      var definition = new JetBrains.Lifetimes.LifetimeDefinition();
+      provider.IntervalOpened.Advise(definition.Lifetime, b => borders.Add("open " + b.Id.Id));
+      provider.IntervalClosed.Advise(definition.Lifetime, b => borders.Add("close " + b.Id.Id));
+      provider.Start(definition.Lifetime);
+
+      var first = new EvaluationInfo("a.Count");
+      var second = new EvaluationInfo("b.ToString()");
+      corSession.EvaluationInfos.Add(first);
+      corSession.EvaluationInfos.Add(second);
+      corSession.EvaluationInfos.Remove(first);
+      corSession.EvaluationInfos.Remove(second);
+
+      Assert.Equal(4, borders.Count);
+      Assert.Equal(borders[0].Replace("open", "close"), borders[2]);
+      Assert.Equal(borders[1].Replace("open", "close"), borders[3]);
+      Assert.NotEqual(borders[0], borders[1]);
+      definition.Terminate();
+    }
+
+    [Fact]
     public void OtherDebuggersGetNoneOfThem()
     {
       using var container = new ContainerBuilder().Build();

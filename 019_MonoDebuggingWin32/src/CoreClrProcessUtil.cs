@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Text;
 using JetBrains.Interop.WinApi;
+using JetBrains.UI.Interop;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
 

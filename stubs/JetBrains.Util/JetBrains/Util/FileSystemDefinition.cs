@@ -9,6 +9,9 @@ namespace JetBrains.Util
     /// <summary>The separator of paths in the given context; every context is this machine here.</summary>
     public static string GetPathSeparator(InteractionContext context) => Path.DirectorySeparatorChar.ToString();
 
+    /// <summary>How this machine's file system compares paths.</summary>
+    public static StringComparison PathStringComparison => Path.DirectorySeparatorChar == '\\' ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+
     /// <summary>This machine's folder for temporary files.</summary>
     public static FileSystemPath GetTempPath() => FileSystemPath.Parse(Path.GetTempPath());
 

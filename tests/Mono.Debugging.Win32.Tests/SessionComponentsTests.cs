@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Autofac;
 using Debugger.Common;
@@ -7,6 +8,11 @@ using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.CorDebugThreadTools;
+using Mono.Debugging.Win32.Steppers.Impl;
+using Mono.Debugging.Win32.TasksView.FramesProcessing;
+using Mono.Debugging.Async.Graph.Fillers.Frames.Processors;
+using Mono.Debugging.Win32.Frames;
+using Mono.Debugging.Win32.Threads;
 
 namespace Mono.Debugging.Win32.Tests
 {
@@ -47,6 +53,37 @@ namespace Mono.Debugging.Win32.Tests
       Assert.IsType<CorDumpStackWalker>(factory.CreateStackWalker(StackWalkerType.Dump));
       Assert.Same(factory, session.Resolve<IStackWalkerFactory>());
       Assert.Same(factory, corSession.StackWalkerFactory);
+      // The task graph's frame processors and the async stepping filter come with the session too.
+      Assert.NotNull(session.Resolve<CorStackFramesProcessorManager>());
+      Assert.Equal(9, session.Resolve<IEnumerable<IStackFramesProcessor<ICorValue, ICorThread, ICorFrame>>>().Count());
+      Assert.IsType<CSharpAsyncFrameFilter>(Assert.Single(session.Resolve<IEnumerable<IFrameFilter>>()));
+    }
+
+    [Fact]
+    public void EachEvaluationIsAnIntervalOfItsOwnFromItsStartToItsEnd()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
+      var corSession = session.Resolve<CorDebuggerSession>();
+      var provider = session.Resolve<Mono.Debugging.Win32.DebugTime.EvaluationIntervalsProvider>();
+      var borders = new List<string>();
+      var definition = new JetBrains.Lifetimes.LifetimeDefinition();
+      provider.IntervalOpened.Advise(definition.Lifetime, b => borders.Add("open " + b.Id.Id));
+      provider.IntervalClosed.Advise(definition.Lifetime, b => borders.Add("close " + b.Id.Id));
+      provider.Start(definition.Lifetime);
+
+      var first = new EvaluationInfo("a.Count");
+      var second = new EvaluationInfo("b.ToString()");
+      corSession.EvaluationInfos.Add(first);
+      corSession.EvaluationInfos.Add(second);
+      corSession.EvaluationInfos.Remove(first);
+      corSession.EvaluationInfos.Remove(second);
+
+      Assert.Equal(4, borders.Count);
+      Assert.Equal(borders[0].Replace("open", "close"), borders[2]);
+      Assert.Equal(borders[1].Replace("open", "close"), borders[3]);
+      Assert.NotEqual(borders[0], borders[1]);
+      definition.Terminate();
     }
 
     [Fact]

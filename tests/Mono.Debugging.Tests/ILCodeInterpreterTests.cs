@@ -138,5 +138,15 @@ namespace Mono.Debugging.Tests
       // ldlen is not one the interpreter runs
       Assert.Throws<InterpreterException>(() => Run(new byte[] { 0x02, 0x8E, 0x2A }, 1));
     }
+
+    [Fact]
+    public void ARunAfterAThrowStartsOnAnEmptyStack()
+    {
+      var interpreter = new ILCodeInterpreter(Context(), new KnownTypes(), Lifetime.Eternal);
+      var one = new IInterpreterStackValue[] { new PrimitiveStackValue(1, Int32) };
+      // 7 stays on the stack when 1 / 0 throws; the void body run next returns nothing
+      Assert.IsType<ThrownExceptionStackValue>(interpreter.Execute(new Body(new byte[] { 0x1D, 0x02, 0x16, 0x5B, 0x2A }), one));
+      Assert.Null(interpreter.Execute(new Body(new byte[] { 0x2A }), one));
+    }
   }
 }

@@ -68,6 +68,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
     /// </summary>
     public IInterpreterStackValue Execute(IMethodBody methodBody, IInterpreterStackValue[] arguments)
     {
+      Sp = 0;
       EnterFrame(methodBody, arguments);
       while (true)
       {

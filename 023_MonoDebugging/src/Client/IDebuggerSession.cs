@@ -32,6 +32,8 @@ namespace Mono.Debugging.Client
 
     IAppDomainsManager AppDomainsManager { get; }
 
+    Mono.Debugging.Tools.IOperationsController OperationsController { get; }
+
     bool IsMono { get; }
 
     bool IsIl2Cpp { get; }

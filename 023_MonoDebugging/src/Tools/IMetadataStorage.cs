@@ -4,7 +4,7 @@ using Debugger.Common.MetadataAndPdb;
 
 namespace Mono.Debugging.Tools
 {
-  public interface IMetadataStorage
+  public interface IMetadataStorage : Mono.Debugging.Metadata.IMetadataHolder
   {
     /// <summary>Gets the metadata loader associated with this application domain.</summary>
     /// <returns>

@@ -1,3 +1,5 @@
+using Mono.Debugging.Client.AppDomainsInfo;
+
 namespace Mono.Debugging.Evaluation.NewGen.Compilation
 {
   /// <summary>
@@ -5,5 +7,9 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
   /// </summary>
   public abstract class InfoForCompilationBase
   {
+    protected InfoForCompilationBase(IModuleInfo module) => Module = module;
+
+    /// <summary>The debuggee module of that method or type.</summary>
+    public IModuleInfo Module { get; }
   }
 }

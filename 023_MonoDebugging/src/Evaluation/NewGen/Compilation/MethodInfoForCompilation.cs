@@ -1,3 +1,6 @@
+using JetBrains.Metadata.Access;
+using Mono.Debugging.Client.AppDomainsInfo;
+
 namespace Mono.Debugging.Evaluation.NewGen.Compilation
 {
   /// <summary>
@@ -5,5 +8,8 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
   /// </summary>
   public class MethodInfoForCompilation : InfoForCompilationBase
   {
+    public MethodInfoForCompilation(IModuleInfo module, MetadataToken methodToken) : base(module) => MethodToken = methodToken;
+
+    public MetadataToken MethodToken { get; }
   }
 }

@@ -1,3 +1,5 @@
+using Mono.Debugging.Client.AppDomainsInfo;
+
 namespace Mono.Debugging.Evaluation.NewGen.Compilation
 {
   /// <summary>
@@ -5,5 +7,8 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation
   /// </summary>
   public class TypeInfoForCompilation : InfoForCompilationBase
   {
+    public TypeInfoForCompilation(IModuleInfo module) : base(module)
+    {
+    }
   }
 }

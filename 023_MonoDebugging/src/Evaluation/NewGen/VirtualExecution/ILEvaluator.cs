@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using Autofac;
+using JetBrains.Annotations;
 using JetBrains.Diagnostics;
 using JetBrains.Metadata.Access;
 using JetBrains.Metadata.Access.ILReader;
@@ -12,14 +13,11 @@ using JetBrains.Metadata.IL;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using JetBrains.Util.DataStructures;
-using JetBrains.Util.Internal;
-using JetBrains.Util.Metadata;
 using Microsoft.CodeAnalysis;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend;
 using Mono.Debugging.Backend.Values;
 using Mono.Debugging.Backend.Values.Render;
-using Mono.Debugging.Backend.Values.Roles;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Client.AppDomainsInfo;
@@ -27,20 +25,13 @@ using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
-using Mono.Debugging.Client.Values.Render.Modifiers;
 using Mono.Debugging.Evaluation.NewGen.Compilation;
 using Mono.Debugging.Evaluation.NewGen.Compilation.RoslynCompilation;
-using Mono.Debugging.Evaluation.NewGen.Compilation.RoslynCompilation.Values;
-using Mono.Debugging.Evaluation.NewGen.RoslynVisitors;
-using Mono.Debugging.Evaluation.NewGen.VirtualExecution.ILExecutors;
-using Mono.Debugging.Evaluation.NewGen.VirtualExecution.ILExecutors.IlMethodSequencePoints;
 using Mono.Debugging.Metadata;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.Services;
-using Mono.Debugging.MetadataLite.Values;
 using Mono.Debugging.Tools;
 using Mono.Debugging.Utils;
-using Mono.Debugging.Utils.Modifiers;
 
 namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 {
@@ -192,7 +183,7 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
                 if (specifiers?.Contains("nse") ?? false)
                 {
                     // transform model into non side effects model
-                    options = options.WithOverridden<IMutableValueFetchOptions>(x =>
+                    options = options.WithOverridden(x =>
                         {
                             x.AllowTargetInvoke = false;
                             x.StopOnBreakpoints = false;

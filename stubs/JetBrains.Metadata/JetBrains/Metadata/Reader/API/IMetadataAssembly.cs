@@ -13,5 +13,7 @@ namespace JetBrains.Metadata.Reader.API
     System.Reflection.AssemblyName AssemblyName { get; }
     System.Guid Mvid { get; }
     IMetadataTypeInfo GetTypeInfoFromToken(JetBrains.Metadata.Access.MetadataToken token);
+    /// <summary>The type this assembly defines under the name; a type that stands for none when it defines none.</summary>
+    IMetadataType GetTypeFromQualifiedName(string qualifiedName);
   }
 }

@@ -31,6 +31,17 @@ namespace JetBrains.Metadata.Reader.API
 
     private readonly System.Collections.Generic.List<MetadataAssembly> myLoaded = new();
 
+    /// <summary>Reads a module whose metadata is already at hand (an image made in memory); <paramref name="location"/> gives its bodies.
+    /// <paramref name="resolveReference"/> is asked before a reference is loaded; this stand-in loads none.</summary>
+    public IMetadataAssembly LoadAssemblyModule(IAssemblyLocation location, JetBrains.Metadata.Access.IMetadataAccess metadataAccess,
+      JetBrains.Metadata.Access.MetadataToken moduleToken, Func<AssemblyNameInfo, bool> resolveReference)
+    {
+      var assembly = new MetadataAssembly(metadataAccess, location);
+      lock (myLoaded)
+        myLoaded.Add(assembly);
+      return assembly;
+    }
+
     /// <summary>The definition of a primitive type (System.Int32 for I4, ...) in the loaded assembly that defines it: the core library.</summary>
     public IMetadataTypeInfo GetWellKnownType(ElementType type)
     {

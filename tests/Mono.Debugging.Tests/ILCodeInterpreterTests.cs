@@ -1,5 +1,16 @@
 using System;
+using System.IO;
 using System.Reflection;
+using JetBrains.Metadata.Access;
+using JetBrains.Util;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Evaluation.NewGen.Compilation;
+using Mono.Debugging.Evaluation.NewGen.Compilation.RoslynCompilation;
+using Mono.Debugging.Metadata;
+using Mono.Debugging.Tools;
 using JetBrains.Lifetimes;
 using JetBrains.Metadata.IL;
 using JetBrains.Metadata.IL.Visitor;
@@ -147,6 +158,40 @@ namespace Mono.Debugging.Tests
       // 7 stays on the stack when 1 / 0 throws; the void body run next returns nothing
       Assert.IsType<ThrownExceptionStackValue>(interpreter.Execute(new Body(new byte[] { 0x1D, 0x02, 0x16, 0x5B, 0x2A }), one));
       Assert.Null(interpreter.Execute(new Body(new byte[] { 0x2A }), one));
+    }
+
+    /// <summary>Plays the engine: runs the evaluator's generated method in the interpreter and gives its value as text.</summary>
+    private class InterpretingExecutor : IILCodeExecutor<string>
+    {
+      public string ExecuteMethod(IStackFrame frame, ExecutionDataBase executionData, IEvaluationOptions options, Lifetime lf) =>
+        ((PrimitiveStackValue) new ILCodeInterpreter(Context(), new KnownTypes(), lf).Execute(executionData.MethodBody, Array.Empty<IInterpreterStackValue>())).Value.ToString();
+    }
+
+    [Fact]
+    public void ILEvaluatorRunsTheCompiledExpressionsMethodFromItsAssemblyBytes()
+    {
+      // the compiled expression: a static method with a local, as a debug build makes it
+      var compilation = CSharpCompilation.Create("Expression", new[] { CSharpSyntaxTree.ParseText("static class E { static int M() { int x = 6; return x * 7; } }") },
+        new[] { MetadataReference.CreateFromFile(typeof(object).Assembly.Location) }, new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug));
+      var image = new MemoryStream();
+      Assert.True(compilation.Emit(image).Success);
+      var compiler = Answers.Create<IDebuggerExpressionCompiler>(name => name switch
+      {
+        "CanCompile" => true,
+        _ => new SuccessResult(image.ToArray(), "E", "M", Array.Empty<string>())
+      });
+      var info = Answers.Create<ICompilationInfoProvider>(_ => new MethodInfoForCompilation(null, 0x06000001u));
+      var metadata = Answers.Create<IMetadataHolder>(_ => new MetadataLoader(Array.Empty<VirtualFileSystemPath>()));
+      var controller = Answers.Create<IOperationsController>(_ => new LifetimeDefinition());
+      var session = Answers.Create<IDebuggerSession>(name => name == "get_Options" ? new DebuggerSessionOptions() : controller);
+      var frame = Answers.Create<IStackFrame>(_ => session);
+      var evaluator = new ILEvaluator<string>(info, compiler, metadata, new InterpretingExecutor(), null, null, null, null);
+      var options = new EvaluationOptions { AllowTargetInvoke = false, InterpreterOptions = InterpreterOptions.Default };
+
+      Assert.True(evaluator.IsApplicable(frame, options));
+      var value = evaluator.Evaluate(frame, "x * 7", options);
+      Assert.Equal("42", value.GetValue(options));
+      Assert.Equal("System.Int32", ((ILExpressionValueReference<string>) value).ReturnType.FullName);
     }
   }
 }

@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
+using Mono.Debugging.Tools.Impl;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using Mono.Debugging.MetadataLite.API;
@@ -22,6 +25,23 @@ namespace Mono.Debugging.Tests
       Assert.Contains(typeof(IMetadataAssemblyLite).FullName, lite.ImplementedInterfaces.Select(i => i.FullName));
       Assert.True(lite.IsClass && lite.IsPublic && !lite.IsInterface && !lite.IsGenericType);
       Assert.Equal("Mono.Debugging", lite.Assembly.Name);
+    }
+
+    [Fact]
+    public void MetadataToolsFindMethodsByNameAndFlagsInARealAssembly()
+    {
+      var type = typeof(DebuggerDisplayUtil);
+      var assembly = new MetadataLoader(Array.Empty<VirtualFileSystemPath>())
+        .TryLoadFrom(FileSystemPath.Parse(type.Assembly.Location).ToVirtualFileSystemPath());
+      var classType = assembly.GetTypeInfoFromToken((uint) type.MetadataToken).ToClassType();
+      var tools = new MetadataTools();
+
+      var method = Assert.Single(tools.GetMethods(classType, "evaluateDisplayString", false, BindingFlags.Static | BindingFlags.Public));
+      Assert.Empty(tools.GetMethods(classType, "evaluateDisplayString"));
+      Assert.Empty(tools.GetMethods(classType, "EvaluateDisplayString", flags: BindingFlags.Instance));
+      Assert.Equal("System.Collections.Generic.IReadOnlyList`1", tools.GetReturnType(method).FullName);
+      Assert.True(tools.TypeIsAvailable(typeof(MetadataTools).FullName, method));
+      Assert.False(tools.TypeIsAvailable("No.Such.Type", method));
     }
 
     [Fact]

@@ -38,6 +38,8 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
     public IMetadataField[] GetFields() => Array.Empty<IMetadataField>();
     public IMetadataMethod[] GetMethods() => Array.Empty<IMetadataMethod>();
     public IMetadataProperty[] GetProperties() => Array.Empty<IMetadataProperty>();
+    public IMetadataEvent[] GetEvents() => Array.Empty<IMetadataEvent>();
+    public IMetadataTypeInfo[] GetNestedTypes() => Array.Empty<IMetadataTypeInfo>();
 
     private sealed record ParsedTypeParameter(string FullName, int Index, TypeParameterKind Kind) : IMetadataTypeParameter;
   }

@@ -3,5 +3,7 @@ namespace JetBrains.Metadata.Reader.API
 {
   public interface IMetadataEvent : IMetadataTypeMember
   {
+    IMetadataMethod Adder { get; }
+    IMetadataMethod Remover { get; }
   }
 }

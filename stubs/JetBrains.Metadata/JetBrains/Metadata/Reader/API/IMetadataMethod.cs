@@ -12,7 +12,7 @@ namespace JetBrains.Metadata.Reader.API
 #if NETCOREAPP
     bool IsStatic => (Attributes & System.Reflection.MethodAttributes.Static) != 0;
     bool IsVirtual => (Attributes & System.Reflection.MethodAttributes.Virtual) != 0;
-    MethodSignature Signature => new MethodSignature(Parameters.Length);
+    MethodSignature Signature => new MethodSignature(Parameters.Length, ReturnValue?.Type);
 #endif
   }
 }

@@ -13,6 +13,8 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataField[] GetFields();
     IMetadataMethod[] GetMethods();
     IMetadataProperty[] GetProperties();
+    IMetadataEvent[] GetEvents();
+    IMetadataTypeInfo[] GetNestedTypes();
     string FullName { get; }
     string FullyQualifiedName { get; }
     IMetadataType ToClassType();

@@ -3,10 +3,15 @@ namespace JetBrains.Metadata.Reader.API
 {
   public static class MetadataClassTypeEx
   {
-    extension(IMetadataClassType type)
+    extension(IMetadataField metadataField)
     {
-      /// <summary>Whether the type's definition was found (it comes from a loaded assembly).</summary>
-      public bool IsResolved => type.Type?.Assembly != null;
+      public bool IsStatic => (metadataField.Attributes & System.Reflection.FieldAttributes.Static) != 0;
+    }
+
+    extension(IMetadataType type)
+    {
+      /// <summary>Whether the type stands for one that was found: a class type's definition comes from a loaded assembly.</summary>
+      public bool IsResolved => type is not (null or Impl.NullType) && (type is not IMetadataClassType classType || classType.Type?.Assembly != null);
     }
 
     /// <summary>True if the type or a type enclosing it is compiler generated (by its attribute or its unspeakable name).</summary>

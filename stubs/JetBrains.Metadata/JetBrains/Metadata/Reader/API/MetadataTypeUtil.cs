@@ -25,6 +25,9 @@ namespace JetBrains.Metadata.Reader.API
       };
     }
 
+    /// <summary>The base class of a class type's definition; null for other types and for one without a base.</summary>
+    public static IMetadataType GetBaseType(IMetadataType type) => (type as IMetadataClassType)?.Type?.Base;
+
     /// <summary>Whether the other type is this one, or derives from it or implements it through its bases.</summary>
     public static bool IsBaseOf(this IMetadataType baseType, IMetadataType type)
     {

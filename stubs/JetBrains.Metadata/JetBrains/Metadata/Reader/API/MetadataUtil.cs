@@ -10,6 +10,20 @@ namespace JetBrains.Metadata.Reader.API
       return (type as IMetadataClassType)?.Type;
     }
 
+    /// <summary>Whether the method is of the kinds the flags ask for: Static/Instance and Public/NonPublic, each pair when either is given.</summary>
+    public static bool MatchesFlags(this IMetadataMethod method, System.Reflection.BindingFlags flags)
+    {
+      var isStatic = (method.Attributes & System.Reflection.MethodAttributes.Static) != 0;
+      var isPublic = (method.Attributes & System.Reflection.MethodAttributes.MemberAccessMask) == System.Reflection.MethodAttributes.Public;
+      bool Matches(bool value, System.Reflection.BindingFlags yes, System.Reflection.BindingFlags no) =>
+        (flags & (yes | no)) == 0 || (flags & (value ? yes : no)) != 0;
+      return Matches(isStatic, System.Reflection.BindingFlags.Static, System.Reflection.BindingFlags.Instance) &&
+             Matches(isPublic, System.Reflection.BindingFlags.Public, System.Reflection.BindingFlags.NonPublic);
+    }
+
+    public static bool MatchesName(this IMetadataMethod method, string name, bool caseSensitive) =>
+      string.Equals(method.Name, name, caseSensitive ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase);
+
     /// <summary>Each generic parameter of the class type's definition with the argument that stands for it.</summary>
     public static IDictionary<IMetadataTypeParameter, IMetadataType> GetSubstitutionDictionary(IMetadataClassType type)
     {

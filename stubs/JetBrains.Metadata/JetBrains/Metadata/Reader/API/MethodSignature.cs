@@ -3,11 +3,13 @@ namespace JetBrains.Metadata.Reader.API
 {
   public class MethodSignature
   {
-    public MethodSignature(int paramCount)
+    public MethodSignature(int paramCount, IMetadataType returnType = null)
     {
       ParamCount = paramCount;
+      ReturnType = returnType;
     }
 
     public int ParamCount { get; }
+    public IMetadataType ReturnType { get; }
   }
 }

@@ -153,8 +153,13 @@ namespace JetBrains.Metadata.Reader.Impl
         ? definition.GetMethods().Select(m => (IMetadataMethod) new MetadataMethod(Owner, m, this)).ToArray()
         : System.Array.Empty<IMetadataMethod>();
 
-      // The stand-in reads no field, property or attribute tables: a type shows no fields, properties or attributes.
+      public IMetadataTypeInfo[] GetNestedTypes() => Definition is { } definition
+        ? definition.GetNestedTypes().Select(t => Owner.GetTypeInfoFromToken((uint) MetadataTokens.GetToken(t))).ToArray()
+        : System.Array.Empty<IMetadataTypeInfo>();
+
+      // The stand-in reads no field, property, event or attribute tables: a type shows none of them.
       public IMetadataField[] GetFields() => System.Array.Empty<IMetadataField>();
+      public IMetadataEvent[] GetEvents() => System.Array.Empty<IMetadataEvent>();
       public IMetadataProperty[] GetProperties() => System.Array.Empty<IMetadataProperty>();
       public IMetadataCustomAttribute[] CustomAttributes => System.Array.Empty<IMetadataCustomAttribute>();
       public bool HasCustomAttribute(string attributeFullName) => false;

@@ -93,7 +93,7 @@ namespace Mono.Debugging.Backend.SyntheticVariable
 
         private string ImmediateFormat(IValue value, IValuePresentation valuePresentation, IPresentationOptions presentationOptions, CancellationToken cancellationToken, out bool error)
         {
-            if (valuePresentation.PresentationFlags != Evaluation.PresentationFlags.Success)
+            if ((valuePresentation.PresentationFlags & ~PresentationFlags.Refresh) != PresentationFlags.Success)
             {
                 error = true;
                 return valuePresentation.DisplayValue;
@@ -102,7 +102,7 @@ namespace Mono.Debugging.Backend.SyntheticVariable
 
             // A value that can be refreshed is shown as its display text without expanding
             // members.
-            if (valuePresentation.PresentationFlags.Refresh == Evaluation.Refresh.AllowRefresh)
+            if (valuePresentation.PresentationFlags.HasFlag(PresentationFlags.Refresh))
             {
                 return valuePresentation.DisplayValue;
             }
@@ -198,7 +198,7 @@ namespace Mono.Debugging.Backend.SyntheticVariable
         {
             var noBracketFlags = ValueFlags.IsNull | ValueFlags.IsEnum;
             if (((valuePresentation.Flags & noBracketFlags) != 0)
-                || valuePresentation.PresentationFlags != Evaluation.PresentationFlags.Success)
+                || (valuePresentation.PresentationFlags & ~PresentationFlags.Refresh) != PresentationFlags.Success)
             {
                 return valuePresentation.DisplayValue;
             }

@@ -48,7 +48,7 @@ namespace Mono.Debugging.Backend.SyntheticVariable
                 // Evaluator errors that allow refresh are shown as the held value under the result
                 // name, so they can be re-evaluated; other errors become an exception stub.
                 if (evalException is EvaluatorException evaluatorException
-                    && (evaluatorException.PresentationFlags.Refresh != Refresh.No))
+                    && evaluatorException.PresentationFlags.HasFlag(PresentationFlags.Refresh))
                 {
                     var boundValueReference = myEvaluateResultHolder.Value.ValueReference
                         .ToNameBound(SyntheticVariableManager<TValue>.ResultKey)

@@ -59,14 +59,14 @@ namespace Mono.Debugging.Soft
       request.Depth = StepDepth.Over;
       request.Size = StepSize.Line;
       request.Enable();
-      Resume();
+      ThreadsManager.ContinueWithTimeStamp();
     }
 
     /// <summary>Moves the active thread's top frame to the code location nearest the IL offset.</summary>
     public override int SetNextStatement(int ilOffset, bool checkOnly)
     {
       var thread = ThreadsManager.ActiveThread.Thread;
-      var location = thread.GetFrames().First().Method.LocationAtILOffset(ilOffset);
+      var location = thread.GetFramesDirectly()[0].Method.LocationAtILOffset(ilOffset);
       if (!checkOnly)
         thread.SetIP(location);
       return location.ILOffset;

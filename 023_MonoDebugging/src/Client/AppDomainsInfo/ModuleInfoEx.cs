@@ -8,6 +8,7 @@ using Debugger.Common.ManagedSymbols;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Metadata.Reader.Impl;
 using JetBrains.Metadata.Utils;
+using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
 using Mono.Debugging.Tools;
 
@@ -24,6 +25,10 @@ public static class ModuleInfoEx
     var attributeInfo = info.GetAssemblyAttributes(typeof(DebuggableAttribute).FullName!).ToArray().FirstOrDefault()?.ToLite().TryParseKnownAttribute();
     return ((DebuggableAttribute)attributeInfo)?.IsJITTrackingEnabled;
   }
+
+  /// <summary>The assembly's attributes of the type from the module's own metadata; none without it.</summary>
+  public static IEnumerable<IMetadataCustomAttribute> GetAssemblyAttributes(this IModuleInfo info, string attributeFullName) =>
+    info.Metadata?.MetadataAssembly.GetCustomAttributes(attributeFullName) ?? [];
 
   /// <summary>
   /// Never throws for missing metadata; an empty sequence is returned instead, with a warning

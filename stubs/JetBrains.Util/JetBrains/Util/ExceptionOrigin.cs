@@ -4,6 +4,8 @@ namespace JetBrains.Util
   public enum ExceptionOrigin
   {
     Unknown,
-    BackgroundOrAsync
+    BackgroundOrAsync,
+    ExternalDependency,
+    Program
   }
 }

@@ -131,6 +131,8 @@ namespace JetBrains.Util
 
     public void WriteAllBytes(byte[] bytes) => File.WriteAllBytes(FullPath, bytes);
 
+    public byte[] ReadAllBytes() => File.ReadAllBytes(FullPath);
+
     public void WriteAllText(string text) => File.WriteAllText(FullPath, text);
 
     public void WriteAllText(string text, System.Text.Encoding encoding) => File.WriteAllText(FullPath, text, encoding);

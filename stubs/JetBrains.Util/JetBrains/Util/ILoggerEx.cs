@@ -75,6 +75,9 @@ namespace JetBrains.Util
       catch (Exception e) { logger.Error(e); return default; }
     }
 
+    /// <summary>As above; the origin tells where the exception came from.</summary>
+    public static T Catch<T>(this ILogger logger, Func<T> func, ExceptionOrigin origin) => logger.Catch(func);
+
     /// <summary>Runs a named calculation, logging its start and how long it took at verbose level.</summary>
     public static T DoCalculation<T>(this ILogger logger, string operationName, string description, Func<T> calculation)
     {

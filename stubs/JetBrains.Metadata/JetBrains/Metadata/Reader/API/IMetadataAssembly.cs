@@ -12,6 +12,8 @@ namespace JetBrains.Metadata.Reader.API
     IClrTypeName[] CustomAttributesTypeNames { get; }
     System.Reflection.AssemblyName AssemblyName { get; }
     System.Guid Mvid { get; }
+    /// <summary>Tells this load of the assembly apart from other loads of the same file.</summary>
+    System.Guid Id { get; }
     IMetadataTypeInfo GetTypeInfoFromToken(JetBrains.Metadata.Access.MetadataToken token);
   }
 }

@@ -3,7 +3,7 @@ using JetBrains.Metadata.Access;
 
 namespace JetBrains.Metadata.Reader.API
 {
-  public interface IMetadataAssemblyInternals
+  public interface IMetadataAssemblyInternals : IMetadataAssembly
   {
     IMetadataType GetTypeFromQualifiedName(string qualifiedName, bool searchReferences);
     IMetadataType GetTypeFromToken(MetadataToken token);

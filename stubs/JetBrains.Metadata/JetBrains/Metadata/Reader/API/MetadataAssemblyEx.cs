@@ -7,5 +7,20 @@ namespace JetBrains.Metadata.Reader.API
   {
     public static bool HasCustomAttribute(this IMetadataAssembly assembly, string attributeTypeName) =>
       assembly.CustomAttributesTypeNames.Any(n => n.FullName == attributeTypeName);
+
+    /// <summary>The assembly's own attributes of the type; this stand-in doesn't decode their arguments.</summary>
+    public static IMetadataCustomAttribute[] GetCustomAttributes(this IMetadataAssembly assembly, string attributeTypeName) =>
+      assembly.CustomAttributesTypeNames.Where(n => n.FullName == attributeTypeName).Select(_ => (IMetadataCustomAttribute) new AssemblyAttribute(assembly)).ToArray();
+
+    private sealed class AssemblyAttribute : IMetadataCustomAttribute
+    {
+      public AssemblyAttribute(IMetadataAssembly assembly) => Assembly = assembly;
+      public IMetadataAssembly Assembly { get; }
+      public IMetadataEntity Entity => null;
+      public IMetadataMethod UsedConstructor => null;
+      public MetadataAttributeValue[] ConstructorArguments => System.Array.Empty<MetadataAttributeValue>();
+      public MetadataCustomAttributeFieldInitialization[] InitializedFields => System.Array.Empty<MetadataCustomAttributeFieldInitialization>();
+      public MetadataCustomAttributePropertyInitialization[] InitializedProperties => System.Array.Empty<MetadataCustomAttributePropertyInitialization>();
+    }
   }
 }

@@ -16,6 +16,37 @@ namespace JetBrains.Metadata.Reader.API
     {
     }
 
+    /// <summary>References would be found through the resolver; this stand-in reads each assembly alone.</summary>
+    public MetadataLoader(JetBrains.Metadata.Reader.Impl.MetadataProvider provider, IAssemblyResolver resolver)
+    {
+    }
+
+    /// <summary>An assembly over metadata already read (<paramref name="moduleToken"/> names its module), kept until removed by its id.</summary>
+    public IMetadataAssembly LoadAssemblyModule(IAssemblyLocation location, JetBrains.Metadata.Access.IMetadataAccess access, JetBrains.Metadata.Access.MetadataToken moduleToken,
+      Func<AssemblyNameInfo, bool> resolveReference, bool raiseExceptions)
+    {
+      var assembly = new MetadataAssembly(access, location);
+      lock (myLoaded)
+        myLoaded.Add(assembly);
+      return assembly;
+    }
+
+    public void RemoveAssemblyById(Guid id)
+    {
+      lock (myLoaded)
+        myLoaded.RemoveAll(assembly => assembly.Id == id);
+    }
+
+    /// <summary>As <see cref="TryLoadFrom(VirtualFileSystemPath, Func{AssemblyNameInfo, bool})"/> from any location; null when it holds no .NET assembly.</summary>
+    public IMetadataAssembly TryLoadFrom(IAssemblyLocation location, Func<AssemblyNameInfo, bool> resolveReference, bool loadReferences)
+    {
+      if (location is AssemblyLocation file)
+        return TryLoadFrom(file.Path, resolveReference, loadReferences, null);
+      using var pe = new PEReader(location.OpenForReading());
+      if (!pe.HasMetadata) return null;
+      return LoadAssemblyModule(location, ILReaderMetadataAccess.FromBytes(System.Linq.ImmutableArrayExtensions.ToArray(pe.GetMetadata().GetContent())), 1, resolveReference, false);
+    }
+
     /// <summary>Reads the assembly's metadata; null when the file is no .NET assembly.
     /// <paramref name="resolveReference"/> is asked before a reference is loaded; this stand-in loads none.</summary>
     public IMetadataAssembly TryLoadFrom(VirtualFileSystemPath path, Func<AssemblyNameInfo, bool> resolveReference)

@@ -104,6 +104,7 @@ namespace JetBrains.Metadata.Reader.Impl
     }
 
     public System.Reflection.AssemblyName AssemblyName => MetadataAccess.Reader.GetAssemblyDefinition().GetAssemblyName();
+    public System.Guid Id { get; } = System.Guid.NewGuid();
     public System.Guid Mvid => MetadataAccess.Reader.GetGuid(MetadataAccess.Reader.GetModuleDefinition().Mvid);
 
     /// <summary>A type by name; one read from a definition token also gives its attributes, base, interfaces, declaring type and generic parameters.</summary>

@@ -11,6 +11,15 @@ namespace JetBrains.Metadata.Reader.Impl
   {
     public IMetadataAccess GetFromFile(VirtualFileSystemPath path) => new FileAccess(File.OpenRead(path.FullPath));
 
+    /// <summary>Null when the file is missing or holds no .NET metadata.</summary>
+    public IMetadataAccess TryGetFromAssemblyLocation(JetBrains.Metadata.Reader.API.AssemblyLocation location)
+    {
+      if (!File.Exists(location.Path.FullPath)) return null;
+      using (var pe = new PEReader(File.OpenRead(location.Path.FullPath)))
+        if (!pe.HasMetadata) return null;
+      return GetFromFile(location.Path);
+    }
+
     private sealed class FileAccess : IMetadataAccess
     {
       private readonly PEReader myPeReader;

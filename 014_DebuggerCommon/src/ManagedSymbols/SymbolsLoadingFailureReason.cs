@@ -9,5 +9,7 @@ namespace Debugger.Common.ManagedSymbols
     DynamicModule,
     /// <summary>The session's symbols kind does not load symbols of this kind.</summary>
     DisabledDebugSymbolsKind,
+    /// <summary>No symbols were found for the module, beside it or embedded in it.</summary>
+    SymbolsNotFound,
   }
 }

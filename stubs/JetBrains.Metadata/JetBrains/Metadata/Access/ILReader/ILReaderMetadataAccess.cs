@@ -24,6 +24,13 @@ namespace JetBrains.Metadata.Access.ILReader
     public Guid EncId => Reader.GetGuid(Reader.GetModuleDefinition().GenerationId);
     public Guid EncBaseId => Reader.GetGuid(Reader.GetModuleDefinition().BaseGenerationId);
 
-    public static ILReaderMetadataAccess FromBytes(byte[] metadata) => new ILReaderMetadataAccess(metadata);
+    /// <summary>A metadata block, or a whole assembly image ("MZ") whose metadata block is read.</summary>
+    public static ILReaderMetadataAccess FromBytes(byte[] metadata)
+    {
+      if (metadata.Length < 2 || metadata[0] != (byte) 'M' || metadata[1] != (byte) 'Z')
+        return new ILReaderMetadataAccess(metadata);
+      using var pe = new System.Reflection.PortableExecutable.PEReader(ImmutableArray.Create(metadata));
+      return new ILReaderMetadataAccess(System.Linq.ImmutableArrayExtensions.ToArray(pe.GetMetadata().GetContent()));
+    }
   }
 }

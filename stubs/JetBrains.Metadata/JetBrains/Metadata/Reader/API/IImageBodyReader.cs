@@ -5,5 +5,7 @@ namespace JetBrains.Metadata.Reader.API
 {
   public interface IImageBodyReader : IDisposable
   {
+    /// <summary>The method's IL, locals and handlers; null for a method without a body.</summary>
+    IMethodBody GetMethodBody(IMetadataMethod method);
   }
 }

@@ -3,6 +3,12 @@ namespace JetBrains.Metadata.Reader.API
 {
   public static class MetadataClassTypeEx
   {
+    extension(IMetadataClassType type)
+    {
+      /// <summary>Whether the type's definition was found (it comes from a loaded assembly).</summary>
+      public bool IsResolved => type.Type?.Assembly != null;
+    }
+
     /// <summary>True if the type or a type enclosing it is compiler generated (by its attribute or its unspeakable name).</summary>
     public static bool IsHereditaryCompilerGenerated(this IMetadataClassType type)
     {

@@ -21,15 +21,10 @@ namespace JetBrains.Metadata.Reader.API
     {
     }
 
-    /// <summary>An assembly over metadata already read (<paramref name="moduleToken"/> names its module), kept until removed by its id.</summary>
-    public IMetadataAssembly LoadAssemblyModule(IAssemblyLocation location, JetBrains.Metadata.Access.IMetadataAccess access, JetBrains.Metadata.Access.MetadataToken moduleToken,
-      Func<AssemblyNameInfo, bool> resolveReference, bool raiseExceptions)
-    {
-      var assembly = new MetadataAssembly(access, location);
-      lock (myLoaded)
-        myLoaded.Add(assembly);
-      return assembly;
-    }
+    /// <summary>As the overload below; a failure to read throws whatever <paramref name="raiseExceptions"/> says, as this stand-in reads nothing more.</summary>
+    public IMetadataAssembly LoadAssemblyModule(IAssemblyLocation location, JetBrains.Metadata.Access.IMetadataAccess metadataAccess,
+      JetBrains.Metadata.Access.MetadataToken moduleToken, Func<AssemblyNameInfo, bool> resolveReference, bool raiseExceptions) =>
+      LoadAssemblyModule(location, metadataAccess, moduleToken, resolveReference);
 
     public void RemoveAssemblyById(Guid id)
     {
@@ -44,7 +39,7 @@ namespace JetBrains.Metadata.Reader.API
         return TryLoadFrom(file.Path, resolveReference, loadReferences, null);
       using var pe = new PEReader(location.OpenForReading());
       if (!pe.HasMetadata) return null;
-      return LoadAssemblyModule(location, ILReaderMetadataAccess.FromBytes(System.Linq.ImmutableArrayExtensions.ToArray(pe.GetMetadata().GetContent())), 1, resolveReference, false);
+      return LoadAssemblyModule(location, ILReaderMetadataAccess.FromBytes(System.Linq.ImmutableArrayExtensions.ToArray(pe.GetMetadata().GetContent())), 1, resolveReference);
     }
 
     /// <summary>Reads the assembly's metadata; null when the file is no .NET assembly.
@@ -61,6 +56,17 @@ namespace JetBrains.Metadata.Reader.API
     }
 
     private readonly System.Collections.Generic.List<MetadataAssembly> myLoaded = new();
+
+    /// <summary>Reads a module whose metadata is already at hand (an image made in memory); <paramref name="location"/> gives its bodies.
+    /// <paramref name="resolveReference"/> is asked before a reference is loaded; this stand-in loads none.</summary>
+    public IMetadataAssembly LoadAssemblyModule(IAssemblyLocation location, JetBrains.Metadata.Access.IMetadataAccess metadataAccess,
+      JetBrains.Metadata.Access.MetadataToken moduleToken, Func<AssemblyNameInfo, bool> resolveReference)
+    {
+      var assembly = new MetadataAssembly(metadataAccess, location);
+      lock (myLoaded)
+        myLoaded.Add(assembly);
+      return assembly;
+    }
 
     /// <summary>The definition of a primitive type (System.Int32 for I4, ...) in the loaded assembly that defines it: the core library.</summary>
     public IMetadataTypeInfo GetWellKnownType(ElementType type)

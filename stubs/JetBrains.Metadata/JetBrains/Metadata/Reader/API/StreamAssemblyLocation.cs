@@ -1,22 +1,28 @@
-// Stand-in for the host metadata reader's location of an assembly image that has no file: its bytes come from a stream.
+// Stand-in for the host metadata reader's location of an assembly image that a stream gives, such as one in memory.
 using System;
 using System.IO;
+using JetBrains.Util;
 
 namespace JetBrains.Metadata.Reader.API
 {
   public sealed class StreamAssemblyLocation : IAssemblyLocation
   {
     private readonly Func<Stream> myOpen;
-    private readonly string myName;
 
-    public StreamAssemblyLocation(Func<Stream> open, string name)
+    /// <summary><paramref name="path"/> names where the image came from; null for one made in memory.</summary>
+    public StreamAssemblyLocation(Func<Stream> open, VirtualFileSystemPath path)
     {
       myOpen = open;
-      myName = name;
+      Path = path;
     }
 
-    public Stream OpenForReading() => myOpen();
+    /// <summary>As above, with the path as text (empty or none for an image made in memory).</summary>
+    public StreamAssemblyLocation(Func<Stream> open, string path) : this(open, string.IsNullOrEmpty(path) ? null : FileSystemPath.TryParse(path).ToVirtualFileSystemPath())
+    {
+    }
 
-    public override string ToString() => myName;
+    public VirtualFileSystemPath Path { get; }
+
+    public Stream OpenForReading() => myOpen();
   }
 }

@@ -40,12 +40,13 @@ namespace JetBrains.Metadata.Reader.Impl
       }
     }
 
+    public IMetadataType GetTypeFromQualifiedName(string qualifiedName) => GetTypeFromQualifiedName(qualifiedName, false);
+
     public IMetadataType GetTypeFromQualifiedName(string qualifiedName, bool searchReferences)
     {
       var reader = MetadataAccess.Reader;
-      foreach (var handle in reader.TypeDefinitions)
-        if (FullName(reader, handle) == qualifiedName)
-          return new ClassType(qualifiedName);
+      if (TryGetTypeInfo(qualifiedName) is ClassType definition)
+        return definition;
       if (searchReferences)
         foreach (var handle in reader.TypeReferences)
           if (FullName(reader, handle) == qualifiedName)
@@ -108,7 +109,7 @@ namespace JetBrains.Metadata.Reader.Impl
     public System.Guid Mvid => MetadataAccess.Reader.GetGuid(MetadataAccess.Reader.GetModuleDefinition().Mvid);
 
     /// <summary>A type by name; one read from a definition token also gives its attributes, base, interfaces, declaring type and generic parameters.</summary>
-    private sealed class ClassType : IMetadataClassType, IMetadataTypeInfo, IClrTypeName
+    internal sealed class ClassType : IMetadataClassType, IMetadataTypeInfo, IClrTypeName
     {
       public ClassType(string fullName, MetadataAssembly assembly = null, MetadataToken token = default)
       {
@@ -149,9 +150,12 @@ namespace JetBrains.Metadata.Reader.Impl
         ? Owner.GetTypeInfoFromToken((uint) MetadataTokens.GetToken(definition.GetDeclaringType()))
         : null;
 
-      // The stand-in reads no member or attribute tables: a type shows no fields, methods, properties or attributes.
+      public IMetadataMethod[] GetMethods() => Definition is { } definition
+        ? definition.GetMethods().Select(m => (IMetadataMethod) new MetadataMethod(Owner, m, this)).ToArray()
+        : System.Array.Empty<IMetadataMethod>();
+
+      // The stand-in reads no field, property or attribute tables: a type shows no fields, properties or attributes.
       public IMetadataField[] GetFields() => System.Array.Empty<IMetadataField>();
-      public IMetadataMethod[] GetMethods() => System.Array.Empty<IMetadataMethod>();
       public IMetadataProperty[] GetProperties() => System.Array.Empty<IMetadataProperty>();
       public IMetadataCustomAttribute[] CustomAttributes => System.Array.Empty<IMetadataCustomAttribute>();
       public bool HasCustomAttribute(string attributeFullName) => false;
@@ -162,6 +166,6 @@ namespace JetBrains.Metadata.Reader.Impl
     }
 
     /// <summary>Equal when it is the same parameter of the same type.</summary>
-    private sealed record TypeParameter(string FullName, int Index, TypeParameterKind Kind, uint OwnerToken) : IMetadataTypeParameter;
+    internal sealed record TypeParameter(string FullName, int Index, TypeParameterKind Kind, uint OwnerToken) : IMetadataTypeParameter;
   }
 }

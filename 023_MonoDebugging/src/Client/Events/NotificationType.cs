@@ -1,0 +1,9 @@
+namespace Mono.Debugging.Client.Events
+{
+  public enum NotificationType
+  {
+    Info,
+    Warning,
+    Error
+  }
+}

@@ -9,11 +9,11 @@ namespace JetBrains.Metadata.Reader.API
   {
     private readonly Func<Stream> myOpen;
 
-    /// <summary><paramref name="path"/> names where the image came from; null for one made in memory.</summary>
-    public StreamAssemblyLocation(Func<Stream> open, VirtualFileSystemPath path)
+    /// <summary><paramref name="path"/> names where the image came from; empty or null for one made in memory.</summary>
+    public StreamAssemblyLocation(Func<Stream> open, string path)
     {
       myOpen = open;
-      Path = path;
+      Path = string.IsNullOrEmpty(path) ? null : FileSystemPath.TryParse(path).ToVirtualFileSystemPath();
     }
 
     public VirtualFileSystemPath Path { get; }

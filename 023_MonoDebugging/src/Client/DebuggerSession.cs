@@ -61,6 +61,8 @@ namespace Mono.Debugging.Client
 
     [Injected] public IDebuggingHelper<TValue> DebuggingHelper { get; set; }
 
+    [Injected] public Mono.Debugging.Backend.EvaluateResultValueTracker.IEvaluateResultTracker ImmediateEvaluationResultTracker { get; set; }
+
     public abstract DebugSymbolsKind SymbolsKind { get; }
 
     public abstract bool IsMono { get; }

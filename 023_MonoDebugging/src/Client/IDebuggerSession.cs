@@ -34,6 +34,9 @@ namespace Mono.Debugging.Client
 
     Mono.Debugging.Tools.IOperationsController OperationsController { get; }
 
+    /// <summary>Keeps the last immediate-window result.</summary>
+    Mono.Debugging.Backend.EvaluateResultValueTracker.IEvaluateResultTracker ImmediateEvaluationResultTracker { get; }
+
     bool IsMono { get; }
 
     bool IsIl2Cpp { get; }

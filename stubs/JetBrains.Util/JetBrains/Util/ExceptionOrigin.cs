@@ -6,6 +6,7 @@ namespace JetBrains.Util
     Unknown,
     BackgroundOrAsync,
     ExternalDependency,
-    Program
+    Program,
+    Algorithmic
   }
 }

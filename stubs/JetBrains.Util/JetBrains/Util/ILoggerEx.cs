@@ -44,6 +44,9 @@ namespace JetBrains.Util
 
     public static void LogException(this ILogger logger, LoggingLevel level, Exception exception, string message = null) => logger.Log(level, message ?? exception.Message, exception);
 
+    /// <summary>As above; the origin says where the exception came from, which this stand-in doesn't record.</summary>
+    public static void LogException(this ILogger logger, LoggingLevel level, Exception exception, ExceptionOrigin origin, string message) => logger.LogException(level, exception, message);
+
     public static void Error(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.ERROR, string.Format(format, args));
     public static void LogAssertion(this ILogger logger, string message) => logger.Error("Assertion failed: " + message);
 

@@ -25,6 +25,10 @@ namespace JetBrains.Metadata.Reader.API
       };
     }
 
+    /// <summary>Booleans, characters, integers and floating-point numbers: values shown as they are.</summary>
+    public static bool IsSimplePrimitive(this ElementType type) =>
+      type is ElementType.Boolean or ElementType.Char or >= ElementType.I1 and <= ElementType.R8 or ElementType.I or ElementType.U;
+
     /// <summary>The base class of a class type's definition; null for other types and for one without a base.</summary>
     public static IMetadataType GetBaseType(IMetadataType type) => (type as IMetadataClassType)?.Type?.Base;
 

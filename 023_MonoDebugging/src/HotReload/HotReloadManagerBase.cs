@@ -110,7 +110,7 @@ namespace Mono.Debugging.HotReload
     {
       try
       {
-        var fsp = FileSystemPath.TryParse(assemblyLocation, FileSystemPathInternStrategy.NoIntern);
+        var fsp = FileSystemPath.TryParse(assemblyLocation, FileSystemPathInternStrategy.None);
 
         // Symbols are optional: a missing or unreadable .pdb next to the assembly yields null and
         // the assembly is still loaded.
@@ -118,7 +118,7 @@ namespace Mono.Debugging.HotReload
         {
           try
           {
-            return fsp.ChangeExtension(".pdb", FileSystemPathInternStrategy.NoIntern).ReadAllBytes();
+            return fsp.ChangeExtension(".pdb", FileSystemPathInternStrategy.None).ReadAllBytes();
           }
           catch (Exception)
           {

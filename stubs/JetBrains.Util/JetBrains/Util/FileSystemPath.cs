@@ -88,6 +88,8 @@ namespace JetBrains.Util
 
     public FileSystemPath ChangeExtension(string extension) => IsEmpty ? this : new FileSystemPath(Path.ChangeExtension(FullPath, extension));
 
+    public FileSystemPath ChangeExtension(string extension, FileSystemPathInternStrategy internStrategy) => ChangeExtension(extension);
+
     /// <summary>A relative path is put under <paramref name="basePath"/>; an absolute one stays as it is.</summary>
     public FileSystemPath MakeAbsoluteBasedOn(FileSystemPath basePath) => IsAbsolute ? this : basePath / FullPath;
 

@@ -1,0 +1,26 @@
+using JetBrains.Metadata.Reader.API;
+using JetBrains.Util;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.TypeSystem.KnownTypes;
+
+namespace Mono.Debugging.Client
+{
+  /// <summary>
+  /// Base of the engines' helpers: they work on the debuggee's objects through the session's known types.
+  /// </summary>
+  public abstract class DebuggingHelper<TValue> : IDebuggingHelper<TValue> where TValue : class
+  {
+    protected DebuggingHelper(ILogger logger) => Logger = logger;
+
+    protected ILogger Logger { get; }
+
+    [Injected] public IKnownTypes<TValue> KnownTypes { get; set; }
+
+    public abstract TValue GetTypeObject(IStackFrame frame, IMetadataType type);
+
+    public abstract TValue MakeArrayType(IStackFrame frame, TValue elementType);
+
+    public abstract TValue LoadAssembly(IStackFrame frame, byte[] assembly, byte[] symbols);
+  }
+}

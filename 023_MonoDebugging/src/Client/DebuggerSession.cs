@@ -63,6 +63,13 @@ namespace Mono.Debugging.Client
 
     [Injected] public Mono.Debugging.Backend.EvaluateResultValueTracker.IEvaluateResultTracker ImmediateEvaluationResultTracker { get; set; }
 
+    [Injected] public Mono.Debugging.Evaluation.IExpressionEvaluators Evaluators { get; set; }
+
+    [Injected] public IInteractiveBehaviourHandler InteractiveBehaviourHandler { get; set; }
+
+    /// <summary>No custom breakpoint action is handled here, so the debuggee stays stopped; an engine with such actions overrides this.</summary>
+    public virtual bool HandleCustomActionHandlers<TModule>(BreakEvent breakpoint, BreakEventInfo<TModule> breakEventInfo, CallStacks.IStackFrame frame) => false;
+
     public abstract DebugSymbolsKind SymbolsKind { get; }
 
     public abstract bool IsMono { get; }

@@ -20,5 +20,7 @@ namespace Mono.Debugging.Client
     public IReadOnlyList<string> AssemblyInfos { get; }
 
     public override string ToString() => Expression;
+
+    public static implicit operator EvaluationExpression(string expression) => new EvaluationExpression(expression);
   }
 }

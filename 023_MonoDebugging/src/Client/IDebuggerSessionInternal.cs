@@ -31,5 +31,14 @@ namespace Mono.Debugging.Client
 
     /// <summary>Reports an exception of the debugger itself; true when it was handled.</summary>
     bool HandleException(Exception exception);
+
+    /// <summary>The session's expression evaluators, tried in turn for an expression.</summary>
+    Mono.Debugging.Evaluation.IExpressionEvaluators Evaluators { get; }
+
+    /// <summary>Asks the user interface what to do when a breakpoint's condition fails.</summary>
+    IInteractiveBehaviourHandler InteractiveBehaviourHandler { get; }
+
+    /// <summary>Runs the custom actions of a hit breakpoint; true when the debuggee should go on.</summary>
+    bool HandleCustomActionHandlers<TModule>(BreakEvent breakpoint, BreakEventInfo<TModule> breakEventInfo, CallStacks.IStackFrame frame);
   }
 }

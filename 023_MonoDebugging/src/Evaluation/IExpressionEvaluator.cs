@@ -70,6 +70,10 @@ namespace Mono.Debugging.Evaluation
 		/// </summary>
 		[NotNull]
 		IValueReference Evaluate(IStackFrame frame, string exp, IEvaluationOptions options);
+
+		/// <summary>As above, with the expression's imports and assemblies, under the session's options.</summary>
+		[NotNull]
+		IValueReference Evaluate(IStackFrame frame, Mono.Debugging.Client.EvaluationExpression expression);
 	}
 
 	public interface IExpressionEvaluators<TValue> : IExpressionEvaluators

@@ -7,5 +7,7 @@ namespace JetBrains.Util
   public static class EnumerableIsEmptyEx
   {
     public static bool IsEmpty<T>(this IEnumerable<T> items) => !items.Any();
+
+    public static bool IsNotEmpty<T>(this IEnumerable<T> items) => items.Any();
   }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -10,6 +11,9 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.Events;
+using Mono.Debugging.ModuleSymbols.External;
+using Mono.Debugging.Tools;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Soft.TypeLoadHelp;
 
@@ -37,6 +41,48 @@ namespace Mono.Debugging.Soft
     public void EnableAllTypeLoadEvents() => TypeLoadManager.EnableAllTypeLoadEvents();
 
     [Injected] public IThreadsManager<ThreadMirror> ThreadsManager { get; set; }
+
+    [Injected] public IMetadataStorage<ModuleMirror> MetadataStorage { get; set; }
+
+    [Injected] public IModulesExternalSymbolsProvider ModulesExternalSymbolsProvider { get; set; }
+
+    [Injected] public IDebugDataProvider DebugDataProvider { get; set; }
+
+    /// <summary>Stops on exceptions that code catches; off until a catchpoint asks for it. Null until <see cref="Connect"/>.</summary>
+    public ExceptionEventRequest HandledExceptionRequest { get; private set; }
+
+    /// <summary>The names of the user's assemblies when only their code counts as the user's; null when all code does.</summary>
+    public ICollection<string> UserAssemblyNames { get; set; }
+
+    /// <summary>The loaded assemblies of <see cref="UserAssemblyNames"/>; null while there are none.</summary>
+    public List<AssemblyMirror> AssemblyFilters { get; private set; }
+
+    /// <summary>Adds a user assembly to <see cref="AssemblyFilters"/>; false for any other.</summary>
+    public bool UpdateAssemblyFilters(AssemblyMirror assembly)
+    {
+      if (UserAssemblyNames == null || !UserAssemblyNames.Contains(assembly.GetName().Name))
+        return false;
+      (AssemblyFilters ??= new List<AssemblyMirror>()).Add(assembly);
+      return true;
+    }
+
+    /// <summary>Whether the runtime is trusted to read Windows PDBs (an experimental support of Mono's).</summary>
+    public bool ExperimentalFullPdbSupport { get; set; }
+
+    public bool IsExperimentalFullPdbSupportEnabled() => ExperimentalFullPdbSupport;
+
+    public event EventHandler<EventArgs> TargetReady;
+
+    /// <summary>The runtime started and its debugger agent answers.</summary>
+    public void OnStarted() => TargetReady?.Invoke(this, EventArgs.Empty);
+
+    public event EventHandler<ModuleLoadedEventArgs> ModuleUnloaded;
+
+    public void RaiseModuleUnloaded(ModuleLoadedEventArgs args) => ModuleUnloaded?.Invoke(this, args);
+
+    public event EventHandler<NotificationEventArgs> TargetNotificationSent;
+
+    public void RaiseTargetNotificationSent(NotificationEventArgs args) => TargetNotificationSent?.Invoke(this, args);
 
     /// <summary>Symbols are read from the files next to the assemblies the runtime reports.</summary>
     public override DebugSymbolsKind SymbolsKind => DebugSymbolsKind.Local;
@@ -68,7 +114,7 @@ namespace Mono.Debugging.Soft
       var thread = ThreadsManager.ActiveThread.Thread;
       var location = thread.GetFramesDirectly()[0].Method.LocationAtILOffset(ilOffset);
       if (!checkOnly)
-        thread.SetIP(location);
+        thread.SetIPDirectly(location);
       return location.ILOffset;
     }
 
@@ -82,6 +128,7 @@ namespace Mono.Debugging.Soft
       var socket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
       VirtualMachine = VirtualMachineManager.ConnectInternal(socket, null, endPoint, null);
       TypeLoadManager = new SoftDebuggerTypeLoadManager(VirtualMachine);
+      HandledExceptionRequest = VirtualMachine.CreateExceptionRequest(null, true, false);
       Logger.Info($"Connected to {VirtualMachine.Version.VMVersion}, protocol {VirtualMachine.Version.MajorVersion}.{VirtualMachine.Version.MinorVersion}");
       Lifetime.OnTermination(() =>
       {

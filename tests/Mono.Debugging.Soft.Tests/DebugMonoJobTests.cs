@@ -32,6 +32,7 @@ namespace Mono.Debugging.Soft.Tests
       Assert.Matches(@"Active thread: \d+, state Running", text);
       Assert.Contains("Loaded assembly: /usr/lib/mono/4.5/mscorlib.dll", text);
       Assert.Matches(@"Loaded assembly: .*Sample\.exe", text);
+      Assert.Matches(@"Symbols of Sample\.exe: Portable, documents: .*Sample\.cs\r?\n", text);
       Assert.Contains("Type loaded: Sample+Point; types in Sample.cs: Sample+Point, Sample", text);
       Assert.Contains("Session reports TargetExited, exit code 0", text);
       Assert.Contains("Program output: hello 49 3 3p", text);
@@ -72,6 +73,14 @@ namespace Mono.Debugging.Soft.Tests
         @"Step over\r?\nStepped to Sample\.Square at Sample\.cs:14\r?\n" +
         @"Step over\r?\nStepped to Sample\.Square at Sample\.cs:15\r?\n" +
         @"Step over\r?\nStepped to Sample\.Main at Sample\.cs:24\r?\n", text);
+      Assert.Contains("Program output: hello 49 3 3p", text);
+    }
+
+    [Fact]
+    public void NextStatementMovesTheStoppedThreadToTheGivenOffset()
+    {
+      var text = RunJob(ourSample, ourSample + ":14", "--set-next", "0");
+      Assert.Contains("Next statement set at IL offset 0, line 13", text);
       Assert.Contains("Program output: hello 49 3 3p", text);
     }
 

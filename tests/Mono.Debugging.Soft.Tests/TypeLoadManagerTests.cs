@@ -17,7 +17,7 @@ namespace Mono.Debugging.Soft.Tests
     [Fact]
     public void FileAndTypeNameFiltersEachReportTheirTypesAndTypesLoadedBeforeAreKnown()
     {
-      var program = DebugMonoJob.BuildWithMcs(Path.Combine(AppContext.BaseDirectory, "Debugger/MonoSample/Sample.cs"));
+      var program = DebugMonoJob.BuildWithRoslyn(Path.Combine(AppContext.BaseDirectory, "Debugger/MonoSample/Sample.cs"));
       var port = DebugMonoJob.FreePort();
       using var mono = Process.Start(new ProcessStartInfo("mono", $"--debug --debugger-agent=transport=dt_socket,server=y,address=127.0.0.1:{port} \"{program}\"") { RedirectStandardOutput = true });
       using var lifetime = new LifetimeDefinition();

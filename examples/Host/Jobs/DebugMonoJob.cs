@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Threading;
 using Autofac;
 using System.Linq;
+using Debugger.Common.ManagedSymbols;
 using Debugger.Common.PathResolution;
 using Host.Debugger;
 using JetBrains.Lifetimes;
@@ -27,13 +28,16 @@ namespace Host.Jobs
   {
     public string Name => "debug-mono";
 
-    public string Usage => " [<program.cs|program.exe> [<file>:<line>[,<file>:<line>...]] [--step <into|over>[,...]] [-- <program args>]]: runs the program under mono's debugger agent, reports the session's start, VM version, active thread, loaded assemblies, the types the runtime reports for the breakpoints' file as they load, each breakpoint bound or not, the stopped thread's frames with their arguments and locals at each hit, the lines that steps after the first hit reach, an unhandled exception's type and message, and exit";
+    public string Usage => " [<program.cs|program.exe> [<file>:<line>[,<file>:<line>...]] [--step <into|over>[,...]] [--set-next <IL offset>] [-- <program args>]]: runs the program under mono's debugger agent, reports the session's start, VM version, active thread, loaded assemblies, the program's symbols (its portable PDB's documents), the types the runtime reports for the breakpoints' file as they load, each breakpoint bound or not, the stopped thread's frames with their arguments and locals at each hit, the next statement moved at the first hit, the lines that steps after the first hit reach, an unhandled exception's type and message, and exit";
 
     public int Run(string[] args)
     {
       var dashes = Array.IndexOf(args, "--");
       var programArgs = dashes < 0 ? "" : string.Join(" ", args.Skip(dashes + 1));
       if (dashes >= 0) args = args.Take(dashes).ToArray();
+      var setNext = Array.IndexOf(args, "--set-next");
+      var nextStatement = setNext < 0 ? (int?) null : int.Parse(args[setNext + 1]);
+      if (setNext >= 0) args = args.Take(setNext).Concat(args.Skip(setNext + 2)).ToArray();
       var step = Array.IndexOf(args, "--step");
       var steps = new Queue<string>(step < 0 ? Array.Empty<string>() : args[step + 1].Split(','));
       if (step >= 0) args = args.Take(step).ToArray();
@@ -43,7 +47,7 @@ namespace Host.Jobs
       var breakpoints = at.Split(',').Select(point => new LineBreakpoint(Lifetime.Eternal,
         new HostUserDebugPath(Path.GetFullPath(point.Substring(0, point.LastIndexOf(':')))), int.Parse(point.Substring(point.LastIndexOf(':') + 1)), 0, true, false)).ToArray();
       var breakpoint = breakpoints[0];
-      if (program.EndsWith(".cs")) program = BuildWithMcs(program);
+      if (program.EndsWith(".cs")) program = BuildWithRoslyn(program);
 
       var port = FreePort();
       using var mono = Process.Start(new ProcessStartInfo("mono",
@@ -56,6 +60,7 @@ namespace Host.Jobs
         builder => builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)), new DebuggerSessionOptions())));
       var session = scope.Resolve<SoftDebuggerSession>();
       session.ThreadsManager = scope.Resolve<Mono.Debugging.Backend.Threads.IThreadsManager<ThreadMirror>>();
+      session.SymbolReaderFactory = scope.Resolve<IManagedSymbolReaderFactory>();
       session.TargetEvent += (_, e) => Console.WriteLine($"Session reports {e.Type}" + (e is TargetExitedEventArgs exited ? $", exit code {exited.ExitCode}" : ""));
       var infos = breakpoints.Select(point => new BreakEventInfo<ModuleMirror>(session, point)).ToArray();
 
@@ -88,6 +93,15 @@ namespace Host.Jobs
               break;
             case AssemblyLoadEvent load:
               Console.WriteLine("Loaded assembly: " + load.Assembly.Location);
+              if (load.Assembly.Location == program)
+              {
+                // The session's symbol reader reads the program's PDB, as the module's symbols do when it loads.
+                var symbols = session.SymbolReaderFactory.CreateManagedSymbolReaderForAssembly(lifetime.Lifetime, JetBrains.Util.FileSystemPath.Parse(program),
+                  DebugSymbolsKind.Local, new SymbolModuleInfo(load.Assembly.ManifestModule.ModuleVersionId));
+                Console.WriteLine($"Symbols of {Path.GetFileName(program)}: " + (symbols.IsSuccess
+                  ? $"{symbols.GetValue().Reader.SymbolsType}, documents: {string.Join(", ", symbols.GetValue().Reader.GetDocuments().Select(document => document.Url.OriginUrl))}"
+                  : symbols.GetFailure().ToString()));
+              }
               break;
             case BreakpointEvent hit:
               var hitInfo = infos.First(info => info.BindingBreakEvents.Any(binding => Equals(binding.DebuggerBreakEvent, new DebuggerBreakEvent<EventRequest>(hit.Request))));
@@ -96,6 +110,11 @@ namespace Host.Jobs
               session.ThreadsManager.SetActiveThread(hit.Thread);
               Console.WriteLine("Threads: " + string.Join(", ", session.GetThreads().Select(thread => $"{thread.Id}" + (thread == session.ActiveThread ? " (active)" : ""))));
               PrintFrames(hit.Thread);
+              if (nextStatement is int offset)
+              {
+                nextStatement = null;
+                Console.WriteLine($"Next statement set at IL offset {session.SetNextStatement(offset, false)}, line {hit.Thread.GetFramesDirectly()[0].LineNumber}");
+              }
               stepping = Step(session, hit.Thread, steps);
               break;
             case StepEvent stepped:
@@ -200,13 +219,24 @@ namespace Host.Jobs
 
     private static FieldInfoMirror FindField(TypeMirror type, string name) => type.GetField(name) ?? FindField(type.BaseType, name);
 
-    public static string BuildWithMcs(string source)
+    /// <summary>
+    /// Compiles the program with Roslyn against Mono's class libraries, with its symbols as a portable PDB beside it (Mono's
+    /// debugger agent and the engine's symbol reader both read that format).
+    /// </summary>
+    public static string BuildWithRoslyn(string source)
     {
       var exe = Path.Combine(Path.GetTempPath(), "debug-mono-" + Guid.NewGuid().ToString("N"), Path.GetFileNameWithoutExtension(source) + ".exe");
       Directory.CreateDirectory(Path.GetDirectoryName(exe));
-      using var mcs = Process.Start("mcs", $"-debug -out:\"{exe}\" \"{source}\"");
-      mcs.WaitForExit();
-      if (mcs.ExitCode != 0) throw new InvalidOperationException("mcs failed on " + source);
+      var tree = Microsoft.CodeAnalysis.CSharp.CSharpSyntaxTree.ParseText(File.ReadAllText(source), path: source, encoding: System.Text.Encoding.UTF8);
+      var compilation = Microsoft.CodeAnalysis.CSharp.CSharpCompilation.Create(Path.GetFileNameWithoutExtension(exe), new[] { tree },
+        new[] { "mscorlib.dll", "System.dll", "System.Core.dll" }.Select(name => Microsoft.CodeAnalysis.MetadataReference.CreateFromFile("/usr/lib/mono/4.5/" + name)),
+        new Microsoft.CodeAnalysis.CSharp.CSharpCompilationOptions(Microsoft.CodeAnalysis.OutputKind.ConsoleApplication, optimizationLevel: Microsoft.CodeAnalysis.OptimizationLevel.Debug));
+      using (var pe = File.Create(exe))
+      using (var pdb = File.Create(Path.ChangeExtension(exe, ".pdb")))
+      {
+        var result = compilation.Emit(pe, pdb, options: new Microsoft.CodeAnalysis.Emit.EmitOptions(debugInformationFormat: Microsoft.CodeAnalysis.Emit.DebugInformationFormat.PortablePdb, pdbFilePath: Path.ChangeExtension(exe, ".pdb")));
+        if (!result.Success) throw new InvalidOperationException("compiling " + source + " failed: " + string.Join("; ", result.Diagnostics));
+      }
       return exe;
     }
 

@@ -1,4 +1,4 @@
-// Addition to the soft debugger client library's ThreadMirror: its frames asked for with a blocking request, as Debian's build hands the frames reply to a delegate's BeginInvoke, which .NET doesn't run.
+// Addition to the soft debugger client library's ThreadMirror: its frames asked for, and its top frame moved, with blocking requests, as Debian's build hands the frames reply to a delegate's BeginInvoke, which .NET doesn't run.
 using System;
 using System.Collections.Generic;
 
@@ -28,6 +28,17 @@ namespace Mono.Debugger.Soft
           frames.Add(frame);
       }
       return frames.ToArray();
+    }
+
+    /// <summary>
+    /// Moves the thread's top frame to the location, as SetIP does without fetching the frames again (Debian's build
+    /// asks for them with a delegate's BeginInvoke, which .NET doesn't run): the next frames are read afresh.
+    /// </summary>
+    public static void SetIPDirectly(this ThreadMirror thread, Location location)
+    {
+      var connection = typeof(VirtualMachine).GetField("conn", DirectRequest.Internal).GetValue(thread.VirtualMachine);
+      connection.GetType().GetMethod("Thread_SetIP", DirectRequest.Internal).Invoke(connection, new object[] { thread.Id, location.Method.Id, (long) location.ILOffset });
+      typeof(ThreadMirror).GetMethod("InvalidateFrames", DirectRequest.Internal).Invoke(thread, null);
     }
   }
 }

@@ -167,30 +167,44 @@ namespace Mono.Debugging.Tests
         ((PrimitiveStackValue) new ILCodeInterpreter(Context(), new KnownTypes(), lf).Execute(executionData.MethodBody, Array.Empty<IInterpreterStackValue>())).Value.ToString();
     }
 
-    [Fact]
-    public void ILEvaluatorRunsTheCompiledExpressionsMethodFromItsAssemblyBytes()
+    /// <summary>An evaluator whose compiler gives the result of compiling the expression in a frame of a session answering the other members.</summary>
+    internal static (ILEvaluator<string>, IStackFrame) Evaluator(ICompilationResult compiled, Func<string, object> otherSessionMembers = null)
     {
-      // the compiled expression: a static method with a local, as a debug build makes it
+      var compiler = Answers.Create<IDebuggerExpressionCompiler>(name => name == "CanCompile" ? true : compiled);
+      var info = Answers.Create<ICompilationInfoProvider>(_ => new MethodInfoForCompilation(null, 0x06000001u));
+      var metadata = Answers.Create<IMetadataHolder>(_ => new MetadataLoader(Array.Empty<VirtualFileSystemPath>()));
+      var controller = Answers.Create<IOperationsController>(_ => new LifetimeDefinition());
+      var session = Answers.Create<IDebuggerSessionInternal>(name => name switch
+      {
+        "get_Options" => new DebuggerSessionOptions(),
+        "get_OperationsController" => controller,
+        _ => otherSessionMembers?.Invoke(name)
+      });
+      var adapter = Answers.Create<Mono.Debugging.Backend.Values.IFramePhysicalAdapter>(_ => 1UL);
+      var frame = Answers.Create<Mono.Debugging.Backend.CallStacks.IStackFrameInternal>(name => name == "get_PhysicalAdapter" ? adapter : session);
+      return (new ILEvaluator<string>(info, compiler, metadata, new InterpretingExecutor(), null, null, null, null), frame);
+    }
+
+    /// <summary>static int E.M() { int x = 6; return x * 7; } as a debug build makes it.</summary>
+    internal static SuccessResult CompiledExpression()
+    {
       var compilation = CSharpCompilation.Create("Expression", new[] { CSharpSyntaxTree.ParseText("static class E { static int M() { int x = 6; return x * 7; } }") },
         new[] { MetadataReference.CreateFromFile(typeof(object).Assembly.Location) }, new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug));
       var image = new MemoryStream();
       Assert.True(compilation.Emit(image).Success);
-      var compiler = Answers.Create<IDebuggerExpressionCompiler>(name => name switch
-      {
-        "CanCompile" => true,
-        _ => new SuccessResult(image.ToArray(), "E", "M", Array.Empty<string>())
-      });
-      var info = Answers.Create<ICompilationInfoProvider>(_ => new MethodInfoForCompilation(null, 0x06000001u));
-      var metadata = Answers.Create<IMetadataHolder>(_ => new MetadataLoader(Array.Empty<VirtualFileSystemPath>()));
-      var controller = Answers.Create<IOperationsController>(_ => new LifetimeDefinition());
-      var session = Answers.Create<IDebuggerSession>(name => name == "get_Options" ? new DebuggerSessionOptions() : controller);
-      var frame = Answers.Create<IStackFrame>(_ => session);
-      var evaluator = new ILEvaluator<string>(info, compiler, metadata, new InterpretingExecutor(), null, null, null, null);
-      var options = new EvaluationOptions { AllowTargetInvoke = false, InterpreterOptions = InterpreterOptions.Default };
+      return new SuccessResult(image.ToArray(), "E", "M", Array.Empty<string>());
+    }
 
-      Assert.True(evaluator.IsApplicable(frame, options));
-      var value = evaluator.Evaluate(frame, "x * 7", options);
-      Assert.Equal("42", value.GetValue(options));
+    internal static readonly EvaluationOptions Options = new EvaluationOptions { AllowTargetInvoke = false, InterpreterOptions = InterpreterOptions.Default };
+
+    [Fact]
+    public void ILEvaluatorRunsTheCompiledExpressionsMethodFromItsAssemblyBytes()
+    {
+      var (evaluator, frame) = Evaluator(CompiledExpression());
+
+      Assert.True(evaluator.IsApplicable(frame, Options));
+      var value = evaluator.Evaluate(frame, "x * 7", Options);
+      Assert.Equal("42", value.GetValue(Options));
       Assert.Equal("System.Int32", ((ILExpressionValueReference<string>) value).ReturnType.FullName);
     }
   }

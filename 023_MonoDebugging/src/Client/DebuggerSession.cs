@@ -63,6 +63,8 @@ namespace Mono.Debugging.Client
 
     [Injected] public Mono.Debugging.Backend.EvaluateResultValueTracker.IEvaluateResultTracker ImmediateEvaluationResultTracker { get; set; }
 
+    [Injected] public Mono.Debugging.Backend.EvaluateResultValueTracker.IEvaluateResultHolder ImmediateEvaluateResultHolder { get; set; }
+
     [Injected] public Mono.Debugging.Evaluation.IExpressionEvaluators Evaluators { get; set; }
 
     [Injected] public IInteractiveBehaviourHandler InteractiveBehaviourHandler { get; set; }

@@ -37,6 +37,9 @@ namespace Mono.Debugging.Client
     /// <summary>Keeps the last immediate-window result.</summary>
     Mono.Debugging.Backend.EvaluateResultValueTracker.IEvaluateResultTracker ImmediateEvaluationResultTracker { get; }
 
+    /// <summary>Holds the last immediate-window result that the tracker records.</summary>
+    Mono.Debugging.Backend.EvaluateResultValueTracker.IEvaluateResultHolder ImmediateEvaluateResultHolder { get; }
+
     bool IsMono { get; }
 
     bool IsIl2Cpp { get; }

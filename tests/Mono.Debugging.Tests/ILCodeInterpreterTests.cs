@@ -1,5 +1,16 @@
 using System;
+using System.IO;
 using System.Reflection;
+using JetBrains.Metadata.Access;
+using JetBrains.Util;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Evaluation.NewGen.Compilation;
+using Mono.Debugging.Evaluation.NewGen.Compilation.RoslynCompilation;
+using Mono.Debugging.Metadata;
+using Mono.Debugging.Tools;
 using JetBrains.Lifetimes;
 using JetBrains.Metadata.IL;
 using JetBrains.Metadata.IL.Visitor;
@@ -137,6 +148,64 @@ namespace Mono.Debugging.Tests
       Assert.Equal("System.DivideByZeroException", thrown.Exception.Type.FullName);
       // ldlen is not one the interpreter runs
       Assert.Throws<InterpreterException>(() => Run(new byte[] { 0x02, 0x8E, 0x2A }, 1));
+    }
+
+    [Fact]
+    public void ARunAfterAThrowStartsOnAnEmptyStack()
+    {
+      var interpreter = new ILCodeInterpreter(Context(), new KnownTypes(), Lifetime.Eternal);
+      var one = new IInterpreterStackValue[] { new PrimitiveStackValue(1, Int32) };
+      // 7 stays on the stack when 1 / 0 throws; the void body run next returns nothing
+      Assert.IsType<ThrownExceptionStackValue>(interpreter.Execute(new Body(new byte[] { 0x1D, 0x02, 0x16, 0x5B, 0x2A }), one));
+      Assert.Null(interpreter.Execute(new Body(new byte[] { 0x2A }), one));
+    }
+
+    /// <summary>Plays the engine: runs the evaluator's generated method in the interpreter and gives its value as text.</summary>
+    private class InterpretingExecutor : IILCodeExecutor<string>
+    {
+      public string ExecuteMethod(IStackFrame frame, ExecutionDataBase executionData, IEvaluationOptions options, Lifetime lf) =>
+        ((PrimitiveStackValue) new ILCodeInterpreter(Context(), new KnownTypes(), lf).Execute(executionData.MethodBody, Array.Empty<IInterpreterStackValue>())).Value.ToString();
+    }
+
+    /// <summary>An evaluator whose compiler gives the result of compiling the expression in a frame of a session answering the other members.</summary>
+    internal static (ILEvaluator<string>, IStackFrame) Evaluator(ICompilationResult compiled, Func<string, object> otherSessionMembers = null)
+    {
+      var compiler = Answers.Create<IDebuggerExpressionCompiler>(name => name == "CanCompile" ? true : compiled);
+      var info = Answers.Create<ICompilationInfoProvider>(_ => new MethodInfoForCompilation(null, 0x06000001u));
+      var metadata = Answers.Create<IMetadataHolder>(_ => new MetadataLoader(Array.Empty<VirtualFileSystemPath>()));
+      var controller = Answers.Create<IOperationsController>(_ => new LifetimeDefinition());
+      var session = Answers.Create<IDebuggerSessionInternal>(name => name switch
+      {
+        "get_Options" => new DebuggerSessionOptions(),
+        "get_OperationsController" => controller,
+        _ => otherSessionMembers?.Invoke(name)
+      });
+      var adapter = Answers.Create<Mono.Debugging.Backend.Values.IFramePhysicalAdapter>(_ => 1UL);
+      var frame = Answers.Create<Mono.Debugging.Backend.CallStacks.IStackFrameInternal>(name => name == "get_PhysicalAdapter" ? adapter : session);
+      return (new ILEvaluator<string>(info, compiler, metadata, new InterpretingExecutor(), null, null, null, null), frame);
+    }
+
+    /// <summary>static int E.M() { int x = 6; return x * 7; } as a debug build makes it.</summary>
+    internal static SuccessResult CompiledExpression()
+    {
+      var compilation = CSharpCompilation.Create("Expression", new[] { CSharpSyntaxTree.ParseText("static class E { static int M() { int x = 6; return x * 7; } }") },
+        new[] { MetadataReference.CreateFromFile(typeof(object).Assembly.Location) }, new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug));
+      var image = new MemoryStream();
+      Assert.True(compilation.Emit(image).Success);
+      return new SuccessResult(image.ToArray(), "E", "M", Array.Empty<string>());
+    }
+
+    internal static readonly EvaluationOptions Options = new EvaluationOptions { AllowTargetInvoke = false, InterpreterOptions = InterpreterOptions.Default };
+
+    [Fact]
+    public void ILEvaluatorRunsTheCompiledExpressionsMethodFromItsAssemblyBytes()
+    {
+      var (evaluator, frame) = Evaluator(CompiledExpression());
+
+      Assert.True(evaluator.IsApplicable(frame, Options));
+      var value = evaluator.Evaluate(frame, "x * 7", Options);
+      Assert.Equal("42", value.GetValue(Options));
+      Assert.Equal("System.Int32", ((ILExpressionValueReference<string>) value).ReturnType.FullName);
     }
   }
 }

@@ -5,6 +5,9 @@ namespace JetBrains.Util
   {
     Unknown,
     BackgroundOrAsync,
-    UserCode
+    UserCode,
+    ExternalDependency,
+    Program,
+    Algorithmic
   }
 }

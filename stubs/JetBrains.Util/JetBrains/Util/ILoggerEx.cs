@@ -44,6 +44,9 @@ namespace JetBrains.Util
 
     public static void LogException(this ILogger logger, LoggingLevel level, Exception exception, string message = null) => logger.Log(level, message ?? exception.Message, exception);
 
+    /// <summary>As above; the origin says where the exception came from, which this stand-in doesn't record.</summary>
+    public static void LogException(this ILogger logger, LoggingLevel level, Exception exception, ExceptionOrigin origin, string message) => logger.LogException(level, exception, message);
+
     public static void Error(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.ERROR, string.Format(format, args));
     public static void LogAssertion(this ILogger logger, string message) => logger.Error("Assertion failed: " + message);
 
@@ -76,6 +79,9 @@ namespace JetBrains.Util
       try { return func(); }
       catch (Exception e) { logger.Error(e); return default; }
     }
+
+    /// <summary>As above; the origin tells where the exception came from.</summary>
+    public static T Catch<T>(this ILogger logger, Func<T> func, ExceptionOrigin origin) => logger.Catch(func);
 
     /// <summary>Runs a named calculation, logging its start and how long it took at verbose level.</summary>
     public static T DoCalculation<T>(this ILogger logger, string operationName, string description, Func<T> calculation)

@@ -12,6 +12,12 @@ namespace JetBrains.Metadata.Reader.API
     IClrTypeName[] CustomAttributesTypeNames { get; }
     System.Reflection.AssemblyName AssemblyName { get; }
     System.Guid Mvid { get; }
+    /// <summary>Tells this load of the assembly apart from other loads of the same file.</summary>
+    System.Guid Id { get; }
     IMetadataTypeInfo GetTypeInfoFromToken(JetBrains.Metadata.Access.MetadataToken token);
+    /// <summary>The type this assembly defines under the name; a type that stands for none when it defines none.</summary>
+    IMetadataType GetTypeFromQualifiedName(string qualifiedName);
+    /// <summary>As above; with <paramref name="searchReferences"/> a type it only refers to is found too.</summary>
+    IMetadataType GetTypeFromQualifiedName(string qualifiedName, bool searchReferences);
   }
 }

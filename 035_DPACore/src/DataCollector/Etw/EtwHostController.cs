@@ -125,6 +125,12 @@ public class EtwHostController : IEtwHostController, IHostController
     });
   }
 
+  public System.Threading.Tasks.Task DetachAsync() => System.Threading.Tasks.Task.Factory.StartNew(() =>
+  {
+    TerminateCurrentHost();
+    ScheduleStatusUpdates();
+  }, default, System.Threading.Tasks.TaskCreationOptions.None, myScheduler);
+
   private void TerminateCurrentHost()
   {
     ourLogger.Verbose("Reset Etw host");

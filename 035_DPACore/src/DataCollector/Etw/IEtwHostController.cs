@@ -9,5 +9,10 @@ namespace DPA.Core.DataCollector.Etw
         /// Never null; the host may be replaced while it runs.
         /// </summary>
         [NotNull] IReadonlyProperty<IEtwCollectorHost> Host { get; }
+
+        /// <summary>
+        /// Drops the current host on the scheduler and rechecks its status later.
+        /// </summary>
+        System.Threading.Tasks.Task DetachAsync();
     }
 }

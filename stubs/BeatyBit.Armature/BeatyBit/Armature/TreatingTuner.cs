@@ -23,11 +23,16 @@ namespace BeatyBit.Armature
 
     public FinalTuner AsCreated<TImpl>() where TImpl : T => Use(b => b.Construct(typeof(TImpl), myRegistration));
 
+    public FinalTuner AsCreated<TImpl>(object tag) where TImpl : T =>
+      tag == null ? AsCreated<TImpl>() : Use(b => b.BuildUnit(typeof(TImpl), tag));
+
     public FinalTuner AsIs() => Use(b => b.Construct(typeof(T), myRegistration));
 
     public FinalTuner AsInstance(T instance) => Use(_ => instance);
 
     public FinalTuner As<TOther>() => Use(b => b.BuildUnit(typeof(TOther)));
+
+    public FinalTuner As<TOther>(object tag) => Use(b => b.BuildUnit(typeof(TOther), tag));
 
     public FinalTuner AsCreatedWith(Func<T> factory) => Use(_ => factory());
 

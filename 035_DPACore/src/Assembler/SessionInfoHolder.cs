@@ -25,7 +25,11 @@ namespace DPA.Core.Assembler
         /// </summary>
         NothingToMonitor,
 
-        UnknownError
+        UnknownError,
+        AppIsntAlive,
+        CommunicationError,
+        AppIsBusy,
+        InvalidDpaVersion
     }
 
     public struct StartedSessionInfo

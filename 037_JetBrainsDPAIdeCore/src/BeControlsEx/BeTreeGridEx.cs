@@ -1,6 +1,6 @@
 using JetBrains.Annotations;
 using JetBrains.Common.Util.DataPipes;
-using JetBrains.IDE.UI.Extensions.BeControls;
+using JetBrains.IDE.UI.Extensions;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model.UIAutomation;
 

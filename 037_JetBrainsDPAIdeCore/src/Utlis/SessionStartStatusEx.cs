@@ -13,7 +13,7 @@ namespace JetBrains.DPA.Ide.Core.Utlis
         {
             switch (status)
             {
-                case SessionStartStatus.Success:
+                case SessionStartStatus.Successful:
                     return SessionResult.Success;
                 case SessionStartStatus.AppIsntAlive:
                     return SessionResult.Unavailable;

@@ -11,6 +11,13 @@ public static class RdFlowEx
   public static void FlowIntoRd<T>(this IProperty<T> source, Lifetime lifetime, IProperty<T> target) =>
     source.Change.Advise(lifetime, args => target.Value = args.New);
 
+  // Into a UI model's own property; taken over the protocol helpers' IViewableProperty form where both are imported.
+  public static void FlowIntoRd<T>(this IProperty<T> source, Lifetime lifetime, ViewableProperty<T> target) =>
+    source.FlowIntoRd(lifetime, target, value => value);
+
+  public static void FlowIntoRd<T, TR>(this IProperty<T> source, Lifetime lifetime, ViewableProperty<TR> target, System.Func<T, TR> map) =>
+    source.Change.Advise(lifetime, args => target.Value = map(args.New));
+
   public static void FlowIntoRd<T>(this IViewableProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
     source.FlowInto(lifetime, target);
 }

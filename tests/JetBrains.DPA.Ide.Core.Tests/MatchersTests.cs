@@ -54,5 +54,12 @@ namespace JetBrains.DPA.Ide.Core.Tests
       Assert.True(matchers.Match(Allocation(IssueType.AllocationLoh, "Load", 9)));
       Assert.False(matchers.Match(Allocation(IssueType.AllocationLoh, "Load", 8)));
     }
+
+    [Fact]
+    public void StackFrameSearchSkipsWhatIsNotANumber()
+    {
+      Assert.False(Matchers.Create("frames:abc", ourAllOn, new IssuePayloadFilterMatcher()).Match(Allocation(IssueType.AllocationLoh, "Load", 9)));
+      Assert.True(Matchers.Create("frames:x,9", ourAllOn, new IssuePayloadFilterMatcher()).Match(Allocation(IssueType.AllocationLoh, "Load", 9)));
+    }
   }
 }

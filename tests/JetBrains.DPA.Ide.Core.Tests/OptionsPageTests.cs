@@ -30,5 +30,26 @@ namespace JetBrains.DPA.Ide.Core.Tests
       Assert.False(enabled.Get(IssueType.AllocationLoh, true));
       Assert.True(enabled.Get(IssueType.AllocationClosure, true));
     }
+
+    // The options dialog's pending changes: bound to the application-wide store, kept apart until OK.
+    private sealed class PendingChanges(ISettingsStore applicationWide) : InMemorySettingsStore, IContextBoundSettingsStore
+    {
+      public new ISettingsStore SettingsStore => applicationWide;
+    }
+
+    [Fact]
+    public void InspectionSwitchGoesThroughThePagesContextOnly()
+    {
+      using var definition = new LifetimeDefinition();
+      var applicationWide = new InMemorySettingsStore();
+      var pending = new PendingChanges(applicationWide);
+      var page = new MemoryAllocationsOptionsPage(definition.Lifetime, new OptionsPageContext(), new OptionsSettingsSmartContext(pending),
+        new IconHost(), new HelpSystem(), null, new JetBrains.Application.Threading.Threading());
+
+      page.Controls.Select(control => control.Control).OfType<BeCheckbox>().Single(box => box.Text == IssueType.AllocationLoh.PresentName())
+        .Property.Value = false;
+      Assert.False(pending.GetKey<DpaSettings>(SettingsOptimization.OptimizeDefault).EnableInspections.Get(IssueType.AllocationLoh, true));
+      Assert.True(applicationWide.GetKey<DpaSettings>(SettingsOptimization.OptimizeDefault).EnableInspections.Get(IssueType.AllocationLoh, true));
+    }
   }
 }

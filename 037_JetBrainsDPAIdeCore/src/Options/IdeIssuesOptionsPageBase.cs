@@ -36,7 +36,7 @@ namespace JetBrains.DPA.Ide.Core.Options
     protected void AddEnableInspections(string header, IssueType[] issueTypes, Lifetime lifetime, ICalculatedSettingsSchema calculatedSettingsSchema)
     {
       AddHeader(header);
-      var settings = OptionsSettingsSmartContext.SettingsStore.BindToContextLive(lifetime, ContextRange.ApplicationWide);
+      var settings = OptionsSettingsSmartContext;
       var enabled = settings.GetKey<DpaSettings>(SettingsOptimization.OptimizeDefault).EnableInspections;
       using (Indent())
         foreach (var issueType in issueTypes)

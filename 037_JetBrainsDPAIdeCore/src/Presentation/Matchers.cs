@@ -49,7 +49,8 @@ namespace JetBrains.DPA.Ide.Core.Presentation
       if (IsSequencePointSearchString(text))
       {
         var ids = new HashSet<SequencePointId>(text.Substring(SequencePointPrefix.Length)
-          .Split(',', StringSplitOptions.RemoveEmptyEntries).Select(id => new SequencePointId(long.Parse(id, CultureInfo.InvariantCulture))));
+          .Split(',', StringSplitOptions.RemoveEmptyEntries).Where(id => long.TryParse(id, NumberStyles.Integer, CultureInfo.InvariantCulture, out _))
+          .Select(id => new SequencePointId(long.Parse(id, CultureInfo.InvariantCulture))));
         return new Matchers(typeMatcher,
           issue => issue.StackTrace.StackFrames.Any(frame => frame?.SequencePoint != null && ids.Contains(frame.SequencePoint.Id)), null);
       }

@@ -23,16 +23,11 @@ namespace BeatyBit.Armature
 
     public FinalTuner AsCreated<TImpl>() where TImpl : T => Use(b => b.Construct(typeof(TImpl), myRegistration));
 
-    public FinalTuner AsCreated<TImpl>(object tag) where TImpl : T =>
-      tag == null ? AsCreated<TImpl>() : Use(b => b.BuildUnit(typeof(TImpl), tag));
-
     public FinalTuner AsIs() => Use(b => b.Construct(typeof(T), myRegistration));
 
     public FinalTuner AsInstance(T instance) => Use(_ => instance);
 
     public FinalTuner As<TOther>() => Use(b => b.BuildUnit(typeof(TOther)));
-
-    public FinalTuner As<TOther>(object tag) => Use(b => b.BuildUnit(typeof(TOther), tag));
 
     public FinalTuner AsCreatedWith(Func<T> factory) => Use(_ => factory());
 
@@ -40,5 +35,11 @@ namespace BeatyBit.Armature
 
     public FinalTuner AsCreatedWith<T1, T2>(Func<T1, T2, T> factory) =>
       Use(b => factory((T1) b.BuildUnit(typeof(T1)), (T2) b.BuildUnit(typeof(T2))));
+
+    // With a tag: the implementation or the other type registered under that tag.
+    public FinalTuner AsCreated<TImpl>(object tag) where TImpl : T =>
+      tag == null ? AsCreated<TImpl>() : Use(b => b.BuildUnit(typeof(TImpl), tag));
+
+    public FinalTuner As<TOther>(object tag) => Use(b => b.BuildUnit(typeof(TOther), tag));
   }
 }

@@ -24,4 +24,10 @@ public class OptionsSettingsSmartContext : IContextBoundSettingsStore
     myStore.SetValue(entry, value, keyIndices);
 
   public void ResetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry) => myStore.ResetValue(entry);
+
+  // Indexed entries are read and written through the bound store too, never past it.
+  public TKey GetKey<TKey>(SettingsOptimization optimization) => ((IContextBoundSettingsStoreLive) myStore).GetKey<TKey>(optimization);
+
+  public void SetIndexedValue<TKey, TIndex, TValue>(Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> entry, TIndex index, TValue value) =>
+    ((IContextBoundSettingsStoreLive) myStore).SetIndexedValue(entry, index, value);
 }

@@ -8,5 +8,8 @@ namespace DPA.Core
     public const string MemoryAllocationsId = "Dpa_MemoryAllocations_Options";
     public const string SqlId = "Dpa_Sql_Options";
     public const string ProfilingOptionsDebuggingId = "Dpa_Options_Debugging";
+    public const string FilteringId = "Dpa_Filtering_Options";
+    // No help topic.
+    public const string Zero = "";
   }
 }

@@ -20,9 +20,9 @@ namespace JetBrains.DPA.Ide.Core.Assembler
       this ProcessingScope processingScope,
       Lifetime lifetime)
     {
-      FrontendProcessingIssueTypeScopesRegistrations.RegisterIssueTypeServices<ClosureAllocationIssueLoader>(processingScope, lifetime, IssueType.ClosureAllocation);
-      FrontendProcessingIssueTypeScopesRegistrations.RegisterIssueTypeServices<LohAllocationIssueLoader>(processingScope, lifetime, IssueType.LohAllocation);
-      FrontendProcessingIssueTypeScopesRegistrations.RegisterIssueTypeServices<TopSohAllocationIssueLoader>(processingScope, lifetime, IssueType.TopSohAllocation);
+      FrontendProcessingIssueTypeScopesRegistrations.RegisterIssueTypeServices<ClosureAllocationIssueLoader>(processingScope, lifetime, IssueType.AllocationClosure);
+      FrontendProcessingIssueTypeScopesRegistrations.RegisterIssueTypeServices<LohAllocationIssueLoader>(processingScope, lifetime, IssueType.AllocationLoh);
+      FrontendProcessingIssueTypeScopesRegistrations.RegisterIssueTypeServices<TopSohAllocationIssueLoader>(processingScope, lifetime, IssueType.AllocationTopSoh);
       FrontendProcessingIssueTypeScopesRegistrations.RegisterIssueTypeServices<SqlCommandCountIssueLoader>(processingScope, lifetime, IssueType.SqlCommandCount);
       FrontendProcessingIssueTypeScopesRegistrations.RegisterIssueTypeServices<SqlRecordCountIssueLoader>(processingScope, lifetime, IssueType.SqlRecordCount);
       FrontendProcessingIssueTypeScopesRegistrations.RegisterIssueTypeServices<SqlConnectionCountIssueLoader>(processingScope, lifetime, IssueType.SqlConnectionCount);

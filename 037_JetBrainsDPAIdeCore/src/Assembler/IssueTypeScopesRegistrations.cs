@@ -17,9 +17,9 @@ namespace JetBrains.DPA.Ide.Core.Assembler
     /// </summary>
     public static void RegisterSolutionScopeIssueComponents(this SolutionScope scope, Lifetime lifetime)
     {
-      CommonIdeDpaScopeConfigurator.RegisterIssueTypeServices<ClosureAllocationIssueThresholdSettings>(scope, lifetime, IssueType.ClosureAllocation);
-      CommonIdeDpaScopeConfigurator.RegisterIssueTypeServices<LohAllocationIssueThresholdSettings>(scope, lifetime, IssueType.LohAllocation);
-      CommonIdeDpaScopeConfigurator.RegisterIssueTypeServices<TopSohAllocationIssueThresholdSettings>(scope, lifetime, IssueType.TopSohAllocation);
+      CommonIdeDpaScopeConfigurator.RegisterIssueTypeServices<ClosureAllocationIssueThresholdSettings>(scope, lifetime, IssueType.AllocationClosure);
+      CommonIdeDpaScopeConfigurator.RegisterIssueTypeServices<LohAllocationIssueThresholdSettings>(scope, lifetime, IssueType.AllocationLoh);
+      CommonIdeDpaScopeConfigurator.RegisterIssueTypeServices<TopSohAllocationIssueThresholdSettings>(scope, lifetime, IssueType.AllocationTopSoh);
       CommonIdeDpaScopeConfigurator.RegisterIssueTypeServices<SqlCommandCountIssueThresholdSettings>(scope, lifetime, IssueType.SqlCommandCount);
       CommonIdeDpaScopeConfigurator.RegisterIssueTypeServices<SqlRecordCountIssueThresholdSettings>(scope, lifetime, IssueType.SqlRecordCount);
       CommonIdeDpaScopeConfigurator.RegisterIssueTypeServices<SqlConnectionCountIssueThresholdSettings>(scope, lifetime, IssueType.SqlConnectionCount);

@@ -4,6 +4,11 @@ using JetBrains.Application.Help;
 using JetBrains.Application.UI.Help;
 using JetBrains.Application.UI.Options;
 using JetBrains.Util;
+using DPA.Core.Model;
+using JetBrains.Application.Settings.Calculated.Interface;
+using JetBrains.Application.Threading;
+using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.Lifetimes;
 
 namespace JetBrains.DPA.Ide.Core.Options
 {
@@ -17,5 +22,11 @@ namespace JetBrains.DPA.Ide.Core.Options
   public class AspOptionsPage : IdeIssuesOptionsPageBase
   {
     public const string PageId = "DpaAspOptionsPageId";
+
+    // Made as its sibling pages are, with one switch per ASP.NET issue type.
+    public AspOptionsPage(Lifetime lifetime, OptionsPageContext optionsPageContext, OptionsSettingsSmartContext optionsSettingsSmartContext,
+      ICalculatedSettingsSchema calculatedSettingsSchema, IShellLocks locks, bool wrapInScrollablePanel = false)
+      : base(lifetime, optionsPageContext, optionsSettingsSmartContext, locks, wrapInScrollablePanel) =>
+      AddEnableInspections(Strings.AspTabTitle, IssueTypeEx.AspIssues, lifetime, calculatedSettingsSchema);
   }
 }

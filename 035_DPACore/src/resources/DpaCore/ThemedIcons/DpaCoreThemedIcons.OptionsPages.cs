@@ -15,6 +15,11 @@ namespace DPA.Core.resources.DpaCore.ThemedIcons
       public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(Asp));
     }
 
+    public sealed class DpaLogo : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
+    {
+      public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(DpaLogo));
+    }
+
     public sealed class Sql : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
     {
       public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(Sql));

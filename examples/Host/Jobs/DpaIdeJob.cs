@@ -1,7 +1,8 @@
 // Plays the IDE for the DPA plug-ins (037, 038): registers their presentation scope's indicator components as the
 // scope configurators do, binds the solution's DpaModel, and plays the frontend's side of it (prints the status bar
 // it is sent), and starts the backend process (040) through 037's starter; 040's Main is still out, so the process
-// ends in Error and the issues a run finds are fed in-process. 037's issue tool windows show them (DpaIdeToolWindows),
+// ends in Error and the issues a run finds are fed in-process, into the processing scope's protocol model as the backend's
+// issue setter does, where 037's ready-issues provider loads them. 037's issue tool windows show them (DpaIdeToolWindows),
 // and a threshold the options page stores reaches the backend's model through 037's setter (DpaIdeSettings).
 using System;
 using System.Collections.Generic;
@@ -40,6 +41,11 @@ using JetBrains.DPA.Ide.Rider.DpaSolutionScope;
 using JetBrains.IDE.UI;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model;
+using DPA.Core.Util.Tasks;
+using DPA.Core.Assembler;
+using DPA.Core.SolutionComponents.DPA;
+using JetBrains.DPA.Ide.Core.DpaProcessingScope;
+using JetBrains.DPA.Protocol.Core;
 using StackTrace = DPA.Core.Model.StackTrace;
 
 namespace Host.Jobs
@@ -115,6 +121,19 @@ namespace Host.Jobs
       public CollectorControllerMode Mode => CollectorControllerMode.EventPipe;
     }
 
+    // The backend's string storage: one id per string.
+    private sealed class BackendStrings : DPA.Core.Storage.IStringStorage
+    {
+      private readonly Dictionary<string, StringId> myIds = new();
+
+      public DPA.Core.Storage.Impl.Util.PersistedItem<StringId, string> PersistString(string value) =>
+        new(myIds.TryGetValue(value, out var id) ? id : myIds[value] = new StringId(myIds.Count + 1), value);
+
+      public string LoadString(StringId id) => myIds.First(pair => pair.Value == id).Key;
+
+      public void LogStatistics() { }
+    }
+
     private sealed class KeepEnvironment : IExternalProcessEnvironmentMutator
     {
       public void Mutate(IDictionary<string, string> environment) { }
@@ -132,14 +151,40 @@ namespace Host.Jobs
                           $"(allocations {info.AllocationIssuesCount}, SQL {info.SqlIssuesCount}, ASP.NET {info.AspIssuesCount}), icon {info.Icons[0].Id}");
       });
       var builder = Builder = new Builder("PresentationScope", new[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
-      var issues = new FedIssues();
+      // Both ends of the processing scope's protocol model: 041's persistence writes the issues the backend has ready, 041's
+      // loaders read them into 037's provider.
+      var reflection = new ReflectionSerializersFacade();
+      var (protocolSolution, protocolScope) = (reflection.Activator.Activate<DpaProtocolSolution>(), reflection.Activator.Activate<DpaProtocolProcessingScope>());
+      var scheduler = new PrioritySchedulers(new TaskSchedulerManager(), lifetime).High;
+      var metadata = new InternedLoader(protocolSolution, protocolScope, lifetime);
+      var ready = new FrontendReadyIssuesProvider(protocolScope, metadata, scheduler, new IssueTypeServiceLocator<IIssueLoader>(new Dictionary<IssueType, IIssueLoader>
+      {
+        [IssueType.AllocationClosure] = new ClosureAllocationIssueLoader(metadata, protocolScope, lifetime),
+        [IssueType.AllocationLoh] = new LohAllocationIssueLoader(metadata, protocolScope, lifetime),
+        [IssueType.AllocationTopSoh] = new TopSohAllocationIssueLoader(metadata, protocolScope, lifetime),
+        [IssueType.SqlCommandCount] = new SqlCommandCountIssueLoader(metadata, protocolScope, lifetime),
+      }), lifetime);
+      var persistence = new ProtocolPersistence(protocolSolution, protocolScope, new BackendStrings(), scheduler, lifetime);
+      var issues = new FedIssues(lifetime, ready, protocolScope, new Dictionary<IssueType, IIssueProtocolPersistence>
+      {
+        [IssueType.AllocationClosure] = new ClosureAllocationIssueProtocolPersistence(protocolScope, persistence),
+        [IssueType.AllocationLoh] = new LohAllocationIssueProtocolPersistence(protocolScope, persistence),
+        [IssueType.AllocationTopSoh] = new TopSohAllocationIssueProtocolPersistence(protocolScope, persistence),
+        [IssueType.SqlCommandCount] = new SqlCommandCountIssueProtocolPersistence(protocolScope, persistence),
+      });
+      // The provider binds its loaders and the backend's state on its scheduler.
+      using (var bound = new System.Threading.ManualResetEventSlim())
+      {
+        ready.State.Subscribe(lifetime, state => { if (state != ProcessingState.NotStarted) bound.Set(); });
+        bound.Wait(TimeSpan.FromSeconds(10));
+      }
       builder.Treat<Lifetime>().AsInstance(lifetime);
       builder.Treat<DpaModel>().AsInstance(model);
       builder.Treat<IShellLocks>().AsInstance(new JetBrains.Application.Threading.Threading());
       builder.Treat<ISettingsStore>().AsInstance(new InMemorySettingsStore());
       builder.Treat<IconHostBase>().AsInstance(new IconHostBase());
       builder.Treat<ICodebaseFilterService>().AsInstance(issues);
-      builder.Treat<IReadyIssuesProvider>().AsInstance(issues);
+      builder.Treat<IReadyIssuesProvider>().AsInstance(ready);
       builder.Treat<IPresentationCollectorHost>().AsInstance(issues);
       builder.Treat<ScopeProcessingState>().AsIs().AsSingleton(lifetime);
       builder.Treat<IStatusBarInfoPresenter>().AsCreated<RiderStatusBarInfoPresenter>().AsSingleton(lifetime);
@@ -153,14 +198,28 @@ namespace Host.Jobs
       return model;
     }
 
-    // The issues a run finds, as the processing scope's filter service hands them on once the backend sent them.
-    public sealed class FedIssues : ICodebaseFilterService, IReadyIssuesProvider, IPresentationCollectorHost
+    // The issues a run finds, as the backend's processing scope has them ready and its issue setter writes them into the
+    // protocol model; the frontend's filter service (its code model is a stand-in) hands on all that 037's provider loaded.
+    public sealed class FedIssues : ICodebaseFilterService, IPresentationCollectorHost
     {
       private readonly DictionaryEvents<IssueId, Issue> myIssues = new("issues");
       private readonly IAsyncDataController<ProcessingState> myState = new AsyncDataController<ProcessingState>(ProcessingState.Ready);
+      private readonly IReadyIssuesProvider myReady;
+      private readonly DpaProtocolProcessingScope myProtocol;
 
-      public IDictionaryEvents<IssueId, Issue> ActiveIssues => myIssues;
-      public IDictionaryEvents<IssueId, Issue> ActualIssues => myIssues;
+      public FedIssues(Lifetime lifetime, IReadyIssuesProvider ready, DpaProtocolProcessingScope protocol, Dictionary<IssueType, IIssueProtocolPersistence> persistence)
+      {
+        (myReady, myProtocol) = (ready, protocol);
+        myIssues.AddRemove.Advise(lifetime, args =>
+        {
+          if (args.IsAdding) persistence[args.Value.Value.Type].AddIssue(args.Value.Value);
+          else persistence[args.Value.Value.Type].RemoveIssue(args.Value.Key);
+        });
+        protocol.SetReadyOutdateIssuesFunctor(lifetime, id => myIssues.Remove(id));
+        protocol.ProcessingState.Value = ProcessingState.Ready;
+      }
+
+      public IDictionaryEvents<IssueId, Issue> ActiveIssues => myReady.ActualIssues;
       public IAsyncDataProvider<ProcessingState> State => myState;
       public IReadonlyProperty<bool> HostIsRunning { get; } = new ViewableProperty<bool>(true);
 
@@ -190,12 +249,12 @@ namespace Host.Jobs
       public void Run(params (long Id, IssueType Type)[] found)
       {
         Console.WriteLine("run started");
-        myState.Value = ProcessingState.Processing;
+        myState.Value = myProtocol.ProcessingState.Value = ProcessingState.Processing;
         foreach (var (id, type) in found)
           if (NewIssue(id, type) is var issue && IssuesFilterLogic.PassFilter(myFilter, issue))
             myIssues.Add(new IssueId(id), issue);
-        Console.WriteLine($"run finished with {found.Length} issues");
-        myState.Value = ProcessingState.Ready;
+        myState.Value = myProtocol.ProcessingState.Value = ProcessingState.Ready;
+        Console.WriteLine($"run finished with {found.Length} issues, {myReady.ActualIssues.Count} loaded by the frontend");
       }
 
       public void Fix(params long[] ids)
@@ -208,8 +267,10 @@ namespace Host.Jobs
       {
         var session = new SessionInfo(new SessionId(1), "App", "/app/App.dll", DateTime.UtcNow);
         var (type, method) = id switch { 1 => ("Shop.OrderService", "Report"), 2 => ("Shop.OrderService", "Total"), _ => ("Shop.OrderRepository", "Load") };
-        var stack = new StackTrace(new StackTraceId(id), new[] { new StackFrame(new Method(new Module("Shop.dll"), new MethodNameParts(type, method, "")),
-          new SequencePoint(new SequencePointId(id), new[] { new DocumentPosition(10, 5, 10, 40) }, new Document("/shop/" + type + ".cs", Guid.Empty, null)), 0) });
+        // Ids as the backend's storage gives them.
+        var stack = new StackTrace(new StackTraceId(id), new[] { new StackFrame(new StackFrameId(id), new Method(new MethodId(id), new Module(new ModuleId(1), "Shop.dll"),
+          new MethodNameParts(new MethodNamePartsId(id), type, method, ""), null), new SequencePoint(new SequencePointId(id), new[] { new DocumentPosition(10, 5, 10, 40) },
+          new Document(new DocumentId(id), "/shop/" + type + ".cs", Guid.Empty, null)), 0) });
         if (issueType == IssueType.SqlCommandCount)
         {
           var count = new Occurrence<TotalCountOccurrencePayload>(new OccurrenceId(id), new TotalCountOccurrencePayload(40), session);
@@ -220,7 +281,6 @@ namespace Host.Jobs
       }
 
       public void Reanalyze() { }
-      public void OutdateIssue(IssueId issueId) => myIssues.Remove(issueId);
       public void RunEtwHost() { }
       public void ScheduleStatusUpdates() { }
     }

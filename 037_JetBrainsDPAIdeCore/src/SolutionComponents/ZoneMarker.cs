@@ -1,7 +1,6 @@
 using DPA.Core;
 using JetBrains.Application.BuildScript.Application.Zones;
 using JetBrains.ProjectModel;
-using JetBrains.ProjectModel.Model2.Assemblies.Interfaces;
 using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.Rider.Model;
 using JetBrains.TextControl;

@@ -16,9 +16,9 @@ namespace JetBrains.DPA.Ide.Rider.Monitoring
     public FrontendMonitoringSharedSettingsStub([NotNull] IMonitoringSharedSettings monitoringSharedSettings,
       [NotNull] DpaProtocolSolution solution, Lifetime lifetime)
     {
-      // StartMode alone uses FlowIntoRd with an identity converter, while every other setting uses
-      // plain FlowInto.
-      monitoringSharedSettings.StartMode.FlowIntoRd(lifetime, solution.StartMode, arg => arg);
+      // StartMode alone uses FlowIntoRd with a converter to the protocol's start mode (same order),
+      // while every other setting uses plain FlowInto.
+      monitoringSharedSettings.StartMode.FlowIntoRd(lifetime, solution.StartMode, arg => (ProtocolMonitoringStartMode) arg);
       // Each binding below pushes one shared setting into the protocol solution model and keeps it
       // current until the lifetime ends. A setting added to the frontend model needs its own line
       // here, or the frontend never sees it.

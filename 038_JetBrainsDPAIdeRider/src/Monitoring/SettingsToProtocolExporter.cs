@@ -4,7 +4,6 @@ using JetBrains.Application.Settings;
 using JetBrains.Application.Threading;
 using JetBrains.DataFlow;
 using JetBrains.DPA.Ide.Rider.Monitoring.Settings;
-using JetBrains.DPA.Monitoring;
 using JetBrains.DPA.Protocol.Core;
 using JetBrains.IDE.UI.Extensions;
 using JetBrains.Lifetimes;

@@ -1,3 +1,4 @@
+using DPA.Core.Settings;
 using JetBrains.Annotations;
 using JetBrains.Application.Parts;
 using JetBrains.Application.Settings;
@@ -29,7 +30,7 @@ namespace JetBrains.DPA.Ide.Rider.SolutionComponents
         ApartmentForNotifications.Primary(locks));
       // Monitoring counts as enabled for every start mode except disabled, so both properties are
       // driven by the one stored setting.
-      myStartModeProperty.FlowIntoRd(lifetime, myIsEnabled, mode => mode != MonitoringStartMode.disabled);
+      myStartModeProperty.FlowIntoRd(lifetime, myIsEnabled, mode => mode != MonitoringStartMode.Disabled);
       myStartModeProperty.FlowIntoRd(lifetime, myStartMode);
     }
 

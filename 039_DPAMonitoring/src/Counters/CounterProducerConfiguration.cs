@@ -14,6 +14,8 @@ public sealed class CounterProducerConfiguration
     myMetrics = new MetricCollection(settings.Metrics);
   }
 
+  public System.Collections.Generic.List<DPA.Core.DataCollector.CountersProviderInfo> CounterProviders => myCounters.CounterProviders;
+
   public bool IsCounterEnabled(string provider, string counter) => myCounters.Contains(provider, counter);
 
   public bool IsMetricEnabled(string meter, string instrument) => myMetrics.Contains(meter, instrument);

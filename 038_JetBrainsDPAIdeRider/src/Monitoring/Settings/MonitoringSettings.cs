@@ -2,6 +2,7 @@ using System;
 using System.Linq.Expressions;
 using System.Reflection;
 using DPA.Monitoring.Counters;
+using DPA.Core.Settings;
 using DPA.Monitoring.Resources;
 using JetBrains.Annotations;
 using JetBrains.Application;
@@ -44,7 +45,7 @@ namespace JetBrains.DPA.Ide.Rider.Monitoring.Settings
     [SettingsEntry((int) 10, typeof(Strings), nameof(Strings.Settings_MaxHistograms_Description))]
     public int MaxHistograms;
 
-    [SettingsEntry(MonitoringStartMode.ByCtrlClick, typeof(Strings), nameof(Strings.Settings_MonitoringStartMode_Description))]
+    [SettingsEntry(MonitoringStartMode.Active, typeof(Strings), nameof(Strings.Settings_MonitoringStartMode_Description))]
     public MonitoringStartMode StartMode;
 
     [SettingsEntry(false, typeof(Strings), nameof(Strings.Settings_MonitoringAutoOpenDescription))]

@@ -5,7 +5,6 @@ using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.DataContext;
-using JetBrains.Rider.Backend.Features.Settings.OptionsPage;
 using JetBrains.Rider.Model;
 using JetBrains.Util;
 

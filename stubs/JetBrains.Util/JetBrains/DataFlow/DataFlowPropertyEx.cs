@@ -105,6 +105,13 @@ public static class DataFlowPropertyEx
     source.Change.Advise(lifetime, args => target.Value = args.New);
   }
 
+  // The target takes the source's value now and follows it for the lifetime; nothing flows back.
+  public static void BindOneWay<T>(this IProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
+    source.Change.Advise(lifetime, args =>
+    {
+      if (args.HasNew) target.Value = args.New;
+    });
+
   public static void FlowInto(this ISource<Unit> source, Lifetime lifetime, ISimpleSignal target) => source.Advise(lifetime, _ => target.Fire());
 
   public static void Advise(this ISimpleSignal signal, Lifetime lifetime, Action handler) => signal.Advise(lifetime, _ => handler());

@@ -10,7 +10,7 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.Application.Settings;
 
-public class InMemorySettingsStore : ISettingsStore, IContextBoundSettingsStoreLive
+public class InMemorySettingsStore : ISettingsStore, IContextBoundSettingsStoreLive, ISettingsStorageMountPoint
 {
   private readonly Dictionary<(Type, string), object?> myValues = new();
   private readonly JetBrains.Collections.Viewable.Signal<(Type, string)> myChanged = new();
@@ -53,6 +53,11 @@ public class InMemorySettingsStore : ISettingsStore, IContextBoundSettingsStoreL
     myChanged.Advise(lifetime, changed =>
     {
       if (changed == id) property.Value = GetValue(entry);
+    });
+    // A value set on the property is written to the store.
+    property.Change.Advise(lifetime, args =>
+    {
+      if (!Equals(args.New, GetValue(entry))) SetValue(entry, args.New);
     });
     return property;
   }

@@ -4,8 +4,11 @@ using System.Linq.Expressions;
 
 namespace JetBrains.Application.Settings;
 
-public class SettingsSchema
+public class SettingsSchema : ISettingsSchema
 {
   public SettingsIndexedEntry GetIndexedEntry<TKey, TIndex, TValue>(Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> entry) =>
+    new(typeof(TKey), ((MemberExpression) entry.Body).Member.Name);
+
+  public SettingsEntry GetScalarEntry<TKey, TValue>(Expression<Func<TKey, TValue>> entry) =>
     new(typeof(TKey), ((MemberExpression) entry.Body).Member.Name);
 }

@@ -1,4 +1,5 @@
 // Stands in for the IDE's binding of a property to a UI model property.
+using System;
 using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
 using JetBrains.Lifetimes;
@@ -13,4 +14,16 @@ public static class RdFlowEx
 
   public static void FlowIntoRd<T>(this IViewableProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
     source.FlowInto(lifetime, target);
+
+  // The target (any protocol or viewable property) takes the source's value, mapped, on each change; the target's own
+  // type keeps these apart from the protocol helpers' overloads where both namespaces are imported.
+  public static void FlowIntoRd<T, TTarget>(this IProperty<T> source, Lifetime lifetime, TTarget target)
+    where TTarget : IViewableProperty<T> => source.FlowIntoRd(lifetime, target, value => value);
+
+  public static void FlowIntoRd<T, TR, TTarget>(this IProperty<T> source, Lifetime lifetime, TTarget target, Func<T, TR> map)
+    where TTarget : IViewableProperty<TR>
+    => source.Change.Advise(lifetime, args =>
+    {
+      if (args.HasNew) target.Value = map(args.New);
+    });
 }

@@ -16,6 +16,13 @@ namespace JetBrains.Platform.RdFramework.Util
       System.Func<TSource, TTarget> convert) =>
       source.Advise(lifetime, value => target.Value = convert(value));
 
+    /// <summary>The target takes the data-flow source's value now and on each change, for the lifetime.</summary>
+    public static void FlowInto<T>(this IProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
+      source.Change.Advise(lifetime, args =>
+      {
+        if (args.HasNew) target.Value = args.New;
+      });
+
     /// <summary>A data-flow property with the given id that follows the source's value.</summary>
     public static IProperty<T> AsIProperty<T>(this IViewableProperty<T> source, string id)
     {

@@ -84,5 +84,24 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       Assert.Equal(1_572_864L, backend.Thresholds.Value[IssueType.AllocationLoh]);
       Assert.Equal(new long[] { 2 }, Rows(allocations));
     }
+
+    [Fact]
+    public void MonitoringSettingsOfTheOptionsPagesReachTheBackendAndTheFrontendsChangeComesBack()
+    {
+      using var definition = new LifetimeDefinition();
+      var (_, _, _, _, builder) = Start(definition.Lifetime);
+      DpaIdeSettings.Connect(definition.Lifetime, builder);
+      var backend = DpaIdeSettings.ConnectMonitoring(definition.Lifetime, builder);
+      var settings = builder.Build<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide);
+      Assert.Equal(System.TimeSpan.FromSeconds(1), backend.SqlCommandDurationInspectionThreshold.Value);
+
+      settings.SetValue(Monitoring.Settings.MonitoringSettings.SqlCommandDurationInspectionThresholdExpr, 2.5);
+      settings.SetValue(Monitoring.Settings.MonitoringSettings.StartModeExpr, MonitoringStartMode.StartWithoutDebugging);
+      Assert.Equal((System.TimeSpan.FromSeconds(2.5), MonitoringStartMode.StartWithoutDebugging),
+        (backend.SqlCommandDurationInspectionThreshold.Value, backend.StartMode.Value));
+
+      builder.Build<JetBrains.DPA.Protocol.Core.DpaProtocolSolution>().ToolwindowAutoOpen.Value = true;
+      Assert.True(settings.GetValue(Monitoring.Settings.MonitoringSettings.ToolwindowAutoOpenExpr));
+    }
   }
 }

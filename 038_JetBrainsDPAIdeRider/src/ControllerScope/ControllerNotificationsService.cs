@@ -2,7 +2,6 @@ using DPA.Core.DataCollector;
 using DPA.Core.Settings;
 using JetBrains.Annotations;
 using JetBrains.Application.Settings;
-using JetBrains.Application.Settings.Store;
 using JetBrains.DPA.Ide.Core.FrontendControllerScope;
 using JetBrains.DPA.Protocol.Core;
 using JetBrains.Lifetimes;

@@ -2,7 +2,8 @@
 // scope configurators do, binds the solution's DpaModel, and plays the frontend's side of it (prints the status bar
 // it is sent), and starts the backend process (040) through 037's starter; 040's Main is still out, so the process
 // ends in Error and the issues a run finds are fed in-process. 037's issue tool windows show them (DpaIdeToolWindows),
-// and a threshold the options page stores reaches the backend's model through 037's setter (DpaIdeSettings).
+// and a threshold the options page stores reaches the backend's model through 037's setter, monitoring settings through
+// 038's exporters (DpaIdeSettings).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,6 +37,8 @@ using JetBrains.Common.Util.DataPipes;
 using JetBrains.DataFlow;
 using JetBrains.DPA.Ide.Core.DpaPresentationScope;
 using JetBrains.DPA.Ide.Core.DpaSolutionScope;
+using JetBrains.DPA.Ide.Rider.Monitoring.Settings;
+using JetBrains.DPA.Protocol.Core;
 using JetBrains.DPA.Ide.Rider.DpaSolutionScope;
 using JetBrains.IDE.UI;
 using JetBrains.Lifetimes;
@@ -86,6 +89,17 @@ namespace Host.Jobs
           .SetIndexedValue(DPA.Core.Settings.DpaSettings.ThresholdsExpr, IssueType.AllocationLoh, 1_572_864L);
         Console.WriteLine($"options page: LOH threshold 1.5 MB -> backend LOH threshold: {backend.Thresholds.Value[IssueType.AllocationLoh]} bytes");
         DpaIdeToolWindows.Print("allocation tool window", allocations);
+        var monitoring = DpaIdeSettings.ConnectMonitoring(definition.Lifetime, Builder);
+        var settings = Builder.Build<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide);
+        Console.WriteLine($"backend SQL command duration threshold: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");
+        // The monitoring inspections options page stores a higher SQL command duration threshold.
+        settings.SetValue(MonitoringSettings.SqlCommandDurationInspectionThresholdExpr, 2.5);
+        Console.WriteLine($"options page: SQL command duration threshold 2.5 s -> backend: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");
+        var protocol = Builder.Build<DpaProtocolSolution>();
+        settings.SetValue(MonitoringSettings.ToolwindowAutoOpenExpr, true);
+        Console.WriteLine($"options page: open the tool window on issues -> model: {protocol.ToolwindowAutoOpen.Value}");
+        protocol.ToolwindowAutoOpen.Value = false;
+        Console.WriteLine($"frontend turns it off -> settings: {settings.GetValue(MonitoringSettings.ToolwindowAutoOpenExpr)}");
         issues.Fix(1, 2, 3);
       }
       return 0;

@@ -1,5 +1,6 @@
 // Plays the IDE's solution scope for the DPA thresholds: 035's threshold settings over the options pages' settings store, 037's
-// setter that sends them to the backend's model, and the backend's (040) reading of them.
+// setter that sends them to the backend's model, and the backend's (040) reading of them; and the monitoring scope's
+// settings (038) that its exporters send to the same model, as 040's monitoring settings read them.
 using System.Collections.Generic;
 using BeatyBit.Armature;
 using BeatyBit.Armature.Core;
@@ -8,7 +9,13 @@ using DPA.Core.Model;
 using DPA.Core.Presentation;
 using DPA.Core.Presentation.Impl;
 using JetBrains.Common.ArmatureExtension;
+using DPA.Core.Settings;
+using DPA.Monitoring.Services;
+using JetBrains.Application.Threading;
 using JetBrains.DPA.Ide.Core.DpaSolutionScope.Backend;
+using JetBrains.DPA.Ide.Rider.Monitoring;
+using JetBrains.DPA.Ide.Rider.Monitoring.Settings;
+using JetBrains.DPA.Protocol.Backend.Monitoring;
 using JetBrains.DPA.Protocol.Backend.DpaSolutionScope;
 using JetBrains.DPA.Protocol.Core;
 using JetBrains.Lifetimes;
@@ -38,8 +45,24 @@ namespace Host.Jobs
       var frontend = builder.Build<ThresholdSettings>();
       // The backend's model of the solution, as both ends of the protocol see it.
       var model = new ReflectionSerializersFacade().Activator.Activate<DpaProtocolSolution>();
+      builder.Treat<DpaProtocolSolution>().AsInstance(model);
       new FrontendThresholdSetterService(frontend, model, lifetime);
       return (frontend, new BackendThresholdSettings(model, lifetime));
+    }
+
+    // The monitoring scope's registrations, as 038's FrontendMonitoringScope makes them over the solution's builder (with
+    // the model Connect made), and the backend's reading of the model.
+    public static BackendMonitoringSharedSettings ConnectMonitoring(Lifetime lifetime, Builder builder)
+    {
+      builder.Treat<IMonitoringSettingsService>().AsCreated<MonitoringSettingsService>().AsSingleton(lifetime);
+      builder.Treat<IMonitoringSharedSettings>().AsCreated<MonitoringSharedSettings>().AsSingleton(lifetime);
+      builder.Treat<FrontendMonitoringSettingsServiceStub>().AsIs().AsSingleton(lifetime);
+      builder.Treat<FrontendMonitoringSharedSettingsStub>().AsIs().AsSingleton(lifetime);
+      builder.Treat<SettingsToProtocolExporter>().AsIs().AsSingleton(lifetime);
+      builder.Build<FrontendMonitoringSettingsServiceStub>();
+      builder.Build<FrontendMonitoringSharedSettingsStub>();
+      builder.Build<SettingsToProtocolExporter>();
+      return new BackendMonitoringSharedSettings(builder.Build<DpaProtocolSolution>(), builder.Build<IShellLocks>(), lifetime);
     }
   }
 }

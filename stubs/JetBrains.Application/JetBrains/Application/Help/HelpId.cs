@@ -32,4 +32,5 @@ public sealed class HelpId
   public const string DpaIssuesToolWindow = "Dpa_IssuesToolWindow";
   public const string Dpa_Sql = "Dpa_Sql";
   public const string DpaAspAnalysisSettings = "Dpa_Asp_Options";
+  public const string MonitoringTriggerEtw = "Monitoring_TriggerEtw";
 }

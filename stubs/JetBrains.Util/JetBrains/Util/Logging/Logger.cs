@@ -39,6 +39,9 @@ namespace JetBrains.Util.Logging
       catch (Exception e) { GetLogger("Logger").Log(LoggingLevel.ERROR, e.Message, e); }
     }
 
+    /// <summary>Runs the action; a failure is logged at the warning level and goes no further.</summary>
+    public static void CatchSilent(Action action) => Root.CatchSilent(action);
+
     public static void AttachRootListener(Lifetime lifetime, ILogEventListener listener, LoggingLevel level)
     {
       var entry = (listener, level);

@@ -26,4 +26,8 @@ public static class RdFlowEx
     {
       if (args.HasNew) target.Value = map(args.New);
     });
+
+  // A change on either side reaches the other; the class-typed source keeps this apart from the viewable library's own.
+  public static void BindRd<T>(this ViewableProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
+    ViewablePropertyMapEx.BindRd(source, lifetime, target);
 }

@@ -2,4 +2,9 @@
 
 namespace JetBrains.ReSharper.Feature.Services.Navigation.FqnNavigation;
 
-public sealed record Element(ElementKind Kind, string Fqn, string? Signature);
+public sealed record Element(ElementKind Kind, string Fqn, string? Signature)
+{
+  public Element(ElementKind kind, string fqn) : this(kind, fqn, null)
+  {
+  }
+}

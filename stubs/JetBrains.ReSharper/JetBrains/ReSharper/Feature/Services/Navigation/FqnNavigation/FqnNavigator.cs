@@ -31,6 +31,12 @@ public class FqnNavigator
     return (null, null);
   }
 
+  /// <summary>
+  /// Goes to the element's first declaration; false when the solution declares none. The IDE's editor, which would show
+  /// it, is not here.
+  /// </summary>
+  public virtual bool NavigateTo(Element element) => GetDeclaredElement(element, null, null).Item1 != null;
+
   private static string? NameOf(ElementKind kind, IDeclaredElement element) => (kind, element) switch
   {
     (ElementKind.Type, ITypeElement type) => type.ClrName,

@@ -27,10 +27,10 @@ namespace JetBrains.DPA.Ide.Rider
                 switch (GetCollectorControllerMode())
                 {
                     case global::JetBrains.Rider.Model.CollectorControllerMode.auto:
-                        return global::DPA.Core.DataCollector.CollectorControllerMode.auto;
+                        return global::DPA.Core.DataCollector.CollectorControllerMode.EventPipe;
 
                     case global::JetBrains.Rider.Model.CollectorControllerMode.local:
-                        return global::DPA.Core.DataCollector.CollectorControllerMode.local;
+                        return global::DPA.Core.DataCollector.CollectorControllerMode.ETW;
 
                     // Any protocol value other than auto or local throws rather than guessing a
                     // mode.

@@ -15,6 +15,10 @@ namespace JetBrains.Rider.Model
 
     public RdProperty<bool> IsToolWindowVisible { get; }
 
+    public RdProperty<CollectorControllerMode> CollectorMode { get; }
+
+    public RdProperty<global::DPA.Core.Settings.MonitoringStartMode> MonitoringStartMode { get; }
+
     public RdSignal<ToolWindowTab> ActivateToolWindow { get; }
 
     public RdProperty<bool> Enabled { get; }

@@ -111,7 +111,9 @@ namespace Host.Jobs
     // has connected or failed.
     public static DpaExternalProcess StartBackend(Lifetime lifetime, DpaModel model)
     {
-      var facade = new DpaExternalProcess(new ReflectionSerializersFacade(), new EventPipeMode(),
+      // The frontend chooses the runtime's own collector (the event pipe), which 038's mode reads from the model.
+      model.CollectorMode.Value = JetBrains.Rider.Model.CollectorControllerMode.auto;
+      var facade = new DpaExternalProcess(new ReflectionSerializersFacade(), new JetBrains.DPA.Ide.Rider.RiderCollectorControllerMode(model),
         new ViewableProperty<string[]>(Array.Empty<string>()), lifetime);
       new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
         ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), facade, lifetime)
@@ -119,14 +121,8 @@ namespace Host.Jobs
       var stopwatch = System.Diagnostics.Stopwatch.StartNew();
       while (facade.AppState.Value == RemoteApplicationState.Initializing && stopwatch.Elapsed < TimeSpan.FromSeconds(60))
         System.Threading.Thread.Sleep(20);
-      Console.WriteLine($"backend process: {facade.AppState.Value}");
+      Console.WriteLine($"backend process: {facade.AppState.Value}, collector {facade.ProtocolSolution.CollectorControllerMode.Value}");
       return facade;
-    }
-
-    // The collector mode the IDE's model would give; 038's RiderCollectorControllerMode is still out.
-    private sealed class EventPipeMode : ICollectorControllerMode
-    {
-      public CollectorControllerMode Mode => CollectorControllerMode.EventPipe;
     }
 
     private sealed class KeepEnvironment : IExternalProcessEnvironmentMutator

@@ -86,7 +86,7 @@ namespace JetBrains.DPA.Ide.Rider.Tests
     }
 
     [Fact]
-    public void MonitoringSettingsOfTheOptionsPagesReachTheBackendAndTheFrontendsChangeComesBack()
+    public void MonitoringSettingsAndTheOptionsPagesStartModeReachTheBackendAndTheFrontendsChangeComesBack()
     {
       using var definition = new LifetimeDefinition();
       var (_, _, _, _, builder) = Start(definition.Lifetime);
@@ -96,7 +96,10 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       Assert.Equal(System.TimeSpan.FromSeconds(1), backend.SqlCommandDurationInspectionThreshold.Value);
 
       settings.SetValue(Monitoring.Settings.MonitoringSettings.SqlCommandDurationInspectionThresholdExpr, 2.5);
-      settings.SetValue(Monitoring.Settings.MonitoringSettings.StartModeExpr, MonitoringStartMode.StartWithoutDebugging);
+      var page = new Monitoring.Options.MonitoringOptionsPage(definition.Lifetime, new JetBrains.Application.UI.Options.OptionsPageContext(),
+        new JetBrains.Application.UI.Options.OptionsDialog.OptionsSettingsSmartContext(settings), new JetBrains.IDE.UI.IconHost(), new JetBrains.Application.UI.Help.HelpSystem());
+      page.Controls.Select(control => control.Control).OfType<JetBrains.IDE.UI.Options.BeSettingControl<MonitoringStartMode>>().Single().Value =
+        MonitoringStartMode.StartWithoutDebugging;
       Assert.Equal((System.TimeSpan.FromSeconds(2.5), MonitoringStartMode.StartWithoutDebugging),
         (backend.SqlCommandDurationInspectionThreshold.Value, backend.StartMode.Value));
 

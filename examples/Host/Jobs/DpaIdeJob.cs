@@ -37,7 +37,13 @@ using JetBrains.Common.Util.DataPipes;
 using JetBrains.DataFlow;
 using JetBrains.DPA.Ide.Core.DpaPresentationScope;
 using JetBrains.DPA.Ide.Core.DpaSolutionScope;
+using DPA.Core.Settings;
+using JetBrains.Application.UI.Help;
+using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.DPA.Ide.Rider.Monitoring.Options;
 using JetBrains.DPA.Ide.Rider.Monitoring.Settings;
+using JetBrains.IDE.UI.Options;
 using JetBrains.DPA.Protocol.Core;
 using JetBrains.DPA.Ide.Rider.DpaSolutionScope;
 using JetBrains.IDE.UI;
@@ -92,11 +98,18 @@ namespace Host.Jobs
         var monitoring = DpaIdeSettings.ConnectMonitoring(definition.Lifetime, Builder);
         var settings = Builder.Build<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide);
         Console.WriteLine($"backend SQL command duration threshold: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");
-        // The monitoring inspections options page stores a higher SQL command duration threshold.
+        // The solution's monitoring settings get a higher SQL command duration threshold.
         settings.SetValue(MonitoringSettings.SqlCommandDurationInspectionThresholdExpr, 2.5);
-        Console.WriteLine($"options page: SQL command duration threshold 2.5 s -> backend: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");
+        Console.WriteLine($"settings: SQL command duration threshold 2.5 s -> backend: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");
         var protocol = Builder.Build<DpaProtocolSolution>();
-        settings.SetValue(MonitoringSettings.ToolwindowAutoOpenExpr, true);
+        // The monitoring options page as the options dialog shows it; the user picks "only during debugging" and turns on
+        // opening the tool window.
+        var page = new MonitoringOptionsPage(definition.Lifetime, new OptionsPageContext { IsRider = true }, new OptionsSettingsSmartContext(settings),
+          new JetBrains.IDE.UI.IconHost(), new HelpSystem());
+        var controls = page.Controls.Select(control => control.Control).ToList();
+        controls.OfType<BeSettingControl<MonitoringStartMode>>().Single().Value = MonitoringStartMode.StartWithoutDebugging;
+        Console.WriteLine($"options page: start mode only during debugging -> backend: {monitoring.StartMode.Value}, model: {protocol.StartMode.Value}");
+        controls.OfType<BeSettingControl<bool>>().First().Value = true;
         Console.WriteLine($"options page: open the tool window on issues -> model: {protocol.ToolwindowAutoOpen.Value}");
         protocol.ToolwindowAutoOpen.Value = false;
         Console.WriteLine($"frontend turns it off -> settings: {settings.GetValue(MonitoringSettings.ToolwindowAutoOpenExpr)}");

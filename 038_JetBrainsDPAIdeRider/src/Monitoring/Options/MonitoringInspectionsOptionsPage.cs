@@ -1,3 +1,4 @@
+using DPA.Core.Settings;
 using DPA.Monitoring.Resources;
 using JetBrains.Application.UI.Help;
 using JetBrains.Application.UI.Options;
@@ -72,9 +73,9 @@ namespace JetBrains.DPA.Ide.Rider.Monitoring.Options
             AddSolutionLayerIsDefaultNotification(lifetime, iconHost, helpSystem, !optionsPageContext.IsRider);
 
          AddRadioOption(MonitoringSettings.StartModeExpr, Strings.OptionsPage_MonitoringMode,
-         new RadioOptionPoint(MonitoringStartMode.AlwaysOff, Strings.OptionsPage_StartMode_AlwaysOff),
-         new RadioOptionPoint(MonitoringStartMode.IfDebuggerAttached, Strings.OptionsPage_StartMode_OnlyDuringDebug),
-         new RadioOptionPoint(MonitoringStartMode.AlwaysOn, Strings.OptionsPage_StartMode_AlwaysOn));
+         new RadioOptionPoint(MonitoringStartMode.Disabled, Strings.OptionsPage_StartMode_AlwaysOff),
+         new RadioOptionPoint(MonitoringStartMode.StartWithoutDebugging, Strings.OptionsPage_StartMode_OnlyDuringDebug),
+         new RadioOptionPoint(MonitoringStartMode.Active, Strings.OptionsPage_StartMode_AlwaysOn));
 
          AddHeader(Strings.OptionsPage_Behavior);
 

@@ -47,4 +47,6 @@ public static partial class BeControls
   public static T WithFixedSize<T>(this T control, BeControlSize size, Lifetime lifetime = default) where T : BeControl => control;
 
   public static T WithColor<T>(this T control, ThemeColorId color) where T : BeControl => control;
+
+  public static T WithColor<T>(this T control, ThemeColorId color, Lifetime lifetime) where T : BeControl => control;
 }

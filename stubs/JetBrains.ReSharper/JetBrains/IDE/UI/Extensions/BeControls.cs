@@ -22,6 +22,13 @@ public static partial class BeControls
   public static BeGrid GetGrid(GridOrientation orientation, params (BeControl Control, BeSizingType Sizing)[] children) =>
     new(orientation, children.Select(c => c.Control).ToList());
 
+  public static BeGrid GetGrid() => new(GridOrientation.Horizontal, new List<BeControl>());
+
+  public static BeGrid InGrid(this BeControl control, GridOrientation orientation, BeSizingType sizingType, BeMarginType marginType) =>
+    new(orientation, new List<BeControl> { control });
+
+  public static BeIcon GetBeIcon(IconId icon, IIconHost iconHost) => new(icon);
+
   public static BeGrid GetAutoGrid(GridOrientation orientation, params BeControl[] children) => new(orientation, children);
 
   public static BeLabel GetBeRichText(this RichText text) => new(text.Text);

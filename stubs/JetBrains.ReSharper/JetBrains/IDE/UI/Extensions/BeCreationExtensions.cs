@@ -9,6 +9,8 @@ public static partial class BeCreationExtensions
 {
   public static BeLabel GetBeLabel(string text) => new(text);
 
+  public static BeLabel GetBeLabel(string text, BeIcon? icon, bool isWrap) => new(text);
+
   // The frontend here shows the text only.
   public static BeLabel GetBeLabel(string text, BeIcon icon) => new(text);
 

@@ -5,6 +5,8 @@ namespace JetBrains.IDE.UI.Extensions;
 
 public static class BeMargins
 {
+  public static BeMargin CheckBoxMargin { get; } = Create(4, 0, 4, 0);
+
   public static BeMargin Create(int left, int top, int right, int bottom) => new(new BeUnit(left), new BeUnit(top), new BeUnit(right), new BeUnit(bottom));
 
   public static BeMargin Create(BeMarginType type, MarginSize marginLeft = MarginSize.Small, MarginSize marginTop = MarginSize.Small,

@@ -23,7 +23,13 @@ public sealed class BeSettingControl<TValue> : BeControl
     var set = typeof(IContextBoundSettingsStore).GetMethod(nameof(IContextBoundSettingsStore.SetValue))!.MakeGenericMethod(keyType, typeof(TValue));
     myGet = () => (TValue) get.Invoke(myStore, new object[] { entry })!;
     mySet = value => set.Invoke(myStore, new object?[] { entry, value, null });
+    Property = new JetBrains.DataFlow.Property<TValue>(text, myGet());
   }
+
+  /// <summary>
+  /// The value the control shows, as the user last set it through Value.
+  /// </summary>
+  public JetBrains.DataFlow.IProperty<TValue> Property { get; }
 
   public string Text { get; }
 
@@ -35,6 +41,10 @@ public sealed class BeSettingControl<TValue> : BeControl
   public TValue Value
   {
     get => myGet();
-    set => mySet(value);
+    set
+    {
+      mySet(value);
+      Property.Value = value;
+    }
   }
 }

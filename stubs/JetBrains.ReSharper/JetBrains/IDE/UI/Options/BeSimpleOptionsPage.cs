@@ -122,6 +122,9 @@ public class BeSimpleOptionsPage
   protected static void AddSolutionLayerIsDefaultNotification(BeSimpleOptionsPage page, Lifetime lifetime, IIconHost iconHost, HelpSystem helpSystem,
     bool showHelpLink) => page.AddText("Settings are saved to the solution layer by default.");
 
+  protected void AddSolutionLayerIsDefaultNotification(Lifetime lifetime, IIconHost iconHost, HelpSystem helpSystem, bool showHelpLink) =>
+    AddSolutionLayerIsDefaultNotification(this, lifetime, iconHost, helpSystem, showHelpLink);
+
   protected static OptionsSettingsSmartContext GetOptionsSettingsSmartContextForSolutionIfAvailable(OptionsSettingsSmartContext context,
     ISettingsStore settingsStore, Lifetime lifetime, ISolution? solution, IContextBoundSettingsStore snapshot) => context;
 

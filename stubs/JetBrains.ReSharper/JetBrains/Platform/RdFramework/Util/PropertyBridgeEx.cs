@@ -23,6 +23,14 @@ namespace JetBrains.Platform.RdFramework.Util
         if (args.HasNew) target.Value = args.New;
       });
 
+    /// <summary>The target takes the data-flow source's converted value now and on each change, for the lifetime.</summary>
+    public static void FlowInto<TSource, TTarget>(this IProperty<TSource> source, Lifetime lifetime, IViewableProperty<TTarget> target,
+      System.Func<TSource, TTarget> convert) =>
+      source.Change.Advise(lifetime, args =>
+      {
+        if (args.HasNew) target.Value = convert(args.New);
+      });
+
     /// <summary>A data-flow property with the given id that follows the source's value.</summary>
     public static IProperty<T> AsIProperty<T>(this IViewableProperty<T> source, string id)
     {

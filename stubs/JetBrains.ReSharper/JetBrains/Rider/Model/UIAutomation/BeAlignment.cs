@@ -3,5 +3,6 @@ namespace JetBrains.Rider.Model.UIAutomation;
 
 public enum BeAlignment
 {
-  Left
+  Left,
+  Start
 }

@@ -23,6 +23,12 @@ public class BeGrid : BeControl
     return this;
   }
 
+  public BeGrid AddElement(BeControl control, BeSizingType sizingType, BeAlignment alignment)
+  {
+    myChildren.Add(control);
+    return this;
+  }
+
   public BeGrid AddElement(BeControl control, BeSizingType sizing)
   {
     myChildren.Add(control);

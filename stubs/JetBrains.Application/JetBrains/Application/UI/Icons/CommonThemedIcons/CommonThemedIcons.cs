@@ -16,6 +16,11 @@ public sealed class CommonThemedIcons
     public static IconId Id = new CompiledIconCsId(typeof(Previous));
   }
 
+  public sealed class Info : CompiledIconCsClass
+  {
+    public static IconId Id = new CompiledIconCsId(typeof(Info));
+  }
+
   public sealed class Next : CompiledIconCsClass
   {
     public static IconId Id = new CompiledIconCsId(typeof(Next));

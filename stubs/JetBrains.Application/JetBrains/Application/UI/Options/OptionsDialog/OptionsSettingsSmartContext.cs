@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using JetBrains.Application.Settings;
+using JetBrains.DataFlow;
+using JetBrains.Lifetimes;
 
 namespace JetBrains.Application.UI.Options.OptionsDialog;
 
@@ -26,6 +28,10 @@ public class OptionsSettingsSmartContext : IContextBoundSettingsStore
   public void ResetValue<TKey, TValue>(Expression<Func<TKey, TValue>> entry) => myStore.ResetValue(entry);
 
   // Indexed entries are read and written through the bound store too, never past it.
+  /// <summary>The entry's value as the page edits it, kept up to date for the lifetime.</summary>
+  public IProperty<TValue> GetValueProperty<TKey, TValue>(Lifetime lifetime, Expression<Func<TKey, TValue>> entry) =>
+    ((IContextBoundSettingsStoreLive) myStore).GetValueProperty(lifetime, entry);
+
   public TKey GetKey<TKey>(SettingsOptimization optimization) => ((IContextBoundSettingsStoreLive) myStore).GetKey<TKey>(optimization);
 
   public void SetIndexedValue<TKey, TIndex, TValue>(Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> entry, TIndex index, TValue value) =>

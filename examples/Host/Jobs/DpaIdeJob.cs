@@ -3,7 +3,8 @@
 // it is sent), and starts the backend process (040) through 037's starter; 040's Main is still out, so the process
 // ends in Error and the issues a run finds are fed in-process, into the processing scope's protocol model as the backend's
 // issue setter does, where 037's ready-issues provider loads them. 037's issue tool windows show them (DpaIdeToolWindows),
-// and a threshold the options page stores reaches the backend's model through 037's setter (DpaIdeSettings).
+// and a threshold the options page stores reaches the backend's model through 037's setter, monitoring settings through
+// 038's exporters (DpaIdeSettings).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,6 +38,14 @@ using JetBrains.Common.Util.DataPipes;
 using JetBrains.DataFlow;
 using JetBrains.DPA.Ide.Core.DpaPresentationScope;
 using JetBrains.DPA.Ide.Core.DpaSolutionScope;
+using DPA.Core.Settings;
+using JetBrains.Application.UI.Help;
+using JetBrains.Application.UI.Options;
+using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.DPA.Ide.Rider.Monitoring.Options;
+using JetBrains.DPA.Ide.Rider.Monitoring.Settings;
+using JetBrains.IDE.UI.Options;
+using JetBrains.DPA.Protocol.Core;
 using JetBrains.DPA.Ide.Rider.DpaSolutionScope;
 using JetBrains.IDE.UI;
 using JetBrains.Lifetimes;
@@ -92,6 +101,24 @@ namespace Host.Jobs
           .SetIndexedValue(DPA.Core.Settings.DpaSettings.ThresholdsExpr, IssueType.AllocationLoh, 1_572_864L);
         Console.WriteLine($"options page: LOH threshold 1.5 MB -> backend LOH threshold: {backend.Thresholds.Value[IssueType.AllocationLoh]} bytes");
         DpaIdeToolWindows.Print("allocation tool window", allocations);
+        var monitoring = DpaIdeSettings.ConnectMonitoring(definition.Lifetime, Builder);
+        var settings = Builder.Build<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide);
+        Console.WriteLine($"backend SQL command duration threshold: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");
+        // The solution's monitoring settings get a higher SQL command duration threshold.
+        settings.SetValue(MonitoringSettings.SqlCommandDurationInspectionThresholdExpr, 2.5);
+        Console.WriteLine($"settings: SQL command duration threshold 2.5 s -> backend: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");
+        var protocol = Builder.Build<DpaProtocolSolution>();
+        // The monitoring options page as the options dialog shows it; the user picks "only during debugging" and turns on
+        // opening the tool window.
+        var page = new MonitoringOptionsPage(definition.Lifetime, new OptionsPageContext { IsRider = true }, new OptionsSettingsSmartContext(settings),
+          new JetBrains.IDE.UI.IconHost(), new HelpSystem());
+        var controls = page.Controls.Select(control => control.Control).ToList();
+        controls.OfType<BeSettingControl<MonitoringStartMode>>().Single().Value = MonitoringStartMode.StartWithoutDebugging;
+        Console.WriteLine($"options page: start mode only during debugging -> backend: {monitoring.StartMode.Value}, model: {protocol.StartMode.Value}");
+        controls.OfType<BeSettingControl<bool>>().First().Value = true;
+        Console.WriteLine($"options page: open the tool window on issues -> model: {protocol.ToolwindowAutoOpen.Value}");
+        protocol.ToolwindowAutoOpen.Value = false;
+        Console.WriteLine($"frontend turns it off -> settings: {settings.GetValue(MonitoringSettings.ToolwindowAutoOpenExpr)}");
         issues.Fix(1, 2, 3);
       }
       return 0;
@@ -103,7 +130,9 @@ namespace Host.Jobs
     // has connected or failed.
     public static DpaExternalProcess StartBackend(Lifetime lifetime, DpaModel model)
     {
-      var facade = new DpaExternalProcess(new ReflectionSerializersFacade(), new EventPipeMode(),
+      // The frontend chooses the runtime's own collector (the event pipe), which 038's mode reads from the model.
+      model.CollectorMode.Value = JetBrains.Rider.Model.CollectorControllerMode.auto;
+      var facade = new DpaExternalProcess(new ReflectionSerializersFacade(), new JetBrains.DPA.Ide.Rider.RiderCollectorControllerMode(model),
         new ViewableProperty<string[]>(Array.Empty<string>()), lifetime);
       new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
         ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), facade, lifetime)
@@ -111,14 +140,8 @@ namespace Host.Jobs
       var stopwatch = System.Diagnostics.Stopwatch.StartNew();
       while (facade.AppState.Value == RemoteApplicationState.Initializing && stopwatch.Elapsed < TimeSpan.FromSeconds(60))
         System.Threading.Thread.Sleep(20);
-      Console.WriteLine($"backend process: {facade.AppState.Value}");
+      Console.WriteLine($"backend process: {facade.AppState.Value}, collector {facade.ProtocolSolution.CollectorControllerMode.Value}");
       return facade;
-    }
-
-    // The collector mode the IDE's model would give; 038's RiderCollectorControllerMode is still out.
-    private sealed class EventPipeMode : ICollectorControllerMode
-    {
-      public CollectorControllerMode Mode => CollectorControllerMode.EventPipe;
     }
 
     // The backend's string storage: one id per string.

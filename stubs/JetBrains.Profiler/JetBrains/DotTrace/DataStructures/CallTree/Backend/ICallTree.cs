@@ -1,0 +1,14 @@
+// Stands in for the profiler libraries' call tree of an opened snapshot, as its view shows it.
+using JetBrains.Common.Util.Metadata;
+using JetBrains.DotTrace.Ide.Core.API;
+
+namespace JetBrains.DotTrace.DataStructures.CallTree.Backend;
+
+public interface ICallTree : ICallTreeFacade
+{
+  // The functions on the path from the root down to the tree's shown root (empty for the whole tree).
+  FunctionUIDm[] RootPrefix { get; }
+
+  // Whether the tree shows callers (a back trace) instead of callees.
+  bool IsBacktrace { get; }
+}

@@ -1,0 +1,17 @@
+// Stands in for the profiler libraries' node of a call tree's view.
+using JetBrains.Common.Util;
+using JetBrains.Common.Util.Metadata;
+
+namespace JetBrains.DotTrace.DataStructures.ViewModelSharedInterfaces;
+
+public interface ICallTreeNodeViewModel
+{
+  // The node's function; nothing for a node that stands for no function (a thread, a folded group).
+  Maybe<FunctionUIDm> Fuid { get; }
+
+  // The node's function signature as it is copied.
+  string NamePair { get; }
+
+  // Whether the node lies on the path above the shown root.
+  bool IsPrefixNode { get; }
+}

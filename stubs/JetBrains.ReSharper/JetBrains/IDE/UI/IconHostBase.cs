@@ -17,5 +17,5 @@ public class IconHostBase
   {
   }
 
-  public virtual IconModel Transform(IconId icon) => new IconModel(icon.Name);
+  public virtual IconModel Transform(IconId icon) => icon == null ? null : new IconModel(icon.Name);
 }

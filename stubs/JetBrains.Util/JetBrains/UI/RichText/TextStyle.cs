@@ -5,5 +5,7 @@ public sealed class TextStyle
 {
   public TextStyle(JetFontStyles fontStyle) => FontStyle = fontStyle;
 
-  public JetFontStyles FontStyle { get; }
+  public static TextStyle Default => new(JetFontStyles.Regular);
+
+  public JetFontStyles FontStyle { get; set; }
 }

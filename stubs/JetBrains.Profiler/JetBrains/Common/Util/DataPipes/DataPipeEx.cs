@@ -122,6 +122,14 @@ public static class DataPipeEx
   public static void BindToRd<T>(this IDataProviderBase<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
     source.Subscribe(lifetime, v => target.Value = v);
 
+  // The target gets each value converted; the converter also gets the binding's lifetime.
+  public static void BindToRd<T, TTarget>(this IDataProviderBase<T> source, Lifetime lifetime, IViewableProperty<TTarget> target,
+    Func<Lifetime, T, TTarget> convert) =>
+    source.Subscribe(lifetime, v => target.Value = convert(lifetime, v));
+
+  // Here asynchronous pipes already tell their subscribers on the thread that sets the value.
+  public static IDataProvider<T> AsSyncDataProvider<T>(this IAsyncDataProvider<T> source) => source;
+
   // Each side follows the other for the lifetime; the pipe's value wins at the start.
   public static void BindTwoWayRd<T>(this IDataController<T> source, Lifetime lifetime, IViewableProperty<T> target)
   {

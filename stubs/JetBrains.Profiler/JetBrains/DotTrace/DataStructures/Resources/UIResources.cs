@@ -108,13 +108,13 @@ public static class UIResources
 
   public static string SnapshotOpening_DownloadLatestRider => "Update the IDE";
 
-  public static string SnapshotProcessing_ProcessingWithPercent_RowText => "Processing {0} ({1}%)";
+  public static string SnapshotProcessing_ProcessingWithPercent_RowText => "Processing... {0}%";
 
-  public static string SnapshotProcessing_Processing_RowText => "Processing {0}";
+  public static string SnapshotProcessing_Processing_RowText => "Processing...";
 
   public static string SnapshotProcessing_SelectRowToSeeDetails => "Snapshot processing select row to see details";
 
-  public static string SnapshotProcessing_ShowSnapshot_ButtonText => "Snapshot processing show snapshot button text";
+  public static string SnapshotProcessing_ShowSnapshot_ButtonText => "Show snapshot";
 
   public static string SnapshotProcessing_UnreliableDataInSnapshot => "Snapshot processing unreliable data in snapshot";
 

@@ -40,7 +40,7 @@ public static partial class BeControls
 
   public static BeToggleButton GetToggleButton(BeControl label, Lifetime lifetime) => new(label, string.Empty);
 
-  public static BeControl GetSplitControl(BeControl first, BeControl second) => new BeSplitter(first, second);
+  public static BeControl GetSplitControl(this BeControl first, BeControl second) => new BeSplitter(first, second);
 
   public static BeToolbar InToolbar(this BeControl content, string id = "", BeDock dock = BeDock.Top) => new(content, dock);
 

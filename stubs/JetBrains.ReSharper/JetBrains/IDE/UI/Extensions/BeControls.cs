@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Lifetimes;
+using JetBrains.Rider.Model;
 using JetBrains.Rider.Model.UIAutomation;
 using JetBrains.UI.Icons;
 using JetBrains.UI.RichText;
@@ -25,6 +26,10 @@ public static partial class BeControls
   public static BeGrid GetAutoGrid(GridOrientation orientation, params BeControl[] children) => new(orientation, children);
 
   public static BeLabel GetBeRichText(this RichText text) => new(text.Text);
+
+  public static BeLabel GetBeRichText(this RichText text, IconModel icon, bool wrap) => new(text.Text);
+
+  public static BeIcon GetBeIcon(this IconModel icon) => new(icon);
 
   public static BeLabel GetRichText(string text) => new(text);
 

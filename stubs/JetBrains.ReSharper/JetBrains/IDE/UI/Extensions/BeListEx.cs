@@ -11,7 +11,7 @@ namespace JetBrains.IDE.UI.Extensions;
 public static class BeListEx
 {
   public static BeTreeGrid GetBeList<T>(this ListEvents<T> list, Lifetime lifetime,
-    Func<Lifetime, T, BeTreeNodeProperties, List<BeControl>> createRow, TreeConfiguration configuration) where T : class
+    Func<Lifetime, T, BeTreeNodeProperties, List<BeControl>> createRow, TreeConfiguration configuration, string id = null) where T : class
   {
     var grid = new BeTreeGrid { Configuration = configuration };
     var rows = new Dictionary<T, (LifetimeDefinition Definition, BeTreeGridRow Row)>(ReferenceEqualityComparer.Instance);

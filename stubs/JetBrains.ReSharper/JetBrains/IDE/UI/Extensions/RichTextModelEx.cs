@@ -17,5 +17,5 @@ public static partial class RichTextModelEx
   public static RichTextBlockModel ToModelRichTextBlock(this RichText text) =>
     new(text.Text.Split('\n').Select(line => new RichTextModel(new List<RichStringModel> { new(line) })).ToList());
 
-  public static BeRichText GetBeRichText(this RichTextModel text, IconModel icon) => new(text, icon);
+  public static BeRichText GetBeRichText(this RichTextModel text, IconModel icon = null) => new(text, icon);
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Application.Threading;
+using JetBrains.Collections.Viewable;
 using JetBrains.IDE.UI.Extensions.Properties;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model.UIAutomation;
@@ -18,7 +19,7 @@ public class TreeConfiguration
     Selection = selection;
   }
 
-  public TreeConfiguration(BeTreeSelection selection, ChildOffsetSize childOffset, bool showRoot, BeShowBorders borders, object? contextMenu = null)
+  public TreeConfiguration(BeTreeSelection selection, ChildOffsetSize childOffset, bool showRoot = false, BeShowBorders borders = default, object? contextMenu = null)
     : this(Array.Empty<(string, BeUnitSize, BeAlignment)>(), selection, childOffset, false, borders, showRoot)
   {
   }
@@ -26,6 +27,8 @@ public class TreeConfiguration
   public IReadOnlyList<(string Header, BeUnitSize Width, BeAlignment Alignment)> Columns { get; }
 
   public BeTreeSelection Selection { get; }
+
+  public IViewableProperty<BeScrollSettings> AutoScroll { get; } = new ViewableProperty<BeScrollSettings>(BeScrollSettings.None);
 
   public string? ContextMenuId { get; private set; }
 

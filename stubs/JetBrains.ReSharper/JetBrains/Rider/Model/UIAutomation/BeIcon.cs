@@ -7,5 +7,9 @@ public class BeIcon : BeControl
 {
   public BeIcon(IconId icon) => Icon = icon;
 
+  public BeIcon(IconModel model) => Model = model;
+
   public IconId Icon { get; }
+
+  public IconModel Model { get; }
 }

@@ -4,7 +4,9 @@ namespace JetBrains.Rider.Model.UIAutomation;
 
 public class BeLabel : BeControl
 {
-  public BeLabel(string text) => Text = text;
+  public BeLabel(string text) => Text = new BeLabelText(text);
 
-  public string Text { get; }
+  public BeLabelText Text { get; }
+
+  public void SetText(string text) => Text.Value = text;
 }

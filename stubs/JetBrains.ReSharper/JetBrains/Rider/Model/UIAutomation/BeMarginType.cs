@@ -8,4 +8,5 @@ public enum BeMarginType
   Pixels,
   Margin,
   AlphaTop,
+  Horizontal,
 }

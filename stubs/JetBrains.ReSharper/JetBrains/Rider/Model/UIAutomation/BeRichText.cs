@@ -1,5 +1,7 @@
 // Stands in for the IDE's UI model of formatted text with an icon, shown by the frontend.
 
+using JetBrains.Collections.Viewable;
+
 namespace JetBrains.Rider.Model.UIAutomation;
 
 public class BeRichText : BeControl
@@ -7,10 +9,10 @@ public class BeRichText : BeControl
   public BeRichText(RichTextModel text, IconModel icon)
   {
     Text = text;
-    Icon = icon;
+    Icon = new ViewableProperty<IconModel>(icon);
   }
 
   public RichTextModel Text { get; }
 
-  public IconModel Icon { get; }
+  public IViewableProperty<IconModel> Icon { get; }
 }

@@ -13,5 +13,6 @@ public enum BeSizingType
   Main,
   Measure,
   Minimum,
-  Content
+  Content,
+  FixedSize
 }

@@ -6,4 +6,5 @@ public enum ChildOffsetSize
   None,
   Small,
   Normal,
+  Offset,
 }

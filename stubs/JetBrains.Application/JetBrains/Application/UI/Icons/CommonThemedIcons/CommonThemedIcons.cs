@@ -16,6 +16,16 @@ public sealed class CommonThemedIcons
     public static IconId Id = new CompiledIconCsId(typeof(Previous));
   }
 
+  public sealed class ErrorOn : CompiledIconCsClass
+  {
+    public static IconId Id = new CompiledIconCsId(typeof(ErrorOn));
+  }
+
+  public sealed class Warning : CompiledIconCsClass
+  {
+    public static IconId Id = new CompiledIconCsId(typeof(Warning));
+  }
+
   public sealed class Next : CompiledIconCsClass
   {
     public static IconId Id = new CompiledIconCsId(typeof(Next));

@@ -26,6 +26,7 @@ using JetBrains.ReSharper.Psi.Tree;
 namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
 
 // Job 3: from a method at the caret to its function in the active snapshot's call tree, and from a snapshot function to its method.
+[Collection("Shell.Instance")]
 public class NavigationTests : System.IDisposable, IFeaturePartsContainer, ISymbolScope, IDeclaredElementNavigationService, ICallTreeCommandsExecutor, IStatusBar, IMainWindowPopupWindowContext
 {
   private readonly ProfilerIde myIde = new();

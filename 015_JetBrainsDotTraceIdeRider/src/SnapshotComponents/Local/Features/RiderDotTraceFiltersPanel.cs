@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 using System.Drawing;
 using System.Linq;
 using JetBrains.Annotations;
+using JetBrains.Application.Parts;
 using JetBrains.Application.UI.Controls.JetPopupMenu;
 using JetBrains.Application.UI.Controls.JetPopupMenu.Detail;
 using JetBrains.Application.UI.Icons.CommonThemedIcons;

@@ -2,6 +2,7 @@
 // sources once each has a value.
 using System;
 using JetBrains.Lifetimes;
+using JetBrains.Util;
 
 namespace JetBrains.Common.Util.DataPipes;
 
@@ -17,6 +18,9 @@ public static class CombineEx
     IAsyncDataProvider<T3> third, IAsyncDataProvider<T4> fourth, Func<T1, T2, T3, T4, TResult> combine) =>
     first.Combine(second, (a, b) => (a, b)).Combine(third.Combine(fourth, (c, d) => (c, d)),
       (ab, cd) => combine(ab.a, ab.b, cd.c, cd.d));
+
+  // The two latest values as a pair, once each source has one.
+  public static IDataProvider<Pair<T1, T2>> Combine<T1, T2>(IDataProvider<T1> first, IDataProvider<T2> second) => first.Combine(second, Pair.Of);
 
   /// <summary>The source as an asynchronous pipe.</summary>
   public static IAsyncDataProvider<T> Switch<T>(this IDataProvider<T> source) => source as IAsyncDataProvider<T> ?? new AsyncProvider<T>(source);

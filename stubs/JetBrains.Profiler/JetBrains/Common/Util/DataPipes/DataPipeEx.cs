@@ -14,6 +14,9 @@ public static class DataPipeEx
   public static IDataProvider<TResult> Transform<T, TResult>(this IDataProvider<T> source, Func<T, TResult> map) =>
     new DerivedProvider<TResult>((lifetime, push) => source.Subscribe(lifetime, v => push(map(v))));
 
+  public static IDataProvider<TResult> Transform<T1, T2, TResult>(this IDataProvider<Pair<T1, T2>> source, Func<T1, T2, TResult> map) =>
+    source.Transform(pair => map(pair.First, pair.Second));
+
   /// <summary>Like Transform; a value the map fails on becomes <paramref name="onError"/>.</summary>
   public static IDataProvider<TResult> TransformSafe<T, TResult>(this IDataProvider<T> source, Func<T, TResult> map, TResult onError = default) =>
     source.Transform(v =>
@@ -126,6 +129,11 @@ public static class DataPipeEx
   public static void BindToRd<T, TTarget>(this IDataProviderBase<T> source, Lifetime lifetime, IViewableProperty<TTarget> target,
     Func<Lifetime, T, TTarget> convert) =>
     source.Subscribe(lifetime, v => target.Value = convert(lifetime, v));
+
+  // The value of the pipe that the source holds now; each new inner pipe replaces the one before.
+  public static IDataProvider<T> Flatten<T>(this IDataProvider<IDataProvider<T>> source, bool threadSafe) =>
+    new DerivedProvider<T>((lifetime, push) =>
+      source.Subscribe(lifetime, new LifetimedValueUpdatedHandler<IDataProvider<T>>((innerLifetime, inner) => inner?.Subscribe(innerLifetime, push))));
 
   // Here asynchronous pipes already tell their subscribers on the thread that sets the value.
   public static IDataProvider<T> AsSyncDataProvider<T>(this IAsyncDataProvider<T> source) => source;

@@ -54,19 +54,19 @@ public static class UIResources
 
   public static string Filters_AllX => "All {0}";
 
-  public static string Filters_All_Value => "Filters all value";
+  public static string Filters_All_Value => "All";
 
-  public static string Filters_Enum_MultipleSelected => "{0} selected";
+  public static string Filters_Enum_MultipleSelected => "{0} {1}";
 
-  public static string Filters_EventsHeader => "Filters events header";
+  public static string Filters_EventsHeader => "Events";
 
-  public static string Filters_Off_Value => "Filters off value";
+  public static string Filters_Off_Value => "Off";
 
-  public static string Filters_On_Value => "Filters on value";
+  public static string Filters_On_Value => "On";
 
   public static string Filters_Popup_TooManyItems => "Filters popup too many items";
 
-  public static string Filters_Reset_ButtonText => "Filters reset button text";
+  public static string Filters_Reset_ButtonText => "Reset";
 
   public static string Filters_Reset_ButtonTooltip => "Filters reset button tooltip";
 

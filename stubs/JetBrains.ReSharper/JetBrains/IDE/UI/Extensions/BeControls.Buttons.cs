@@ -42,6 +42,9 @@ public static partial class BeControls
 
   public static BeControl GetSplitControl(this BeControl first, BeControl second) => new BeSplitter(first, second);
 
+  // The frontend draws the border; the model stays as it is.
+  public static T WithLineBorder<T>(this T control, BeShowBorders borders) where T : BeControl => control;
+
   public static BeToolbar InToolbar(this BeControl content, string id = "", BeDock dock = BeDock.Top) => new(content, dock);
 
   public static T WithFixedSize<T>(this T control, BeControlSize size, Lifetime lifetime = default) where T : BeControl => control;

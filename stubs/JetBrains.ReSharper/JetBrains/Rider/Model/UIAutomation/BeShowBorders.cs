@@ -6,4 +6,5 @@ public enum BeShowBorders
   Outside,
   None,
   Rows,
+  Bottom,
 }

@@ -25,4 +25,15 @@ public class BeToolbar : BeControl
     myItems.Add(item);
     return this;
   }
+
+  // An item the program built as a view model of its own type: a control here.
+  public BeToolbar AddItem(object item) => AddItem((BeControl) item);
+
+  public void AddItems(IEnumerable<BeControl> items) => myItems.AddRange(items);
+
+  public void InsertItem(int index, BeControl item) => myItems.Insert(index, item);
+
+  public void RemoveItem(int index) => myItems.RemoveAt(index);
+
+  public int ItemsCount() => myItems.Count;
 }

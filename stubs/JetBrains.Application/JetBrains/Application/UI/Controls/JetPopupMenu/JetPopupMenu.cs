@@ -1,7 +1,9 @@
 // Stands in for the IDE's popup menu: its items, their descriptions and the click on one; nothing is drawn.
 using System;
 using System.Collections.Generic;
+using JetBrains.Application.UI.Controls.JetPopupMenu.Detail;
 using JetBrains.Application.UI.PopupLayout;
+using JetBrains.Lifetimes;
 using JetBrains.DataFlow;
 
 namespace JetBrains.Application.UI.Controls.JetPopupMenu;
@@ -13,23 +15,15 @@ public class JetPopupMenu
   {
     IfNoActiveMode = 1,
     AutoExecuteIfSingleItem = 2,
-    NoItemsBannerIfNoItems = 4
+    NoItemsBannerIfNoItems = 4,
+    IntentLostOrOrdinaryKeyPressed = 8
   }
 
-  public class ItemDescriptor
+  public class DescribeItemArgs : DescribeItemEventArgs
   {
-    public string Text { get; set; } = "";
-
-    public MenuItemStyle Style { get; set; }
-  }
-
-  public class DescribeItemArgs
-  {
-    public DescribeItemArgs(object key) => Key = key;
-
-    public object Key { get; }
-
-    public ItemDescriptor Descriptor { get; } = new();
+    public DescribeItemArgs(object key) : base(key)
+    {
+    }
   }
 
   public class Event<T>
@@ -38,12 +32,16 @@ public class JetPopupMenu
 
     public void Advise(Action<T> handler) => myHandlers.Add(handler);
 
+    public void Advise(Lifetime lifetime, Action<T> handler) => lifetime.Bracket(() => myHandlers.Add(handler), () => myHandlers.Remove(handler));
+
     public void Fire(T value) => myHandlers.ForEach(h => h(value));
   }
 
   public IProperty<WindowlessControlAutomation?> Caption { get; } = new Property<WindowlessControlAutomation?>("Caption");
 
-  public List<object> ItemKeys { get; } = new();
+  public JetPopupMenuItemKeys ItemKeys { get; } = new();
+
+  public JetPopupMenuDocument? Document { get; } = new();
 
   public PopupWindowContextSource? PopupWindowContextSource { get; set; }
 

@@ -3,7 +3,7 @@ using JetBrains.DotTrace.DataStructures.Filters;
 
 namespace JetBrains.DotTrace.Features.SnapshotComponents.Local.Common.Filters;
 
-public abstract class AnalysisSubjectContainer
+public abstract class AnalysisSubjectContainer : IAnalysisSubjectContainer
 {
   public abstract FilterRadioGroup AnalysisSubjectGroup { get; }
 }

@@ -54,19 +54,19 @@ public static class UIResources
 
   public static string Filters_AllX => "All {0}";
 
-  public static string Filters_All_Value => "Filters all value";
+  public static string Filters_All_Value => "All";
 
-  public static string Filters_Enum_MultipleSelected => "{0} selected";
+  public static string Filters_Enum_MultipleSelected => "{0} {1}";
 
-  public static string Filters_EventsHeader => "Filters events header";
+  public static string Filters_EventsHeader => "Events";
 
-  public static string Filters_Off_Value => "Filters off value";
+  public static string Filters_Off_Value => "Off";
 
-  public static string Filters_On_Value => "Filters on value";
+  public static string Filters_On_Value => "On";
 
   public static string Filters_Popup_TooManyItems => "Filters popup too many items";
 
-  public static string Filters_Reset_ButtonText => "Filters reset button text";
+  public static string Filters_Reset_ButtonText => "Reset";
 
   public static string Filters_Reset_ButtonTooltip => "Filters reset button tooltip";
 
@@ -108,13 +108,13 @@ public static class UIResources
 
   public static string SnapshotOpening_DownloadLatestRider => "Update the IDE";
 
-  public static string SnapshotProcessing_ProcessingWithPercent_RowText => "Processing {0} ({1}%)";
+  public static string SnapshotProcessing_ProcessingWithPercent_RowText => "Processing... {0}%";
 
-  public static string SnapshotProcessing_Processing_RowText => "Processing {0}";
+  public static string SnapshotProcessing_Processing_RowText => "Processing...";
 
   public static string SnapshotProcessing_SelectRowToSeeDetails => "Snapshot processing select row to see details";
 
-  public static string SnapshotProcessing_ShowSnapshot_ButtonText => "Snapshot processing show snapshot button text";
+  public static string SnapshotProcessing_ShowSnapshot_ButtonText => "Show snapshot";
 
   public static string SnapshotProcessing_UnreliableDataInSnapshot => "Snapshot processing unreliable data in snapshot";
 

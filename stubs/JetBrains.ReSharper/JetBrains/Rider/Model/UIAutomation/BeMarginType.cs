@@ -9,4 +9,5 @@ public enum BeMarginType
   Margin,
   AlphaTop,
   Default,
+  Horizontal,
 }

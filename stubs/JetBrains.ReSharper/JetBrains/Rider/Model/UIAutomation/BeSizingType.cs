@@ -14,5 +14,6 @@ public enum BeSizingType
   Measure,
   Minimum,
   Content,
-  Share
+  Share,
+  FixedSize
 }

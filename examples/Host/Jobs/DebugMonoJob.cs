@@ -72,7 +72,8 @@ namespace Host.Jobs
       while (!session.HasExited)
       {
         var stepping = false;
-        foreach (var e in vm.GetNextEventSet().Events)
+        var set = vm.GetNextEventSet(lifetime: lifetime.Lifetime);
+        foreach (var e in set.Events)
           switch (e)
           {
             case VMStartEvent start:

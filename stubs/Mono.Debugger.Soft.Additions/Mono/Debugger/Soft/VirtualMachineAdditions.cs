@@ -1,5 +1,7 @@
-// Addition to the soft debugger client library's VirtualMachine: its threads asked for with a blocking request, as Debian's build hands the threads reply to a delegate's BeginInvoke, which .NET doesn't run.
+// Addition to the soft debugger client library's VirtualMachine: its threads asked for with a blocking request, as Debian's build hands the threads reply to a delegate's BeginInvoke, which .NET doesn't run; the wait for events bounded by a lifetime.
+using System;
 using System.Collections.Generic;
+using JetBrains.Lifetimes;
 
 namespace Mono.Debugger.Soft
 {
@@ -16,6 +18,23 @@ namespace Mono.Debugger.Soft
       for (var i = 0; i < threads.Length; i++)
         threads[i] = (ThreadMirror) getThread.Invoke(vm, new object[] { reply.ReadId() });
       return threads;
+    }
+
+    /// <summary>
+    /// The next event set, waiting at most <paramref name="timeout"/> ms (null when none came; a negative timeout waits on)
+    /// while <paramref name="lifetime"/> lives: its end cancels the wait.
+    /// </summary>
+    public static EventSet GetNextEventSet(this VirtualMachine vm, int timeout = -1, Lifetime lifetime = default)
+    {
+      var deadline = timeout < 0 ? DateTime.MaxValue : DateTime.UtcNow.AddMilliseconds(timeout);
+      while (true)
+      {
+        if (!lifetime.IsAlive)
+          throw new OperationCanceledException("The lifetime of the wait for the runtime's events ended");
+        var set = vm.GetNextEventSet((int) Math.Min(100, Math.Max(0, (deadline - DateTime.UtcNow).TotalMilliseconds)));
+        if (set != null || DateTime.UtcNow >= deadline)
+          return set;
+      }
     }
   }
 }

@@ -71,11 +71,6 @@ namespace Mono.Debugging.Soft
 
     public bool IsExperimentalFullPdbSupportEnabled() => ExperimentalFullPdbSupport;
 
-    public event EventHandler<EventArgs> TargetReady;
-
-    /// <summary>The runtime started and its debugger agent answers.</summary>
-    public void OnStarted() => TargetReady?.Invoke(this, EventArgs.Empty);
-
     public event EventHandler<ModuleLoadedEventArgs> ModuleUnloaded;
 
     public void RaiseModuleUnloaded(ModuleLoadedEventArgs args) => ModuleUnloaded?.Invoke(this, args);

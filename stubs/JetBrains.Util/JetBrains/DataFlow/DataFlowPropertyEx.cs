@@ -115,6 +115,9 @@ public static class DataFlowPropertyEx
       if (args.IsAdding) handler(args);
     });
 
+  // Runs the handler on every addition and removal, whatever the item.
+  public static void Advise<T>(this ISource<AddRemoveEventArgs<T>> source, Lifetime lifetime, Action handler) => source.Advise(lifetime, _ => handler());
+
   /// <summary>
   /// Runs the handler for each item, with a lifetime that ends when the item is removed.
   /// </summary>

@@ -15,6 +15,8 @@ namespace JetBrains.DataFlow
     ISource<AddRemoveEventArgs<T>> IReadonlyCollectionEvents<T>.AddRemove => AddRemove;
 
     void IReadonlyCollectionEvents<T>.View(Lifetime lifetime, Action<Lifetime, T> handler) => this.ForEachItem(lifetime, handler);
+
+    new int Count => ((ICollection<T>) this).Count;
   }
 #else
   public interface ICollectionEvents<T> : ICollection<T>

@@ -5,11 +5,30 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.DataFlow;
 
-public interface IReadonlyCollectionEvents<T>
+public interface IReadonlyCollectionEvents<T> : System.Collections.Generic.IEnumerable<T>
 {
   void View(Lifetime lifetime, Action<Lifetime, T> handler);
 
   ISource<AddRemoveEventArgs<T>> AddRemove { get; }
+
+#if NETCOREAPP
+  // The items present now, as View shows them.
+  int Count => Items().Count;
+
+  System.Collections.Generic.IEnumerator<T> System.Collections.Generic.IEnumerable<T>.GetEnumerator() => Items().GetEnumerator();
+
+  System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => Items().GetEnumerator();
+
+  private System.Collections.Generic.List<T> Items()
+  {
+    var items = new System.Collections.Generic.List<T>();
+    using var definition = new LifetimeDefinition();
+    View(definition.Lifetime, (_, item) => items.Add(item));
+    return items;
+  }
+#else
+  int Count { get; }
+#endif
 }
 
 public static class ReadonlyCollectionEventsEx

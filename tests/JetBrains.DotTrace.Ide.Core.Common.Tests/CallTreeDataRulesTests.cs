@@ -3,6 +3,7 @@ using System.Linq;
 using JetBrains.Application.DataContext;
 using JetBrains.Common.Util;
 using JetBrains.Common.Util.Metadata;
+using JetBrains.DotTrace.DataStructures.CallTree;
 using JetBrains.DotTrace.DataStructures.CallTree.Backend;
 using JetBrains.DotTrace.DataStructures.ViewModelSharedInterfaces;
 using JetBrains.DotTrace.Ide.Rider.CallTree;
@@ -12,9 +13,16 @@ namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
 
 public class CallTreeDataRulesTests
 {
-  private sealed record Tree(FunctionUIDm[] RootPrefix, bool IsBacktrace) : ICallTree;
+  private sealed record Tree(FunctionUIDm[] RootPrefix, bool IsBacktrace) : ICallTree
+  {
+    public IReadOnlyList<ICallTreeNodeViewModel> Roots => new ICallTreeNodeViewModel[0];
+  }
 
-  private sealed record Node(Maybe<FunctionUIDm> Fuid, string NamePair, bool IsPrefixNode) : ICallTreeNodeViewModel;
+  private sealed record Node(Maybe<FunctionUIDm> Fuid, string NamePair, bool IsPrefixNode) : ICallTreeNodeViewModel
+  {
+    public TimePayload Payload => default;
+    public IReadOnlyList<ICallTreeNodeViewModel> Children => new ICallTreeNodeViewModel[0];
+  }
 
   private static string[] Names(IEnumerable<IDataRule> rules) => rules.Select(r => r.Name.Replace("DotTrace.", "")).ToArray();
 

@@ -12,7 +12,6 @@ using JetBrains.DotTrace.Features.SnapshotComponents.Local.Common.Filters;
 using JetBrains.DotTrace.Ide.Rider.SnapshotComponents.Local.Features;
 using JetBrains.IDE.UI;
 using JetBrains.Lifetimes;
-using JetBrains.ProjectModel;
 using JetBrains.Rider.Model;
 using JetBrains.Rider.Model.UIAutomation;
 
@@ -37,7 +36,7 @@ public class FiltersPanelTests
   {
     using var ide = new ProfilerIde();
     ide.Start();
-    ide.Shell.Register(new SolutionsManager { Solution = ide.OpenSolution() });
+    ide.OpenSolution();
     ReSharper.Resources.Shell.Shell.Instance = ide.Shell;
     using var lifetime = new LifetimeDefinition();
     var threads = new EnumFilterPanelModel<string, TimePayload>(new FilterHeader("Thread", "threads", null),

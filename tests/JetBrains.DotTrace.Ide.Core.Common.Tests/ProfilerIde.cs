@@ -43,7 +43,7 @@ public sealed class ProfilerIde : IDisposable
 
   public ProfilerIde()
   {
-    Shell = new ComponentContainer(myLifetime.Lifetime).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+    Shell = new ComponentContainer(myLifetime.Lifetime).Register(myCatalog).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(myCatalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
     Settings = Shell.GetComponent<IDotTraceSnapshotsSettingsProvider>();
     Settings.SnapshotsStoragePath.Value = FileSystemPath.Parse(Path.Combine(Path.GetTempPath(), "profiler-ide-tests", Guid.NewGuid().ToString("N")));
     Directory.CreateDirectory(Storage.FullPath);
@@ -79,8 +79,13 @@ public sealed class ProfilerIde : IDisposable
 
   public IRecentSnapshotsCollection Start() => Shell.Compose().GetComponent<IRecentSnapshotsCollection>();
 
-  public HostSolution OpenSolution() =>
-    (HostSolution) new HostSolution(myLifetime.Lifetime, Shell).Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(new JetBrains.IDE.UI.IconHost()).Register(Frontend).Register(Notifications).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
+  // The IDE keeps the open solution in its solutions manager.
+  public HostSolution OpenSolution()
+  {
+    var solution = new HostSolution(myLifetime.Lifetime, Shell);
+    Shell.Register(new SolutionsManager { Solution = solution });
+    return (HostSolution) solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(new JetBrains.IDE.UI.IconHost()).Register(Frontend).Register(Notifications).Register(myCatalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute))).Compose();
+  }
 
   // What the profiler stand-in leaves in a folder: a snapshot file of the given size and its description.
   public FileSystemPath WriteSnapshot(string name, string processName, int daysAgo, long size = 1024, FileSystemPath folder = null, SnapshotInfo info = null)

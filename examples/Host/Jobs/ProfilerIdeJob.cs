@@ -130,7 +130,8 @@ namespace Host.Jobs
       Console.WriteLine($"Can start profiling after the session: {canStart.CanStart()}");
 
       StartSession(shell, host, frontend);
-      OpenSnapshot(solution, host, snapshots.AddSnapshot(WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-opened", "App.exe", 0)).SnapshotPath);
+      var stacks = new Dictionary<string, double> { ["Main thread;App.Main;App.Run"] = 300, ["Main thread;App.Main"] = 50, ["Worker;App.Run"] = 100 };
+      OpenSnapshot(solution, host, snapshots.AddSnapshot(WriteSnapshot(settings.SnapshotsStoragePath.Value, "App-opened", "App.exe", 0, stacks)).SnapshotPath);
       ProfileTests(solution, host);
       ProfilerNavigation.Run(shell, solution, folder);
       return 0;
@@ -172,8 +173,28 @@ namespace Host.Jobs
       viewer.OpenSnapshot(path, null);
       Console.WriteLine($"Snapshot opened: {Tabs()}, selected {Path.GetFileName(host.OpenedSnapshotPath.Value)}");
       Console.WriteLine($"Snapshot list: {SnapshotList(host)}");
+      ShowSnapshotView(solution, (BeSnapshot) host.OpenedSnapshots.Single().View.Value);
       host.CloseSnapshotByPathRequest.Fire(path.FullPath);
       Console.WriteLine($"Snapshot closed by path: {Tabs()}");
+    }
+
+    // The snapshot's view as the frontend shows it: the call tree, top methods and flame graph tabs, and the filters panel, where
+    // the user opens the threads filter's popup and picks a thread.
+    private static void ShowSnapshotView(HostSolution solution, BeSnapshot view)
+    {
+      string Rows(BeControl grid) => string.Join("; ", ((BeTreeGrid) grid).Rows.Select(r => string.Join(" ", r.Cells.Cast<BeLabel>().Select(c => c.Text.Value.Trim()))));
+      Console.WriteLine($"Snapshot view: call tree [{Rows(view.CallTree)}]");
+      Console.WriteLine($"Snapshot view: top methods [{Rows(view.TopMethods)}], shown: {view.ShowTopMethods.Value}");
+      Console.WriteLine($"Snapshot view: flame graph [{string.Join(" / ", ((BeGrid) view.Icicle).Children.Cast<BeGrid>().Select(level => string.Join(", ", level.Children.Cast<BeLabel>().Select(l => l.Text.Value))))}], shown: {view.ShowFlameGraph.Value}");
+      var buttons = ((BeToolbar) view.FiltersPanel).Items.OfType<EnumFilterButton>().ToList();
+      string Filters() => string.Join(", ", buttons.Select(b => $"{b.Header}: {b.AppliedValue.Value.Text}{(b.AppliedValue.Value.IsApplied ? " (applied)" : "")}"));
+      Console.WriteLine($"Filters: {Filters()}");
+      var threads = buttons.Single(b => b.Header == "Threads");
+      threads.OnClick.Fire(new FilterButtonClick("threads"));
+      var menu = solution.GetComponent<JetBrains.Application.UI.Controls.JetPopupMenu.JetPopupMenus>().Shown;
+      Console.WriteLine($"Threads popup: {string.Join(", ", menu.ItemKeys.Select(k => k as string ?? "(all)"))}; Worker picked");
+      menu.ItemClicked.Fire("Worker");
+      Console.WriteLine($"Filters: {Filters()}");
     }
 
     // Job 5: the IDE's test runner runs the current session's tests through the Profile host: the test runner process
@@ -235,7 +256,7 @@ namespace Host.Jobs
     public static ComponentContainer StartShell(Lifetime lifetime)
     {
       var catalog = Catalog();
-      var shell = new ComponentContainer(lifetime).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
+      var shell = new ComponentContainer(lifetime).Register(catalog).Register(new InMemorySettingsStore()).Register(new JetBrains.Application.Environment.RunsProducts.ProductConfigurations()).Register(new JetBrains.Rider.Model.MessageBox.MessageBoxModel()).Register(catalog.ComponentsMarkedWith(typeof(ShellComponentAttribute)));
       // Context navigation: the providers with their searches (feature parts).
       shell.Register(new FeatureParts(shell))
         .Register(catalog.ComponentsMarkedWith(typeof(JetBrains.ReSharper.Feature.Services.Navigation.ContextNavigation.ContextNavigationProviderAttribute)))
@@ -247,6 +268,7 @@ namespace Host.Jobs
     public static HostSolution StartSolution(Lifetime lifetime, ComponentContainer shell, Frontend frontend)
     {
       var solution = new HostSolution(lifetime, shell);
+      shell.Register(new SolutionsManager { Solution = solution });
       solution.Register(new SolutionModel(new Solution())).Register(new IconHostBase()).Register(new JetBrains.IDE.UI.IconHost()).Register(frontend).Register(new JetBrains.Rider.Model.Notifications.NotificationsModel());
       solution.Register(Catalog().ComponentsMarkedWith(typeof(SolutionComponentAttribute)));
       return (HostSolution) solution.Compose();
@@ -293,10 +315,10 @@ namespace Host.Jobs
     }
 
     // The profiler stand-in's output: a snapshot file and its description, last written the given days ago.
-    public static FileSystemPath WriteSnapshot(FileSystemPath storage, string name, string processName, int daysAgo, params string[] modules)
+    public static FileSystemPath WriteSnapshot(FileSystemPath storage, string name, string processName, int daysAgo, Dictionary<string, double> stacks = null)
     {
       var path = storage / (name + RecentSnapshotsStorage.SnapshotExtension);
-      RecentSnapshot.Write(path, new SnapshotInfo { ProcessName = processName, Modules = modules.ToList(), ProfilingType = "Sampling" }, new byte[1024]);
+      RecentSnapshot.Write(path, new SnapshotInfo { ProcessName = processName, ProfilingType = "Sampling", Stacks = stacks ?? new() }, new byte[1024]);
       File.SetLastWriteTime(path.FullPath, DateTime.Now.AddDays(-daysAgo));
       return path;
     }

@@ -41,6 +41,7 @@ public class RecentSnapshot : ILiveRecentSnapshot
 
   public string Id => SnapshotPath.FullPath;
   public FileSystemPath SnapshotPath { get; }
+  public SnapshotInfo Info => myInfo;
   public string ProcessName => myInfo.ProcessName;
   public ProfileConfiguration Configuration => myInfo.Configuration;
   public string ProfilingType => myInfo.ProfilingType;

@@ -10,4 +10,7 @@ public class SnapshotInfo
   public List<string> Modules { get; set; } = new();
   public ProfileConfiguration Configuration { get; set; }
   public string ProfilingType { get; set; }
+
+  // The sampled stacks ("thread;outer;inner") and the milliseconds spent in each stack's innermost function.
+  public Dictionary<string, double> Stacks { get; set; } = new();
 }

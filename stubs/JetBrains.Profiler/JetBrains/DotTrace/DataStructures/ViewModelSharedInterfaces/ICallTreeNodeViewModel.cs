@@ -1,5 +1,7 @@
 // Stands in for the profiler libraries' node of a call tree's view.
+using System.Collections.Generic;
 using JetBrains.Common.Util;
+using JetBrains.DotTrace.DataStructures.CallTree;
 using JetBrains.Common.Util.Metadata;
 
 namespace JetBrains.DotTrace.DataStructures.ViewModelSharedInterfaces;
@@ -11,6 +13,11 @@ public interface ICallTreeNodeViewModel
 
   // The node's function signature as it is copied.
   string NamePair { get; }
+
+  // The time spent in the node's function and its calls here.
+  TimePayload Payload { get; }
+
+  IReadOnlyList<ICallTreeNodeViewModel> Children { get; }
 
   // Whether the node lies on the path above the shown root.
   bool IsPrefixNode { get; }

@@ -8,6 +8,7 @@ using Microsoft.CodeAnalysis.CSharp;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Evaluation.NewGen.Compilation;
+using Mono.Debugging.Evaluation;
 using Mono.Debugging.Evaluation.NewGen.Compilation.RoslynCompilation;
 using Mono.Debugging.Metadata;
 using Mono.Debugging.Tools;
@@ -168,9 +169,10 @@ namespace Mono.Debugging.Tests
     }
 
     /// <summary>An evaluator whose compiler gives the result of compiling the expression in a frame of a session answering the other members.</summary>
-    internal static (ILEvaluator<string>, IStackFrame) Evaluator(ICompilationResult compiled, Func<string, object> otherSessionMembers = null)
+    internal static (ILEvaluator<string>, IStackFrame) Evaluator(ICompilationResult compiled, Func<string, object> otherSessionMembers = null,
+      Func<ICompilationResult> compile = null, IDebuggerAssemblyLoadHelper loadHelper = null)
     {
-      var compiler = Answers.Create<IDebuggerExpressionCompiler>(name => name == "CanCompile" ? true : compiled);
+      var compiler = Answers.Create<IDebuggerExpressionCompiler>(name => name == "CanCompile" ? true : compile?.Invoke() ?? compiled);
       var info = Answers.Create<ICompilationInfoProvider>(_ => new MethodInfoForCompilation(null, 0x06000001u));
       var metadata = Answers.Create<IMetadataHolder>(_ => new MetadataLoader(Array.Empty<VirtualFileSystemPath>()));
       var controller = Answers.Create<IOperationsController>(_ => new LifetimeDefinition());
@@ -182,7 +184,7 @@ namespace Mono.Debugging.Tests
       });
       var adapter = Answers.Create<Mono.Debugging.Backend.Values.IFramePhysicalAdapter>(_ => 1UL);
       var frame = Answers.Create<Mono.Debugging.Backend.CallStacks.IStackFrameInternal>(name => name == "get_PhysicalAdapter" ? adapter : session);
-      return (new ILEvaluator<string>(info, compiler, metadata, new InterpretingExecutor(), null, null, null, null), frame);
+      return (new ILEvaluator<string>(info, compiler, metadata, new InterpretingExecutor(), null, null, loadHelper, null), frame);
     }
 
     /// <summary>static int E.M() { int x = 6; return x * 7; } as a debug build makes it.</summary>
@@ -206,6 +208,22 @@ namespace Mono.Debugging.Tests
       var value = evaluator.Evaluate(frame, "x * 7", Options);
       Assert.Equal("42", value.GetValue(Options));
       Assert.Equal("System.Int32", ((ILExpressionValueReference<string>) value).ReturnType.FullName);
+    }
+
+    [Fact]
+    public void AnExpressionMissingLinqIsCompiledAgainAfterLinqIsLoadedOnlyWhenTargetInvokeIsAllowed()
+    {
+      var compiled = CompiledExpression();
+      var linqLoaded = 0;
+      var loadHelper = Answers.Create<IDebuggerAssemblyLoadHelper>(name => name == "LoadLinq" ? linqLoaded++ : false);
+      ICompilationResult Compile() => linqLoaded > 0 ? compiled : new FailedResult("Enumerable is missing", new[] { DebuggerCSharpExpressionCompilerUtils.LinqLibraryAssemblyIdentity });
+      var (evaluator, frame) = Evaluator(null, compile: Compile, loadHelper: loadHelper);
+
+      Assert.Throws<ExpressionCompilationException>(() => evaluator.Evaluate(frame, "xs.Sum()", Options).GetValue(Options));
+      Assert.Equal(0, linqLoaded);
+      var invokeAllowed = new EvaluationOptions { AllowTargetInvoke = true, InterpreterOptions = InterpreterOptions.Default };
+      Assert.Equal("42", evaluator.Evaluate(frame, "xs.Sum()", invokeAllowed).GetValue(invokeAllowed));
+      Assert.Equal(1, linqLoaded);
     }
   }
 }

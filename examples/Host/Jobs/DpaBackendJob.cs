@@ -7,6 +7,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using DPA.Core.DataCollector;
+using CollectorControllerMode = DPA.Core.DataCollector.CollectorControllerMode;
 using JetBrains.Application.Processes;
 using JetBrains.AvaloniaExternal.Backend;
 using JetBrains.AvaloniaExternal.Core;

@@ -1,6 +1,7 @@
 // Plays the IDE for the DPA backend process (040): serves the frontend's protocol with the DpaRiderModel, starts the
 // backend through 037's starter and facade over the protocol stand-in's socket wire, turns DPA and monitoring on in
-// the solution's protocol model, and prints the backend's DpaReady and MonitoringReady as they arrive.
+// the solution's protocol model, prints the backend's DpaReady and MonitoringReady as they arrive, then asks it
+// before starting a .NET process and prints the collector parameters it answers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +18,7 @@ using JetBrains.Lifetimes;
 using JetBrains.Rd;
 using JetBrains.Rd.Impl;
 using JetBrains.Rd.Reflection;
+using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model;
 using JetBrains.Util;
 using JetBrains.Util.Concurrency.Threading;
@@ -38,7 +40,13 @@ namespace Host.Jobs
       Console.WriteLine($"backend process: {backend.AppState.Value}");
       var ready = WaitUntil(() => frontend.DpaReady.Value && frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
       Console.WriteLine($"DpaReady: {frontend.DpaReady.Value}, MonitoringReady: {frontend.MonitoringReady.Value}");
-      return ready ? 0 : 3;
+      if (!ready) return 3;
+      // The frontend asks before it starts a .NET process: the answer carries the collector's parameters.
+      var result = ProcessStarting(definition.Lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
+      Console.WriteLine($"ProcessStarting: {result.Result}, session {result.MediatorSessionId}, flags 0x{result.CollectorSessionArgs.Flags:x}, " +
+                        $"refresh interval {result.CollectorSessionArgs.RefreshInterval}, counters {result.CollectorSessionArgs.EventCountersProviders}, " +
+                        $"metrics {result.CollectorSessionArgs.Metrics}, streaming file handle {result.StreamingFileHandle} of process {result.StreamingFileHandleOwnerPid}");
+      return 0;
     }
 
     /// <summary>
@@ -70,6 +78,10 @@ namespace Host.Jobs
       WaitUntil(() => backend.AppState.Value != RemoteApplicationState.Initializing, TimeSpan.FromSeconds(60));
       return (frontend, backend);
     }
+
+    public static ProcessResult ProcessStarting(Lifetime lifetime, DpaRiderModel frontend, string exePath) =>
+      frontend.ProcessStarting.Start(lifetime, new ProcessStartingArgs(new RdConfigurationAndPlatform("Debug", "Any CPU"), false, exePath,
+        new ProcessStartingEnv(null, null, null, null), null)).AsTask().Result;
 
     public static bool WaitUntil(Func<bool> condition, TimeSpan timeout)
     {

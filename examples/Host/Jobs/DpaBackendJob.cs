@@ -8,6 +8,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using DPA.Core.DataCollector;
+using DPA.Monitoring.Counters;
 using JetBrains.Application.Processes;
 using JetBrains.AvaloniaExternal.Backend;
 using JetBrains.AvaloniaExternal.Core;
@@ -72,6 +73,9 @@ namespace Host.Jobs
       backend.ProtocolSolution.DatabasePath.Value = database;
       backend.ProtocolSolution.StartMode.Value = ProtocolMonitoringStartMode.Always;
       backend.ProtocolSolution.DpaEnabled.Value = true;
+      // The monitoring options the IDE's settings service sends: counters every second.
+      backend.ProtocolSolution.CounterProtocolSessionSettings.Value = new CounterProtocolSessionSettings(1000,
+        new List<string> { "System.Runtime[cpu-usage,working-set,gc-heap-size]" }, new Dictionary<string, Guid>(), new List<string>(), 1000, 10);
       new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
           ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), backend, lifetime)
         .Start(lifetime, new ExternalProcessFrontendPorts(wire.Port, 0));

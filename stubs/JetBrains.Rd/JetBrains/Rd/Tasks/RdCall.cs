@@ -150,6 +150,7 @@ namespace JetBrains.Rd.Tasks
       }
       task.Result.Advise(definition.Lifetime, result =>
       {
+        if (result.Status == RdTaskStatus.Faulted) JetBrains.Diagnostics.LogEx.Error(JetBrains.Diagnostics.Log.GetLog<RdCall<TReq, TRes>>(), result.Error, $"{this}: the handler failed");
         var model = result.Status == RdTaskStatus.Success ? result.Result as IRdBindable : null;
         if (model == null) myRunning.TryRemove(callId, out _);
         else

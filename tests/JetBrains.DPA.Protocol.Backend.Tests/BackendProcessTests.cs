@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Threading;
 using DPA.Core.DataCollector;
+using DPA.Monitoring.Counters;
 using JetBrains.Application.Processes;
 using JetBrains.AvaloniaExternal.Backend;
 using JetBrains.AvaloniaExternal.Core;
@@ -15,6 +16,7 @@ using JetBrains.Lifetimes;
 using JetBrains.Rd;
 using JetBrains.Rd.Impl;
 using JetBrains.Rd.Reflection;
+using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model;
 using JetBrains.Util;
 using JetBrains.Util.Concurrency.Threading;
@@ -31,7 +33,28 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
     public void TheStartedBackendConnectsAndItsScopesBecomeReady()
     {
       using var definition = new LifetimeDefinition();
-      var lifetime = definition.Lifetime;
+      var (frontend, backend) = StartBackend(definition.Lifetime);
+      Assert.Equal(RemoteApplicationState.Running, backend.AppState.Value);
+      Assert.True(frontend.DpaReady.Value);
+      Assert.True(frontend.MonitoringReady.Value);
+    }
+
+    // Job 2: before the IDE starts a .NET process, the backend answers with the collector's parameters and the
+    // streaming file the process writes to.
+    [Fact]
+    public void ProcessStartingAnswersTheCollectorParameters()
+    {
+      using var definition = new LifetimeDefinition();
+      var (frontend, _) = StartBackend(definition.Lifetime);
+      var result = frontend.ProcessStarting.Start(definition.Lifetime, new ProcessStartingArgs(new RdConfigurationAndPlatform("Debug", "Any CPU"),
+        false, ourProgram, new ProcessStartingEnv(null, null, null, null), null)).AsTask().Result;
+      Assert.NotEqual(0UL, result.CollectorSessionArgs.Flags);
+      Assert.Equal(1, result.CollectorSessionArgs.RefreshInterval);
+      Assert.NotEqual(0, result.StreamingFileHandleOwnerPid);
+    }
+
+    private static (DpaRiderModel Frontend, DpaExternalProcess Backend) StartBackend(Lifetime lifetime)
+    {
       var scheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "Frontend protocol");
       var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), "Frontend");
       var protocol = new JetBrains.Rd.Impl.Protocol("Frontend", new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime);
@@ -46,6 +69,8 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
       backend.ProtocolSolution.DatabasePath.Value = FileSystemPath.Parse(Directory.CreateTempSubdirectory("dpa-backend").FullName);
       backend.ProtocolSolution.DpaEnabled.Value = true;
       backend.ProtocolSolution.StartMode.Value = ProtocolMonitoringStartMode.Always;
+      backend.ProtocolSolution.CounterProtocolSessionSettings.Value = new CounterProtocolSessionSettings(1000,
+        new List<string> { "System.Runtime[cpu-usage]" }, new Dictionary<string, Guid>(), new List<string>(), 1000, 10);
 
       new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
           ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), backend, lifetime)
@@ -54,9 +79,7 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
       var stopwatch = Stopwatch.StartNew();
       while (!(frontend.DpaReady.Value && frontend.MonitoringReady.Value) && stopwatch.Elapsed < TimeSpan.FromSeconds(60))
         Thread.Sleep(20);
-      Assert.Equal(RemoteApplicationState.Running, backend.AppState.Value);
-      Assert.True(frontend.DpaReady.Value);
-      Assert.True(frontend.MonitoringReady.Value);
+      return (frontend, backend);
     }
 
     [Fact]

@@ -5,8 +5,6 @@ namespace JetBrains.Metadata.Reader.API
   {
     string FullName { get; }
 
-#if NETCOREAPP
-    string ShortName => FullName.Substring(FullName.LastIndexOf('.') + 1);
-#endif
+    string ShortName { get; }
   }
 }

@@ -1,4 +1,4 @@
-// Stands in for the project model's solution build configuration and platform: its unique id.
+// Stands in for the IDE project model's solution configuration and platform, known by its id.
 namespace JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations;
 
 public interface ISolutionConfigurationAndPlatform

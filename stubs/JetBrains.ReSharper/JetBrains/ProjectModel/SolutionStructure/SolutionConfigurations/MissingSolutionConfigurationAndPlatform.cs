@@ -1,9 +1,9 @@
-// Stands in for the project model's placeholder of a solution without build configurations.
+// Stands in for the IDE project model's placeholder for a solution without configurations.
 namespace JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations;
 
 public sealed class MissingSolutionConfigurationAndPlatform : ISolutionConfigurationAndPlatform
 {
-  public static MissingSolutionConfigurationAndPlatform Instance { get; } = new();
+  public static readonly MissingSolutionConfigurationAndPlatform Instance = new();
 
-  public string Uid => "";
+  public string Uid => "<Missing>";
 }

@@ -1,4 +1,4 @@
-// Stands in for the project model's solution build configuration and platform, e.g. "Debug|x64".
+// Stands in for the IDE project model's solution configuration and platform (e.g. Debug|Any CPU).
 namespace JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations;
 
 public sealed class SolutionConfigurationAndPlatform : ISolutionConfigurationAndPlatform

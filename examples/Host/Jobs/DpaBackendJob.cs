@@ -1,6 +1,7 @@
 // Plays the IDE for the DPA backend process (040): serves the frontend's protocol with the DpaRiderModel, starts the
 // backend through 037's starter and facade over the protocol stand-in's socket wire, turns DPA and monitoring on in
-// the solution's protocol model, and prints the backend's DpaReady and MonitoringReady as they arrive.
+// the solution's protocol model, prints the backend's DpaReady and MonitoringReady as they arrive, then asks it
+// before starting a .NET process and prints the collector parameters it answers.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,6 +9,7 @@ using System.Net;
 using System.Threading;
 using DPA.Core.DataCollector;
 using CollectorControllerMode = DPA.Core.DataCollector.CollectorControllerMode;
+using DPA.Monitoring.Counters;
 using JetBrains.Application.Processes;
 using JetBrains.AvaloniaExternal.Backend;
 using JetBrains.AvaloniaExternal.Core;
@@ -18,6 +20,7 @@ using JetBrains.Lifetimes;
 using JetBrains.Rd;
 using JetBrains.Rd.Impl;
 using JetBrains.Rd.Reflection;
+using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model;
 using JetBrains.Util;
 using JetBrains.Util.Concurrency.Threading;
@@ -39,7 +42,13 @@ namespace Host.Jobs
       Console.WriteLine($"backend process: {backend.AppState.Value}");
       var ready = WaitUntil(() => frontend.DpaReady.Value && frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
       Console.WriteLine($"DpaReady: {frontend.DpaReady.Value}, MonitoringReady: {frontend.MonitoringReady.Value}");
-      return ready ? 0 : 3;
+      if (!ready) return 3;
+      // The frontend asks before it starts a .NET process: the answer carries the collector's parameters.
+      var result = ProcessStarting(definition.Lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
+      Console.WriteLine($"ProcessStarting: {result.Result}, session {result.MediatorSessionId}, flags 0x{result.CollectorSessionArgs.Flags:x}, " +
+                        $"refresh interval {result.CollectorSessionArgs.RefreshInterval}, counters {result.CollectorSessionArgs.EventCountersProviders}, " +
+                        $"metrics {result.CollectorSessionArgs.Metrics}, streaming file handle {result.StreamingFileHandle} of process {result.StreamingFileHandleOwnerPid}");
+      return 0;
     }
 
     /// <summary>
@@ -65,12 +74,19 @@ namespace Host.Jobs
       backend.ProtocolSolution.DatabasePath.Value = database;
       backend.ProtocolSolution.StartMode.Value = ProtocolMonitoringStartMode.Always;
       backend.ProtocolSolution.DpaEnabled.Value = true;
+      // The monitoring options the IDE's settings service sends: counters every second.
+      backend.ProtocolSolution.CounterProtocolSessionSettings.Value = new CounterProtocolSessionSettings(1000,
+        new List<string> { "System.Runtime[cpu-usage,working-set,gc-heap-size]" }, new Dictionary<string, Guid>(), new List<string>(), 1000, 10);
       new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
           ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), backend, lifetime)
         .Start(lifetime, new ExternalProcessFrontendPorts(wire.Port, 0));
       WaitUntil(() => backend.AppState.Value != RemoteApplicationState.Initializing, TimeSpan.FromSeconds(60));
       return (frontend, backend);
     }
+
+    public static ProcessResult ProcessStarting(Lifetime lifetime, DpaRiderModel frontend, string exePath) =>
+      frontend.ProcessStarting.Start(lifetime, new ProcessStartingArgs(new RdConfigurationAndPlatform("Debug", "Any CPU"), false, exePath,
+        new ProcessStartingEnv(null, null, null, null), null)).AsTask().Result;
 
     public static bool WaitUntil(Func<bool> condition, TimeSpan timeout)
     {

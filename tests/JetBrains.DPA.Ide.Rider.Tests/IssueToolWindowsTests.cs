@@ -103,6 +103,9 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       Assert.Equal((System.TimeSpan.FromSeconds(2.5), MonitoringStartMode.StartWithoutDebugging),
         (backend.SqlCommandDurationInspectionThreshold.Value, backend.StartMode.Value));
 
+      settings.SetIndexedValue(Monitoring.Settings.MonitoringSettings.CountersExpr, "System.Runtime", true);
+      Assert.Equal("System.Runtime", Assert.Single(backend.EventCountersProviders.Value!).ProviderName);
+
       builder.Build<JetBrains.DPA.Protocol.Core.DpaProtocolSolution>().ToolwindowAutoOpen.Value = true;
       Assert.True(settings.GetValue(Monitoring.Settings.MonitoringSettings.ToolwindowAutoOpenExpr));
     }

@@ -113,6 +113,14 @@ namespace Host.Jobs
         Console.WriteLine($"options page: open the tool window on issues -> model: {protocol.ToolwindowAutoOpen.Value}");
         protocol.ToolwindowAutoOpen.Value = false;
         Console.WriteLine($"frontend turns it off -> settings: {settings.GetValue(MonitoringSettings.ToolwindowAutoOpenExpr)}");
+        // The counters page switches the runtime's counter provider on.
+        var runtime = DPA.Monitoring.Counters.CountersProviders.SystemRuntimeProvider;
+        settings.SetIndexedValue(MonitoringSettings.CounterProvidersGuidsExpr, runtime.ProviderName, runtime.ProviderGuid);
+        settings.SetIndexedValue(MonitoringSettings.CountersExpr, runtime.ProviderName, true);
+        Console.WriteLine($"counters: {runtime.ProviderName} on -> backend counter providers: {string.Join(", ", monitoring.EventCountersProviders.Value!.Select(provider => provider.ProviderName))}");
+        var usages = new MonitoringSettingsUsagesCollector(new JetBrains.UsageStatistics.FUS.EventLog.Fus.FeatureUsageLogger(), Builder.Build<ISettingsStore>(),
+          Builder.Build<JetBrains.ProjectModel.ISolution>());
+        Console.WriteLine($"usage statistics: {string.Join(", ", usages.GetMetricsAsync(definition.Lifetime).Result)}");
         issues.Fix(1, 2, 3);
       }
       return 0;

@@ -23,4 +23,7 @@ public class EventLogGroup
   public FeatureUsageLogger Logger { get; }
 
   public EventId1<T> RegisterEvent<T>(string eventId, string description, EventField<T> field) => new(this, eventId, field);
+
+  public EventId2<T1, T2> RegisterEvent<T1, T2>(string eventId, string description, EventField<T1> field1, EventField<T2> field2) =>
+    new(this, eventId, field1, field2);
 }

@@ -9,12 +9,13 @@ using DPA.Core.Model;
 using DPA.Core.Presentation;
 using DPA.Core.Presentation.Impl;
 using JetBrains.Common.ArmatureExtension;
-using DPA.Core.Settings;
-using DPA.Monitoring.Services;
+using DPA.Core.ShellComponents;
 using JetBrains.Application.Threading;
+using JetBrains.DPA.Ide.Core.SolutionComponents;
+using JetBrains.DPA.Ide.Rider.Assembler;
+using JetBrains.ProjectModel;
+using JetBrains.ReSharper.Feature.Services.Navigation.FqnNavigation;
 using JetBrains.DPA.Ide.Core.DpaSolutionScope.Backend;
-using JetBrains.DPA.Ide.Rider.Monitoring;
-using JetBrains.DPA.Ide.Rider.Monitoring.Settings;
 using JetBrains.DPA.Protocol.Backend.Monitoring;
 using JetBrains.DPA.Protocol.Backend.DpaSolutionScope;
 using JetBrains.DPA.Protocol.Core;
@@ -50,18 +51,13 @@ namespace Host.Jobs
       return (frontend, new BackendThresholdSettings(model, lifetime));
     }
 
-    // The monitoring scope's registrations, as 038's FrontendMonitoringScope makes them over the solution's builder (with
-    // the model Connect made), and the backend's reading of the model.
+    // 038's monitoring scope over the solution's builder (with the model Connect made), as the entry point creates it once
+    // monitoring is on, and the backend's reading of the model.
     public static BackendMonitoringSharedSettings ConnectMonitoring(Lifetime lifetime, Builder builder)
     {
-      builder.Treat<IMonitoringSettingsService>().AsCreated<MonitoringSettingsService>().AsSingleton(lifetime);
-      builder.Treat<IMonitoringSharedSettings>().AsCreated<MonitoringSharedSettings>().AsSingleton(lifetime);
-      builder.Treat<FrontendMonitoringSettingsServiceStub>().AsIs().AsSingleton(lifetime);
-      builder.Treat<FrontendMonitoringSharedSettingsStub>().AsIs().AsSingleton(lifetime);
-      builder.Treat<SettingsToProtocolExporter>().AsIs().AsSingleton(lifetime);
-      builder.Build<FrontendMonitoringSettingsServiceStub>();
-      builder.Build<FrontendMonitoringSharedSettingsStub>();
-      builder.Build<SettingsToProtocolExporter>();
+      var components = new FrontendMonitoringComponents(System.Reflection.DispatchProxy.Create<IMonitoringUsagesCollector, DpaJob.UsagesNotCollected>(),
+        new FqnNavigator(builder.Build<ISolution>()));
+      new FrontendMonitoringScope(lifetime, components, builder);
       return new BackendMonitoringSharedSettings(builder.Build<DpaProtocolSolution>(), builder.Build<IShellLocks>(), lifetime);
     }
   }

@@ -35,9 +35,9 @@ namespace JetBrains.DPA.Ide.Rider.DpaSolutionScope
          {
             Controller?.Filters?.SetMergedFunctionRoot(Parameters.Function ?? JetBrains.Common.Util.Metadata.FunctionUIDm.AllCalls);
             Controller?.Filters?.SetRangeFilter(Parameters.Range);
-            Controller?.Filters?.SetAnalysisSubjectFilter(Parameters.Flags.HasFlag(DotTraceFilterFlags.InvolvedStacksOnly) ? AnalysisSubject.InvolvedStacksOnly : AnalysisSubject.AllCallStacks);
-            Controller?.Filters?.SetUiFreezeFilter(Parameters.Flags.HasFlag(DotTraceFilterFlags.UnhiddenInvolvedStacksOnly));
-            Controller?.Filters?.SetThreadStateFilter(Parameters.Flags.HasFlag(DotTraceFilterFlags.ActiveThreadsOnly) ? ThreadState.Running : ThreadState.Unknown);
+            Controller?.Filters?.SetAnalysisSubjectFilter(Parameters.Flags.HasFlag(DotTraceFilterFlags.Allocations) ? AnalysisSubject.Allocations : AnalysisSubject.Time);
+            Controller?.Filters?.SetUiFreezeFilter(Parameters.Flags.HasFlag(DotTraceFilterFlags.UiFreeze));
+            Controller?.Filters?.SetThreadStateFilter(Parameters.Flags.HasFlag(DotTraceFilterFlags.OnlyRunningTime) ? ThreadState.Running : ThreadState.NotSelected);
          }
       }
       
@@ -111,7 +111,7 @@ namespace JetBrains.DPA.Ide.Rider.DpaSolutionScope
       /// Only additions matter, and only for paths that were requested here; other snapshots are
       /// left alone.
       /// </summary>
-      private void OnSnapshotAdded(AddRemoveIndexEventArgs<ISnapshotControllerApi> snapshot)
+      private void OnSnapshotAdded(AddRemoveEventArgs<ISnapshotControllerApi> snapshot)
       {
          if (!snapshot.IsAdding)
             return;

@@ -25,11 +25,8 @@ namespace DPA.Core.DataCollector
         RundownMetadata   = 0x10,
         // A session of a child process forked by a monitored one.
         IsChildSession    = 0x20,
-        /// <summary>
-        /// The values jump from 0x10 to 0x100, so bits 0x20 to 0x80 are free.
-        /// </summary>
         /// <summary>The session is not stopped when a profiler attaches to the process.</summary>
-        DpaIgnoreProfiling = 0x20,
+        DpaIgnoreProfiling = 0x40,
         AllocationSampling= 0x100,
         // For Ef.Core == 5
         EfSqlCommandExecuting = 0x200,

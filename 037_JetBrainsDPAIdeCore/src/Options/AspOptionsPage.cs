@@ -8,7 +8,9 @@ using DPA.Core.Model;
 using JetBrains.Application.Settings.Calculated.Interface;
 using JetBrains.Application.Threading;
 using JetBrains.Application.UI.Options.OptionsDialog;
+using JetBrains.IDE.UI;
 using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
 
 namespace JetBrains.DPA.Ide.Core.Options
 {
@@ -24,9 +26,18 @@ namespace JetBrains.DPA.Ide.Core.Options
     public const string PageId = "DpaAspOptionsPageId";
 
     // Made as its sibling pages are, with one switch per ASP.NET issue type.
-    public AspOptionsPage(Lifetime lifetime, OptionsPageContext optionsPageContext, OptionsSettingsSmartContext optionsSettingsSmartContext,
-      ICalculatedSettingsSchema calculatedSettingsSchema, IShellLocks locks, bool wrapInScrollablePanel = false)
-      : base(lifetime, optionsPageContext, optionsSettingsSmartContext, locks, wrapInScrollablePanel) =>
+    public AspOptionsPage(Lifetime lifetime, OptionsPageContext optionsPageContext,
+      OptionsSettingsSmartContext optionsSettingsSmartContext, IIconHost iconHost, HelpSystem helpSystem,
+      ICalculatedSettingsSchema calculatedSettingsSchema, IShellLocks locks,
+      bool wrapInScrollablePanel = false, ISolution solution = null)
+      : base(lifetime, optionsPageContext,
+        GetOptionsSettingsSmartContextForSolutionIfAvailable(optionsSettingsSmartContext,
+          optionsSettingsSmartContext.StoreOptionsTransactionContext.SettingsStore, lifetime, solution,
+          optionsSettingsSmartContext.StoreUnchangedSnapshotContext), locks, wrapInScrollablePanel)
+    {
+      if (solution != null)
+        AddSolutionLayerIsDefaultNotification(lifetime, iconHost, helpSystem, !optionsPageContext.IsRider);
       AddEnableInspections(Strings.AspTabTitle, IssueTypeEx.AspIssues, lifetime, calculatedSettingsSchema);
+    }
   }
 }

@@ -43,7 +43,7 @@ public class EtwCollectorHost : IEtwCollectorHost
     {
         IsAvailable = new Property<bool>("EtwCollectorHost.IsAvailable", value: true);
         // Ending the lifetime marks the host unavailable for anyone watching IsAvailable.
-        lifetime.OnTermination(() => { IsAvailable.Value = false; });
+        lifetime.OnTermination(() => { IsAvailable.Value = false; myHostIsRunning.Value = false; });
         // A lost host runs no collector any more.
         IsAvailable.Change.Advise(lifetime, args => { if (!args.New) myHostIsRunning.Value = false; });
 

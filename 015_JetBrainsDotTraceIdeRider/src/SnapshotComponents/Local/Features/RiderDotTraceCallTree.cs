@@ -35,7 +35,6 @@ namespace JetBrains.DotTrace.Ide.Rider.SnapshotComponents.Local.Features
           return new List<BeControl> { name, row.Node.Payload.ToString().GetBeLabel() };
         },
         new TreeConfiguration(BeTreeSelection.Single, ChildOffsetSize.Offset), CallTreeControlId);
-      grid.ControlId.Value = CallTreeControlId;
       dataRules.RegisterDataRuleProvider(lifetime, CallTreeControlId, new CurrentCallTreeDataRuleProvider(callTree.Data, idMap).GetDataRules);
       Data = grid;
     }

@@ -5,8 +5,8 @@ namespace JetBrains.Rider.Model
   /// </summary>
   public enum SessionResult
   {
-    Undefined,
     Success,
+    Undefined,
     Unavailable,
     Failed,
     OtherSessionIsRunning,

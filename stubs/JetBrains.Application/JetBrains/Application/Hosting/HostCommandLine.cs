@@ -20,6 +20,5 @@ public sealed class HostCommandLine : IHostCommandLine
 
   public string CommandLine { get; }
 
-  public bool IsKeyDefined(string key) => Arguments.Any(a =>
-    a.TrimStart('-') is var k && (k.Equals(key, StringComparison.OrdinalIgnoreCase) || k.StartsWith(key + "=", StringComparison.OrdinalIgnoreCase)));
+  public bool IsKeyDefined(string key) => new ProductCommandLine(Arguments).TryGetKeyValue(key, false) != null;
 }

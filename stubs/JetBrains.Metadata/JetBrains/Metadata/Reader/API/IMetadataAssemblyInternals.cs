@@ -5,8 +5,6 @@ namespace JetBrains.Metadata.Reader.API
 {
   public interface IMetadataAssemblyInternals : IMetadataAssembly
   {
-    IMetadataType GetTypeFromQualifiedName(string qualifiedName, bool searchReferences);
     IMetadataType GetTypeFromToken(MetadataToken token);
-    IMetadataTypeInfo GetTypeInfoFromToken(MetadataToken token);
   }
 }

@@ -14,6 +14,7 @@ public static class BeListEx
     Func<Lifetime, T, BeTreeNodeProperties, List<BeControl>> createRow, TreeConfiguration configuration, string id = null) where T : class
   {
     var grid = new BeTreeGrid { Configuration = configuration };
+    if (id != null) grid.ControlId.Value = id;
     var rows = new Dictionary<T, (LifetimeDefinition Definition, BeTreeGridRow Row)>(ReferenceEqualityComparer.Instance);
 
     void Sync()

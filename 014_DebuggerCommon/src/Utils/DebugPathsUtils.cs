@@ -29,6 +29,23 @@ namespace Debugger.Common.Utils
     }
 
     /// <summary>
+    /// The item whose path shares the most trailing names with the given path; the first such on a tie, default for no items.
+    /// </summary>
+    public static T GetNearest<T>(FileSystemPath path, IEnumerable<T> items, Func<T, FileSystemPath> getPath)
+    {
+      var nearest = default(T);
+      var best = -1;
+      foreach (var item in items)
+      {
+        var common = CommonTailLength(Split(path.FullPath), Split(getPath(item).FullPath));
+        if (common <= best) continue;
+        best = common;
+        nearest = item;
+      }
+      return nearest;
+    }
+
+    /// <summary>
     /// Cuts the trailing names the two paths share and gives what is left of each: the symbol-side prefix and
     /// the user-side prefix that replaces it.
     /// </summary>

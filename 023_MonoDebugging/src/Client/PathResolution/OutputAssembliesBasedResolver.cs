@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Debugger.Common.ManagedSymbols;
 using Debugger.Common.OutputAssemblies;
+using Debugger.Common.PathResolution;
 using Debugger.Common.Utils;
 using JetBrains.Annotations;
 using JetBrains.Util;
@@ -35,7 +36,7 @@ namespace Mono.Debugging.Client.PathResolution
       var outputAssemblies = OutputAssembliesProvider
         .GetOutputAssemblies()
         .Result
-        .GetOutputAssemblies(assemblyName);
+        .GetOutputAssemblies(assemblyName.Name);
 
       if (outputAssemblies.IsEmpty()) return null;
 

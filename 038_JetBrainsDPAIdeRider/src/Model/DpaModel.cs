@@ -1,6 +1,8 @@
+using JetBrains.Collections.Viewable;
 using JetBrains.Core;
 using JetBrains.Rd.Impl;
 using JetBrains.Rd.Reflection;
+using JetBrains.Rider.Model.UIAutomation;
 
 namespace JetBrains.Rider.Model
 {
@@ -14,6 +16,15 @@ namespace JetBrains.Rider.Model
     public RdProperty<StatusBarInfo> StatusBarInfo { get; }
 
     public RdProperty<bool> IsToolWindowVisible { get; }
+
+    /// <summary>The tool window's tabs (memory allocations, SQL, ASP.NET, thresholds), filled the first time it is shown.</summary>
+    public IViewableProperty<BeControl> MemoryTab { get; } = new ViewableProperty<BeControl>();
+
+    public IViewableProperty<BeControl> SqlTab { get; } = new ViewableProperty<BeControl>();
+
+    public IViewableProperty<BeControl> AspTab { get; } = new ViewableProperty<BeControl>();
+
+    public IViewableProperty<BeControl> ThresholdsTab { get; } = new ViewableProperty<BeControl>();
 
     public RdProperty<CollectorControllerMode> CollectorMode { get; }
 

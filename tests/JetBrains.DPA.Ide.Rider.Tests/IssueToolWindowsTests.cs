@@ -86,6 +86,30 @@ namespace JetBrains.DPA.Ide.Rider.Tests
     }
 
     [Fact]
+    public void ShowingTheToolWindowFillsItsTabsOnceAndTheThresholdsTabFollowsTheSettings()
+    {
+      using var definition = new LifetimeDefinition();
+      var (_, _, allocations, sql, builder) = Start(definition.Lifetime);
+      var (frontend, _) = DpaIdeSettings.Connect(definition.Lifetime, builder);
+      var model = builder.Build<DpaModel>();
+      DpaIdeToolWindows.Show(definition.Lifetime, builder, model);
+      Assert.Equal((allocations.Content, sql.Content), (model.MemoryTab.Value, model.SqlTab.Value));
+      var loh = new global::DPA.Core.Presentation.Impl.LohAllocationIssueThresholdSettings();
+      var rows = ((JetBrains.Rider.Model.UIAutomation.BeGrid) model.ThresholdsTab.Value).Children
+        .Cast<JetBrains.Rider.Model.UIAutomation.BeLabel>();
+      Assert.Contains($"{loh.Name}: 50 {loh.Units}", rows.Select(row => (string) row.Text));
+
+      frontend.SetThreshold(IssueType.AllocationLoh, 1_572_864L);
+      Assert.Contains($"{loh.Name}: 2 {loh.Units}", rows.Select(row => (string) row.Text));
+
+      // Shown again later, the tabs are not filled anew.
+      model.MemoryTab.Value = null;
+      model.IsToolWindowVisible.Value = false;
+      model.IsToolWindowVisible.Value = true;
+      Assert.Null(model.MemoryTab.Value);
+    }
+
+    [Fact]
     public void MonitoringSettingsAndTheOptionsPagesStartModeReachTheBackendAndTheFrontendsChangeComesBack()
     {
       using var definition = new LifetimeDefinition();

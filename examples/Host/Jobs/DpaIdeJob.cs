@@ -101,6 +101,7 @@ namespace Host.Jobs
           .SetIndexedValue(DPA.Core.Settings.DpaSettings.ThresholdsExpr, IssueType.AllocationLoh, 1_572_864L);
         Console.WriteLine($"options page: LOH threshold 1.5 MB -> backend LOH threshold: {backend.Thresholds.Value[IssueType.AllocationLoh]} bytes");
         DpaIdeToolWindows.Print("allocation tool window", allocations);
+        DpaIdeToolWindows.Show(definition.Lifetime, Builder, model);
         var monitoring = DpaIdeSettings.ConnectMonitoring(definition.Lifetime, Builder);
         var settings = Builder.Build<ISettingsStore>().BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide);
         Console.WriteLine($"backend SQL command duration threshold: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");

@@ -44,6 +44,7 @@ namespace Host.Jobs
         }));
       builder.Treat<ThresholdSettings>().AsIs().AsSingleton(lifetime);
       var frontend = builder.Build<ThresholdSettings>();
+      builder.Treat<IThresholdSettings>().AsInstance(frontend);
       // The backend's model of the solution, as both ends of the protocol see it.
       var model = new ReflectionSerializersFacade().Activator.Activate<DpaProtocolSolution>();
       builder.Treat<DpaProtocolSolution>().AsInstance(model);

@@ -1,5 +1,5 @@
 // Plays the IDE frontend's side of 037's issue tool windows: builds the allocation and SQL tool windows in the presentation
-// scope, prints their rows, selects one and runs the grid's actions on it (copy, exclude by method, mark as fixed).
+// scope, prints their rows and the thresholds tab, selects one and runs the grid's actions on it (copy, exclude by method, mark as fixed).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,6 +30,7 @@ using JetBrains.DPA.Ide.Core.Actions;
 using JetBrains.DPA.Ide.Core.FrontendControllerScope;
 using JetBrains.DPA.Ide.Core.Presentation;
 using JetBrains.DPA.Ide.Core.SolutionComponents;
+using JetBrains.DPA.Ide.Rider.DpaPresentationScope;
 using JetBrains.IDE.UI;
 using JetBrains.IDE.UI.Extensions;
 using JetBrains.IDE.UI.Extensions.Properties;
@@ -37,6 +38,7 @@ using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.DataContext;
 using JetBrains.ReSharper.Resources.Shell;
+using JetBrains.Rider.Model;
 using JetBrains.Rider.Model.UIAutomation;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
@@ -82,8 +84,25 @@ namespace Host.Jobs
       builder.Treat<FilterSettings>().AsIs().AsSingleton(lifetime);
       builder.Treat<AllocationIssuesToolWindow>().AsIs().AsSingleton(lifetime);
       builder.Treat<SqlIssuesToolWindow>().AsIs().AsSingleton(lifetime);
+      builder.Treat<AspIssuesToolWindow>().AsIs().AsSingleton(lifetime);
+      builder.Treat<ThresholdsToolWindow>().AsIs().AsSingleton(lifetime);
       solution.Register(statistics).Register(builder.Build<FilterSettings>());
       return solution;
+    }
+
+    /// <summary>
+    /// The frontend shows the tool window: 038's activator, registered as 038's scope configurator does, fills its tabs;
+    /// prints the thresholds tab's rows.
+    /// </summary>
+    public static void Show(Lifetime lifetime, Builder builder, DpaModel model)
+    {
+      new RiderToolWindowContentActivator(model, new Lazy<AllocationIssuesToolWindow>(() => builder.Build<AllocationIssuesToolWindow>()),
+        new Lazy<SqlIssuesToolWindow>(() => builder.Build<SqlIssuesToolWindow>()), new Lazy<AspIssuesToolWindow>(() => builder.Build<AspIssuesToolWindow>()),
+        new Lazy<ThresholdsToolWindow>(() => builder.Build<ThresholdsToolWindow>()), lifetime);
+      model.IsToolWindowVisible.Value = true;
+      Console.WriteLine("thresholds tab:");
+      foreach (var row in Find<BeLabel>(model.ThresholdsTab.Value))
+        Console.WriteLine($"  {Text(row)}");
     }
 
     private static void TreatAsInstance<T>(Builder builder, T instance) => builder.Treat<T>().AsInstance(instance);

@@ -54,7 +54,6 @@ using DPA.Core.Util.Tasks;
 using DPA.Core.Assembler;
 using DPA.Core.SolutionComponents.DPA;
 using JetBrains.DPA.Ide.Core.DpaProcessingScope;
-using JetBrains.DPA.Protocol.Core;
 using StackTrace = DPA.Core.Model.StackTrace;
 
 namespace Host.Jobs

@@ -37,8 +37,7 @@ namespace BeatyBit.Armature
       Use(b => factory((T1) b.BuildUnit(typeof(T1)), (T2) b.BuildUnit(typeof(T2))));
 
     // With a tag: the implementation or the other type registered under that tag.
-    public FinalTuner AsCreated<TImpl>(object tag) =>
-      Use(b => tag == null ? b.Construct(typeof(TImpl), myRegistration) : b.BuildUnit(typeof(TImpl), tag));
+    public FinalTuner AsCreated<TImpl>(object tag) => tag == null ? AsCreated<TImpl>() : As<TImpl>(tag);
 
     public FinalTuner As<TOther>(object tag) => Use(b => b.BuildUnit(typeof(TOther), tag));
   }

@@ -22,10 +22,7 @@ public static class RdFlowEx
 
   public static void FlowIntoRd<T, TR, TTarget>(this IProperty<T> source, Lifetime lifetime, TTarget target, Func<T, TR> map)
     where TTarget : IViewableProperty<TR>
-    => source.Change.Advise(lifetime, args =>
-    {
-      if (args.HasNew) target.Value = map(args.New);
-    });
+    => JetBrains.Platform.RdFramework.Util.PropertyBridgeEx.FlowInto(source, lifetime, target, map);
 
   // A change on either side reaches the other; the class-typed source keeps this apart from the viewable library's own.
   public static void BindRd<T>(this ViewableProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>

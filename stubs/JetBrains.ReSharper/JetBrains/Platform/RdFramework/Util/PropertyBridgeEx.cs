@@ -18,10 +18,7 @@ namespace JetBrains.Platform.RdFramework.Util
 
     /// <summary>The target takes the data-flow source's value now and on each change, for the lifetime.</summary>
     public static void FlowInto<T>(this IProperty<T> source, Lifetime lifetime, IViewableProperty<T> target) =>
-      source.Change.Advise(lifetime, args =>
-      {
-        if (args.HasNew) target.Value = args.New;
-      });
+      source.BindOneWay(lifetime, target);
 
     /// <summary>The target takes the data-flow source's converted value now and on each change, for the lifetime.</summary>
     public static void FlowInto<TSource, TTarget>(this IProperty<TSource> source, Lifetime lifetime, IViewableProperty<TTarget> target,

@@ -10,7 +10,7 @@ public interface IPsiFiles
   void ExecuteAfterCommitAllDocuments(Action action, bool allowReentrancy) => action();
 
   System.Threading.Tasks.Task StartBackgroundReadOnCommit(JetBrains.Lifetimes.Lifetime lifetime, Action action) =>
-    JetBrains.ReSharper.Resources.Shell.ShellLifetimes.StartBackgroundRead(lifetime, () => { action(); return true; }, true);
+    JetBrains.ReSharper.Resources.Shell.ShellLifetimes.StartMainRead(lifetime, action);
 
   void AssertAllDocumentAreCommitted()
   {

@@ -41,9 +41,9 @@ namespace JetBrains.DotTrace.Ide.Rider.SnapshotComponents.Local.Features
 
     public BeControl Data { get; }
 
-    private sealed record Row(ICallTreeNodeViewModel Node, int Depth);
+    internal sealed record Row(ICallTreeNodeViewModel Node, int Depth);
 
-    private static IEnumerable<Row> DepthFirst(IEnumerable<ICallTreeNodeViewModel> nodes, int depth) =>
+    internal static IEnumerable<Row> DepthFirst(IEnumerable<ICallTreeNodeViewModel> nodes, int depth) =>
       nodes.SelectMany(node => new[] { new Row(node, depth) }.Concat(DepthFirst(node.Children, depth + 1)));
   }
 }

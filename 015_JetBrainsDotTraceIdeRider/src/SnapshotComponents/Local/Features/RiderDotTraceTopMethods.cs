@@ -23,7 +23,7 @@ namespace JetBrains.DotTrace.Ide.Rider.SnapshotComponents.Local.Features
     public RiderDotTraceTopMethods(Lifetime lifetime, IDataContainer<ICallTree> callTree)
     {
       var rows = new ListEvents<TopMethod>(lifetime, "TopMethodsRows");
-      var ownTimes = Nodes(callTree.Data.Roots.SelectMany(thread => thread.Children))
+      var ownTimes = RiderDotTraceCallTree.DepthFirst(callTree.Data.Roots, 0).Where(row => row.Depth > 0).Select(row => row.Node)
         .GroupBy(node => node.NamePair, node => node.Payload.Value - node.Children.Sum(child => child.Payload.Value))
         .Select(function => new TopMethod(function.Key, function.Sum()))
         .OrderByDescending(function => function.OwnTime);
@@ -36,8 +36,5 @@ namespace JetBrains.DotTrace.Ide.Rider.SnapshotComponents.Local.Features
     public BeControl Data { get; }
 
     private sealed record TopMethod(string Name, double OwnTime);
-
-    private static IEnumerable<ICallTreeNodeViewModel> Nodes(IEnumerable<ICallTreeNodeViewModel> nodes) =>
-      nodes.SelectMany(node => new[] { node }.Concat(Nodes(node.Children)));
   }
 }

@@ -28,6 +28,13 @@ namespace Mono.Debugging.Win32
       return method == null ? null : new MethodSpecification(method, owner);
     }
 
+    /// <summary>The module's own metadata token; throws when the API cannot give it.</summary>
+    public static MetadataToken GetMetadataToken([NotNull] ICorDebugModule module)
+    {
+      System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(module.GetToken(out var token));
+      return new MetadataToken(token);
+    }
+
     /// <summary>The method the frame runs; null for no frame, a frame without a function or a module without metadata.</summary>
     [CanBeNull]
     public static IMetadataMethod GetMetadataMethod([NotNull] CorDebuggerSession session, [CanBeNull] ICorFrame frame) =>

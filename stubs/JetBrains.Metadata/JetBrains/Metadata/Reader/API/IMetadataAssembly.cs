@@ -14,6 +14,7 @@ namespace JetBrains.Metadata.Reader.API
     System.Guid Mvid { get; }
     /// <summary>Tells this load of the assembly apart from other loads of the same file.</summary>
     System.Guid Id { get; }
+    IMetadataTypeInfo[] GetTypes();
     IMetadataTypeInfo GetTypeInfoFromToken(JetBrains.Metadata.Access.MetadataToken token);
     /// <summary>The type this assembly defines under the name; a type that stands for none when it defines none.</summary>
     IMetadataType GetTypeFromQualifiedName(string qualifiedName);

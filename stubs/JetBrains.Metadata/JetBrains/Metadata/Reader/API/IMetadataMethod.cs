@@ -12,6 +12,7 @@ namespace JetBrains.Metadata.Reader.API
 #if NETCOREAPP
     bool IsStatic => (Attributes & System.Reflection.MethodAttributes.Static) != 0;
     bool IsVirtual => (Attributes & System.Reflection.MethodAttributes.Virtual) != 0;
+    bool IsExtensionMethod() => IsStatic && HasCustomAttribute("System.Runtime.CompilerServices.ExtensionAttribute");
     MethodSignature Signature => new MethodSignature(Parameters.Length, ReturnValue?.Type);
 #endif
   }

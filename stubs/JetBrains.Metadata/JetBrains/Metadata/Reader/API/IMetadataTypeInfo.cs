@@ -18,5 +18,11 @@ namespace JetBrains.Metadata.Reader.API
     string FullName { get; }
     string FullyQualifiedName { get; }
     IMetadataType ToClassType();
+#if NETCOREAPP
+    bool IsSealed => (Attributes & System.Reflection.TypeAttributes.Sealed) != 0;
+    bool IsAbstract => (Attributes & System.Reflection.TypeAttributes.Abstract) != 0;
+    /// <summary>The namespace of the outermost declaring type.</summary>
+    string NamespaceName => DeclaringType?.NamespaceName ?? (FullName.LastIndexOf('.') is var dot and >= 0 ? FullName.Substring(0, dot) : "");
+#endif
   }
 }

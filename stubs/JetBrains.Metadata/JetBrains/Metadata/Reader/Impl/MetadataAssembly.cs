@@ -22,23 +22,25 @@ namespace JetBrains.Metadata.Reader.Impl
     public IImageBodyReader CreateImageBodyReader() => new ImageBodyReader(this, Location.OpenForReading());
 
     /// <summary>The types of the assembly's own attributes.</summary>
-    public IClrTypeName[] CustomAttributesTypeNames
+    public IClrTypeName[] CustomAttributesTypeNames => AttributeTypeNames(MetadataAccess.Reader.GetAssemblyDefinition().GetCustomAttributes()).Select(n => (IClrTypeName) new ClassType(n)).ToArray();
+
+    /// <summary>The full names of the attributes' types.</summary>
+    internal System.Collections.Generic.IEnumerable<string> AttributeTypeNames(CustomAttributeHandleCollection attributes)
     {
-      get
+      var reader = MetadataAccess.Reader;
+      foreach (var handle in attributes)
       {
-        var reader = MetadataAccess.Reader;
-        var names = new System.Collections.Generic.List<IClrTypeName>();
-        foreach (var handle in reader.GetAssemblyDefinition().GetCustomAttributes())
-        {
-          var ctor = reader.GetCustomAttribute(handle).Constructor;
-          if (ctor.Kind == HandleKind.MemberReference && reader.GetMemberReference((MemberReferenceHandle) ctor).Parent is { Kind: HandleKind.TypeReference } parent)
-            names.Add(new ClassType(FullName(reader, (TypeReferenceHandle) parent)));
-          else if (ctor.Kind == HandleKind.MethodDefinition)
-            names.Add(new ClassType(FullName(reader, reader.GetMethodDefinition((MethodDefinitionHandle) ctor).GetDeclaringType())));
-        }
-        return names.ToArray();
+        var ctor = reader.GetCustomAttribute(handle).Constructor;
+        if (ctor.Kind == HandleKind.MemberReference && reader.GetMemberReference((MemberReferenceHandle) ctor).Parent is { Kind: HandleKind.TypeReference } parent)
+          yield return FullName(reader, (TypeReferenceHandle) parent);
+        else if (ctor.Kind == HandleKind.MethodDefinition)
+          yield return FullName(reader, reader.GetMethodDefinition((MethodDefinitionHandle) ctor).GetDeclaringType());
       }
     }
+
+    /// <summary>Every type the assembly defines.</summary>
+    public IMetadataTypeInfo[] GetTypes() =>
+      MetadataAccess.Reader.TypeDefinitions.Select(t => GetTypeInfoFromToken((uint) MetadataTokens.GetToken(t))).ToArray();
 
     public IMetadataType GetTypeFromQualifiedName(string qualifiedName) => GetTypeFromQualifiedName(qualifiedName, false);
 

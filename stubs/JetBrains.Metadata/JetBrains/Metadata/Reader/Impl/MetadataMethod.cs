@@ -24,10 +24,13 @@ namespace JetBrains.Metadata.Reader.Impl
       ReturnValue = new Return(signature.ReturnType);
       var names = definition.GetParameters().Select(reader.GetParameter).ToDictionary(p => p.SequenceNumber, p => reader.GetString(p.Name));
       Parameters = signature.ParameterTypes.Select((type, i) => (IMetadataParameter) new Parameter(names.TryGetValue(i + 1, out var name) ? name : "", type)).ToArray();
+      myAttributes = definition.GetCustomAttributes();
       TypeParameters = definition.GetGenericParameters().Select((p, i) => (IMetadataTypeParameter) new MetadataAssembly.TypeParameter(reader.GetString(reader.GetGenericParameter(p).Name), i, TypeParameterKind.METHOD, Token.Value)).ToArray();
     }
 
     private MetadataAssembly Owner { get; }
+
+    private readonly CustomAttributeHandleCollection myAttributes;
 
     /// <summary>Where the body starts in the image; 0 for a method without one.</summary>
     public int RelativeVirtualAddress { get; }
@@ -41,10 +44,10 @@ namespace JetBrains.Metadata.Reader.Impl
     public System.Reflection.MethodAttributes Attributes { get; }
     public IMetadataTypeParameter[] TypeParameters { get; }
 
-    // The stand-in reads no attribute or MethodImpl tables.
+    // The stand-in reads no MethodImpl tables, nor the attributes' arguments.
     public IList<API.MethodSpecification> ImplementedMethods => System.Array.Empty<API.MethodSpecification>();
     public IMetadataCustomAttribute[] CustomAttributes => System.Array.Empty<IMetadataCustomAttribute>();
-    public bool HasCustomAttribute(string attributeFullName) => false;
+    public bool HasCustomAttribute(string attributeFullName) => Owner.AttributeTypeNames(myAttributes).Contains(attributeFullName);
 
     public override string ToString() => $"{DeclaringType.FullName}.{Name}";
 

@@ -11,6 +11,8 @@ using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Debugee;
+using Mono.Debugging.ModuleSymbols.External;
+using Mono.Debugging.Win32.CorAppDomainsInfo;
 using Mono.Debugging.Tools;
 using Mono.Debugging.Win32.CorDebugThreadTools;
 using Mono.Debugging.Win32.RazorPathResolution;
@@ -91,6 +93,13 @@ namespace Mono.Debugging.Win32
 
     [Injected]
     public SosHost SosHost { get; set; }
+
+    /// <summary>The symbols found for the modules elsewhere than next to their files, one set per version id.</summary>
+    [Injected]
+    public IModulesExternalSymbolsProvider ModulesExternalSymbolsProvider { get; set; }
+
+    /// <summary>The application domains the runtime reported, with their assemblies and modules.</summary>
+    public new CorAppDomainsManager AppDomainsManager => (CorAppDomainsManager) base.AppDomainsManager;
 
     /// <summary>The metadata of the debuggee's modules.</summary>
     [Injected]

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Concurrent;
 using System.Reflection;
 using JetBrains.Metadata.Access;
 using JetBrains.Metadata.Reader.API;
@@ -13,9 +11,10 @@ namespace Mono.Debugging.Metadata
   /// </summary>
   public class CachedAssembliesResolverByName : IAssemblyResolver
   {
-    private readonly ConcurrentDictionary<string, IMetadataAccess> myAssemblies = new(StringComparer.OrdinalIgnoreCase);
-
-    public void AddAssembly(AssemblyName name, IMetadataAccess access) => myAssemblies[name.Name] = access;
+    /// <summary>Nothing is kept: a resolver answers only with a file location, which an access doesn't give.</summary>
+    public void AddAssembly(AssemblyName name, IMetadataAccess access)
+    {
+    }
 
     public bool ResolveAssembly(AssemblyNameInfo name, out AssemblyLocation location, IModuleReferenceResolveContext context)
     {

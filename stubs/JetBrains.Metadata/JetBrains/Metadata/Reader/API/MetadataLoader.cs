@@ -37,6 +37,11 @@ namespace JetBrains.Metadata.Reader.API
     {
       if (location is AssemblyLocation file)
         return TryLoadFrom(file.Path, resolveReference, loadReferences, null);
+      return Load(location, resolveReference);
+    }
+
+    private IMetadataAssembly Load(IAssemblyLocation location, Func<AssemblyNameInfo, bool> resolveReference)
+    {
       using var pe = new PEReader(location.OpenForReading());
       if (!pe.HasMetadata) return null;
       return LoadAssemblyModule(location, ILReaderMetadataAccess.FromBytes(System.Linq.ImmutableArrayExtensions.ToArray(pe.GetMetadata().GetContent())), 1, resolveReference);
@@ -44,16 +49,8 @@ namespace JetBrains.Metadata.Reader.API
 
     /// <summary>Reads the assembly's metadata; null when the file is no .NET assembly.
     /// <paramref name="resolveReference"/> is asked before a reference is loaded; this stand-in loads none.</summary>
-    public IMetadataAssembly TryLoadFrom(VirtualFileSystemPath path, Func<AssemblyNameInfo, bool> resolveReference)
-    {
-      using var pe = new PEReader(File.OpenRead(path.FullPath));
-      if (!pe.HasMetadata) return null;
-      var metadata = pe.GetMetadata().GetContent();
-      var assembly = new MetadataAssembly(ILReaderMetadataAccess.FromBytes(System.Linq.ImmutableArrayExtensions.ToArray(metadata)), new AssemblyLocation(path));
-      lock (myLoaded)
-        myLoaded.Add(assembly);
-      return assembly;
-    }
+    public IMetadataAssembly TryLoadFrom(VirtualFileSystemPath path, Func<AssemblyNameInfo, bool> resolveReference) =>
+      Load(new AssemblyLocation(path), resolveReference);
 
     private readonly System.Collections.Generic.List<MetadataAssembly> myLoaded = new();
 

@@ -9,24 +9,25 @@ namespace JetBrains.Metadata.Reader.Impl
 {
   public class MetadataProvider
   {
-    public IMetadataAccess GetFromFile(VirtualFileSystemPath path) => new FileAccess(File.OpenRead(path.FullPath));
+    public IMetadataAccess GetFromFile(VirtualFileSystemPath path) => new FileAccess(new PEReader(File.OpenRead(path.FullPath)));
 
     /// <summary>Null when the file is missing or holds no .NET metadata.</summary>
     public IMetadataAccess TryGetFromAssemblyLocation(JetBrains.Metadata.Reader.API.AssemblyLocation location)
     {
       if (!File.Exists(location.Path.FullPath)) return null;
-      using (var pe = new PEReader(File.OpenRead(location.Path.FullPath)))
-        if (!pe.HasMetadata) return null;
-      return GetFromFile(location.Path);
+      var pe = new PEReader(File.OpenRead(location.Path.FullPath));
+      if (pe.HasMetadata) return new FileAccess(pe);
+      pe.Dispose();
+      return null;
     }
 
     private sealed class FileAccess : IMetadataAccess
     {
       private readonly PEReader myPeReader;
 
-      public FileAccess(Stream stream)
+      public FileAccess(PEReader peReader)
       {
-        myPeReader = new PEReader(stream);
+        myPeReader = peReader;
         Reader = myPeReader.GetMetadataReader();
       }
 

@@ -15,6 +15,7 @@ namespace Mono.Debugging.TypeSystem.KnownTypes
       Array = new SystemArrayType<TValue>(this);
       Enumerable = new SystemLinqEnumerableType<TValue>(this);
       Assembly = new SystemReflectionAssemblyType<TValue>(this);
+      Type = new SystemTypeType<TValue>(this);
     }
 
     public IKnownTypes<TValue> KnownTypes { get; }
@@ -23,5 +24,6 @@ namespace Mono.Debugging.TypeSystem.KnownTypes
     public SystemArrayType<TValue> Array { get; }
     public SystemLinqEnumerableType<TValue> Enumerable { get; }
     public SystemReflectionAssemblyType<TValue> Assembly { get; }
+    public SystemTypeType<TValue> Type { get; }
   }
 }

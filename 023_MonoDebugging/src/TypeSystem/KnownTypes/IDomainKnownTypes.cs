@@ -16,5 +16,7 @@ namespace Mono.Debugging.TypeSystem.KnownTypes
     Predefined.SystemLinqEnumerableType<TValue> Enumerable { get; }
 
     Predefined.SystemReflectionAssemblyType<TValue> Assembly { get; }
+
+    Predefined.SystemTypeType<TValue> Type { get; }
   }
 }

@@ -2,7 +2,6 @@ using System;
 using DebuggingHelp;
 using JetBrains.Annotations;
 using Mono.Debugging.Client;
-using Mono.Debugging.Client.DebuggerPartsAbstractions.Extension;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.Marshallable;
 using Mono.Debugging.MetadataLite.API.Selectors;

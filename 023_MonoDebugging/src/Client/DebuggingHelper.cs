@@ -22,5 +22,8 @@ namespace Mono.Debugging.Client
     public abstract TValue MakeArrayType(IStackFrame frame, TValue elementType);
 
     public abstract TValue LoadAssembly(IStackFrame frame, byte[] assembly, byte[] symbols);
+
+    public void LoadLinq(IStackFrame frame) =>
+      KnownTypes.ForFrame(frame).Assembly.Load("System.Linq").Call(frame, frame.DebuggerSession.EvaluationOptions);
   }
 }

@@ -16,5 +16,8 @@ namespace Mono.Debugging.Client
 
     /// <summary>Loads the assembly image, with its symbols when given, into the debuggee; returns its Assembly object.</summary>
     TValue LoadAssembly(IStackFrame frame, byte[] assembly, byte[] symbols);
+
+    /// <summary>Loads the Linq library assembly into the frame's domain.</summary>
+    void LoadLinq(IStackFrame frame);
   }
 }

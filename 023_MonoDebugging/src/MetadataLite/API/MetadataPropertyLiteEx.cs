@@ -24,6 +24,22 @@ namespace Mono.Debugging.MetadataLite.API
       return originalProperty != null;
     }
 
+    /// <summary>
+    /// The property a virtual call of this property's getter reaches on an object of <paramref name="runtimeType"/>:
+    /// the nearest override from the runtime type up; a new slot of the same name hides no further up. This property
+    /// itself when none overrides it.
+    /// </summary>
+    public static IMetadataPropertyLite LookupVirtualPropertyLite(this IMetadataPropertyLite property, IMetadataTypeLite runtimeType)
+    {
+      for (var type = runtimeType; type != null && !Equals(type, property.DeclaringType); type = type.BaseType)
+      {
+        var candidate = type.GetProperties().FirstOrDefault(p => p.Name == property.Name && p.Getter is { IsVirtual: true, IsNewSlot: false });
+        if (candidate != null)
+          return candidate;
+      }
+      return property;
+    }
+
     private static string WithoutGenericPart(string name, char genericStart)
     {
       var index = name.IndexOf(genericStart);

@@ -1,4 +1,4 @@
-// Stands in for the platform's array helpers: joining arrays, dropping nulls, flattening, and comparing arrays item by item.
+// Stands in for the platform's array helpers: joining arrays, dropping nulls, flattening, sorting, and comparing arrays item by item.
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
@@ -12,6 +12,12 @@ public static class ArrayUtil
   public static T[] WhereNotNull<T>(IEnumerable<T?> items) where T : class => items.Where(i => i != null).ToArray()!;
 
   public static T[] Flatten<T>(IEnumerable<IEnumerable<T>> items) => items.SelectMany(i => i).ToArray();
+
+  /// <summary>Sorts in place, keeping the order of items that compare equal.</summary>
+  public static void Sort<T>(T[] items, System.Comparison<T> comparison)
+  {
+    items.OrderBy(item => item, Comparer<T>.Create(comparison)).ToArray().CopyTo(items, 0);
+  }
 
   public sealed class ArrayEqualityComparer<T> : IEqualityComparer<ImmutableArray<T>>
   {

@@ -21,6 +21,13 @@ namespace Mono.Debugging.MetadataLite.API.Selectors
       && m.Parameters.Length == 2
       && m.Parameters[0].Type.IsArrayOf("System.Byte") && m.Parameters[1].Type.IsArrayOf("System.Byte"));
 
+    public static readonly MethodSelector AssemblyLoad__Name = new(m => m.Name == "Load"
+      && m.Parameters.Length == 1 && m.Parameters[0].Type.IsString());
+
+    /// <summary>Where(source, Func&lt;T, bool&gt;), not the overload whose filter also takes the index.</summary>
+    public static readonly MethodSelector EnumerableWhere__Source_Predicate = new(m => m.Name == "Where"
+      && m.Parameters.Length == 2 && m.Parameters[1].Type.GenericArguments.Length == 2);
+
     public static readonly MethodSelector AssemblyGetType__Name = new(m => m.Name == "GetType"
       && m.Parameters.Length == 1 && m.Parameters[0].Type.IsString());
 

@@ -19,9 +19,9 @@ public class ArrayTablePresenter<TValue> : TablePresenterBase<TValue, IArrayValu
   where TValue : class
 {
   public record ComplexTypeCollectionScratch(IValueEntity[][] Values);
-  private ILogger myLog;
+  private ILogger myLog = Logging.Logger.GetLogger(typeof(ArrayTablePresenter<>));
   private IValueServicesFacade<TValue> myValueServices;
-  private readonly Key<ComplexTypeCollectionScratch> myCacheKey;
+  private readonly Key<ComplexTypeCollectionScratch> myCacheKey = new(nameof(ArrayTablePresenter<TValue>));
 
   public ComplexTypeCollectionScratch GetCachedData
     (IUserDataHolder holder, IArrayValueRole<TValue> role)
@@ -58,7 +58,7 @@ public class ArrayTablePresenter<TValue> : TablePresenterBase<TValue, IArrayValu
     var arrayElementReference = role.GetElementReference(row);
     var elementMetadataType = role.ReifiedType.MetadataType.ElementType;
     cache.Values[row] = GetOneDimensionCollectionCellValues
-        (arrayElementReference.ToValue(myValueServices), elementMetadataType, stackFrame, options,
+        (arrayElementReference.ToValue(myValueServicesFacade), elementMetadataType, stackFrame, options,
           token, myValueServicesFacade, myLog, holder, myDebuggerTypeProxyChildrenRenderer)
       .ToArray();
   }

@@ -22,9 +22,9 @@ namespace Mono.Debugging.Backend.Values.Render.TablePresenters;
 [DebuggerSessionComponent]
 public class EnumerableTablePresenter<TValue> : TablePresenterBase<TValue, IObjectValueRole<TValue>> where TValue : class
 {
-  private ILogger myLogger;
+  private ILogger myLogger = Logging.Logger.GetLogger(typeof(EnumerableTablePresenter<>));
   private DebuggerTypeProxyChildrenRenderer<TValue> myProxyChildrenRenderer;
-  private readonly Key<EnumerablePresenterCache> myCacheKey;
+  private readonly Key<EnumerablePresenterCache> myCacheKey = new(nameof(EnumerableTablePresenter<TValue>));
 
   public static Key<string[]> OrderMembersKey = new Key<string[]>("OrderMembersKey");
 
@@ -88,7 +88,7 @@ public class EnumerableTablePresenter<TValue> : TablePresenterBase<TValue, IObje
 
   void LoadRow(EnumerablePresenterCache presenterCache, IPresentationOptions options, int row, IStackFrame frame, IUserDataHolder userDataHolder, CancellationToken token)
   {
-    IValue[] childrenAndSequenceIndexes = TablePresentersUtils.GetOneDimensionCollectionCellValues<TValue>((IValue)presenterCache.Items[row].RowData, presenterCache.PresentedElementType, frame, options, token, myValueServicesFacade, myLogger, userDataHolder, myProxyChildrenRenderer).ToArray();
+    IValue[] childrenAndSequenceIndexes = TablePresentersUtils.GetOneDimensionCollectionCellValues<TValue>((IValue)presenterCache.Items[row].RowData, presenterCache.PresentedElementType, frame, options, token, myValueServicesFacade, myLogger, userDataHolder, myDebuggerTypeProxyChildrenRenderer).ToArray();
     // With OrderMembersKey set, cells are sorted by their name's position in that array. A name
     // that is not in the array gets -1 and sorts before every listed name.
     string[]? columns = userDataHolder.GetData(OrderMembersKey);

@@ -159,10 +159,19 @@ namespace JetBrains.Metadata.Reader.Impl
         ? definition.GetNestedTypes().Select(t => Owner.GetTypeInfoFromToken((uint) MetadataTokens.GetToken(t))).ToArray()
         : System.Array.Empty<IMetadataTypeInfo>();
 
-      // The stand-in reads no field, property, event or attribute tables: a type shows none of them.
-      public IMetadataField[] GetFields() => System.Array.Empty<IMetadataField>();
+      public IMetadataField[] GetFields() => Definition is { } definition
+        ? definition.GetFields().Select(f => (IMetadataField) new MetadataField(Owner, f, this)).ToArray()
+        : System.Array.Empty<IMetadataField>();
+
+      public IMetadataProperty[] GetProperties()
+      {
+        if (Definition is not { } definition) return System.Array.Empty<IMetadataProperty>();
+        var methods = GetMethods();
+        return definition.GetProperties().Select(p => (IMetadataProperty) new MetadataProperty(Owner, p, this, methods)).ToArray();
+      }
+
+      // The stand-in reads no event or attribute tables: a type shows none of them.
       public IMetadataEvent[] GetEvents() => System.Array.Empty<IMetadataEvent>();
-      public IMetadataProperty[] GetProperties() => System.Array.Empty<IMetadataProperty>();
       public IMetadataCustomAttribute[] CustomAttributes => System.Array.Empty<IMetadataCustomAttribute>();
       public bool HasCustomAttribute(string attributeFullName) => false;
 

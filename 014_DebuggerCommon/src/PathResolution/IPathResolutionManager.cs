@@ -14,5 +14,8 @@ namespace Debugger.Common.PathResolution
     ISignal<Unit> ResolversUpdated { get; }
     IManagedSymbolUrl CreateManagedSymbolUrlFrom(string url, ISymbolModuleInfo moduleInfo);
     IUserPathToSymbolResolver CreateUserPathToSymbolResolver(Lifetime lifetime, IEnumerable<IManagedSymbolUrl> urls);
+
+    /// <summary>The user path a document's path stands for.</summary>
+    IUserDebugPath CreateUserPathFrom(string path) => new UserDebugPath(path);
   }
 }

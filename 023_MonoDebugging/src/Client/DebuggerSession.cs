@@ -129,6 +129,12 @@ namespace Mono.Debugging.Client
 
     public void RaiseModuleLoaded(ModuleLoadedEventArgs args) => ModuleLoaded?.Invoke(this, args);
 
+    /// <summary>A message for the user, such as symbols that could not be had.</summary>
+    public event EventHandler<NotificationEventArgs> TargetNotificationSent;
+
+    public void RaiseTargetNotificationSent(string message, NotificationType type) =>
+      TargetNotificationSent?.Invoke(this, new NotificationEventArgs(message, type));
+
     /// <summary>The debuggee stopped or exited.</summary>
     public event EventHandler<TargetEventArgs> TargetEvent;
 

@@ -29,6 +29,9 @@ namespace Mono.Debugging.Client
     /// <summary>Writes debuggee debug output, such as a breakpoint's trace message.</summary>
     void OnTargetDebug(int level, string category, string message);
 
+    /// <summary>Shows the user a message, such as symbols that could not be had.</summary>
+    void RaiseTargetNotificationSent(string message, Events.NotificationType type);
+
     /// <summary>Reports an exception of the debugger itself; true when it was handled.</summary>
     bool HandleException(Exception exception);
 

@@ -109,6 +109,13 @@ namespace JetBrains.Util
     public FileSystemPath[] GetChildFiles(string mask = "*") =>
       ExistsDirectory ? Array.ConvertAll(System.IO.Directory.GetFiles(FullPath, mask), f => new FileSystemPath(f)) : Array.Empty<FileSystemPath>();
 
+    /// <summary>The files named like the mask in this folder (and below it, with RecurseIntoSubdirectories).</summary>
+    public FileSystemPath[] GetChildFiles(string mask, PathSearchFlags flags) =>
+      ExistsDirectory
+        ? Array.ConvertAll(System.IO.Directory.GetFiles(FullPath, mask,
+            (flags & PathSearchFlags.RecurseIntoSubdirectories) != 0 ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly), f => new FileSystemPath(f))
+        : Array.Empty<FileSystemPath>();
+
     /// <summary>The files and folders in this folder (and below it, with RecurseIntoSubdirectories), matching the mask (all for null), relative to it.</summary>
     public FileSystemPathEntry[] GetChildren(string? mask, PathSearchFlags flags) =>
       ExistsDirectory
@@ -134,6 +141,20 @@ namespace JetBrains.Util
     public void WriteAllBytes(byte[] bytes) => File.WriteAllBytes(FullPath, bytes);
 
     public byte[] ReadAllBytes() => File.ReadAllBytes(FullPath);
+
+    /// <summary>Reads the file through <paramref name="read"/>, closing it after.</summary>
+    public T ReadStream<T>(Func<Stream, T> read)
+    {
+      using var stream = File.OpenRead(FullPath);
+      return read(stream);
+    }
+
+    /// <summary>Copies the file to <paramref name="target"/>, making its folder; an existing target is not overwritten.</summary>
+    public void Copy(FileSystemPath target)
+    {
+      System.IO.Directory.CreateDirectory(target.Parent.FullPath);
+      File.Copy(FullPath, target.FullPath);
+    }
 
     public void WriteAllText(string text) => File.WriteAllText(FullPath, text);
 

@@ -17,7 +17,6 @@ using JetBrains.Application.UI.Help;
 using JetBrains.Application.UI.Options.OptionsDialog;
 using JetBrains.Common.Ide.Core.DocumentsMarkup;
 using JetBrains.DocumentManagers;
-using JetBrains.DPA.Core;
 using JetBrains.DPA.Ide.Core.Utlis;
 using JetBrains.IDE.StackTrace;
 using JetBrains.IDE.UI;

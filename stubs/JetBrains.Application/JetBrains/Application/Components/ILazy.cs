@@ -5,4 +5,7 @@ namespace JetBrains.Application.Components;
 public interface ILazy<out T>
 {
   T Value { get; }
+
+  /// <summary>The value, created on the caller's thread if it isn't yet.</summary>
+  T GetValueSync() => Value;
 }

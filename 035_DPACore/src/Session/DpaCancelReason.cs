@@ -10,5 +10,7 @@ namespace DPA.Core.Session
     NoVsRunConfigurationFound,
     DpaMode,
     RdCallFault,
+    UserHasCancelled,
+    Broken,
   }
 }

@@ -53,5 +53,11 @@ namespace JetBrains.Rider.Model
     public RdSignal<Unit> RunEtwService { get; }
 
     public RdSignal<Unit> ShowInsufficientResourceEtwNotification { get; }
+
+    /// <summary>The frontend's usage events, set once it has connected.</summary>
+    public RdProperty<DpaStatistics> Statistics { get; }
+
+    /// <summary>The frontend's soft-wrap icon for the stack trace views, when it sends one.</summary>
+    public RdProperty<IconModel> ToggleSoftWrapIcon { get; }
   }
 }

@@ -55,9 +55,9 @@ namespace JetBrains.DPA.Ide.Rider.Monitoring
       switch (runType)
       {
         case JetBrains.Rider.Model.RunType.Start:
-          return ExecutionType.Start;
+          return ExecutionType.Run;
         case JetBrains.Rider.Model.RunType.Profiling:
-          return ExecutionType.Profiling;
+          return ExecutionType.Profiler;
         default:
           throw new ArgumentOutOfRangeException(nameof(runType), runType, null);
       }

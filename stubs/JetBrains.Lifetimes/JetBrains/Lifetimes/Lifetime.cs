@@ -119,6 +119,8 @@ namespace JetBrains.Lifetimes
       return value;
     }
 
+    public T Bracket<T>(Func<T> opening, Action closing) => Bracket(opening, _ => closing());
+
     public bool TryBracket(Action opening, Action closing)
     {
       using var cookie = UsingExecuteIfAlive();

@@ -19,6 +19,10 @@ namespace BeatyBit.Armature
       return this;
     }
 
+    /// <summary>Argument rules, and plain values that the parameter of their type takes.</summary>
+    public FinalTuner UsingArguments(params object[] arguments) =>
+      UsingArguments(arguments.Select(a => a as ArgumentTuner ?? new ArgumentTuner(p => p.ParameterType.IsInstanceOfType(a)).UseValue(a)).ToArray());
+
     public void AsSingleton() => Registration.IsSingleton = true;
   }
 }

@@ -3,8 +3,13 @@ using JetBrains.Util;
 
 namespace JetBrains.DocumentModel;
 
-public readonly record struct DocumentRange(IDocument Document, int StartOffset, int EndOffset)
+public readonly record struct DocumentRange(IDocument Document, DocumentOffset StartOffset, DocumentOffset EndOffset)
 {
+  public DocumentRange(IDocument document, int startOffset, int endOffset)
+    : this(document, new DocumentOffset(document, startOffset), new DocumentOffset(document, endOffset))
+  {
+  }
+
   public DocumentRange(IDocument document, TextRange range) : this(document, range.StartOffset, range.EndOffset)
   {
   }

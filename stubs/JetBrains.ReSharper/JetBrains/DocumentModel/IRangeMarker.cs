@@ -8,6 +8,12 @@ public interface IRangeMarker
 
   DocumentRange DocumentRange { get; }
 
+  bool IsGreedyToLeft { get; set; }
+
+  bool IsGreedyToRight { get; set; }
+
+  bool ReallyGreedy { get; set; }
+
   // The stand-in's documents are not edited under their markers, so a marker stays valid.
   bool IsValid => true;
 }

@@ -12,4 +12,11 @@ public sealed class RangeMarker : IRangeMarker
   public IDocument Document => DocumentRange.Document;
 
   public DocumentRange DocumentRange { get; }
+
+  // Whether typing at an edge grows the range: the stand-in's documents are not edited under their markers.
+  public bool IsGreedyToLeft { get; set; }
+
+  public bool IsGreedyToRight { get; set; }
+
+  public bool ReallyGreedy { get; set; }
 }

@@ -1,5 +1,4 @@
-// Stands in for the IDE's project in a solution.
-// Stands in for the IDE's project in a solution; what a project does not say (its file, frameworks, analyzers, outputs) is empty.
+// Stands in for the IDE's project in a solution; what a project does not say (its file, frameworks, analyzers, references, outputs) is empty.
 using System;
 using System.Collections.Generic;
 using JetBrains.Util;
@@ -20,4 +19,9 @@ public interface IProject
   IEnumerable<ProjectAnalyzerReference> GetAnalyzerReferences(TargetFrameworkId targetFrameworkId) => Array.Empty<ProjectAnalyzerReference>();
 
   VirtualFileSystemPath? GetOutputFilePath(TargetFrameworkId targetFrameworkId) => null;
+
+  IEnumerable<Model2.References.IProjectToModuleReference> GetModuleReferences(TargetFrameworkId targetFrameworkId) => [];
+
+  /// <summary>The id that names the project across sessions.</summary>
+  string GetPersistentID() => Guid.ToString();
 }

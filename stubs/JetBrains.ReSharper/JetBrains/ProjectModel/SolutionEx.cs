@@ -14,6 +14,8 @@ public static class SolutionEx
 
   public static ICollection<IProject> GetAllProjects(this ISolution solution) => ((ComponentContainer)solution).GetComponents<IProject>().ToList();
 
+  public static SolutionLifetimes GetSolutionLifetimes(this ISolution solution) => new(((ComponentContainer)solution).Lifetime);
+
   public static bool IsValid(this ISolution solution) => ((ComponentContainer)solution).Lifetime.IsAlive;
 
   public static IEnumerable<ProjectTargetFramework> GetAllTargetFrameworks(this IProject project) => project.TargetFrameworkIds.Select(id => new ProjectTargetFramework(id));

@@ -8,4 +8,7 @@ public interface ITextControl
   IDocument Document { get; }
 
   TextControlCaret Caret { get; }
+
+  /// <summary>Lives while the editor is open: the stand-in's editors close with their host's lifetime.</summary>
+  Lifetimes.Lifetime Lifetime => Lifetimes.Lifetime.Eternal;
 }

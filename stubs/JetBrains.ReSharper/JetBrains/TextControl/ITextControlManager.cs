@@ -6,4 +6,7 @@ namespace JetBrains.TextControl;
 public interface ITextControlManager
 {
   IViewableSet<ITextControl> VisibleTextControls { get; }
+
+  /// <summary>All open editors: the stand-in opens only visible ones.</summary>
+  System.Collections.Generic.IEnumerable<ITextControl> TextControls => VisibleTextControls;
 }

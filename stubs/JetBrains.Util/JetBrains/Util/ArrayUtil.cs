@@ -11,6 +11,8 @@ public static class ArrayUtil
 
   public static T[] WhereNotNull<T>(IEnumerable<T?> items) where T : class => items.Where(i => i != null).ToArray()!;
 
+  public static bool StructuralEquals<T>(T[]? first, T[]? second) => ReferenceEquals(first, second) || first != null && second != null && first.SequenceEqual(second);
+
   public static T[] Flatten<T>(IEnumerable<IEnumerable<T>> items) => items.SelectMany(i => i).ToArray();
 
   public sealed class ArrayEqualityComparer<T> : IEqualityComparer<ImmutableArray<T>>

@@ -9,6 +9,10 @@ public readonly record struct TextRange(int StartOffset, int EndOffset)
   {
   }
 
+  public static readonly TextRange InvalidRange = new(-1, -1);
+
+  public bool ContainedIn(TextRange other) => other.StartOffset <= StartOffset && EndOffset <= other.EndOffset;
+
   public bool IsEmpty => StartOffset == EndOffset;
 
   public int Length => EndOffset - StartOffset;

@@ -29,4 +29,9 @@ public interface IShellLocks : IThreading
   void Queue(Lifetime lifetime, string name, Action action) => ExecuteOrQueue(lifetime, name, action);
 
   TimedActions TimedActions => new TimedActions();
+
+  // The host's thread plays the primary thread and holds the read lock.
+  bool IsOnMainThreadGuarded() => true;
+
+  bool IsReadAccessAllowed() => true;
 }

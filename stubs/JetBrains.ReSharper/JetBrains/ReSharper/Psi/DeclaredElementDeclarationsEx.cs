@@ -1,4 +1,4 @@
-// Stands in for the IDE's helper that gives a declared element's one declaration of a kind.
+// Stands in for the IDE's helpers that give a declared element's declarations: the one of a kind, those in a file.
 using System.Linq;
 using JetBrains.ReSharper.Psi.Tree;
 
@@ -8,4 +8,7 @@ public static class DeclaredElementDeclarationsEx
 {
   public static T? GetSingleDeclaration<T>(this IDeclaredElement element) where T : class, IDeclaration =>
     element.GetDeclarations().OfType<T>().SingleOrDefault();
+
+  public static System.Collections.Generic.IEnumerable<IDeclaration> GetDeclarationsIn(this IDeclaredElement element, IPsiSourceFile sourceFile) =>
+    element.GetDeclarations().Where(declaration => declaration.GetSourceFile() == sourceFile);
 }

@@ -5,5 +5,6 @@ namespace JetBrains.TextControl.Data;
 public enum AreaType
 {
   ALL,
-  EXACT_RANGE
+  EXACT_RANGE,
+  LINE
 }

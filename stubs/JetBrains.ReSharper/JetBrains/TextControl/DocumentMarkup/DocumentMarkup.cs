@@ -23,6 +23,8 @@ public class DocumentMarkup : IDocumentMarkup
     lock (myHighlighters) return myHighlighters.Where(h => h.Key == key).ToList();
   }
 
+  public IEnumerable<IHighlighter> GetHighlightersEnumerable(string key) => GetHighlighters(key);
+
   public IEnumerable<IHighlighter> GetHighlightersOver(TextRange range)
   {
     lock (myHighlighters)
@@ -32,9 +34,9 @@ public class DocumentMarkup : IDocumentMarkup
   public IDisposable BatchChangeCookie(string name) => new Batch();
 
   public IHighlighter AddHighlighterRegistered(string key, TextRange range, AreaType areaType, int? layer, string attributeId,
-    ErrorStripeAttributes? errorStripeAttributes, RichTextBlock? toolTip, IGutterMarkType? gutterMark, object userData)
+    ErrorStripeAttributes? errorStripeAttributes, IHighlighterTooltipProvider? toolTip, IGutterMarkType? gutterMark, object userData = null)
   {
-    var highlighter = new Highlighter(key, range, attributeId, toolTip, userData);
+    var highlighter = new Highlighter(key, range, attributeId, toolTip, userData) { Document = Document };
     lock (myHighlighters) myHighlighters.Add(highlighter);
     return highlighter;
   }

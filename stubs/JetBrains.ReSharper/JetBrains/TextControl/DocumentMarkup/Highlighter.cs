@@ -1,4 +1,4 @@
-// Stands in for the IDE's highlighter placed in a document's markup: its key, range, style id, tooltip and the data it carries.
+// Stands in for the IDE's highlighter placed in a document's markup: its key, range, style id, tooltip source and the data it carries.
 using JetBrains.UI.RichText;
 using JetBrains.Util;
 
@@ -6,9 +6,9 @@ namespace JetBrains.TextControl.DocumentMarkup;
 
 public sealed class Highlighter : IHighlighter
 {
-  private readonly RichTextBlock? myToolTip;
+  private readonly IHighlighterTooltipProvider? myToolTip;
 
-  public Highlighter(string key, TextRange range, string attributeId, RichTextBlock? toolTip, object userData)
+  public Highlighter(string key, TextRange range, string attributeId, IHighlighterTooltipProvider? toolTip, object userData)
   {
     Key = key;
     Range = range;
@@ -19,6 +19,8 @@ public sealed class Highlighter : IHighlighter
 
   public string Key { get; }
 
+  public DocumentModel.IDocument Document { get; init; } = null!;
+
   public TextRange Range { get; }
 
   public string AttributeId { get; }
@@ -27,7 +29,7 @@ public sealed class Highlighter : IHighlighter
 
   public IGutterMarkType GutterMarkType => null!;
 
-  public RichTextBlock TryGetTooltip(HighlighterTooltipKind where) => myToolTip!;
+  public RichTextBlock TryGetTooltip(HighlighterTooltipKind where) => myToolTip?.TryGetTooltip(this, where)!;
 
   public bool HasTooltip(HighlighterTooltipKind where) => myToolTip != null;
 }

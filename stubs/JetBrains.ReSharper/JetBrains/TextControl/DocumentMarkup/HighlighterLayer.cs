@@ -15,6 +15,8 @@ public readonly record struct HighlighterLayer(int Value)
 
   public const int CARET = 4000;
 
+  public const int IDE_TOP = 5000;
+
   public static implicit operator HighlighterLayer(int value) => new(value);
 
   public static implicit operator int(HighlighterLayer layer) => layer.Value;

@@ -14,7 +14,7 @@ public interface IDocumentMarkup
   IDisposable BatchChangeCookie(string name);
 
   IHighlighter AddHighlighterRegistered(string key, TextRange range, AreaType areaType, int? layer, string attributeId,
-    ErrorStripeAttributes? errorStripeAttributes, RichTextBlock? toolTip, IGutterMarkType? gutterMark, object userData);
+    ErrorStripeAttributes? errorStripeAttributes, IHighlighterTooltipProvider? toolTip, IGutterMarkType? gutterMark, object userData = null);
 
   void RemoveHighlighter(IHighlighter highlighter);
 
@@ -22,4 +22,7 @@ public interface IDocumentMarkup
   System.Collections.Generic.IEnumerable<IHighlighter> GetHighlightersOver(TextRange range);
 
   void RemoveHighlighters(string key);
+
+  /// <summary>The highlighters placed under the key.</summary>
+  System.Collections.Generic.IEnumerable<IHighlighter> GetHighlightersEnumerable(string key);
 }

@@ -19,4 +19,10 @@ public interface IHighlighter
 
   /// <summary>The key it was registered under; highlighters made outside a markup have none.</summary>
   string Key => string.Empty;
+
+  /// <summary>The document it is placed in; null for one made outside a markup.</summary>
+  DocumentModel.IDocument Document => null!;
+
+  /// <summary>Valid while its range still lies in its document's text.</summary>
+  bool IsValid => Document == null || Range.IsValid && Range.EndOffset <= DocumentModel.DocumentTextEx.GetText(Document).Length;
 }

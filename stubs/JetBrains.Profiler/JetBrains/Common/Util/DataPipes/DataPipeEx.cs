@@ -177,6 +177,8 @@ public static class DataPipeEx
   // Values already reach subscribers on the thread that sets them.
   public static IDataProvider<T> SwitchToMainThread<T>(this IDataProvider<T> source, bool sync) => source;
 
+  public static IDataProvider<T> SwitchToMainThread<T>(this IDataProvider<T> source) => source;
+
   public static IDataController<T> AsDataController<T>(this T value) => DataProviders.Create(value);
 
   public static IDataProvider<T> ToDataProvider<T>(this IReadonlyProperty<T> property, Lifetime lifetime)

@@ -7,4 +7,6 @@ public interface IDeclaration : ITreeNode
 
   /// <summary>The range of the declared name; the whole declaration where the tree doesn't tell.</summary>
   DocumentModel.DocumentRange GetNameRange() => this.GetDocumentRange();
+
+  DocumentModel.DocumentRange GetNameDocumentRange() => GetNameRange();
 }

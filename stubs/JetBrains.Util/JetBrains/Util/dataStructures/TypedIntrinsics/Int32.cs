@@ -11,6 +11,10 @@ public readonly record struct Int32<T>(int Value) : IComparable<Int32<T>>
 
   public static Int32<T> operator ++(Int32<T> x) => new(x.Value + 1);
 
+  public static Int32<T> operator -(Int32<T> x, Int32<T> y) => new(x.Value - y.Value);
+
+  public Int32<T> Plus1() => new(Value + 1);
+
   public static bool operator <(Int32<T> x, Int32<T> y) => x.Value < y.Value;
 
   public static bool operator >(Int32<T> x, Int32<T> y) => x.Value > y.Value;

@@ -18,7 +18,6 @@ using JetBrains.DPA.Ide.Rider.Assembler;
 using JetBrains.Lifetimes;
 using JetBrains.Platform.RdFramework.Util;
 using JetBrains.ProjectModel;
-using JetBrains.ProjectModel.Model2.Assemblies.Interfaces;
 using JetBrains.ProjectModel.Tasks;
 using JetBrains.ReSharper.Feature.Services.Protocol;
 using JetBrains.Rider.Model;
@@ -116,7 +115,7 @@ namespace JetBrains.DPA.Ide.Rider.SolutionComponents
               var ideDotTraceViewerApi =
                 await mySolution.TryGetComponentAsync<IDotTraceViewerApi>();
 
-              return new FrontendControllerScope(scopeLifetime, ExternalProcessKind.JetBrains_DPA_Overview_Run,
+              return new FrontendControllerScope(scopeLifetime, ExternalProcessKind.Rider,
                 new MainThreadLifetime(anyLifetime), scheduler, mySolutionScopeComponent, frontendControllerComponents,
                 new RiderFrontendControllerScopeConfigurator(
                   dpaRiderProcessControlFlowModelExtContainer.ProcessControlFlow, enabledTraceCategories),

@@ -12,6 +12,12 @@ public static class SolutionEx
 
   public static T? TryGetComponent<T>(this ISolution solution) where T : class => (solution as IComponentContainer)?.TryGetComponent<T>();
 
+  public static System.Threading.Tasks.Task<T> GetComponentAsync<T>(this ISolution solution) where T : class =>
+    System.Threading.Tasks.Task.FromResult(solution.GetComponent<T>());
+
+  public static System.Threading.Tasks.Task<T?> TryGetComponentAsync<T>(this ISolution solution) where T : class =>
+    System.Threading.Tasks.Task.FromResult(solution.TryGetComponent<T>());
+
   public static ICollection<IProject> GetAllProjects(this ISolution solution) => ((ComponentContainer)solution).GetComponents<IProject>().ToList();
 
   public static SolutionLifetimes GetSolutionLifetimes(this ISolution solution) => new(((ComponentContainer)solution).Lifetime);

@@ -2,7 +2,6 @@ using System;
 using JetBrains.Annotations;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Client;
-using Mono.Debugging.Client.Exceptions;
 using Mono.Debugging.Client.Values;
 using Mono.Debugging.Soft.Values.ValueRoles;
 

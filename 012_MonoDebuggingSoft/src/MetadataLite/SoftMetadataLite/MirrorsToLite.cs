@@ -8,7 +8,7 @@ namespace Mono.Debugging.Soft.MetadataLite.SoftMetadataLite
   /// </summary>
   public static class MirrorsToLite
   {
-    public static IMetadataTypeLite ToLite(TypeMirror type) => type == null ? null : new SoftMetadataTypeLite(type);
+    public static IMetadataTypeLite ToLite(this TypeMirror type) => type == null ? null : new SoftMetadataTypeLite(type);
 
     public static IMetadataMethodLite ToLite(MethodMirror method) => method == null ? null : new SoftMetadataMethodMirrorLite(method);
 

@@ -4,7 +4,6 @@ using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.MetadataLite.API;
-using Mono.Debugging.MetadataLite.Type;
 using Mono.Debugging.Soft.MetadataLite.SoftMetadataLite;
 using Mono.Debugging.Soft.Utils;
 using Mono.Debugging.TypeSystem;
@@ -36,7 +35,7 @@ namespace Mono.Debugging.Soft.Values.ValueRoles
     public override int[] BaseIndices => ArrayValue().GetLowerBounds();
     public override IMetadataTypeLite ElementType => ArrayValue().Type.GetElementType().ToLite();
 
-    public override Value GetElement(params int[] indices) => ArrayValue()[indices];
+    public override Value GetElement(params int[] indices) => ArrayValue().GetElement(indices);
 
     public override void SetElement(Value newElementValue, params int[] indices)
     {
@@ -48,7 +47,7 @@ namespace Mono.Debugging.Soft.Values.ValueRoles
         newElementValue = newElementValue.BoxIfNeeded(frame, (SoftDebuggerSession)frame.DebuggerSession);
       }
 
-      ArrayValue()[indices] = newElementValue;
+      ArrayValue().SetElement(indices, newElementValue);
     }
   }
 }

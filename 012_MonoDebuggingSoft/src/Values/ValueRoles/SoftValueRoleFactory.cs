@@ -6,6 +6,7 @@ using Mono.Debugging.Backend.Values;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed;
+using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.Soft.TypeSystem;
@@ -80,7 +81,7 @@ namespace Mono.Debugging.Soft.Values.ValueRoles
           {
             var stackFrame = value.OriginatingFrame;
             var elementType = primitive.Type.GetElementType();
-            var valueReference = new SimpleValueReference<Value>(new PrimitiveValue(fixedArrayFromPrimitive.GetValue(0), elementType), stackFrame, this);
+            var valueReference = new SimpleValueReference<Value>(new PrimitiveValue(elementType.VirtualMachine, fixedArrayFromPrimitive.GetValue(0)), stackFrame, this);
             var reifiedTypeFromElement = TypeUniverse.GetReifiedType(elementType);
             return new SoftPrimitiveValueRole(valueReference, reifiedTypeFromElement, options, this);
           }

@@ -68,5 +68,6 @@ namespace Mono.Debugging.Client.Values.Render
 		HasRealException = 0b10000000000000000000000000000,
 		/// <summary>An evaluation error the debugger made up, with no exception object behind it.</summary>
 		IsGeneratedException = 0b100000000000000000000000000000,
+		CanSetValue = 0b1000000000000000000000000000000,
 	}
 }

@@ -25,5 +25,6 @@ namespace Mono.Debugging.Client.Values.Render
 		TypeVariable,
 		TypeVariableGroup,
 		DelegateCapturedVariables,
+		Method,
 	}
 }

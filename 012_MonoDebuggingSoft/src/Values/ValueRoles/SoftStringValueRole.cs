@@ -1,0 +1,40 @@
+using Mono.Debugger.Soft;
+using Mono.Debugging.Backend.Values.ValueReferences;
+using Mono.Debugging.Backend.Values.ValueRoles;
+using Mono.Debugging.Client.Values.Render;
+using Mono.Debugging.TypeSystem;
+
+namespace Mono.Debugging.Soft.Values.ValueRoles
+{
+  /// <summary>A string mirror: its text is read from the runtime; as an object it is the string object itself.</summary>
+  public class SoftStringValueRole : IStringValueRole, IMutableToObjectValueRole<Value>
+  {
+    private readonly IValueRoleFactory<Value> myRoleFactory;
+
+    public SoftStringValueRole(IValueReference<Value> valueReference, IReifiedType reifiedType, IValueFetchOptions creationOptions,
+      IValueRoleFactory<Value> roleFactory)
+    {
+      ValueReference = valueReference;
+      ReifiedType = reifiedType;
+      CreationOptions = creationOptions;
+      myRoleFactory = roleFactory;
+    }
+
+    public IReifiedType ReifiedType { get; }
+
+    public IValueReference<Value> ValueReference { get; }
+
+    public IValueFetchOptions CreationOptions { get; }
+
+    public string GetString() => ((StringMirror) ValueReference.GetValue(CreationOptions)).Value;
+
+    public string GetSubstring(int startOffset, int length) => GetString()?.Substring(startOffset, length);
+
+    public int Length => GetString().Length;
+
+    public IObjectValueRole<Value> ToObject() =>
+      myRoleFactory.CreateObjectRole(ValueReference, (IReifiedType<Value>) ReifiedType, CreationOptions, false);
+
+    IObjectValueRole IMutableToObjectValueRole.ToObject() => ToObject();
+  }
+}

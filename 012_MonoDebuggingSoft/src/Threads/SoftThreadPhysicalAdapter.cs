@@ -1,11 +1,13 @@
+using System.Collections.Generic;
+using System.Linq;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Backend.Values.ValueReferences;
 
 namespace Mono.Debugging.Soft.Threads
 {
-  /// <summary>A Mono runtime thread's id and name as the runtime reports them.</summary>
-  public class SoftThreadPhysicalAdapter : IThreadPhysicalAdapter
+  /// <summary>A Mono runtime thread's id, name and managed frames as the runtime reports them.</summary>
+  public class SoftThreadPhysicalAdapter : IThreadPhysicalAdapter, IFrameEnumerator<StackFrame>
   {
     private readonly ThreadMirror myThread;
 
@@ -22,5 +24,9 @@ namespace Mono.Debugging.Soft.Threads
     public bool HasActiveException => false;
 
     public IValueReference GetActiveExceptionReference() => null;
+
+    public IReadOnlyList<StackFrame> EnumerateFrames() => myThread.GetFramesDirectly();
+
+    public StackFrame GetTopFrame() => EnumerateFrames().FirstOrDefault();
   }
 }

@@ -1,6 +1,6 @@
-using System;
 using Mono.Debugger.Soft;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client.CallStacks;
 
@@ -12,8 +12,10 @@ namespace Mono.Debugging.Soft.Threads
   {
     public IThreadPhysicalAdapter CreatePhysicalAdapter(IThread<ThreadMirror> thread) => new SoftThreadPhysicalAdapter(thread.Thread);
 
-    /// <summary>The call stack is the core's frame services over this engine's frame providers, which are not built yet.</summary>
-    public ICallStack CreateCallStack(IThread<ThreadMirror> thread) =>
-      throw new NotSupportedException("Call stacks wait for the core's CallStack and this engine's frame providers");
+    [Injected] public SoftDebuggerSession Session { get; protected internal set; }
+
+    [Injected] public IStackFrameServicesFacade<StackFrame> FrameServicesFacade { get; protected internal set; }
+
+    public ICallStack CreateCallStack(IThread<ThreadMirror> thread) => new CallStack<ThreadMirror, StackFrame>(thread, Session, FrameServicesFacade);
   }
 }

@@ -8,8 +8,6 @@ using JetBrains.Util;
 using JetBrains.Lifetimes;
 using Debugger.Common;
 using Debugger.Common.Ranges;
-using Debugger.Common.Types;
-using Debugger.Common.Values;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Backend.CallStacks.Async;
@@ -20,7 +18,6 @@ using Mono.Debugging.Soft.CallStacks.Async;
 using Mono.Debugging.Soft.Utils;
 using Mono.Debugging.Soft.MetadataLite;
 using Mono.Debugging.Client;
-using Mono.Debugging.Extensions;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.MetadataLite.API.Formatting;
 using Debugger.Common.ManagedSymbols;
@@ -28,7 +25,6 @@ using Debugger.Common.Utils;
 using Mono.Debugging.Backend;
 using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.Utils;
-using IServiceContainer = Mono.Debugging.Autofac.IServiceContainer;
 
 namespace Mono.Debugging.Soft.CallStacks
 {
@@ -49,7 +45,7 @@ namespace Mono.Debugging.Soft.CallStacks
     /// Invariant: methodmirror is not null.
     /// </summary>
     private static string GetMethodNameInMonoRuntimeStyle(MethodMirror methodMirror) => 
-      MetadataMethodTypeLiteFormattingEx.FormatMonoCLR(SoftMetadataLite.MirrorsToLite.ToLite(methodMirror));
+      MetadataMethodTypeLiteFormattingEx.FormatMonoCLR(MetadataLite.SoftMetadataLite.MirrorsToLite.ToLite(methodMirror));
   }
 
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
@@ -154,13 +150,10 @@ namespace Mono.Debugging.Soft.CallStacks
 
       // Lines, columns and document URL come from the symbol sequence point, and the checksum
       // comes from its document, not from the runtime's own location.
-      var location = new Location(frame.VirtualMachine, frame.Method, -1, frame.ILOffset,
-                                  symbolUrl,
-                                  currentSequencePoint.StartLine, currentSequencePoint.StartColumn,
-                                  currentSequencePoint.EndLine, currentSequencePoint.EndColumn,
-                                  currentSequencePoint.Document.Checksum);
-
-      frame.Location = location;
+      frame.SetLocation(symbolUrl.OriginUrl,
+                        currentSequencePoint.StartLine, currentSequencePoint.StartColumn,
+                        currentSequencePoint.EndLine, currentSequencePoint.EndColumn,
+                        currentSequencePoint.Document.Checksum);
     }
 
     [CanBeNull]

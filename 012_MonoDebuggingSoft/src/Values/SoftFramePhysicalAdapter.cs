@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Debugger.Common;
 using JetBrains.Annotations;
-using JetBrains.Debugger.Model.Plugins.Explicit;
 using JetBrains.Diagnostics;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Metadata.Reader.Impl.CustomDebugInformation;

@@ -19,6 +19,9 @@ namespace Mono.Debugging.Client
   {
     Lifetime Lifetime { get; }
 
+    /// <summary>Whether the session debugs native code beside managed code; sessions of one kind of code don't.</summary>
+    bool IsMixedMode => false;
+
     DebuggerSessionOptions Options { get; }
 
     /// <summary>The session's evaluation options, the ones of <see cref="Options"/>.</summary>

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Debugger.Common;
-using Debugger.Common.ManagedSymbols.UnmangedSymbols;
 using Debugger.Common.Utils;
 using JetBrains.Annotations;
-using JetBrains.Debugger.Model.Plugins.Explicit;
 using JetBrains.Diagnostics;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
@@ -24,6 +22,7 @@ using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.Soft.MetadataLite.SoftMetadataLite;
 using Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo;
 using Mono.Debugging.Soft.Utils;
+using Mono.Debugging.TypeSystem;
 using Mono.Debugging.Utils;
 
 namespace Mono.Debugging.Soft.Values.ValueRoles

@@ -1,4 +1,6 @@
+using System.Linq;
 using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Backend.Values;
 using Mono.Debugging.Client.Threads;
 
 namespace Mono.Debugging.Client.CallStacks
@@ -13,5 +15,16 @@ namespace Mono.Debugging.Client.CallStacks
     /// <summary>Evaluates with the session's evaluation options.</summary>
     public static Values.IValue EvaluateExpression(this IStackFrame frame, string expression) =>
       frame.EvaluateExpression(expression, frame.DebuggerSession.EvaluationOptions);
+  
+    /// <summary>The frame's pinned locals as "name = value" beside the frame; null when its method has none pinned.</summary>
+    public static string GetFrameExtraPresentation<TValue>(this IStackFrame frame, PrioritizedMembersManager manager,
+      IValueServicesFacade<TValue> valueServices) where TValue : class
+    {
+      var method = ((IStackFrameInternal) frame).PhysicalAdapter.Method;
+      if (manager == null || method == null || !manager.FrameHasPinnedItems(method)) return null;
+      var options = frame.DebuggerSession.EvaluationOptions;
+      return string.Join(", ", frame.GetLocalVariables2(options).Where(local => manager.IsLocalPinned(method, local.SimpleName))
+        .Select(local => local.SimpleName + " = " + string.Concat(local.GetValuePresentation(options).Value.Select(part => part.Value))));
+    }
   }
 }

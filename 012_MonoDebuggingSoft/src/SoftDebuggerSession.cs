@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Debugger.Common;
 using Debugger.Common.ManagedSymbols;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
@@ -16,6 +17,12 @@ using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.Tools;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Soft.TypeLoadHelp;
+using Mono.Debugging.Soft.Breakpoints;
+using Mono.Debugging.Soft.RuntimeEvents;
+using Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo;
+using Mono.Debugging.Soft.Steppers;
+using Mono.Debugging.Client.CallStacks;
+using Debugger.Common.ManagedSymbols;
 
 namespace Mono.Debugging.Soft
 {
@@ -44,9 +51,60 @@ namespace Mono.Debugging.Soft
 
     [Injected] public IMetadataStorage<ModuleMirror> MetadataStorage { get; set; }
 
-    [Injected] public IModulesExternalSymbolsProvider ModulesExternalSymbolsProvider { get; set; }
-
     [Injected] public IDebugDataProvider DebugDataProvider { get; set; }
+
+    /// <summary>The core's domains manager as this engine's, with the runtime's mirrors.</summary>
+    public new SoftDebuggerAppDomainsManager AppDomainsManager => (SoftDebuggerAppDomainsManager) base.AppDomainsManager;
+
+    [Injected] public SoftDebuggerBreakpointsManager BreakpointsManager { get; set; }
+
+    [Injected] public SoftRuntimeEventsManager SoftRuntimeEventsManager { get; set; }
+
+    [Injected] public SoftAssemblyEventsProcessor AssemblyEventsProcessor { get; set; }
+
+    [Injected] public SoftStepper Stepper { get; set; }
+
+    /// <summary>Stops on exceptions that nothing catches; null until <see cref="Connect"/>.</summary>
+    public ExceptionEventRequest UnhandledExceptionRequest { get; private set; }
+
+    /// <summary>The exception each stopped thread (by its debugger id) stopped on.</summary>
+    public Dictionary<long, ObjectMirror> ActiveExceptionsByThread { get; } = new Dictionary<long, ObjectMirror>();
+
+    /// <summary>The IL offset the last set-next-statement moved to, until the next break event reads it.</summary>
+    public int? LastSetNextStatementIlOffset { get; set; }
+
+    private StepEventRequest myStepRequest;
+
+    /// <summary>Lets the thread run until the runtime ends a step of the given depth and size.</summary>
+    public void Step(StepDepth depth, StepSize size, ThreadMirror thread)
+    {
+      DisableStepRequestIfNeeded();
+      myStepRequest = VirtualMachine.CreateStepRequest(thread);
+      myStepRequest.Depth = depth;
+      myStepRequest.Size = size;
+      myStepRequest.Enable();
+      ThreadsManager.ContinueWithTimeStamp();
+    }
+
+    /// <summary>Ends the pending step, if any, and hands it back.</summary>
+    public StepEventRequest DisableStepRequestIfNeeded()
+    {
+      var request = myStepRequest;
+      myStepRequest = null;
+      request?.Disable();
+      return request;
+    }
+
+    /// <summary>Whether the top frame's source file is found on this machine.</summary>
+    public bool CheckCurrentLocationExists(ICallStack callStack) =>
+      callStack.TopFrame is Mono.Debugging.Backend.CallStacks.IStackFrame<StackFrame> top && System.IO.File.Exists(top.Frame.FileName);
+
+    /// <summary>The module symbols' sequence point at the frame's IL offset; null when the symbols have none.</summary>
+    public IManagedSequencePoint GetManagedSequencePoint(StackFrame frame, SoftDebuggerModuleInfo moduleInfo) =>
+      moduleInfo.Symbols.GetMethod((uint) frame.Method.MetadataToken, (SymbolsSourceType) 65)?.SequencePoints
+        .Where(point => point.Offset <= frame.ILOffset).OrderBy(point => point.Offset).LastOrDefault();
+
+    public bool IsUserAssembly(AssemblyMirror assembly) => AssemblyFilters == null || AssemblyFilters.Contains(assembly);
 
     /// <summary>Stops on exceptions that code catches; off until a catchpoint asks for it. Null until <see cref="Connect"/>.</summary>
     public ExceptionEventRequest HandledExceptionRequest { get; private set; }
@@ -94,14 +152,7 @@ namespace Mono.Debugging.Soft
     }
 
     /// <summary>Steps the active thread over one source line and lets the runtime run to it.</summary>
-    public override void StepLine()
-    {
-      var request = VirtualMachine.CreateStepRequest(ThreadsManager.ActiveThread.Thread);
-      request.Depth = StepDepth.Over;
-      request.Size = StepSize.Line;
-      request.Enable();
-      ThreadsManager.ContinueWithTimeStamp();
-    }
+    public override void StepLine() => Step(StepDepth.Over, StepSize.Line, ThreadsManager.ActiveThread.Thread);
 
     /// <summary>Moves the active thread's top frame to the code location nearest the IL offset.</summary>
     public override int SetNextStatement(int ilOffset, bool checkOnly)
@@ -124,6 +175,7 @@ namespace Mono.Debugging.Soft
       VirtualMachine = VirtualMachineManager.ConnectInternal(socket, null, endPoint, null);
       TypeLoadManager = new SoftDebuggerTypeLoadManager(VirtualMachine);
       HandledExceptionRequest = VirtualMachine.CreateExceptionRequest(null, true, false);
+      UnhandledExceptionRequest = VirtualMachine.CreateExceptionRequest(null, false, true);
       Logger.Info($"Connected to {VirtualMachine.Version.VMVersion}, protocol {VirtualMachine.Version.MajorVersion}.{VirtualMachine.Version.MinorVersion}");
       Lifetime.OnTermination(() =>
       {

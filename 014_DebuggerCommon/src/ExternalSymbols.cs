@@ -19,6 +19,7 @@ namespace Debugger.Common
     NormalizedType = 1 << 7,
     NuGetOrg = 1 << 8,
     VendorProvidedSymbols = 1 << 9,
+    Index = 1 << 10,
     DecompiledSourcesEnabled = Decompiled | LocalCacheDecompiledSources | IdeCacheDecompiledSources,
   }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using JetBrains.Util;
 using Debugger.Common;
 using Debugger.Common.ManagedSymbols;
+using Debugger.Common.PathResolution;
 using Debugger.Common.Utils;
 using JetBrains.Annotations;
 using JetBrains.Diagnostics;
@@ -125,7 +126,7 @@ namespace Mono.Debugging.Soft.Breakpoints
 
     public void BindBreakEventsForType(TypeMirror type)
     {
-      ISymbolUrl[] typeSources = null;
+      string[] typeSources = null;
       BindBreakEventsForType(type, type.Module, breakEvents =>
       {
         return breakEvents
@@ -140,7 +141,7 @@ namespace Mono.Debugging.Soft.Breakpoints
                 // name applies to each closed instantiation as it loads.
                 return catchpoint.ExceptionName == type.TryGetGenericTypeDefinition().FullName;
               case LineBreakpoint lineBreakpoint:
-                if (info.Status == BreakEventStatus.BindSucceeded)
+                if (info.Status == BreakEventStatus.Bound)
                 {
                   // Once breakpoint is bound to the current type's module, we don't want to bind it again for this type 
                   // because we have sequence point class type restrictions for Mono.
@@ -152,7 +153,7 @@ namespace Mono.Debugging.Soft.Breakpoints
                 // breakpoints are checked.
                 if (typeSources == null)
                   typeSources = type.GetSourceFiles(true).ToArray();
-                return typeSources.ContainsMatched(lineBreakpoint.FileName);
+                return typeSources.Any(lineBreakpoint.FileName.Match);
               case MethodBreakpoint method:
                 return method.ClrTypeName == type.TryGetGenericTypeDefinition().FullName;
             }
@@ -182,7 +183,7 @@ namespace Mono.Debugging.Soft.Breakpoints
               case Catchpoint _:
                 return false;
               case LineBreakpoint lineBreakpoint:
-                if (info.Status == BreakEventStatus.BindSucceeded)
+                if (info.Status == BreakEventStatus.Bound)
                 {
                   // Once breakpoint is bound to the current module, we don't want to bind it again for this module.
                   if (info.BindingBreakEvents.Any((e => e.ModuleEquals(module))))
@@ -407,7 +408,7 @@ namespace Mono.Debugging.Soft.Breakpoints
       IReadOnlyList<IManagedSymbolDocument> matchedSymbolDocuments,
       IModuleInfo<ModuleMirror> moduleInfo)
     {
-      return TypeMirrorUtil.GetOpenTypeMethods(myAppDomainsManager, matchedSymbolDocuments, moduleInfo, isInternal: true, mirror => true, Logger);
+      return TypeMirrorUtil.GetOpenTypeMethods(myAppDomainsManager, matchedSymbolDocuments, moduleInfo, shouldUpdateTypes: true, mirror => true, Logger);
     }
 
     private IEnumerable<MethodMirror> GetOpenTypeMirrors([CanBeNull] MethodMirror methodMirror)

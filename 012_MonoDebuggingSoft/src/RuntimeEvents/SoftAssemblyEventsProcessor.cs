@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using Debugger.Common.RD;
 using JetBrains.Annotations;
 using JetBrains.Collections.Synchronized;
 using JetBrains.Core;

@@ -12,7 +12,6 @@ using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
-using Mono.Debugging.Client.Debugging;
 using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Soft.Breakpoints;

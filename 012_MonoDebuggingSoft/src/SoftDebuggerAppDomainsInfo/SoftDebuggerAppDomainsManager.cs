@@ -56,6 +56,8 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
     [NotNull]
     public IEnumerable<SoftDebuggerAppDomainInfo> GetAllAppDomains() => this.GetAllObjectsInfo();
 
+    public bool RemoveAssemblyInfo([NotNull] AssemblyMirror assembly) => this.TryGetAppDomainInfo(assembly.Domain)?.RemoveAssemblyInfo(assembly) ?? false;
+
     public bool RemoveAppDomianInfo([NotNull] AppDomainMirror appDomain) => this.RemoveObjectInfo(appDomain);
 
     IAssemblyInfo<AssemblyMirror, ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetOrCreateAssemblyInfo(AssemblyMirror assembly) => (IAssemblyInfo<AssemblyMirror, ModuleMirror>) this.GetOrCreateAssemblyInfo(assembly);

@@ -122,7 +122,7 @@ namespace Mono.Debugging.Soft.Utils
 
 		[NotNull]
 		public static List<TypeMirror> GetOpenTypes ([NotNull] this SoftDebuggerAppDomainsInfo.SoftDebuggerAppDomainsManager manager,
-            IModuleInfo<ModuleMirror> moduleInfo, IManagedSymbolUrl path, bool shouldUpdateTypes)
+            IModuleInfo<ModuleMirror> moduleInfo, ISymbolUrl path, bool shouldUpdateTypes)
         {
             if (!(moduleInfo is SoftDebuggerAppDomainsInfo.SoftDebuggerModuleInfo softModuleInfo))
                 throw new ArgumentException(nameof(moduleInfo));
@@ -141,7 +141,7 @@ namespace Mono.Debugging.Soft.Utils
                 {
                     // Types are only kept if one of their source files matches the path, since the
                     // per-path type list may hold types from other files.
-                    if (type.GetSourceFiles(true).Any(path.MatchIgnoreModules))
+                    if (type.GetSourceFiles(true).Any(path.Match))
                         list1.Add(Mono.Debugging.Soft.TypeMirrorUtil.GetGenericTypeDefinitionSafe(type));
                 }
 
@@ -155,7 +155,7 @@ namespace Mono.Debugging.Soft.Utils
                 var existingTypes = new HashSet<string>();
                 foreach (TypeMirror type in softModuleInfo.GetTypes(path))
                 {
-                    if (!type.GetSourceFiles(true).Any(path.MatchIgnoreModules))
+                    if (!type.GetSourceFiles(true).Any(path.Match))
                         continue;
 
                     var typeForList = type;
@@ -197,7 +197,7 @@ namespace Mono.Debugging.Soft.Utils
 			// ToList fixes the filtered types before methods are expanded, so the source-file
 			// check runs once per type.
 			return GetTypes(manager, managedSymbolUrl, shouldUpdateTypes)
-				.Where (x => x.GetSourceFiles (true).Any (managedSymbolUrl.MatchIgnoreModules))
+				.Where (x => x.GetSourceFiles (true).Any (managedSymbolUrl.Match))
 				.ToList()
 				.SelectMany (tm => tm.GetMethods ());
         }
@@ -266,11 +266,11 @@ namespace Mono.Debugging.Soft.Utils
 					continue;
 				}
                 
-				foreach (ISymbolUrl path in hit.GetSourceFiles ()) {
+				foreach (string path in hit.GetSourceFiles ()) {
 					// Closed generic instantiations are found by reloading every type from the
 					// definition's source files and keeping those whose generic definition is this
 					// hit.
-					foreach (var t in VirtualMachineUtil.ForceGetTypesForSourceFile (manager.Session.VirtualMachine, path.ShortName)) {
+					foreach (var t in VirtualMachineUtil.ForceGetTypesForSourceFile (manager.Session.VirtualMachine, ShortName.Create (path))) {
 						if (Mono.Debugging.Soft.TypeMirrorUtil.GetGenericTypeDefinitionSafe (t) == hit) {
 							res.Add (t);
 						}
@@ -294,7 +294,7 @@ namespace Mono.Debugging.Soft.Utils
 					.SelectMany (domain => domain.AppDomain.GetAssemblies (false));
 				if (mvid != Guid.Empty)
 					assemblies = assemblies.Where (asm => asm.ManifestModule.ModuleVersionId == mvid);
-				types = CollectionUtil.SelectNotNull (assemblies, x => x.GetType (name, false, ignoreCase)).ToList ();
+				types = assemblies.SelectNotNull (x => x.GetType (name, false, ignoreCase)).ToList ();
 			}
 			return types;
 		}

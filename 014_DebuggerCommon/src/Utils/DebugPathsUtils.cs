@@ -9,6 +9,9 @@ namespace Debugger.Common.Utils
   /// </summary>
   public static class DebugPathsUtils
   {
+    /// <summary>The test a symbol document's url passes to be the user's path (their names match from the end).</summary>
+    public static Func<Debugger.Common.PathResolution.ISymbolUrl, bool> GetPathSymbolManager(Debugger.Common.PathResolution.IUserDebugPath path) => path.Match;
+
     private static readonly char[] ourSeparators = { '/', '\\' };
 
     /// <summary>

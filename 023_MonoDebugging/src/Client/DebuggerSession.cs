@@ -53,6 +53,8 @@ namespace Mono.Debugging.Client
 
     [Injected] public IBackendModulesManager BackendModulesManager { get; set; }
 
+    [Injected] public Mono.Debugging.ModuleSymbols.External.IModulesExternalSymbolsProvider ModulesExternalSymbolsProvider { get; set; }
+
     [Injected] public IManagedSymbolReaderFactory SymbolReaderFactory { get; set; }
 
     [Injected] public IPathResolutionManager PathResolutionManager { get; set; }

@@ -32,6 +32,8 @@ namespace Mono.Debugging.Client
 
     IAppDomainsManager AppDomainsManager { get; }
 
+    Mono.Debugging.ModuleSymbols.External.IModulesExternalSymbolsProvider ModulesExternalSymbolsProvider { get; }
+
     Mono.Debugging.Tools.IOperationsController OperationsController { get; }
 
     /// <summary>Keeps the last immediate-window result.</summary>

@@ -208,6 +208,8 @@ namespace Mono.Debugging.ModuleSymbols
       return this.GetReader(symbolsSourceType)?.GetDocument(userPath, symbolsSourceType, ignoreRestrictions);
     }
 
+    public IReadOnlyList<IManagedSymbolDocument> GetDocuments() => GetDocuments(SymbolsSourceType.Default);
+
     public IReadOnlyList<IManagedSymbolDocument> GetDocuments(
       SymbolsSourceType symbolsType,
       bool ignoreRestrictions = false)

@@ -120,6 +120,9 @@ namespace Mono.Debugging.Client.Breakpoints
         }
     }
 
+    /// <summary>Binds the given break events in a type that was loaded.</summary>
+    public void BindBreakEventsForType(TType type, TModule module, IEnumerable<BreakEvent> breakEvents) => BindBreakEventsForType(type, module, _ => breakEvents);
+
     /// <summary>Drops the line breakpoints' bindings in the module and binds them again (its symbols changed).</summary>
     public void RebindBreakpointsForModule(TModule module)
     {

@@ -14,5 +14,7 @@ namespace Mono.Debugging.Client.CallStacks
 
     /// <summary>Null when the thread has no frames.</summary>
     IStackFrame TopFrame { get; }
+
+    int FrameCount => Frames.Count;
   }
 }

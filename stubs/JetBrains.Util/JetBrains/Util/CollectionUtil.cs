@@ -25,6 +25,12 @@ namespace JetBrains.Util
 
     public static T[] AsArray<T>(this IEnumerable<T> items) => items as T[] ?? System.Linq.Enumerable.ToArray(items);
 
+    public static void RemoveRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+    {
+      foreach (var item in items)
+        collection.Remove(item);
+    }
+
     public static IReadOnlyList<T> ToIReadOnlyList<T>(this IEnumerable<T> items) => System.Linq.Enumerable.ToList(items);
   }
 }

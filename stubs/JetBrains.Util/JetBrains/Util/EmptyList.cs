@@ -12,5 +12,6 @@ namespace JetBrains.Util
     public static IList<T> InstanceList { get; } = Array.Empty<T>();
     public static IReadOnlyList<T> ReadOnly => Instance;
     public static IReadOnlyCollection<T> Collection => Instance;
+    public static IEnumerable<T> Enumerable => Instance;
   }
 }

@@ -1,4 +1,4 @@
-// Addition to the soft debugger client library's VirtualMachine: its threads asked for with a blocking request, as Debian's build hands the threads reply to a delegate's BeginInvoke, which .NET doesn't run; the wait for events bounded by a lifetime.
+// Addition to the soft debugger client library's VirtualMachine: its threads asked for with a blocking request, as Debian's build hands the threads reply to a delegate's BeginInvoke, which .NET doesn't run; the wait for events bounded by a lifetime; whether an event set left the runtime suspended.
 using System;
 using System.Collections.Generic;
 using JetBrains.Lifetimes;
@@ -19,6 +19,14 @@ namespace Mono.Debugger.Soft
         threads[i] = (ThreadMirror) getThread.Invoke(vm, new object[] { reply.ReadId() });
       return threads;
     }
+
+    /// <summary>
+    /// Whether the runtime waits to be resumed after the event set: it does when the set's suspend policy says so, and
+    /// at its start event, whose policy a runtime with an incorrect start policy reports as none.
+    /// </summary>
+    public static bool ShouldResume(this VirtualMachine vm, EventSet set) =>
+      set.SuspendPolicy != SuspendPolicy.None || set.Events[0] is VMStartEvent &&
+      !Mono.Debugger.Soft.VirtualMachineVersionEx.VM_STARTUP_EVENT_HasCorrectSuspendPolicy(vm.Version);
 
     /// <summary>
     /// The next event set, waiting at most <paramref name="timeout"/> ms (null when none came; a negative timeout waits on)

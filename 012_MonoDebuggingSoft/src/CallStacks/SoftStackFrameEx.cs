@@ -14,6 +14,8 @@ namespace Mono.Debugging.Soft.CallStacks
   {
     public static StackFrame GetSoftFrame(this Client.CallStacks.IStackFrame frame) => ((Backend.CallStacks.IStackFrame<StackFrame>) frame).Frame;
 
+    public static AppDomainMirror GetSoftAppDomain(this Client.CallStacks.IStackFrame frame) => frame.GetSoftFrame().Domain;
+
     public static MethodMirror GetMethodMirror(this Backend.CallStacks.IStackFrame<StackFrame> frame) => frame.Frame.Method;
 
     /// <summary>The frame's method, file and span; without the end position only its start is given.</summary>

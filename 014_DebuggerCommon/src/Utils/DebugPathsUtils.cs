@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Debugger.Common.PathResolution;
 using JetBrains.Util;
 
 namespace Debugger.Common.Utils
@@ -9,6 +10,9 @@ namespace Debugger.Common.Utils
   /// </summary>
   public static class DebugPathsUtils
   {
+    /// <summary>The test a symbol document's url passes to be the user's path (their names match from the end).</summary>
+    public static Func<Debugger.Common.PathResolution.ISymbolUrl, bool> GetPathSymbolManager(Debugger.Common.PathResolution.IUserDebugPath path) => path.Match;
+
     private static readonly char[] ourSeparators = { '/', '\\' };
 
     /// <summary>
@@ -72,6 +76,21 @@ namespace Debugger.Common.Utils
       for (var i = 0; i < names && end > 0; i++)
         end = path.LastIndexOfAny(ourSeparators, end - 1) is var sep and >= 0 ? sep : 0;
       return path.Substring(0, end);
+    }
+
+    /// <summary>The user's file a symbol URL names: a file URI's local path, else the URL itself as a path.</summary>
+    public static IUserDebugPath ResolveUserPathOrConvertUrl(this ISymbolUrl url) =>
+      new UserPath(Uri.TryCreate(url.OriginUrl, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : url.OriginUrl);
+
+    public static bool Exists(this IUserDebugPath path) => System.IO.File.Exists(path.Path);
+
+    private sealed record UserPath(string Path) : IUserDebugPath
+    {
+      public ShortName ShortName => ShortName.Create(Path);
+
+      public bool Match(string path) => string.Equals(Path, path, StringComparison.OrdinalIgnoreCase);
+
+      public bool Match(ISymbolUrl url) => url.Match(Path);
     }
   }
 }

@@ -19,6 +19,9 @@ namespace Mono.Debugging.Client
   {
     Lifetime Lifetime { get; }
 
+    /// <summary>Whether the session debugs native code beside managed code; sessions of one kind of code don't.</summary>
+    bool IsMixedMode => false;
+
     DebuggerSessionOptions Options { get; }
 
     /// <summary>The session's evaluation options, the ones of <see cref="Options"/>.</summary>
@@ -31,6 +34,8 @@ namespace Mono.Debugging.Client
     ITypeUniverse TypeUniverse { get; }
 
     IAppDomainsManager AppDomainsManager { get; }
+
+    Mono.Debugging.ModuleSymbols.External.IModulesExternalSymbolsProvider ModulesExternalSymbolsProvider { get; }
 
     Mono.Debugging.Tools.IOperationsController OperationsController { get; }
 

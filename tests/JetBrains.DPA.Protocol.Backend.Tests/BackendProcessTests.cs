@@ -20,6 +20,7 @@ using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model;
 using JetBrains.Util;
 using JetBrains.Util.Concurrency.Threading;
+using Host.Jobs;
 
 namespace JetBrains.DPA.Protocol.Backend.Tests
 {
@@ -46,8 +47,7 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
     {
       using var definition = new LifetimeDefinition();
       var (frontend, _) = StartBackend(definition.Lifetime);
-      var result = frontend.ProcessStarting.Start(definition.Lifetime, new ProcessStartingArgs(new RdConfigurationAndPlatform("Debug", "Any CPU"),
-        false, ourProgram, new ProcessStartingEnv(null, null, null, null), null)).AsTask().Result;
+      var result = DpaBackendJob.ProcessStarting(definition.Lifetime, frontend, ourProgram);
       Assert.NotEqual(0UL, result.CollectorSessionArgs.Flags);
       Assert.Equal(1, result.CollectorSessionArgs.RefreshInterval);
       Assert.NotEqual(0, result.StreamingFileHandleOwnerPid);
@@ -55,31 +55,9 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
 
     private static (DpaRiderModel Frontend, DpaExternalProcess Backend) StartBackend(Lifetime lifetime)
     {
-      var scheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "Frontend protocol");
-      var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), "Frontend");
-      var protocol = new JetBrains.Rd.Impl.Protocol("Frontend", new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime);
-      var frontend = new DpaRiderModel();
-      scheduler.Queue(() =>
-      {
-        frontend.BindProtocolModel(protocol, ProtocolModelEx.LinkOf(typeof(DpaRiderModel)), lifetime, JetBrains.Util.Logging.Logger.Root);
-        frontend.Monitoring.Value = new MonitoringProtocolModel();
-      });
-      var backend = new DpaExternalProcess(new ReflectionSerializersFacade(), new EventPipeMode(),
-        new ViewableProperty<string[]>(Array.Empty<string>()), lifetime);
-      backend.ProtocolSolution.DatabasePath.Value = FileSystemPath.Parse(Directory.CreateTempSubdirectory("dpa-backend").FullName);
-      backend.ProtocolSolution.DpaEnabled.Value = true;
-      backend.ProtocolSolution.StartMode.Value = ProtocolMonitoringStartMode.Always;
-      backend.ProtocolSolution.CounterProtocolSessionSettings.Value = new CounterProtocolSessionSettings(1000,
-        new List<string> { "System.Runtime[cpu-usage]" }, new Dictionary<string, Guid>(), new List<string>(), 1000, 10);
-
-      new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
-          ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), backend, lifetime)
-        .Start(lifetime, new ExternalProcessFrontendPorts(wire.Port, 0));
-
-      var stopwatch = Stopwatch.StartNew();
-      while (!(frontend.DpaReady.Value && frontend.MonitoringReady.Value) && stopwatch.Elapsed < TimeSpan.FromSeconds(60))
-        Thread.Sleep(20);
-      return (frontend, backend);
+      var started = DpaBackendJob.Start(lifetime, FileSystemPath.Parse(Directory.CreateTempSubdirectory("dpa-backend").FullName));
+      DpaBackendJob.WaitUntil(() => started.Frontend.DpaReady.Value && started.Frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
+      return started;
     }
 
     [Fact]
@@ -106,16 +84,6 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
       var error = process.StandardError.ReadToEndAsync();
       Assert.True(process.WaitForExit(60_000));
       return (process.ExitCode, error.Result);
-    }
-
-    private sealed class EventPipeMode : ICollectorControllerMode
-    {
-      public CollectorControllerMode Mode => CollectorControllerMode.EventPipe;
-    }
-
-    private sealed class KeepEnvironment : IExternalProcessEnvironmentMutator
-    {
-      public void Mutate(IDictionary<string, string> environment) { }
     }
   }
 }

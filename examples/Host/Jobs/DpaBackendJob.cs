@@ -5,9 +5,20 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using DPA.Core.DataCollector;
+using DPA.Core.Model;
+using DPA.Core.Model.Id;
+using DPA.Core.Util;
+using DPA.Core.Processing;
+using JetBrains.DataFlow;
+using JetBrains.DPA.Ide.Core.DpaProcessingScope;
+using JetBrains.DPA.Ide.Core.DpaSolutionScope.Backend;
+using DPA.Core.Presentation;
+using DPA.Core.SolutionComponents;
+using DPA.Core.Processing.Impl;
 using CollectorControllerMode = DPA.Core.DataCollector.CollectorControllerMode;
 using DPA.Monitoring.Counters;
 using JetBrains.Application.Processes;
@@ -43,11 +54,35 @@ namespace Host.Jobs
       var ready = WaitUntil(() => frontend.DpaReady.Value && frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
       Console.WriteLine($"DpaReady: {frontend.DpaReady.Value}, MonitoringReady: {frontend.MonitoringReady.Value}");
       if (!ready) return 3;
+      var lifetime = definition.Lifetime;
+      // The solution's build configuration gets its processing scope on the backend, as 037's stub asks for it.
+      var scope = OpenProcessingScope(lifetime, backend);
+      Console.WriteLine($"processing scope of {Configuration.Name}: {scope.ProcessingState.Value}");
+
       // The frontend asks before it starts a .NET process: the answer carries the collector's parameters.
-      var result = ProcessStarting(definition.Lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
-      Console.WriteLine($"ProcessStarting: {result.Result}, session {result.MediatorSessionId}, flags 0x{result.CollectorSessionArgs.Flags:x}, " +
-                        $"refresh interval {result.CollectorSessionArgs.RefreshInterval}, counters {result.CollectorSessionArgs.EventCountersProviders}, " +
-                        $"metrics {result.CollectorSessionArgs.Metrics}, streaming file handle {result.StreamingFileHandle} of process {result.StreamingFileHandleOwnerPid}");
+      var result = ProcessStarting(lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
+      Print("ProcessStarting", result);
+      var monitored = WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) result.MediatorSessionId), TimeSpan.FromSeconds(10));
+      Console.WriteLine($"monitoring session {(long) result.MediatorSessionId}: {(monitored ? frontend.Monitoring.Value.Sessions[(long) result.MediatorSessionId].SnapshotPath.Value : "none")}");
+      // ... and before it attaches to a running one (this host): the local collector takes it at once.
+      var attached = ProcessAttach(lifetime, frontend, Environment.ProcessId, Environment.ProcessPath);
+      Print("ProcessAttach", attached);
+      WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) attached.MediatorSessionId), TimeSpan.FromSeconds(10));
+      Console.WriteLine($"monitoring session {(long) attached.MediatorSessionId}: " + (frontend.Monitoring.Value.Sessions.TryGetValue((long) attached.MediatorSessionId, out var attachedSession)
+        ? $"pid {attachedSession.Pid.Value}, {attachedSession.SnapshotPath.Value}" : "none"));
+      // The started process's runtime (played by DpaCollector) writes its events into the streaming file it was handed.
+      var issues = LoadIssues(lifetime, backend.ProtocolSolution, scope);
+      FeedStreamingFile(lifetime, result);
+      WaitUntil(() => issues.Count >= 3, TimeSpan.FromSeconds(30));
+      PrintIssues("issues in the protocol's maps, read by the loaders", issues);
+
+      // Only debugged runs are monitored now: a plain run gets no monitoring parameters and no monitoring session.
+      backend.Scheduler.Queue(() => backend.ProtocolSolution.StartMode.Value = ProtocolMonitoringStartMode.OnDebug);
+      WaitUntil(() => !frontend.MonitoringReady.Value, TimeSpan.FromSeconds(5));
+      WaitUntil(() => frontend.MonitoringReady.Value, TimeSpan.FromSeconds(30));
+      var unmonitored = ProcessStarting(lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
+      Print("ProcessStarting, monitoring on debug only", unmonitored);
+      Console.WriteLine($"monitoring session {(long) unmonitored.MediatorSessionId}: {(frontend.Monitoring.Value.Sessions.ContainsKey((long) unmonitored.MediatorSessionId) ? "yes" : "none")}");
       return 0;
     }
 
@@ -55,7 +90,7 @@ namespace Host.Jobs
     /// The frontend's protocol server with its model, then the backend process started by the controller scope's starter
     /// with the port of that server; DPA and monitoring are turned on as the IDE's solution scope does.
     /// </summary>
-    public static (DpaRiderModel Frontend, DpaExternalProcess Backend) Start(Lifetime lifetime, FileSystemPath database)
+    public static (DpaRiderModel Frontend, DpaExternalProcess Backend) Start(Lifetime lifetime, FileSystemPath database, IdeDpaSettings settings = null)
     {
       var scheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "Frontend protocol");
       var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), "Frontend");
@@ -74,6 +109,11 @@ namespace Host.Jobs
       backend.ProtocolSolution.DatabasePath.Value = database;
       backend.ProtocolSolution.StartMode.Value = ProtocolMonitoringStartMode.Always;
       backend.ProtocolSolution.DpaEnabled.Value = true;
+      // The IDE's DPA settings reach the solution's model through 037's setters.
+      settings ??= new IdeDpaSettings();
+      new FrontendThresholdSetterService(settings, backend.ProtocolSolution, lifetime);
+      new FrontendEnableInspectionsSettingsSetterService(settings, backend.ProtocolSolution, lifetime);
+      new FrontendFilterSetterService(settings, backend.ProtocolSolution, lifetime);
       // The monitoring options the IDE's settings service sends: counters every second.
       backend.ProtocolSolution.CounterProtocolSessionSettings.Value = new CounterProtocolSessionSettings(1000,
         new List<string> { "System.Runtime[cpu-usage,working-set,gc-heap-size]" }, new Dictionary<string, Guid>(), new List<string>(), 1000, 10);
@@ -83,6 +123,69 @@ namespace Host.Jobs
       WaitUntil(() => backend.AppState.Value != RemoteApplicationState.Initializing, TimeSpan.FromSeconds(60));
       return (frontend, backend);
     }
+
+    public static readonly BuildConfigurationInfo Configuration = new(
+      new BuildConfigurationId(SolutionConfigurationsEx.CreateSolutionConfigurationAndPlatform(new RdConfigurationAndPlatform("Debug", "Any CPU"))),
+      "Debug | Any CPU");
+
+    /// <summary>The configuration's processing scope in the protocol, added by 037's stub; waits until the backend has it ready.</summary>
+    public static DpaProtocolProcessingScope OpenProcessingScope(Lifetime lifetime, DpaExternalProcess backend)
+    {
+      var scope = new DpaProcessingScopeProtocolStub(lifetime, backend.Scheduler, new ReflectionSerializersFacade(), backend.ProtocolSolution, Configuration)
+        .DpaProtocolProcessingScope;
+      WaitUntil(() => scope.ProcessingState.Value == ProcessingState.Ready, TimeSpan.FromSeconds(60));
+      return scope;
+    }
+
+    public static ProcessResult ProcessAttach(Lifetime lifetime, DpaRiderModel frontend, int pid, string exePath) =>
+      frontend.ProcessAttach.Start(lifetime, new ProcessAttachArgs(new RdConfigurationAndPlatform("Debug", "Any CPU"), false, pid, exePath, false, false))
+        .AsTask().Result;
+
+    /// <summary>
+    /// Plays the started process's runtime: opens the streaming file through the handle the backend answered with (its
+    /// descriptor in the backend process) and appends DpaCollector's session to it at once, as a runtime flushes its
+    /// buffers: the session is written to a storage of its own first, so the backend finds all its sections together.
+    /// </summary>
+    public static void FeedStreamingFile(Lifetime lifetime, ProcessResult result)
+    {
+      using var target = File.OpenHandle($"/proc/{result.StreamingFileHandleOwnerPid}/fd/{result.StreamingFileHandle}", FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+      using var bufferDefinition = Lifetime.Define(lifetime, "Runtime buffers");
+      var buffer = new StreamingStorage(bufferDefinition.Lifetime);
+      var storage = buffer.OpenReadWrite(bufferDefinition.Lifetime);
+      DpaCollector.WriteSections(bufferDefinition.Lifetime, storage);
+      DpaCollector.WriteEvents(bufferDefinition.Lifetime, storage);
+      // Both files begin with the storage's header; what follows it is the session.
+      var header = RandomAccess.GetLength(target);
+      var session = new byte[RandomAccess.GetLength(buffer.StorageFileHandle) - header];
+      RandomAccess.Read(buffer.StorageFileHandle, session, header);
+      RandomAccess.Write(target, session, header);
+    }
+
+    /// <summary>The IDE side's issues: 041's loaders read the processing scope's maps with their strings and stacks.</summary>
+    public static DictionaryEvents<IssueId, Issue> LoadIssues(Lifetime lifetime, DpaProtocolSolution solution, DpaProtocolProcessingScope scope)
+    {
+      var issues = new DictionaryEvents<IssueId, Issue>("Loaded issues");
+      var metadata = new InternedLoader(solution, scope, lifetime);
+      new ClosureAllocationIssueLoader(metadata, scope, lifetime).Bind(issues);
+      new LohAllocationIssueLoader(metadata, scope, lifetime).Bind(issues);
+      new TopSohAllocationIssueLoader(metadata, scope, lifetime).Bind(issues);
+      new SqlCommandCountIssueLoader(metadata, scope, lifetime).Bind(issues);
+      new SqlCommandDurationIssueLoader(metadata, scope, lifetime).Bind(issues);
+      return issues;
+    }
+
+    private static void PrintIssues(string what, DictionaryEvents<IssueId, Issue> issues)
+    {
+      Console.WriteLine($"{what}: {issues.Count}");
+      foreach (var issue in issues.Values.ToList().OrderBy(issue => issue.Type.ToString()))
+        Console.WriteLine($"  {issue.IssueId} {issue.Type}, last {issue.LastOccurrence.Metric} in {issue.LastOccurrence.SessionInfo.Name}, stack: " +
+                          string.Join(" <- ", issue.StackTrace.StackFrames.Select(frame => frame.Method.NameParts.ToString())));
+    }
+
+    private static void Print(string what, ProcessResult result) =>
+      Console.WriteLine($"{what}: {result.Result}, session {result.MediatorSessionId}, flags 0x{result.CollectorSessionArgs.Flags:x}, " +
+                        $"refresh interval {result.CollectorSessionArgs.RefreshInterval}, counters {result.CollectorSessionArgs.EventCountersProviders}, " +
+                        $"metrics {result.CollectorSessionArgs.Metrics}, streaming file handle {result.StreamingFileHandle} of process {result.StreamingFileHandleOwnerPid}");
 
     public static ProcessResult ProcessStarting(Lifetime lifetime, DpaRiderModel frontend, string exePath) =>
       frontend.ProcessStarting.Start(lifetime, new ProcessStartingArgs(new RdConfigurationAndPlatform("Debug", "Any CPU"), false, exePath,
@@ -97,6 +200,36 @@ namespace Host.Jobs
         Thread.Sleep(20);
       }
       return true;
+    }
+
+    /// <summary>The DPA settings as the IDE's options pages hold them: every inspection on, the thresholds of the pages.</summary>
+    public sealed class IdeDpaSettings : IThresholdSettings, IEnableInspectionsSettings, IFilterSettings
+    {
+      private readonly ViewableProperty<IReadOnlyDictionary<IssueType, long>> myThresholds = new(new Dictionary<IssueType, long>
+      {
+        [IssueType.AllocationClosure] = 1024 * 1024, [IssueType.AllocationLoh] = 1024 * 1024, [IssueType.AllocationTopSoh] = 1024 * 1024,
+        [IssueType.SqlCommandCount] = 3, [IssueType.SqlRecordCount] = 100, [IssueType.SqlConnectionCount] = 10,
+        [IssueType.SqlCommandDuration] = TimeSpan.FromMilliseconds(500).Ticks, [IssueType.AspControllerActionDuration] = TimeSpan.FromSeconds(1).Ticks,
+        [IssueType.AspHandlerDuration] = TimeSpan.FromSeconds(1).Ticks, [IssueType.AspViewComponentDuration] = TimeSpan.FromSeconds(1).Ticks
+      });
+
+      public readonly ViewableProperty<FilterState> Filter = new(new FilterState(new List<IssueFilter>(), new List<IssueFilter>()));
+
+      public IReadonlyProperty<IReadOnlyDictionary<IssueType, long>> Thresholds => myThresholds;
+
+      public void SetThreshold(IssueType type, long modelValue) =>
+        myThresholds.Value = new Dictionary<IssueType, long>(myThresholds.Value) { [type] = modelValue };
+
+      public IReadonlyProperty<IReadOnlyDictionary<IssueType, bool>> RequestedInspections => EnabledInspections;
+
+      public IReadonlyProperty<IReadOnlyDictionary<IssueType, bool>> EnabledInspections { get; } =
+        new ViewableProperty<IReadOnlyDictionary<IssueType, bool>>(Enum.GetValues<IssueType>().ToDictionary(type => type, _ => true));
+
+      public IReadonlyProperty<bool> EnableAllocationsUnderDebugging { get; } = new ViewableProperty<bool>(true);
+
+      public void SetEnable(IssueType type, bool value) => throw new NotSupportedException();
+
+      IReadonlyProperty<FilterState> IFilterSettings.FilterState => Filter;
     }
 
     private sealed class EventPipeMode : ICollectorControllerMode

@@ -49,7 +49,8 @@ namespace Host.Jobs
       var database = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "dpa-backend-job"));
       Directory.CreateDirectory(database);
       using var definition = new LifetimeDefinition();
-      var (frontend, backend) = Start(definition.Lifetime, FileSystemPath.Parse(database));
+      var settings = new IdeDpaSettings();
+      var (frontend, backend) = Start(definition.Lifetime, FileSystemPath.Parse(database), settings);
       Console.WriteLine($"backend process: {backend.AppState.Value}");
       var ready = WaitUntil(() => frontend.DpaReady.Value && frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
       Console.WriteLine($"DpaReady: {frontend.DpaReady.Value}, MonitoringReady: {frontend.MonitoringReady.Value}");
@@ -64,17 +65,26 @@ namespace Host.Jobs
       Print("ProcessStarting", result);
       var monitored = WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) result.MediatorSessionId), TimeSpan.FromSeconds(10));
       Console.WriteLine($"monitoring session {(long) result.MediatorSessionId}: {(monitored ? frontend.Monitoring.Value.Sessions[(long) result.MediatorSessionId].SnapshotPath.Value : "none")}");
-      // ... and before it attaches to a running one (this host): the local collector takes it at once.
-      var attached = ProcessAttach(lifetime, frontend, Environment.ProcessId, Environment.ProcessPath);
-      Print("ProcessAttach", attached);
-      WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) attached.MediatorSessionId), TimeSpan.FromSeconds(10));
-      Console.WriteLine($"monitoring session {(long) attached.MediatorSessionId}: " + (frontend.Monitoring.Value.Sessions.TryGetValue((long) attached.MediatorSessionId, out var attachedSession)
-        ? $"pid {attachedSession.Pid.Value}, {attachedSession.SnapshotPath.Value}" : "none"));
       // The started process's runtime (played by DpaCollector) writes its events into the streaming file it was handed.
       var issues = LoadIssues(lifetime, backend.ProtocolSolution, scope);
       FeedStreamingFile(lifetime, result);
       WaitUntil(() => issues.Count >= 3, TimeSpan.FromSeconds(30));
       PrintIssues("issues in the protocol's maps, read by the loaders", issues);
+
+      // The IDE's options change the backend's ready issues: a lower closure threshold adds one, a filter drops one.
+      backend.Scheduler.Queue(() => settings.SetThreshold(IssueType.AllocationClosure, 100 * 1024));
+      WaitUntil(() => issues.Count == 4, TimeSpan.FromSeconds(10));
+      PrintIssues("closure threshold lowered to 100 KB", issues);
+      backend.Scheduler.Queue(() => settings.Filter.Value = new FilterState(new List<IssueFilter>(), new List<IssueFilter> { new IssueFilter("*", "*", "*", "ReadReport") }));
+      WaitUntil(() => issues.Count == 3, TimeSpan.FromSeconds(10));
+      PrintIssues("methods named ReadReport filtered out", issues);
+
+      // Before it attaches to a running process (this host, once the started one has stopped): the local collector takes it at once.
+      var attached = ProcessAttach(lifetime, frontend, Environment.ProcessId, Environment.ProcessPath);
+      Print("ProcessAttach", attached);
+      WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) attached.MediatorSessionId), TimeSpan.FromSeconds(10));
+      Console.WriteLine($"monitoring session {(long) attached.MediatorSessionId}: " + (frontend.Monitoring.Value.Sessions.TryGetValue((long) attached.MediatorSessionId, out var attachedSession)
+        ? $"pid {attachedSession.Pid.Value}, {attachedSession.SnapshotPath.Value}" : "none"));
 
       // Only debugged runs are monitored now: a plain run gets no monitoring parameters and no monitoring session.
       backend.Scheduler.Queue(() => backend.ProtocolSolution.StartMode.Value = ProtocolMonitoringStartMode.OnDebug);

@@ -10,7 +10,7 @@ using JetBrains.Serialization;
 namespace JetBrains.Rd.Impl
 {
   /// <summary>Message: int master version, then the value. The server end counts its changes; the other end's changes only count when based on the latest of them.</summary>
-  public class RdProperty<T> : RdReactiveBase, IViewableProperty<T>
+  public class RdProperty<T> : RdReactiveBase, IViewableProperty<T>, IRdInlineValue
   {
     private readonly ViewableProperty<T> myProperty = new ViewableProperty<T>();
     private readonly CtxReadDelegate<T> myReadValue;
@@ -102,6 +102,21 @@ namespace JetBrains.Rd.Impl
       {
         myReceiving = false;
       }
+    }
+
+    // Goes with the model that holds it (unless it is a model itself), so the other end reads the model with its values.
+    void IRdInlineValue.WriteValue(SerializationCtx ctx, UnsafeWriter writer)
+    {
+      var inline = HasValue && Value is not IRdBindable;
+      writer.Write(inline);
+      if (inline) myWriteValue(ctx, writer, Value);
+    }
+
+    void IRdInlineValue.ReadValue(SerializationCtx ctx, UnsafeReader reader)
+    {
+      if (!reader.ReadBool()) return;
+      myFromWire = true;
+      myProperty.Value = myReadValue(ctx, reader);
     }
 
     public static RdProperty<T> Read(SerializationCtx ctx, UnsafeReader reader, CtxReadDelegate<T> readValue, CtxWriteDelegate<T> writeValue)

@@ -163,12 +163,15 @@ namespace JetBrains.Rd.Reflection
     private (Action<SerializationCtx, UnsafeReader, object> Reader, CtxWriteDelegate<object> Writer) ModelFields(Type type)
     {
       var fields = FieldsOf(type, typeof(IRdBindable)).Where(f => f.DeclaringType.Assembly != typeof(IRdBindable).Assembly).ToList();
+      var properties = FieldsOf(type, typeof(object)).Where(f => typeof(IRdInlineValue).IsAssignableFrom(f.FieldType)).ToList();
       return ((c, r, model) =>
       {
         foreach (var field in fields) field.SetValue(model, Get(field.FieldType).Reader(c, r));
+        foreach (var field in properties) ((IRdInlineValue)field.GetValue(model)).ReadValue(c, r);
       }, (c, w, v) =>
       {
         foreach (var field in fields) Get(field.FieldType).Writer(c, w, field.GetValue(v));
+        foreach (var field in properties) ((IRdInlineValue)field.GetValue(v)).WriteValue(c, w);
       });
     }
 

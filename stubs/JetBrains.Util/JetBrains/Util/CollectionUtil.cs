@@ -19,18 +19,17 @@ namespace JetBrains.Util
       return removed;
     }
 
-    /// <summary>Removes each of the given items once.</summary>
-    public static void RemoveRange<T>(this ICollection<T> collection, IEnumerable<T> items)
-    {
-      foreach (var item in items)
-        collection.Remove(item);
-    }
-
     public static IEnumerable<T> EmptyIfNull<T>(this IEnumerable<T>? items) => items ?? System.Linq.Enumerable.Empty<T>();
 
     public static System.Collections.Immutable.ImmutableArray<T> EmptyIfNull<T>(this System.Collections.Immutable.ImmutableArray<T> items) => items.IsDefault ? System.Collections.Immutable.ImmutableArray<T>.Empty : items;
 
     public static T[] AsArray<T>(this IEnumerable<T> items) => items as T[] ?? System.Linq.Enumerable.ToArray(items);
+
+    public static void RemoveRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+    {
+      foreach (var item in items)
+        collection.Remove(item);
+    }
 
     public static IReadOnlyList<T> ToIReadOnlyList<T>(this IEnumerable<T> items) => System.Linq.Enumerable.ToList(items);
   }

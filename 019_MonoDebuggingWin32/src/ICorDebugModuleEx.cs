@@ -1,4 +1,5 @@
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.UI.Interop;
 
 namespace Mono.Debugging.Win32
 {
@@ -14,6 +15,21 @@ namespace Mono.Debugging.Win32
         return null;
       // The length counts the terminating zero.
       return new string(name, 0, (int) length - 1);
+    }
+
+    /// <summary>The module's assembly; throws when the API cannot give it.</summary>
+    public static ICorDebugAssembly GetAssembly(this ICorDebugModule module)
+    {
+      module.GetAssembly(out var assembly).AssertSucceeded("module.GetAssembly()");
+      return assembly;
+    }
+
+    /// <summary>The module's metadata as the interface <typeparamref name="T"/>; throws when the API cannot give it.</summary>
+    public static T GetMetadataInterface<T>(this ICorDebugModule module) where T : class
+    {
+      var riid = typeof(T).GUID;
+      module.GetMetaDataInterface(ref riid, out var metadata).AssertSucceeded("module.GetMetaDataInterface()");
+      return (T) metadata;
     }
   }
 }

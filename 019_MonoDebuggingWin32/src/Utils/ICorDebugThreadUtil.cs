@@ -27,18 +27,6 @@ public static partial class ICorDebugThreadUtil
 {
 public static ILogger Log = Logger.GetLogger(typeof(ICorDebugThreadUtil));
 
-public static CorDebugThreadState GetDebugState([NotNull] this ICorDebugThread thread)
-{
-  thread.GetDebugState(out CorDebugThreadState state).AssertSucceeded("thread.GetDebugState(&state)");
-  return state;
-}
-
-public static CorDebugUserState GetUserState([NotNull] this ICorDebugThread thread)
-{
-  thread.GetUserState(out CorDebugUserState state).AssertSucceeded("thread.GetUserState(&state)");
-  return state;
-}
-
 public static IEnumerable<CorDebugBlockingObject> GetBlockingObjects([NotNull] this ICorDebugThread4 thread)
 {
   var hresult = thread.GetBlockingObjects(out ICorDebugBlockingObjectEnum objectEnum);

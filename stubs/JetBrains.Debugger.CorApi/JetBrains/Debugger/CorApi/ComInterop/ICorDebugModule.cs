@@ -7,20 +7,5 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetToken(out uint token);
     int GetAssembly(out ICorDebugAssembly assembly);
     int GetMetaDataInterface(ref System.Guid riid, out object metadata);
-
-    /// <summary>The module's assembly; throws when the API fails.</summary>
-    ICorDebugAssembly GetAssembly()
-    {
-      System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(GetAssembly(out var assembly));
-      return assembly;
-    }
-
-    /// <summary>The module's metadata as the interface <typeparamref name="T"/>; throws when the API fails.</summary>
-    T GetMetadataInterface<T>() where T : class
-    {
-      var riid = typeof(T).GUID;
-      System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(GetMetaDataInterface(ref riid, out var metadata));
-      return (T) metadata;
-    }
   }
 }

@@ -10,12 +10,5 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int CreateStepper(out ICorDebugStepper stepper);
     int GetActiveFrame(out ICorDebugFrame frame);
     int SetDebugState(CorDebugThreadState state);
-
-    /// <summary>The debug state; throws when the API fails.</summary>
-    CorDebugThreadState GetDebugState()
-    {
-      System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(GetDebugState(out var state));
-      return state;
-    }
   }
 }

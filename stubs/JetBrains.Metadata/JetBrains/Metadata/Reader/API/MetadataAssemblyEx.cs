@@ -12,6 +12,10 @@ namespace JetBrains.Metadata.Reader.API
     public static IMetadataCustomAttribute[] GetCustomAttributes(this IMetadataAssembly assembly, string attributeTypeName) =>
       assembly.CustomAttributesTypeNames.Where(n => n.FullName == attributeTypeName).Select(_ => (IMetadataCustomAttribute) new AssemblyAttribute(assembly)).ToArray();
 
+    /// <summary>The assembly itself when it is a core library (it defines System.Object); null else, as this stand-in loads no references.</summary>
+    public static IMetadataAssembly GetCorlib(this IMetadataAssembly assembly) =>
+      assembly.GetTypeFromQualifiedName("System.Object") is IMetadataClassType { Type.Base: null } ? assembly : null;
+
     private sealed class AssemblyAttribute : IMetadataCustomAttribute
     {
       public AssemblyAttribute(IMetadataAssembly assembly) => Assembly = assembly;

@@ -6,8 +6,8 @@ using JetBrains.Metadata.Utils;
 namespace Mono.Debugging.Metadata
 {
   /// <summary>
-  /// The debuggee's assemblies whose metadata was already read, by simple name. The loader's resolvers answer with a
-  /// file location, which metadata read from memory doesn't have: a reference is answered only by the folders' resolver.
+  /// Answers no reference by the debuggee's assemblies already read: the loader's resolvers answer with a file location,
+  /// which metadata read from memory doesn't have, so a reference is answered only by the folders' resolver.
   /// </summary>
   public class CachedAssembliesResolverByName : IAssemblyResolver
   {

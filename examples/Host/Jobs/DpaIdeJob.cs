@@ -75,8 +75,8 @@ namespace Host.Jobs
       var frontend = new List<StatusBarInfo>();
       using (var definition = new LifetimeDefinition())
       {
+        DpaIdeEntryPoint.Start(definition.Lifetime, args[0]);
         var model = RunIndicator(definition.Lifetime, frontend);
-        StartBackend(definition.Lifetime, model);
         var issues = (FedIssues) Builder.Build<ICodebaseFilterService>();
         var solution = DpaIdeToolWindows.Register(definition.Lifetime, Builder,
           new SolutionStatistics(System.Reflection.DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>()));

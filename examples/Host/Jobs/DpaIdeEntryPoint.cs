@@ -1,0 +1,93 @@
+// Plays the IDE around 038's entry point: the solution's component container creates RiderIdeDpaEntryPoint with 037's and
+// 038's solution components, the solution load runs its late listener, and the host plays the IDE frontend: it chooses the
+// collector mode in DpaModel, serves the frontend's DPA model and asks the solution's process control flow to start the
+// backend process (040) with that port; the backend connects to it and reports DPA and monitoring ready.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using DPA.Core.Session;
+using DPA.Core.ShellComponents;
+using DPA.Core.SolutionComponents;
+using DPA.Core.SolutionComponents.DPA;
+using JetBrains.Application.Components;
+using JetBrains.Application.I18n;
+using JetBrains.Application.Processes;
+using JetBrains.Application.Settings;
+using JetBrains.AvaloniaExternal.Backend;
+using JetBrains.AvaloniaExternal.Core;
+using JetBrains.DPA.Ide.Core.SolutionComponents;
+using JetBrains.DPA.Ide.Rider.SolutionComponents;
+using JetBrains.DPA.Protocol.Core;
+using JetBrains.Lifetimes;
+using JetBrains.Platform.RdFramework.Impl;
+using JetBrains.ProjectModel;
+using JetBrains.ProjectModel.Caches;
+using JetBrains.ProjectModel.Tasks;
+using JetBrains.Rd;
+using JetBrains.Rd.Impl;
+using JetBrains.Rd.Reflection;
+using JetBrains.ReSharper.Feature.Services.Protocol;
+using JetBrains.Rider.Model;
+using JetBrains.Rider.Model.Loggers;
+using JetBrains.Util;
+using JetBrains.Collections.Viewable;
+
+namespace Host.Jobs
+{
+  public static class DpaIdeEntryPoint
+  {
+    /// <summary>The solution with the entry point created as its component, loaded; returns the frontend's DPA model once the backend has connected.</summary>
+    public static (HostSolution Solution, DpaRiderModel Frontend) Start(Lifetime lifetime, string folder)
+    {
+      var shell = new ComponentContainer(lifetime).Register(new JetBrains.Application.Threading.Threading()).Register(new SolutionsManager()).Compose();
+      var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(folder, InteractionContext.Local) };
+      var loggers = new ReflectionSerializersFacade().Activator.Activate<LoggerModel>();
+      loggers.TraceCategories.Value = new List<string>();
+      solution.Register(new SolutionModel(solution.GetProtocolSolution())).Register(loggers).Register(new InMemorySettingsStore())
+        .Register(new DotNetProcessStartInfoPatcher()).Register(new RdDispatcher(lifetime)).Register(new JetBrains.Application.UI.Help.HelpSystem())
+        .Register(new SolutionStatistics(DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>()))
+        .Register(DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>())
+        .Register(DispatchProxy.Create<IMonitoringUsagesCollector, DpaJob.UsagesNotCollected>()).Register(new LocalizationEnv()).Register(new SolutionManagerBase()).Register(new DPA.Core.Util.Tasks.TaskSchedulerManager())
+        .Register(new[]
+        {
+          typeof(RiderIdeDpaEntryPoint), typeof(IsIdeDpaEnabledComponent), typeof(IsIdeMonitoringEnabledComponent), typeof(ContainerComponents),
+          typeof(SolutionScopeComponent), typeof(FrontendControllerComponents), typeof(FrontendMonitoringComponents), typeof(SolutionLoadTasksScheduler),
+          typeof(SolutionCaches), typeof(PrioritySchedulers), typeof(JetBrains.ReSharper.Feature.Services.Navigation.FqnNavigation.FqnNavigator),
+        }).Compose();
+      Console.WriteLine($"solution components: {string.Join(", ", new[] { typeof(RiderIdeDpaEntryPoint), typeof(ContainerComponents) }.Select(t => t.Name))}");
+
+      // The frontend: its DPA model served on this machine, the collector mode it chose, and the start of the backend process.
+      var scheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "Frontend protocol");
+      var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), "Frontend");
+      var protocol = new Protocol("Frontend", new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime);
+      var frontend = new DpaRiderModel();
+      frontend.DpaReady.Advise(lifetime, value => Console.WriteLine($"frontend: DpaReady {value}"));
+      frontend.MonitoringReady.Advise(lifetime, value => Console.WriteLine($"frontend: MonitoringReady {value}"));
+      scheduler.Queue(() =>
+      {
+        frontend.BindProtocolModel(protocol, ProtocolModelEx.LinkOf(typeof(DpaRiderModel)), lifetime, JetBrains.Util.Logging.Logger.Root);
+        frontend.Monitoring.Value = new MonitoringProtocolModel();
+      });
+      var dpaModel = solution.GetProtocolSolution().GetDpaModel();
+      dpaModel.Enabled.Advise(lifetime, value => Console.WriteLine($"DpaModel: Enabled {value}"));
+      dpaModel.MonitoringStartMode.Advise(lifetime, value => Console.WriteLine($"DpaModel: MonitoringStartMode {value}"));
+
+      solution.GetComponent<RiderIdeDpaEntryPoint>().OnSolutionLoadAsLateAsPossibleAsync(lifetime, solution.GetComponent<SolutionLoadTasksScheduler>()).Wait();
+      dpaModel.CollectorMode.Value = CollectorControllerMode.auto;
+      var flow = new SolutionModel(solution.GetProtocolSolution()).CurrentSolution.GetOrCreateExtension("JetBrains.DPA.Protocol.Backend", () => new ProcessControlFlowModel());
+      DpaBackendJob.WaitUntil(() => solution.GetComponent<SolutionScopeComponent>().NotificationsPublisher != null, TimeSpan.FromSeconds(30));
+      Console.WriteLine("controller scope built; frontend starts the backend process");
+      flow.Start.Fire(new ExternalProcessFrontendPorts(wire.Port, 0));
+      var ready = DpaBackendJob.WaitUntil(() => frontend.DpaReady.Value && frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
+      Console.WriteLine($"backend ready: {ready}");
+      return (solution, frontend);
+    }
+
+    private sealed class LocalizationEnv : ILocalizationEnvProvider
+    {
+      public IReadOnlyDictionary<string, string> GetEnvironmentVariables() => new Dictionary<string, string>();
+    }
+  }
+}

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using DPA.Core.Model;
 using System.Net;
 using System.Threading;
 using DPA.Core.DataCollector;
@@ -51,6 +53,31 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
       Assert.NotEqual(0UL, result.CollectorSessionArgs.Flags);
       Assert.Equal(1, result.CollectorSessionArgs.RefreshInterval);
       Assert.NotEqual(0, result.StreamingFileHandleOwnerPid);
+    }
+
+    // Job 2: attaching to a running process opens its monitoring session, which the IDE side sees with its pid.
+    [Fact]
+    public void AttachingToARunningProcessOpensItsMonitoringSession()
+    {
+      using var definition = new LifetimeDefinition();
+      var (frontend, _) = StartBackend(definition.Lifetime);
+      var result = DpaBackendJob.ProcessAttach(definition.Lifetime, frontend, Environment.ProcessId, Environment.ProcessPath);
+      Assert.True(DpaBackendJob.WaitUntil(() => frontend.Monitoring.Value.Sessions.TryGetValue((long) result.MediatorSessionId, out var session) &&
+                                                session.Pid.Value == Environment.ProcessId, TimeSpan.FromSeconds(10)));
+    }
+
+    // Job 3: the events the started process writes to its streaming file reach the IDE side as issues with their stacks.
+    [Fact]
+    public void EventsOfTheStartedProcessReachTheIdeSideAsIssues()
+    {
+      using var definition = new LifetimeDefinition();
+      var (frontend, backend) = StartBackend(definition.Lifetime);
+      var scope = DpaBackendJob.OpenProcessingScope(definition.Lifetime, backend);
+      var issues = DpaBackendJob.LoadIssues(definition.Lifetime, backend.ProtocolSolution, scope);
+      DpaBackendJob.FeedStreamingFile(definition.Lifetime, DpaBackendJob.ProcessStarting(definition.Lifetime, frontend, ourProgram));
+      Assert.True(DpaBackendJob.WaitUntil(() => issues.Count == 3, TimeSpan.FromSeconds(30)));
+      var loh = issues.Values.Single(issue => issue.Type == IssueType.AllocationLoh);
+      Assert.Equal(new[] { "ReadReport", "HandleRequest" }, loh.StackTrace.StackFrames.Select(frame => frame.Method.NameParts.Name));
     }
 
     private static (DpaRiderModel Frontend, DpaExternalProcess Backend) StartBackend(Lifetime lifetime)

@@ -1,7 +1,11 @@
 // Plays the IDE for the DPA backend process (040): serves the frontend's protocol with the DpaRiderModel, starts the
 // backend through 037's starter and facade over the protocol stand-in's socket wire, turns DPA and monitoring on in
-// the solution's protocol model, prints the backend's DpaReady and MonitoringReady as they arrive, then asks it
-// before starting a .NET process and prints the collector parameters it answers.
+// the solution's protocol model (the IDE's DPA settings through 037's setters), prints the backend's DpaReady and
+// MonitoringReady, opens the configuration's processing scope through 037's stub, asks the backend before starting a
+// .NET process and prints the collector parameters it answers; plays that process's runtime writing DpaCollector's
+// session into the streaming file it was handed and prints the issues 041's loaders read from the protocol's maps, then
+// again with a threshold lowered and a method filtered out; attaches to this host and prints its monitoring session;
+// and, with monitoring on debug only, shows a plain run getting no monitoring parameters.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,7 +46,7 @@ namespace Host.Jobs
   {
     public string Name => "dpa-backend";
 
-    public string Usage => "[<database folder>]: starts the DPA backend process and waits until its DPA and monitoring scopes are ready";
+    public string Usage => "[<database folder>]: starts the DPA backend process; its answers before a process starts or is attached, the issues of a started process's events as the IDE reads them, thresholds and filters";
 
     public int Run(string[] args)
     {

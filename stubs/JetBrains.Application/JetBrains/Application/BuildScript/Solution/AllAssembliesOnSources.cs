@@ -10,5 +10,8 @@ public class AllAssembliesOnSources
 
   public IReadOnlyList<SubplatformOnSources> Subplatforms { get; }
 
+  /// <summary>The product's source home, where the subplatforms' folders are.</summary>
+  public JetBrains.Util.FileSystemPath ProductHomeDir { get; init; }
+
   public bool Has(SubplatformName name) => Subplatforms.Any(s => s.Name.Equals(name));
 }

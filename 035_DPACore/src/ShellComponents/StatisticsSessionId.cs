@@ -65,6 +65,11 @@ namespace DPA.Core.ShellComponents
 
     public bool IsEmpty => myValue == Empty.myValue;
 
+    /// <summary>
+    /// The id as usage statistics events carry it, joining the events of one session.
+    /// </summary>
+    public int ActivityId => (int) myValue;
+
     public static IUnsafeMarshaller<StatisticsSessionId> UnsafeMarshaller = new StatisticsSessionIdUnsafeMarshaller();
 
     /// <summary>

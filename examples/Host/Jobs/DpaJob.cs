@@ -42,7 +42,6 @@ using DPA.Core.Processing.Impl.SuspicionMatcherService.Matchers;
 using DPA.Core.Session.Impl.Inspections;
 using DPA.Core.Storage.Dal;
 using DPA.Core.Storage.Dal.Issues;
-using DPA.Core.Model.Issues;
 using DPA.Core.Session.Impl.Inspections.MemoryAllocations;
 using DPA.Core.Session.Impl.Stacktrace;
 using DPA.Core.Session.Metadata;

@@ -40,10 +40,8 @@ namespace DPA.Core.Presentation.Impl
     /// The types of the active issues through the frames.
     /// </summary>
     public ISet<IssueType> IssueTypes(IEnumerable<StackFrameId> frameIds) =>
-      Frames(frameIds).SelectMany(frame => frame.Issues.ToArray()).Select(issue => issue.Type).ToHashSet();
+      (myFrameAggregator?.Issues(frameIds) ?? Enumerable.Empty<Issue>()).Select(issue => issue.Type).ToHashSet();
 
-    private IEnumerable<FrameInfo> Frames(IEnumerable<StackFrameId> frameIds) => myFrameAggregator == null
-      ? Enumerable.Empty<FrameInfo>()
-      : frameIds.Select(id => myFrameAggregator.StackFrameToIssues.TryGetValue(id, out var frame) ? frame : null).Where(frame => frame != null);
+    private IEnumerable<FrameInfo> Frames(IEnumerable<StackFrameId> frameIds) => myFrameAggregator?.Frames(frameIds) ?? Enumerable.Empty<FrameInfo>();
   }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
@@ -21,6 +22,21 @@ namespace DPA.Core.Presentation.Impl
 
     public ConcurrentDictionary<FileSystemPath, CollectionEvents<StackFrameId>> DocumentsToStackFrames { get; } =
       new ConcurrentDictionary<FileSystemPath, CollectionEvents<StackFrameId>>();
+
+    /// <summary>
+    /// The known frames of the ids; unknown ids are left out.
+    /// </summary>
+    public IEnumerable<FrameInfo> Frames(IEnumerable<StackFrameId> frameIds) =>
+      frameIds.Select(id => StackFrameToIssues.TryGetValue(id, out var frame) ? frame : null).Where(frame => frame != null);
+
+    /// <summary>
+    /// The active issues through the frames of the ids, each frame's read under its lock.
+    /// </summary>
+    public IEnumerable<Issue> Issues(IEnumerable<StackFrameId> frameIds) =>
+      Frames(frameIds).SelectMany(frame =>
+      {
+        lock (frame.Issues) return frame.Issues.ToArray();
+      });
 
     public FrameAggregator(Lifetime lifetime, ICodebaseFilterService codebaseFilterService, PdbFileNameToSolutionFile solutionFiles)
     {

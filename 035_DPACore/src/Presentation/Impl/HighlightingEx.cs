@@ -11,8 +11,7 @@ namespace DPA.Core.Presentation.Impl
     /// The active issues through the frames of a highlighting, each once.
     /// </summary>
     public static List<Issue> CollectIssues(FrameInfosHighlighting highlighting, FrameAggregator frameAggregator) =>
-      highlighting.FrameInfos
-        .SelectMany(frame => frameAggregator.StackFrameToIssues.TryGetValue(frame.Id, out var info) ? info.Issues.ToArray() : new Issue[0])
+      frameAggregator.Issues(highlighting.FrameInfos.Select(frame => frame.Id))
         .GroupBy(issue => issue.IssueId).Select(group => group.First()).ToList();
   }
 }

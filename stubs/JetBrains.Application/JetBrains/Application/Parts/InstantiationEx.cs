@@ -6,4 +6,6 @@ public static class InstantiationEx
 {
   public const Instantiation LegacyDefault = Instantiation.LegacyDefault;
   public const Instantiation LegacyDemandAnyThreadSafe = Instantiation.DemandAnyThreadSafe;
+  // A component that other components don't see: the stand-in's container creates it as a legacy one.
+  public const Instantiation PrivateScope = Instantiation.LegacyDefault;
 }

@@ -31,5 +31,9 @@ public interface IContextBoundSettingsStoreLive : IContextBoundSettingsStore
 
   IDictionary<object, object> EnumIndexedValues(SettingsIndexedEntry entry);
 
+  /// <summary>The value stored under the index, null where none is.</summary>
+  object? GetIndexedValue<TIndex>(SettingsIndexedEntry entry, TIndex index) where TIndex : notnull =>
+    EnumIndexedValues(entry).TryGetValue(index, out var value) ? value : null;
+
   TKey GetKey<TKey>(SettingsOptimization optimization);
 }

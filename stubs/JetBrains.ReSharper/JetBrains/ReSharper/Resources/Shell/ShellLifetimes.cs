@@ -17,6 +17,8 @@ public static class ShellLifetimes
   public static Task StartMainUnguarded(Lifetime lifetime, Action action) =>
     lifetime.TryExecute(action) ? Task.CompletedTask : Task.FromCanceled(new System.Threading.CancellationToken(true));
 
+  public static Task<T> StartBackgroundRead<T>(Lifetime lifetime, Func<T> function) => StartBackgroundRead(lifetime, function, false);
+
   public static Task<T> StartBackgroundRead<T>(Lifetime lifetime, Func<T> function, bool retryOnWriteLock) =>
     Task.Run(() =>
     {

@@ -14,6 +14,12 @@ public class EventLogGroup
     Logger = logger;
   }
 
+  /// <summary>A group whose metadata and events stay as they are: its version stays 1.</summary>
+  public EventLogGroup(string id, string description, EventLogGroupConfiguration configuration, FeatureUsageLogger logger)
+    : this(id, description, 1, logger)
+  {
+  }
+
   public string Id { get; }
 
   public string Description { get; }
@@ -22,8 +28,15 @@ public class EventLogGroup
 
   public FeatureUsageLogger Logger { get; }
 
+  public EventId RegisterEvent(string eventId, string description) => new(this, eventId);
+
   public EventId1<T> RegisterEvent<T>(string eventId, string description, EventField<T> field) => new(this, eventId, field);
 
   public EventId2<T1, T2> RegisterEvent<T1, T2>(string eventId, string description, EventField<T1> field1, EventField<T2> field2) =>
     new(this, eventId, field1, field2);
+
+  public EventId3<T1, T2, T3> RegisterEvent<T1, T2, T3>(string eventId, string description, EventField<T1> field1, EventField<T2> field2, EventField<T3> field3) =>
+    new(this, eventId, field1, field2, field3);
+
+  public VarargEventId RegisterVarargEvent(string eventId, string description, params IEventField[] fields) => new(this, eventId, fields);
 }

@@ -1,4 +1,4 @@
-// Stands in for the IDE's collector of usage statistics that reports a solution's state when asked.
+// Stands in for the IDE's collector of a solution's usage statistics, asked for its state events when statistics are gathered.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using JetBrains.Lifetimes;

@@ -2,7 +2,7 @@
 
 namespace JetBrains.UsageStatistics.FUS.EventLog.Events;
 
-public class EventField<T>
+public class EventField<T> : IEventField
 {
   public EventField(string name, string description)
   {
@@ -13,4 +13,7 @@ public class EventField<T>
   public string Name { get; }
 
   public string Description { get; }
+
+  /// <summary>The field with its value, as a vararg event is logged.</summary>
+  public virtual EventPair With(T value) => new(Name, value);
 }

@@ -4,7 +4,13 @@ namespace JetBrains.UsageStatistics.FUS.EventLog.Events;
 
 public static class EventFields
 {
-  public static EventField<int> Int(string name, string description) => new(name, description);
+  public static IntEventField Int(string name, string description) => new(name, description);
+
+  public static LongEventField Long(string name, string description) => new(name, description);
+
+  public static RoundedLongEventField RoundedLong(string name, string description) => new(name, description);
+
+  public static EventField<bool> Boolean(string name, string description) => new(name, description);
 
   public static EventField<T> Enum<T>(string name, string description) where T : struct, System.Enum => new(name, description);
 }

@@ -18,4 +18,7 @@ public class EventId1<T>
   public EventField<T> Field { get; }
 
   public void Log(T value) => myGroup.Logger.Log(myGroup.Id, EventId, [value]);
+
+  /// <summary>The event with this value, as a collector reports it when asked for its metrics.</summary>
+  public MetricEvent Metric(T value) => new(myGroup.Id, EventId, new object?[] { value });
 }

@@ -21,5 +21,7 @@ public class EventId2<T1, T2>
   public EventField<T2> Field2 { get; }
 
   /// <summary>The event with these values, as a collector reports it when asked for its metrics.</summary>
+  public void Log(T1 value1, T2 value2) => Group.Logger.Log(Group.Id, EventId, [value1, value2]);
+
   public MetricEvent Metric(T1 value1, T2 value2) => new(Group.Id, EventId, new object?[] { value1, value2 });
 }

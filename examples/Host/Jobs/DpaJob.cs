@@ -77,7 +77,9 @@ namespace Host.Jobs
         shell.Treat<ITaskSchedulerManager>().AsCreated<TaskSchedulerManager>().AsSingleton(lifetime);
         shell.Treat<PrioritySchedulers>().AsIs().AsSingleton(lifetime);
         shell.Treat<ILogger>().AsInstance(JetBrains.Util.Logging.Logger.GetLogger("DPA"));
-        shell.Treat<ISolutionStatistics>().AsInstance(new SolutionStatistics(DispatchProxy.Create<IDpaUsagesCollector, UsagesNotCollected>()));
+        // The IDE's usage statistics logger, with DPA's counter collector over it.
+        var usages = new JetBrains.UsageStatistics.FUS.EventLog.Fus.FeatureUsageLogger();
+        shell.Treat<ISolutionStatistics>().AsInstance(new SolutionStatistics(new DpaUsagesCollector(usages)));
         var settings = new HostDpaSettings();
         var solution = new SolutionScope(lifetime, new MainThreadLifetime(lifetime),
           new HostDpaScopeConfigurator(Path.GetFullPath(args[0]), settings), shell);
@@ -113,6 +115,7 @@ namespace Host.Jobs
         Console.WriteLine($"ready issues with those suppressed for their methods left out: {active.Count}");
         foreach (var issue in active.OrderBy(issue => issue.Type.ToString()))
           Console.WriteLine($"  {issue.IssueId} {issue.Type} in {issue.StackTrace.StackFrames[0].Method.NameParts}");
+        Console.WriteLine($"usage statistics logged: {string.Join(", ", usages.Logged)}");
       }
       Console.WriteLine($"stored in {Path.GetFullPath(args[0])}");
       return 0;

@@ -41,6 +41,7 @@ namespace Host.Jobs
     /// <summary>The solution with the entry point created as its component, loaded; returns the frontend's DPA model once the backend has connected.</summary>
     public static (HostSolution Solution, DpaRiderModel Frontend) Start(Lifetime lifetime, string folder)
     {
+      JetBrains.Util.Logging.Logger.AttachRootListener(lifetime, new WarningsLog(), JetBrains.Diagnostics.LoggingLevel.WARN);
       var shell = new ComponentContainer(lifetime).Register(new JetBrains.Application.Threading.Threading()).Register(new SolutionsManager()).Compose();
       var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(folder, InteractionContext.Local) };
       var loggers = new ReflectionSerializersFacade().Activator.Activate<LoggerModel>();
@@ -50,8 +51,15 @@ namespace Host.Jobs
         .Register(new SolutionStatistics(DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>()))
         .Register(DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>())
         .Register(DispatchProxy.Create<IMonitoringUsagesCollector, DpaJob.UsagesNotCollected>()).Register(new LocalizationEnv()).Register(new SolutionManagerBase()).Register(new DPA.Core.Util.Tasks.TaskSchedulerManager())
+        // The IDE's services that 037's container components hand the DPA scopes.
+        .Register(new JetBrains.IDE.UI.Extensions.Properties.ActionGroupHost()).Register(new JetBrains.Application.UI.ActionsRevised.Loader.ActionDefs())
+        .Register(new JetBrains.IDE.UI.Extensions.Properties.BeControlsDataRuleProvider()).Register(new JetBrains.IDE.UI.IconHostBase())
+        .Register(new JetBrains.DocumentManagers.DocumentManager()).Register(new JetBrains.ReSharper.Feature.Services.StackTraces.StackTracePathResolverCache())
+        .Register(new DbDriverManager()).Register(new ActiveConfiguration()).Register(new NoSymbols()).Register(new NoChecksums())
         .Register(new[]
         {
+          typeof(JetBrains.TextControl.DocumentMarkup.DocumentMarkupManager), typeof(JetBrains.RdBackend.Common.Features.TextControls.TextControlHost),
+          typeof(JetBrains.Application.changes.ChangeManager), typeof(RiderIdeCustomization), typeof(FilterSettings),
           typeof(RiderIdeDpaEntryPoint), typeof(IsIdeDpaEnabledComponent), typeof(IsIdeMonitoringEnabledComponent), typeof(ContainerComponents),
           typeof(SolutionScopeComponent), typeof(FrontendControllerComponents), typeof(FrontendMonitoringComponents), typeof(SolutionLoadTasksScheduler),
           typeof(SolutionCaches), typeof(PrioritySchedulers), typeof(JetBrains.ReSharper.Feature.Services.Navigation.FqnNavigation.FqnNavigator),
@@ -83,6 +91,34 @@ namespace Host.Jobs
       var ready = DpaBackendJob.WaitUntil(() => frontend.DpaReady.Value && frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
       Console.WriteLine($"backend ready: {ready}");
       return (solution, frontend);
+    }
+
+    // The IDE's log: its warnings and errors print.
+    private sealed class WarningsLog : JetBrains.Util.Logging.ILogEventListener
+    {
+      public void OnLogEvent(string text) => Console.WriteLine("Log: " + text.TrimEnd());
+      public void Dispose() { }
+    }
+
+    // The solution's active configuration, as the IDE's solution structure has it.
+    private sealed class ActiveConfiguration : JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations.IActiveConfigurationManager
+    {
+      public JetBrains.Collections.Viewable.IViewableProperty<JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations.ISolutionConfigurationAndPlatform> ActiveConfigurationAndPlatform { get; } =
+        new ViewableProperty<JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations.ISolutionConfigurationAndPlatform>(
+          new JetBrains.ProjectModel.SolutionStructure.SolutionConfigurations.SolutionConfigurationAndPlatform("Debug", "Any CPU"));
+    }
+
+    // The solution's code model: the folder's files are not indexed here.
+    private sealed class NoSymbols : JetBrains.ReSharper.Psi.Caches.ISymbolCache
+    {
+      public IEnumerable<JetBrains.ReSharper.Psi.IDeclaredElement> GetTypesAndNamespacesInFile(JetBrains.ReSharper.Psi.IPsiSourceFile sourceFile) => [];
+      public IEnumerable<string> GetMembersByAttributeName(string attributeShortName) => [];
+    }
+
+    // No document is open in the editor, so none has a checksum.
+    private sealed class NoChecksums : JetBrains.Common.Ide.Core.DocumentsMarkup.IDocumentChecksumsCache
+    {
+      public byte[] GetOrCalculateChecksum(JetBrains.DocumentModel.IDocument document, Guid algorithmId) => [];
     }
 
     private sealed class LocalizationEnv : ILocalizationEnvProvider

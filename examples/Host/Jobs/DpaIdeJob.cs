@@ -1,8 +1,8 @@
-// Plays the IDE for the DPA plug-ins (037, 038): registers their presentation scope's indicator components as the
-// scope configurators do, binds the solution's DpaModel, and plays the frontend's side of it (prints the status bar
-// it is sent), and starts the backend process (040) through 037's starter; 040's Main is still out, so the process
-// ends in Error and the issues a run finds are fed in-process, into the processing scope's protocol model as the backend's
-// issue setter does, where 037's ready-issues provider loads them. 037's issue tool windows show them (DpaIdeToolWindows),
+// Plays the IDE for the DPA plug-ins (037, 038): 038's entry point, created as the solution's component, builds the
+// controller, DPA and monitoring scopes and the backend process (040) starts and connects (DpaIdeEntryPoint); then registers
+// the presentation scope's indicator components as the scope configurators do, binds the solution's DpaModel, and plays
+// the frontend's side of it (prints the status bar it is sent); the issues a run finds are fed in-process, into the
+// processing scope's protocol model as the backend's issue setter does, where 037's ready-issues provider loads them. 037's issue tool windows show them (DpaIdeToolWindows),
 // and a threshold the options page stores reaches the backend's model through 037's setter, monitoring settings through
 // 038's exporters (DpaIdeSettings).
 using System;
@@ -134,24 +134,6 @@ namespace Host.Jobs
 
     public Builder Builder { get; private set; }
 
-    // The controller scope's start of the backend process (040) through 037's starter and facade; prints its state once it
-    // has connected or failed.
-    public static DpaExternalProcess StartBackend(Lifetime lifetime, DpaModel model)
-    {
-      // The frontend chooses the runtime's own collector (the event pipe), which 038's mode reads from the model.
-      model.CollectorMode.Value = JetBrains.Rider.Model.CollectorControllerMode.auto;
-      var facade = new DpaExternalProcess(new ReflectionSerializersFacade(), new JetBrains.DPA.Ide.Rider.RiderCollectorControllerMode(model),
-        new ViewableProperty<string[]>(Array.Empty<string>()), lifetime);
-      new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
-        ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), facade, lifetime)
-        .Start(lifetime, new ExternalProcessFrontendPorts(0, 0));
-      var stopwatch = System.Diagnostics.Stopwatch.StartNew();
-      while (facade.AppState.Value == RemoteApplicationState.Initializing && stopwatch.Elapsed < TimeSpan.FromSeconds(60))
-        System.Threading.Thread.Sleep(20);
-      Console.WriteLine($"backend process: {facade.AppState.Value}, collector {facade.ProtocolSolution.CollectorControllerMode.Value}");
-      return facade;
-    }
-
     // The backend's string storage: one id per string.
     private sealed class BackendStrings : DPA.Core.Storage.IStringStorage
     {
@@ -163,11 +145,6 @@ namespace Host.Jobs
       public string LoadString(StringId id) => myIds.First(pair => pair.Value == id).Key;
 
       public void LogStatistics() { }
-    }
-
-    private sealed class KeepEnvironment : IExternalProcessEnvironmentMutator
-    {
-      public void Mutate(IDictionary<string, string> environment) { }
     }
 
     // The solution and presentation scopes' registrations for the indicator, as 037's and 038's scope configurators

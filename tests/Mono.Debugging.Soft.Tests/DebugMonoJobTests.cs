@@ -58,10 +58,10 @@ namespace Mono.Debugging.Soft.Tests
       Assert.Matches(@"Frame 1: Sample\.Main at .*Sample\.cs:23\r?\n", text);
       Assert.DoesNotContain("Frame 2:", text);
       Assert.Contains("  argument n = 7", text);
-      Assert.Contains("  argument args = System.String[0] {}", text);
+      Assert.Contains("  argument args = String[0]", text);
       Assert.Contains("  local text = \"hello\"", text);
-      Assert.Contains("  local items = System.Int32[3] {1, 2, 3}", text);
-      Assert.Contains("  local point = Sample+Point {X = 3, Name = \"p\"}", text);
+      Assert.Contains("  local items = Int32[3] {[0] = 1, [1] = 2, [2] = 3}", text);
+      Assert.Contains("  local point = Sample.Point {Name = \"p\", X = 3}", text);
       Assert.Contains("  local result = 0", text);
     }
 

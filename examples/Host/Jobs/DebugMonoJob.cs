@@ -57,7 +57,8 @@ namespace Host.Jobs
       using var container = DebuggerContainer.Build(assemblies);
       using var lifetime = new LifetimeDefinition();
       using var scope = DebuggerContainer.BeginSession(container, assemblies, SoftDebuggerType.Instance,
-        builder => builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)), new DebuggerSessionOptions())));
+        builder => builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)),
+          new DebuggerSessionOptions { EvaluationOptions = new EvaluationOptions { PublicMembers = true, NonPublicMembers = true, TryInterpret = true } })).AsSelf().AsImplementedInterfaces());
       var session = scope.Resolve<SoftDebuggerSession>();
       session.ThreadsManager = scope.Resolve<Mono.Debugging.Backend.Threads.IThreadsManager<ThreadMirror>>();
       session.SymbolReaderFactory = scope.Resolve<IManagedSymbolReaderFactory>();
@@ -110,7 +111,7 @@ namespace Host.Jobs
               Console.WriteLine($"Breakpoint hit: {((LineBreakpoint) hitInfo.BreakEvent).FileName.ShortName}:{((LineBreakpoint) hitInfo.BreakEvent).Line}, thread {hit.Thread.Id}");
               session.ThreadsManager.SetActiveThread(hit.Thread);
               Console.WriteLine("Threads: " + string.Join(", ", session.GetThreads().Select(thread => $"{thread.Id}" + (thread == session.ActiveThread ? " (active)" : ""))));
-              PrintFrames(hit.Thread);
+              PrintFrames(session, hit.Thread);
               if (nextStatement is int offset)
               {
                 nextStatement = null;
@@ -127,7 +128,7 @@ namespace Host.Jobs
             case ExceptionEvent thrown:
               session.OnTargetEvent(new TargetEventArgs(TargetEventType.UnhandledException));
               Console.WriteLine($"Unhandled exception: {thrown.Exception.Type.FullName}: {(thrown.Exception.GetValue(FindField(thrown.Exception.Type, "_message")) as StringMirror)?.Value}");
-              PrintFrames(thrown.Thread);
+              PrintFrames(session, thrown.Thread);
               break;
             case VMDeathEvent death:
               session.OnTargetEvent(new TargetExitedEventArgs(death.ExitCode));
@@ -196,27 +197,16 @@ namespace Host.Jobs
       return true;
     }
 
-    /// <summary>The stopped thread's frames, each with its method, file and line, arguments and locals.</summary>
-    private static void PrintFrames(ThreadMirror thread)
+    /// <summary>The stopped thread's frames, each with its method, file and line, and its arguments and locals as the session renders them.</summary>
+    private static void PrintFrames(SoftDebuggerSession session, ThreadMirror thread)
     {
-      foreach (var (frame, index) in thread.GetFramesDirectly().Select((frame, index) => (frame, index)))
+      session.ThreadsManager.SetActiveThread(thread);
+      foreach (var frame in session.ActiveThread.CallStack.Frames.Cast<Mono.Debugging.Backend.CallStacks.IStackFrame<Mono.Debugger.Soft.StackFrame>>())
       {
-        Console.WriteLine($"Frame {index}: {frame.Method.DeclaringType.FullName}.{frame.Method.Name} at {frame.FileName}:{frame.LineNumber}");
-        foreach (var parameter in frame.Method.GetParameters())
-          Console.WriteLine($"  argument {parameter.Name} = {Render(frame.GetValue(parameter))}");
-        foreach (var local in frame.Method.GetLocals().Where(local => !local.IsArg && !string.IsNullOrEmpty(local.Name)))
-          Console.WriteLine($"  local {local.Name} = {Render(frame.GetValue(local))}");
+        Console.WriteLine($"Frame {frame.Index}: {frame.Frame.Method.DeclaringType.FullName}.{frame.Frame.Method.Name} at {frame.Frame.FileName}:{frame.Frame.LineNumber}");
+        MonoFrameValues.Print(frame);
       }
     }
-
-    private static string Render(Value value) => value switch
-    {
-      StringMirror text => $"\"{text.Value}\"",
-      PrimitiveValue primitive => primitive.Value?.ToString() ?? "null",
-      ArrayMirror array => $"{array.Type.GetElementType().FullName}[{array.Length}] {{{string.Join(", ", array.GetValues(0, array.Length).Select(Render))}}}",
-      ObjectMirror obj => $"{obj.Type.FullName} {{{string.Join(", ", obj.Type.GetFields().Where(field => !field.IsStatic).Select(field => $"{field.Name} = {Render(obj.GetValue(field))}"))}}}",
-      _ => value?.ToString() ?? "null"
-    };
 
     private static FieldInfoMirror FindField(TypeMirror type, string name) => type.GetField(name) ?? FindField(type.BaseType, name);
 

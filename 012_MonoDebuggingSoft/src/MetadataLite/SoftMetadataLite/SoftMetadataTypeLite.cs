@@ -127,15 +127,16 @@ namespace Mono.Debugging.Soft.MetadataLite.SoftMetadataLite
         .Select(f => (f.Name, (ValueType) ((PrimitiveValue) TypeMirror.GetValue(f)).Value)).ToArray();
 
     /// <summary>
-    /// The soft debugger's protocol has no command that instantiates a generic type.
+    /// The soft debugger's protocol has no command that instantiates a generic type; without arguments the type is itself.
     /// </summary>
-    public IMetadataTypeLite MakeGenericType(IMetadataTypeLite[] genericArguments) =>
+    public IMetadataTypeLite MakeGenericType(IMetadataTypeLite[] genericArguments) => genericArguments.Length == 0 ? this :
       throw new NotSupportedException("The Mono runtime cannot construct generic type " + FullName + " for the debugger");
 
     public bool IsGenericType => TypeMirror.IsGenericType;
     public bool IsConstructedGenericType => TypeMirror.IsGenericType && !TypeMirror.IsGenericTypeDefinition;
     public bool IsGenericTypeDefinition => TypeMirror.IsGenericTypeDefinition;
-    public IMetadataTypeLite GetGenericTypeDefinition() => MirrorsToLite.ToLite(TypeMirror.GetGenericTypeDefinition());
+    /// <summary>A type that is not a constructed generic one is its own definition (the runtime refuses to give one).</summary>
+    public IMetadataTypeLite GetGenericTypeDefinition() => IsConstructedGenericType ? MirrorsToLite.ToLite(TypeMirror.GetGenericTypeDefinition()) : this;
     /// <summary>A generic parameter's token points into the GenericParam table (0x2A).</summary>
     public bool IsTypeParameter => (uint) TypeMirror.MetadataToken >> 24 == 0x2A;
 

@@ -78,7 +78,7 @@ namespace Host.Jobs
       Shell.Instance = shell;
       var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(folder, InteractionContext.Local) };
       foreach (var file in new DpaAiCodeModel(folder).Files) solution.Register(file);
-      solution.Register(new[] { typeof(FqnNavigator), typeof(CodeSetProvider), typeof(ChatToolWindowHost), typeof(PsiServices) })
+      solution.Register(new[] { typeof(FqnNavigator), typeof(CodeSetProvider), typeof(ChatToolWindowHost), typeof(PsiServices), typeof(JetBrains.Application.Settings.SettingsStore) })
         .Register(catalog.ComponentsMarkedWith(typeof(SolutionComponentAttribute)).Where(t => t.Namespace?.StartsWith("DPA.Core.SolutionComponents") != true || t == typeof(SolutionScopeComponent))).Compose();
       // What the IDE's entry point (038) hands the solution scope: here the frontend's message box prints.
       if (solution.TryGetComponent<SolutionScopeComponent>() is { } scope) scope.NotificationsPublisher = new MessageBoxes();

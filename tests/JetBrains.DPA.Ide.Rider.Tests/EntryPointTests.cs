@@ -1,0 +1,20 @@
+using System.IO;
+using Host.Jobs;
+using JetBrains.DPA.Ide.Core.SolutionComponents;
+using JetBrains.Lifetimes;
+using JetBrains.ProjectModel;
+
+namespace JetBrains.DPA.Ide.Rider.Tests
+{
+  public class EntryPointTests
+  {
+    [Fact]
+    public void EntryPointStartsTheBackendWhichReportsReady()
+    {
+      using var definition = new LifetimeDefinition();
+      var (solution, frontend) = DpaIdeEntryPoint.Start(definition.Lifetime, Directory.CreateTempSubdirectory("dpa-ide").FullName);
+      Assert.True(frontend.DpaReady.Value && frontend.MonitoringReady.Value);
+      Assert.True(solution.GetComponent<ContainerComponents>().IsIdeDpaEnabledComponent.IsEnabled.Value);
+    }
+  }
+}

@@ -183,6 +183,18 @@ namespace Mono.Debugging.Soft
       });
     }
 
+    /// <summary>
+    /// Hands the runtime's events to the session's components from now on: the loads, domains and threads they follow, and
+    /// the exceptions that nothing catches.
+    /// </summary>
+    public void RunEventsProcessing()
+    {
+      VirtualMachine.EnableEvents(EventType.AssemblyLoad, EventType.AssemblyUnload, EventType.AppDomainCreate, EventType.AppDomainUnload,
+        EventType.ThreadStart, EventType.ThreadDeath);
+      UnhandledExceptionRequest.Enable();
+      SoftRuntimeEventsManager.RegisterEventsProcessing();
+    }
+
     public void Resume()
     {
       VirtualMachine.Resume();

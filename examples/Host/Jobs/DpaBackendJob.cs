@@ -64,6 +64,14 @@ namespace Host.Jobs
       var scope = OpenProcessingScope(lifetime, backend);
       Console.WriteLine($"processing scope of {Configuration.Name}: {scope.ProcessingState.Value}");
 
+      // Before it attaches to a running process (this host): the local collector takes it at once. (The session the
+      // started process writes below names this host's pid too: the backend logs that the pid has a session already.)
+      var attached = ProcessAttach(lifetime, frontend, Environment.ProcessId, Environment.ProcessPath);
+      Print("ProcessAttach", attached);
+      WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) attached.MediatorSessionId), TimeSpan.FromSeconds(10));
+      Console.WriteLine($"monitoring session {(long) attached.MediatorSessionId}: " + (frontend.Monitoring.Value.Sessions.TryGetValue((long) attached.MediatorSessionId, out var attachedSession)
+        ? $"pid {attachedSession.Pid.Value}, {attachedSession.SnapshotPath.Value}" : "none"));
+
       // The frontend asks before it starts a .NET process: the answer carries the collector's parameters.
       var result = ProcessStarting(lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
       Print("ProcessStarting", result);
@@ -82,13 +90,6 @@ namespace Host.Jobs
       backend.Scheduler.Queue(() => settings.Filter.Value = new FilterState(new List<IssueFilter>(), new List<IssueFilter> { new IssueFilter("*", "*", "*", "ReadReport") }));
       WaitUntil(() => issues.Count == 3, TimeSpan.FromSeconds(10));
       PrintIssues("methods named ReadReport filtered out", issues);
-
-      // Before it attaches to a running process (this host, once the started one has stopped): the local collector takes it at once.
-      var attached = ProcessAttach(lifetime, frontend, Environment.ProcessId, Environment.ProcessPath);
-      Print("ProcessAttach", attached);
-      WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) attached.MediatorSessionId), TimeSpan.FromSeconds(10));
-      Console.WriteLine($"monitoring session {(long) attached.MediatorSessionId}: " + (frontend.Monitoring.Value.Sessions.TryGetValue((long) attached.MediatorSessionId, out var attachedSession)
-        ? $"pid {attachedSession.Pid.Value}, {attachedSession.SnapshotPath.Value}" : "none"));
 
       // Only debugged runs are monitored now: a plain run gets no monitoring parameters and no monitoring session.
       backend.Scheduler.Queue(() => backend.ProtocolSolution.StartMode.Value = ProtocolMonitoringStartMode.OnDebug);

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
@@ -39,5 +40,45 @@ namespace Mono.Debugging.Win32
     [CanBeNull]
     public static IMetadataMethod GetMetadataMethod([NotNull] CorDebuggerSession session, [CanBeNull] ICorFrame frame) =>
       frame?.GetFunctionSafe() is { } function ? GetMethodInfo(function, session)?.Method : null;
+
+    /// <summary>
+    /// The metadata type a runtime type stands for: arrays, pointers and by-refs over their element's type, any other
+    /// type as its class with its type arguments; null when the API gives no class or the session holds no metadata
+    /// for the class's module.
+    /// </summary>
+    [CanBeNull]
+    public static IMetadataType GetMetadataType([NotNull] this ICorDebugType type, [NotNull] CorDebuggerSession session)
+    {
+      type.GetType(out var elementType);
+      switch (elementType)
+      {
+        case CorElementType.ELEMENT_TYPE_ARRAY:
+        case CorElementType.ELEMENT_TYPE_SZARRAY:
+          type.GetRank(out var rank);
+          return MetadataTypeFactory.CreateArrayType(GetElementMetadataType(type, session), rank, null, null, null, false);
+        case CorElementType.ELEMENT_TYPE_PTR:
+          return MetadataTypeFactory.CreatePointerType(GetElementMetadataType(type, session), null, false);
+        case CorElementType.ELEMENT_TYPE_BYREF:
+          return MetadataTypeFactory.CreateReferenceType(GetElementMetadataType(type, session), null, false);
+      }
+      if (type.GetClass(out var corClass) < 0 || corClass == null)
+        return null;
+      corClass.GetModule(out var module);
+      corClass.GetToken(out var token);
+      var typeInfo = session.MetadataStorage?.GetModuleMetadata(module)?.MetadataAssembly?.GetTypeInfoFromToken(new MetadataToken(token));
+      if (typeInfo == null)
+        return null;
+      var arguments = new List<IMetadataType>();
+      if (type.EnumerateTypeParameters(out var parameters) >= 0 && parameters != null)
+      {
+        var next = new ICorDebugType[1];
+        while (parameters.Next(1, next, out var fetched) >= 0 && fetched == 1)
+          arguments.Add(GetMetadataType(next[0], session));
+      }
+      return MetadataTypeFactory.CreateClassType(typeInfo, arguments.ToArray());
+    }
+
+    private static IMetadataType GetElementMetadataType(ICorDebugType type, CorDebuggerSession session) =>
+      type.GetFirstTypeParameter(out var element) < 0 || element == null ? null : GetMetadataType(element, session);
   }
 }

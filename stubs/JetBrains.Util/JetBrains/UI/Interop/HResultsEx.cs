@@ -13,6 +13,9 @@ namespace JetBrains.UI.Interop
 
     public static bool SUCCEEDED(this HResults hr) => (int)hr >= 0;
 
+    /// <summary>A Win32 BOOL as a bool: any value but 0 is true.</summary>
+    public static bool ToBool(this int value) => value != 0;
+
     public static string GetFullMessageForHr(this HResults hr) => HResultHelpers.GetFullMessageForHr(hr);
 
     /// <summary>Throws, telling the message and the code, when the call failed.</summary>

@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public struct COR_HEAPINFO
   {
+    /// <summary>A Win32 BOOL: whether the GC's structures may be walked now.</summary>
+    public int areGCStructuresValid;
   }
 }

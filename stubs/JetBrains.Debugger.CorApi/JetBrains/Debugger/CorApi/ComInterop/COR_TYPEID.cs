@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public struct COR_TYPEID
   {
+    public ulong token1;
+    public ulong token2;
   }
 }

@@ -4,5 +4,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public interface ICorDebugClass
   {
     int GetToken(out uint token);
+    int GetModule(out ICorDebugModule module);
   }
 }

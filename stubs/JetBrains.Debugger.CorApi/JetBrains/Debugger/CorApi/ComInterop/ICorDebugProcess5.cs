@@ -3,5 +3,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugProcess5
   {
+    int GetGCHeapInformation(out COR_HEAPINFO heapInfo);
+    int EnumerateHeap(out ICorDebugHeapEnum heapEnum);
+    int GetTypeForTypeID(COR_TYPEID typeId, out ICorDebugType type);
   }
 }

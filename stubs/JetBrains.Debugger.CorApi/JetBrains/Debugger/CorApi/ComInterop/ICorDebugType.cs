@@ -3,5 +3,10 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugType
   {
+    int GetType(out CorElementType type);
+    int GetClass(out ICorDebugClass corClass);
+    int GetFirstTypeParameter(out ICorDebugType type);
+    int EnumerateTypeParameters(out ICorDebugTypeEnum types);
+    int GetRank(out uint rank);
   }
 }

@@ -1,10 +1,10 @@
 // Plays the IDE for the DPA backend process (040): serves the frontend's protocol with the DpaRiderModel, starts the
 // backend through 037's starter and facade over the protocol stand-in's socket wire, turns DPA and monitoring on in
 // the solution's protocol model (the IDE's DPA settings through 037's setters), prints the backend's DpaReady and
-// MonitoringReady, opens the configuration's processing scope through 037's stub, asks the backend before starting a
-// .NET process and prints the collector parameters it answers; plays that process's runtime writing DpaCollector's
-// session into the streaming file it was handed and prints the issues 041's loaders read from the protocol's maps, then
-// again with a threshold lowered and a method filtered out; attaches to this host and prints its monitoring session;
+// MonitoringReady, opens the configuration's processing scope through 037's stub, attaches to this host and prints its
+// monitoring session, asks the backend before starting a .NET process and prints the collector parameters it answers;
+// plays that process's runtime writing DpaCollector's session into the streaming file it was handed and prints the
+// issues 041's loaders read from the protocol's maps, then again with a threshold lowered and a method filtered out;
 // and, with monitoring on debug only, shows a plain run getting no monitoring parameters.
 using System;
 using System.Collections.Generic;

@@ -86,6 +86,12 @@ namespace Host.Jobs
       dpaModel.CollectorMode.Value = CollectorControllerMode.auto;
       var flow = new SolutionModel(solution.GetProtocolSolution()).CurrentSolution.GetOrCreateExtension("JetBrains.DPA.Protocol.Backend", () => new ProcessControlFlowModel());
       DpaBackendJob.WaitUntil(() => solution.GetComponent<SolutionScopeComponent>().NotificationsPublisher != null, TimeSpan.FromSeconds(30));
+      // The scope builds the remote process component on the protocol's dispatcher: the start waits until it listens.
+      using (var queued = new System.Threading.ManualResetEventSlim())
+      {
+        solution.GetComponent<RdDispatcher>().Queue(queued.Set);
+        queued.Wait(TimeSpan.FromSeconds(30));
+      }
       Console.WriteLine("controller scope built; frontend starts the backend process");
       flow.Start.Fire(new ExternalProcessFrontendPorts(wire.Port, 0));
       var ready = DpaBackendJob.WaitUntil(() => frontend.DpaReady.Value && frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));

@@ -75,7 +75,11 @@ namespace Host.Jobs
       var frontend = new List<StatusBarInfo>();
       using (var definition = new LifetimeDefinition())
       {
-        DpaIdeEntryPoint.Start(definition.Lifetime, args[0]);
+        var (_, dpaFrontend) = DpaIdeEntryPoint.Start(definition.Lifetime, args[0]);
+        // The frontend announces a run of a .NET program (this host) before it starts it: the backend answers with the collector's parameters.
+        var started = DpaBackendJob.ProcessStarting(definition.Lifetime, dpaFrontend, typeof(DpaIdeJob).Assembly.Location);
+        Console.WriteLine($"run announced: {started.Result}, session {started.MediatorSessionId}, collector flags 0x{started.CollectorSessionArgs.Flags:x}, " +
+                          $"counters {started.CollectorSessionArgs.EventCountersProviders}, streaming file handle {started.StreamingFileHandle}");
         var model = RunIndicator(definition.Lifetime, frontend);
         var issues = (FedIssues) Builder.Build<ICodebaseFilterService>();
         var solution = DpaIdeToolWindows.Register(definition.Lifetime, Builder,

@@ -16,5 +16,15 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       Assert.True(frontend.DpaReady.Value && frontend.MonitoringReady.Value);
       Assert.True(solution.GetComponent<ContainerComponents>().IsIdeDpaEnabledComponent.IsEnabled.Value);
     }
+
+    [Fact]
+    public void ARunAnnouncedByTheFrontendGetsItsCollectorParameters()
+    {
+      using var definition = new LifetimeDefinition();
+      var (_, frontend) = DpaIdeEntryPoint.Start(definition.Lifetime, Directory.CreateTempSubdirectory("dpa-ide").FullName);
+      var result = DpaBackendJob.ProcessStarting(definition.Lifetime, frontend, typeof(DpaIdeJob).Assembly.Location);
+      Assert.Equal(JetBrains.Rider.Model.SessionResult.Success, result.Result);
+      Assert.NotEqual(0UL, result.CollectorSessionArgs.Flags);
+    }
   }
 }

@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public struct COR_DEBUG_STEP_RANGE
   {
+    public uint startOffset;
+    public uint endOffset;
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugCode
   {
+    int GetSize(out uint size);
   }
 }

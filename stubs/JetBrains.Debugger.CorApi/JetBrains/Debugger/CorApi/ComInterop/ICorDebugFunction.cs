@@ -6,5 +6,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetToken(out uint token);
     int GetModule(out ICorDebugModule module);
     int GetClass(out ICorDebugClass corClass);
+    int GetILCode(out ICorDebugCode code);
   }
 }

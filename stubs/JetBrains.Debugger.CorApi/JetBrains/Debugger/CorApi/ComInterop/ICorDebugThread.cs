@@ -10,5 +10,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int CreateStepper(out ICorDebugStepper stepper);
     int GetActiveFrame(out ICorDebugFrame frame);
     int SetDebugState(CorDebugThreadState state);
+    int GetProcess(out ICorDebugProcess process);
   }
 }

@@ -34,6 +34,18 @@ namespace Mono.Debugging.Win32
       return function;
     }
 
+    public static ICorDebugModule GetModule(this ICorDebugFunction function)
+    {
+      function.GetModule(out ICorDebugModule module).AssertSucceeded("function.GetModule");
+      return module;
+    }
+
+    public static (uint, CorDebugMappingResult) GetIPAndMappingResult(this ICorDebugILFrame frame)
+    {
+      frame.GetIP(out uint ip, out CorDebugMappingResult mappingResult).AssertSucceeded("frame.GetIP");
+      return (ip, mappingResult);
+    }
+
     public static uint GetToken(this ICorDebugFunction function)
     {
       function.GetToken(out uint token).AssertSucceeded("function.GetToken");

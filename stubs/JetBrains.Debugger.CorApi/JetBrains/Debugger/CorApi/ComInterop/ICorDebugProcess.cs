@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugProcess
   {
+    int HasQueuedCallbacks(ICorDebugThread thread, out int queued);
   }
 }

@@ -6,5 +6,8 @@ namespace JetBrains.Metadata.Reader.API
   public interface IMetadataAssemblyInternals : IMetadataAssembly
   {
     IMetadataType GetTypeFromToken(MetadataToken token);
+
+    /// <summary>A method definition with its declaring type; null for any other token.</summary>
+    MethodSpecification GetMethodFromToken(MetadataToken token);
   }
 }

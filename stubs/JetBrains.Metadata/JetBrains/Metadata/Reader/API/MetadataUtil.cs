@@ -33,5 +33,14 @@ namespace JetBrains.Metadata.Reader.API
         result[parameters[i]] = type.Arguments[i];
       return result;
     }
+
+    /// <summary>Whether the entity carries an attribute of any of the given types.</summary>
+    public static bool HasAttributeOfTypes(this IMetadataEntity entity, params System.Type[] attributeTypes) =>
+      System.Array.Exists(attributeTypes, type => entity.HasCustomAttribute(type.FullName));
+
+    /// <summary>Whether a step stepping into the method goes through it: the method or its type is marked to be stepped through.</summary>
+    public static bool ShouldStepThrough(MethodSpecification method) =>
+      method.Method?.HasAttributeOfTypes(typeof(System.Diagnostics.DebuggerStepThroughAttribute)) == true ||
+      method.OwnerType?.Type?.HasAttributeOfTypes(typeof(System.Diagnostics.DebuggerStepThroughAttribute)) == true;
   }
 }

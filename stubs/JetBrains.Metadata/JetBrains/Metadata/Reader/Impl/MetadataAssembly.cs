@@ -76,6 +76,16 @@ namespace JetBrains.Metadata.Reader.Impl
       return new ClassType(name, this, token);
     }
 
+    public API.MethodSpecification GetMethodFromToken(MetadataToken token)
+    {
+      if (token.Table != 0x06 || token.IsNil)
+        return null;
+      var definition = MetadataAccess.Reader.GetMethodDefinition(MetadataTokens.MethodDefinitionHandle((int) (token.Value & 0x00FFFFFF)));
+      var owner = GetTypeInfoFromToken((uint) MetadataTokens.GetToken(definition.GetDeclaringType()));
+      var method = owner.GetMethods().FirstOrDefault(m => m.Token.Value == token.Value);
+      return method == null ? null : new API.MethodSpecification(method, (IMetadataClassType) owner.ToClassType());
+    }
+
     /// <summary>The definition of the type of this name in this assembly; null when it defines none.</summary>
     public IMetadataTypeInfo TryGetTypeInfo(string fullName)
     {

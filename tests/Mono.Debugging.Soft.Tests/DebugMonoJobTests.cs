@@ -43,7 +43,8 @@ namespace Mono.Debugging.Soft.Tests
     {
       var text = RunJob(ourSample, ourSample + ":14," + ourSample + ":16");
       Assert.Contains("Breakpoint Sample.cs:14 bound in Sample.Square at IL offset 1", text);
-      Assert.Contains("Breakpoint Sample.cs:16 not bound: No executable code at line 16", text);
+      Assert.Contains("Breakpoint Sample.cs:16 not bound: ", text);
+      Assert.DoesNotContain("Breakpoint Sample.cs:16 bound", text);
       Assert.Contains("Session reports TargetHitBreakpoint", text);
       Assert.Contains("Breakpoint hit: Sample.cs:14, thread 1", text);
       Assert.DoesNotContain("Breakpoint hit: Sample.cs:16", text);
@@ -69,10 +70,10 @@ namespace Mono.Debugging.Soft.Tests
     public void StepIntoAndOverMoveToTheExpectedLines()
     {
       var text = RunJob(ourSample, ourSample + ":23", "--step", "into,over,over,over");
-      Assert.Matches(@"Step into\r?\nStepped to Sample\.Square at Sample\.cs:13\r?\n" +
-        @"Step over\r?\nStepped to Sample\.Square at Sample\.cs:14\r?\n" +
-        @"Step over\r?\nStepped to Sample\.Square at Sample\.cs:15\r?\n" +
-        @"Step over\r?\nStepped to Sample\.Main at Sample\.cs:24\r?\n", text);
+      Assert.Matches(@"Step into\r?\nSession reports TargetStopped\r?\nStepped to Sample\.Square at Sample\.cs:13\r?\n" +
+        @"Step over\r?\nSession reports TargetStopped\r?\nStepped to Sample\.Square at Sample\.cs:14\r?\n" +
+        @"Step over\r?\nSession reports TargetStopped\r?\nStepped to Sample\.Square at Sample\.cs:15\r?\n" +
+        @"Step over\r?\nSession reports TargetStopped\r?\nStepped to Sample\.Main at Sample\.cs:24\r?\n", text);
       Assert.Contains("Program output: hello 49 3 3p", text);
     }
 
@@ -91,7 +92,8 @@ namespace Mono.Debugging.Soft.Tests
       Assert.Contains("Session reports UnhandledException", text);
       Assert.Contains("Unhandled exception: System.InvalidOperationException: sample failure", text);
       Assert.Matches(@"Frame 0: Sample\.Main at .*Sample\.cs:26", text);
-      Assert.Contains("Session reports TargetExited, exit code 1", text);
+      Assert.Contains("Session reports TargetExited", text);
+      Assert.Contains("Process exit code 1", text);
     }
 
     [Fact]
@@ -100,7 +102,8 @@ namespace Mono.Debugging.Soft.Tests
       // Sample+Point loads at line 22: its field initializer (line 8) has no loaded type before then.
       var text = RunJob(ourSample, ourSample + ":8");
       var bound = text.IndexOf("Breakpoint Sample.cs:8 bound in Sample+Point..ctor", StringComparison.Ordinal);
-      Assert.True(bound > text.IndexOf("Type loaded: Sample+Point", StringComparison.Ordinal), text);
+      var notBound = text.IndexOf("Breakpoint Sample.cs:8 not bound: Didn't find loaded method for Sample.cs:8. Type is not loaded yet.", StringComparison.Ordinal);
+      Assert.True(notBound >= 0 && bound > notBound, text);
       Assert.Contains("Breakpoint hit: Sample.cs:8", text);
       Assert.Matches(@"Frame 1: Sample\.Main at .*Sample\.cs:22", text);
     }

@@ -21,6 +21,13 @@ using Mono.Debugging.Client.Events;
 using Mono.Debugging.Soft;
 using Mono.Debugging.Soft.Breakpoints;
 using Mono.Debugging.Soft.Utils;
+using Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo;
+using Mono.Debugging.Soft.Steppers;
+using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Backend.Threads;
+using Mono.Debugging.Threading;
+using Mono.Debugging.Soft.RuntimeEvents;
+using StackFrame = Mono.Debugger.Soft.StackFrame;
 
 namespace Host.Jobs
 {
@@ -56,144 +63,112 @@ namespace Host.Jobs
       var assemblies = DebuggerContainer.FindAssemblies();
       using var container = DebuggerContainer.Build(assemblies);
       using var lifetime = new LifetimeDefinition();
-      using var scope = DebuggerContainer.BeginSession(container, assemblies, SoftDebuggerType.Instance,
-        builder => builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)),
-          new DebuggerSessionOptions { EvaluationOptions = new EvaluationOptions { PublicMembers = true, NonPublicMembers = true, TryInterpret = true } })).AsSelf().AsImplementedInterfaces());
+      using var scope = DebuggerContainer.BeginSession(container, assemblies, SoftDebuggerType.Instance, builder =>
+      {
+        builder.RegisterInstance(new SoftDebuggerSession(lifetime.Lifetime, Logger.GetLogger(typeof(SoftDebuggerSession)),
+          new DebuggerSessionOptions { EvaluationOptions = new EvaluationOptions { PublicMembers = true, NonPublicMembers = true, TryInterpret = true } })).AsSelf().AsImplementedInterfaces();
+        // This thread is the debugger's main thread: the runtime's events are handled on it.
+        builder.RegisterType<QueuedTasks>().As<IQueuedTasks>().InstancePerLifetimeScope();
+      });
       var session = scope.Resolve<SoftDebuggerSession>();
-      session.ThreadsManager = scope.Resolve<Mono.Debugging.Backend.Threads.IThreadsManager<ThreadMirror>>();
+      // The session is the engine's own instance: the components it calls are handed in as the worker's container would.
+      session.QueuedTasks = scope.Resolve<IQueuedTasks>();
+      session.ThreadsManager = scope.Resolve<IThreadsManager<ThreadMirror>>();
       session.SymbolReaderFactory = scope.Resolve<IManagedSymbolReaderFactory>();
-      session.TargetEvent += (_, e) => Console.WriteLine($"Session reports {e.Type}" + (e is TargetExitedEventArgs exited ? $", exit code {exited.ExitCode}" : ""));
-      var infos = breakpoints.Select(point => new BreakEventInfo<ModuleMirror>(session, point)).ToArray();
+      session.MetadataStorage = scope.Resolve<Mono.Debugging.Tools.IMetadataStorage<ModuleMirror>>();
+      session.ModulesExternalSymbolsProvider = scope.Resolve<Mono.Debugging.ModuleSymbols.External.IModulesExternalSymbolsProvider>();
+      ((Mono.Debugging.Client.DebuggerSession<Value>) session).AppDomainsManager = scope.Resolve<SoftDebuggerAppDomainsManager>();
+      session.BreakpointsManager = scope.Resolve<SoftDebuggerBreakpointsManager>();
+      session.SoftRuntimeEventsManager = scope.Resolve<SoftRuntimeEventsManager>();
+      session.AssemblyEventsProcessor = scope.Resolve<SoftAssemblyEventsProcessor>();
+      session.Stepper = scope.Resolve<SoftStepper>();
+      session.BackendModulesManager = scope.Resolve<IBackendModulesManager>();
+      session.DebuggerOutput += (_, text) => Console.WriteLine(text);
+      session.ModuleLoaded += (_, e) =>
+      {
+        // As the debugger worker, the symbols beside each loaded module are read at once.
+        e.ModuleInfo.Symbols.Load(Mono.Debugging.ModuleSymbols.SymbolsSearchPlace.Local);
+        if (e.FileLocation != program) return;
+        var symbols = ((SoftDebuggerModuleInfo) e.ModuleInfo).Symbols;
+        Console.WriteLine($"Symbols of {Path.GetFileName(program)}: {(symbols.GetInternalSymbolsInfo().IsPortable() ? "Portable" : "not portable")}, documents: {string.Join(", ", symbols.GetDocuments().Select(document => document.Url.OriginUrl))}");
+      };
+      var stops = 0;
+      session.TargetEvent += (_, e) =>
+      {
+        Console.WriteLine($"Session reports {e.Type}" + (e is TargetExitedEventArgs exited ? $", exit code {exited.ExitCode}" : ""));
+        if (e.Thread is not IThread<ThreadMirror> thread) return;
+        session.ThreadsManager.SetActiveThread(thread);
+        if (e.Type == TargetEventType.TargetHitBreakpoint && e.BreakEvent is LineBreakpoint hit)
+        {
+          Console.WriteLine($"Breakpoint hit: {hit.FileName.ShortName}:{hit.Line}, thread {thread.Thread.Id}");
+          Console.WriteLine("Threads: " + string.Join(", ", session.GetThreads().Select(other => $"{other.Id}" + (other == session.ActiveThread ? " (active)" : ""))));
+          PrintFrames(session, thread.Thread);
+        }
+        else if (e is ExceptionTargetEventArgs && session.ActiveExceptionsByThread.TryGetValue(thread.Id, out var exception))
+        {
+          Console.WriteLine($"Unhandled exception: {exception.Type.FullName}: {(exception.GetValue(FindField(exception.Type, "_message")) as StringMirror)?.Value}");
+          PrintFrames(session, thread.Thread);
+        }
+        else if (e is StepCompletedTargetEventArgs && thread.CallStack.TopFrame is IStackFrame<StackFrame> { Frame: var top })
+          Console.WriteLine($"Stepped to {top.Method.DeclaringType.FullName}.{top.Method.Name} at {Path.GetFileName(top.FileName)}:{top.LineNumber}");
+        if (stops++ == 0 && nextStatement is int offset)
+          Console.WriteLine($"Next statement set at IL offset {session.SetNextStatement(offset, false)}, line {thread.Thread.GetFramesDirectly()[0].LineNumber}");
+        // As the IDE, the user's next command (a step or continue) comes as a request once the stop is handled.
+        session.QueuedTasks.QueueUserRequestToMainThread("Next command", () =>
+        {
+          if (!Step(session, thread.Thread, steps))
+            session.ThreadsManager.ContinueWithTimeStamp();
+        });
+      };
 
+      foreach (var point in breakpoints)
+        session.BreakpointsManager.Add(point).StatusChanged += (breakEvent, status, message) => PrintStatus(session, (LineBreakpoint) breakEvent, status, message);
       ConnectWhenListening(session, new IPEndPoint(IPAddress.Loopback, port));
       var vm = session.VirtualMachine;
-      vm.EnableEvents(EventType.AssemblyLoad);
-      // The runtime reports the exceptions that nothing catches.
-      vm.CreateExceptionRequest(null, false, true).Enable();
-      while (!session.HasExited)
+      session.SoftRuntimeEventsManager.ProcessStarted.Advise(lifetime.Lifetime, _ =>
       {
-        var stepping = false;
-        var set = vm.GetNextEventSet(lifetime: lifetime.Lifetime);
-        foreach (var e in set.Events)
-          switch (e)
-          {
-            case VMStartEvent start:
-              Console.WriteLine($"Session started: {vm.Version.VMVersion}, protocol {vm.Version.MajorVersion}.{vm.Version.MinorVersion}");
-              session.ThreadsManager.SetActiveThread(start.Thread);
-              Console.WriteLine($"Active thread: {session.ActiveThread.Id}, state {session.ActiveThread.GetState()}");
-              foreach (var assembly in vm.RootDomain.GetAssemblies())
-                Console.WriteLine("Loaded assembly: " + assembly.Location);
-              // The breakpoints' files are reported as their types load, for the breakpoints to be bound; types loaded before are bound now.
-              foreach (var point in breakpoints)
-                session.TypeLoadManager.UpdateTypeLoadFilter(point);
-              Bind(session, infos, session.TypeLoadManager.AlreadyLoadedTypes);
-              break;
-            case TypeLoadEvent typeLoad:
-              var types = VirtualMachineUtil.ForceGetTypesForSourceFile(vm, breakpoint.FileName.ShortName).Select(type => type.FullName);
-              Console.WriteLine($"Type loaded: {typeLoad.Type.FullName}; types in {breakpoint.FileName.ShortName}: {string.Join(", ", types)}");
-              Bind(session, infos, new[] { typeLoad.Type });
-              break;
-            case AssemblyLoadEvent load:
-              Console.WriteLine("Loaded assembly: " + load.Assembly.Location);
-              if (load.Assembly.Location == program)
-              {
-                // The session's symbol reader reads the program's PDB, as the module's symbols do when it loads.
-                var symbols = session.SymbolReaderFactory.CreateManagedSymbolReaderForAssembly(lifetime.Lifetime, JetBrains.Util.FileSystemPath.Parse(program),
-                  DebugSymbolsKind.Local, new SymbolModuleInfo(load.Assembly.ManifestModule.ModuleVersionId));
-                Console.WriteLine($"Symbols of {Path.GetFileName(program)}: " + (symbols.IsSuccess
-                  ? $"{symbols.GetValue().Reader.SymbolsType}, documents: {string.Join(", ", symbols.GetValue().Reader.GetDocuments().Select(document => document.Url.OriginUrl))}"
-                  : symbols.GetFailure().ToString()));
-              }
-              break;
-            case BreakpointEvent hit:
-              var hitInfo = infos.First(info => info.BindingBreakEvents.Any(binding => Equals(binding.DebuggerBreakEvent, new DebuggerBreakEvent<EventRequest>(hit.Request))));
-              session.OnTargetEvent(new TargetEventArgs(TargetEventType.TargetHitBreakpoint) { BreakEvent = hitInfo.BreakEvent });
-              Console.WriteLine($"Breakpoint hit: {((LineBreakpoint) hitInfo.BreakEvent).FileName.ShortName}:{((LineBreakpoint) hitInfo.BreakEvent).Line}, thread {hit.Thread.Id}");
-              session.ThreadsManager.SetActiveThread(hit.Thread);
-              Console.WriteLine("Threads: " + string.Join(", ", session.GetThreads().Select(thread => $"{thread.Id}" + (thread == session.ActiveThread ? " (active)" : ""))));
-              PrintFrames(session, hit.Thread);
-              if (nextStatement is int offset)
-              {
-                nextStatement = null;
-                Console.WriteLine($"Next statement set at IL offset {session.SetNextStatement(offset, false)}, line {hit.Thread.GetFramesDirectly()[0].LineNumber}");
-              }
-              stepping = Step(session, hit.Thread, steps);
-              break;
-            case StepEvent stepped:
-              stepped.Request.Disable();
-              var top = stepped.Thread.GetFramesDirectly()[0];
-              Console.WriteLine($"Stepped to {top.Method.DeclaringType.FullName}.{top.Method.Name} at {Path.GetFileName(top.FileName)}:{top.LineNumber}");
-              stepping = Step(session, stepped.Thread, steps);
-              break;
-            case ExceptionEvent thrown:
-              session.OnTargetEvent(new TargetEventArgs(TargetEventType.UnhandledException));
-              Console.WriteLine($"Unhandled exception: {thrown.Exception.Type.FullName}: {(thrown.Exception.GetValue(FindField(thrown.Exception.Type, "_message")) as StringMirror)?.Value}");
-              PrintFrames(session, thrown.Thread);
-              break;
-            case VMDeathEvent death:
-              session.OnTargetEvent(new TargetExitedEventArgs(death.ExitCode));
-              break;
-            case VMDisconnectEvent:
-              // The runtime went away without its death event (after an unhandled exception): the process tells its exit code.
-              mono.WaitForExit();
-              session.OnTargetEvent(new TargetExitedEventArgs(mono.ExitCode));
-              break;
-          }
-        if (!session.HasExited && !stepping) session.Resume();
-      }
-      Console.Write("Program output: " + mono.StandardOutput.ReadToEnd());
+        Console.WriteLine($"Session started: {vm.Version.VMVersion}, protocol {vm.Version.MajorVersion}.{vm.Version.MinorVersion}");
+        session.ThreadsManager.SetActiveThread(vm.GetThreadsDirectly()[0]);
+        Console.WriteLine($"Active thread: {session.ActiveThread.Id}, state {session.ActiveThread.GetState()}");
+        // The IDE's default exception breakpoint: stop on any exception that nothing catches.
+        session.BreakpointsManager.Add(new Catchpoint(Lifetime.Eternal, "System.Exception", true, true, true, false, false, true));
+      });
+      session.SoftRuntimeEventsManager.TypeLoaded.Advise(lifetime.Lifetime, type => Console.WriteLine($"Type loaded: {type.FullName}; types in {breakpoint.FileName.ShortName}: " +
+        string.Join(", ", VirtualMachineUtil.ForceGetTypesForSourceFile(vm, breakpoint.FileName.ShortName).Select(loaded => loaded.FullName))));
+      session.RunEventsProcessing();
+      session.QueuedTasks.Pump(() => session.HasExited);
       mono.WaitForExit();
+      Console.WriteLine($"Process exit code {mono.ExitCode}");
+      Console.Write("Program output: " + mono.StandardOutput.ReadToEnd());
       return 0;
     }
 
-    /// <summary>
-    /// Binds each line breakpoint into the loaded types with code of its file: a request at the runtime's location of its line in each
-    /// method that has one. A breakpoint whose file's types have no code at its line is reported as not bound.
-    /// </summary>
-    private static void Bind(SoftDebuggerSession session, BreakEventInfo<ModuleMirror>[] infos, IEnumerable<TypeMirror> loaded)
+    /// <summary>A breakpoint's binding as the session's breakpoints manager reports it: where it is bound, or why not.</summary>
+    private static void PrintStatus(SoftDebuggerSession session, LineBreakpoint breakpoint, BreakEventStatus status, string message)
     {
-      foreach (var info in infos)
+      if (status != BreakEventStatus.Bound)
       {
-        var breakpoint = (LineBreakpoint) info.BreakEvent;
-        var types = loaded.Where(type => type.GetSourceFiles(true).Any(breakpoint.FileName.Match)).ToArray();
-        if (types.Length == 0) continue;
-        var locations = types.SelectMany(type => type.GetMethods())
-          .Select(method => method.Locations.FirstOrDefault(location => location.LineNumber == breakpoint.Line && breakpoint.FileName.Match(location.SourceFile)))
-          .Where(location => location != null).ToArray();
-        foreach (var location in locations)
-        {
-          var request = session.VirtualMachine.CreateBreakpointRequest(location);
-          info.AddBindingBreakEvent(new SoftDebuggerBindingLineBreakpointRequest(breakpoint.Lifetime, request, location.ILOffset,
-            location.Method.Id, location.Method.DeclaringType.Module.Id, session, false));
-          request.Enable();
-          info.SetStatus(BreakEventStatus.Bound, null);
-          Console.WriteLine($"Breakpoint {breakpoint.FileName.ShortName}:{breakpoint.Line} bound in {location.Method.DeclaringType.FullName}.{location.Method.Name} at IL offset {location.ILOffset}");
-        }
-        if (locations.Length == 0 && info.Status == 0)
-        {
-          info.SetStatus(BreakEventStatus.NotBound, $"No executable code at line {breakpoint.Line}");
-          Console.WriteLine($"Breakpoint {breakpoint.FileName.ShortName}:{breakpoint.Line} not bound: {info.StatusMessage}");
-        }
+        Console.WriteLine($"Breakpoint {breakpoint.FileName.ShortName}:{breakpoint.Line} not bound: {message}");
+        return;
+      }
+      foreach (var binding in session.BreakpointsManager.GetBreakEventInfo(breakpoint).BindingBreakEvents.OfType<SoftDebuggerBindingBreakpointRequest>())
+      {
+        var method = VirtualMachineUtil.ForceGetTypesForSourceFile(session.VirtualMachine, breakpoint.FileName.ShortName)
+          .SelectMany(type => type.GetMethods()).First(candidate => candidate.Id == binding.MethodId);
+        Console.WriteLine($"Breakpoint {breakpoint.FileName.ShortName}:{breakpoint.Line} bound in {method.DeclaringType.FullName}.{method.Name} at IL offset {binding.Offset}");
       }
     }
 
-    /// <summary>Takes the next step, if any is left, on the stopped thread and lets the runtime run to it: over through the session, into with a request of its own.</summary>
+    /// <summary>Takes the next step, if any is left, on the stopped thread and lets the runtime run to it: over as the session's line step, into through its stepper.</summary>
     private static bool Step(SoftDebuggerSession session, ThreadMirror thread, Queue<string> steps)
     {
       if (steps.Count == 0) return false;
       var kind = steps.Dequeue();
       Console.WriteLine($"Step {kind}");
-      session.ThreadsManager.SetActiveThread(thread);
       if (kind == "over")
         session.StepLine();
       else
-      {
-        var request = session.VirtualMachine.CreateStepRequest(thread);
-        request.Depth = StepDepth.Into;
-        request.Size = StepSize.Line;
-        request.Enable();
-        session.Resume();
-      }
+        session.Stepper.StepInto(new SoftStepContext(thread));
       return true;
     }
 

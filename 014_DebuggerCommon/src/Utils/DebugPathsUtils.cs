@@ -80,17 +80,8 @@ namespace Debugger.Common.Utils
 
     /// <summary>The user's file a symbol URL names: a file URI's local path, else the URL itself as a path.</summary>
     public static IUserDebugPath ResolveUserPathOrConvertUrl(this ISymbolUrl url) =>
-      new UserPath(Uri.TryCreate(url.OriginUrl, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : url.OriginUrl);
+      new UserDebugPath(Uri.TryCreate(url.OriginUrl, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : url.OriginUrl);
 
     public static bool Exists(this IUserDebugPath path) => System.IO.File.Exists(path.Path);
-
-    private sealed record UserPath(string Path) : IUserDebugPath
-    {
-      public ShortName ShortName => ShortName.Create(Path);
-
-      public bool Match(string path) => string.Equals(Path, path, StringComparison.OrdinalIgnoreCase);
-
-      public bool Match(ISymbolUrl url) => url.Match(Path);
-    }
   }
 }

@@ -57,6 +57,8 @@ namespace Mono.Debugging.Win32.Tests
       Assert.NotNull(session.Resolve<CorStackFramesProcessorManager>());
       Assert.Equal(9, session.Resolve<IEnumerable<IStackFramesProcessor<ICorValue, ICorThread, ICorFrame>>>().Count());
       Assert.IsType<CSharpAsyncFrameFilter>(Assert.Single(session.Resolve<IEnumerable<IFrameFilter>>()));
+      // So do the step handlers that the session's steppers ask for.
+      Assert.Contains(session.Resolve<IEnumerable<Mono.Debugging.Client.Steppers.IStepHandler<ICorThread, CorAfterStepState, CorStepContext>>>(), h => h is FrameFilterManager);
     }
 
     [Fact]

@@ -22,5 +22,9 @@ namespace JetBrains.Metadata.Reader.API
           return true;
       return false;
     }
+
+    /// <summary>The open definition of a class type: its type with no arguments.</summary>
+    public static IMetadataClassType GetGenericTypeDefinition(this IMetadataClassType type) =>
+      MetadataTypeFactory.CreateClassType(type.Type, System.Array.Empty<IMetadataType>());
   }
 }

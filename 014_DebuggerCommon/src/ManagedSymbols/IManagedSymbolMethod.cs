@@ -14,5 +14,8 @@ namespace Debugger.Common.ManagedSymbols
     IReadOnlyList<IManagedSequencePoint> SequencePoints { get; }
     uint? KickoffMethod { get; }
     AsyncMethodSteppingInformationData AsyncMethodSteppingInformation { get; }
+
+    /// <summary>The scopes of a state machine's hoisted locals; null where the symbols have none.</summary>
+    StateMachineHoistedLocalScopes StateMachineHoistedLocalScopes => null;
   }
 }

@@ -19,6 +19,9 @@ namespace Mono.Debugging.Client
   {
     Lifetime Lifetime { get; }
 
+    /// <summary>The debugger thread's task queue, pumped between long steps such as execution prediction's compiles.</summary>
+    Mono.Debugging.Threading.IQueuedTasks QueuedTasks { get; }
+
     /// <summary>Whether the session debugs native code beside managed code; sessions of one kind of code don't.</summary>
     bool IsMixedMode => false;
 

@@ -6,6 +6,9 @@ namespace JetBrains.Util
 {
   public static class ILoggerEx
   {
+    /// <summary>The computed value; a failure is logged and gives the default (the logger as an argument, no extension: LoggerPerformanceEx has that form).</summary>
+    public static T CatchAsAlgorithmError<T>(ILogger logger, Func<T> func) => LoggerPerformanceEx.CatchAsAlgorithmError(logger, func);
+
     /// <summary>A logger whose category is this one's with the name added.</summary>
     public static ILogger GetSublogger(this ILogger logger, string name) => JetBrains.Util.Logging.Logger.GetLogger($"{logger.Category} [{name}]");
 

@@ -1,4 +1,4 @@
-// Stands in for the platform's StringBuilder helpers: appending items with a delimiter between them.
+// Stands in for the platform's StringBuilder helpers: appending items with a delimiter between them, a formatted line.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -21,4 +21,7 @@ public static class StringBuilderEx
 
   public static StringBuilder AppendDelimited<T>(this StringBuilder builder, IEnumerable<T> items, string delimiter) =>
     builder.AppendDelimited(items, item => item?.ToString(), delimiter);
+
+  public static StringBuilder AppendLine(this StringBuilder builder, string format, params object[] args) =>
+    builder.AppendFormat(format, args).AppendLine();
 }

@@ -25,5 +25,9 @@ namespace JetBrains.Metadata.Utils
       TryParse(displayName) ?? throw new System.ArgumentException($"Not an assembly name: '{displayName}'", nameof(displayName));
 
     public override string ToString() => Name;
+
+    /// <summary>The name a reader's assembly carries, as this name.</summary>
+    public static implicit operator AssemblyNameInfo?(System.Reflection.AssemblyName? name) =>
+      name == null ? null : new AssemblyNameInfo(name.Name!) { FullName = name.FullName };
   }
 }

@@ -29,5 +29,8 @@ public class TypeRepresentationInfoForDFA(
   public int[] CurrentNodeIds { get; } = currentNodeIds;
   public int RemappedLine { get; } = remappedLine;
   public int RemappedColumn { get; } = remappedColumn;
-  public SyntaxTree AnnotatedSyntaxTree { get; } = annotatedSyntaxTree;
+  public SyntaxTree AnnotatedSyntaxTree { get; set; } = annotatedSyntaxTree;
+
+  /// <summary>Assemblies whose internals the compiled code may reach besides the analysed type's own.</summary>
+  public ICollection<string> InternalsVisibleToAssemblies { get; set; } = new List<string>();
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterDiagnostic;
 
 namespace Mono.Debugging.Evaluation.NewGen.Compilation.DFA.Visitors;
@@ -21,4 +22,14 @@ public class StaticDFAInformation(
   public IReadOnlyList<int> LoopIdsWeGrayOutDueToReturn { get; } = loopIdsWeGrayOutDueToReturn;
   public IReadOnlyList<DFAGraySpanInfo> OtherGrayOutInfos { get; } = otherGrayOutInfos;
   public DFAPredictedStatementInfo HighlightPredictedExecutionStatement { get; } = highlightPredictedExecutionStatement;
+
+  /// <summary>Moves every span from the analysed text's lines to the document's (each span once).</summary>
+  public void AddLineOffset(int offset)
+  {
+    var spans = new HashSet<DFAGraySpanInfo>(ReferenceEqualityComparer.Instance);
+    foreach (var span in LoopIdToGrayOutInfoDueToGoToNextIteration.Values.SelectMany(x => x)
+               .Concat(LoopIdToGrayOutInfoDueToLoopBreak.Values.SelectMany(x => x.GraySpanInfos)).Concat(OtherGrayOutInfos))
+      if (spans.Add(span)) span.AddLineOffset(offset);
+    HighlightPredictedExecutionStatement?.AddLineOffset(offset);
+  }
 }

@@ -30,10 +30,11 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation.DFA.Visitors
       return (CSharpSyntaxNode)new ClassTrimmerVisitor(lifetime, startAnalysisInScope).Visit(root);
     }
 
-    static readonly BlockSyntax ourThrowingBody = SyntaxFactory.Block(SyntaxFactory.ParseStatement("throw null;"));
+    static readonly BlockSyntax ourThrowingBody = (BlockSyntax)SyntaxFactory.ParseStatement("{ throw null; }");
 
     static readonly ArrowExpressionClauseSyntax ourThrowingExpressionBody =
-      SyntaxFactory.ArrowExpressionClause(SyntaxFactory.ParseExpression("throw null"));
+      SyntaxFactory.ArrowExpressionClause(
+        SyntaxFactory.Token(SyntaxKind.EqualsGreaterThanToken).WithTrailingTrivia(SyntaxFactory.Space), SyntaxFactory.ParseExpression("throw null"));
 
     bool HoldsAnalysisStart(SyntaxNode node)
     {

@@ -59,6 +59,15 @@ namespace Mono.Debugging.Win32.Tests
       Assert.IsType<CSharpAsyncFrameFilter>(Assert.Single(session.Resolve<IEnumerable<IFrameFilter>>()));
       // So do the step handlers that the session's steppers ask for.
       Assert.Contains(session.Resolve<IEnumerable<Mono.Debugging.Client.Steppers.IStepHandler<ICorThread, CorAfterStepState, CorStepContext>>>(), h => h is FrameFilterManager);
+      // The value factory, which the async frames provider is injected with.
+      Assert.IsType<Values.CorValueFactory>(session.Resolve<Mono.Debugging.MetadataLite.Services.IValueFactory<ICorValue>>());
+      Assert.NotNull(session.Resolve<Mono.Debugging.Win32.CallStacks.Async.CorAsyncFramesProvider>());
+    }
+
+    [Fact]
+    public void OnlyPrimitivesAreCreatedAsPrimitiveValues()
+    {
+      Assert.Throws<System.ArgumentException>(() => new Values.CorValueFactory().CreatePrimitive(null, null, "text"));
     }
 
     [Fact]

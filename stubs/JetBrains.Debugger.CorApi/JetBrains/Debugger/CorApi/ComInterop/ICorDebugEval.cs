@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugEval
   {
+    int CreateValue(CorElementType elementType, ICorDebugClass elementClass, out ICorDebugValue value);
   }
 }

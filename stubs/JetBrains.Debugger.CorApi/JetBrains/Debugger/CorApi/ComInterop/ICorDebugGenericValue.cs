@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugGenericValue : ICorDebugValue
   {
+    int SetValue(System.IntPtr from);
   }
 }

@@ -11,5 +11,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetActiveFrame(out ICorDebugFrame frame);
     int SetDebugState(CorDebugThreadState state);
     int GetProcess(out ICorDebugProcess process);
+    int CreateEval(out ICorDebugEval eval);
   }
 }

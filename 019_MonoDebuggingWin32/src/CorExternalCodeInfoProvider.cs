@@ -5,6 +5,7 @@ using Mono.Debugging.Client;
 using Mono.Debugging.Utils;
 using Mono.Debugging.Win32.Frames;
 using Mono.Debugging.Win32.Utils;
+using JetBrains.Metadata.Reader.API;
 using JetBrains.Metadata.Utils;
 
 namespace Mono.Debugging.Win32
@@ -26,7 +27,7 @@ namespace Mono.Debugging.Win32
 
     protected override bool IsJustMyCode(ICorFrame frame)
     {
-      return frame.IsUserCodeFrame();
+      return frame.IsJustMyCodeFrame();
     }
 
     protected override AssemblyNameInfo GetAssemblyInfo(ICorFrame frame)

@@ -16,7 +16,7 @@ namespace Mono.Debugging.Win32
     /// or the module's metadata has no such method.
     /// </summary>
     [CanBeNull]
-    public static MethodSpecification GetMethodInfo([NotNull] ICorDebugFunction function, [NotNull] CorDebuggerSession session)
+    public static MethodSpecification GetMethodInfo([NotNull] this ICorDebugFunction function, [NotNull] CorDebuggerSession session)
     {
       function.GetModule(out var module);
       function.GetToken(out var methodToken);

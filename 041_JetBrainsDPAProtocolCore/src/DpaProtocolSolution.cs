@@ -32,12 +32,13 @@ namespace JetBrains.DPA.Protocol.Core
     public RdProperty<bool> DpaEnabled { get;  }
     public RdProperty<FileSystemPath> DatabasePath { get;  }
     public RdProperty<string[]> EnabledTraceCategories { get; }
-    public RdProperty<BuildConfigurationInfo?> Configuration { get;  }
     /// <summary>
     /// Keyed by build configuration, so each configuration gets its own processing scope holding
     /// its issue maps.
     /// </summary>
     public RdMap<BuildConfigurationInfo, DpaProtocolProcessingScope> ProcessingScopes { get;  }
+    // After the scopes: a configuration is made active once its scope is in the map, and a binding end gets them in that order.
+    public RdProperty<BuildConfigurationInfo?> Configuration { get;  }
     /// <summary>
     /// The maps from here down hold interned entities keyed by id; issues refer to strings, stack
     /// traces, frames, methods, modules, sequence points and documents by id, so an entry must

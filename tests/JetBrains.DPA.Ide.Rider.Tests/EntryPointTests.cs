@@ -26,5 +26,14 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       Assert.Equal(JetBrains.Rider.Model.SessionResult.Success, result.Result);
       Assert.NotEqual(0UL, result.CollectorSessionArgs.Flags);
     }
+
+    [Fact]
+    public void TheRunsEventsComeBackFromTheBackendAsRowsOfTheIdesToolWindow()
+    {
+      using var definition = new LifetimeDefinition();
+      var (solution, frontend) = DpaIdeEntryPoint.Start(definition.Lifetime, Directory.CreateTempSubdirectory("dpa-ide").FullName);
+      var (_, sql) = DpaIdeJob.ShowRunIssues(definition.Lifetime, solution, DpaIdeJob.AnnounceRun(definition.Lifetime, solution, frontend));
+      Assert.Contains(sql, row => row.StartsWith("SqlCommandDuration: 750 ms") && row.Contains("DbCommand.ExecuteReader"));
+    }
   }
 }

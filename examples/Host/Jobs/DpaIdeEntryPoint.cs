@@ -44,6 +44,9 @@ namespace Host.Jobs
       JetBrains.Util.Logging.Logger.AttachRootListener(lifetime, new WarningsLog(), JetBrains.Diagnostics.LoggingLevel.WARN);
       var shell = new ComponentContainer(lifetime).Register(new JetBrains.Application.Threading.Threading()).Register(new SolutionsManager()).Compose();
       var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(folder, InteractionContext.Local) };
+      // The IDE's current solution, as the tool windows read it through the shell.
+      JetBrains.ReSharper.Resources.Shell.Shell.Instance = shell;
+      shell.GetComponent<SolutionsManager>().Solution = solution;
       var loggers = new ReflectionSerializersFacade().Activator.Activate<LoggerModel>();
       loggers.TraceCategories.Value = new List<string>();
       solution.Register(new SolutionModel(solution.GetProtocolSolution())).Register(loggers).Register(new InMemorySettingsStore())
@@ -55,14 +58,14 @@ namespace Host.Jobs
         .Register(new JetBrains.IDE.UI.Extensions.Properties.ActionGroupHost()).Register(new JetBrains.Application.UI.ActionsRevised.Loader.ActionDefs())
         .Register(new JetBrains.IDE.UI.Extensions.Properties.BeControlsDataRuleProvider()).Register(new JetBrains.IDE.UI.IconHostBase())
         .Register(new JetBrains.DocumentManagers.DocumentManager()).Register(new JetBrains.ReSharper.Feature.Services.StackTraces.StackTracePathResolverCache())
-        .Register(new DbDriverManager()).Register(new ActiveConfiguration()).Register(new NoSymbols()).Register(new NoChecksums())
+        .Register(new DpaIdeToolWindows.PrintedOptionsDialog()).Register(new DbDriverManager()).Register(new ActiveConfiguration()).Register(new NoSymbols()).Register(new NoChecksums())
         .Register(new[]
         {
           typeof(JetBrains.TextControl.DocumentMarkup.DocumentMarkupManager), typeof(JetBrains.RdBackend.Common.Features.TextControls.TextControlHost),
           typeof(JetBrains.Application.changes.ChangeManager), typeof(RiderIdeCustomization), typeof(FilterSettings),
           typeof(RiderIdeDpaEntryPoint), typeof(IsIdeDpaEnabledComponent), typeof(IsIdeMonitoringEnabledComponent), typeof(ContainerComponents),
           typeof(SolutionScopeComponent), typeof(FrontendControllerComponents), typeof(FrontendMonitoringComponents), typeof(SolutionLoadTasksScheduler),
-          typeof(SolutionCaches), typeof(PrioritySchedulers), typeof(JetBrains.ReSharper.Feature.Services.Navigation.FqnNavigation.FqnNavigator),
+          typeof(SolutionCaches), typeof(PrioritySchedulers), typeof(JetBrains.ReSharper.Psi.PsiServices), typeof(JetBrains.ReSharper.Feature.Services.Navigation.FqnNavigation.FqnNavigator),
         }).Compose();
       Console.WriteLine($"solution components: {string.Join(", ", new[] { typeof(RiderIdeDpaEntryPoint), typeof(ContainerComponents) }.Select(t => t.Name))}");
 

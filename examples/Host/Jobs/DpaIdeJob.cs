@@ -50,6 +50,7 @@ using JetBrains.DPA.Ide.Rider.DpaSolutionScope;
 using JetBrains.IDE.UI;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model;
+using JetBrains.ReSharper.Feature.Services.Protocol;
 using DPA.Core.Util.Tasks;
 using DPA.Core.Assembler;
 using DPA.Core.SolutionComponents.DPA;
@@ -75,11 +76,9 @@ namespace Host.Jobs
       var frontend = new List<StatusBarInfo>();
       using (var definition = new LifetimeDefinition())
       {
-        var (_, dpaFrontend) = DpaIdeEntryPoint.Start(definition.Lifetime, args[0]);
-        // The frontend announces a run of a .NET program (this host) before it starts it: the backend answers with the collector's parameters.
-        var started = DpaBackendJob.ProcessStarting(definition.Lifetime, dpaFrontend, typeof(DpaIdeJob).Assembly.Location);
-        Console.WriteLine($"run announced: {started.Result}, session {started.MediatorSessionId}, collector flags 0x{started.CollectorSessionArgs.Flags:x}, " +
-                          $"counters {started.CollectorSessionArgs.EventCountersProviders}, streaming file handle {started.StreamingFileHandle}");
+        var (ideSolution, dpaFrontend) = DpaIdeEntryPoint.Start(definition.Lifetime, args[0]);
+        var started = AnnounceRun(definition.Lifetime, ideSolution, dpaFrontend);
+        ShowRunIssues(definition.Lifetime, ideSolution, started);
         var model = RunIndicator(definition.Lifetime, frontend);
         var issues = (FedIssues) Builder.Build<ICodebaseFilterService>();
         var solution = DpaIdeToolWindows.Register(definition.Lifetime, Builder,
@@ -137,6 +136,44 @@ namespace Host.Jobs
     }
 
     public Builder Builder { get; private set; }
+
+    /// <summary>The frontend announces a run of a .NET program (this host) once the solution's DPA scopes are ready.</summary>
+    public static ProcessResult AnnounceRun(Lifetime lifetime, JetBrains.ProjectModel.HostSolution solution, DpaRiderModel frontend)
+    {
+      // The solution's own DPA scopes show their state in the IDE's status bar; a run is announced once they are ready.
+      var ideModel = solution.GetProtocolSolution().GetDpaModel();
+      ideModel.StatusBarInfo.Advise(lifetime, info => Console.WriteLine($"IDE status bar: {info.State}, \"{info.Tooltip}\", issues {info.IssuesCount}"));
+      DpaBackendJob.WaitUntil(() => ideModel.StatusBarInfo.Maybe.HasValue && ideModel.StatusBarInfo.Value.State != StatusBarState.Default, TimeSpan.FromSeconds(30));
+      // The backend opens the configuration's processing scope a moment after it reports ready: a run announced before that is
+      // not analysed.
+      System.Threading.Thread.Sleep(8000);
+      // The frontend announces a run of a .NET program (this host) before it starts it: the backend answers with the collector's parameters.
+      var started = DpaBackendJob.ProcessStarting(lifetime, frontend, typeof(DpaIdeJob).Assembly.Location);
+      Console.WriteLine($"run announced: {started.Result}, session {started.MediatorSessionId}, collector flags 0x{started.CollectorSessionArgs.Flags:x}, " +
+                        $"counters {started.CollectorSessionArgs.EventCountersProviders}, streaming file handle {started.StreamingFileHandle}");
+      return started;
+    }
+
+    /// <summary>
+    /// The announced run's runtime writes the events of 035's example into the streaming file it was handed (as the
+    /// dpa-backend job does); the real backend finds their issues, and the solution's own DPA scopes show them: the
+    /// frontend opens the tool window and reads the allocation and SQL tabs' rows.
+    /// </summary>
+    public static (List<string> Memory, List<string> Sql) ShowRunIssues(Lifetime lifetime, JetBrains.ProjectModel.HostSolution solution, ProcessResult started)
+    {
+      var model = solution.GetProtocolSolution().GetDpaModel();
+      model.IsToolWindowVisible.Value = true;
+      DpaBackendJob.FeedStreamingFile(lifetime, started);
+      List<string> Memory() => DpaIdeToolWindows.TabRows(model.MemoryTab.Value);
+      List<string> Sql() => DpaIdeToolWindows.TabRows(model.SqlTab.Value);
+      DpaBackendJob.WaitUntil(() => Memory().Count + Sql().Count > 0, TimeSpan.FromSeconds(30));
+      foreach (var (tab, rows) in new[] { ("allocations", Memory()), ("SQL", Sql()) })
+      {
+        Console.WriteLine($"IDE tool window, {tab} tab: {rows.Count} rows from the backend");
+        rows.ForEach(row => Console.WriteLine("  " + row));
+      }
+      return (Memory(), Sql());
+    }
 
     // The backend's string storage: one id per string.
     private sealed class BackendStrings : DPA.Core.Storage.IStringStorage

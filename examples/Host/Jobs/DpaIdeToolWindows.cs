@@ -119,6 +119,10 @@ namespace Host.Jobs
         Console.WriteLine($"  {((GridIssueNode) row.Node).IssueType}: {Text(row.Cells[0])}");
     }
 
+    /// <summary>The rows of a tab the IDE's own tool window sends the frontend (none while the tab is empty), as Print shows them.</summary>
+    public static List<string> TabRows(BeControl tab) => tab == null ? new List<string>() :
+      Find<BeTreeGrid>(tab).SelectMany(grid => grid.Rows.ToList()).Select(row => $"{((GridIssueNode) row.Node).IssueType}: {Text(row.Cells[0])}").ToList();
+
     /// <summary>Selects the grid's row of the issue and runs the action on it, as the grid's context menu does.</summary>
     public static void Execute(IExecutableActionEx action, HostSolution solution, IssuesToolWindowBase window, IssueId issue)
     {
@@ -176,7 +180,7 @@ namespace Host.Jobs
       public IProperty<bool> IsSqlDisabled { get; } = new Property<bool>("IsSqlDisabled", false);
     }
 
-    private sealed class PrintedOptionsDialog : IOptionsDialogViewOwner
+    internal sealed class PrintedOptionsDialog : IOptionsDialogViewOwner
     {
       public void Show(OptionsDialogParameters parameters) => Console.WriteLine($"options page {parameters.Page} opened");
     }

@@ -1,7 +1,8 @@
 // Plays the IDE for the DPA plug-ins (037, 038): 038's entry point, created as the solution's component, builds the
 // controller, DPA and monitoring scopes and the backend process (040) starts and connects (DpaIdeEntryPoint); then registers
 // the presentation scope's indicator components as the scope configurators do, binds the solution's DpaModel, and plays
-// the frontend's side of it (prints the status bar it is sent); the issues a run finds are fed in-process, into the
+// the frontend's side of it (prints the status bar it is sent). An announced run's events go through the real backend into the
+// solution's own DPA scopes (its status bar and tool window rows); for the grid's actions and settings the issues are fed in-process, into the
 // processing scope's protocol model as the backend's issue setter does, where 037's ready-issues provider loads them. 037's issue tool windows show them (DpaIdeToolWindows),
 // and a threshold the options page stores reaches the backend's model through 037's setter, monitoring settings through
 // 038's exporters (DpaIdeSettings).

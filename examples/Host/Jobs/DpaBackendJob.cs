@@ -107,17 +107,8 @@ namespace Host.Jobs
     /// </summary>
     public static (DpaRiderModel Frontend, DpaExternalProcess Backend) Start(Lifetime lifetime, FileSystemPath database, IdeDpaSettings settings = null)
     {
-      var scheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "Frontend protocol");
-      var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), "Frontend");
-      var protocol = new Protocol("Frontend", new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime);
-      var frontend = new DpaRiderModel();
-      frontend.DpaReady.Advise(lifetime, value => Console.WriteLine($"frontend: DpaReady {value}"));
-      frontend.MonitoringReady.Advise(lifetime, value => Console.WriteLine($"frontend: MonitoringReady {value}"));
-      scheduler.Queue(() =>
-      {
-        frontend.BindProtocolModel(protocol, ProtocolModelEx.LinkOf(typeof(DpaRiderModel)), lifetime, JetBrains.Util.Logging.Logger.Root);
-        frontend.Monitoring.Value = new MonitoringProtocolModel();
-      });
+      var (frontend, port) = ServeFrontend(lifetime);
+
 
       var backend = new DpaExternalProcess(new ReflectionSerializersFacade(), new EventPipeMode(),
         new ViewableProperty<string[]>(Array.Empty<string>()), lifetime);
@@ -134,7 +125,7 @@ namespace Host.Jobs
         new List<string> { "System.Runtime[cpu-usage,working-set,gc-heap-size]" }, new Dictionary<string, Guid>(), new List<string>(), 1000, 10);
       new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
           ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), backend, lifetime)
-        .Start(lifetime, new ExternalProcessFrontendPorts(wire.Port, 0));
+        .Start(lifetime, new ExternalProcessFrontendPorts(port, 0));
       WaitUntil(() => backend.AppState.Value != RemoteApplicationState.Initializing, TimeSpan.FromSeconds(60));
       return (frontend, backend);
     }
@@ -150,6 +141,23 @@ namespace Host.Jobs
         .DpaProtocolProcessingScope;
       WaitUntil(() => scope.ProcessingState.Value == ProcessingState.Ready, TimeSpan.FromSeconds(60));
       return scope;
+    }
+
+    /// <summary>The frontend's DPA model, served on this machine's protocol server at the port returned.</summary>
+    public static (DpaRiderModel Frontend, int Port) ServeFrontend(Lifetime lifetime)
+    {
+      var scheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "Frontend protocol");
+      var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), "Frontend");
+      var protocol = new Protocol("Frontend", new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime);
+      var frontend = new DpaRiderModel();
+      frontend.DpaReady.Advise(lifetime, value => Console.WriteLine($"frontend: DpaReady {value}"));
+      frontend.MonitoringReady.Advise(lifetime, value => Console.WriteLine($"frontend: MonitoringReady {value}"));
+      scheduler.Queue(() =>
+      {
+        frontend.BindProtocolModel(protocol, ProtocolModelEx.LinkOf(typeof(DpaRiderModel)), lifetime, JetBrains.Util.Logging.Logger.Root);
+        frontend.Monitoring.Value = new MonitoringProtocolModel();
+      });
+      return (frontend, wire.Port);
     }
 
     public static ProcessResult ProcessAttach(Lifetime lifetime, DpaRiderModel frontend, int pid, string exePath) =>

@@ -70,17 +70,7 @@ namespace Host.Jobs
       Console.WriteLine($"solution components: {string.Join(", ", new[] { typeof(RiderIdeDpaEntryPoint), typeof(ContainerComponents) }.Select(t => t.Name))}");
 
       // The frontend: its DPA model served on this machine, the collector mode it chose, and the start of the backend process.
-      var scheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, "Frontend protocol");
-      var wire = new SocketWire.Server(lifetime, scheduler, new IPEndPoint(IPAddress.Loopback, 0), "Frontend");
-      var protocol = new Protocol("Frontend", new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime);
-      var frontend = new DpaRiderModel();
-      frontend.DpaReady.Advise(lifetime, value => Console.WriteLine($"frontend: DpaReady {value}"));
-      frontend.MonitoringReady.Advise(lifetime, value => Console.WriteLine($"frontend: MonitoringReady {value}"));
-      scheduler.Queue(() =>
-      {
-        frontend.BindProtocolModel(protocol, ProtocolModelEx.LinkOf(typeof(DpaRiderModel)), lifetime, JetBrains.Util.Logging.Logger.Root);
-        frontend.Monitoring.Value = new MonitoringProtocolModel();
-      });
+      var (frontend, port) = DpaBackendJob.ServeFrontend(lifetime);
       var dpaModel = solution.GetProtocolSolution().GetDpaModel();
       dpaModel.Enabled.Advise(lifetime, value => Console.WriteLine($"DpaModel: Enabled {value}"));
       dpaModel.MonitoringStartMode.Advise(lifetime, value => Console.WriteLine($"DpaModel: MonitoringStartMode {value}"));
@@ -96,7 +86,7 @@ namespace Host.Jobs
         queued.Wait(TimeSpan.FromSeconds(30));
       }
       Console.WriteLine("controller scope built; frontend starts the backend process");
-      flow.Start.Fire(new ExternalProcessFrontendPorts(wire.Port, 0));
+      flow.Start.Fire(new ExternalProcessFrontendPorts(port, 0));
       var ready = DpaBackendJob.WaitUntil(() => frontend.DpaReady.Value && frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
       Console.WriteLine($"backend ready: {ready}");
       return (solution, frontend);

@@ -145,11 +145,15 @@ namespace Host.Jobs
       var ideModel = solution.GetProtocolSolution().GetDpaModel();
       ideModel.StatusBarInfo.Advise(lifetime, info => Console.WriteLine($"IDE status bar: {info.State}, \"{info.Tooltip}\", issues {info.IssuesCount}"));
       DpaBackendJob.WaitUntil(() => ideModel.StatusBarInfo.Maybe.HasValue && ideModel.StatusBarInfo.Value.State != StatusBarState.Default, TimeSpan.FromSeconds(30));
-      // The backend opens the configuration's processing scope a moment after it reports ready: a run announced before that is
-      // not analysed.
-      System.Threading.Thread.Sleep(8000);
       // The frontend announces a run of a .NET program (this host) before it starts it: the backend answers with the collector's parameters.
+      // The backend opens the configuration's processing scope a moment after it reports ready: a run announced before that gets no
+      // runtime metadata to collect and is not analysed, so the run is announced again until it does.
       var started = DpaBackendJob.ProcessStarting(lifetime, frontend, typeof(DpaIdeJob).Assembly.Location);
+      for (var tries = 0; ((long) started.CollectorSessionArgs.Flags & (long) DPA.Core.DataCollector.CollectFlags.RuntimeMetadata) == 0 && tries < 60; tries++)
+      {
+        System.Threading.Thread.Sleep(1000);
+        started = DpaBackendJob.ProcessStarting(lifetime, frontend, typeof(DpaIdeJob).Assembly.Location);
+      }
       Console.WriteLine($"run announced: {started.Result}, session {started.MediatorSessionId}, collector flags 0x{started.CollectorSessionArgs.Flags:x}, " +
                         $"counters {started.CollectorSessionArgs.EventCountersProviders}, streaming file handle {started.StreamingFileHandle}");
       return started;

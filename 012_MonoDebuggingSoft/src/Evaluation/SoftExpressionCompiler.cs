@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Microsoft.CodeAnalysis.CSharp.Syntax;
+using Mono.Debugger.Soft;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Evaluation.NewGen.Compilation;
+using Mono.Debugging.Evaluation.NewGen.Compilation.RoslynCompilation;
+using Mono.Debugging.Soft.CallStacks;
+using StackFrame = Mono.Debugger.Soft.StackFrame;
+
+namespace Mono.Debugging.Soft.Evaluation
+{
+  /// <summary>
+  /// Compiles an expression with Roslyn, against the frame's assembly and the runtime's core libraries, into a static
+  /// method whose parameters are the frame's arguments and locals (those the interpreter is handed: primitives and strings).
+  /// </summary>
+  [DebuggerSessionComponent(typeof(SoftDebuggerType))]
+  public class SoftExpressionCompiler : IDebuggerExpressionCompiler
+  {
+    public const string TypeName = "DebuggerExpression";
+    public const string MethodName = "Evaluate";
+
+    public bool CanCompile(IStackFrame frame) => frame is Backend.CallStacks.IStackFrame<StackFrame>;
+
+    /// <summary>The frame's variables the compiled method takes, in parameter order.</summary>
+    public static IReadOnlyList<(string Name, Func<Value> Read, TypeMirror Type)> Variables(StackFrame frame) =>
+      frame.Method.GetParameters().Select(parameter => (parameter.Name, (Func<Value>) (() => frame.GetValue(parameter)), parameter.ParameterType))
+        .Concat(frame.Method.GetLocals().Where(local => !local.IsArg).Select(local => (local.Name, (Func<Value>) (() => frame.GetValue(local)), local.Type)))
+        .Where(variable => SyntaxFacts.IsValidIdentifier(variable.Name) && (variable.Item3.IsPrimitive || variable.Item3.FullName == "System.String"))
+        .GroupBy(variable => variable.Name).Select(group => group.First()).ToList();
+
+    public ICompilationResult CompileExpression(IStackFrame frame, MethodInfoForCompilation methodInfoForCompilation, string exp, IEvaluationOptions options)
+    {
+      var softFrame = frame.GetSoftFrame();
+      var parameters = string.Join(", ", Variables(softFrame).Select(variable => variable.Type.FullName + " " + variable.Name));
+      var corlib = softFrame.Domain.Corlib.Location;
+      var references = new[] { softFrame.Method.DeclaringType.Assembly.Location, corlib, Path.Combine(Path.GetDirectoryName(corlib), "System.dll"), Path.Combine(Path.GetDirectoryName(corlib), "System.Core.dll") }
+        .Where(File.Exists).Distinct().Select(path => (MetadataReference) MetadataReference.CreateFromFile(path)).ToArray();
+      // First compiled returning object, to learn the expression's own type; then compiled again returning that type.
+      var compilation = Compile($"static class {TypeName} {{ static object {MethodName}({parameters}) {{ return ({exp}\n); }} }}", references);
+      var errors = compilation.GetDiagnostics().Where(diagnostic => diagnostic.Severity == DiagnosticSeverity.Error).ToList();
+      if (errors.Count > 0)
+        return new FailedResult(string.Join("; ", errors.Select(error => error.GetMessage())));
+      var tree = compilation.SyntaxTrees[0];
+      var returned = tree.GetRoot().DescendantNodes().OfType<ReturnStatementSyntax>().First().Expression;
+      var type = compilation.GetSemanticModel(tree).GetTypeInfo(returned).Type;
+      if (type == null || type.SpecialType == SpecialType.System_Void)
+        return new FailedResult("The expression has no value");
+      compilation = Compile($"static class {TypeName} {{ static {type.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat)} {MethodName}({parameters}) {{ return ({exp}\n); }} }}", references);
+      var image = new MemoryStream();
+      var emitted = compilation.Emit(image);
+      if (!emitted.Success)
+        return new FailedResult(string.Join("; ", emitted.Diagnostics.Where(diagnostic => diagnostic.Severity == DiagnosticSeverity.Error).Select(error => error.GetMessage())));
+      return new SuccessResult(image.ToArray(), TypeName, MethodName, Array.Empty<string>());
+    }
+
+    private static CSharpCompilation Compile(string source, MetadataReference[] references) =>
+      CSharpCompilation.Create("DebuggerExpression" + Guid.NewGuid().ToString("N"), new[] { CSharpSyntaxTree.ParseText(source) }, references,
+        new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug, allowUnsafe: true));
+
+    /// <summary>Display strings are not compiled for this engine yet: the caller falls back to the plain value.</summary>
+    public ICompilationResult CompileDisplayString(IStackFrame frame, TypeInfoForCompilation typeInfoForCompilation, string exp, IEvaluationOptions options) =>
+      new FailedResult("Display strings are not compiled by this engine");
+  }
+}

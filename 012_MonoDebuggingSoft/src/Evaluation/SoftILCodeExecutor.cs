@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using JetBrains.Lifetimes;
+using Mono.Debugger.Soft;
+using Mono.Debugging.Autofac;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValues;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValues.Interfaces;
+using Mono.Debugging.MetadataLite.Services;
+using Mono.Debugging.Soft.CallStacks;
+using Mono.Debugging.Tools;
+
+namespace Mono.Debugging.Soft.Evaluation
+{
+  /// <summary>
+  /// Runs a compiled expression's method in the interpreter, handing it the frame's variables its parameters name, and
+  /// turns what it returns into the runtime's value through the engine's value factory.
+  /// </summary>
+  [DebuggerSessionComponent(typeof(SoftDebuggerType))]
+  public class SoftILCodeExecutor : IILCodeExecutor<Value>
+  {
+    private readonly IMetadataStorage<ModuleMirror> myMetadataStorage;
+    private readonly IValueFactory<Value> myValueFactory;
+
+    public SoftILCodeExecutor(IMetadataStorage<ModuleMirror> metadataStorage, IValueFactory<Value> valueFactory)
+    {
+      myMetadataStorage = metadataStorage;
+      myValueFactory = valueFactory;
+    }
+
+    public Value ExecuteMethod(IStackFrame frame, ExecutionDataBase executionData, IEvaluationOptions options, Lifetime lf)
+    {
+      var softFrame = frame.GetSoftFrame();
+      // The core library's metadata is read into the loader, so the interpreter's primitive types resolve.
+      var corlib = myMetadataStorage.GetModuleMetadata(softFrame.Domain.Corlib.ManifestModule).MetadataAssembly;
+      var parameters = executionData.Method.Parameters;
+      var arguments = SoftExpressionCompiler.Variables(softFrame).Select((variable, index) => ToStackValue(variable.Read(), parameters[index].Type)).ToArray();
+      var interpreter = new ILCodeInterpreter(new SoftInterpreterContext(options), new SoftInterpreterKnownTypes(myMetadataStorage.MetadataLoader, corlib), lf);
+      switch (interpreter.Execute(executionData.MethodBody, arguments))
+      {
+        case ThrownExceptionStackValue thrown:
+          throw new ExpectedInterpreterException(thrown.Exception.Type.FullName, thrown.Exception.ToString());
+        case StringStackValue text:
+          return myValueFactory.CreateString(frame, options, text.Value);
+        case PrimitiveStackValue primitive:
+          return myValueFactory.CreatePrimitive(frame, options, primitive.Value);
+        case NullStackValue:
+          return myValueFactory.CreateNullReference(frame, options);
+        case var other:
+          throw new InterpreterException($"A result of type {other?.Type?.FullName} is not handed back to the Mono runtime");
+      }
+    }
+
+    private static IInterpreterStackValue ToStackValue(Value value, JetBrains.Metadata.Reader.API.IMetadataType type) => value switch
+    {
+      StringMirror text => new StringStackValue(text.Value, type),
+      PrimitiveValue { Value: null } => new NullStackValue(type),
+      PrimitiveValue primitive => new PrimitiveStackValue(primitive.Value, type),
+      _ => throw new InterpreterException($"A value of type {type.FullName} is not handed to the interpreter")
+    };
+  }
+}

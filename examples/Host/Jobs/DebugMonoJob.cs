@@ -35,7 +35,7 @@ namespace Host.Jobs
   {
     public string Name => "debug-mono";
 
-    public string Usage => " [<program.cs|program.exe> [<file>:<line>[,<file>:<line>...]] [--step <into|over>[,...]] [--set-next <IL offset>] [-- <program args>]]: runs the program under mono's debugger agent, reports the session's start, VM version, active thread, loaded assemblies, the program's symbols (its portable PDB's documents), the types the runtime reports for the breakpoints' file as they load, each breakpoint bound or not, the stopped thread's frames with their arguments and locals at each hit, the next statement moved at the first hit, the lines that steps after the first hit reach, an unhandled exception's type and message, and exit";
+    public string Usage => " [<program.cs|program.exe> [<file>:<line>[,<file>:<line>...] [<expression>]] [--step <into|over>[,...]] [--set-next <IL offset>] [-- <program args>]]: runs the program under mono's debugger agent, reports the session's start, VM version, active thread, loaded assemblies, the program's symbols (its portable PDB's documents), the types the runtime reports for the breakpoints' file as they load, each breakpoint bound or not, the stopped thread's frames with their arguments and locals at each hit, the expression evaluated in the top frame (or its error), the next statement moved at the first hit, the lines that steps after the first hit reach, an unhandled exception's type and message, and exit";
 
     public int Run(string[] args)
     {
@@ -54,6 +54,7 @@ namespace Host.Jobs
       var breakpoints = at.Split(',').Select(point => new LineBreakpoint(Lifetime.Eternal,
         new HostUserDebugPath(Path.GetFullPath(point.Substring(0, point.LastIndexOf(':')))), int.Parse(point.Substring(point.LastIndexOf(':') + 1)), 0, true, false)).ToArray();
       var breakpoint = breakpoints[0];
+      var expression = args.Length > 2 ? args[2] : null;
       if (program.EndsWith(".cs")) program = BuildWithRoslyn(program);
 
       var port = FreePort();
@@ -103,6 +104,7 @@ namespace Host.Jobs
           Console.WriteLine($"Breakpoint hit: {hit.FileName.ShortName}:{hit.Line}, thread {thread.Thread.Id}");
           Console.WriteLine("Threads: " + string.Join(", ", session.GetThreads().Select(other => $"{other.Id}" + (other == session.ActiveThread ? " (active)" : ""))));
           PrintFrames(session, thread.Thread);
+          if (expression != null) Evaluate(session, expression);
         }
         else if (e is ExceptionTargetEventArgs && session.ActiveExceptionsByThread.TryGetValue(thread.Id, out var exception))
         {
@@ -180,6 +182,20 @@ namespace Host.Jobs
       {
         Console.WriteLine($"Frame {frame.Index}: {frame.Frame.Method.DeclaringType.FullName}.{frame.Frame.Method.Name} at {frame.Frame.FileName}:{frame.Frame.LineNumber}");
         MonoFrameValues.Print(frame);
+      }
+    }
+
+    /// <summary>The expression evaluated in the active thread's top frame by the session's evaluators, as the IDE's watch shows it.</summary>
+    private static void Evaluate(SoftDebuggerSession session, string expression)
+    {
+      var options = session.EvaluationOptions;
+      try
+      {
+        Console.WriteLine("Evaluated " + MonoFrameValues.Render(session.ActiveThread.CallStack.TopFrame.EvaluateExpression(expression, options), options, false));
+      }
+      catch (Exception e)
+      {
+        Console.WriteLine($"Evaluation of {expression} failed: {e.Message}");
       }
     }
 

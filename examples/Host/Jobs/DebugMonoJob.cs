@@ -84,6 +84,7 @@ namespace Host.Jobs
       session.AssemblyEventsProcessor = scope.Resolve<SoftAssemblyEventsProcessor>();
       session.Stepper = scope.Resolve<SoftStepper>();
       session.BackendModulesManager = scope.Resolve<IBackendModulesManager>();
+      session.OperationsController = scope.Resolve<Mono.Debugging.Tools.IOperationsController>();
       session.DebuggerOutput += (_, text) => Console.WriteLine(text);
       session.ModuleLoaded += (_, e) =>
       {

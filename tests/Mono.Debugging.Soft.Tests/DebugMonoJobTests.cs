@@ -51,6 +51,13 @@ namespace Mono.Debugging.Soft.Tests
     }
 
     [Fact]
+    public void ExpressionIsCompiledAndInterpretedOverTheFramesValuesAndABadOneGivesItsError()
+    {
+      Assert.Contains("Evaluated n * 2 = 14", RunJob(ourSample, ourSample + ":14", "n * 2"));
+      Assert.Contains("Evaluated n +* 2 = The * or -> operator must be applied to a pointer", RunJob(ourSample, ourSample + ":14", "n +* 2"));
+    }
+
+    [Fact]
     public void StoppedThreadShowsItsFramesWithMethodFileLineAndTheirArgumentsAndLocalsRendered()
     {
       var text = RunJob(ourSample, ourSample + ":14");

@@ -80,6 +80,19 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
       Assert.Equal(new[] { "ReadReport", "HandleRequest" }, loh.StackTrace.StackFrames.Select(frame => frame.Method.NameParts.Name));
     }
 
+    // Job 4: the backend renders its monitoring window for the IDE; the window's timeline changes as the attached
+    // process's CPU and memory values arrive.
+    [Fact]
+    public void TheMonitoringWindowsTimelineChangesAsValuesArrive()
+    {
+      using var display = MemoryUiJob.StartDisplay();
+      using var definition = new LifetimeDefinition();
+      var frames = DpaBackendJob.WatchMonitoring(definition.Lifetime, Directory.CreateTempSubdirectory("dpa-monitoring").FullName, TimeSpan.FromSeconds(2));
+      Assert.NotNull(frames);
+      var chart = frames.Value.First.Length / 2;
+      Assert.False(frames.Value.First.AsSpan(chart).SequenceEqual(frames.Value.Second.AsSpan(chart)));
+    }
+
     private static (DpaRiderModel Frontend, DpaExternalProcess Backend) StartBackend(Lifetime lifetime)
     {
       var started = DpaBackendJob.Start(lifetime, FileSystemPath.Parse(Directory.CreateTempSubdirectory("dpa-backend").FullName));

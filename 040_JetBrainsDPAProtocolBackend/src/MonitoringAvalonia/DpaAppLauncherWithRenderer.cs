@@ -6,6 +6,7 @@ using JetBrains.Application.Threading;
 using JetBrains.AvaloniaExternal.Core.Arguments;
 using JetBrains.AvaloniaExternal.Host.BaseControls;
 using JetBrains.AvaloniaExternal.Host.Startup;
+using JetBrains.DPA.Monitoring.Avalonia.View;
 using JetBrains.DPA.Monitoring.Avalonia.ViewModel;
 using JetBrains.DPA.Protocol.Core;
 using JetBrains.Lifetimes;
@@ -40,7 +41,7 @@ namespace JetBrains.DPA.Monitoring.Avalonia
 
     protected override IEnumerable<MainToolWindowControl> CreateMainViews(Lifetime lifetime)
     {
-      yield return new MainToolWindowControl("Monitoring", null, lifetime) { DataContext = myMonitoringVm };
+      yield return new MainToolWindowControl("Monitoring", null, lifetime) { DataContext = myMonitoringVm, Content = new MonitoringView(myMonitoringVm, lifetime) };
     }
   }
 }

@@ -42,14 +42,15 @@ using JetBrains.Util.Concurrency.Threading;
 
 namespace Host.Jobs
 {
-  public class DpaBackendJob : IHostJob
+  public partial class DpaBackendJob : IHostJob
   {
     public string Name => "dpa-backend";
 
-    public string Usage => "[<database folder>]: starts the DPA backend process; its answers before a process starts or is attached, the issues of a started process's events as the IDE reads them, thresholds and filters";
+    public string Usage => "[monitoring] [<database folder>]: with monitoring, the backend renders its monitoring window for the IDE (needs an X display: DISPLAY, or Xvfb on the PATH) and two of its frames are saved; else starts the DPA backend process; its answers before a process starts or is attached, the issues of a started process's events as the IDE reads them, thresholds and filters";
 
     public int Run(string[] args)
     {
+      if (args.FirstOrDefault() == "monitoring") return RunMonitoring(args.Skip(1).ToArray());
       var database = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "dpa-backend-job"));
       Directory.CreateDirectory(database);
       using var definition = new LifetimeDefinition();
@@ -105,7 +106,7 @@ namespace Host.Jobs
     /// The frontend's protocol server with its model, then the backend process started by the controller scope's starter
     /// with the port of that server; DPA and monitoring are turned on as the IDE's solution scope does.
     /// </summary>
-    public static (DpaRiderModel Frontend, DpaExternalProcess Backend) Start(Lifetime lifetime, FileSystemPath database, IdeDpaSettings settings = null)
+    public static (DpaRiderModel Frontend, DpaExternalProcess Backend) Start(Lifetime lifetime, FileSystemPath database, IdeDpaSettings settings = null, int renderPort = 0)
     {
       var (frontend, port) = ServeFrontend(lifetime);
 
@@ -125,7 +126,7 @@ namespace Host.Jobs
         new List<string> { "System.Runtime[cpu-usage,working-set,gc-heap-size]" }, new Dictionary<string, Guid>(), new List<string>(), 1000, 10);
       new DpaExternalProcessStarter(new SequentialScheduler("DpaBackendProtocol"), new JetBrains.Application.Threading.Threading(),
           ExternalProcessKind.Rider, new KeepEnvironment(), new DotNetProcessStartInfoPatcher(), backend, lifetime)
-        .Start(lifetime, new ExternalProcessFrontendPorts(port, 0));
+        .Start(lifetime, new ExternalProcessFrontendPorts(port, renderPort));
       WaitUntil(() => backend.AppState.Value != RemoteApplicationState.Initializing, TimeSpan.FromSeconds(60));
       return (frontend, backend);
     }

@@ -169,14 +169,14 @@ namespace Host.Jobs
 
     }
 
-    private static (IProtocol, int) Server(Lifetime lifetime, string name)
+    internal static (IProtocol, int) Server(Lifetime lifetime, string name)
     {
       var scheduler = SingleThreadScheduler.RunOnSeparateThread(lifetime, name);
       var wire = new SocketWire.Server(lifetime, scheduler, null, name);
       return (new Protocol(name, new Serializers(), new Identities(IdKind.Server), scheduler, wire, lifetime), wire.Port);
     }
 
-    private static T Take<T>(BlockingCollection<T> items, Func<T, bool> match, int seconds)
+    internal static T Take<T>(BlockingCollection<T> items, Func<T, bool> match, int seconds)
     {
       var until = DateTime.UtcNow.AddSeconds(seconds);
       while (DateTime.UtcNow < until)
@@ -185,7 +185,7 @@ namespace Host.Jobs
     }
 
     /// <summary>Starts Xvfb when no display is set; the UI process that 016 starts inherits it.</summary>
-    private static IDisposable? StartDisplay()
+    public static IDisposable? StartDisplay()
     {
       if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY"))) return null;
       var display = $":{new Random().Next(100, 900)}";
@@ -200,7 +200,7 @@ namespace Host.Jobs
       public void Dispose() => process.Kill();
     }
 
-    private static void SavePng(byte[] pixels, NewFrameMessage frame, int framebufferWidth, string path)
+    internal static void SavePng(byte[] pixels, NewFrameMessage frame, int framebufferWidth, string path)
     {
       using var bitmap = new SKBitmap(new SKImageInfo(frame.RenderWidth, frame.RenderHeight, SKColorType.Bgra8888, SKAlphaType.Premul));
       for (var row = 0; row < frame.RenderHeight; row++)

@@ -1,5 +1,6 @@
-// Stands in for the UI host core's main loop: keeps the process's main thread until a shutdown is requested or the process's lifetime ends.
+// Stands in for the UI host core's main loop: keeps the process's main thread, running Avalonia's dispatcher when Avalonia is set up, until a shutdown is requested or the process's lifetime ends.
 using System.Threading;
+using Avalonia.Threading;
 using JetBrains.Application;
 using JetBrains.Lifetimes;
 
@@ -14,6 +15,13 @@ namespace JetBrains.AvaloniaExternal.Core.Startup
 
     public void Run()
     {
+      if (global::Avalonia.Application.Current != null)
+      {
+        using var cancellation = new CancellationTokenSource();
+        myLifetime.OnTermination(() => Dispatcher.UIThread.Post(cancellation.Cancel));
+        Dispatcher.UIThread.MainLoop(cancellation.Token);
+        return;
+      }
       using var ended = new ManualResetEventSlim();
       myLifetime.OnTermination(ended.Set);
       ended.Wait();

@@ -1,8 +1,9 @@
 // Plays the IDE for the DPA backend process (040): serves the frontend's protocol with the DpaRiderModel, starts the
 // backend through 037's starter and facade over the protocol stand-in's socket wire, turns DPA and monitoring on in
 // the solution's protocol model (the IDE's DPA settings through 037's setters), prints the backend's DpaReady and
-// MonitoringReady, opens the configuration's processing scope through 037's stub, attaches to this host and prints its
-// monitoring session, asks the backend before starting a .NET process and prints the collector parameters it answers;
+// MonitoringReady, opens the configuration's processing scope through 037's stub, asks the backend before starting a
+// .NET process and prints the collector parameters it answers, attaches to the backend process and prints its
+// monitoring session;
 // plays that process's runtime writing DpaCollector's session into the streaming file it was handed and prints the
 // issues 041's loaders read from the protocol's maps, then again with a threshold lowered and a method filtered out;
 // and, with monitoring on debug only, shows a plain run getting no monitoring parameters.
@@ -65,19 +66,19 @@ namespace Host.Jobs
       var scope = OpenProcessingScope(lifetime, backend);
       Console.WriteLine($"processing scope of {Configuration.Name}: {scope.ProcessingState.Value}");
 
-      // Before it attaches to a running process (this host): the local collector takes it at once. (The session the
-      // started process writes below names this host's pid too: the backend logs that the pid has a session already.)
-      var attached = ProcessAttach(lifetime, frontend, Environment.ProcessId, Environment.ProcessPath);
-      Print("ProcessAttach", attached);
-      WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) attached.MediatorSessionId), TimeSpan.FromSeconds(10));
-      Console.WriteLine($"monitoring session {(long) attached.MediatorSessionId}: " + (frontend.Monitoring.Value.Sessions.TryGetValue((long) attached.MediatorSessionId, out var attachedSession)
-        ? $"pid {attachedSession.Pid.Value}, {attachedSession.SnapshotPath.Value}" : "none"));
-
       // The frontend asks before it starts a .NET process: the answer carries the collector's parameters.
       var result = ProcessStarting(lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
       Print("ProcessStarting", result);
       var monitored = WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) result.MediatorSessionId), TimeSpan.FromSeconds(10));
       Console.WriteLine($"monitoring session {(long) result.MediatorSessionId}: {(monitored ? frontend.Monitoring.Value.Sessions[(long) result.MediatorSessionId].SnapshotPath.Value : "none")}");
+
+      // It attaches to a running process: the local collector takes it at once. The started process above is played by
+      // this host, so the attached one is another: the backend, the owner of the streaming file.
+      var attached = ProcessAttach(lifetime, frontend, result.StreamingFileHandleOwnerPid, Environment.ProcessPath);
+      Print("ProcessAttach", attached);
+      WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey((long) attached.MediatorSessionId), TimeSpan.FromSeconds(10));
+      Console.WriteLine($"monitoring session {(long) attached.MediatorSessionId}: " + (frontend.Monitoring.Value.Sessions.TryGetValue((long) attached.MediatorSessionId, out var attachedSession)
+        ? $"pid {attachedSession.Pid.Value}, {attachedSession.SnapshotPath.Value}" : "none"));
       // The started process's runtime (played by DpaCollector) writes its events into the streaming file it was handed.
       var issues = LoadIssues(lifetime, backend.ProtocolSolution, scope);
       FeedStreamingFile(lifetime, result);

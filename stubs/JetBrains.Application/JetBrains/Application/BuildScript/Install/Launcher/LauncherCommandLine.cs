@@ -9,5 +9,9 @@ public static class LauncherCommandLine
     PROJECT_DOTNET_CORE_CONSOLE,
     PROJECT_USES_STDOUT,
     PROJECT_APPDOMAIN_BINDING_REDIRECTS,
+    Clr2ANYCPUClientSwitch,
+    AssertRunningAtAbsolutePath,
+    CleanAppDomains,
+    PreloadPerformanceIndependentDll,
   }
 }

@@ -30,6 +30,12 @@ public class LauncherInstallHelper
 
     public ProductNameAndVersionArtifact Product { get; private set; }
 
+    public RelativePath CoreClrExecuteAssembly { get; private set; }
+
+    public IReadOnlyList<LauncherConfig> LauncherConfigurations { get; private set; } = new List<LauncherConfig>();
+
+    public LauncherNamingScheme NamingScheme { get; private set; }
+
     public StuffingParams WithSubplatform(SubplatformName subplatform) => Set(() => Subplatform = subplatform);
 
     public StuffingParams WithConfigurationsWindowsNativeConsole() => Set(() => WindowsNativeConsole = true);
@@ -39,6 +45,12 @@ public class LauncherInstallHelper
     public StuffingParams WithCommandLine(LauncherCommandLineBuilder commandLine) => Set(() => CommandLine = commandLine);
 
     public StuffingParams WithProduct(ProductNameAndVersionArtifact product) => Set(() => Product = product);
+
+    public StuffingParams WithCoreClrExecuteAssembly(RelativePath assembly) => Set(() => CoreClrExecuteAssembly = assembly);
+
+    public StuffingParams WithConfigurations(params LauncherConfig[] configurations) => Set(() => LauncherConfigurations = configurations);
+
+    public StuffingParams WithNamingScheme(LauncherNamingScheme namingScheme) => Set(() => NamingScheme = namingScheme);
 
     private StuffingParams Set(System.Action set)
     {

@@ -6,4 +6,6 @@ public enum LauncherSubsystem
   None,
   Console,
   Windows,
+  Standard,
+  Position1EarlyPreJvm,
 }

@@ -5,6 +5,7 @@ using JetBrains.Annotations;
 using JetBrains.UI.RichText;
 using DPA.Core.Model;
 using DPA.Core.Model.Issues;
+using DPA.Core.Model.Session;
 using DPA.Core.Resources;
 using DPA.Core.Util;
 
@@ -16,13 +17,18 @@ namespace DPA.Core.Presentation.Impl.Highlightings
   [UsedImplicitly]
   public class AspViewComponentDurationIssueTooltipProvider : IIssueTooltipProvider
   {
-    public RichText GetTooltip(IEnumerable<Issue> issues)
+    public RichText GetTooltip(IEnumerable<Issue> issues) =>
+      GetTooltip<EmptyIssuePayload>(issues, Strings.Tooltip_AspViewComponentDurationIssue_Template);
+
+    /// <summary>Also serves the SQL command-duration tooltip: only the payload type and the template differ.</summary>
+    internal static RichText GetTooltip<TIssuePayload>(IEnumerable<Issue> issues, string template)
+      where TIssuePayload : IIssuePayload<TIssuePayload>
     {
-      var payloads = issues.OfType<Issue<EmptyIssuePayload, DurationOccurrencePayload>>()
+      var payloads = issues.OfType<Issue<TIssuePayload, DurationOccurrencePayload>>()
         .Select(issue => issue.LastConcreteOccurrence.Payload).ToList();
       return payloads.Count == 0
         ? null
-        : string.Format(Strings.Tooltip_AspViewComponentDurationIssue_Template,
+        : string.Format(template,
           UnitPresenter.Duration(payloads.Max(payload => payload.MaxDuration), true),
           UnitPresenter.Duration(TimeSpan.FromTicks(payloads.Sum(payload => payload.TotalDuration.Ticks)), true),
           Strings.Choice(Strings.Issue_Plural, payloads.Count));

@@ -1,12 +1,9 @@
-using System;
 using System.Collections.Generic;
-using System.Linq;
 using JetBrains.Annotations;
 using JetBrains.UI.RichText;
 using DPA.Core.Model;
 using DPA.Core.Model.Issues;
 using DPA.Core.Resources;
-using DPA.Core.Util;
 
 namespace DPA.Core.Presentation.Impl.Highlightings
 {
@@ -16,16 +13,8 @@ namespace DPA.Core.Presentation.Impl.Highlightings
   [UsedImplicitly]
   public class SqlCommandDurationIssueTooltipProvider : IIssueTooltipProvider
   {
-    public RichText GetTooltip(IEnumerable<Issue> issues)
-    {
-      var payloads = issues.OfType<Issue<SqlCommandTextIssuePayload, DurationOccurrencePayload>>()
-        .Select(issue => issue.LastConcreteOccurrence.Payload).ToList();
-      return payloads.Count == 0
-        ? null
-        : string.Format(Strings.Tooltip_SqlCommandDurationIssue_Template,
-          UnitPresenter.Duration(payloads.Max(payload => payload.MaxDuration), true),
-          UnitPresenter.Duration(TimeSpan.FromTicks(payloads.Sum(payload => payload.TotalDuration.Ticks)), true),
-          Strings.Choice(Strings.Issue_Plural, payloads.Count));
-    }
+    public RichText GetTooltip(IEnumerable<Issue> issues) =>
+      AspViewComponentDurationIssueTooltipProvider.GetTooltip<SqlCommandTextIssuePayload>(issues,
+        Strings.Tooltip_SqlCommandDurationIssue_Template);
   }
 }

@@ -24,7 +24,6 @@ namespace Mono.Debugging.Soft.Values.ValueRoles
       return ((PrimitiveValue) box.GetValue(box.Type.GetFields().First(field => !field.IsStatic))).Value;
     }
 
-    public override IObjectValueRole<Value> ToObject() =>
-      RoleFactory.CreateObjectRole(ValueReference, (IReifiedType<Value>) ReifiedType, CreationOptions, false);
+    public override IObjectValueRole<Value> ToObject() => ToObject(false);
   }
 }

@@ -7,24 +7,13 @@ using Mono.Debugging.TypeSystem;
 namespace Mono.Debugging.Soft.Values.ValueRoles
 {
   /// <summary>A string mirror: its text is read from the runtime; as an object it is the string object itself.</summary>
-  public class SoftStringValueRole : IStringValueRole, IMutableToObjectValueRole<Value>
+  public class SoftStringValueRole : SoftMutableToObjectValueRoleBase, IStringValueRole
   {
-    private readonly IValueRoleFactory<Value> myRoleFactory;
-
     public SoftStringValueRole(IValueReference<Value> valueReference, IReifiedType reifiedType, IValueFetchOptions creationOptions,
       IValueRoleFactory<Value> roleFactory)
+      : base(valueReference, reifiedType, creationOptions, roleFactory)
     {
-      ValueReference = valueReference;
-      ReifiedType = reifiedType;
-      CreationOptions = creationOptions;
-      myRoleFactory = roleFactory;
     }
-
-    public IReifiedType ReifiedType { get; }
-
-    public IValueReference<Value> ValueReference { get; }
-
-    public IValueFetchOptions CreationOptions { get; }
 
     public string GetString() => ((StringMirror) ValueReference.GetValue(CreationOptions)).Value;
 
@@ -32,9 +21,6 @@ namespace Mono.Debugging.Soft.Values.ValueRoles
 
     public int Length => GetString().Length;
 
-    public IObjectValueRole<Value> ToObject() =>
-      myRoleFactory.CreateObjectRole(ValueReference, (IReifiedType<Value>) ReifiedType, CreationOptions, false);
-
-    IObjectValueRole IMutableToObjectValueRole.ToObject() => ToObject();
+    public override IObjectValueRole<Value> ToObject() => ToObject(false);
   }
 }

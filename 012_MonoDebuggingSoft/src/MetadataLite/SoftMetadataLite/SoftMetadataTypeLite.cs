@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using JetBrains.Metadata.Reader.API;
 using Mono.Debugger.Soft;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.MetadataLite.API;
 
 namespace Mono.Debugging.Soft.MetadataLite.SoftMetadataLite
@@ -93,28 +94,8 @@ namespace Mono.Debugging.Soft.MetadataLite.SoftMetadataLite
       if (IsArray) return ArrayRank == 1 ? JetBrains.Metadata.Reader.API.ElementType.SzArray : JetBrains.Metadata.Reader.API.ElementType.Array;
       if (IsPointer) return JetBrains.Metadata.Reader.API.ElementType.Ptr;
       if (IsByRef) return JetBrains.Metadata.Reader.API.ElementType.ByRef;
-      if (IsCorLibType)
-        switch (FullName)
-        {
-          case "System.Void": return JetBrains.Metadata.Reader.API.ElementType.Void;
-          case "System.Boolean": return JetBrains.Metadata.Reader.API.ElementType.Boolean;
-          case "System.Char": return JetBrains.Metadata.Reader.API.ElementType.Char;
-          case "System.SByte": return JetBrains.Metadata.Reader.API.ElementType.I1;
-          case "System.Byte": return JetBrains.Metadata.Reader.API.ElementType.U1;
-          case "System.Int16": return JetBrains.Metadata.Reader.API.ElementType.I2;
-          case "System.UInt16": return JetBrains.Metadata.Reader.API.ElementType.U2;
-          case "System.Int32": return JetBrains.Metadata.Reader.API.ElementType.I4;
-          case "System.UInt32": return JetBrains.Metadata.Reader.API.ElementType.U4;
-          case "System.Int64": return JetBrains.Metadata.Reader.API.ElementType.I8;
-          case "System.UInt64": return JetBrains.Metadata.Reader.API.ElementType.U8;
-          case "System.Single": return JetBrains.Metadata.Reader.API.ElementType.R4;
-          case "System.Double": return JetBrains.Metadata.Reader.API.ElementType.R8;
-          case "System.String": return JetBrains.Metadata.Reader.API.ElementType.String;
-          case "System.IntPtr": return JetBrains.Metadata.Reader.API.ElementType.I;
-          case "System.UIntPtr": return JetBrains.Metadata.Reader.API.ElementType.U;
-          case "System.Object": return JetBrains.Metadata.Reader.API.ElementType.Object;
-        }
-      return TypeMirror.IsValueType ? JetBrains.Metadata.Reader.API.ElementType.ValueType : JetBrains.Metadata.Reader.API.ElementType.Class;
+      return (IsCorLibType ? InterpreterMetadataEx.PrimitiveElementType(FullName) : null) ??
+        (TypeMirror.IsValueType ? JetBrains.Metadata.Reader.API.ElementType.ValueType : JetBrains.Metadata.Reader.API.ElementType.Class);
     }
 
     public IMetadataAssemblyLite Assembly => MirrorsToLite.ToLite(TypeMirror.Assembly);

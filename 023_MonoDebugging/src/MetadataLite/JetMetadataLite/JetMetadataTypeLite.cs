@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using JetBrains.Metadata.Reader.API;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.MetadataLite.API;
 
 namespace Mono.Debugging.MetadataLite.JetMetadataLite
@@ -101,27 +102,8 @@ namespace Mono.Debugging.MetadataLite.JetMetadataLite
         case IMetadataPointerType: return JetBrains.Metadata.Reader.API.ElementType.Ptr;
         case IMetadataReferenceType: return JetBrains.Metadata.Reader.API.ElementType.ByRef;
       }
-      switch (FullName)
-      {
-        case "System.Void": return JetBrains.Metadata.Reader.API.ElementType.Void;
-        case "System.Boolean": return JetBrains.Metadata.Reader.API.ElementType.Boolean;
-        case "System.Char": return JetBrains.Metadata.Reader.API.ElementType.Char;
-        case "System.SByte": return JetBrains.Metadata.Reader.API.ElementType.I1;
-        case "System.Byte": return JetBrains.Metadata.Reader.API.ElementType.U1;
-        case "System.Int16": return JetBrains.Metadata.Reader.API.ElementType.I2;
-        case "System.UInt16": return JetBrains.Metadata.Reader.API.ElementType.U2;
-        case "System.Int32": return JetBrains.Metadata.Reader.API.ElementType.I4;
-        case "System.UInt32": return JetBrains.Metadata.Reader.API.ElementType.U4;
-        case "System.Int64": return JetBrains.Metadata.Reader.API.ElementType.I8;
-        case "System.UInt64": return JetBrains.Metadata.Reader.API.ElementType.U8;
-        case "System.Single": return JetBrains.Metadata.Reader.API.ElementType.R4;
-        case "System.Double": return JetBrains.Metadata.Reader.API.ElementType.R8;
-        case "System.String": return JetBrains.Metadata.Reader.API.ElementType.String;
-        case "System.IntPtr": return JetBrains.Metadata.Reader.API.ElementType.I;
-        case "System.UIntPtr": return JetBrains.Metadata.Reader.API.ElementType.U;
-        case "System.Object": return JetBrains.Metadata.Reader.API.ElementType.Object;
-      }
-      return IsValueType ? JetBrains.Metadata.Reader.API.ElementType.ValueType : JetBrains.Metadata.Reader.API.ElementType.Class;
+      return InterpreterMetadataEx.PrimitiveElementType(FullName) ??
+        (IsValueType ? JetBrains.Metadata.Reader.API.ElementType.ValueType : JetBrains.Metadata.Reader.API.ElementType.Class);
     }
 
     public IMetadataAssemblyLite Assembly => Info?.Assembly.ToLite();

@@ -21,6 +21,10 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
       ["System.UIntPtr"] = ElementType.U, ["System.Object"] = ElementType.Object,
     };
 
+    /// <summary>The element type of a primitive's full name (System.Int32: I4, ...); null for other names.</summary>
+    public static ElementType? PrimitiveElementType(string fullName) =>
+      fullName != null && ourPrimitives.TryGetValue(fullName, out var elementType) ? elementType : null;
+
     public static ElementType ToElementType(this IMetadataType type) => type switch
     {
       null => ElementType.Object,

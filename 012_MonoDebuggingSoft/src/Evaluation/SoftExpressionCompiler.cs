@@ -42,7 +42,7 @@ namespace Mono.Debugging.Soft.Evaluation
       var corlib = softFrame.Domain.Corlib.Location;
       var references = new[] { softFrame.Method.DeclaringType.Assembly.Location, corlib, Path.Combine(Path.GetDirectoryName(corlib), "System.dll"), Path.Combine(Path.GetDirectoryName(corlib), "System.Core.dll") }
         .Where(File.Exists).Distinct().Select(path => (MetadataReference) MetadataReference.CreateFromFile(path)).ToArray();
-      // First compiled returning object, to learn the expression's own type; then compiled again returning that type.
+      // Bound first returning object, to learn the expression's own type; then the same tree returns that type.
       var compilation = Compile($"static class {TypeName} {{ static object {MethodName}({parameters}) {{ return ({exp}\n); }} }}", references);
       var errors = compilation.GetDiagnostics().Where(diagnostic => diagnostic.Severity == DiagnosticSeverity.Error).ToList();
       if (errors.Count > 0)
@@ -52,7 +52,9 @@ namespace Mono.Debugging.Soft.Evaluation
       var type = compilation.GetSemanticModel(tree).GetTypeInfo(returned).Type;
       if (type == null || type.SpecialType == SpecialType.System_Void)
         return new FailedResult("The expression has no value");
-      compilation = Compile($"static class {TypeName} {{ static {type.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat)} {MethodName}({parameters}) {{ return ({exp}\n); }} }}", references);
+      var returnType = returned.FirstAncestorOrSelf<MethodDeclarationSyntax>().ReturnType;
+      compilation = compilation.ReplaceSyntaxTree(tree, tree.GetRoot().ReplaceNode(returnType,
+        SyntaxFactory.ParseTypeName(type.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat)).WithTriviaFrom(returnType)).SyntaxTree);
       var image = new MemoryStream();
       var emitted = compilation.Emit(image);
       if (!emitted.Success)

@@ -29,5 +29,5 @@ public abstract class UnitTestRunFromContextAction : IExecutableAction
     launcher.Launch(session, launcher.SolutionElements.Where(elements.Criterion.Matches).ToList(), GetHostProvider(), launch => DoWhenLaunchCreated(launch, false));
   }
 
-  private static UnitTestElements? GetElements(IDataContext context) => context.GetData(UnitTestDataConstants.Elements.SELECTED);
+  protected virtual UnitTestElements? GetElements(IDataContext context) => context.GetData(UnitTestDataConstants.Elements.SELECTED);
 }

@@ -1,33 +1,16 @@
 // Stands in for the IDE's action running the tests of the session tree through a run host.
-using System.Linq;
 using JetBrains.Application.DataContext;
-using JetBrains.Application.UI.ActionSystem.ActionsRevised.Menu;
-using JetBrains.ReSharper.UnitTestFramework.Criteria;
-using JetBrains.ReSharper.UnitTestFramework.Elements;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
 using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
 using JetBrains.ReSharper.UnitTestFramework.Session;
 
 namespace JetBrains.ReSharper.UnitTestFramework.Actions;
 
-public abstract class UnitTestRunTreeActionBase : IExecutableAction
+public abstract class UnitTestRunTreeActionBase : UnitTestRunFromContextAction
 {
   protected abstract IHostProviderDescriptor GetHostProviderDescriptor();
 
-  protected virtual void DoWhenLaunchCreated(IUnitTestLaunch launch, bool sessionShouldBeFocused)
-  {
-  }
+  protected override IHostProvider GetHostProvider() => GetHostProviderDescriptor().Provider;
 
-  public bool Update(IDataContext context, ActionPresentation presentation, DelegateUpdate nextUpdate) => GetElements(context) != null;
-
-  public void Execute(IDataContext context, DelegateExecute nextExecute)
-  {
-    var elements = GetElements(context);
-    if (elements == null) return;
-    var launcher = UnitTestLauncher.Instance;
-    var session = context.GetData(UnitTestDataConstants.Session.CURRENT) ?? new UnitTestSession("Tests", elements.Criterion, launcher.SolutionElements);
-    launcher.Launch(session, launcher.SolutionElements.Where(elements.Criterion.Matches).ToList(), GetHostProviderDescriptor().Provider, launch => DoWhenLaunchCreated(launch, false));
-  }
-
-  private static UnitTestElements? GetElements(IDataContext context) => context.GetData(UnitTestDataConstants.Session.CURRENT) is { } session ? new UnitTestElements(session.Criterion.Value) : null;
+  protected override UnitTestElements? GetElements(IDataContext context) => context.GetData(UnitTestDataConstants.Session.CURRENT) is { } session ? new UnitTestElements(session.Criterion.Value) : null;
 }

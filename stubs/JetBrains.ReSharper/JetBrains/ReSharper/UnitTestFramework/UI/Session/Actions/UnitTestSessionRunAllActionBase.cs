@@ -1,33 +1,8 @@
-// Stands in for the IDE's action running all tests of a session through a run host.
-using System.Linq;
-using JetBrains.Application.DataContext;
-using JetBrains.Application.UI.ActionSystem.ActionsRevised.Menu;
-using JetBrains.ReSharper.UnitTestFramework.Criteria;
-using JetBrains.ReSharper.UnitTestFramework.Elements;
-using JetBrains.ReSharper.UnitTestFramework.Execution.Hosting;
-using JetBrains.ReSharper.UnitTestFramework.Execution.Launch;
-using JetBrains.ReSharper.UnitTestFramework.Session;
+// Stands in for the IDE's action running all tests of a session through a run host: the session tree's run.
+using JetBrains.ReSharper.UnitTestFramework.Actions;
 
 namespace JetBrains.ReSharper.UnitTestFramework.UI.Session.Actions;
 
-public abstract class UnitTestSessionRunAllActionBase : IExecutableAction
+public abstract class UnitTestSessionRunAllActionBase : UnitTestRunTreeActionBase
 {
-  protected abstract IHostProviderDescriptor GetHostProviderDescriptor();
-
-  protected virtual void DoWhenLaunchCreated(IUnitTestLaunch launch, bool sessionShouldBeFocused)
-  {
-  }
-
-  public bool Update(IDataContext context, ActionPresentation presentation, DelegateUpdate nextUpdate) => GetElements(context) != null;
-
-  public void Execute(IDataContext context, DelegateExecute nextExecute)
-  {
-    var elements = GetElements(context);
-    if (elements == null) return;
-    var launcher = UnitTestLauncher.Instance;
-    var session = context.GetData(UnitTestDataConstants.Session.CURRENT) ?? new UnitTestSession("Tests", elements.Criterion, launcher.SolutionElements);
-    launcher.Launch(session, launcher.SolutionElements.Where(elements.Criterion.Matches).ToList(), GetHostProviderDescriptor().Provider, launch => DoWhenLaunchCreated(launch, false));
-  }
-
-  private static UnitTestElements? GetElements(IDataContext context) => context.GetData(UnitTestDataConstants.Session.CURRENT) is { } session ? new UnitTestElements(session.Criterion.Value) : null;
 }

@@ -11,7 +11,7 @@ namespace JetBrains.DataFlow
   public class CollectionEvents<T> : ICollectionEvents<T>, ISource<AddRemoveEventArgs<T>>
   {
     private readonly ICollection<T> myItems;
-    private readonly Signal<AddRemoveEventArgs<T>> myChanges = new Signal<AddRemoveEventArgs<T>>();
+    protected readonly Signal<AddRemoveEventArgs<T>> Changes = new Signal<AddRemoveEventArgs<T>>();
 
     public CollectionEvents(string id, ICollection<T> items, bool isThreadSafe = true)
     {
@@ -28,7 +28,7 @@ namespace JetBrains.DataFlow
 
     public void Advise(Lifetime lifetime, Action<AddRemoveEventArgs<T>> handler)
     {
-      myChanges.Advise(lifetime, handler);
+      Changes.Advise(lifetime, handler);
       foreach (var item in ToArray()) handler(new AddRemoveEventArgs<T>(DataFlow.AddRemove.Add, item, true));
     }
 
@@ -45,14 +45,14 @@ namespace JetBrains.DataFlow
         myItems.Add(item);
         if (myItems.Count == count) return;
       }
-      myChanges.Fire(new AddRemoveEventArgs<T>(DataFlow.AddRemove.Add, item));
+      Changes.Fire(new AddRemoveEventArgs<T>(DataFlow.AddRemove.Add, item));
     }
 
     public bool Remove(T item)
     {
       lock (myItems)
         if (!myItems.Remove(item)) return false;
-      myChanges.Fire(new AddRemoveEventArgs<T>(DataFlow.AddRemove.Remove, item));
+      Changes.Fire(new AddRemoveEventArgs<T>(DataFlow.AddRemove.Remove, item));
       return true;
     }
 

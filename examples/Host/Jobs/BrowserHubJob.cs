@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using JetBrains.Collections.Viewable;
@@ -129,7 +128,7 @@ namespace Host.Jobs
     {
       myLifetime = lifetime;
       Folder = Directory.CreateTempSubdirectory("browser-hub-").FullName;
-      var port = FreePort();
+      var port = DebugMonoJob.FreePort();
       mySite.Prefixes.Add($"http://127.0.0.1:{port}/");
       mySite.Start();
       ThreadPool.QueueUserWorkItem(_ => Serve());
@@ -225,15 +224,6 @@ namespace Host.Jobs
         Thread.Sleep(100);
       }
       return false;
-    }
-
-    private static int FreePort()
-    {
-      var listener = new TcpListener(IPAddress.Loopback, 0);
-      listener.Start();
-      var port = ((IPEndPoint) listener.LocalEndpoint).Port;
-      listener.Stop();
-      return port;
     }
 
     private void Serve()

@@ -42,12 +42,7 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Tests
       var server = new SocketWire.Server(myDefinition.Lifetime, Scheduler);
       var protocol = new JetBrains.Rd.Impl.Protocol("IDE", new Serializers(), new Identities(IdKind.Server), Scheduler, server, myDefinition.Lifetime);
       Scheduler.Queue(() => Model = new WinFormsProcessModel(myDefinition.Lifetime, protocol));
-      var startInfo = new ProcessStartInfo("mono", $"\"{WinFormsDesignerJob.DesignerExe()}\" {server.Port}") { UseShellExecute = false };
-      startInfo.Environment["DISPLAY"] = Display = display;
-      startInfo.Environment["WINFORMS_DESIGNER_HEADLESS_MODE"] = "1";
-      startInfo.Environment["WINFORMS_DESIGNER_UNEMBEDDING_MODE"] = "1";
-      startInfo.Environment["WINFORMS_DESIGNER_PARENT_PROCESS_PID"] = Environment.ProcessId.ToString();
-      myDesigner = Process.Start(startInfo)!;
+      myDesigner = WinFormsDesignerJob.StartDesigner(server.Port, Display = display);
       Scheduler.Queue(() => Model.Environment.Value = new WinFormsDesignerEnvironmentModel(new FilePath[0], new FilePath[0], DesignerMode.WinForms,
         new FilePath(Path.GetTempPath(), false), new ProjectResourceInfo[0]));
     }

@@ -102,10 +102,12 @@ namespace Host.Jobs
       return 0;
     }
 
-    private static Process StartDesigner(int port)
+    /// <summary>The designer process in headless mode on the IDE's protocol port; on the given X display, else on DISPLAY.</summary>
+    public static Process StartDesigner(int port, string? display = null)
     {
       var exe = DesignerExe();
       var startInfo = new ProcessStartInfo("mono", $"\"{exe}\" {port}") { UseShellExecute = false };
+      if (display != null) startInfo.Environment["DISPLAY"] = display;
       startInfo.Environment["WINFORMS_DESIGNER_HEADLESS_MODE"] = "1";
       startInfo.Environment["WINFORMS_DESIGNER_UNEMBEDDING_MODE"] = "1";
       startInfo.Environment["WINFORMS_DESIGNER_PARENT_PROCESS_PID"] = Environment.ProcessId.ToString();

@@ -6,7 +6,7 @@ using Avalonia;
 using BeatyBit.Armature;
 using DPA.Core.Assembler;
 using DPA.Core.Session;
-using DPA.Core.ShellComponents.DPA;
+using DPA.Core.SolutionComponents;
 using DPA.Core.SolutionComponents.DPA;
 using DPA.Core.Util;
 using DPA.Core.Util.Tasks;

@@ -42,7 +42,8 @@ namespace Host.Jobs
     public static (HostSolution Solution, DpaRiderModel Frontend) Start(Lifetime lifetime, string folder)
     {
       JetBrains.Util.Logging.Logger.AttachRootListener(lifetime, new WarningsLog(), JetBrains.Diagnostics.LoggingLevel.WARN);
-      var shell = new ComponentContainer(lifetime).Register(new JetBrains.Application.Threading.Threading()).Register(new SolutionsManager()).Compose();
+      var shell = new ComponentContainer(lifetime).Register(new JetBrains.Application.Threading.Threading()).Register(new SolutionsManager())
+        .Register(new JetBrains.Application.UI.Components.Clipboard()).Compose();
       var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(folder, InteractionContext.Local) };
       // The IDE's current solution, as the tool windows read it through the shell.
       JetBrains.ReSharper.Resources.Shell.Shell.Instance = shell;

@@ -1,23 +1,16 @@
-// Plays the IDE's solution scope for the DPA thresholds: 035's threshold settings over the options pages' settings store, 037's
-// setter that sends them to the backend's model, and the backend's (040) reading of them; and the monitoring scope's
-// settings (038) that its exporters send to the same model, as 040's monitoring settings read them.
-using System.Collections.Generic;
+// Plays the IDE's solution scope for the DPA monitoring settings: 038's monitoring scope over the solution's settings,
+// whose exporters send them to the backend's model, as 040's monitoring settings read them.
 using BeatyBit.Armature;
 using BeatyBit.Armature.Core;
-using DPA.Core.Assembler;
-using DPA.Core.Model;
-using DPA.Core.Presentation;
-using DPA.Core.Presentation.Impl;
+using JetBrains.Application.Settings;
+using JetBrains.Application.Threading;
 using JetBrains.Common.ArmatureExtension;
 using DPA.Core.ShellComponents;
-using JetBrains.Application.Threading;
 using JetBrains.DPA.Ide.Core.SolutionComponents;
 using JetBrains.DPA.Ide.Rider.Assembler;
 using JetBrains.ProjectModel;
 using JetBrains.ReSharper.Feature.Services.Navigation.FqnNavigation;
-using JetBrains.DPA.Ide.Core.DpaSolutionScope.Backend;
 using JetBrains.DPA.Protocol.Backend.Monitoring;
-using JetBrains.DPA.Protocol.Backend.DpaSolutionScope;
 using JetBrains.DPA.Protocol.Core;
 using JetBrains.Lifetimes;
 using JetBrains.Rd.Reflection;
@@ -26,40 +19,21 @@ namespace Host.Jobs
 {
   public static class DpaIdeSettings
   {
-    public static (ThresholdSettings Frontend, BackendThresholdSettings Backend) Connect(Lifetime lifetime, Builder builder)
+    // 038's monitoring scope over the solution's settings and the backend's model of the solution, as the entry point
+    // creates it once monitoring is on, and the backend's reading of the model.
+    public static (BackendMonitoringSharedSettings Backend, DpaProtocolSolution Model, ISettingsStore Settings) ConnectMonitoring(Lifetime lifetime, ISolution solution)
     {
-      builder.Treat<IIssueTypeServiceLocator<IIssueThresholdSettings>>().AsInstance(new IssueTypeServiceLocator<IIssueThresholdSettings>(
-        new Dictionary<IssueType, IIssueThresholdSettings>
-        {
-          [IssueType.AllocationClosure] = new ClosureAllocationIssueThresholdSettings(),
-          [IssueType.AllocationLoh] = new LohAllocationIssueThresholdSettings(),
-          [IssueType.AllocationTopSoh] = new TopSohAllocationIssueThresholdSettings(),
-          [IssueType.SqlCommandCount] = new SqlCommandCountIssueThresholdSettings(),
-          [IssueType.SqlRecordCount] = new SqlRecordCountIssueThresholdSettings(),
-          [IssueType.SqlConnectionCount] = new SqlConnectionCountIssueThresholdSettings(),
-          [IssueType.SqlCommandDuration] = new SqlCommandDurationIssueThresholdSettings(),
-          [IssueType.AspControllerActionDuration] = new AspControllerActionDurationIssueThresholdSettings(),
-          [IssueType.AspHandlerDuration] = new AspHandlerDurationIssueThresholdSettings(),
-          [IssueType.AspViewComponentDuration] = new AspViewComponentDurationIssueThresholdSettings(),
-        }));
-      builder.Treat<ThresholdSettings>().AsIs().AsSingleton(lifetime);
-      var frontend = builder.Build<ThresholdSettings>();
-      builder.Treat<IThresholdSettings>().AsInstance(frontend);
-      // The backend's model of the solution, as both ends of the protocol see it.
+      var builder = new Builder("SolutionScope", new[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
+      builder.Treat<Lifetime>().AsInstance(lifetime);
+      builder.Treat<ISolution>().AsInstance(solution);
+      builder.Treat<IShellLocks>().AsInstance(new JetBrains.Application.Threading.Threading());
+      builder.Treat<ISettingsStore>().AsInstance(new InMemorySettingsStore());
       var model = new ReflectionSerializersFacade().Activator.Activate<DpaProtocolSolution>();
       builder.Treat<DpaProtocolSolution>().AsInstance(model);
-      new FrontendThresholdSetterService(frontend, model, lifetime);
-      return (frontend, new BackendThresholdSettings(model, lifetime));
-    }
-
-    // 038's monitoring scope over the solution's builder (with the model Connect made), as the entry point creates it once
-    // monitoring is on, and the backend's reading of the model.
-    public static BackendMonitoringSharedSettings ConnectMonitoring(Lifetime lifetime, Builder builder)
-    {
       var components = new FrontendMonitoringComponents(System.Reflection.DispatchProxy.Create<IMonitoringUsagesCollector, DpaJob.UsagesNotCollected>(),
-        new FqnNavigator(builder.Build<ISolution>()));
+        new FqnNavigator(solution));
       new FrontendMonitoringScope(lifetime, components, builder);
-      return new BackendMonitoringSharedSettings(builder.Build<DpaProtocolSolution>(), builder.Build<IShellLocks>(), lifetime);
+      return (new BackendMonitoringSharedSettings(model, builder.Build<IShellLocks>(), lifetime), model, builder.Build<ISettingsStore>());
     }
   }
 }

@@ -6,6 +6,8 @@ using JetBrains.ProjectModel;
 
 namespace JetBrains.DPA.Ide.Rider.Tests
 {
+  // The IDE's shell is one for the process: the tests that start the solution's DPA scopes run one after another.
+  [Collection("IDE shell")]
   public class EntryPointTests
   {
     [Fact]

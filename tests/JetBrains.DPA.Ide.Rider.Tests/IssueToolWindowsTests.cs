@@ -10,11 +10,11 @@ using JetBrains.DPA.Ide.Core.Actions;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.ReSharper.Feature.Services.Protocol;
-using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.Rider.Model;
 
 namespace JetBrains.DPA.Ide.Rider.Tests
 {
+  [Collection("IDE shell")]
   public class IssueToolWindowsTests
   {
     // The solution's DPA scopes with the real backend, showing the issues of a run's events.
@@ -34,7 +34,7 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       DpaIdeJob.ChangeRows("LOH threshold lowered", model, () => DpaIdeJob.SetThreshold(definition.Lifetime, solution, IssueType.AllocationLoh, 1_572_864));
       var loh = DpaIdeToolWindows.IssueOf(model.MemoryTab.Value, IssueType.AllocationLoh);
       DpaIdeToolWindows.Execute(new(new CopySummaryAction()), solution, model.MemoryTab.Value, loh);
-      Assert.Contains("2.0 MB", Shell.Instance.GetComponent<Clipboard>().Text);
+      Assert.Contains("2.0 MB", solution.GetComponent<Clipboard>().Text);
 
       var (memory, _) = DpaIdeJob.ChangeRows("exclude by method", model,
         () => DpaIdeToolWindows.Execute(new(new ExcludeByMethodAction()), solution, model.MemoryTab.Value, loh));

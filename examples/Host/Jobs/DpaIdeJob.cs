@@ -22,7 +22,6 @@ using JetBrains.IDE.UI.Options;
 using JetBrains.DPA.Ide.Core.Actions;
 using JetBrains.Lifetimes;
 using JetBrains.ReSharper.Feature.Services.Protocol;
-using JetBrains.ReSharper.Resources.Shell;
 using JetBrains.Rider.Model;
 
 namespace Host.Jobs
@@ -51,7 +50,7 @@ namespace Host.Jobs
       ChangeRows("closure threshold lowered to 100 KB", model, () => SetThreshold(lifetime, solution, IssueType.AllocationClosure, 100 * 1024));
       var loh = DpaIdeToolWindows.IssueOf(model.MemoryTab.Value, IssueType.AllocationLoh);
       DpaIdeToolWindows.Execute(new(new CopySummaryAction()), solution, model.MemoryTab.Value, loh);
-      Console.WriteLine("clipboard:\n" + Shell.Instance.GetComponent<Clipboard>().Text);
+      Console.WriteLine("clipboard:\n" + solution.GetComponent<Clipboard>().Text);
       ChangeRows("exclude by method", model, () => DpaIdeToolWindows.Execute(new(new ExcludeByMethodAction()), solution, model.MemoryTab.Value, loh));
       var sql = DpaIdeToolWindows.IssueOf(model.SqlTab.Value, IssueType.SqlCommandDuration);
       ChangeRows("mark as fixed", model, () => DpaIdeToolWindows.Execute(new(new MarkAsFixedAction()), solution, model.SqlTab.Value, sql));

@@ -5,7 +5,7 @@ using JetBrains.Lifetimes;
 
 namespace JetBrains.DataFlow;
 
-public interface IReadonlyCollectionEvents<T> : System.Collections.Generic.IEnumerable<T>
+public interface IReadonlyCollectionEvents<T> : System.Collections.Generic.IReadOnlyCollection<T>
 {
   void View(Lifetime lifetime, Action<Lifetime, T> handler);
 
@@ -14,6 +14,8 @@ public interface IReadonlyCollectionEvents<T> : System.Collections.Generic.IEnum
 #if NETCOREAPP
   // The items present now, as View shows them.
   int Count => Items().Count;
+
+  int System.Collections.Generic.IReadOnlyCollection<T>.Count => Count;
 
   System.Collections.Generic.IEnumerator<T> System.Collections.Generic.IEnumerable<T>.GetEnumerator() => Items().GetEnumerator();
 

@@ -20,6 +20,11 @@ namespace DPA.Core.resources.DpaCore.ThemedIcons
       public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(DpaLogo));
     }
 
+    public sealed class Process : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
+    {
+      public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(Process));
+    }
+
     public sealed class Sql : JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsClass
     {
       public static JetBrains.UI.Icons.IconId Id = new JetBrains.Application.Icons.CompiledIconsCs.CompiledIconCsId(typeof(Sql));

@@ -21,7 +21,7 @@ public class SolutionToolset : ISolutionToolset
 
   public DotNetCoreToolset? GetDotNetCoreToolset()
   {
-    var exe = Path.Combine(ourDotnetRoot, OperatingSystem.IsWindows() ? "dotnet.exe" : "dotnet");
+    var exe = Path.Combine(ourDotnetRoot, System.OperatingSystem.IsWindows() ? "dotnet.exe" : "dotnet");
     return File.Exists(exe) ? new DotNetCoreToolset(new DotNetCoreCli(new VirtualFileSystemPath(FileSystemPath.Parse(exe)))) : null;
   }
 

@@ -4,4 +4,5 @@ namespace JetBrains.Rider.Model;
 public enum ColorId
 {
   GrayText,
+  AmbientFontColor,
 }

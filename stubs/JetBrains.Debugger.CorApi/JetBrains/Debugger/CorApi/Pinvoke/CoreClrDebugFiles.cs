@@ -29,7 +29,7 @@ namespace JetBrains.Debugger.CorApi.Pinvoke
       }
       if (string.IsNullOrEmpty(root))
         throw new InvalidOperationException("No dotnet installation found");
-      var name = OperatingSystem.IsWindows() ? "dbgshim.dll" : OperatingSystem.IsMacOS() ? "libdbgshim.dylib" : "libdbgshim.so";
+      var name = System.OperatingSystem.IsWindows() ? "dbgshim.dll" : System.OperatingSystem.IsMacOS() ? "libdbgshim.dylib" : "libdbgshim.so";
       return new CoreClrDebugFiles(FileSystemPath.Parse(Path.Combine(root, name)));
     }
   }

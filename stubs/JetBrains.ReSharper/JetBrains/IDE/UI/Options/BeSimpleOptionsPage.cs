@@ -15,7 +15,9 @@ using JetBrains.Application.UI.Options.OptionsDialog.SimpleOptions.ViewModel;
 using JetBrains.IDE.UI.Extensions;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
+using JetBrains.Rider.Model;
 using JetBrains.Rider.Model.UIAutomation;
+using JetBrains.UI.Icons;
 using JetBrains.UI.RichText;
 
 namespace JetBrains.IDE.UI.Options;
@@ -107,6 +109,41 @@ public class BeSimpleOptionsPage
     var data = createData(lifetime, initialValue);
     return new BeDialog(title, createControl(lifetime, data), () => onOk(data));
   }
+
+  /// <summary>
+  /// The list of an indexed setting's strings with their check boxes: checking, adding and editing write the setting;
+  /// the page presents each item (icon and text) and opens its own dialog to add or edit one.
+  /// </summary>
+  protected BeStringList GetStringListWithCheckBoxes<TKey>(Expression<Func<TKey, IIndexedEntry<string, bool>>> entry, string header,
+    string emptyStateAddButtonText, string description, IIconHost iconHost, IDialogHost dialogHost, IWindowBranding windowBranding,
+    Action<IList<CheckedItemPresenter>, CheckedItemPresenter?> addOrEditClicked, Func<string, (IconId, RichTextModel)> presentItem)
+  {
+    var settings = (IContextBoundSettingsStoreLive) OptionsSettingsSmartContext.StoreOptionsTransactionContext;
+    var indexed = settings.Schema.GetIndexedEntry(entry);
+    CheckedItemPresenter? Presenter(StringListItem? item) => item == null ? null : new CheckedItemPresenter(item.List, item.Value, item.Checked);
+    return new BeStringList(header, () => settings.EnumIndexedValues(indexed).Select(pair => new KeyValuePair<string, bool>((string) pair.Key, (bool) pair.Value)),
+      (value, isChecked) => OptionsSettingsSmartContext.SetIndexedValue(entry, value, isChecked),
+      value => throw new NotSupportedException("The settings stand-in keeps every index it was given"),
+      (items, selected) => addOrEditClicked(items.Select(Presenter).ToList()!, Presenter(selected))) { Present = presentItem };
+  }
+
+  protected BeStringList GetStringListWithCheckBoxes<TKey>(Expression<Func<TKey, IIndexedEntry<string, bool>>> entry, string header,
+    string emptyStateAddButtonText, string description, IIconHost iconHost, IDialogHost dialogHost, IWindowBranding windowBranding,
+    Action<IList<CheckedItemPresenter>, CheckedItemPresenter?> addOrEdit, Converter<string, (IconId?, RichTextModel)> presentFilterValue) =>
+    GetStringListWithCheckBoxes(entry, header, emptyStateAddButtonText, description, iconHost, dialogHost, windowBranding, addOrEditClicked: addOrEdit,
+      presentItem: value => presentFilterValue(value)!);
+
+  protected static void ApplyNewValue(IList<CheckedItemPresenter> items, CheckedItemPresenter? selectedItem, string value)
+  {
+    var list = selectedItem?.List ?? items.FirstOrDefault()?.List;
+    if (list == null) return;
+    if (selectedItem != null && selectedItem.Value != value) list.RemoveValue(selectedItem.Value);
+    list.SetValue(value, selectedItem?.Checked ?? true);
+  }
+
+  /// <summary>A text of parts; their colors are not modelled.</summary>
+  protected static RichTextModel GetColoredRichTextModel(IEnumerable<(string Text, ColorId? Color)> parts) =>
+    new(parts.Select(part => new RichStringModel(part.Text)).ToList());
 
   /// <summary>
   /// Replaces the selected item's value with the new one, or adds it when nothing is selected.

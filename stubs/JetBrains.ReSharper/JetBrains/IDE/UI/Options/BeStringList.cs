@@ -25,6 +25,13 @@ public sealed class BeStringList : BeControl
 
   public string Header { get; }
 
+  /// <summary>The page's presentation of an item (icon and text); none shows the value itself.</summary>
+  public Func<string, (JetBrains.UI.Icons.IconId, JetBrains.Rider.Model.RichTextModel)>? Present { get; init; }
+
+  /// <summary>Each item's text as the list shows it, with its check box.</summary>
+  public IEnumerable<string> PresentedItems => Items.Select(item =>
+    $"[{(item.Checked ? "x" : " ")}] " + (Present == null ? item.Value : string.Concat(Present(item.Value).Item2.Parts.Select(part => part.Text))));
+
   public IReadOnlyList<StringListItem> Items => myGetValues().Select(p => new StringListItem(this, p.Key, p.Value)).ToList();
 
   public void SetValue(string value, bool isChecked) => mySetValue(value, isChecked);

@@ -15,5 +15,6 @@ public enum BeSizingType
   Minimum,
   Content,
   Share,
-  FixedSize
+  FixedSize,
+  Relative
 }

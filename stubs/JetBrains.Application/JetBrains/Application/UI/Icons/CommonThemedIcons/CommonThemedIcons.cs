@@ -16,6 +16,11 @@ public sealed class CommonThemedIcons
     public static IconId Id = new CompiledIconCsId(typeof(Previous));
   }
 
+  public sealed class Filter : CompiledIconCsClass
+  {
+    public static IconId Id = new CompiledIconCsId(typeof(Filter));
+  }
+
   public sealed class Info : CompiledIconCsClass
   {
     public static IconId Id = new CompiledIconCsId(typeof(Info));

@@ -62,6 +62,12 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       (memory, _) = DpaIdeJob.ChangeRows("closure threshold lowered", model,
         () => DpaIdeJob.SetThreshold(definition.Lifetime, solution, IssueType.AllocationClosure, 100 * 1024));
       Assert.Equal(new[] { "AllocationLoh", "AllocationClosure" }, memory.Select(row => row.Split(':')[0]));
+
+      // The filtering options page's edit dialog excludes the closure's method; its list presents the filter.
+      var page = DpaIdeJob.FilteringPage(definition.Lifetime, solution, "BuildFilter");
+      (memory, _) = DpaIdeJob.ChangeRows("exclude filter added", model, () => DpaIdeJob.ExcludeList(page).AddOrEdit(null));
+      Assert.Equal("AllocationLoh", Assert.Single(memory).Split(':')[0]);
+      Assert.Contains(DpaIdeToolWindows.PrintLists("filtering", page), line => line.EndsWith("[x] Method BuildFilter"));
     }
 
     [Fact]
@@ -81,7 +87,11 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       Assert.Equal((System.TimeSpan.FromSeconds(2.5), MonitoringStartMode.StartWithoutDebugging),
         (backend.SqlCommandDurationInspectionThreshold.Value, backend.StartMode.Value));
 
-      settings.SetIndexedValue(Monitoring.Settings.MonitoringSettings.CountersExpr, "System.Runtime", true);
+      // The counters options page adds a provider through its edit dialog, switched on.
+      var counters = new Monitoring.Options.MonitoringCountersOptionsPage(definition.Lifetime, new JetBrains.Application.UI.Options.OptionsPageContext(),
+        new JetBrains.Application.UI.Options.OptionsDialog.OptionsSettingsSmartContext(settings), new DpaIdeToolWindows.FrontendDialogs { Texts = ["System.Runtime", "{9ed0ba5f-0da4-4e45-9ad5-13a4e2b0d4c5}"] },
+        new JetBrains.IDE.UI.IconHost(), null, new JetBrains.Application.UI.Help.HelpSystem());
+      counters.Controls.SelectMany(control => DpaIdeToolWindows.Find<JetBrains.IDE.UI.Options.BeStringList>(control.Control)).First().AddOrEdit(null);
       Assert.Equal("System.Runtime", Assert.Single(backend.EventCountersProviders.Value!).ProviderName);
 
       protocol.ToolwindowAutoOpen.Value = true;

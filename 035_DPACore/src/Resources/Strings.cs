@@ -118,6 +118,7 @@ namespace DPA.Core.Resources
     public static string DetailsView_ScrollToSql => Get(nameof(DetailsView_ScrollToSql));
     public static string DetailsView_ScrollToStacktrace => Get(nameof(DetailsView_ScrollToStacktrace));
     public static string FilteringOptionPageTitle => Get(nameof(FilteringOptionPageTitle));
+    public static string MonitoringOptionsPage_CollectingCounters_Warning => Get(nameof(MonitoringOptionsPage_CollectingCounters_Warning));
     public static string FilteringOptionsPage_AddFilter => Get(nameof(FilteringOptionsPage_AddFilter));
     public static string FilteringOptionsPage_AddProcessModuleClassMethod => Get(nameof(FilteringOptionsPage_AddProcessModuleClassMethod));
     public static string FilteringOptionsPage_AnalyzeCodeOnlyIn => Get(nameof(FilteringOptionsPage_AnalyzeCodeOnlyIn));

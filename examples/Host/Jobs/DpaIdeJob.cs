@@ -20,6 +20,7 @@ using JetBrains.DPA.Ide.Rider.Monitoring.Options;
 using JetBrains.DPA.Ide.Rider.Monitoring.Settings;
 using JetBrains.IDE.UI.Options;
 using JetBrains.DPA.Ide.Core.Actions;
+using JetBrains.DPA.Ide.Core.Options;
 using JetBrains.Lifetimes;
 using JetBrains.ReSharper.Feature.Services.Protocol;
 using JetBrains.Rider.Model;
@@ -54,6 +55,11 @@ namespace Host.Jobs
       ChangeRows("exclude by method", model, () => DpaIdeToolWindows.Execute(new(new ExcludeByMethodAction()), solution, model.MemoryTab.Value, loh));
       var sql = DpaIdeToolWindows.IssueOf(model.SqlTab.Value, IssueType.SqlCommandDuration);
       ChangeRows("mark as fixed", model, () => DpaIdeToolWindows.Execute(new(new MarkAsFixedAction()), solution, model.SqlTab.Value, sql));
+      // The filtering options page over the solution's settings lists the filter the action added; a method excluded
+      // through its edit dialog reaches the backend as well.
+      var filtering = FilteringPage(lifetime, solution, "BuildFilter");
+      DpaIdeToolWindows.PrintLists("filtering", filtering);
+      ChangeRows("exclude filter added on the filtering options page", model, () => ExcludeList(filtering).AddOrEdit(null));
       DpaIdeToolWindows.PrintThresholds(model);
       var (monitoring, protocol, store) = DpaIdeSettings.ConnectMonitoring(lifetime, solution);
       var settings = store.BindToContextLive(lifetime, ContextRange.ApplicationWide);
@@ -77,10 +83,22 @@ namespace Host.Jobs
       settings.SetIndexedValue(MonitoringSettings.CounterProvidersGuidsExpr, runtime.ProviderName, runtime.ProviderGuid);
       settings.SetIndexedValue(MonitoringSettings.CountersExpr, runtime.ProviderName, true);
       Console.WriteLine($"counters: {runtime.ProviderName} on -> backend counter providers: {string.Join(", ", monitoring.EventCountersProviders.Value!.Select(provider => provider.ProviderName))}");
+      DpaIdeToolWindows.PrintLists("counters", new MonitoringCountersOptionsPage(lifetime, new OptionsPageContext { IsRider = true },
+        new OptionsSettingsSmartContext(settings), new DpaIdeToolWindows.FrontendDialogs(), new JetBrains.IDE.UI.IconHost(), null, new HelpSystem()));
       var usages = new MonitoringSettingsUsagesCollector(new JetBrains.UsageStatistics.FUS.EventLog.Fus.FeatureUsageLogger(), store, solution);
       Console.WriteLine($"usage statistics: {string.Join(", ", usages.GetMetricsAsync(lifetime).Result)}");
       return 0;
     }
+
+    /// <summary>The filtering options page as the options dialog shows it over the solution's settings; its edit dialog excludes the method.</summary>
+    public static IdeDpaFilteringOptionsPage FilteringPage(Lifetime lifetime, JetBrains.ProjectModel.HostSolution solution, string method) =>
+      new(lifetime, new OptionsPageContext { IsRider = true }, new OptionsSettingsSmartContext(solution.GetComponent<ISettingsStore>().BindToContextLive(lifetime, ContextRange.ApplicationWide)),
+        new DpaIdeToolWindows.FrontendDialogs { Texts = [null, null, null, method] }, new JetBrains.IDE.UI.IconHost(), null, new HelpSystem(),
+        solution.GetComponent<DPA.Core.SolutionComponents.SolutionScopeComponent>(), solution);
+
+    /// <summary>The page's list of what is not analysed.</summary>
+    public static BeStringList ExcludeList(IdeDpaFilteringOptionsPage page) =>
+      page.Controls.SelectMany(control => DpaIdeToolWindows.Find<BeStringList>(control.Control)).Last();
 
     /// <summary>A threshold as the options pages store it in the solution's settings.</summary>
     public static void SetThreshold(Lifetime lifetime, JetBrains.ProjectModel.HostSolution solution, IssueType type, long value) =>

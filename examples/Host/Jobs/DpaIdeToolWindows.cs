@@ -10,7 +10,9 @@ using DPA.Core.Model.Id;
 using JetBrains.Application.DataContext;
 using JetBrains.Application.UI.Options.OptionsDialog;
 using JetBrains.DPA.Ide.Core.Presentation;
+using JetBrains.IDE.UI;
 using JetBrains.IDE.UI.Extensions;
+using JetBrains.IDE.UI.Options;
 using JetBrains.ProjectModel;
 using JetBrains.ProjectModel.DataContext;
 using JetBrains.Rider.Model;
@@ -55,7 +57,7 @@ namespace Host.Jobs
       _ => control.GetType().Name
     };
 
-    private static IEnumerable<T> Find<T>(object control) where T : BeControl
+    public static IEnumerable<T> Find<T>(object control) where T : BeControl
     {
       if (control is T found)
         yield return found;
@@ -80,6 +82,34 @@ namespace Host.Jobs
       public bool Update(IDataContext context) => myAction.Update(context, new JetBrains.Application.UI.Actions.ActionPresentation(), () => true);
 
       public void Execute(IDataContext context) => myAction.Execute(context, () => { });
+    }
+
+    /// <summary>The string lists of an options page, one line per item as the page presents it.</summary>
+    public static List<string> PrintLists(string page, BeSimpleOptionsPage options)
+    {
+      var lines = options.Controls.SelectMany(control => Find<BeStringList>(control.Control))
+        .SelectMany(list => list.PresentedItems.Select(item => $"{list.Header} {item}")).ToList();
+      Console.WriteLine($"{page} options page:");
+      lines.ForEach(line => Console.WriteLine($"  {line}"));
+      return lines;
+    }
+
+    /// <summary>
+    /// The frontend's dialogs: the user types the texts into an options page's edit dialog, box by box (null leaves
+    /// a box as it is), and confirms it.
+    /// </summary>
+    public sealed class FrontendDialogs : IDialogHost
+    {
+      public string[] Texts { get; set; } = [];
+
+      public void Show(Func<JetBrains.Lifetimes.Lifetime, BeControl> createDialog)
+      {
+        var dialog = (JetBrains.IDE.UI.Options.BeDialog) createDialog(JetBrains.Lifetimes.Lifetime.Eternal);
+        foreach (var (box, text) in Find<BeTextBox>(dialog.Content).Zip(Texts).Where(pair => pair.Second != null))
+          box.Text.Value = text;
+        Console.WriteLine($"dialog \"{dialog.Title}\": {string.Join(", ", Texts.Select(text => text ?? "-"))}, OK");
+        dialog.Ok();
+      }
     }
 
     internal sealed class PrintedOptionsDialog : IOptionsDialogViewOwner

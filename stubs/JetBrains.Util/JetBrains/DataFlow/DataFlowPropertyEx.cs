@@ -52,6 +52,24 @@ public static class DataFlowPropertyEx
 
   public static void SetValue<T>(this IProperty<T> property, T value) => property.Value = value;
 
+  /// <summary>A property of a part of the source's value: a change on either side is written to the other.</summary>
+  public static IProperty<TResult> SelectTwoWay<TSource, TResult>(this IProperty<TSource> source, Lifetime lifetime, Func<TSource, TResult> select,
+    Func<TResult, TSource> back)
+  {
+    var result = new Property<TResult>("SelectTwoWay", select(source.Value));
+    var updating = false;
+    void Update(Action write)
+    {
+      if (updating) return;
+      updating = true;
+      try { write(); }
+      finally { updating = false; }
+    }
+    source.Change.Advise_HasNew(lifetime, args => Update(() => result.Value = select(args.New)));
+    result.Change.Advise_HasNew(lifetime, args => Update(() => source.Value = back(args.New)));
+    return result;
+  }
+
   /// <summary>
   /// Changes after the current value only. A handler that fits both forms (an anonymous method with no parameter list) takes this one.
   /// </summary>

@@ -3,6 +3,8 @@ namespace JetBrains.Util
 {
   public static class StringUtil
   {
+    public static bool IsNotEmpty(string? text) => !string.IsNullOrEmpty(text);
+
     public static readonly char[] NEW_LINE_CHARACTERS = { '\r', '\n', '\u0085', '\u2028', '\u2029' };
 
     public static bool IsNullOrWhitespace(this string? s) => string.IsNullOrWhiteSpace(s);

@@ -33,4 +33,6 @@ public sealed class HelpId
   public const string Dpa_Sql = "Dpa_Sql";
   public const string DpaAspAnalysisSettings = "Dpa_Asp_Options";
   public const string MonitoringTriggerEtw = "Monitoring_TriggerEtw";
+  public const string Counters = "Monitoring_Counters";
+  public const string CountersDoc = "Monitoring_CountersDoc";
 }

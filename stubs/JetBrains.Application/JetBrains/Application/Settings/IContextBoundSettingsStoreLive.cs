@@ -31,6 +31,9 @@ public interface IContextBoundSettingsStoreLive : IContextBoundSettingsStore
 
   IDictionary<object, object> EnumIndexedValues(SettingsIndexedEntry entry);
 
+  /// <summary>Stores the value under the index; a null value stores none.</summary>
+  void SetIndexedValue(SettingsIndexedEntry entry, object index, object? value);
+
   /// <summary>The value stored under the index, null where none is.</summary>
   object? GetIndexedValue<TIndex>(SettingsIndexedEntry entry, TIndex index) where TIndex : notnull =>
     EnumIndexedValues(entry).TryGetValue(index, out var value) ? value : null;

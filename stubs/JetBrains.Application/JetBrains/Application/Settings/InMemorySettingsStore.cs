@@ -73,6 +73,8 @@ public class InMemorySettingsStore : ISettingsStore, IContextBoundSettingsStoreL
 
   public IDictionary<object, object> EnumIndexedValues(SettingsIndexedEntry entry) => myIndexed.Enum(entry);
 
+  public void SetIndexedValue(SettingsIndexedEntry entry, object index, object? value) => myIndexed.Set(entry, index, value);
+
   public TKey GetKey<TKey>(SettingsOptimization optimization) => myIndexed.GetKey<TKey>(field =>
   {
     var parameter = Expression.Parameter(typeof(TKey));

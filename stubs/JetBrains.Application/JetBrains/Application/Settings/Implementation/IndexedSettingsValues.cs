@@ -27,6 +27,18 @@ public class IndexedSettingsValues
     Fire(id);
   }
 
+  /// <summary>Stores the value under the index; a null value stores none.</summary>
+  public void Set(SettingsIndexedEntry id, object index, object? value)
+  {
+    lock (myValues)
+    {
+      if (!myValues.TryGetValue(id, out var values)) myValues[id] = values = new Dictionary<object, object>();
+      if (value == null) values.Remove(index);
+      else values[index] = value;
+    }
+    Fire(id);
+  }
+
   public IDictionary<object, object> Enum(SettingsIndexedEntry entry)
   {
     lock (myValues)

@@ -30,6 +30,8 @@ public static partial class BeControls
 
   public static BeIcon GetBeIcon(IconId icon, IIconHost iconHost) => new(icon);
 
+  public static BeGrid InGrid(this BeControl control, GridOrientation orientation, BeSizingType sizingType) => InGrid(control, orientation, sizingType, default);
+
   public static BeGrid GetAutoGrid(GridOrientation orientation, params BeControl[] children) => new(orientation, children);
 
   public static BeLabel GetBeRichText(this RichText text) => new(text.Text);
@@ -64,6 +66,12 @@ public static partial class BeControls
   }
 
   public static BeTextBox GetBeTextBox(this JetBrains.DataFlow.IProperty<string> text, Lifetime lifetime) => new(text);
+
+  /// <summary>How the box validates and passes invalid text on is not modelled.</summary>
+  public static BeTextBox GetBeTextBox(this JetBrains.DataFlow.IProperty<string> text, Lifetime lifetime, bool immediate, ValidationStyle validationStyle,
+    BeInvalidValuePropagation invalidValuePropagation) => new(text);
+
+  public static BeLabel BeLabel(string text, bool isPlainText) => new(text);
 
   public static T WithDescription<T>(this T control, string description, Lifetime lifetime) where T : BeControl => control;
 

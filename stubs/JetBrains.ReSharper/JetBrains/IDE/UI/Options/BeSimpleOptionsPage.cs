@@ -94,6 +94,10 @@ public class BeSimpleOptionsPage
   public BeSettingControl<bool> AddBoolOption<TKey>(Expression<Func<TKey, bool>> option, string text) =>
     (BeSettingControl<bool>) AddControl(new BeSettingControl<bool>(text, OptionsSettingsSmartContext, option, null));
 
+  /// <summary>The smallest value allowed is not modelled.</summary>
+  public BeSettingControl<int> AddIntOption<TKey>(Expression<Func<TKey, int>> option, string text, string? suffix, int minValue) =>
+    (BeSettingControl<int>) AddControl(new BeSettingControl<int>(text, OptionsSettingsSmartContext, option, null));
+
   public BeSettingControl<TValue> AddRadioOption<TKey, TValue>(Expression<Func<TKey, TValue>> option, string caption, params RadioOptionPoint[] points) =>
     (BeSettingControl<TValue>) AddControl(new BeSettingControl<TValue>(caption, OptionsSettingsSmartContext, option, points));
 

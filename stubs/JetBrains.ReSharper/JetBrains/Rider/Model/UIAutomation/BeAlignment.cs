@@ -4,5 +4,6 @@ namespace JetBrains.Rider.Model.UIAutomation;
 public enum BeAlignment
 {
   Left,
-  Start
+  Start,
+  Stretch
 }

@@ -29,6 +29,13 @@ public class BeGrid : BeControl
     return this;
   }
 
+  /// <summary>The cell's sizing, alignment and margin are not modelled.</summary>
+  public BeGrid AddElement(BeControl control, BeSizingType sizing, BeAlignment aligning, BeMarginType marginType = default)
+  {
+    myChildren.Add(control);
+    return this;
+  }
+
   public BeGrid AddElement(BeControl control, BeSizingType sizing)
   {
     myChildren.Add(control);

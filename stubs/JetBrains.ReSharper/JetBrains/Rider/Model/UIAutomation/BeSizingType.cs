@@ -16,5 +16,7 @@ public enum BeSizingType
   Content,
   Share,
   FixedSize,
-  Relative
+  Relative,
+  Fixed,
+  Stretch
 }

@@ -36,4 +36,13 @@ public class OptionsSettingsSmartContext : IContextBoundSettingsStore
 
   public void SetIndexedValue<TKey, TIndex, TValue>(Expression<Func<TKey, IIndexedEntry<TIndex, TValue>>> entry, TIndex index, TValue value) =>
     ((IContextBoundSettingsStoreLive) myStore).SetIndexedValue(entry, index, value);
+
+  public SettingsSchema Schema => ((IContextBoundSettingsStoreLive) myStore).Schema;
+
+  public object? GetIndexedValue<TIndex>(SettingsIndexedEntry entry, TIndex index) where TIndex : notnull =>
+    ((IContextBoundSettingsStoreLive) myStore).GetIndexedValue(entry, index);
+
+  /// <summary>Stores the value under the index (the key's own indices are not modelled); a null value stores none.</summary>
+  public void SetIndexedValue(SettingsIndexedEntry entry, object index, IDictionary<string, object>? keyIndices, object? value) =>
+    ((IContextBoundSettingsStoreLive) myStore).SetIndexedValue(entry, index, value);
 }

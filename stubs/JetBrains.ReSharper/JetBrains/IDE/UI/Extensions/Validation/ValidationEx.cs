@@ -9,4 +9,6 @@ public static class ValidationEx
 {
   public static TControl WithValidationRule<TControl, TValue>(this TControl control, Lifetime lifetime, Func<TValue, bool> isValid, string error)
     where TControl : BeControl => control;
+
+  public static BeTextBox WithValidationRule(this BeTextBox control, Lifetime lifetime, Func<string, bool> isValid, string error, ValidationStates state) => control;
 }

@@ -15,5 +15,8 @@ public enum BeSizingType
   Minimum,
   Content,
   Share,
-  FixedSize
+  FixedSize,
+  Relative,
+  Fixed,
+  Stretch
 }

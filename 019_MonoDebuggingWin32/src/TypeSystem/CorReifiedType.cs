@@ -5,20 +5,14 @@ using Mono.Debugging.Backend.Values;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Values;
-using Mono.Debugging.Client.Values.Managed;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
-using Mono.Debugging.Evaluation.SyntaxTree;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
-using Mono.Debugging.MetadataLite.JetMetadataLite.CallStacks;
 using Mono.Debugging.MetadataLite.Services;
-using Mono.Debugging.Soft;
 using Mono.Debugging.TypeSystem;
 using Mono.Debugging.Win32.CallStacks;
-using Mono.Debugging.Win32.CorDebugeeRuntimeProperties;
 using Mono.Debugging.Win32.CorMethodCalls;
-using Mono.Debugging.Win32.Properties;
 using Mono.Debugging.Win32.Utils;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Debugger.CorApi.Utilities;
@@ -26,7 +20,6 @@ using JetBrains.Interop.WinApi;
 using JetBrains.Metadata.Access;
 using JetBrains.Util;
 using JetBrains.Util.Logging;
-using JetBrains.Util.PEParsing.Directory;
 
 namespace Mono.Debugging.Win32.TypeSystem {
   /// <summary>

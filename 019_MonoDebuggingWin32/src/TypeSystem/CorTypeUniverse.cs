@@ -8,16 +8,11 @@ using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.MetadataLite.API;
-using Mono.Debugging.MetadataLite.Hacks.DebugAppBuilderProtocol;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
-using Mono.Debugging.Soft;
 using Mono.Debugging.Tools;
 using Mono.Debugging.TypeSystem;
-using Mono.Debugging.Win32.Caches;
-using Mono.Debugging.Win32.Caches.CorObjects;
 using Mono.Debugging.Win32.CallStacks;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
-using Mono.Debugging.Win32.Metadata;
 using Mono.Debugging.Win32.Utils;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
@@ -25,7 +20,6 @@ using JetBrains.Metadata.Reader.API;
 using JetBrains.Metadata.Reader.Impl;
 using JetBrains.Metadata.Utils;
 using JetBrains.Util;
-using Mono.Debugging.MetadataLite.JetMetadataLite.Values;
 
 namespace Mono.Debugging.Win32.TypeSystem {
   /// <summary>

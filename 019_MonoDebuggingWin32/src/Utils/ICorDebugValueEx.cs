@@ -13,4 +13,11 @@ public static class ICorDebugValueEx
       .AssertSucceeded("Could not create a strong handle for the value.");
     return handle;
   }
+
+  /// <summary>The value's exact runtime type; throws when the API cannot give it.</summary>
+  public static ICorDebugType GetExactType(this ICorDebugValue value)
+  {
+    value.QueryInterface<ICorDebugValue2>().GetExactType(out var type).AssertSucceeded("value.GetExactType()");
+    return type;
+  }
 }

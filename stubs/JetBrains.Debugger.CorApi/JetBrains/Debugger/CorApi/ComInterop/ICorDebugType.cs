@@ -8,5 +8,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetFirstTypeParameter(out ICorDebugType type);
     int EnumerateTypeParameters(out ICorDebugTypeEnum types);
     int GetRank(out uint rank);
+    int GetBase(out ICorDebugType type);
+    int GetStaticFieldValue(uint fieldDef, ICorDebugFrame frame, out ICorDebugValue value);
   }
 }

@@ -1,0 +1,15 @@
+using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.UI.Interop;
+
+namespace Mono.Debugging.Win32
+{
+  public static class ICorDebugTypeEx
+  {
+    /// <summary>The type's element type; throws when the API cannot give it.</summary>
+    public static CorElementType Type(this ICorDebugType type)
+    {
+      type.GetType(out var elementType).AssertSucceeded("type.GetType()");
+      return elementType;
+    }
+  }
+}

@@ -2,9 +2,11 @@ using System.Linq;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.HabitatDetector;
 using JetBrains.Metadata.Reader.API;
+using JetBrains.Metadata.Utils.CodeTextWriter;
 using JetBrains.Platform.Core.Win32;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.Evaluation.Metadata;
 using Mono.Debugging.Metadata;
 using Mono.Debugging.Utils;
 
@@ -25,7 +27,7 @@ public static class CorDebuggerSessionEx
 
     // ICorDebugType can be a COM type, but metadata can claim object.
     // In this case return the .NET COM type instead of metadata name.
-    if (meta is IMetadataClassType metaClass && metaClass.Type is ComMetadataTypeInfo comMetadataTypeInfo)
+    if (meta is IMetadataClassType metaClass && metaClass.Type is IComMetadataTypeInfo comMetadataTypeInfo)
     {
       // A COM type with no known interfaces falls back to its metadata name.
       if (!comMetadataTypeInfo.ComInterfaces.IsEmpty())

@@ -9,12 +9,17 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Threads;
+using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Debugee;
+using Mono.Debugging.Evaluation;
 using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
 using Mono.Debugging.Tools;
 using Mono.Debugging.Win32.CorDebugThreadTools;
+using Mono.Debugging.Win32.CorMethodCalls;
+using Mono.Debugging.Win32.Evaluation;
 using Mono.Debugging.Win32.RazorPathResolution;
 using Mono.Debugging.Win32.Threads;
 
@@ -104,5 +109,40 @@ namespace Mono.Debugging.Win32
     /// <summary>The metadata of the debuggee's modules.</summary>
     [Injected]
     public IMetadataStorage<ICorDebugModule> MetadataStorage { get; set; }
+
+    private readonly List<ICorEvalEventSink> myEvalSinks = new List<ICorEvalEventSink>();
+
+    public bool IsEvaluating => EvaluationInfos.Count > 0;
+
+    public void AddEvalSink(ICorEvalEventSink sink)
+    {
+      lock (myEvalSinks) myEvalSinks.Add(sink);
+    }
+
+    public void RemoveEvalSink(ICorEvalEventSink sink)
+    {
+      lock (myEvalSinks) myEvalSinks.Remove(sink);
+    }
+
+    /// <summary>The running evaluations' sinks, which the runtime event processor tells of eval events.</summary>
+    public ICorEvalEventSink[] GetSinks()
+    {
+      lock (myEvalSinks) return myEvalSinks.ToArray();
+    }
+
+    /// <summary>Ends the running evaluations when the debuggee exits: their results will never come.</summary>
+    public void NotifyExitDuringEvalIfNeeded()
+    {
+      foreach (var sink in GetSinks())
+        sink.OnDebuggeeExited();
+    }
+
+    /// <summary>Runs the call on its thread, if the options allow running code in the debuggee, and gives its result.</summary>
+    public ICorDebugValue RuntimeInvoke(IStackFrame stackFrame, CorCall call, IValueFetchOptions options)
+    {
+      if (!options.AllowTargetInvoke)
+        throw new TargetInvokeDisabledException();
+      return call.Invoke(options.EvaluationTimeout);
+    }
   }
 }

@@ -63,19 +63,24 @@ namespace Mono.Debugging.Win32
       }
       if (type.GetClass(out var corClass) < 0 || corClass == null)
         return null;
-      corClass.GetModule(out var module);
-      corClass.GetToken(out var token);
-      var typeInfo = session.MetadataStorage?.GetModuleMetadata(module)?.MetadataAssembly?.GetTypeInfoFromToken(new MetadataToken(token));
-      if (typeInfo == null)
-        return null;
-      var arguments = new List<IMetadataType>();
+      var arguments = new List<ICorDebugType>();
       if (type.EnumerateTypeParameters(out var parameters) >= 0 && parameters != null)
       {
         var next = new ICorDebugType[1];
         while (parameters.Next(1, next, out var fetched) >= 0 && fetched == 1)
-          arguments.Add(GetMetadataType(next[0], session));
+          arguments.Add(next[0]);
       }
-      return MetadataTypeFactory.CreateClassType(typeInfo, arguments.ToArray());
+      return GetMetadataType(corClass, session, arguments.ToArray());
+    }
+
+    /// <summary>The class with the given type arguments as a metadata type; null when the session holds no metadata for its module.</summary>
+    [CanBeNull]
+    public static IMetadataType GetMetadataType([NotNull] this ICorDebugClass corClass, [NotNull] CorDebuggerSession session, params ICorDebugType[] typeArgs)
+    {
+      corClass.GetModule(out var module);
+      corClass.GetToken(out var token);
+      var typeInfo = session.MetadataStorage?.GetModuleMetadata(module)?.MetadataAssembly?.GetTypeInfoFromToken(new MetadataToken(token));
+      return typeInfo == null ? null : MetadataTypeFactory.CreateClassType(typeInfo, typeArgs.Select(t => GetMetadataType(t, session)).ToArray());
     }
 
     private static IMetadataType GetElementMetadataType(ICorDebugType type, CorDebuggerSession session) =>

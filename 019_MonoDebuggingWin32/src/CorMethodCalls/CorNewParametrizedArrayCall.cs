@@ -1,5 +1,6 @@
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.UI.Interop;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Client.Values.Render;

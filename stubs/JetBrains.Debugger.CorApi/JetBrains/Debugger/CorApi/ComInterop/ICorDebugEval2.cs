@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugEval2
   {
+    int NewParameterizedArray(ICorDebugType elementType, uint rank, uint dimensions, uint lowBounds);
+    int NewStringWithLength(string @string, uint length);
   }
 }

@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorEvalEventArgs : CorEventArgs
   {
+    /// <summary>The evaluation that completed or threw.</summary>
+    public ICorDebugEval Eval { get; set; }
   }
 }

@@ -1,9 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Metadata.Access;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.Metadata.Reader.API;
+using JetBrains.UI.Interop;
 using Mono.Debugging.Win32.Frames;
 
 namespace Mono.Debugging.Win32
@@ -85,5 +88,47 @@ namespace Mono.Debugging.Win32
 
     private static IMetadataType GetElementMetadataType(ICorDebugType type, CorDebuggerSession session) =>
       type.GetFirstTypeParameter(out var element) < 0 || element == null ? null : GetMetadataType(element, session);
+
+    /// <summary>
+    /// The runtime type of a metadata type in the application domain: arrays, pointers and by-refs over their element's
+    /// runtime type, any other type as its class (from <paramref name="module"/>, else from the domain's module whose
+    /// metadata defines it) with its type arguments.
+    /// </summary>
+    [NotNull]
+    public static ICorDebugType ConstructCorType([NotNull] IMetadataType type, [NotNull] ICorDebugAppDomain appDomain,
+      [NotNull] CorDebuggerSession session, [CanBeNull] ICorDebugModule module)
+    {
+      ICorDebugType result;
+      switch (type)
+      {
+        case IMetadataArrayType array:
+          appDomain.QueryInterface<ICorDebugAppDomain2>().GetArrayOrPointerType(
+            array.Rank <= 1 ? CorElementType.ELEMENT_TYPE_SZARRAY : CorElementType.ELEMENT_TYPE_ARRAY, System.Math.Max(array.Rank, 1),
+            ConstructCorType(array.ElementType, appDomain, session, null), out result).AssertSucceeded($"GetArrayOrPointerType({type.FullName})");
+          return result;
+        case IMetadataPointerType pointer:
+          appDomain.QueryInterface<ICorDebugAppDomain2>().GetArrayOrPointerType(CorElementType.ELEMENT_TYPE_PTR, 0,
+            ConstructCorType(pointer.Type, appDomain, session, null), out result).AssertSucceeded($"GetArrayOrPointerType({type.FullName})");
+          return result;
+        case IMetadataReferenceType reference:
+          appDomain.QueryInterface<ICorDebugAppDomain2>().GetArrayOrPointerType(CorElementType.ELEMENT_TYPE_BYREF, 0,
+            ConstructCorType(reference.Type, appDomain, session, null), out result).AssertSucceeded($"GetArrayOrPointerType({type.FullName})");
+          return result;
+        case IMetadataClassType classType:
+          var typeInfo = classType.Type;
+          module ??= session.AppDomainsManager.TryGetAppDomainInfo(appDomain)?.GetAllModules()
+                       .FirstOrDefault(m => m.Metadata?.MetadataAssembly == typeInfo.Assembly)?.Module
+                     ?? throw new InvalidOperationException($"No module of the application domain defines {type.FullName}");
+          module.GetClassFromToken(typeInfo.Token.Value, out var corClass).AssertSucceeded($"GetClassFromToken({type.FullName})");
+          var arguments = classType.Arguments.Select(argument => ConstructCorType(argument, appDomain, session, null)).ToArray();
+          var isValueType = typeInfo.Base?.FullName is "System.ValueType" or "System.Enum";
+          corClass.QueryInterface<ICorDebugClass2>().GetParameterizedType(
+            isValueType ? CorElementType.ELEMENT_TYPE_VALUETYPE : CorElementType.ELEMENT_TYPE_CLASS,
+            (uint) arguments.Length, arguments, out result).AssertSucceeded($"GetParameterizedType({type.FullName})");
+          return result;
+        default:
+          throw new ArgumentOutOfRangeException(nameof(type), type.FullName, "No runtime type for this kind of type");
+      }
+    }
   }
 }

@@ -2,7 +2,6 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
 using Mono.Debugging.MetadataLite.Services;
-using Mono.Debugging.Win32.Utils;
 
 namespace Mono.Debugging.Win32.MetadataLite
 {

@@ -94,7 +94,7 @@ namespace Mono.Debugging.Win32.TypeSystem {
       // Any failure during resolution, including "assembly not found" from CreateClass, is logged
       // and turned into null.
       try {
-        return MetadataUtil.Transform(
+        return Tools.MetadataUtil.Transform(
           parsedTypeName,
           new ToRealMetadataTransformer(
             appDomainInfo,
@@ -144,7 +144,7 @@ namespace Mono.Debugging.Win32.TypeSystem {
     }
 
     internal CorReifiedType GetReifiedType(ICorDebugType corDebugType) {
-      IMetadataTypeInfo typeInfo = CorMetadataUtil.GetMetadataType(corDebugType, Session);
+      IMetadataType typeInfo = CorMetadataUtil.GetMetadataType(corDebugType, Session);
 
       return new CorReifiedType(
         JetMetadataToLite.ToLite(typeInfo),

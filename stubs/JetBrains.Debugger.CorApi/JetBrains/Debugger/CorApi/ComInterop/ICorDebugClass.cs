@@ -5,5 +5,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     int GetToken(out uint token);
     int GetModule(out ICorDebugModule module);
+    int GetStaticFieldValue(uint fieldDef, ICorDebugFrame frame, out ICorDebugValue value);
   }
 }

@@ -3,6 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugGenericValue : ICorDebugValue
   {
+    int GetValue(System.IntPtr to);
     int SetValue(System.IntPtr from);
   }
 }

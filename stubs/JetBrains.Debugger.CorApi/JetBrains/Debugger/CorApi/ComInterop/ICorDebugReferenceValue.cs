@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugReferenceValue : ICorDebugValue
   {
+    int GetValue(out ulong address);
+    int SetValue(ulong address);
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugValue
   {
+    int GetSize(out uint size);
   }
 }

@@ -18,6 +18,8 @@ namespace JetBrains.Metadata.Reader.API
     IMetadataTypeInfo GetTypeInfoFromToken(JetBrains.Metadata.Access.MetadataToken token);
     /// <summary>The type this assembly defines under the name; a type that stands for none when it defines none.</summary>
     IMetadataType GetTypeFromQualifiedName(string qualifiedName);
+    /// <summary>The definition of the type of this full name; an UnresolvedTypeInfo when the assembly defines none.</summary>
+    IMetadataTypeInfo GetTypeInfoFromQualifiedName(string qualifiedName);
     /// <summary>As above; with <paramref name="searchReferences"/> a type it only refers to is found too.</summary>
     IMetadataType GetTypeFromQualifiedName(string qualifiedName, bool searchReferences);
   }

@@ -19,6 +19,7 @@ namespace JetBrains.Metadata.Reader.API
     string FullyQualifiedName { get; }
     IMetadataType ToClassType();
 #if NETCOREAPP
+    string AssemblyQualifiedName => DeclaringAssemblyName == null ? FullName : FullName + ", " + DeclaringAssemblyName.FullName;
     bool IsSealed => (Attributes & System.Reflection.TypeAttributes.Sealed) != 0;
     bool IsAbstract => (Attributes & System.Reflection.TypeAttributes.Abstract) != 0;
     /// <summary>The namespace of the outermost declaring type.</summary>

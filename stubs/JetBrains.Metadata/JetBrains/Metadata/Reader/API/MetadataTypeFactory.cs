@@ -10,6 +10,9 @@ namespace JetBrains.Metadata.Reader.API
     public static IMetadataClassType CreateClassType(IMetadataTypeInfo type, IMetadataType[] arguments) =>
       new ClassType(type, arguments ?? System.Array.Empty<IMetadataType>());
 
+    public static IMetadataClassType CreateClassType(IMetadataTypeInfo type, IMetadataType[] arguments, IMetadataTypeModifier[] typeModifiers, bool pinned) =>
+      CreateClassType(type, arguments);
+
     public static IMetadataArrayType CreateArrayType(IMetadataType elementType, uint rank, uint[] sizes, int[] lBounds,
       IMetadataTypeModifier[] typeModifiers, bool pinned) =>
       new ArrayType(elementType, rank, sizes ?? System.Array.Empty<uint>(), lBounds ?? System.Array.Empty<int>(),

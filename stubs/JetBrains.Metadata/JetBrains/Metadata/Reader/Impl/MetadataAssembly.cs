@@ -44,6 +44,8 @@ namespace JetBrains.Metadata.Reader.Impl
 
     public IMetadataType GetTypeFromQualifiedName(string qualifiedName) => GetTypeFromQualifiedName(qualifiedName, false);
 
+    public IMetadataTypeInfo GetTypeInfoFromQualifiedName(string qualifiedName) => TryGetTypeInfo(qualifiedName) ?? new UnresolvedTypeInfo(qualifiedName, this);
+
     public IMetadataType GetTypeFromQualifiedName(string qualifiedName, bool searchReferences)
     {
       var reader = MetadataAccess.Reader;

@@ -5,7 +5,6 @@ using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Backend.Values;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Backend.Values.ValueRoles;
-using Mono.Debugging.Backend.Values.ValueUiFactories;
 using Mono.Debugging.Client.Values.Render;
 using System;
 using System.Collections.Generic;

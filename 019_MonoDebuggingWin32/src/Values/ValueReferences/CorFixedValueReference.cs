@@ -1,12 +1,12 @@
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.Diagnostics;
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Backend.Values;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Client.Values.Render;
-using Mono.Debugging.Client.Values.ValueSources;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.Win32.Threads;

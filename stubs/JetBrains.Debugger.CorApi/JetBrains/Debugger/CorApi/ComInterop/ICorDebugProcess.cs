@@ -4,5 +4,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public interface ICorDebugProcess
   {
     int HasQueuedCallbacks(ICorDebugThread thread, out int queued);
+    int ReadMemory(ulong address, uint size, byte[] buffer, out System.IntPtr read);
+    int WriteMemory(ulong address, uint size, byte[] buffer, out System.IntPtr written);
   }
 }

@@ -3,6 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugValue
   {
+    int GetType(out CorElementType type);
     int GetSize(out uint size);
   }
 }

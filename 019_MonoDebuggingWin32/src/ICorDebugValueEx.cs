@@ -1,0 +1,38 @@
+using System;
+using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
+using JetBrains.UI.Interop;
+
+namespace Mono.Debugging.Win32
+{
+  public static class ICorDebugValueEx
+  {
+    /// <summary>The value's element type; throws when the API cannot give it.</summary>
+    public static CorElementType Type(this ICorDebugValue value)
+    {
+      value.GetType(out var elementType).AssertSucceeded("value.GetType()");
+      return elementType;
+    }
+
+    /// <summary>
+    /// Writes the value into the target's storage: a reference as the address it holds, any other value as its bytes.
+    /// With <paramref name="checkSize"/>, values of different sizes are refused; without, the source's bytes are written.
+    /// </summary>
+    public static void CopyTo(this ICorDebugValue source, ICorDebugValue target, bool checkSize = true)
+    {
+      if (target.QI<ICorDebugReferenceValue>() is { } targetReference)
+      {
+        source.QueryInterface<ICorDebugReferenceValue>().GetValue(out var address).AssertSucceeded("Could not read the reference.");
+        targetReference.SetValue(address).AssertSucceeded("Could not write the reference.");
+        return;
+      }
+      source.GetSize(out var size).AssertSucceeded("Could not read the value's size.");
+      target.GetSize(out var targetSize).AssertSucceeded("Could not read the target's size.");
+      if (checkSize && size != targetSize)
+        throw new InvalidOperationException($"The value's size {size} differs from the target's {targetSize}.");
+      var bytes = source.QueryInterface<ICorDebugGenericValue>().GetBytes();
+      Array.Resize(ref bytes, (int) Math.Max(size, targetSize));
+      target.QueryInterface<ICorDebugGenericValue>().SetBytes(bytes);
+    }
+  }
+}

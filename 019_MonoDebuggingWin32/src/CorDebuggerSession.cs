@@ -4,6 +4,7 @@ using Debugger.Common.ManagedSymbols;
 using JetBrains.Collections.Viewable;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Lifetimes;
+using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Threads;
@@ -11,6 +12,7 @@ using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Debugee;
+using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
 using Mono.Debugging.Tools;
@@ -104,5 +106,12 @@ namespace Mono.Debugging.Win32
     /// <summary>The metadata of the debuggee's modules.</summary>
     [Injected]
     public IMetadataStorage<ICorDebugModule> MetadataStorage { get; set; }
+
+    /// <summary>The symbols of a module the runtime reported; null for a module not known to the session.</summary>
+    public IModuleSymbols GetModuleSymbols(ICorDebugModule module) => AppDomainsManager.TryGetModuleInfo(module)?.Symbols;
+
+    /// <summary>The metadata of a module; null when it has none.</summary>
+    public IMetadataAssemblyInternals GetMetadataForModule(ICorDebugModule module) =>
+      ((IModuleMetadataStorage) MetadataStorage).GetMetadataForModule(module);
   }
 }

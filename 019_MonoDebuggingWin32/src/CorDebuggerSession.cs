@@ -4,6 +4,7 @@ using Debugger.Common.ManagedSymbols;
 using JetBrains.Collections.Viewable;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Lifetimes;
+using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Threads;
@@ -14,6 +15,7 @@ using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Debugee;
 using Mono.Debugging.Evaluation;
+using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
 using Mono.Debugging.Tools;
@@ -144,5 +146,12 @@ namespace Mono.Debugging.Win32
         throw new TargetInvokeDisabledException();
       return call.Invoke(options.EvaluationTimeout);
     }
+
+    /// <summary>The symbols of a module the runtime reported; null for a module not known to the session.</summary>
+    public IModuleSymbols GetModuleSymbols(ICorDebugModule module) => AppDomainsManager.TryGetModuleInfo(module)?.Symbols;
+
+    /// <summary>The metadata of a module; null when it has none.</summary>
+    public IMetadataAssemblyInternals GetMetadataForModule(ICorDebugModule module) =>
+      ((IModuleMetadataStorage) MetadataStorage).GetMetadataForModule(module);
   }
 }

@@ -31,5 +31,12 @@ namespace Mono.Debugging.Win32
       module.GetMetaDataInterface(ref riid, out var metadata).AssertSucceeded("module.GetMetaDataInterface()");
       return (T) metadata;
     }
+
+    /// <summary>The function of a method definition token in the module; throws when the API cannot give it.</summary>
+    public static ICorDebugFunction GetFunctionFromToken(this ICorDebugModule module, uint methodToken)
+    {
+      module.GetFunctionFromToken(methodToken, out var function).AssertSucceeded($"module.GetFunctionFromToken(0x{methodToken:X8})");
+      return function;
+    }
   }
 }

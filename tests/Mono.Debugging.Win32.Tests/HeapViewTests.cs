@@ -76,6 +76,8 @@ namespace Mono.Debugging.Win32.Tests
       public int GetRank(out uint rank) { rank = 1; return 0; }
       public int GetModule(out ICorDebugModule module) { module = null; return 0; }
       public int GetToken(out uint token) { token = (uint) Class.MetadataToken; return 0; }
+      public int GetBase(out ICorDebugType type) { type = null; return -1; }
+      public int GetStaticFieldValue(uint fieldDef, ICorDebugFrame frame, out ICorDebugValue value) { value = null; return -1; }
     }
 
     private sealed class OwnModule : IMetadataStorage<ICorDebugModule>

@@ -8,5 +8,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetClassFromToken(uint typeDef, out ICorDebugClass corClass);
     int GetAssembly(out ICorDebugAssembly assembly);
     int GetMetaDataInterface(ref System.Guid riid, out object metadata);
+    int GetFunctionFromToken(uint methodDef, out ICorDebugFunction function);
   }
 }

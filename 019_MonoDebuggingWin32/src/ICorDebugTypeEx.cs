@@ -11,5 +11,12 @@ namespace Mono.Debugging.Win32
       type.GetType(out var elementType).AssertSucceeded("type.GetType()");
       return elementType;
     }
+
+    /// <summary>The type's class; throws when the API cannot give it.</summary>
+    public static ICorDebugClass GetClass(this ICorDebugType type)
+    {
+      type.GetClass(out var corClass).AssertSucceeded("type.GetClass()");
+      return corClass;
+    }
   }
 }

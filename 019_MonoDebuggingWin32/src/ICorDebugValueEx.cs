@@ -14,6 +14,45 @@ namespace Mono.Debugging.Win32
       return elementType;
     }
 
+    /// <summary>Whether the value is of type void (what a void method returns).</summary>
+    public static bool IsVoid(this ICorDebugValue value) => value.Type() is CorElementType.Void or CorElementType.ELEMENT_TYPE_VOID;
+
+    /// <summary>Whether the reference is null; throws when the API cannot tell.</summary>
+    public static bool IsNull(this ICorDebugReferenceValue reference)
+    {
+      reference.IsNull(out var isNull).AssertSucceeded("reference.IsNull()");
+      return isNull != 0;
+    }
+
+    /// <summary>The value's address in the debuggee; throws when the API cannot give it.</summary>
+    public static ulong GetAddress(this ICorDebugValue value)
+    {
+      value.GetAddress(out var address).AssertSucceeded("value.GetAddress()");
+      return address;
+    }
+
+    /// <summary>The value behind references and boxes: a reference dereferenced, a boxed value's object; a null reference stays as it is.</summary>
+    public static ICorDebugValue Unwrap(this ICorDebugValue value)
+    {
+      while (true)
+      {
+        if (value.QI<ICorDebugReferenceValue>() is { } reference)
+        {
+          if (reference.IsNull(out var isNull) >= 0 && isNull != 0)
+            return value;
+          reference.Dereference(out var target).AssertSucceeded("reference.Dereference()");
+          value = target;
+        }
+        else if (value.QI<ICorDebugBoxValue>() is { } box)
+        {
+          box.GetObject(out var boxed).AssertSucceeded("box.GetObject()");
+          return boxed;
+        }
+        else
+          return value;
+      }
+    }
+
     /// <summary>
     /// Writes the value into the target's storage: a reference as the address it holds, any other value as its bytes.
     /// With <paramref name="checkSize"/>, values of different sizes are refused; without, the source's bytes are written.

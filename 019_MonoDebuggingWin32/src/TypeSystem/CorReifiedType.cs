@@ -69,6 +69,12 @@ namespace Mono.Debugging.Win32.TypeSystem {
       }
     }
 
+    /// <summary>Touches the type object so the runtime loads the type; only where running debuggee code is allowed.</summary>
+    public void WarmUpType(IStackFrame frame, IValueFetchOptions options) {
+      if (options.AllowTargetInvoke)
+        GetTypeObjectValue(frame, options);
+    }
+
     protected override bool TryReadStaticCtorNoInvokes(
       IMetadataFieldLite field,
       IStackFrame frame,

@@ -133,6 +133,13 @@ namespace Mono.Debugging.Win32.TypeSystem {
       return new CorReifiedType(metadataType, type, this, ValueServices, Invocator, DebuggingHelper);
     }
 
+    /// <summary>The reified type of a full name in the frame's app domain (see GetTypeByFullName); null when no module has it.</summary>
+    [CanBeNull]
+    public IReifiedType GetReifiedType(IStackFrame frame, string fullName) {
+      var metadataType = GetTypeByFullName(frame, fullName);
+      return metadataType == null ? null : GetReifiedType(IStackFrameEx.GetAppDomainId(frame), metadataType);
+    }
+
     protected override bool IsTypeInitialized(IReifiedType reifiedType) {
       var corReifiedType = (CorReifiedType)reifiedType;
       return myInitializedTypes.Contains(corReifiedType.CorType);

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
+using JetBrains.Debugger.CorApi.Utilities;
+using JetBrains.UI.Interop;
 using JetBrains.Diagnostics;
 using JetBrains.Interop.WinApi;
 using Mono.Debugging.Backend.Values.ValueReferences;

@@ -1,5 +1,6 @@
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.Metadata.Utils;
 using Mono.Debugging.Autofac;
@@ -10,6 +11,7 @@ using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.MetadataLite.API;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.TypeSystem;
 using Mono.Debugging.Win32.MetadataLite;

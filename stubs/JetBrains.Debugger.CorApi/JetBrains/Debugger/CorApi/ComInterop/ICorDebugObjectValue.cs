@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugObjectValue : ICorDebugValue
   {
+    int GetFieldValue(ICorDebugClass corClass, uint fieldDef, out ICorDebugValue value);
   }
 }

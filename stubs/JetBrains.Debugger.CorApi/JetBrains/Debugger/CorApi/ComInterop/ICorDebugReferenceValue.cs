@@ -5,5 +5,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     int GetValue(out ulong address);
     int SetValue(ulong address);
+    int IsNull(out int isNull);
+    int Dereference(out ICorDebugValue value);
   }
 }

@@ -5,5 +5,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     int GetType(out CorElementType type);
     int GetSize(out uint size);
+    int GetAddress(out ulong address);
   }
 }

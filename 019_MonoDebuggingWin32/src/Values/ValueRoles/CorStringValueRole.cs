@@ -1,0 +1,60 @@
+using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
+using JetBrains.UI.Interop;
+using Mono.Debugging.Backend.Values;
+using Mono.Debugging.Backend.Values.ValueReferences;
+using Mono.Debugging.Backend.Values.ValueRoles;
+using Mono.Debugging.Client.Values.Render;
+using Mono.Debugging.TypeSystem;
+
+namespace Mono.Debugging.Win32.Values.ValueRoles
+{
+  /// <summary>A string: its text read through the API's string value; as an object it is the string object itself.</summary>
+  public class CorStringValueRole : IStringValueRole, IMutableToObjectValueRole<ICorValue>
+  {
+    private readonly IValueServicesFacade<ICorValue> myValueServices;
+
+    public CorStringValueRole(IValueReference<ICorValue> valueReference, IReifiedType reifiedType,
+      IValueServicesFacade<ICorValue> valueServices, IValueFetchOptions creationOptions)
+    {
+      ValueReference = valueReference;
+      ReifiedType = reifiedType;
+      myValueServices = valueServices;
+      CreationOptions = creationOptions;
+    }
+
+    public IReifiedType ReifiedType { get; }
+
+    public IValueReference<ICorValue> ValueReference { get; }
+
+    public IValueFetchOptions CreationOptions { get; }
+
+    private ICorDebugStringValue StringValue =>
+      ValueReference.GetValue(CreationOptions).Value.Unwrap().QIThrowError<ICorDebugStringValue>("The value is not a string");
+
+    public string GetString()
+    {
+      var stringValue = StringValue;
+      stringValue.GetLength(out var length).AssertSucceeded("string.GetLength()");
+      var buffer = new char[length];
+      stringValue.GetString(length, out var fetched, buffer).AssertSucceeded("string.GetString()");
+      return new string(buffer, 0, (int) fetched);
+    }
+
+    public string GetSubstring(int startOffset, int length) => GetString()?.Substring(startOffset, length);
+
+    public int Length
+    {
+      get
+      {
+        StringValue.GetLength(out var length).AssertSucceeded("string.GetLength()");
+        return (int) length;
+      }
+    }
+
+    public IObjectValueRole<ICorValue> ToObject() =>
+      myValueServices.RoleFactory.CreateObjectRole(ValueReference, (IReifiedType<ICorValue>) ReifiedType, CreationOptions, false);
+
+    IObjectValueRole IMutableToObjectValueRole.ToObject() => ToObject();
+  }
+}

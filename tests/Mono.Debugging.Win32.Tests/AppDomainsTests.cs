@@ -35,6 +35,7 @@ namespace Mono.Debugging.Win32.Tests
       public int GetMetaDataInterface(ref Guid riid, out object metadata) { metadata = null; return unchecked((int) 0x80004002); }
       public int GetFunctionFromToken(uint methodDef, out ICorDebugFunction function) { function = null; return -1; }
       public int GetClassFromToken(uint typeDef, out ICorDebugClass corClass) { corClass = null; return -1; }
+      public int GetBaseAddress(out ulong address) { address = 0; return -1; }
     }
 
     private sealed class Assembly(ICorDebugAppDomain domain) : ICorDebugAssembly

@@ -68,6 +68,13 @@ namespace JetBrains.Util
       catch (Exception e) { logger.Log(LoggingLevel.WARN, e.Message, e); }
     }
 
+    /// <summary>The function's result; an exception is logged as a warning and gives the default.</summary>
+    public static T CatchWarn<T>(this ILogger logger, Func<T> function)
+    {
+      try { return function(); }
+      catch (Exception e) { logger.Log(LoggingLevel.WARN, e.Message, e); return default; }
+    }
+
     /// <summary>Logs the message as an error when the condition doesn't hold.</summary>
     public static void Assert(this ILogger logger, bool condition, string message)
     {

@@ -7,5 +7,7 @@ namespace JetBrains.Metadata.Utils
   public static class BinaryReaders
   {
     public static BinaryReader FromStream(Stream stream) => new BinaryReader(stream, Encoding.UTF8, true);
+
+    public static IBinaryReader FromStream(Stream stream, int bufferSize) => new StreamBinaryReader(stream, bufferSize);
   }
 }

@@ -19,7 +19,7 @@ namespace JetBrains.UI.Interop
     public static string GetFullMessageForHr(this HResults hr) => HResultHelpers.GetFullMessageForHr(hr);
 
     /// <summary>Throws, telling the message and the code, when the call failed.</summary>
-    public static void AssertSucceeded(this int hr, string message)
+    public static void AssertSucceeded(this int hr, string message = "The call failed")
     {
       if (HResultHelpers.GetExceptionIfFailed(hr, message) is { } exception)
         throw exception;

@@ -4,5 +4,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public interface ICorDebugCode
   {
     int GetSize(out uint size);
+    int GetAddress(out ulong address);
+    int GetCode(uint startOffset, uint endOffset, uint cBufferAlloc, byte[] buffer, out uint fetched);
   }
 }

@@ -5,6 +5,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     int GetName(uint cchName, out uint pcchName, char[] szName);
     int GetToken(out uint token);
+    int GetBaseAddress(out ulong address);
     int GetClassFromToken(uint typeDef, out ICorDebugClass corClass);
     int GetAssembly(out ICorDebugAssembly assembly);
     int GetMetaDataInterface(ref System.Guid riid, out object metadata);

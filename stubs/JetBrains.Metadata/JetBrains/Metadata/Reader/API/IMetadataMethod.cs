@@ -12,6 +12,10 @@ namespace JetBrains.Metadata.Reader.API
 #if NETCOREAPP
     bool IsStatic => (Attributes & System.Reflection.MethodAttributes.Static) != 0;
     bool IsVirtual => (Attributes & System.Reflection.MethodAttributes.Virtual) != 0;
+    /// <summary>Where the body starts in the image; 0 for a method without one.</summary>
+    uint CodeRva => 0;
+    /// <summary>A method whose body is outside the image (platform invoke).</summary>
+    bool IsExtern => (Attributes & System.Reflection.MethodAttributes.PinvokeImpl) != 0;
     bool IsExtensionMethod() => IsStatic && HasCustomAttribute("System.Runtime.CompilerServices.ExtensionAttribute");
     MethodSignature Signature => new MethodSignature(Parameters.Length, ReturnValue?.Type);
 #endif

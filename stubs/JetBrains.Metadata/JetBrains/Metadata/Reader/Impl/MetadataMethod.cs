@@ -35,6 +35,8 @@ namespace JetBrains.Metadata.Reader.Impl
     /// <summary>Where the body starts in the image; 0 for a method without one.</summary>
     public int RelativeVirtualAddress { get; }
 
+    public uint CodeRva => (uint) RelativeVirtualAddress;
+
     public string Name { get; }
     public IMetadataTypeInfo DeclaringType { get; }
     public MetadataToken Token { get; }

@@ -126,7 +126,7 @@ namespace Mono.Debugging.Win32.CallStacks
                 if (CorDebugUtil.IsStateMachineMoveNextMethod(corFunction, session))
                 {
                   hasAsyncStateMachine = true;
-                  var stateMachine = stackFrame.RetrieveStateMachine(session.EvaluationOptions, session.Logger);
+                  var stateMachine = stackFrame.RetrieveStateMachine<ICorFrame, ICorValue>(session.EvaluationOptions, session.Logger);
                   if (stateMachine != null && stateMachine.GetState() == StateMachineState_FinishedState)
                   {
                     isAsyncStateMachineFinished = true;
@@ -198,7 +198,7 @@ namespace Mono.Debugging.Win32.CallStacks
               column = sequencePoint.StartColumn;
               endLine = sequencePoint.EndLine;
               endColumn = sequencePoint.EndColumn;
-              url = sequencePoint.Document.Url;
+              url = sequencePoint.Document.Url as IManagedSymbolUrl;
               address = (uint)sequencePoint.Offset;
               // Hidden state and origin are only computed when a sequence point exists; without
               // one the frame keeps External origin and is not hidden.

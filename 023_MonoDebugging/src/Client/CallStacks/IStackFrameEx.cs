@@ -10,6 +10,8 @@ namespace Mono.Debugging.Client.CallStacks
     /// <summary>The application domain the frame runs in, as its runtime frame reports it.</summary>
     public static ulong GetAppDomainId(this IStackFrame frame) => ((IStackFrameInternal) frame).PhysicalAdapter.AppDomainId;
 
+    public static IStackFrameInternal ToInternal(this IStackFrame frame) => (IStackFrameInternal) frame;
+
     public static IThread GetThread(this IStackFrame frame) => frame.CallStack.Thread;
 
     /// <summary>Evaluates with the session's evaluation options.</summary>

@@ -34,6 +34,10 @@ namespace JetBrains.Metadata.Reader.API
       return result;
     }
 
+    /// <summary>A class type's generic arguments (the outer types' first); none for other types.</summary>
+    public static IMetadataType[] GetGenericArgumentsForType(this IMetadataType type) =>
+      (type as IMetadataClassType)?.Arguments ?? System.Array.Empty<IMetadataType>();
+
     /// <summary>Whether the entity carries an attribute of any of the given types.</summary>
     public static bool HasAttributeOfTypes(this IMetadataEntity entity, params System.Type[] attributeTypes) =>
       System.Array.Exists(attributeTypes, type => entity.HasCustomAttribute(type.FullName));

@@ -14,8 +14,8 @@ using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Debugee;
-using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.Evaluation;
+using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
 using Mono.Debugging.Tools;
@@ -112,13 +112,6 @@ namespace Mono.Debugging.Win32
     [Injected]
     public IMetadataStorage<ICorDebugModule> MetadataStorage { get; set; }
 
-    /// <summary>The symbols of a module the runtime reported; null for a module not known to the session.</summary>
-    public IModuleSymbols GetModuleSymbols(ICorDebugModule module) => AppDomainsManager.TryGetModuleInfo(module)?.Symbols;
-
-    /// <summary>The metadata of a module; null when it has none.</summary>
-    public IMetadataAssemblyInternals GetMetadataForModule(ICorDebugModule module) =>
-      ((IModuleMetadataStorage) MetadataStorage).GetMetadataForModule(module);
-
     private readonly List<ICorEvalEventSink> myEvalSinks = new List<ICorEvalEventSink>();
 
     public bool IsEvaluating => EvaluationInfos.Count > 0;
@@ -153,5 +146,12 @@ namespace Mono.Debugging.Win32
         throw new TargetInvokeDisabledException();
       return call.Invoke(options.EvaluationTimeout);
     }
+
+    /// <summary>The symbols of a module the runtime reported; null for a module not known to the session.</summary>
+    public IModuleSymbols GetModuleSymbols(ICorDebugModule module) => AppDomainsManager.TryGetModuleInfo(module)?.Symbols;
+
+    /// <summary>The metadata of a module; null when it has none.</summary>
+    public IMetadataAssemblyInternals GetMetadataForModule(ICorDebugModule module) =>
+      ((IModuleMetadataStorage) MetadataStorage).GetMetadataForModule(module);
   }
 }

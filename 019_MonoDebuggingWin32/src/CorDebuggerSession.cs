@@ -31,7 +31,7 @@ namespace Mono.Debugging.Win32
   /// The session of the CLR debugging API engine: the debuggee process (live or a dump), its run state and the
   /// session's SOS host. Desktop and CoreCLR sessions derive from it.
   /// </summary>
-  public abstract class CorDebuggerSession : DebuggerSession<ICorValue>
+  public abstract partial class CorDebuggerSession : DebuggerSession<ICorValue>
   {
     protected CorDebuggerSession(Lifetime lifetime, ILogger logger, DebuggerSessionOptions options,
       IExpressionRangeProvider expressionRangeProvider, ISourceHashCheckerProvider hashCheckerProvider,

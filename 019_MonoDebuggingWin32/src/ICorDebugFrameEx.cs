@@ -34,6 +34,15 @@ namespace Mono.Debugging.Win32
       return function;
     }
 
+    /// <summary>Whether the frame runs System.Diagnostics.Debugger.Launch: the debuggee itself asked for the debugger.</summary>
+    public static bool IsDebuggerLaunch(this ICorDebugFrame frame, CorDebuggerSession session)
+    {
+      if (frame.GetFunction(out ICorDebugFunction function) < 0 || function == null)
+        return false;
+      var method = function.GetMethodInfo(session)?.Method;
+      return method?.Name == "Launch" && method.DeclaringType?.FullyQualifiedName == "System.Diagnostics.Debugger";
+    }
+
     public static ICorDebugModule GetModule(this ICorDebugFunction function)
     {
       function.GetModule(out ICorDebugModule module).AssertSucceeded("function.GetModule");

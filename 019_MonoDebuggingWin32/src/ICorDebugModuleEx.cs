@@ -1,3 +1,4 @@
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.UI.Interop;
 
@@ -16,6 +17,10 @@ namespace Mono.Debugging.Win32
       // The length counts the terminating zero.
       return new string(name, 0, (int) length - 1);
     }
+
+    /// <summary>Marks all the module's code as user code or not (Just My Code); throws when the API refuses.</summary>
+    public static void SetJustMyCode(this ICorDebugModule module, bool isJustMyCode) =>
+      module.QueryInterface<ICorDebugModule2>().SetJMCStatus(isJustMyCode.ToInt(), 0, null).AssertSucceeded("module.SetJMCStatus()");
 
     /// <summary>The module's assembly; throws when the API cannot give it.</summary>
     public static ICorDebugAssembly GetAssembly(this ICorDebugModule module)

@@ -13,5 +13,23 @@ namespace Mono.Debugging.Win32
       process.HasQueuedCallbacks(thread, out var queued).AssertSucceeded("process.HasQueuedCallbacks");
       return queued.ToBool();
     }
+
+    /// <summary>Whether the process runs now; throws when the API fails.</summary>
+    public static bool IsRunning([NotNull] this ICorDebugProcess process)
+    {
+      process.IsRunning(out var running).AssertSucceeded("process.IsRunning");
+      return running.ToBool();
+    }
+
+    /// <summary>The process's threads, one at a time from the runtime's enumeration; throws when the API fails.</summary>
+    public static System.Collections.Generic.List<ICorDebugThread> GetThreads([NotNull] this ICorDebugProcess process)
+    {
+      process.EnumerateThreads(out var threadEnum).AssertSucceeded("process.EnumerateThreads");
+      var threads = new System.Collections.Generic.List<ICorDebugThread>();
+      var one = new ICorDebugThread[1];
+      while (threadEnum.Next(1, one, out var fetched) >= 0 && fetched == 1)
+        threads.Add(one[0]);
+      return threads;
+    }
   }
 }

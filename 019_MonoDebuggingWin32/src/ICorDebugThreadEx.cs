@@ -1,3 +1,4 @@
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.Annotations;
 using JetBrains.UI.Interop;
 using JetBrains.Debugger.CorApi.ComInterop;
@@ -9,11 +10,26 @@ namespace Mono.Debugging.Win32
     /// <summary>The thread's operating-system id, 0 when the API cannot give it.</summary>
     public static uint GetThreadId([NotNull] this ICorDebugThread thread) => thread.GetID(out var id) < 0 ? 0 : id;
 
+    /// <summary>The thread's active frame; throws when the API cannot give it.</summary>
+    public static ICorDebugFrame GetActiveFrame([NotNull] this ICorDebugThread thread)
+    {
+      thread.GetActiveFrame(out var frame).AssertSucceeded("thread.GetActiveFrame()");
+      return frame;
+    }
+
+    /// <summary>The thread's active frame; null when it has none or the API cannot give it.</summary>
+    public static ICorDebugFrame TryGetActiveFrame([NotNull] this ICorDebugThread thread) =>
+      thread.GetActiveFrame(out var frame) < 0 ? null : frame;
+
     /// <summary>The thread's process; throws when the API cannot give it.</summary>
     public static ICorDebugProcess GetProcess([NotNull] this ICorDebugThread thread)
     {
       thread.GetProcess(out var process).AssertSucceeded("thread.GetProcess()");
       return process;
     }
+
+    /// <summary>The custom debugger notification object the thread raised; null when there is none.</summary>
+    public static ICorDebugValue GetCurrentCustomDebuggerNotification([NotNull] this ICorDebugThread thread) =>
+      thread.QI<ICorDebugThread4>() is { } thread4 && thread4.GetCurrentCustomDebuggerNotification(out var value) >= 0 ? value : null;
   }
 }

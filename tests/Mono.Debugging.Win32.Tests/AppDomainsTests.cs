@@ -40,6 +40,7 @@ namespace Mono.Debugging.Win32.Tests
     private sealed class Assembly(ICorDebugAppDomain domain) : ICorDebugAssembly
     {
       public int GetAppDomain(out ICorDebugAppDomain appDomain) { appDomain = domain; return 0; }
+      public int GetName(uint cchName, out uint pcchName, char[] szName) { pcchName = 0; return -1; }
     }
 
     private sealed class Domain(uint id, string name) : ICorDebugAppDomain

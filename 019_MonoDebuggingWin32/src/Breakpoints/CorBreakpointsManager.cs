@@ -45,6 +45,12 @@ public class CorBreakpointsManager(
   [Injected]
   public IExpressionEvaluators<ICorValue> Evaluators { get; protected internal set; }
 
+  /// <summary>Binds the break events not yet bound in the module: it runs again as the module's classes load.</summary>
+  public void BindBreakEventsForModule([NotNull] ICorDebugModule module) =>
+    BindBreakEventsForModule(module, breakEvents => breakEvents
+      .Where(pair => !pair.Value.BindingBreakEvents.Any(binding => binding.ModuleEquals(module)))
+      .Select(pair => pair.Key));
+
   [CanBeNull]
   public Breakpoint GetBreakpoint([NotNull] ICorDebugBreakpoint corBreakpoint)
   {

@@ -38,6 +38,8 @@ namespace Mono.Debugging.Win32.CorAppDomainsInfo
     [NotNull]
     public IEnumerable<CorModuleInfo> GetAllModules() => GetAllObjectsInfo();
 
+    public bool RemoveModuleInfo([NotNull] ICorDebugModule module) => RemoveObjectInfo(module);
+
     IModuleInfo<ICorDebugModule> IAssemblyInfo<ICorDebugAssembly, ICorDebugModule>.GetOrCreateModuleInfo(ICorDebugModule module) => GetOrCreateModuleInfo(module);
 
     IModuleInfo<ICorDebugModule> IAssemblyInfo<ICorDebugAssembly, ICorDebugModule>.TryGetModuleInfo(ICorDebugModule module) => TryGetModuleInfo(module);

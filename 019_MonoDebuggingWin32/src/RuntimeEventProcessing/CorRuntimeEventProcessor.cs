@@ -15,7 +15,6 @@ using JetBrains.Lifetimes;
 using JetBrains.Metadata.Reader.API;
 using JetBrains.UI.Interop;
 using JetBrains.Util;
-using JetBrains.Util.PerformanceCounters;
 using JetBrains.Util.Special.GeneralUtil;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Threads;
@@ -32,6 +31,7 @@ using Mono.Debugging.Win32.Steppers;
 using Mono.Debugging.Win32.Steppers.Impl;
 using Mono.Debugging.Win32.Threads;
 using Mono.Debugging.Win32.Utils;
+using DebuggerOptions = Mono.Debugging.Client.DebuggerOptions;
 
 namespace Mono.Debugging.Win32.RuntimeEventProcessing;
 
@@ -435,7 +435,7 @@ public class CorRuntimeEventProcessor
 
     // Only UpdateModuleSymbols and LoadModule callbacks carry a symbol stream; any other type is
     // continued and ignored.
-    if (e.CallbackType != ManagedCallbackType.UpdateModuleSymbols && e.CallbackType != ManagedCallbackType.LoadModule)
+    if (e.CallbackType != ManagedCallbackType.OnUpdateModuleSymbols && e.CallbackType != ManagedCallbackType.OnModuleLoad)
       return;
 
     try
@@ -451,7 +451,7 @@ public class CorRuntimeEventProcessor
       var moduleName = module.GetNameSafe();
       // If the symbol reader cannot be built, Just My Code and breakpoint binding are left
       // unchanged for this module.
-      var result = moduleInfo.Symbols.Update(bytes);
+      var result = moduleInfo.Symbols.Update(bytes, Session.SymbolsKind);
       if (!result.IsSuccess)
       {
         Logger.Trace($"Could not create reader for module {moduleName}, reason: {result.GetFailureReason()}");
@@ -524,7 +524,7 @@ public class CorRuntimeEventProcessor
   public void OnCreateThread(CorThreadEventArgs e)
   {
     var thread = e.GetThreadOrThrow();
-    var threadId = 0;
+    var threadId = 0u;
     // A failed ID lookup throws, so no thread-created signal fires for a thread whose ID cannot be
     // read.
     HResultsEx.AssertSucceeded(thread.GetID(out threadId), "Could not get the ID of a Thread.");
@@ -542,7 +542,7 @@ public class CorRuntimeEventProcessor
   public void OnThreadExit(CorThreadEventArgs e)
   {
     var thread = e.GetThreadOrThrow();
-    var threadId = 0;
+    var threadId = 0u;
     HResultsEx.AssertSucceeded(thread.GetID(out threadId), "Could not get the ID of a Thread.");
 
     Session.OnDebuggerOutput(false, $"Exited Thread {threadId}");

@@ -25,5 +25,10 @@ namespace Mono.Debugging.Client
 
     public void LoadLinq(IStackFrame frame) =>
       KnownTypes.ForFrame(frame).Assembly.Load("System.Linq").Call(frame, frame.DebuggerSession.EvaluationOptions);
+
+    /// <summary>This base holds nothing per application domain; an engine's helper that does drops it here.</summary>
+    public virtual void RemoveAppDomain(ulong appDomainId)
+    {
+    }
   }
 }

@@ -19,5 +19,8 @@ namespace Mono.Debugging.Client
 
     /// <summary>Loads the Linq library assembly into the frame's domain.</summary>
     void LoadLinq(IStackFrame frame);
+
+    /// <summary>Forgets what the helper holds for an application domain that has exited.</summary>
+    void RemoveAppDomain(ulong appDomainId);
   }
 }

@@ -14,7 +14,8 @@ namespace Mono.Debugging.Client.DebuggerOptions
     public bool EnableExternalSourceDebug { get; set; }
     public bool EnableHeuristicPathResolve { get; set; }
     public bool TrackHandledExceptionsInAsyncCode { get; set; }
-    public bool ProcessExceptionsOutsideMyCode { get; set; }
+    /// <summary>While true, exceptions thrown and caught outside the user's code are reported too; followed while the session runs.</summary>
+    public IViewableProperty<bool> ProcessExceptionsOutsideMyCode { get; } = new ViewableProperty<bool>(false);
     public bool DisableJitOptimizationOnModuleLoad { get; set; }
     public bool StepOverPropertiesAndOperators { get; set; }
     public bool IsRemoteDebug { get; set; }

@@ -10,6 +10,18 @@ namespace Mono.Debugging.Client.Events
       ExitCode = exitCode;
     }
 
+    /// <summary>With the error that ended the session, if one did, and whether the debuggee must be killed.</summary>
+    public TargetExitedEventArgs(int exitCode, TargetExitedErrorReport errorReport, bool isForceTerminationRequired)
+      : this(exitCode)
+    {
+      ErrorReport = errorReport;
+      IsForceTerminationRequired = isForceTerminationRequired;
+    }
+
     public int ExitCode { get; }
+
+    public TargetExitedErrorReport ErrorReport { get; }
+
+    public bool IsForceTerminationRequired { get; }
   }
 }

@@ -16,7 +16,18 @@ namespace JetBrains.UI.Interop
     /// <summary>A Win32 BOOL as a bool: any value but 0 is true.</summary>
     public static bool ToBool(this int value) => value != 0;
 
+    public static bool Succeeded(this HResults hr) => (int)hr >= 0;
+
+    /// <summary>A bool as a Win32 BOOL: 1 or 0.</summary>
+    public static int ToInt(this bool value) => value ? 1 : 0;
+
     public static string GetFullMessageForHr(this HResults hr) => HResultHelpers.GetFullMessageForHr(hr);
+
+    public static string GetFullMessageForHr(this int hr) => HResultHelpers.GetFullMessageForHr((HResults)hr);
+
+    /// <summary>The exception telling the message and the code when the call failed, else null.</summary>
+    public static System.Exception GetExceptionIfFailed(this int hr, string message = "The call failed") =>
+      HResultHelpers.GetExceptionIfFailed(hr, message);
 
     /// <summary>Throws, telling the message and the code, when the call failed.</summary>
     public static void AssertSucceeded(this int hr, string message)

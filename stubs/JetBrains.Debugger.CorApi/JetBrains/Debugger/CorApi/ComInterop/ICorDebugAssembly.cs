@@ -4,5 +4,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public interface ICorDebugAssembly
   {
     int GetAppDomain(out ICorDebugAppDomain appDomain);
+    int GetName(uint cchName, out uint pcchName, char[] szName);
   }
 }

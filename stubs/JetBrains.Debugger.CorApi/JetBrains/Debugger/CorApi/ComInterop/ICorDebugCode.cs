@@ -4,5 +4,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public interface ICorDebugCode
   {
     int GetSize(out uint size);
+    int CreateBreakpoint(uint offset, out ICorDebugFunctionBreakpoint breakpoint);
   }
 }

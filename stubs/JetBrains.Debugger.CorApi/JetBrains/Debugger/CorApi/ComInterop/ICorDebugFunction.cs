@@ -7,5 +7,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetModule(out ICorDebugModule module);
     int GetClass(out ICorDebugClass corClass);
     int GetILCode(out ICorDebugCode code);
+    int GetCurrentVersionNumber(out uint version);
   }
 }

@@ -4,5 +4,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public interface ICorDebugFunction2
   {
     int GetJMCStatus(out int isJustMyCode);
+    int GetVersionNumber(out uint version);
   }
 }

@@ -4,5 +4,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public interface ICorDebugILFrame2
   {
     int EnumerateTypeParameters(out ICorDebugTypeEnum typeParameters);
+    int RemapFunction(uint newILOffset);
   }
 }

@@ -3,5 +3,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugModule2
   {
+    int SetJITCompilerFlags(CorDebugJITCompilerFlags flags);
+    int ApplyChanges(uint metadataSize, byte[] metadata, uint ilSize, byte[] il);
+    int SetJMCStatus(int isJustMyCode, uint tokenCount, uint[] tokens);
   }
 }

@@ -6,5 +6,11 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int HasQueuedCallbacks(ICorDebugThread thread, out int queued);
     int ReadMemory(ulong address, uint size, byte[] buffer, out System.IntPtr read);
     int WriteMemory(ulong address, uint size, byte[] buffer, out System.IntPtr written);
+    int Stop(uint timeout);
+    int Continue(int isOutOfBand);
+    int IsRunning(out int running);
+    int SetAllThreadsDebugState(CorDebugThreadState state, ICorDebugThread exceptThisThread);
+    int EnumerateThreads(out ICorDebugThreadEnum threads);
+    int EnableLogMessages(int onOff);
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugProcess2
   {
+    int SetDesiredNGENCompilerFlags(CorDebugJITCompilerFlags flags);
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugProcess8
   {
+    int EnableExceptionCallbacksOutsideOfMyCode(int enableExceptionsOutsideOfJMC);
   }
 }

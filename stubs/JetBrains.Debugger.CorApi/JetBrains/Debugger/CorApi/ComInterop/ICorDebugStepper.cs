@@ -4,5 +4,9 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   public interface ICorDebugStepper
   {
     int Step(int stepIn);
+
+    int StepOut();
+
+    int Deactivate();
   }
 }

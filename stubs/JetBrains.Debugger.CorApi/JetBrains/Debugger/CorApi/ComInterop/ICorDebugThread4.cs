@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugThread4
   {
+    int GetCurrentCustomDebuggerNotification(out ICorDebugValue notification);
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorAppDomainEventArgs : CorEventArgs
   {
+    public ICorDebugAppDomain AppDomain { get; set; }
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorAssemblyEventArgs : CorEventArgs
   {
+    public ICorDebugAssembly Assembly { get; set; }
   }
 }

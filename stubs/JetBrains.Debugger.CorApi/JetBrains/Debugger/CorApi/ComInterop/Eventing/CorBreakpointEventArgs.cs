@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorBreakpointEventArgs : CorEventArgs
   {
+    public ICorDebugBreakpoint Breakpoint { get; set; }
   }
 }

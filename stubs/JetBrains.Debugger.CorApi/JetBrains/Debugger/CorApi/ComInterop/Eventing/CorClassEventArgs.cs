@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorClassEventArgs : CorEventArgs
   {
+    public ICorDebugClass Class { get; set; }
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorDebuggerErrorEventArgs : CorEventArgs
   {
+    public int HResult { get; set; }
   }
 }

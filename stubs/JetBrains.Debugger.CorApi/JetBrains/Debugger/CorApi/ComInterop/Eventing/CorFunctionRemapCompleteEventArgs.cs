@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorFunctionRemapCompleteEventArgs : CorEventArgs
   {
+    public ICorDebugFunction Function { get; set; }
   }
 }

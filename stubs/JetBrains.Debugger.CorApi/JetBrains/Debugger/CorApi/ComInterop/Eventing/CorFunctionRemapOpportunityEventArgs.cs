@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorFunctionRemapOpportunityEventArgs : CorEventArgs
   {
+    public ICorDebugFunction OldFunction { get; set; }
+    public int OldILOffset { get; set; }
   }
 }

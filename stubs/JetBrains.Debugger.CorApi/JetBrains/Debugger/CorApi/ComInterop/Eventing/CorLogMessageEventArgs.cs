@@ -3,5 +3,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorLogMessageEventArgs : CorEventArgs
   {
+    public int Level { get; set; }
+    public string LogSwitchName { get; set; }
+    public string Message { get; set; }
   }
 }

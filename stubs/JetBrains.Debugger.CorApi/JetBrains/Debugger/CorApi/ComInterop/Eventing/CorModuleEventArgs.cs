@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorModuleEventArgs : CorEventArgs
   {
+    public ICorDebugModule Module { get; set; }
+    public ICorDebugAppDomain AppDomain { get; set; }
   }
 }

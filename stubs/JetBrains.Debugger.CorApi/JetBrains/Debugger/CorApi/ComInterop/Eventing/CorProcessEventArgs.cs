@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorProcessEventArgs : CorEventArgs
   {
+    public ICorDebugProcess Process { get; set; }
   }
 }

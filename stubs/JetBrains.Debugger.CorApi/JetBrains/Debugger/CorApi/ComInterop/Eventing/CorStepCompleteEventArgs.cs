@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorStepCompleteEventArgs : CorEventArgs
   {
+    public ICorDebugStepper Stepper { get; set; }
+    public CorDebugStepReason StepReason { get; set; }
   }
 }

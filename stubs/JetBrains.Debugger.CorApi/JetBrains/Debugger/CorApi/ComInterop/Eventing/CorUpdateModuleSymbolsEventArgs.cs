@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop.Eventing
 {
   public class CorUpdateModuleSymbolsEventArgs : CorEventArgs
   {
+    public System.IO.Stream Stream { get; set; }
+    public ICorDebugModule Module { get; set; }
   }
 }

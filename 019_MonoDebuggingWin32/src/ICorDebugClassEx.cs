@@ -1,0 +1,17 @@
+using JetBrains.Annotations;
+using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.UI.Interop;
+
+namespace Mono.Debugging.Win32
+{
+  /// <summary>Class helpers over the CLR debugging API in their plain return form.</summary>
+  public static class ICorDebugClassEx
+  {
+    /// <summary>The class's module; throws when the API cannot give it.</summary>
+    public static ICorDebugModule GetModule([NotNull] this ICorDebugClass corClass)
+    {
+      corClass.GetModule(out var module).AssertSucceeded("class.GetModule()");
+      return module;
+    }
+  }
+}

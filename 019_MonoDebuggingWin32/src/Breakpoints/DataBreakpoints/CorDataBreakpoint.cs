@@ -37,7 +37,7 @@ public abstract class CorDataBreakpoint : Client.DataBreakpoint
 
   [NotNull] public IValuePresentation ObjectPresentation { get; set; }
 
-  protected CorDataBreakpoint(int index, ulong address, uint memorySize, byte[] memoryContent, ulong offset, [NotNull] string parentLabel, [NotNull] string objectName, [NotNull] IValuePresentation objectPresentation, [NotNull] MetadataLite.API.IMetadataTypeLite parentType)
+  protected CorDataBreakpoint(int index, ulong address, uint memorySize, byte[] memoryContent, ulong offset, [NotNull] string parentLabel, [NotNull] string objectName, [NotNull] IValuePresentation objectPresentation, [NotNull] Mono.Debugging.MetadataLite.API.IMetadataTypeLite parentType)
     : base(index, objectName, parentLabel, parentType)
   {
     Address = address;

@@ -69,5 +69,7 @@ namespace Mono.Debugging.Client.Values.Render
 		/// <summary>An evaluation error the debugger made up, with no exception object behind it.</summary>
 		IsGeneratedException = 0b100000000000000000000000000000,
 		CanSetValue = 0b1000000000000000000000000000000,
+		/// <summary>A name shown as plain text, such as the key of a function's returned value.</summary>
+		Literal = unchecked((int) 0b10000000000000000000000000000000),
 	}
 }

@@ -1,12 +1,8 @@
-using Debugger.Common.MonoDebuggerInternals;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.Pinvoke;
 using JetBrains.DebuggerWorker.Execution;
-using JetBrains.DebuggerWorker.Exe;
-using JetBrains.Runtime;
 using JetBrains.Util;
 using Mono.Debugging.Client;
-using Mono.Debugging.TypeSystem.DebugeeExport;
 
 namespace Mono.Debugging.Win32
 {

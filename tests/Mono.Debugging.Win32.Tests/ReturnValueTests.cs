@@ -16,6 +16,7 @@ namespace Mono.Debugging.Win32.Tests
       public int GetModule(out ICorDebugModule module) { module = null; return 0; }
       public int GetClass(out ICorDebugClass corClass) { corClass = this; return 0; }
       public int GetILCode(out ICorDebugCode code) { code = null; return -1; }
+      public int GetCurrentVersionNumber(out uint version) { version = 1; return 0; }
       public int GetStaticFieldValue(uint fieldDef, ICorDebugFrame frame, out ICorDebugValue value) { value = null; return -1; }
     }
 

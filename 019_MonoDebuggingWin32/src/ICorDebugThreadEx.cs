@@ -21,6 +21,13 @@ namespace Mono.Debugging.Win32
     public static ICorDebugFrame TryGetActiveFrame([NotNull] this ICorDebugThread thread) =>
       thread.GetActiveFrame(out var frame) < 0 ? null : frame;
 
+    /// <summary>A new evaluation on the thread; throws when the API cannot give one.</summary>
+    public static ICorDebugEval CreateEval([NotNull] this ICorDebugThread thread)
+    {
+      thread.CreateEval(out var eval).AssertSucceeded("thread.CreateEval()");
+      return eval;
+    }
+
     /// <summary>The thread's process; throws when the API cannot give it.</summary>
     public static ICorDebugProcess GetProcess([NotNull] this ICorDebugThread thread)
     {

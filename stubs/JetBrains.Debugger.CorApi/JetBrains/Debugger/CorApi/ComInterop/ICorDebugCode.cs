@@ -6,5 +6,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetSize(out uint size);
     int GetAddress(out ulong address);
     int GetCode(uint startOffset, uint endOffset, uint cBufferAlloc, byte[] buffer, out uint fetched);
+    int CreateBreakpoint(uint offset, out ICorDebugFunctionBreakpoint breakpoint);
   }
 }

@@ -1,3 +1,4 @@
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.UI.Interop;
 
@@ -17,6 +18,10 @@ namespace Mono.Debugging.Win32
       return new string(name, 0, (int) length - 1);
     }
 
+    /// <summary>Marks all the module's code as user code or not (Just My Code); throws when the API refuses.</summary>
+    public static void SetJustMyCode(this ICorDebugModule module, bool isJustMyCode) =>
+      module.QueryInterface<ICorDebugModule2>().SetJMCStatus(isJustMyCode.ToInt(), 0, null).AssertSucceeded("module.SetJMCStatus()");
+
     /// <summary>The module's assembly; throws when the API cannot give it.</summary>
     public static ICorDebugAssembly GetAssembly(this ICorDebugModule module)
     {
@@ -30,6 +35,13 @@ namespace Mono.Debugging.Win32
       var riid = typeof(T).GUID;
       module.GetMetaDataInterface(ref riid, out var metadata).AssertSucceeded("module.GetMetaDataInterface()");
       return (T) metadata;
+    }
+
+    /// <summary>The function of a method definition token in the module; throws when the API cannot give it.</summary>
+    public static ICorDebugFunction GetFunctionFromToken(this ICorDebugModule module, uint methodToken)
+    {
+      module.GetFunctionFromToken(methodToken, out var function).AssertSucceeded($"module.GetFunctionFromToken(0x{methodToken:X8})");
+      return function;
     }
   }
 }

@@ -8,16 +8,11 @@ using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.MetadataLite.API;
-using Mono.Debugging.MetadataLite.Hacks.DebugAppBuilderProtocol;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
-using Mono.Debugging.Soft;
 using Mono.Debugging.Tools;
 using Mono.Debugging.TypeSystem;
-using Mono.Debugging.Win32.Caches;
-using Mono.Debugging.Win32.Caches.CorObjects;
 using Mono.Debugging.Win32.CallStacks;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
-using Mono.Debugging.Win32.Metadata;
 using Mono.Debugging.Win32.Utils;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
@@ -25,7 +20,6 @@ using JetBrains.Metadata.Reader.API;
 using JetBrains.Metadata.Reader.Impl;
 using JetBrains.Metadata.Utils;
 using JetBrains.Util;
-using Mono.Debugging.MetadataLite.JetMetadataLite.Values;
 
 namespace Mono.Debugging.Win32.TypeSystem {
   /// <summary>
@@ -100,7 +94,7 @@ namespace Mono.Debugging.Win32.TypeSystem {
       // Any failure during resolution, including "assembly not found" from CreateClass, is logged
       // and turned into null.
       try {
-        return MetadataUtil.Transform(
+        return Tools.MetadataUtil.Transform(
           parsedTypeName,
           new ToRealMetadataTransformer(
             appDomainInfo,
@@ -139,6 +133,13 @@ namespace Mono.Debugging.Win32.TypeSystem {
       return new CorReifiedType(metadataType, type, this, ValueServices, Invocator, DebuggingHelper);
     }
 
+    /// <summary>The reified type of a full name in the frame's app domain (see GetTypeByFullName); null when no module has it.</summary>
+    [CanBeNull]
+    public IReifiedType GetReifiedType(IStackFrame frame, string fullName) {
+      var metadataType = GetTypeByFullName(frame, fullName);
+      return metadataType == null ? null : GetReifiedType(IStackFrameEx.GetAppDomainId(frame), metadataType);
+    }
+
     protected override bool IsTypeInitialized(IReifiedType reifiedType) {
       var corReifiedType = (CorReifiedType)reifiedType;
       return myInitializedTypes.Contains(corReifiedType.CorType);
@@ -150,7 +151,7 @@ namespace Mono.Debugging.Win32.TypeSystem {
     }
 
     internal CorReifiedType GetReifiedType(ICorDebugType corDebugType) {
-      IMetadataTypeInfo typeInfo = CorMetadataUtil.GetMetadataType(corDebugType, Session);
+      IMetadataType typeInfo = CorMetadataUtil.GetMetadataType(corDebugType, Session);
 
       return new CorReifiedType(
         JetMetadataToLite.ToLite(typeInfo),

@@ -3,5 +3,9 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugReferenceValue : ICorDebugValue
   {
+    int GetValue(out ulong address);
+    int SetValue(ulong address);
+    int IsNull(out int isNull);
+    int Dereference(out ICorDebugValue value);
   }
 }

@@ -3,5 +3,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugValue
   {
+    int GetType(out CorElementType type);
+    int GetSize(out uint size);
+    int GetAddress(out ulong address);
   }
 }

@@ -8,17 +8,20 @@ using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.Services;
+using Mono.Debugging.Win32.CorMethodCalls;
 using Mono.Debugging.Win32.Threads;
 
 namespace Mono.Debugging.Win32.Values
 {
   /// <summary>
   /// Makes values in the debuggee through an eval on the frame's thread: primitives and nulls are created by the API
-  /// directly; strings, arrays and objects need a function evaluation, which runs through the calls (CorCall, not written yet).
+  /// directly; a string is made by a function evaluation (<see cref="CorNewStringCall"/>); arrays and objects are not made.
   /// </summary>
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public class CorValueFactory : IValueFactory<ICorValue>
   {
+    [Injected] public CorDebuggerSession Session { get; set; }
+
     public ICorValue CreatePrimitive(IStackFrame frame, IValueFetchOptions options, object value)
     {
       if (value == null) return CreateNullReference(frame, options);
@@ -47,7 +50,8 @@ namespace Mono.Debugging.Win32.Values
 
     public ICorValue CreateNullReference(IStackFrame frame, IValueFetchOptions options, IMetadataTypeLite type) => CreateNullReference(frame, options);
 
-    public ICorValue CreateString(IStackFrame frame, IValueFetchOptions options, string s) => throw NeedsEvaluation();
+    public ICorValue CreateString(IStackFrame frame, IValueFetchOptions options, string s) =>
+      SimpleCorValue.Create(Session.RuntimeInvoke(frame, new CorNewStringCall(Session, s, frame.CallStack.Thread, options, CreateEval(frame)), options));
 
     public ICorValue CreateSzArray(IStackFrame frame, IValueFetchOptions options, IMetadataTypeLite elementType, int length) => throw NeedsEvaluation();
 
@@ -88,6 +92,6 @@ namespace Mono.Debugging.Win32.Values
     }
 
     private static NotSupportedException NeedsEvaluation() =>
-      new NotSupportedException("Creating this value needs a function evaluation, which this engine cannot run yet");
+      new NotSupportedException("This engine does not make this kind of value");
   }
 }

@@ -10,7 +10,6 @@ using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Win32.CallStacks.Exceptions;
 using Mono.Debugging.Win32.Frames;
 using Mono.Debugging.Win32.Values;
-using Mono.Debugging.Win32.Values.Invokes;
 
 namespace Mono.Debugging.Win32.Snapshot
 {

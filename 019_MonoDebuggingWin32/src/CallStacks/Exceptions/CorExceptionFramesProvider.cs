@@ -148,7 +148,7 @@ namespace Mono.Debugging.Win32.CallStacks.Exceptions
     
     private bool IsUserCodeHandlerFrame(ICorFrame frame)
     {
-      return ExternalCodeInfoProvider.GetFrameInfo(frame) == ExternalCodeInfo.NonNugetCode;
+      return ExternalCodeInfoProvider.GetFrameInfo(frame) == ExternalCodeInfo.UserCode;
     }
     
     

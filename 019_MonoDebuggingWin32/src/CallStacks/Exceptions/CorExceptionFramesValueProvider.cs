@@ -96,7 +96,7 @@ namespace Mono.Debugging.Win32.CallStacks.Exceptions
     {
       // Expressions are not evaluated against a snapshot; the result is an error placeholder that
       // carries the expression text as its name.
-      return CreateInvalidValue(new SnapshotValueInfo(expression, ValueOriginKind.Expression, ValueFlags.Error, null), frame);
+      return CreateInvalidValue(new SnapshotValueInfo(expression, ValueOriginKind.Expression, ValueFlags.IsGeneratedException, null), frame);
     }
 
     public IEnumerable<Mono.Debugging.Client.Values.IValueEntity> GetExtraFrameValues(Backend.CallStacks.IStackFrame<Win32.Frames.ICorFrame> stackFrameBase)

@@ -44,7 +44,7 @@ public class RiderPluginTests
     var store = ide.Settings;
     store.SetValue(EditorSettingsKey.HighlightingEnabledExpression, true);
     store.SetValue(EditorSettingsKey.HighlightingModeStringExpression, HighlightingModeSerializer.Serialize(mode));
-    var pencil = Pencils(ide)[pencilIndex];
+    var pencil = CoverageJob.Pencils(ide)[pencilIndex];
 
     pencil.SetValue(on, store, store);
 
@@ -71,10 +71,6 @@ public class RiderPluginTests
     ide.Solution.GetComponent<ICoverageIndicatorViewModel>().State.Value = state;
     Assert.Equal(shown, ide.Model.StatusBarIndicatorHost.IndicatorState.Value);
   }
-
-  private static ICustomPencilsFilter[] Pencils(CoverageIde ide) =>
-    ide.Solution.GetComponents<IPencilsFiltersProvider>().Single()
-      .GetFilters(Lifetime.Eternal, ide.Solution, ide.Shell.GetComponent<ISettingsStore>()).OfType<ICustomPencilsFilter>().ToArray();
 }
 
 public class ResultsTreeTests

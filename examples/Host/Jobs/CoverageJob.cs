@@ -182,8 +182,7 @@ namespace Host.Jobs
         steps.Add(Drawn());
         log($"   {mode}: {steps[^1]}");
       }
-      var pencil = ide.Solution.GetComponents<IPencilsFiltersProvider>().Single()
-        .GetFilters(Lifetime.Eternal, ide.Solution, ide.Shell.GetComponent<ISettingsStore>()).OfType<ICustomPencilsFilter>().First();
+      var pencil = Pencils(ide).First();
       pencil.SetValue(false, store, store);
       steps.Add(Drawn());
       log($"   pencil '{pencil.PresentableText}' off: [{steps[^1]}]");
@@ -296,8 +295,7 @@ namespace Host.Jobs
     {
       var store = ide.Settings;
       store.SetValue(EditorSettingsKey.HighlightingEnabledExpression, false);
-      var provider = ide.Solution.GetComponents<IPencilsFiltersProvider>().Single();
-      var pencil = provider.GetFilters(Lifetime.Eternal, ide.Solution, ide.Shell.GetComponent<ISettingsStore>()).OfType<ICustomPencilsFilter>().First();
+      var pencil = Pencils(ide).First();
       var checks = 0;
       ide.Model.LicenseHost.CheckLicenseRequested.Advise(Lifetime.Eternal, _ =>
       {
@@ -309,6 +307,11 @@ namespace Host.Jobs
       log($"7. pencil '{pencil.PresentableText}' turned on: licence checks asked {checks}, licensed {CoverageIde.IsLicensed()} -> pencil {(value ? "on" : "off (refused)")}");
       return value;
     }
+
+    /// <summary>The coverage pencils that the solution's pencils provider offers.</summary>
+    public static ICustomPencilsFilter[] Pencils(CoverageIde ide) =>
+      ide.Solution.GetComponents<IPencilsFiltersProvider>().Single()
+        .GetFilters(Lifetime.Eternal, ide.Solution, ide.Shell.GetComponent<ISettingsStore>()).OfType<ICustomPencilsFilter>().ToArray();
 
     /// <summary>
     /// 8. Adds an assembly filter on the filtering options page; returns the masks the engine then excludes.

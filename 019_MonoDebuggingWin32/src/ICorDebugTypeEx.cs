@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.UI.Interop;
 
@@ -17,6 +20,35 @@ namespace Mono.Debugging.Win32
     {
       type.GetClass(out var corClass).AssertSucceeded("type.GetClass()");
       return corClass;
+    }
+
+    /// <summary>The type's own type arguments (none for a non-generic type).</summary>
+    public static ICorDebugType[] TypeParametersOnlyObject(ICorDebugType type)
+    {
+      var arguments = new List<ICorDebugType>();
+      if (type.EnumerateTypeParameters(out var parameters) >= 0 && parameters != null)
+      {
+        var next = new ICorDebugType[1];
+        while (parameters.Next(1, next, out var fetched) >= 0 && fetched == 1)
+          arguments.Add(next[0]);
+      }
+      return arguments.ToArray();
+    }
+
+    /// <summary>The type's class as the application domain has it: a module loaded in several domains gives its class in each.</summary>
+    public static ICorDebugClass GetCorTypeClass(this ICorDebugType type, CorDebuggerSession session, ICorDebugAppDomain appDomain)
+    {
+      var corClass = type.GetClass();
+      var module = corClass.GetModule();
+      if (appDomain == null || module.GetAssembly().GetAppDomain().GetID() == appDomain.GetID())
+        return corClass;
+      var name = module.GetNameSafe();
+      var domainModule = session.AppDomainsManager.TryGetAppDomainInfo(appDomain)?.GetAllModules()
+                           .FirstOrDefault(info => info.Module.GetNameSafe() == name)?.Module
+                         ?? throw new InvalidOperationException($"Module {name} is not loaded in app domain {appDomain.GetID()}");
+      corClass.GetToken(out var token).AssertSucceeded("class.GetToken()");
+      domainModule.GetClassFromToken(token, out var domainClass).AssertSucceeded("module.GetClassFromToken()");
+      return domainClass;
     }
   }
 }

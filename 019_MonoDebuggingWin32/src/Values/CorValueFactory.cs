@@ -2,20 +2,24 @@ using System.Runtime.InteropServices;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.UI.Interop;
 using Mono.Debugging.Autofac;
+using Mono.Debugging.Backend.CallStacks;
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.MetadataLite.API;
+using Mono.Debugging.MetadataLite.JetMetadataLite;
 using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.Win32.CorMethodCalls;
+using Mono.Debugging.Win32.Frames;
 using Mono.Debugging.Win32.Threads;
 
 namespace Mono.Debugging.Win32.Values
 {
   /// <summary>
   /// Makes values in the debuggee through an eval on the frame's thread: primitives and nulls are created by the API
-  /// directly; a string is made by a function evaluation (<see cref="CorNewStringCall"/>); arrays and objects are not made.
+  /// directly; a string, a one-dimensional array and an object without running its constructor are made by a function evaluation (the
+  /// calls), with their types' runtime types in the frame's application domain; other values are not made.
   /// </summary>
   [DebuggerSessionComponent(typeof(CorDebuggerType))]
   public class CorValueFactory : IValueFactory<ICorValue>
@@ -53,11 +57,20 @@ namespace Mono.Debugging.Win32.Values
     public ICorValue CreateString(IStackFrame frame, IValueFetchOptions options, string s) =>
       SimpleCorValue.Create(Session.RuntimeInvoke(frame, new CorNewStringCall(Session, s, frame.CallStack.Thread, options, CreateEval(frame)), options));
 
-    public ICorValue CreateSzArray(IStackFrame frame, IValueFetchOptions options, IMetadataTypeLite elementType, int length) => throw NeedsEvaluation();
+    public ICorValue CreateSzArray(IStackFrame frame, IValueFetchOptions options, IMetadataTypeLite elementType, int length)
+    {
+      var call = new CorNewParametrizedArrayCall(Session, CorTypeOf(frame, elementType), length, frame.CallStack.Thread, options, CreateEval(frame));
+      return SimpleCorValue.Create(Session.RuntimeInvoke(frame, call, options));
+    }
 
     public ICorValue CreateMdArray(IStackFrame frame, IValueFetchOptions options, IMetadataTypeLite elementType, int[] lengths, int[] lowerBounds) => throw NeedsEvaluation();
 
-    public ICorValue CreateObjectNoConstructor(IStackFrame frame, IValueFetchOptions options, IMetadataTypeLite type) => throw NeedsEvaluation();
+    public ICorValue CreateObjectNoConstructor(IStackFrame frame, IValueFetchOptions options, IMetadataTypeLite type) =>
+      SimpleCorValue.Create(CorTypeOf(frame, type).NewObjectNoConstructor((IStackFrame<ICorFrame>) frame, Session, options, CreateEval(frame)));
+
+    /// <summary>The runtime type of a metadata type in the application domain of the frame's function.</summary>
+    private ICorDebugType CorTypeOf(IStackFrame frame, IMetadataTypeLite type) =>
+      CorMetadataUtil.ConstructCorType(((JetMetadataTypeLite) type).MetadataType, ((CorFramePhysicalAdapter) frame.ToInternal().PhysicalAdapter).AppDomain, Session, null);
 
     public ICorValue CreateObjectWithConstructorIfNeeded(IStackFrame stackFrame, IEvaluationOptions options, IMetadataTypeLite type, ICorValue[] args) => throw NeedsEvaluation();
 

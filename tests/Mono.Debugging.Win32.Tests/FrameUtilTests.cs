@@ -3,6 +3,7 @@ using System.Reflection;
 using Debugger.Common;
 using Debugger.Common.ManagedSymbols;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Metadata.Reader.Impl.CustomDebugInformation;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.Win32.Frames;
@@ -57,6 +58,16 @@ namespace Mono.Debugging.Win32.Tests
       // A caller's offset is its return address, after the call: the call's line is the one before it.
       Assert.Equal(10, FrameAt(8).GetSequencePoint(ourSymbols, SymbolsSourceType.All, false, true).StartLine);
       Assert.Null(FrameAt(8).GetSequencePoint(null, SymbolsSourceType.All, true, true));
+    }
+
+    [Fact]
+    public void AStateMachinesAwaitIsItsStatesYieldOffset()
+    {
+      var stepping = new AsyncMethodSteppingInformationData([0x10, 0x30], [0x12, 0x32], []);
+      Assert.Equal(0x30, AsyncUtils.GetAwaitILOffset(1, stepping, null));
+      // Running (-1), finished (-2) or past the listed awaits: none.
+      Assert.Equal(-1, AsyncUtils.GetAwaitILOffset(-2, stepping, null));
+      Assert.Equal(-1, AsyncUtils.GetAwaitILOffset(2, stepping, null));
     }
   }
 }

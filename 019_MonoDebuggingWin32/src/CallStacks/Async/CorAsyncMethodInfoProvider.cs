@@ -50,7 +50,7 @@ public class CorAsyncMethodInfoProvider(CorDebuggerSession session, ModuleByName
 
   public AsyncMethodInfo? Retrieve(AsyncStackFrame<ICorFrame> frame, SymbolsSourceType symbolsSourceType)
   {
-    AsyncStateMachineDecorator<ICorValue> stateMachine = frame.AsyncAsyncStateMachine;
+    AsyncStateMachineDecorator<ICorValue> stateMachine = (AsyncStateMachineDecorator<ICorValue>) frame.AsyncAsyncStateMachine;
     // The module of the physical MoveNext frame is the fallback when the state machine type
     // reports no assembly.
     ICorDebugModule? moduleOfMoveNextMethodPhysicalFrame = frame.Frame.GetFunctionSafe()?.GetModule();
@@ -231,7 +231,7 @@ public class CorAsyncMethodInfoProvider(CorDebuggerSession session, ModuleByName
 
   private static Guid? GetMvid([CanBeNull] IMetadataMethod? kickoffMethodMetadata)
   {
-    return kickoffMethodMetadata?.Assembly?.Id.Mvid;
+    return kickoffMethodMetadata?.Assembly?.Id;
   }
 
   private (string? namespaceName, string? typeName, string methodName) GetFullName(

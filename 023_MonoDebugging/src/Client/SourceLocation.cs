@@ -7,6 +7,11 @@ namespace Mono.Debugging.Client
   [Serializable]
   public class SourceLocation
   {
+    /// <summary>A location known only by its method's name: no source, line or column.</summary>
+    public SourceLocation([NotNull] string methodName) : this(methodName, null, 0, 0, 0, 0)
+    {
+    }
+
     /// <summary>
     /// The hash is optional and null by default.
     /// </summary>

@@ -115,7 +115,7 @@ namespace Mono.Debugging.Win32.CallStacks.Async
       // and column values.
       var sourceLocation = new SourceLocation(
         asyncMethodInfo.MethodName,
-        sequencePointAtAwait?.Document.Url,
+        sequencePointAtAwait?.Document.Url as IManagedSymbolUrl,
         sequencePointAtAwait?.StartLine ?? 0,
         sequencePointAtAwait?.StartColumn ?? 0,
         sequencePointAtAwait?.EndLine ?? 0,

@@ -1,4 +1,3 @@
-using Mono.Debugging.Audit;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.CallStacks.Async;
 using Mono.Debugging.Win32.Frames;

@@ -27,6 +27,9 @@ namespace Mono.Debugging.Win32
     /// <summary>Fires with the thread an evaluation waits on, when the runtime notifies a cross-thread dependency.</summary>
     public ISignal<ICorThread> CrossThreadDependencyNotified { get; } = new Signal<ICorThread>();
 
+    /// <summary>True while an evaluation runs from a break it hit: that break was already announced to the evaluation.</summary>
+    public bool IsEvalOnBreak { get; set; }
+
     /// <summary>True once the debuggee's exit was seen: the runtime's debugging interface may then be shut down.</summary>
     public bool CanTerminateCorDebug { get; private set; }
 

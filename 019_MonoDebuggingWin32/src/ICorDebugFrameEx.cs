@@ -49,7 +49,7 @@ namespace Mono.Debugging.Win32
       return module;
     }
 
-    public static (uint, CorDebugMappingResult) GetIPAndMappingResult(this ICorDebugILFrame frame)
+    public static (uint IP, CorDebugMappingResult MappingResult) GetIPAndMappingResult(this ICorDebugILFrame frame)
     {
       frame.GetIP(out uint ip, out CorDebugMappingResult mappingResult).AssertSucceeded("frame.GetIP");
       return (ip, mappingResult);

@@ -21,6 +21,10 @@ namespace Mono.Debugging.Win32
     public static ICorDebugFrame TryGetActiveFrame([NotNull] this ICorDebugThread thread) =>
       thread.GetActiveFrame(out var frame) < 0 ? null : frame;
 
+    /// <summary>The exception the thread is throwing; null when there is none.</summary>
+    public static ICorDebugValue GetCurrentException([NotNull] this ICorDebugThread thread) =>
+      thread.GetCurrentException(out var exception) < 0 ? null : exception;
+
     /// <summary>The thread's process; throws when the API cannot give it.</summary>
     public static ICorDebugProcess GetProcess([NotNull] this ICorDebugThread thread)
     {

@@ -98,6 +98,21 @@ namespace Mono.Debugging.Win32.Tests
     }
 
     [Fact]
+    public void FunctionsAreDeOptimizedOnlyWhenAskedForAndOnAKnownRuntime()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
+      var options = session.Resolve<DebuggerSessionOptions>();
+      var deOptimizer = session.Resolve<Mono.Debugging.Win32.CorFunctionDeOptimizer.ICorFunctionDeOptimizer>();
+
+      Assert.False(deOptimizer.IsDeOptimizationIsEnabled(1));
+      options.EnableExternalSourceDebug = true;
+      options.DeOptimizeMethodsOnStepInAndMethodsWithBreakpoints = true;
+      // Asked for, but the domain's runtime (its core library) is not known: not supported.
+      Assert.False(deOptimizer.IsDeOptimizationIsEnabled(1));
+    }
+
+    [Fact]
     public void OtherDebuggersGetNoneOfThem()
     {
       using var container = new ContainerBuilder().Build();

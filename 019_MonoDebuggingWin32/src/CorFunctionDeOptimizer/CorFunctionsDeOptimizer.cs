@@ -10,6 +10,7 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Utils;
 using Mono.Debugging.Win32.Frames;
 using Mono.Debugging.Win32.Utils;
 
@@ -82,7 +83,7 @@ public class CorFunctionsDeOptimizer : ICorFunctionDeOptimizer
 
     private bool DeOptimizeIfNeeded(
         ICorDebugFunction function,
-        IModuleInfo corModuleInfo)
+        CorAppDomainsInfo.CorModuleInfo corModuleInfo)
     {
         // Make sure the debugger was built with integrated runtime de-optimisation support.
         // And that we want to perform de-optimisation.
@@ -148,7 +149,7 @@ public class CorFunctionsDeOptimizer : ICorFunctionDeOptimizer
     /// <summary>
     /// Returns true when the module should be skipped. The Roslyn debuggable check is tried first.
     /// Without it, a module with no assembly name is skipped, and otherwise only an explicit
-    /// NoClaims answer from the external code provider lets de-optimization go ahead.
+    /// ExternalCode answer from the external code provider lets de-optimization go ahead.
     /// </summary>
     private bool IsMayBeDebugCompiledAssembly(IModuleInfo corModuleInfo)
     {
@@ -176,12 +177,12 @@ public class CorFunctionsDeOptimizer : ICorFunctionDeOptimizer
 
         // An unknown answer is logged here but still falls through to the final comparison, which
         // skips the module.
-        if (externalCodeInfo == ExternalCodeInfo.UnknownPleaseUsePreprocessingFramesCollector)
+        if (externalCodeInfo == ExternalCodeInfo.Unsure)
         {
             myLogger.WhenTrace()?.Log(
                 "We won't do de-optimization for this function since we are not sure this function is in external code");
         }
 
-        return externalCodeInfo != ExternalCodeInfo.NoClaims;
+        return externalCodeInfo != ExternalCodeInfo.ExternalCode;
     }
 }

@@ -437,7 +437,7 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
       var stackFrame = TryGetActiveFrame(e);
       // We should treat exception as exception in users code if it doesn't occur
       // in hidden code to be able inspect variables
-      var exceptionOccursInUserCode = ExternalCodeInfoProvider.GetFrameInfo(stackFrame) != ExternalCodeInfo.External;
+      var exceptionOccursInUserCode = ExternalCodeInfoProvider.GetFrameInfo(stackFrame) != ExternalCodeInfo.ExternalCode;
       ourLogger.Trace($"Exception occurs in user code = {exceptionOccursInUserCode}");
       return exceptionOccursInUserCode;
     }
@@ -577,7 +577,7 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
 
     private bool IsUserCodeHandlerFrame([NotNull] ICorFrame frame)
     {
-      return ExternalCodeInfoProvider.GetFrameInfo(frame) == ExternalCodeInfo.User;
+      return ExternalCodeInfoProvider.GetFrameInfo(frame) == ExternalCodeInfo.UserCode;
     }
 
     [CanBeNull]

@@ -22,9 +22,9 @@ namespace Mono.Debugging.Utils
       myLogger = logger;
     }
 
-    public ExternalCodeInfo GetFrameInfo(TFrame frame) => IsJustMyCode(frame) ? ExternalCodeInfo.UserCode : GetInfo(GetAssemblyInfo(frame));
+    public ExternalCodeInfo GetFrameInfo(TFrame frame) => IsJustMyCode(frame) ? ExternalCodeInfo.UserCode : GetExternalCodeInfoUsingAssembly(GetAssemblyInfo(frame));
 
-    public ExternalCodeInfo GetTypeInfo(TType type) => IsJustMyCode(type) ? ExternalCodeInfo.UserCode : GetInfo(GetAssemblyInfo(type));
+    public ExternalCodeInfo GetTypeInfo(TType type) => IsJustMyCode(type) ? ExternalCodeInfo.UserCode : GetExternalCodeInfoUsingAssembly(GetAssemblyInfo(type));
 
     protected abstract bool IsJustMyCode(TFrame frame);
 
@@ -34,7 +34,8 @@ namespace Mono.Debugging.Utils
 
     protected abstract AssemblyNameInfo GetAssemblyInfo(TType type);
 
-    private ExternalCodeInfo GetInfo(AssemblyNameInfo assembly)
+    /// <summary>What the providers, by priority, say of the assembly; external code when none is sure.</summary>
+    public ExternalCodeInfo GetExternalCodeInfoUsingAssembly(AssemblyNameInfo assembly)
     {
       if (assembly == null) return ExternalCodeInfo.ExternalCode;
       foreach (var provider in myProviders)

@@ -6,12 +6,14 @@ namespace Mono.Debugging.Client.DebuggerOptions
   /// <summary>
   /// The options a debugger session is started with; the IDE may change some while it runs.
   /// </summary>
-  public class DebuggerSessionOptions
+  public class DebuggerSessionOptions : IDebuggerSessionOptions
   {
     public IEvaluationOptions EvaluationOptions { get; set; } = new EvaluationOptions();
     public DebugKind DebugKind { get; set; }
     public bool ProjectAssembliesOnly { get; set; }
     public bool EnableExternalSourceDebug { get; set; }
+    /// <summary>While true (with external sources on), optimized methods are de-optimized where a breakpoint is set or a step goes in.</summary>
+    public bool DeOptimizeMethodsOnStepInAndMethodsWithBreakpoints { get; set; }
     public bool EnableHeuristicPathResolve { get; set; }
     public bool TrackHandledExceptionsInAsyncCode { get; set; }
     /// <summary>While true, exceptions thrown and caught outside the user's code are reported too; followed while the session runs.</summary>

@@ -18,6 +18,8 @@ namespace JetBrains.UI.Interop
 
     public static bool Succeeded(this HResults hr) => (int)hr >= 0;
 
+    public static bool Failed(this HResults hr) => (int)hr < 0;
+
     /// <summary>A bool as a Win32 BOOL: 1 or 0.</summary>
     public static int ToInt(this bool value) => value ? 1 : 0;
 

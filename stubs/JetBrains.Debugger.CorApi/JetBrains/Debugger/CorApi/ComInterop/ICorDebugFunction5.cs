@@ -3,5 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugFunction5
   {
+    int AreOptimizationsDisabled(out bool disabled);
+    int DisableOptimizations();
   }
 }

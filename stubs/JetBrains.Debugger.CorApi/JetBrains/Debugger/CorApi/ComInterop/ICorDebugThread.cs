@@ -12,5 +12,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int SetDebugState(CorDebugThreadState state);
     int GetProcess(out ICorDebugProcess process);
     int CreateEval(out ICorDebugEval eval);
+    int GetCurrentException(out ICorDebugValue exception);
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugThread2
   {
+    int InterceptCurrentException(ICorDebugFrame frame);
   }
 }

@@ -6,6 +6,9 @@ namespace JetBrains.Debugger.CorApi.SharpGenUtil
     /// <summary>The object as <typeparamref name="T"/>, or null when it does not implement it.</summary>
     public static T QI<T>(this object comObject) => comObject is T value ? value : default;
 
+    /// <summary>The object as <typeparamref name="T"/>, or null when it does not implement it.</summary>
+    public static T QueryInterfaceOrNull<T>(this object comObject) where T : class => comObject as T;
+
     /// <summary>The object as <typeparamref name="T"/>; throws when it does not implement it.</summary>
     public static T QueryInterface<T>(this object comObject) where T : class => (T)comObject;
   }

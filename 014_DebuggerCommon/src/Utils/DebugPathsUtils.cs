@@ -83,5 +83,8 @@ namespace Debugger.Common.Utils
       new UserDebugPath(Uri.TryCreate(url.OriginUrl, UriKind.Absolute, out var uri) && uri.IsFile ? uri.LocalPath : url.OriginUrl);
 
     public static bool Exists(this IUserDebugPath path) => System.IO.File.Exists(path.Path);
+
+    /// <summary>Whether the file the symbol URL names is on this machine.</summary>
+    public static bool Exists(this ISymbolUrl url) => url.ResolveUserPathOrConvertUrl().Exists();
   }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Debugger.Common;
-using Debugger.Common.CorApi.Metadata.Records;
-using Debugger.Common.CorApi.Utility.api;
 using Debugger.Common.ManagedSymbols;
 using Debugger.Common.Utils;
 using JetBrains.Debugger.CorApi.ComInterop;
@@ -15,7 +13,6 @@ using Mono.Debugging.Client;
 using Mono.Debugging.Client.Steppers;
 using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.Utils;
-using Mono.Debugging.Win32.CallStacks.Exceptions;
 using Mono.Debugging.Win32.Threads;
 using Mono.Debugging.Win32.Utils;
 

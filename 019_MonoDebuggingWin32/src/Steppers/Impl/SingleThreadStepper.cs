@@ -1,4 +1,3 @@
-using Debugger.Common.CorApi.Utility.api;
 using JetBrains.Diagnostics;
 using JetBrains.Util;
 using JetBrains.Util.Logging;

@@ -7,6 +7,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 
     int StepOut();
 
+    int StepRange(int stepIn, COR_DEBUG_STEP_RANGE[] ranges, uint rangeCount);
+
     int Deactivate();
   }
 }

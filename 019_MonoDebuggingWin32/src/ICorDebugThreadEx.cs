@@ -25,6 +25,13 @@ namespace Mono.Debugging.Win32
     public static ICorDebugValue GetCurrentException([NotNull] this ICorDebugThread thread) =>
       thread.GetCurrentException(out var exception) < 0 ? null : exception;
 
+    /// <summary>A new evaluation on the thread; throws when the API cannot give one.</summary>
+    public static ICorDebugEval CreateEval([NotNull] this ICorDebugThread thread)
+    {
+      thread.CreateEval(out var eval).AssertSucceeded("thread.CreateEval()");
+      return eval;
+    }
+
     /// <summary>The thread's process; throws when the API cannot give it.</summary>
     public static ICorDebugProcess GetProcess([NotNull] this ICorDebugThread thread)
     {

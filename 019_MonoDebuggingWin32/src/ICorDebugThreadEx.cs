@@ -32,6 +32,10 @@ namespace Mono.Debugging.Win32
       return eval;
     }
 
+    /// <summary>Whether the thread is one of the runtime's thread pool threads.</summary>
+    public static bool IsWorkerThread([NotNull] this ICorDebugThread thread) =>
+      thread.GetUserState(out var state) >= 0 && (state & CorDebugUserState.USER_THREADPOOL) != 0;
+
     /// <summary>The thread's process; throws when the API cannot give it.</summary>
     public static ICorDebugProcess GetProcess([NotNull] this ICorDebugThread thread)
     {

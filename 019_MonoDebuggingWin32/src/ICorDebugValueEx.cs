@@ -18,6 +18,13 @@ namespace Mono.Debugging.Win32
     public static bool IsVoid(this ICorDebugValue value) => value.Type() is CorElementType.Void or CorElementType.ELEMENT_TYPE_VOID;
 
     /// <summary>Whether the reference is null; throws when the API cannot tell.</summary>
+    /// <summary>The value the reference points to; throws when the API cannot give it.</summary>
+    public static ICorDebugValue Dereference(this ICorDebugReferenceValue reference)
+    {
+      reference.Dereference(out var value).AssertSucceeded("reference.Dereference()");
+      return value;
+    }
+
     public static bool IsNull(this ICorDebugReferenceValue reference)
     {
       reference.IsNull(out var isNull).AssertSucceeded("reference.IsNull()");

@@ -178,7 +178,7 @@ public static bool UpdateTopFrameIfChanged(this ICorDebugThread thread, CorDebug
 
   // Pumps queued debugger tasks until the handler sets ready; if one minute passes first, an
   // exception is thrown instead of returning false.
-  if (!session.QueuedTasks.Pump(() => ready, timeout, QueuedDebuggerTaskType.FullRuntime))
+  if (!session.QueuedTasks.Pump(() => ready, timeout, QueuedDebuggerTaskType.All))
     throw new Exception($"Failed to wait {nameof(session.EventProcessor.OnFunctionRemapCompleteCalled)} for: {timeout}");
 
   return true;

@@ -32,6 +32,9 @@ namespace JetBrains.UI.Interop
       HResultHelpers.GetExceptionIfFailed(hr, message);
 
     /// <summary>Throws, telling the message and the code, when the call failed.</summary>
+    public static void Assert(this HResults hr, string message) => AssertSucceeded((int)hr, message);
+
+    /// <summary>Throws, telling the message and the code, when the call failed.</summary>
     public static void AssertSucceeded(this int hr, string message = "The call failed")
     {
       if (HResultHelpers.GetExceptionIfFailed(hr, message) is { } exception)

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public struct CorDebugBlockingObject
   {
+    public ICorDebugValue pBlockingObject;
   }
 }

@@ -3,5 +3,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugBlockingObjectEnum
   {
+    int Next(uint count, CorDebugBlockingObject[] values, out uint fetched);
   }
 }

@@ -3,6 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugObjectValue : ICorDebugValue
   {
+    int GetClass(out ICorDebugClass corClass);
     int GetFieldValue(ICorDebugClass corClass, uint fieldDef, out ICorDebugValue value);
   }
 }

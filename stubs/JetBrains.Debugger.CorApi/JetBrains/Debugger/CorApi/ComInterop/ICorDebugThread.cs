@@ -13,5 +13,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetProcess(out ICorDebugProcess process);
     int CreateEval(out ICorDebugEval eval);
     int GetCurrentException(out ICorDebugValue exception);
+    int GetObject(out ICorDebugValue threadObject);
   }
 }

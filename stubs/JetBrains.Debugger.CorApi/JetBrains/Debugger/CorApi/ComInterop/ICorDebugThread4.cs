@@ -3,6 +3,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public interface ICorDebugThread4
   {
+    int GetBlockingObjects(out ICorDebugBlockingObjectEnum blockingObjects);
     int GetCurrentCustomDebuggerNotification(out ICorDebugValue notification);
   }
 }

@@ -18,6 +18,13 @@ namespace JetBrains.Debugger.CorApi.SharpGenUtil
       return hr < 0 ? (hr, new List<ICorDebugFrame>()) : Drain<ICorDebugFrame>((n, a) => (frames.Next(n, a, out var f), f));
     }
 
+    /// <summary>All the enumerator's items, read by its Next until it gives fewer than asked for; stops at a failure.</summary>
+    public static List<T> ToList<TEnum, T>(this TEnum enumerator, CorEnumNext<TEnum, T> next)
+    {
+      var (_, items) = Drain<T>((n, a) => (next(enumerator, n, a, out var f), f));
+      return (List<T>) items;
+    }
+
     private static (int, IList<T>) Drain<T>(System.Func<uint, T[], (int hr, uint fetched)> next)
     {
       var result = new List<T>();

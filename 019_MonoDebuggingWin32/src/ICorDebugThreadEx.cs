@@ -21,12 +21,20 @@ namespace Mono.Debugging.Win32
     public static ICorDebugFrame TryGetActiveFrame([NotNull] this ICorDebugThread thread) =>
       thread.GetActiveFrame(out var frame) < 0 ? null : frame;
 
+    /// <summary>The exception the thread is throwing; null when there is none.</summary>
+    public static ICorDebugValue GetCurrentException([NotNull] this ICorDebugThread thread) =>
+      thread.GetCurrentException(out var exception) < 0 ? null : exception;
+
     /// <summary>A new evaluation on the thread; throws when the API cannot give one.</summary>
     public static ICorDebugEval CreateEval([NotNull] this ICorDebugThread thread)
     {
       thread.CreateEval(out var eval).AssertSucceeded("thread.CreateEval()");
       return eval;
     }
+
+    /// <summary>Whether the thread is one of the runtime's thread pool threads.</summary>
+    public static bool IsWorkerThread([NotNull] this ICorDebugThread thread) =>
+      thread.GetUserState(out var state) >= 0 && (state & CorDebugUserState.USER_THREADPOOL) != 0;
 
     /// <summary>The thread's process; throws when the API cannot give it.</summary>
     public static ICorDebugProcess GetProcess([NotNull] this ICorDebugThread thread)

@@ -18,6 +18,8 @@ namespace JetBrains.UI.Interop
 
     public static bool Succeeded(this HResults hr) => (int)hr >= 0;
 
+    public static bool Failed(this HResults hr) => (int)hr < 0;
+
     /// <summary>A bool as a Win32 BOOL: 1 or 0.</summary>
     public static int ToInt(this bool value) => value ? 1 : 0;
 
@@ -28,6 +30,9 @@ namespace JetBrains.UI.Interop
     /// <summary>The exception telling the message and the code when the call failed, else null.</summary>
     public static System.Exception GetExceptionIfFailed(this int hr, string message = "The call failed") =>
       HResultHelpers.GetExceptionIfFailed(hr, message);
+
+    /// <summary>Throws, telling the message and the code, when the call failed.</summary>
+    public static void Assert(this HResults hr, string message) => AssertSucceeded((int)hr, message);
 
     /// <summary>Throws, telling the message and the code, when the call failed.</summary>
     public static void AssertSucceeded(this int hr, string message = "The call failed")

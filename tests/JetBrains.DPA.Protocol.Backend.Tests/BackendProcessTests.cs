@@ -80,8 +80,8 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
       Assert.Equal(new[] { "ReadReport", "HandleRequest" }, loh.StackTrace.StackFrames.Select(frame => frame.Method.NameParts.Name));
     }
 
-    // Job 4: the backend renders its monitoring window for the IDE; the window's timeline changes as the attached
-    // process's CPU and memory values arrive.
+    // Job 4: the backend renders its monitoring window for the IDE; the window's timeline changes as the started
+    // process's CPU and memory values and its runtime's garbage collections arrive.
     [Fact]
     public void TheMonitoringWindowsTimelineChangesAsValuesArrive()
     {
@@ -91,6 +91,7 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
       Assert.NotNull(frames);
       var chart = frames.Value.First.Length / 2;
       Assert.False(frames.Value.First.AsSpan(chart).SequenceEqual(frames.Value.Second.AsSpan(chart)));
+      Assert.True(DpaBackendJob.GcMarkPixels(frames.Value.Second) > DpaBackendJob.GcMarkPixels(frames.Value.First));
     }
 
     private static (DpaRiderModel Frontend, DpaExternalProcess Backend) StartBackend(Lifetime lifetime)

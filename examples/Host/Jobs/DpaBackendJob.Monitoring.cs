@@ -1,6 +1,7 @@
 // dpa-backend monitoring: plays the IDE that renders the DPA backend's windows: it starts the backend with a render
-// port, so the backend shows its monitoring tool window through part 022's host; attaches to this host, activates its
-// monitoring session, and saves two frames of the window a few seconds apart while this host works, as PNG files.
+// port, so the backend shows its monitoring tool window through part 022's host; starts a process (played by this host),
+// activates its monitoring session, and saves two frames of the window a few seconds apart while this host works and
+// its runtime reports garbage collections and the GC heap size counter, as PNG files.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -34,9 +35,9 @@ namespace Host.Jobs
     }
 
     /// <summary>
-    /// Starts the backend so that it renders its windows for the IDE, attaches to this process and activates its
+    /// Starts the backend so that it renders its windows for the IDE, starts a process (this one) and activates its
     /// monitoring session, then saves the monitoring window's frames at the start and after <paramref name="interval"/>
-    /// of work; answers the two frames' pixels, or null when the backend did not come up.
+    /// of work and of its runtime's events; answers the two frames' pixels, or null when the backend did not come up.
     /// </summary>
     public static (byte[] First, byte[] Second)? WatchMonitoring(Lifetime lifetime, string folder, TimeSpan interval)
     {
@@ -65,9 +66,10 @@ namespace Host.Jobs
       var init = (InitFramebufferMessage) MemoryUiJob.Take(messages, m => m is InitFramebufferMessage, 30);
       Console.WriteLine($"monitoring window {window.Id}: frames {init.FramebufferWidth}x{init.FramebufferHeight}");
 
-      // The IDE attaches to a running process (this host) and shows its session in the monitoring window.
-      var attached = ProcessAttach(lifetime, frontend, Environment.ProcessId, Environment.ProcessPath);
-      var id = (long) attached.MediatorSessionId;
+      // The IDE starts a .NET process (played by this host), tells its pid, and shows its session in the monitoring window.
+      var started = ProcessStarting(lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
+      started.ProcessListener.StartNotified.Fire(new ProcessStartedArgs(Environment.ProcessId, 0));
+      var id = (long) started.MediatorSessionId;
       WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey(id), TimeSpan.FromSeconds(10));
       frontend.Monitoring.Value.ActivateSession.Fire(id);
       var session = frontend.Monitoring.Value.Sessions[id];
@@ -88,17 +90,52 @@ namespace Host.Jobs
       }
       var first = Latest(TimeSpan.FromSeconds(1));
       MemoryUiJob.SavePng(first.Pixels, first.Frame, init.FramebufferWidth, Path.Combine(folder, "monitoring-1.png"));
-      // This host works meanwhile: the CPU and memory it uses reach the window's timeline at the timer's pace.
+      // This host works meanwhile: the CPU and memory it uses, and the garbage collections and counter its runtime
+      // reports, reach the window's timeline at the timer's pace.
       var work = Task.Run(() =>
       {
         var kept = new System.Collections.Generic.List<byte[]>();
         for (var until = DateTime.UtcNow + interval; DateTime.UtcNow < until && kept.Count < 4096;) kept.Add(new byte[64 * 1024]);
         return kept.Count;
       });
+      var runtime = Task.Run(() => RunRuntime(lifetime, started, interval));
       var second = Latest(interval);
-      Console.WriteLine($"frames received: {received}, allocated meanwhile: {work.Result * 64 / 1024} MB");
+      Console.WriteLine($"frames received: {received}, allocated meanwhile: {work.Result * 64 / 1024} MB, garbage collections reported: {runtime.Result}");
+      Console.WriteLine($"GC marks' pixels: {GcMarkPixels(first.Pixels)} in the first frame, {GcMarkPixels(second.Pixels)} in the second");
       MemoryUiJob.SavePng(second.Pixels, second.Frame, init.FramebufferWidth, Path.Combine(folder, "monitoring-2.png"));
       return (first.Pixels, second.Pixels);
+    }
+
+    /// <summary>The green pixels (BGRA) of a frame: the window draws each garbage collection as a green line.</summary>
+    public static int GcMarkPixels(byte[] pixels)
+    {
+      var count = 0;
+      for (var i = 0; i + 3 < pixels.Length; i += 4)
+        if (pixels[i + 1] > pixels[i] + 40 && pixels[i + 1] > pixels[i + 2] + 40) count++;
+      return count;
+    }
+
+    /// <summary>
+    /// Plays the started process's runtime during <paramref name="during"/>: it starts its session in the streaming file
+    /// it was handed and reports there a garbage collection and the GC heap size every 300 ms; answers the collections.
+    /// </summary>
+    public static uint RunRuntime(Lifetime lifetime, ProcessResult result, TimeSpan during)
+    {
+      using var target = OpenStreamingFile(result);
+      using var definition = Lifetime.Define(lifetime, "Runtime");
+      var storage = DPA.Core.DataCollector.StreamingStorage.OpenReadWrite(definition.Lifetime, target);
+      var start = DateTime.UtcNow;
+      Host.Jobs.DpaCollector.WriteSections(definition.Lifetime, storage);
+      var (runtime, counters) = Host.Jobs.DpaCollector.StartSession(definition.Lifetime, storage, start);
+      var count = 1u;
+      while (DateTime.UtcNow - start < during - TimeSpan.FromMilliseconds(600))
+      {
+        Thread.Sleep(300);
+        var tick = (ulong) (DateTime.UtcNow - start).Ticks;
+        Host.Jobs.DpaCollector.Gc(runtime, tick, ++count);
+        Host.Jobs.DpaCollector.Counter(counters, tick, "System.Runtime", "gc-heap-size", "GC Heap Size", "MB", count);
+      }
+      return count;
     }
   }
 }

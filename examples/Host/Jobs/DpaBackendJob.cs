@@ -173,7 +173,7 @@ namespace Host.Jobs
     /// </summary>
     public static void FeedStreamingFile(Lifetime lifetime, ProcessResult result)
     {
-      using var target = File.OpenHandle($"/proc/{result.StreamingFileHandleOwnerPid}/fd/{result.StreamingFileHandle}", FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+      using var target = OpenStreamingFile(result);
       using var bufferDefinition = Lifetime.Define(lifetime, "Runtime buffers");
       var buffer = new StreamingStorage(bufferDefinition.Lifetime);
       var storage = buffer.OpenReadWrite(bufferDefinition.Lifetime);
@@ -185,6 +185,10 @@ namespace Host.Jobs
       RandomAccess.Read(buffer.StorageFileHandle, session, header);
       RandomAccess.Write(target, session, header);
     }
+
+    /// <summary>The streaming file the backend handed over, through its descriptor in the backend process.</summary>
+    public static Microsoft.Win32.SafeHandles.SafeFileHandle OpenStreamingFile(ProcessResult result) =>
+      File.OpenHandle($"/proc/{result.StreamingFileHandleOwnerPid}/fd/{result.StreamingFileHandle}", FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
 
     /// <summary>The IDE side's issues: 041's loaders read the processing scope's maps with their strings and stacks.</summary>
     public static DictionaryEvents<IssueId, Issue> LoadIssues(Lifetime lifetime, DpaProtocolSolution solution, DpaProtocolProcessingScope scope)

@@ -20,6 +20,7 @@ using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windo
 using JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider;
 using ServiceEvent = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider.EventId;
 using RuntimeEvent = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Windows_DotNETRuntime.V16.EventId;
+using CounterEvent = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.JetBrains_DotNet_Event_Counters.V16.EventId;
 using SqlEvent = JetBrains.Timeline.EventLog.Converter.Events.ManifestBased.Microsoft_Diagnostics_DiagnosticSource_Parsed.V16.EventId;
 using JetBrains.Common.MemoryMappedStorage;
 using JetBrains.DotTrace.Dal.Timeline.NewMetadata.Readers.ETW.Managed.Function;
@@ -123,6 +124,35 @@ namespace Host.Jobs
       Event(service, 1000, (byte) ServiceEvent.SessionStopId3, Bytes(new SessionStopId3 { Tick = 1000 }));
     }
 
+    /// <summary>
+    /// The start of a session that keeps running, as a runtime's collector opens it: the runtime and counter sections get
+    /// their first events (a garbage collection, the GC heap size) before the start event that dates the session at
+    /// <paramref name="start"/>, so the backend finds them all; the ticks count from the start in 100 ns steps.
+    /// </summary>
+    public static (IMemoryMappedSection Runtime, IMemoryMappedSection Counters) StartSession(Lifetime lifetime, IMemoryMappedStorage storage, DateTime start)
+    {
+      var service = storage.CreateSection(lifetime, (int) TimelineSectionTypes.SERVICE, 2);
+      var runtime = storage.CreateSection(lifetime, 2121, 1);
+      var counters = storage.CreateSection(lifetime, (int) TimelineSectionTypes.DPACountersProvider_event, 1);
+      Gc(runtime, 1, 1);
+      Counter(counters, 1, "System.Runtime", "gc-heap-size", "GC Heap Size", "MB", 1);
+      Event(service, 0, (byte) ServiceEvent.SessionStartId11V1, Bytes(new SessionStartId11V1 { ProcessId = (uint) Environment.ProcessId, TimerResolution = 10_000_000,
+        Year = (ushort) start.Year, Month = (ushort) start.Month, Day = (ushort) start.Day, Hour = (ushort) start.Hour, Minute = (ushort) start.Minute,
+        Second = (ushort) start.Second, Millisecond = (ushort) start.Millisecond, IsEventsOrdered = 1 }));
+      return (runtime, counters);
+    }
+
+    /// <summary>The runtime's garbage collection number <paramref name="count"/>: its start at the tick and its stop 2 ms later.</summary>
+    public static void Gc(IMemoryMappedSection runtime, ulong tick, uint count)
+    {
+      Event(runtime, tick, (byte) RuntimeEvent.GarbageCollectionStartId1V1, Bytes(new GarbageCollectionStartId1V1 { Count = count }));
+      Event(runtime, tick + 20_000, (byte) RuntimeEvent.GarbageCollectionStopId2, Bytes(new GarbageCollectionStopId2 { Count = count }));
+    }
+
+    /// <summary>An event counter's mean over the last second, as the runtime's counters provider reports it.</summary>
+    public static void Counter(IMemoryMappedSection counters, ulong tick, string provider, string name, string displayName, string units, double mean) =>
+      Event(counters, tick, (byte) CounterEvent.MeanCounterId2, Strings(provider, name, displayName, units).Concat(BitConverter.GetBytes(mean)).Concat(BitConverter.GetBytes(1.0)).ToArray());
+
     // EF Core's executing and executed events; SqlClient under it reports the same command once more.
     private static void Command(IMemoryMappedSection section, ulong tick, string text, string duration, bool withSqlClient)
     {
@@ -157,8 +187,8 @@ namespace Host.Jobs
 
     private static void Event(IMemoryMappedSection section, ulong tick, byte id, byte[] payload)
     {
-      Write(section, new SystemData { Tick = tick, ThreadId = 7, EventId = id });
-      section.Write(payload);
+      // One write, so a reader never finds an event without its payload.
+      section.Write(Bytes(new SystemData { Tick = tick, ThreadId = 7, EventId = id }).Concat(payload).ToArray());
     }
 
     // A size and null-terminated UTF-16 strings.

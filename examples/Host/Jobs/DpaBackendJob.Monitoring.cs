@@ -70,7 +70,7 @@ namespace Host.Jobs
       var started = ProcessStarting(lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
       started.ProcessListener.StartNotified.Fire(new ProcessStartedArgs(Environment.ProcessId, 0));
       var id = (long) started.MediatorSessionId;
-      WaitUntil(() => frontend.Monitoring.Value.Sessions.ContainsKey(id), TimeSpan.FromSeconds(10));
+      WaitUntil(() => frontend.Monitoring.Value.Sessions.TryGetValue(id, out var known) && known.Pid.Value != null, TimeSpan.FromSeconds(10));
       frontend.Monitoring.Value.ActivateSession.Fire(id);
       var session = frontend.Monitoring.Value.Sessions[id];
       Console.WriteLine($"monitoring session {id}: pid {session.Pid.Value}, under debug {session.UnderDebug}, snapshot {session.SnapshotPath.Value}");

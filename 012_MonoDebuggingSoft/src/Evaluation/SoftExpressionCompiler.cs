@@ -17,7 +17,7 @@ using StackFrame = Mono.Debugger.Soft.StackFrame;
 namespace Mono.Debugging.Soft.Evaluation
 {
   /// <summary>
-  /// Compiles an expression with Roslyn, against the frame's assembly and the runtime's core libraries, into a static
+  /// Compiles an expression with Roslyn (as every engine does: <see cref="DebuggerCSharpExpressionCompilerUtils.CompileExpressionMethod"/>), against the frame's assembly and the runtime's core libraries, into a static
   /// method whose parameters are the frame's arguments and locals (those the interpreter is handed: primitives and strings).
   /// </summary>
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
@@ -40,31 +40,9 @@ namespace Mono.Debugging.Soft.Evaluation
       var softFrame = frame.GetSoftFrame();
       var parameters = string.Join(", ", Variables(softFrame).Select(variable => variable.Type.FullName + " " + variable.Name));
       var corlib = softFrame.Domain.Corlib.Location;
-      var references = new[] { softFrame.Method.DeclaringType.Assembly.Location, corlib, Path.Combine(Path.GetDirectoryName(corlib), "System.dll"), Path.Combine(Path.GetDirectoryName(corlib), "System.Core.dll") }
-        .Where(File.Exists).Distinct().Select(path => (MetadataReference) MetadataReference.CreateFromFile(path)).ToArray();
-      // Bound first returning object, to learn the expression's own type; then the same tree returns that type.
-      var compilation = Compile($"static class {TypeName} {{ static object {MethodName}({parameters}) {{ return ({exp}\n); }} }}", references);
-      var errors = compilation.GetDiagnostics().Where(diagnostic => diagnostic.Severity == DiagnosticSeverity.Error).ToList();
-      if (errors.Count > 0)
-        return new FailedResult(string.Join("; ", errors.Select(error => error.GetMessage())));
-      var tree = compilation.SyntaxTrees[0];
-      var returned = tree.GetRoot().DescendantNodes().OfType<ReturnStatementSyntax>().First().Expression;
-      var type = compilation.GetSemanticModel(tree).GetTypeInfo(returned).Type;
-      if (type == null || type.SpecialType == SpecialType.System_Void)
-        return new FailedResult("The expression has no value");
-      var returnType = returned.FirstAncestorOrSelf<MethodDeclarationSyntax>().ReturnType;
-      compilation = compilation.ReplaceSyntaxTree(tree, tree.GetRoot().ReplaceNode(returnType,
-        SyntaxFactory.ParseTypeName(type.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat)).WithTriviaFrom(returnType)).SyntaxTree);
-      var image = new MemoryStream();
-      var emitted = compilation.Emit(image);
-      if (!emitted.Success)
-        return new FailedResult(string.Join("; ", emitted.Diagnostics.Where(diagnostic => diagnostic.Severity == DiagnosticSeverity.Error).Select(error => error.GetMessage())));
-      return new SuccessResult(image.ToArray(), TypeName, MethodName, Array.Empty<string>());
+      var references = new[] { softFrame.Method.DeclaringType.Assembly.Location, corlib, Path.Combine(Path.GetDirectoryName(corlib), "System.dll"), Path.Combine(Path.GetDirectoryName(corlib), "System.Core.dll") };
+      return DebuggerCSharpExpressionCompilerUtils.CompileExpressionMethod(TypeName, MethodName, parameters, references, exp);
     }
-
-    private static CSharpCompilation Compile(string source, MetadataReference[] references) =>
-      CSharpCompilation.Create("DebuggerExpression" + Guid.NewGuid().ToString("N"), new[] { CSharpSyntaxTree.ParseText(source) }, references,
-        new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug, allowUnsafe: true));
 
     /// <summary>Display strings are not compiled for this engine yet: the caller falls back to the plain value.</summary>
     public ICompilationResult CompileDisplayString(IStackFrame frame, TypeInfoForCompilation typeInfoForCompilation, string exp, IEvaluationOptions options) =>

@@ -16,7 +16,7 @@ namespace Mono.Debugging.Soft.Evaluation
 {
   /// <summary>
   /// Runs a compiled expression's method in the interpreter, handing it the frame's variables its parameters name, and
-  /// turns what it returns into the runtime's value through the engine's value factory.
+  /// turns what it returns into the runtime's value through the engine's value factory (the same run for every engine).
   /// </summary>
   [DebuggerSessionComponent(typeof(SoftDebuggerType))]
   public class SoftILCodeExecutor : IILCodeExecutor<Value>
@@ -37,20 +37,8 @@ namespace Mono.Debugging.Soft.Evaluation
       var corlib = myMetadataStorage.GetModuleMetadata(softFrame.Domain.Corlib.ManifestModule).MetadataAssembly;
       var parameters = executionData.Method.Parameters;
       var arguments = SoftExpressionCompiler.Variables(softFrame).Select((variable, index) => ToStackValue(variable.Read(), parameters[index].Type)).ToArray();
-      var interpreter = new ILCodeInterpreter(new SoftInterpreterContext(options), new SoftInterpreterKnownTypes(myMetadataStorage.MetadataLoader, corlib), lf);
-      switch (interpreter.Execute(executionData.MethodBody, arguments))
-      {
-        case ThrownExceptionStackValue thrown:
-          throw new ExpectedInterpreterException(thrown.Exception.Type.FullName, thrown.Exception.ToString());
-        case StringStackValue text:
-          return myValueFactory.CreateString(frame, options, text.Value);
-        case PrimitiveStackValue primitive:
-          return myValueFactory.CreatePrimitive(frame, options, primitive.Value);
-        case NullStackValue:
-          return myValueFactory.CreateNullReference(frame, options);
-        case var other:
-          throw new InterpreterException($"A result of type {other?.Type?.FullName} is not handed back to the Mono runtime");
-      }
+      return FrameValuesInterpreterContext.Execute(frame, executionData, options, new MetadataInterpreterKnownTypes(myMetadataStorage.MetadataLoader, corlib),
+        arguments, myValueFactory, lf);
     }
 
     private static IInterpreterStackValue ToStackValue(Value value, JetBrains.Metadata.Reader.API.IMetadataType type) => value switch

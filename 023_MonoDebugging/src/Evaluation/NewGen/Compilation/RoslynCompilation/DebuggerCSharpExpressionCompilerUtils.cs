@@ -16,6 +16,37 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation.RoslynCompilation
   /// </summary>
   public static class DebuggerCSharpExpressionCompilerUtils
   {
+    /// <summary>
+    /// Compiles an expression, against the assemblies at <paramref name="referencePaths"/> (those that exist), into a static method
+    /// <paramref name="typeName"/>.<paramref name="methodName"/> taking <paramref name="parameters"/> and returning the expression's own type.
+    /// </summary>
+    public static ICompilationResult CompileExpressionMethod(string typeName, string methodName, string parameters, IEnumerable<string> referencePaths, string exp)
+    {
+      var references = referencePaths.Where(File.Exists).Distinct().Select(path => (MetadataReference) MetadataReference.CreateFromFile(path)).ToArray();
+      // Bound first returning object, to learn the expression's own type; then the same tree returns that type.
+      var compilation = CompileSource($"static class {typeName} {{ static object {methodName}({parameters}) {{ return ({exp}\n); }} }}", references);
+      var errors = compilation.GetDiagnostics().Where(diagnostic => diagnostic.Severity == DiagnosticSeverity.Error).ToList();
+      if (errors.Count > 0)
+        return new FailedResult(string.Join("; ", errors.Select(error => error.GetMessage())));
+      var tree = compilation.SyntaxTrees[0];
+      var returned = tree.GetRoot().DescendantNodes().OfType<Microsoft.CodeAnalysis.CSharp.Syntax.ReturnStatementSyntax>().First().Expression;
+      var type = compilation.GetSemanticModel(tree).GetTypeInfo(returned).Type;
+      if (type == null || type.SpecialType == SpecialType.System_Void)
+        return new FailedResult("The expression has no value");
+      var returnType = returned.FirstAncestorOrSelf<Microsoft.CodeAnalysis.CSharp.Syntax.MethodDeclarationSyntax>().ReturnType;
+      compilation = compilation.ReplaceSyntaxTree(tree, tree.GetRoot().ReplaceNode(returnType,
+        SyntaxFactory.ParseTypeName(type.ToDisplayString(SymbolDisplayFormat.FullyQualifiedFormat)).WithTriviaFrom(returnType)).SyntaxTree);
+      var image = new MemoryStream();
+      var emitted = compilation.Emit(image);
+      if (!emitted.Success)
+        return new FailedResult(string.Join("; ", emitted.Diagnostics.Where(diagnostic => diagnostic.Severity == DiagnosticSeverity.Error).Select(error => error.GetMessage())));
+      return new SuccessResult(image.ToArray(), typeName, methodName, Array.Empty<string>());
+    }
+
+    private static CSharpCompilation CompileSource(string source, MetadataReference[] references) =>
+      CSharpCompilation.Create("DebuggerExpression" + Guid.NewGuid().ToString("N"), new[] { CSharpSyntaxTree.ParseText(source) }, references,
+        new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug, allowUnsafe: true));
+
     /// <summary>The .NET Framework assembly that holds Linq; an expression using Linq in a domain that has not loaded it misses it.</summary>
     public static readonly AssemblyIdentity LinqLibraryAssemblyIdentity = new AssemblyIdentity("System.Core",
       new Version(4, 0, 0, 0), publicKeyOrToken: ImmutableArray.Create<byte>(0xb7, 0x7a, 0x5c, 0x56, 0x19, 0x34, 0xe0, 0x89));

@@ -1,16 +1,15 @@
 using System;
 using JetBrains.Metadata.Reader.API;
-using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 
-namespace Mono.Debugging.Soft.Evaluation
+namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 {
   /// <summary>The interpreter's known types, from the metadata of the runtime's core library.</summary>
-  public class SoftInterpreterKnownTypes : IInterpreterKnownTypes
+  public class MetadataInterpreterKnownTypes : IInterpreterKnownTypes
   {
     private readonly MetadataLoader myLoader;
     private readonly IMetadataAssembly myCorlib;
 
-    public SoftInterpreterKnownTypes(MetadataLoader loader, IMetadataAssembly corlib)
+    public MetadataInterpreterKnownTypes(MetadataLoader loader, IMetadataAssembly corlib)
     {
       myLoader = loader;
       myCorlib = corlib;

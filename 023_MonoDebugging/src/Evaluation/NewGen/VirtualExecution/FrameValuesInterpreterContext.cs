@@ -4,33 +4,54 @@ using JetBrains.Lifetimes;
 using JetBrains.Metadata.IL;
 using JetBrains.Metadata.Reader.API;
 using Mono.Debugging.Client.DebuggerOptions;
+using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Values.Render;
-using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.Arithmeticals;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackFrames;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValues;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.InterpreterStackValues.Interfaces;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution.Marshaller;
+using Mono.Debugging.MetadataLite.Services;
 
-namespace Mono.Debugging.Soft.Evaluation
+namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
 {
   /// <summary>
   /// The target as the interpreter sees it while it runs a compiled expression over the frame's primitive and string
-  /// values: arithmetic and options. Reading the target's memory, objects and statics and calling into it are refused.
+  /// values, for any engine: arithmetic and options. Reading the target's memory, objects and statics and calling into it are refused.
   /// </summary>
-  public class SoftInterpreterContext : IInterpreterContext
+  public class FrameValuesInterpreterContext : IInterpreterContext
   {
-    public SoftInterpreterContext(IEvaluationOptions options)
+    public FrameValuesInterpreterContext(IEvaluationOptions options)
     {
       EvaluationOptions = options;
     }
 
-    private static Exception Refused(string what) => new InterpreterException(what + " is not interpreted against the Mono runtime");
+    /// <summary>Runs the compiled method over the frame's values and turns its primitive, string or null result into the engine's value.</summary>
+    public static TValue Execute<TValue>(IStackFrame frame, ExecutionDataBase executionData, IEvaluationOptions options, IInterpreterKnownTypes knownTypes,
+      IInterpreterStackValue[] arguments, IValueFactory<TValue> valueFactory, Lifetime lf)
+    {
+      var interpreter = new ILCodeInterpreter(new FrameValuesInterpreterContext(options), knownTypes, lf);
+      switch (interpreter.Execute(executionData.MethodBody, arguments))
+      {
+        case ThrownExceptionStackValue thrown:
+          throw new ExpectedInterpreterException(thrown.Exception.Type.FullName, thrown.Exception.ToString());
+        case StringStackValue text:
+          return valueFactory.CreateString(frame, options, text.Value);
+        case PrimitiveStackValue primitive:
+          return valueFactory.CreatePrimitive(frame, options, primitive.Value);
+        case NullStackValue:
+          return valueFactory.CreateNullReference(frame, options);
+        case var other:
+          throw new InterpreterException($"A result of type {other?.Type?.FullName} is not handed back to the target runtime");
+      }
+    }
+
+    private static Exception Refused(string what) => new InterpreterException(what + " is not interpreted against the target runtime");
 
     public IValueFetchOptions Options => EvaluationOptions;
     public IEvaluationOptions EvaluationOptions { get; }
     public IClrArithmetic ClrArithmetic => Mono.Debugging.Evaluation.NewGen.VirtualExecution.Arithmeticals.ClrArithmetic.Instance;
-    /// <summary>The runtime started by the debugger runs on this machine.</summary>
+    /// <summary>The runtime the debugger started or attached to runs on this machine.</summary>
     public bool TargetIs64Bit => Environment.Is64BitOperatingSystem;
     public bool IsDump => false;
 

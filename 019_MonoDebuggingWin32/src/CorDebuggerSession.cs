@@ -24,6 +24,7 @@ using Mono.Debugging.Win32.CorMethodCalls;
 using Mono.Debugging.Win32.Evaluation;
 using Mono.Debugging.Win32.RazorPathResolution;
 using Mono.Debugging.Win32.Threads;
+using Mono.Debugging.Win32.TypeSystem;
 
 namespace Mono.Debugging.Win32
 {
@@ -107,6 +108,8 @@ namespace Mono.Debugging.Win32
 
     /// <summary>The application domains the runtime reported, with their assemblies and modules.</summary>
     public new CorAppDomainsManager AppDomainsManager => (CorAppDomainsManager) base.AppDomainsManager;
+
+    public new CorTypeUniverse TypeUniverse => (CorTypeUniverse) base.TypeUniverse;
 
     /// <summary>The metadata of the debuggee's modules.</summary>
     [Injected]

@@ -7,6 +7,8 @@ using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Evaluation;
+using Mono.Debugging.Evaluation.NewGen.Compilation.RoslynCompilation;
+using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.Win32.CorMethodCalls;
 using Mono.Debugging.Win32.RuntimeInvocation;
@@ -58,6 +60,25 @@ namespace Mono.Debugging.Win32.Tests
       Assert.Throws<TargetInvokeDisabledException>(() => corSession.RuntimeInvoke(null, call, options));
       Assert.False(corSession.IsEvaluating);
       Assert.Empty(corSession.GetSinks());
+    }
+
+    [Fact]
+    public void ExpressionsCompileIntoAMethodOfTheirOwnTypeOrTellTheirErrors()
+    {
+      var references = new[] { typeof(object).Assembly.Location };
+
+      Assert.IsType<SuccessResult>(DebuggerCSharpExpressionCompilerUtils.CompileExpressionMethod("E", "M", "", references, "6 * 7"));
+      Assert.IsType<FailedResult>(DebuggerCSharpExpressionCompilerUtils.CompileExpressionMethod("E", "M", "", references, "6 *"));
+    }
+
+    [Fact]
+    public void CompiledExpressionsDoNotRunBeforeTheDebuggeesCoreLibraryIsLoaded()
+    {
+      using var container = BuildContainer();
+      using var session = BeginCoreClrSession(container);
+      var executor = session.Resolve<IILCodeExecutor<ICorValue>>();
+
+      Assert.Throws<InterpreterException>(() => executor.ExecuteMethod(null, null, new EvaluationOptions(), JetBrains.Lifetimes.Lifetime.Eternal));
     }
   }
 }

@@ -18,6 +18,17 @@ namespace Mono.Debugging.Win32
     [Injected]
     public CorStepper Stepper { get; set; }
 
+    /// <summary>The hub the runtime's debug events go through.</summary>
+    [Injected]
+    public CorRuntimeEventProcessor EventProcessor { get; set; }
+
+    [Injected]
+    public CorBreakpointsManager BreakpointsManager { get; set; }
+
+    /// <summary>Ends the session after an error the debugger cannot recover from: the debuggee is reported exited and must be terminated.</summary>
+    public void TerminateOnUnrecoverableError(TargetExitedErrorReport report) =>
+      EventProcessor.OnProcessExit(-1, report, isForceTerminationRequired: true);
+
     /// <summary>Where edited methods' active statements move once the runtime offers their remap.</summary>
     public ActiveStatementsRemappingManager ActiveStatementsRemappingManager { get; } = new ActiveStatementsRemappingManager();
 

@@ -76,6 +76,8 @@ namespace Mono.Debugging.Win32.Tests
       using var session = container.BeginLifetimeScope(b =>
       {
         b.RegisterModule(new SessionComponentsModule(GenericCoreClrDebuggerType.Instance, new HashSet<System.Reflection.Assembly> { typeof(CorDebuggerSession).Assembly }));
+        b.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
+        b.RegisterType<Mono.Debugging.Client.HeuristicPathResolver>().AsSelf().InstancePerLifetimeScope();
         b.RegisterType<WorkerModules>().AsImplementedInterfaces();
         b.RegisterType<ModulesExternalSymbolsProvider>().As<IModulesExternalSymbolsProvider>().InstancePerLifetimeScope();
         b.RegisterInstance(new DebuggerSessionOptions());

@@ -27,6 +27,8 @@ namespace Mono.Debugging.Win32.Tests
       container.BeginLifetimeScope(builder =>
       {
         builder.RegisterModule(new SessionComponentsModule(debuggerType, new HashSet<Assembly> { typeof(CorDebuggerSession).Assembly }));
+        builder.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
+        builder.RegisterType<Mono.Debugging.Client.HeuristicPathResolver>().AsSelf().InstancePerLifetimeScope();
         builder.RegisterType<WorkerServices>().AsImplementedInterfaces();
         builder.RegisterInstance(new DebuggerSessionOptions());
       });

@@ -19,7 +19,7 @@ public class CorDebugStoppageIntervalsProvider([NotNull] CorThreadsManager threa
     myThreadsManager.ProcessState.Advise(lifetime, processState => {
       // All stoppage intervals share the empty Guid, so each close pairs with the most recent open
       // for this type.
-      var id = new IntervalId(Guid.Empty, DebugIntervalType.DebugeeStoppage);
+      var id = new IntervalId(Guid.Empty, DebugIntervalType.Stoppage);
 
       // The state's own timestamp is used rather than reading the clock here, so advice delivered
       // late does not shift the border.

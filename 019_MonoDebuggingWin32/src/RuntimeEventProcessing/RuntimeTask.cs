@@ -32,7 +32,7 @@ namespace Mono.Debugging.Win32.RuntimeEventProcessing
       TimeStamp = Stopwatch.GetTimestamp();
     }
 
-    protected Win32.Threads.CorThreadsManager ThreadsManager => mySession.ThreadsManager;
+    protected Win32.Threads.CorThreadsManager ThreadsManager => (Win32.Threads.CorThreadsManager) mySession.ThreadsManager;
 
     public override string ToString() => myArg.CallbackType.ToString();
 

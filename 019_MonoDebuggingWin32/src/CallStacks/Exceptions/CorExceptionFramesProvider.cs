@@ -107,8 +107,8 @@ namespace Mono.Debugging.Win32.CallStacks.Exceptions
         }
         // An existing object ID is reused so repeated handling of the same exception appends to
         // one entry; otherwise a new label is made from an increasing counter.
-        var id = myObjectIdManager.GetObjectId(activeException) ??
-                 myObjectIdManager.MakeObjectId(activeException, $"$saved_exception_{mySavedExceptionCounter++}", false);
+        var id = myObjectIdManager.GetObjectId(exceptionThread.GetActiveException(Session)) ??
+                 ((ObjectIdManager<ICorValue>) myObjectIdManager).MakeObjectId(activeException, $"$saved_exception_{mySavedExceptionCounter++}", false);
         
         var callStack = thread.CallStack as ICallStack<ICorFrame>;
         if (callStack == null)

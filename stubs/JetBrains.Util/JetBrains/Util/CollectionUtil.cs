@@ -32,5 +32,8 @@ namespace JetBrains.Util
     }
 
     public static IReadOnlyList<T> ToIReadOnlyList<T>(this IEnumerable<T> items) => System.Linq.Enumerable.ToList(items);
+
+    /// <summary>The items as a list: the same object when it already is one.</summary>
+    public static IList<T> AsIList<T>(this IEnumerable<T> items) => items as IList<T> ?? System.Linq.Enumerable.ToList(items);
   }
 }

@@ -100,6 +100,25 @@ namespace Mono.Debugging.Win32.Tests
     }
 
     [Fact]
+    public void ARuntimeEventOpensAStoppageIntervalAtTheEventsTime()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
+      var provider = session.Resolve<Mono.Debugging.Win32.DebugTime.CorDebugStoppageIntervalsProvider>();
+      var opened = new List<Mono.Debugging.DebugTime.Models.IntervalBorder>();
+      var definition = new JetBrains.Lifetimes.LifetimeDefinition();
+      provider.IntervalOpened.Advise(definition.Lifetime, opened.Add);
+      provider.Start(definition.Lifetime);
+
+      session.Resolve<Mono.Debugging.Win32.Threads.CorThreadsManager>().RuntimeEvent(12345);
+
+      var border = Assert.Single(opened);
+      Assert.Equal(Mono.Debugging.DebugTime.Models.DebugIntervalType.Stoppage, border.Id.Type);
+      Assert.Equal(12345, border.Qpc);
+      definition.Terminate();
+    }
+
+    [Fact]
     public void FunctionsAreDeOptimizedOnlyWhenAskedForAndOnAKnownRuntime()
     {
       using var container = BuildContainer();

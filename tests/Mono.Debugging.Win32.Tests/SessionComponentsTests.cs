@@ -27,6 +27,8 @@ namespace Mono.Debugging.Win32.Tests
       container.BeginLifetimeScope(builder =>
       {
         builder.RegisterModule(new SessionComponentsModule(debuggerType, new HashSet<Assembly> { typeof(CorDebuggerSession).Assembly }));
+        builder.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
+        builder.RegisterType<Mono.Debugging.Client.HeuristicPathResolver>().AsSelf().InstancePerLifetimeScope();
         builder.RegisterType<WorkerServices>().AsImplementedInterfaces();
         builder.RegisterInstance(new DebuggerSessionOptions());
       });
@@ -94,6 +96,25 @@ namespace Mono.Debugging.Win32.Tests
       Assert.Equal(borders[0].Replace("open", "close"), borders[2]);
       Assert.Equal(borders[1].Replace("open", "close"), borders[3]);
       Assert.NotEqual(borders[0], borders[1]);
+      definition.Terminate();
+    }
+
+    [Fact]
+    public void ARuntimeEventOpensAStoppageIntervalAtTheEventsTime()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
+      var provider = session.Resolve<Mono.Debugging.Win32.DebugTime.CorDebugStoppageIntervalsProvider>();
+      var opened = new List<Mono.Debugging.DebugTime.Models.IntervalBorder>();
+      var definition = new JetBrains.Lifetimes.LifetimeDefinition();
+      provider.IntervalOpened.Advise(definition.Lifetime, opened.Add);
+      provider.Start(definition.Lifetime);
+
+      session.Resolve<Mono.Debugging.Win32.Threads.CorThreadsManager>().RuntimeEvent(12345);
+
+      var border = Assert.Single(opened);
+      Assert.Equal(Mono.Debugging.DebugTime.Models.DebugIntervalType.Stoppage, border.Id.Type);
+      Assert.Equal(12345, border.Qpc);
       definition.Terminate();
     }
 

@@ -1,6 +1,7 @@
 using System;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using JetBrains.Util.DataStructures;
 using Mono.Debugging.Autofac;
@@ -13,6 +14,7 @@ using Mono.Debugging.TypeSystem.KnownTypes.Predefined;
 using Mono.Debugging.Win32.Frames;
 using Mono.Debugging.Win32.HeapView;
 using Mono.Debugging.Win32.HeapView.Delegates;
+using Mono.Debugging.Win32.Utils;
 
 namespace Mono.Debugging.Win32
 {
@@ -25,6 +27,23 @@ namespace Mono.Debugging.Win32
     {
       myDebuggerSession = debuggerSession;
     }
+
+    public override ICorValue GetTypeObject(IStackFrame frame, IMetadataType type) =>
+      MakeHelperCall(frame, (stackFrame, options, helper) =>
+        helper.GetTypeFromName(type.AssemblyQualification is { } assembly ? type.FullName + ", " + assembly : type.FullName).Call(stackFrame, options));
+
+    public override ICorValue MakeArrayType(IStackFrame frame, ICorValue elementType) =>
+      MakeHelperCall(frame, (stackFrame, options, helper) => helper.MakeArrayType(elementType).Call(stackFrame, options));
+
+    public override ICorValue LoadAssembly(IStackFrame frame, byte[] assembly, byte[] symbols) =>
+      MakeHelperCall(frame, (stackFrame, options, helper) =>
+        (symbols == null ? helper.LoadAssemblyFromBlob(assembly) : helper.LoadAssemblyAndSymbolsFromBlob(assembly, symbols)).Call(stackFrame, options));
+
+    /// <summary>
+    /// Runs a call of the debuggee-side helper type in the frame's application domain with the session's evaluation options.
+    /// </summary>
+    private T MakeHelperCall<T>([NotNull] IStackFrame frame, [NotNull] Func<IStackFrame, IValueFetchOptions, TargetDebuggingHelperType<ICorValue>, T> call) =>
+      call(frame, frame.DebuggerSession.EvaluationOptions, new TargetDebuggingHelperType<ICorValue>(KnownTypes.ForFrame(frame)));
 
     /// <summary>
     /// The delegate object stays pinned while the helper call runs, so the address passed to the

@@ -14,6 +14,18 @@ namespace Mono.Debugging.Win32
   /// <summary>Reads what the runtime's objects stand for from their modules' metadata, as the session holds it.</summary>
   public static class CorMetadataUtil
   {
+    /// <summary>A slot of this element type holds a pointer to a heap object.</summary>
+    public static bool IsReferenceLike(CorElementType type) =>
+      type is CorElementType.ELEMENT_TYPE_CLASS or CorElementType.ELEMENT_TYPE_OBJECT or CorElementType.ELEMENT_TYPE_STRING
+        or CorElementType.ELEMENT_TYPE_ARRAY or CorElementType.ELEMENT_TYPE_SZARRAY;
+
+    /// <summary>A slot of this element type holds the value itself: a primitive or a struct.</summary>
+    public static bool IsValueTypeLike(CorElementType type) =>
+      type is CorElementType.ELEMENT_TYPE_BOOLEAN or CorElementType.ELEMENT_TYPE_CHAR or CorElementType.ELEMENT_TYPE_I1
+        or CorElementType.ELEMENT_TYPE_U1 or CorElementType.ELEMENT_TYPE_I2 or CorElementType.ELEMENT_TYPE_U2 or CorElementType.ELEMENT_TYPE_I4
+        or CorElementType.ELEMENT_TYPE_U4 or CorElementType.ELEMENT_TYPE_I8 or CorElementType.ELEMENT_TYPE_U8 or CorElementType.ELEMENT_TYPE_R4
+        or CorElementType.ELEMENT_TYPE_R8 or CorElementType.ELEMENT_TYPE_I or CorElementType.ELEMENT_TYPE_U or CorElementType.ELEMENT_TYPE_VALUETYPE;
+
     /// <summary>
     /// The function's method with its declaring type; null when the session holds no metadata for its module
     /// or the module's metadata has no such method.

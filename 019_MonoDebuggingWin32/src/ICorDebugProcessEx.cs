@@ -14,6 +14,13 @@ namespace Mono.Debugging.Win32
       return queued.ToBool();
     }
 
+    /// <summary>The object at the heap address; throws when the API fails.</summary>
+    public static ICorDebugObjectValue GetObject([NotNull] ICorDebugProcess5 process, ulong address)
+    {
+      process.GetObject(address, out var value).AssertSucceeded("process.GetObject");
+      return value;
+    }
+
     /// <summary>Whether the process runs now; throws when the API fails.</summary>
     public static bool IsRunning([NotNull] this ICorDebugProcess process)
     {

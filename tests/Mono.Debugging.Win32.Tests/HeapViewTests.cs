@@ -57,6 +57,11 @@ namespace Mono.Debugging.Win32.Tests
       public int GetGCHeapInformation(out COR_HEAPINFO heapInfo) { heapInfo = new COR_HEAPINFO { areGCStructuresValid = valid ? 1 : 0 }; return 0; }
       public int EnumerateHeap(out ICorDebugHeapEnum heapEnum) { heapEnum = this; return 0; }
       public int GetTypeForTypeID(COR_TYPEID typeId, out ICorDebugType type) { TypeLookups++; type = types[typeId.token1]; return 0; }
+      public int GetTypeID(ulong obj, out COR_TYPEID id) => throw new NotSupportedException();
+      public int GetObject(ulong address, out ICorDebugObjectValue value) => throw new NotSupportedException();
+      public int GetTypeLayout(COR_TYPEID id, out COR_TYPE_LAYOUT layout) => throw new NotSupportedException();
+      public int GetArrayLayout(COR_TYPEID id, out COR_ARRAY_LAYOUT layout) => throw new NotSupportedException();
+      public int GetTypeFields(COR_TYPEID id, uint celt, COR_FIELD[] fields, out uint fetched) => throw new NotSupportedException();
       public int Next(uint count, COR_HEAPOBJECT[] values, out uint fetched)
       {
         fetched = (uint) Math.Min(count, objects.Length - myNext);

@@ -77,7 +77,7 @@ namespace Mono.Debugging.Win32.HeapView
     /// </summary>
     public override string DefaultName => "[" + string.Join(", ", Indices) + "]";
 
-    public override ValueOriginKind OriginKind => ValueOriginKind.Item;
+    public override ValueOriginKind OriginKind => ValueOriginKind.ArrayElement;
 
     public override CorElementType CorElementType { [MustUseReturnValue] get; }
 

@@ -8,6 +8,7 @@ using JetBrains.Debugger.CorApi.SharpGenUtil;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Values;
 using Mono.Debugging.Backend.Values.ValueReferences;
+using Mono.Debugging.Client;
 using Mono.Debugging.Client.HeapView;
 using Mono.Debugging.Client.Values;
 using Mono.Debugging.MetadataLite.API;

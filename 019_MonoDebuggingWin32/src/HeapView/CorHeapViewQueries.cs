@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.UI.Interop;
 using JetBrains.Interop.WinApi;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client.HeapView;

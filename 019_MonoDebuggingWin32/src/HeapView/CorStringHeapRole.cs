@@ -5,7 +5,6 @@ using JetBrains.UI.Interop;
 using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Win32.TypeSystem;
-using SharpGen.Runtime;
 
 namespace Mono.Debugging.Win32.HeapView
 {

@@ -267,7 +267,7 @@ namespace Mono.Debugging.Win32.HeapView.Delegates
       if (bestFrame == null)
         return null;
 
-      var value = myDebuggerSession.DebuggingHelper.GetDelegateMethodInfo(bestFrame, role);
+      var value = ((CorDebuggingHelper) myDebuggerSession.DebuggingHelper).GetDelegateMethodInfo(bestFrame, role);
 
       return CreateObjectRole(value, bestFrame, options);
     }

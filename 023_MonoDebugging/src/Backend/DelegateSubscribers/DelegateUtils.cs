@@ -117,7 +117,7 @@ namespace Mono.Debugging.Backend.DelegateSubscribers
     /// </summary>
     [CanBeNull]
     public static IMetadataMethodLite GetDelegateMethodPropertyAsMetadata<TValue>(
-      IDelegateValueRole<TValue> valueRole, IValueFetchOptions options,
+      this IDelegateValueRole<TValue> valueRole, IValueFetchOptions options,
       Func<IDelegateValueRole<TValue>, IObjectValueRole<TValue>> methodInfoProvider,
       Func<IAppDomainInfo> domainProvider)
       where TValue : class

@@ -23,6 +23,7 @@ namespace JetBrains.Util
     public static void Warn(this ILogger logger, Exception exception, string mes = null) => logger.Log(LoggingLevel.WARN, mes ?? exception.Message, exception);
 
     public static void Warn(this ILogger logger, string format, params object[] args) => logger.Log(LoggingLevel.WARN, string.Format(format, args));
+    public static void Warn(this ILogger logger, Exception exception, string format, params object[] args) => logger.Log(LoggingLevel.WARN, string.Format(format, args), exception);
 
     public static void Verbose(this ILogger logger, string message) => logger.Log(LoggingLevel.VERBOSE, message);
 

@@ -57,6 +57,11 @@ namespace Mono.Debugging.Client.Values.Render
 		/// Marks a value whose text was shortened, for example by the string ellipsis options.
 		/// </summary>
 		EllipsizedValue = 0b100000000000000000000000000,
+
+    /// <summary>
+    /// The value may be watched (added to the watches) though it has no frame.
+    /// </summary>
+    CanWatch = 0b1000000000000000000000000000,
 		
 		/// <summary>
 		/// Value obtained from snapshot might be obsolete, as it can be quite difficult (or too

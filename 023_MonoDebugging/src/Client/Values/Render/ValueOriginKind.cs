@@ -26,5 +26,6 @@ namespace Mono.Debugging.Client.Values.Render
 		TypeVariableGroup,
 		DelegateCapturedVariables,
 		Method,
+		Object,
 	}
 }

@@ -8,5 +8,6 @@ namespace JetBrains.Util.DataStructures
     False,
     Yes = True,
     No = False,
+    Unsure = Unknown,
   }
 }

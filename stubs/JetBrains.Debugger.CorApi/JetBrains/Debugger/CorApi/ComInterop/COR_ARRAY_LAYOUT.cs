@@ -3,5 +3,10 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public struct COR_ARRAY_LAYOUT
   {
+    public COR_TYPEID componentID;
+    public CorElementType componentType;
+    public uint firstElementOffset;
+    public uint elementSize;
+    public uint countOffset;
   }
 }

@@ -3,5 +3,9 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 {
   public struct COR_TYPE_LAYOUT
   {
+    public COR_TYPEID parentID;
+    public uint numFields;
+    public uint boxOffset;
+    public CorElementType type;
   }
 }

@@ -5,6 +5,7 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     int HasQueuedCallbacks(ICorDebugThread thread, out int queued);
     int ReadMemory(ulong address, uint size, byte[] buffer, out System.IntPtr read);
+    int ReadMemory(ulong address, uint size, System.IntPtr buffer, out System.IntPtr read);
     int WriteMemory(ulong address, uint size, byte[] buffer, out System.IntPtr written);
     int Stop(uint timeout);
     int Continue(int isOutOfBand);

@@ -15,5 +15,11 @@ namespace JetBrains.Debugger.CorApi.SharpGenUtil
     /// <summary>The object as <typeparamref name="T"/>; throws with the message when it does not implement it.</summary>
     public static T QIThrowError<T>(this object comObject, string message) where T : class =>
       comObject as T ?? throw new System.InvalidCastException(message);
+
+    /// <summary>The object as <typeparamref name="T"/>; throws when it does not implement it.</summary>
+    public static T QIStrong<T>(this object comObject) where T : class => (T)comObject;
+
+    /// <summary>Whether the object implements <typeparamref name="T"/>.</summary>
+    public static bool Is<T>(this object comObject) => comObject is T;
   }
 }

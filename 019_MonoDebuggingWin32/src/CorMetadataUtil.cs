@@ -17,7 +17,8 @@ namespace Mono.Debugging.Win32
     /// <summary>A slot of this element type holds a pointer to a heap object.</summary>
     public static bool IsReferenceLike(CorElementType type) =>
       type is CorElementType.ELEMENT_TYPE_CLASS or CorElementType.ELEMENT_TYPE_OBJECT or CorElementType.ELEMENT_TYPE_STRING
-        or CorElementType.ELEMENT_TYPE_ARRAY or CorElementType.ELEMENT_TYPE_SZARRAY;
+        or CorElementType.ELEMENT_TYPE_ARRAY or CorElementType.ELEMENT_TYPE_SZARRAY
+        or CorElementType.Class or CorElementType.Object or CorElementType.String or CorElementType.Array or CorElementType.SzArray;
 
     /// <summary>A slot of this element type holds the value itself: a primitive or a struct.</summary>
     public static bool IsValueTypeLike(CorElementType type) =>

@@ -1,6 +1,7 @@
 using JetBrains.Annotations;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Backend.Values;
+using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.List;
 using Mono.Debugging.Client.HeapView;

@@ -9,6 +9,7 @@ using Mono.Debugging.Win32.CorAppDomainsInfo;
 using Mono.Debugging.Win32.HeapView;
 using Mono.Debugging.Win32.MetadataLite;
 using Mono.Debugging.Win32.TypeSystem;
+using Mono.Debugging.Win32.Values;
 using System.Linq;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;

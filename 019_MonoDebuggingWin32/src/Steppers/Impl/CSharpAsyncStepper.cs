@@ -197,7 +197,7 @@ namespace Mono.Debugging.Win32.Steppers.Impl
         // because that is where the runtime calls it.
         ICorDebugType field = ((CorReifiedType) ((KnownTypeBase<ICorValue>) mySession.TypeUniverse.KnownTypes
                                                      .ForDomain(topFrame.GetAppDomainId()).GetTaskType(null)).ReifiedType).CorType;
-        ICorDebugModule typeModule = CorMetadataUtil.GetCorTypeModule(field, mySession, StackFrameEx.GetCorAppDomain(frame));
+        ICorDebugModule typeModule = CorMetadataUtil.GetCorTypeModule(field, mySession, frame.GetCorAppDomain());
         var metadataType = MetadataUtil.GetTypeInfoForMetadataType(CorMetadataUtil.GetMetadataType(field, mySession));
         var method = metadataType?.GetMethods()
                                 .FirstOrDefault(candidate => candidate.Name == "NotifyDebuggerOfWaitCompletion");
@@ -252,7 +252,7 @@ namespace Mono.Debugging.Win32.Steppers.Impl
         // Without symbols for the resumed method no sequence point can be found, so the thread
         // stops here.
         if (moduleSymbols == null ||
-            CorSymbolUtil.GetSymbolMethod(moduleSymbols, function, symbolsSourceType) == null)
+            moduleSymbols.GetSymbolMethod(function, symbolsSourceType) == null)
           return false;
 
         IManagedSequencePoint sequencePoint =

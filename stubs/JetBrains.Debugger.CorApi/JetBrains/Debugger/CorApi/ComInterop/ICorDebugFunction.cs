@@ -8,5 +8,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetClass(out ICorDebugClass corClass);
     int GetILCode(out ICorDebugCode code);
     int GetCurrentVersionNumber(out uint version);
+    int CreateBreakpoint(out ICorDebugFunctionBreakpoint breakpoint);
   }
 }

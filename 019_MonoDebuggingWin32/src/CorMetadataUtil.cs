@@ -76,6 +76,14 @@ namespace Mono.Debugging.Win32
       return GetMetadataType(corClass, session, arguments.ToArray());
     }
 
+    /// <summary>The module that declares the type's class, where the runtime looks up the class's methods; throws when the API gives no class.</summary>
+    public static ICorDebugModule GetCorTypeModule([NotNull] ICorDebugType type, [NotNull] CorDebuggerSession session, [NotNull] ICorDebugAppDomain appDomain)
+    {
+      System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(type.GetClass(out var corClass));
+      System.Runtime.InteropServices.Marshal.ThrowExceptionForHR(corClass.GetModule(out var module));
+      return module;
+    }
+
     /// <summary>The class with the given type arguments as a metadata type; null when the session holds no metadata for its module.</summary>
     [CanBeNull]
     public static IMetadataType GetMetadataType([NotNull] this ICorDebugClass corClass, [NotNull] CorDebuggerSession session, params ICorDebugType[] typeArgs)

@@ -16,6 +16,7 @@ namespace Mono.Debugging.TypeSystem.KnownTypes
       Enumerable = new SystemLinqEnumerableType<TValue>(this);
       Assembly = new SystemReflectionAssemblyType<TValue>(this);
       Type = new SystemTypeType<TValue>(this);
+      myTaskType = new SystemThreadingTasksTaskType<TValue>(this);
     }
 
     public IKnownTypes<TValue> KnownTypes { get; }
@@ -25,5 +26,10 @@ namespace Mono.Debugging.TypeSystem.KnownTypes
     public SystemLinqEnumerableType<TValue> Enumerable { get; }
     public SystemReflectionAssemblyType<TValue> Assembly { get; }
     public SystemTypeType<TValue> Type { get; }
+
+    private readonly SystemThreadingTasksTaskType<TValue> myTaskType;
+
+    public SystemThreadingTasksTaskType<TValue> GetTaskType(IReifiedType<TValue> resultType) =>
+      resultType == null ? myTaskType : throw new System.NotSupportedException("Task`1 is not a known type");
   }
 }

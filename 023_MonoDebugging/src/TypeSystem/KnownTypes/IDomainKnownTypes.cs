@@ -18,5 +18,8 @@ namespace Mono.Debugging.TypeSystem.KnownTypes
     Predefined.SystemReflectionAssemblyType<TValue> Assembly { get; }
 
     Predefined.SystemTypeType<TValue> Type { get; }
+
+    /// <summary>The domain's Task type; a result type (for Task`1) is not supported and throws.</summary>
+    Predefined.SystemThreadingTasksTaskType<TValue> GetTaskType([JetBrains.Annotations.CanBeNull] IReifiedType<TValue> resultType);
   }
 }

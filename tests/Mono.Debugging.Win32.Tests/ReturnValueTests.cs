@@ -17,6 +17,7 @@ namespace Mono.Debugging.Win32.Tests
       public int GetClass(out ICorDebugClass corClass) { corClass = this; return 0; }
       public int GetILCode(out ICorDebugCode code) { code = null; return -1; }
       public int GetCurrentVersionNumber(out uint version) { version = 1; return 0; }
+      public int CreateBreakpoint(out ICorDebugFunctionBreakpoint breakpoint) => throw new System.NotSupportedException();
       public int GetStaticFieldValue(uint fieldDef, ICorDebugFrame frame, out ICorDebugValue value) { value = null; return -1; }
     }
 

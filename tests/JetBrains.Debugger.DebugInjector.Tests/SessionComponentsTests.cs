@@ -32,6 +32,9 @@ namespace JetBrains.Debugger.DebugInjector.Tests
         b.RegisterType<WorkerServices>().AsImplementedInterfaces();
         b.RegisterInstance(new DebuggerSessionOptions());
         b.RegisterInstance(new DebuggerWorkerOptions()).As<IDebuggerWorkerOptions>();
+        // What the host gets from the core's assembly.
+        b.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
+        b.RegisterType<HeuristicPathResolver>().AsSelf().InstancePerLifetimeScope();
       });
 
       Assert.Contains(session.Resolve<IEnumerable<IDebugIntervalsProvider>>(), p => p is EtwDebuggerStoppageIntervalsProvider);

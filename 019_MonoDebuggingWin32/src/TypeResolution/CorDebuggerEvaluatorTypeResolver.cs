@@ -7,7 +7,6 @@ using Mono.Debugging.Evaluation;
 using Mono.Debugging.Evaluation.TypeResolution;
 using Mono.Debugging.MetadataLite.Evaluation;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
-using Mono.Debugging.Soft;
 using Mono.Debugging.Tools;
 using Mono.Debugging.Win32.CallStacks;
 using Mono.Debugging.Win32.Metadata;

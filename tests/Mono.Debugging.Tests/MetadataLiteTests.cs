@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using Debugger.Common.ManagedSymbols;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Evaluation.TypeResolution;
+using Mono.Debugging.Tools;
 using System.Reflection;
 using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.Tools.Impl;
@@ -42,6 +47,33 @@ namespace Mono.Debugging.Tests
       Assert.Equal("System.Collections.Generic.IReadOnlyList`1", tools.GetReturnType(method).FullName);
       Assert.True(tools.TypeIsAvailable(typeof(MetadataTools).FullName, method));
       Assert.False(tools.TypeIsAvailable("No.Such.Type", method));
+    }
+
+    /// <summary>The engines' resolver, with the metadata tools only.</summary>
+    private class MetadataResolver(IRuntimeMetadataTools<IMetadataMethod> runtimeTools)
+      : EvaluatorTypeResolver(new MetadataTools(), runtimeTools, null, null)
+    {
+      protected override bool NeedUseExternalResolver(IStackFrame stackFrame) => false;
+    }
+
+    [Fact]
+    public void ATypeNameResolvesAsItIsOrInANamespaceTheFrameImportsOrItsCoreLibraryHas()
+    {
+      var type = typeof(DebuggerDisplayUtil);
+      var assembly = new MetadataLoader(Array.Empty<VirtualFileSystemPath>())
+        .TryLoadFrom(FileSystemPath.Parse(type.Assembly.Location).ToVirtualFileSystemPath());
+      var method = new MetadataTools().GetMethods(assembly.GetTypeInfoFromToken((uint) type.MetadataToken).ToClassType())[0];
+      var resolver = new MetadataResolver(ILCodeInterpreterTests.Answers.Create<IRuntimeMetadataTools<IMetadataMethod>>(name => name switch
+      {
+        nameof(IRuntimeMetadataTools<IMetadataMethod>.GetCurrentMetadataMethod) => method,
+        nameof(IRuntimeMetadataTools.GetAvailableImports) => new HashSet<IManagedImport> { new ManagedImport(null, "Mono.Debugging.Tools.Impl", null, default) },
+        _ => new HashSet<string> { "Mono.Debugging.Tools" }
+      }));
+
+      Assert.Equal(typeof(MetadataTools).FullName, resolver.ResolveTypeName(null, typeof(MetadataTools).FullName));
+      Assert.Equal(typeof(MetadataTools).FullName, resolver.ResolveTypeName(null, "MetadataTools"));
+      Assert.Equal(typeof(IMetadataTools<,>).FullName, resolver.ResolveTypeName(null, "IMetadataTools`2"));
+      Assert.Null(resolver.ResolveTypeName(null, "NoSuchType"));
     }
 
     [Fact]

@@ -16,6 +16,7 @@ using Mono.Debugging.Client.Events;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.Threading;
+using Mono.Debugging.Utils;
 
 namespace Mono.Debugging.Tests
 {

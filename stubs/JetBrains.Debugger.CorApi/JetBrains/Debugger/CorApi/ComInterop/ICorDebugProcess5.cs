@@ -19,5 +19,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
       if (hr < 0) throw new System.Runtime.InteropServices.COMException("GetTypeLayout", hr);
       return layout;
     }
+
+    /// <summary>The binding's interface query: this process as <typeparamref name="T"/>; throws when it does not implement it.</summary>
+    T QueryInterface<T>() where T : class => (T)this;
   }
 }

@@ -14,5 +14,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int CreateEval(out ICorDebugEval eval);
     int GetCurrentException(out ICorDebugValue exception);
     int GetObject(out ICorDebugValue threadObject);
+
+    /// <summary>The binding's interface query: this thread as <typeparamref name="T"/>, or null when it does not implement it.</summary>
+    T QueryInterfaceOrNull<T>() where T : class => this as T;
   }
 }

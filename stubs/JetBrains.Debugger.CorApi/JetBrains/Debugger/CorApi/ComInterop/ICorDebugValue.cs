@@ -6,5 +6,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int GetType(out CorElementType type);
     int GetSize(out uint size);
     int GetAddress(out ulong address);
+
+    /// <summary>The binding's interface query: this value as <typeparamref name="T"/>, or null when it does not implement it.</summary>
+    T QueryInterfaceOrNull<T>() where T : class => this as T;
   }
 }

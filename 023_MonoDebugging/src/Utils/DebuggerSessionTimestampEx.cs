@@ -1,7 +1,7 @@
 using System;
-using Mono.Debugging.Utils;
+using Mono.Debugging.Client;
 
-namespace Mono.Debugging.Client
+namespace Mono.Debugging.Utils
 {
   public static class DebuggerSessionTimestampEx
   {

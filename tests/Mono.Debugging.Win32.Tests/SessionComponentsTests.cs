@@ -13,6 +13,8 @@ using Mono.Debugging.Win32.TasksView.FramesProcessing;
 using Mono.Debugging.Async.Graph.Fillers.Frames.Processors;
 using Mono.Debugging.Win32.Frames;
 using Mono.Debugging.Win32.Threads;
+using Mono.Debugging.Win32.TasksView;
+using JetBrains.Debugger.CorApi.ComInterop;
 
 namespace Mono.Debugging.Win32.Tests
 {
@@ -131,6 +133,87 @@ namespace Mono.Debugging.Win32.Tests
       options.DeOptimizeMethodsOnStepInAndMethodsWithBreakpoints = true;
       // Asked for, but the domain's runtime (its core library) is not known: not supported.
       Assert.False(deOptimizer.IsDeOptimizationIsEnabled(1));
+    }
+
+    /// <summary>A debuggee thread by its id, waiting on the given objects.</summary>
+    private sealed class Thread(uint id, params ICorDebugValue[] waitsOn) : ICorDebugThread, ICorDebugThread4
+    {
+      public int GetID(out uint threadId) { threadId = id; return 0; }
+      public CorDebugBlockingObject[] GetBlockingObjects() => waitsOn.Select(o => new CorDebugBlockingObject { pBlockingObject = o }).ToArray();
+      public int GetBlockingObjects(out ICorDebugBlockingObjectEnum blockingObjects) => throw new System.NotSupportedException();
+      public int GetCurrentCustomDebuggerNotification(out ICorDebugValue notification) => throw new System.NotSupportedException();
+      public int EnumerateChains(out ICorDebugChainEnum chains) => throw new System.NotSupportedException();
+      public int GetDebugState(out CorDebugThreadState state) => throw new System.NotSupportedException();
+      public int GetUserState(out CorDebugUserState state) => throw new System.NotSupportedException();
+      public int CreateStepper(out ICorDebugStepper stepper) => throw new System.NotSupportedException();
+      public int GetActiveFrame(out ICorDebugFrame frame) => throw new System.NotSupportedException();
+      public int SetDebugState(CorDebugThreadState state) => throw new System.NotSupportedException();
+      public int GetProcess(out ICorDebugProcess process) => throw new System.NotSupportedException();
+      public int CreateEval(out ICorDebugEval eval) => throw new System.NotSupportedException();
+      public int GetCurrentException(out ICorDebugValue exception) => throw new System.NotSupportedException();
+      public int GetObject(out ICorDebugValue threadObject) => throw new System.NotSupportedException();
+    }
+
+    /// <summary>An object on the heap whose monitor the given thread owns, or no one (the API's S_FALSE).</summary>
+    private sealed class LockedObject(ICorDebugThread owner) : ICorDebugValue, ICorDebugHeapValue3
+    {
+      public int GetThreadOwningMonitorLock(out ICorDebugThread thread, out uint acquisitionCount)
+      {
+        (thread, acquisitionCount) = (owner, owner == null ? 0u : 1u);
+        return owner == null ? 1 : 0;
+      }
+
+      public int GetType(out CorElementType type) => throw new System.NotSupportedException();
+      public int GetSize(out uint size) => throw new System.NotSupportedException();
+      public int GetAddress(out ulong address) => throw new System.NotSupportedException();
+    }
+
+    /// <summary>The debuggee process: here only its threads.</summary>
+    private sealed class Process(params ICorDebugThread[] threads) : ICorDebugProcess, ICorDebugThreadEnum
+    {
+      private int myNext;
+      public int EnumerateThreads(out ICorDebugThreadEnum threadEnum) { myNext = 0; threadEnum = this; return 0; }
+      public int Next(uint count, ICorDebugThread[] values, out uint fetched)
+      {
+        fetched = (uint) System.Math.Min(count, threads.Length - myNext);
+        System.Array.Copy(threads, myNext, values, 0, fetched);
+        myNext += (int) fetched;
+        return 0;
+      }
+
+      public int HasQueuedCallbacks(ICorDebugThread thread, out int queued) => throw new System.NotSupportedException();
+      public int ReadMemory(ulong address, uint size, byte[] buffer, out System.IntPtr read) => throw new System.NotSupportedException();
+      public int ReadMemory(ulong address, uint size, System.IntPtr buffer, out System.IntPtr read) => throw new System.NotSupportedException();
+      public int WriteMemory(ulong address, uint size, byte[] buffer, out System.IntPtr written) => throw new System.NotSupportedException();
+      public int Stop(uint timeout) => throw new System.NotSupportedException();
+      public int Continue(int isOutOfBand) => throw new System.NotSupportedException();
+      public int IsRunning(out int running) => throw new System.NotSupportedException();
+      public int SetAllThreadsDebugState(CorDebugThreadState state, ICorDebugThread exceptThisThread) => throw new System.NotSupportedException();
+      public int EnableLogMessages(int onOff) => throw new System.NotSupportedException();
+    }
+
+    [Fact]
+    public void AThreadIsBlockedByTheThreadsOwningTheMonitorsItWaitsOn()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
+      var corSession = session.Resolve<CorDebuggerSession>();
+      var owner = new Thread(2);
+      var waiter = new Thread(1, new LockedObject(owner), new LockedObject(owner));
+      var process = new Process(waiter, owner, new Thread(3, new LockedObject(null)), new Thread(4));
+      typeof(CorDebuggerSession).GetProperty(nameof(CorDebuggerSession.CorProcess)).SetValue(corSession, process);
+      var finder = session.Resolve<CorDeadLockFinder>();
+
+      Assert.Equal(new long[] { 2 }, finder.GetBlockedBy(1));
+      // Blocked on an object no one owns, or on nothing: blocked by no one.
+      Assert.Empty(finder.GetBlockedBy(3));
+      Assert.Empty(finder.GetBlockedBy(4));
+      // The tasks view calls a thread with a blocker dead-locked.
+      var threads = session.Resolve<CorThreadsManager>();
+      var processor = new CorTaskNodeProcessor(null, null, new Mono.Debugging.Client.TasksView.FramesFilterer(), threads, finder, corSession);
+      var isDeadLocked = typeof(CorTaskNodeProcessor).GetMethod("IsDeadLocked", BindingFlags.NonPublic | BindingFlags.Instance);
+      Assert.Equal(true, isDeadLocked.Invoke(processor, new object[] { threads.GetThreadById(1) }));
+      Assert.Equal(false, isDeadLocked.Invoke(processor, new object[] { threads.GetThreadById(3) }));
     }
 
     [Fact]

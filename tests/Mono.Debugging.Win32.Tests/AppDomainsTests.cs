@@ -14,6 +14,10 @@ using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
+using Mono.Debugging.Win32.TasksView;
+using Mono.Debugging.Win32.TypeSystem;
+using Mono.Debugging.Win32.Values.ValueRoles;
+using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task;
 
 namespace Mono.Debugging.Win32.Tests
 {
@@ -66,14 +70,16 @@ namespace Mono.Debugging.Win32.Tests
       public void SymbolsAddedForModule(IModuleInfo moduleInfo, FileSystemPath pathToSymbols) { }
     }
 
-    [Fact]
-    public void ModulesAreKeptPerDomainAndFoundByTheirVersionId()
+    private static IContainer BuildContainer()
     {
       var builder = new ContainerBuilder();
       builder.RegisterModule(new JetLifetimeModule());
       builder.RegisterModule(JetLoggingModule.Instance);
-      using var container = builder.Build();
-      using var session = container.BeginLifetimeScope(b =>
+      return builder.Build();
+    }
+
+    private static ILifetimeScope BeginSession(IContainer container) =>
+      container.BeginLifetimeScope(b =>
       {
         b.RegisterModule(new SessionComponentsModule(GenericCoreClrDebuggerType.Instance, new HashSet<System.Reflection.Assembly> { typeof(CorDebuggerSession).Assembly }));
         b.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
@@ -82,6 +88,12 @@ namespace Mono.Debugging.Win32.Tests
         b.RegisterType<ModulesExternalSymbolsProvider>().As<IModulesExternalSymbolsProvider>().InstancePerLifetimeScope();
         b.RegisterInstance(new DebuggerSessionOptions());
       });
+
+    [Fact]
+    public void ModulesAreKeptPerDomainAndFoundByTheirVersionId()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container);
       var manager = session.Resolve<CorDebuggerSession>().AppDomainsManager;
       var first = new Domain(1, "first");
       var second = new Domain(2, "second");
@@ -103,6 +115,44 @@ namespace Mono.Debugging.Win32.Tests
       Assert.Same(own, manager.TryGetModuleInfo(own.Module));
       Assert.True(manager.RemoveAppDomianInfo(first));
       Assert.Null(manager.TryGetModuleInfo(own.Module));
+    }
+
+    /// <summary>A class of a module, as the runtime type of a value.</summary>
+    private sealed class Class(ICorDebugModule module) : ICorDebugType, ICorDebugClass
+    {
+      public int GetType(out CorElementType type) { type = CorElementType.CLASS; return 0; }
+      public int GetClass(out ICorDebugClass corClass) { corClass = this; return 0; }
+      public int GetModule(out ICorDebugModule classModule) { classModule = module; return 0; }
+      public int GetToken(out uint token) => throw new NotSupportedException();
+      public int GetFirstTypeParameter(out ICorDebugType type) => throw new NotSupportedException();
+      public int EnumerateTypeParameters(out ICorDebugTypeEnum types) => throw new NotSupportedException();
+      public int GetRank(out uint rank) => throw new NotSupportedException();
+      public int GetBase(out ICorDebugType type) => throw new NotSupportedException();
+      public int GetStaticFieldValue(uint fieldDef, ICorDebugFrame frame, out ICorDebugValue value) => throw new NotSupportedException();
+    }
+
+    [Fact]
+    public void ATaskOfADomainWithoutIdIsTakenToBeInTheOnlyDomainWithAnId()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container);
+      var corSession = session.Resolve<CorDebuggerSession>();
+      var manager = corSession.AppDomainsManager;
+      var taskIds = new CorTaskIdManager(corSession, null, manager, null, null);
+      var getAppDomainId = typeof(CorTaskIdManager).GetMethod("GetAppDomainId", BindingFlags.NonPublic | BindingFlags.Instance);
+      ulong DomainIdOfTaskIn(Domain domain) => (ulong) getAppDomainId.Invoke(taskIds, new object[]
+      {
+        new TaskDecorator<ICorValue>(new CorObjectValueRole(null, new CorReifiedType(null, new Class(new Module("task.dll", new Assembly(domain))), null, null, null, null), null, null, null), null)
+      });
+      var withoutId = new Domain(0, "without id");
+      manager.GetOrCreateAppDomainInfo(withoutId);
+      manager.GetOrCreateAppDomainInfo(new Domain(1, "first"));
+
+      Assert.Equal(3ul, DomainIdOfTaskIn(new Domain(3, "own")));
+      Assert.Equal(1ul, DomainIdOfTaskIn(withoutId));
+      // With two domains to choose from, none is guessed.
+      manager.GetOrCreateAppDomainInfo(new Domain(2, "second"));
+      Assert.Equal(0ul, DomainIdOfTaskIn(withoutId));
     }
   }
 }

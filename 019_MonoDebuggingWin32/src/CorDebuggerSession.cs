@@ -106,6 +106,10 @@ namespace Mono.Debugging.Win32
     [Injected]
     public IModulesExternalSymbolsProvider ModulesExternalSymbolsProvider { get; set; }
 
+    /// <summary>The flow analysis of the paused frames, where the host gives one: which methods virtual calls reached.</summary>
+    [Injected]
+    public Mono.Debugging.Backend.DFA.IDFAManager IDFAManager { get; set; }
+
     /// <summary>The application domains the runtime reported, with their assemblies and modules.</summary>
     public new CorAppDomainsManager AppDomainsManager => (CorAppDomainsManager) base.AppDomainsManager;
 

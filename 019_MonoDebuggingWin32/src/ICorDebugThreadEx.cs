@@ -43,6 +43,13 @@ namespace Mono.Debugging.Win32
       return process;
     }
 
+    /// <summary>The application domain the thread runs in now; throws when the API cannot give it.</summary>
+    public static ICorDebugAppDomain GetAppDomain([NotNull] this ICorDebugThread thread)
+    {
+      thread.GetAppDomain(out var appDomain).AssertSucceeded("thread.GetAppDomain()");
+      return appDomain;
+    }
+
     /// <summary>The custom debugger notification object the thread raised; null when there is none.</summary>
     public static ICorDebugValue GetCurrentCustomDebuggerNotification([NotNull] this ICorDebugThread thread) =>
       thread.QI<ICorDebugThread4>() is { } thread4 && thread4.GetCurrentCustomDebuggerNotification(out var value) >= 0 ? value : null;

@@ -21,6 +21,9 @@ namespace JetBrains.Metadata.IL
     /// <summary>The decoded operand; for a branch, the offset of its target instruction.</summary>
     public object Operand { get; }
 
+    /// <summary>The called method, where the operand was resolved to one; null otherwise.</summary>
+    public JetBrains.Metadata.Reader.API.MethodSpecification TryGetMethodSpecificationOperand() => Operand as JetBrains.Metadata.Reader.API.MethodSpecification;
+
     /// <summary>The index in the body's instructions of the instruction this branch jumps to.</summary>
     public int GetBranchTargetInstructionIndex(Instruction[] instructions)
     {

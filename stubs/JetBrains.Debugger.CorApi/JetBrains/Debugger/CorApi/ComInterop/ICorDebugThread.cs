@@ -14,5 +14,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int CreateEval(out ICorDebugEval eval);
     int GetCurrentException(out ICorDebugValue exception);
     int GetObject(out ICorDebugValue threadObject);
+    int GetAppDomain(out ICorDebugAppDomain appDomain);
   }
 }

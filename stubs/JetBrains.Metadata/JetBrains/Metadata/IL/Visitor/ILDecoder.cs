@@ -7,8 +7,8 @@ namespace JetBrains.Metadata.IL.Visitor
   public static class ILDecoder
   {
     /// <summary>
-    /// Decodes the IL bytes; branch operands become their absolute target offsets, tokens stay as
-    /// integers for the caller to resolve.
+    /// Decodes the IL bytes; branch operands become their absolute target offsets, tokens become
+    /// metadata tokens for the caller to resolve.
     /// </summary>
     public static Instruction[] Decode(byte[] il)
     {
@@ -32,7 +32,8 @@ namespace JetBrains.Metadata.IL.Visitor
             break;
           case 4:
             int word = BitConverter.ToInt32(il, position);
-            operand = value == OpcodeValue.Ldc_R4 ? BitConverter.ToSingle(il, position) : IsLongBranch(value) ? position + 4 + word : word;
+            operand = value == OpcodeValue.Ldc_R4 ? BitConverter.ToSingle(il, position) : IsLongBranch(value) ? position + 4 + word
+              : value == OpcodeValue.Ldc_I4 ? word : new JetBrains.Metadata.Access.MetadataToken((uint) word);
             break;
           case 8:
             operand = value == OpcodeValue.Ldc_R8 ? BitConverter.ToDouble(il, position) : BitConverter.ToInt64(il, position);

@@ -9,5 +9,8 @@ namespace JetBrains.Metadata.Reader.API
 
     /// <summary>A method definition with its declaring type; null for any other token.</summary>
     MethodSpecification GetMethodFromToken(MetadataToken token);
+
+    /// <summary>The method a call names by definition, reference or instantiation token, its signature read in the given context; null when it is not in this assembly.</summary>
+    MethodSpecification GetMethodFromToken(MetadataToken token, TypeDecodeContext decodeContext);
   }
 }

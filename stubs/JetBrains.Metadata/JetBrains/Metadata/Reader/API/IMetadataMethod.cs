@@ -12,6 +12,7 @@ namespace JetBrains.Metadata.Reader.API
 #if NETCOREAPP
     bool IsStatic => (Attributes & System.Reflection.MethodAttributes.Static) != 0;
     bool IsVirtual => (Attributes & System.Reflection.MethodAttributes.Virtual) != 0;
+    bool IsAbstract => (Attributes & System.Reflection.MethodAttributes.Abstract) != 0;
     bool IsClassConstructor() => IsStatic && Name == ".cctor";
     /// <summary>Where the body starts in the image; 0 for a method without one.</summary>
     uint CodeRva => 0;

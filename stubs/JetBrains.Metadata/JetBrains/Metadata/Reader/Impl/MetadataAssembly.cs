@@ -88,6 +88,43 @@ namespace JetBrains.Metadata.Reader.Impl
       return method == null ? null : new API.MethodSpecification(method, (IMetadataClassType) owner.ToClassType());
     }
 
+    /// <summary>
+    /// A definition as above; an instantiation as the method it instantiates; a reference to a method of a type this
+    /// assembly defines as the definition with the same name and signature. A reference into another assembly gives null:
+    /// this stand-in reads each assembly alone, and compares signatures as written, so it needs nothing of the context.
+    /// </summary>
+    public API.MethodSpecification GetMethodFromToken(MetadataToken token, API.TypeDecodeContext decodeContext)
+    {
+      var reader = MetadataAccess.Reader;
+      var row = (int) (token.Value & 0x00FFFFFF);
+      if (token.IsNil || token.Table is not (0x2B or 0x0A))
+        return GetMethodFromToken(token);
+      if (token.Table == 0x2B)
+        return GetMethodFromToken((uint) MetadataTokens.GetToken(reader.GetMethodSpecification(MetadataTokens.MethodSpecificationHandle(row)).Method), decodeContext);
+      var reference = reader.GetMemberReference(MetadataTokens.MemberReferenceHandle(row));
+      var parent = reference.Parent;
+      if (parent.Kind == HandleKind.TypeSpecification)
+      {
+        // A generic instance: GENERICINST, CLASS or VALUETYPE, then the generic type itself.
+        var blob = reader.GetBlobReader(reader.GetTypeSpecification((TypeSpecificationHandle) parent).Signature);
+        if (blob.ReadSignatureTypeCode() != SignatureTypeCode.GenericTypeInstance)
+          return null;
+        blob.ReadSignatureTypeCode();
+        parent = blob.ReadTypeHandle();
+      }
+      if (parent.Kind != HandleKind.TypeDefinition)
+        return null;
+      var name = reader.GetString(reference.Name);
+      var signature = reader.GetBlobBytes(reference.Signature);
+      foreach (var handle in reader.GetTypeDefinition((TypeDefinitionHandle) parent).GetMethods())
+      {
+        var definition = reader.GetMethodDefinition(handle);
+        if (reader.StringComparer.Equals(definition.Name, name) && reader.GetBlobBytes(definition.Signature).SequenceEqual(signature))
+          return GetMethodFromToken((uint) MetadataTokens.GetToken(handle));
+      }
+      return null;
+    }
+
     /// <summary>The definition of the type of this name in this assembly; null when it defines none.</summary>
     public IMetadataTypeInfo TryGetTypeInfo(string fullName)
     {

@@ -33,7 +33,14 @@ namespace Mono.Debugging.Win32.Tests
       public int GetToken(out uint token) { token = 1; return 0; }
       public int GetAssembly(out ICorDebugAssembly assembly) { assembly = Assembly; return 0; }
       public int GetMetaDataInterface(ref Guid riid, out object metadata) { metadata = null; return unchecked((int) 0x80004002); }
-      public int GetFunctionFromToken(uint methodDef, out ICorDebugFunction function) { function = null; return -1; }
+      /// <summary>The module's functions, each made on the first ask; they turn their optimizations off into <see cref="DeOptimized"/>.</summary>
+      public List<uint> DeOptimized { get; } = new();
+
+      public int GetFunctionFromToken(uint methodDef, out ICorDebugFunction function)
+      {
+        function = Function(methodDef, Array.Empty<byte>(), DeOptimized);
+        return 0;
+      }
       public int GetClassFromToken(uint typeDef, out ICorDebugClass corClass) { corClass = null; return -1; }
       public int GetBaseAddress(out ulong address) { address = 0; return -1; }
     }
@@ -66,14 +73,30 @@ namespace Mono.Debugging.Win32.Tests
       public void SymbolsAddedForModule(IModuleInfo moduleInfo, FileSystemPath pathToSymbols) { }
     }
 
-    [Fact]
-    public void ModulesAreKeptPerDomainAndFoundByTheirVersionId()
+    /// <summary>A function whose IL is <paramref name="il"/> and whose optimizations, once turned off, are listed in <paramref name="deOptimized"/>.</summary>
+    private static ICorDebugFunction Function(uint token, byte[] il, List<uint> deOptimized)
     {
-      var builder = new ContainerBuilder();
-      builder.RegisterModule(new JetLifetimeModule());
-      builder.RegisterModule(JetLoggingModule.Instance);
-      using var container = builder.Build();
-      using var session = container.BeginLifetimeScope(b =>
+      var code = CorCallTests.Fake.Of<ICorDebugCode>((name, args) =>
+      {
+        if (name == nameof(ICorDebugCode.GetSize)) args[0] = (uint) il.Length;
+        if (name == nameof(ICorDebugCode.GetCode)) { il.CopyTo((byte[]) args[3], 0); args[4] = (uint) il.Length; }
+        return 0;
+      });
+      return CorCallTests.Fake.Of<IDeOptimizableFunction>((name, args) =>
+      {
+        if (name == nameof(ICorDebugFunction.GetILCode)) args[0] = code;
+        if (name == nameof(ICorDebugFunction5.AreOptimizationsDisabled)) args[0] = deOptimized.Contains(token);
+        if (name == nameof(ICorDebugFunction5.DisableOptimizations)) deOptimized.Add(token);
+        return 0;
+      });
+    }
+
+    public interface IDeOptimizableFunction : ICorDebugFunction, ICorDebugFunction5
+    {
+    }
+
+    private static ILifetimeScope BeginSession(IContainer container) =>
+      container.BeginLifetimeScope(b =>
       {
         b.RegisterModule(new SessionComponentsModule(GenericCoreClrDebuggerType.Instance, new HashSet<System.Reflection.Assembly> { typeof(CorDebuggerSession).Assembly }));
         b.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
@@ -82,6 +105,20 @@ namespace Mono.Debugging.Win32.Tests
         b.RegisterType<ModulesExternalSymbolsProvider>().As<IModulesExternalSymbolsProvider>().InstancePerLifetimeScope();
         b.RegisterInstance(new DebuggerSessionOptions());
       });
+
+    private static IContainer BuildContainer()
+    {
+      var builder = new ContainerBuilder();
+      builder.RegisterModule(new JetLifetimeModule());
+      builder.RegisterModule(JetLoggingModule.Instance);
+      return builder.Build();
+    }
+
+    [Fact]
+    public void ModulesAreKeptPerDomainAndFoundByTheirVersionId()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container);
       var manager = session.Resolve<CorDebuggerSession>().AppDomainsManager;
       var first = new Domain(1, "first");
       var second = new Domain(2, "second");
@@ -103,6 +140,57 @@ namespace Mono.Debugging.Win32.Tests
       Assert.Same(own, manager.TryGetModuleInfo(own.Module));
       Assert.True(manager.RemoveAppDomianInfo(first));
       Assert.Null(manager.TryGetModuleInfo(own.Module));
+    }
+    private static uint Token(Type type, string name, params Type[] parameters) => (uint) (name == ".ctor"
+      ? type.GetConstructor(parameters).MetadataToken
+      : type.GetMethod(name, parameters).MetadataToken);
+
+    /// <summary>
+    /// Steps into from IL offset 5 of a core library method whose statement calls string.Concat (at 0, already run),
+    /// string.Trim (at 6), new StringBuilder (at 11) and string.Concat again (at 16); the core library is optimized code.
+    /// </summary>
+    private static List<uint> StepInto(bool deOptimizationOn)
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container);
+      var options = session.Resolve<DebuggerSessionOptions>();
+      options.EnableExternalSourceDebug = options.DeOptimizeMethodsOnStepInAndMethodsWithBreakpoints = deOptimizationOn;
+      var corSession = session.Resolve<CorDebuggerSession>();
+      var domain = new Domain(1, "domain");
+      var coreLibrary = new Module(typeof(object).Assembly.Location, new Assembly(domain));
+      corSession.AppDomainsManager.GetOrCreateModuleInfo(coreLibrary);
+      var concat = Token(typeof(string), nameof(string.Concat), typeof(string), typeof(string));
+      var il = new List<byte>();
+      foreach (var (opcode, token) in new[] { (0x28, concat), (0x02, 0u), (0x28, Token(typeof(string), nameof(string.Trim))),
+                 (0x73, Token(typeof(System.Text.StringBuilder), ".ctor")), (0x28, concat) })
+      {
+        il.Add((byte) opcode);
+        if (opcode != 0x02) il.AddRange(BitConverter.GetBytes(token));
+      }
+      // The thread runs in the domain.
+      var corThread = CorCallTests.Fake.Of<ICorDebugThread>((_, args) =>
+      {
+        args[0] = domain;
+        return 0;
+      });
+      var thread = CorCallTests.Fake.Of<Threads.ICorThread>((name, _) => name == "get_ThreadId" ? 1u : corThread);
+      var context = new Steppers.Impl.CorStepContext(corSession, thread, null, null, null, Function(concat, il.ToArray(), coreLibrary.DeOptimized),
+        coreLibrary, null, concat, 5, new COR_DEBUG_STEP_RANGE { startOffset = 0, endOffset = (uint) il.Count });
+
+      session.Resolve<Steppers.Impl.DeOptimizeCallingMethodStepListener>().BeforeStepInto(context);
+      return coreLibrary.DeOptimized;
+    }
+
+    [Fact]
+    public void AStepIntoDeOptimizesTheFirstTwoCallsFromTheCurrentOffset()
+    {
+      Assert.Equal(new[] { Token(typeof(string), nameof(string.Trim)), Token(typeof(System.Text.StringBuilder), ".ctor") }, StepInto(true));
+    }
+
+    [Fact]
+    public void AStepIntoDeOptimizesNothingWhenTheOptionsAreOff()
+    {
+      Assert.Empty(StepInto(false));
     }
   }
 }

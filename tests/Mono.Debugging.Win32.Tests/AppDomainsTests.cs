@@ -141,14 +141,12 @@ namespace Mono.Debugging.Win32.Tests
       Assert.True(manager.RemoveAppDomianInfo(first));
       Assert.Null(manager.TryGetModuleInfo(own.Module));
     }
-    private static uint Token(Type type, string name, params Type[] parameters) => (uint) (name == ".ctor"
-      ? type.GetConstructor(parameters).MetadataToken
-      : type.GetMethod(name, parameters).MetadataToken);
+    /// <summary>The statement a step into starts from: calls into the core library, named through its reference facade.</summary>
+    private static string Statement(string text) => string.Concat(text, text).Trim().ToUpperInvariant().ToLowerInvariant();
 
-    /// <summary>
-    /// Steps into from IL offset 5 of a core library method whose statement calls string.Concat (at 0, already run),
-    /// string.Trim (at 6), new StringBuilder (at 11) and string.Concat again (at 16); the core library is optimized code.
-    /// </summary>
+    private static uint Token(string name) => (uint) typeof(string).GetMethod(name, Type.EmptyTypes).MetadataToken;
+
+    /// <summary>Steps into <see cref="Statement"/> from just after its first call; gives the core library's functions de-optimized.</summary>
     private static List<uint> StepInto(bool deOptimizationOn)
     {
       using var container = BuildContainer();
@@ -158,15 +156,11 @@ namespace Mono.Debugging.Win32.Tests
       var corSession = session.Resolve<CorDebuggerSession>();
       var domain = new Domain(1, "domain");
       var coreLibrary = new Module(typeof(object).Assembly.Location, new Assembly(domain));
-      corSession.AppDomainsManager.GetOrCreateModuleInfo(coreLibrary);
-      var concat = Token(typeof(string), nameof(string.Concat), typeof(string), typeof(string));
-      var il = new List<byte>();
-      foreach (var (opcode, token) in new[] { (0x28, concat), (0x02, 0u), (0x28, Token(typeof(string), nameof(string.Trim))),
-                 (0x73, Token(typeof(System.Text.StringBuilder), ".ctor")), (0x28, concat) })
-      {
-        il.Add((byte) opcode);
-        if (opcode != 0x02) il.AddRange(BitConverter.GetBytes(token));
-      }
+      var own = new Module(typeof(AppDomainsTests).Assembly.Location, new Assembly(domain));
+      foreach (var module in new[] { coreLibrary, own, new Module(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(coreLibrary.Path), "System.Runtime.dll"), new Assembly(domain)) })
+        corSession.AppDomainsManager.GetOrCreateModuleInfo(module);
+      var statement = typeof(AppDomainsTests).GetMethod(nameof(Statement), BindingFlags.NonPublic | BindingFlags.Static);
+      var il = statement.GetMethodBody().GetILAsByteArray();
       // The thread runs in the domain.
       var corThread = CorCallTests.Fake.Of<ICorDebugThread>((_, args) =>
       {
@@ -174,8 +168,8 @@ namespace Mono.Debugging.Win32.Tests
         return 0;
       });
       var thread = CorCallTests.Fake.Of<Threads.ICorThread>((name, _) => name == "get_ThreadId" ? 1u : corThread);
-      var context = new Steppers.Impl.CorStepContext(corSession, thread, null, null, null, Function(concat, il.ToArray(), coreLibrary.DeOptimized),
-        coreLibrary, null, concat, 5, new COR_DEBUG_STEP_RANGE { startOffset = 0, endOffset = (uint) il.Count });
+      var context = new Steppers.Impl.CorStepContext(corSession, thread, null, null, null, Function((uint) statement.MetadataToken, il, own.DeOptimized),
+        own, null, (uint) statement.MetadataToken, (uint) Array.IndexOf(il, (byte) 0x28) + 5, new COR_DEBUG_STEP_RANGE { startOffset = 0, endOffset = (uint) il.Length });
 
       session.Resolve<Steppers.Impl.DeOptimizeCallingMethodStepListener>().BeforeStepInto(context);
       return coreLibrary.DeOptimized;
@@ -184,7 +178,7 @@ namespace Mono.Debugging.Win32.Tests
     [Fact]
     public void AStepIntoDeOptimizesTheFirstTwoCallsFromTheCurrentOffset()
     {
-      Assert.Equal(new[] { Token(typeof(string), nameof(string.Trim)), Token(typeof(System.Text.StringBuilder), ".ctor") }, StepInto(true));
+      Assert.Equal(new[] { Token(nameof(string.Trim)), Token(nameof(string.ToUpperInvariant)) }, StepInto(true));
     }
 
     [Fact]

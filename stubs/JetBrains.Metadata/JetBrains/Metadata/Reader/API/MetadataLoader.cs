@@ -59,10 +59,17 @@ namespace JetBrains.Metadata.Reader.API
     public IMetadataAssembly LoadAssemblyModule(IAssemblyLocation location, JetBrains.Metadata.Access.IMetadataAccess metadataAccess,
       JetBrains.Metadata.Access.MetadataToken moduleToken, Func<AssemblyNameInfo, bool> resolveReference)
     {
-      var assembly = new MetadataAssembly(metadataAccess, location);
+      var assembly = new MetadataAssembly(metadataAccess, location) { Loader = this };
       lock (myLoaded)
         myLoaded.Add(assembly);
       return assembly;
+    }
+
+    /// <summary>The read assembly of this simple name; null when none is.</summary>
+    internal MetadataAssembly FindLoaded(string name)
+    {
+      lock (myLoaded)
+        return myLoaded.Find(assembly => assembly.MetadataAccess.Reader.IsAssembly && assembly.AssemblyName.Name == name);
     }
 
     /// <summary>The definition of a primitive type (System.Int32 for I4, ...) in the loaded assembly that defines it: the core library.</summary>

@@ -88,10 +88,13 @@ namespace JetBrains.Metadata.Reader.Impl
       return method == null ? null : new API.MethodSpecification(method, (IMetadataClassType) owner.ToClassType());
     }
 
+    /// <summary>The loader that read this assembly, among whose assemblies references are found; none for one read alone.</summary>
+    internal MetadataLoader Loader { get; init; }
+
     /// <summary>
-    /// A definition as above; an instantiation as the method it instantiates; a reference to a method of a type this
-    /// assembly defines as the definition with the same name and signature. A reference into another assembly gives null:
-    /// this stand-in reads each assembly alone, and compares signatures as written, so it needs nothing of the context.
+    /// A definition as above; an instantiation as the method it instantiates; a reference as the definition of the same
+    /// name and signature in this assembly or in one the loader has read (following type forwarders); null when that
+    /// assembly is not read. This stand-in compares signatures by their types' names, so it needs nothing of the context.
     /// </summary>
     public API.MethodSpecification GetMethodFromToken(MetadataToken token, API.TypeDecodeContext decodeContext)
     {
@@ -112,17 +115,57 @@ namespace JetBrains.Metadata.Reader.Impl
         blob.ReadSignatureTypeCode();
         parent = blob.ReadTypeHandle();
       }
-      if (parent.Kind != HandleKind.TypeDefinition)
-        return null;
-      var name = reader.GetString(reference.Name);
-      var signature = reader.GetBlobBytes(reference.Signature);
-      foreach (var handle in reader.GetTypeDefinition((TypeDefinitionHandle) parent).GetMethods())
+      var (owner, type) = parent.Kind switch
       {
-        var definition = reader.GetMethodDefinition(handle);
-        if (reader.StringComparer.Equals(definition.Name, name) && reader.GetBlobBytes(definition.Signature).SequenceEqual(signature))
-          return GetMethodFromToken((uint) MetadataTokens.GetToken(handle));
+        HandleKind.TypeDefinition => (this, (TypeDefinitionHandle) parent),
+        HandleKind.TypeReference => ResolveReference((TypeReferenceHandle) parent),
+        _ => default
+      };
+      if (owner == null)
+        return null;
+      var signature = Signature(reference.DecodeMethodSignature(new SignatureTypes(this), null));
+      var ownerReader = owner.MetadataAccess.Reader;
+      foreach (var handle in ownerReader.GetTypeDefinition(type).GetMethods())
+      {
+        var definition = ownerReader.GetMethodDefinition(handle);
+        if (ownerReader.StringComparer.Equals(definition.Name, reader.GetString(reference.Name)) &&
+            Signature(definition.DecodeSignature(new SignatureTypes(owner), null)) == signature)
+          return owner.GetMethodFromToken((uint) MetadataTokens.GetToken(handle));
       }
       return null;
+    }
+
+    /// <summary>A signature as text: its generic arity, return and parameter types by name.</summary>
+    private static string Signature(MethodSignature<IMetadataType> signature) =>
+      signature.GenericParameterCount + " " + signature.ReturnType?.FullName + "(" + string.Join(",", signature.ParameterTypes.Select(t => t?.FullName)) + ")";
+
+    /// <summary>The definition a type reference names, in the assembly it names among the loader's.</summary>
+    private (MetadataAssembly, TypeDefinitionHandle) ResolveReference(TypeReferenceHandle handle)
+    {
+      var reader = MetadataAccess.Reader;
+      var scope = reader.GetTypeReference(handle).ResolutionScope;
+      while (scope.Kind == HandleKind.TypeReference)
+        scope = reader.GetTypeReference((TypeReferenceHandle) scope).ResolutionScope;
+      if (scope.Kind != HandleKind.AssemblyReference)
+        return default;
+      return Loader?.FindLoaded(reader.GetString(reader.GetAssemblyReference((AssemblyReferenceHandle) scope).Name))?.FindType(FullName(reader, handle)) ?? default;
+    }
+
+    /// <summary>The definition of the type of this name, here or where this assembly forwards it.</summary>
+    private (MetadataAssembly, TypeDefinitionHandle) FindType(string fullName)
+    {
+      var reader = MetadataAccess.Reader;
+      foreach (var handle in reader.TypeDefinitions)
+        if (FullName(reader, handle) == fullName)
+          return (this, handle);
+      foreach (var exported in reader.ExportedTypes.Select(reader.GetExportedType))
+      {
+        var ns = reader.GetString(exported.Namespace);
+        if (exported.IsForwarder && exported.Implementation.Kind == HandleKind.AssemblyReference &&
+            (ns.Length == 0 ? "" : ns + ".") + reader.GetString(exported.Name) == fullName)
+          return Loader?.FindLoaded(reader.GetString(reader.GetAssemblyReference((AssemblyReferenceHandle) exported.Implementation).Name))?.FindType(fullName) ?? default;
+      }
+      return default;
     }
 
     /// <summary>The definition of the type of this name in this assembly; null when it defines none.</summary>

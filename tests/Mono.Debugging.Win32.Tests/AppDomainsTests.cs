@@ -37,7 +37,14 @@ namespace Mono.Debugging.Win32.Tests
       public int GetToken(out uint token) { token = 1; return 0; }
       public int GetAssembly(out ICorDebugAssembly assembly) { assembly = Assembly; return 0; }
       public int GetMetaDataInterface(ref Guid riid, out object metadata) { metadata = null; return unchecked((int) 0x80004002); }
-      public int GetFunctionFromToken(uint methodDef, out ICorDebugFunction function) { function = null; return -1; }
+      /// <summary>The module's functions, each made on the first ask; they turn their optimizations off into <see cref="DeOptimized"/>.</summary>
+      public List<uint> DeOptimized { get; } = new();
+
+      public int GetFunctionFromToken(uint methodDef, out ICorDebugFunction function)
+      {
+        function = Function(methodDef, Array.Empty<byte>(), DeOptimized);
+        return 0;
+      }
       public int GetClassFromToken(uint typeDef, out ICorDebugClass corClass) { corClass = null; return -1; }
       public int GetBaseAddress(out ulong address) { address = 0; return -1; }
     }
@@ -76,6 +83,26 @@ namespace Mono.Debugging.Win32.Tests
       builder.RegisterModule(new JetLifetimeModule());
       builder.RegisterModule(JetLoggingModule.Instance);
       return builder.Build();
+    /// <summary>A function whose IL is <paramref name="il"/> and whose optimizations, once turned off, are listed in <paramref name="deOptimized"/>.</summary>
+    private static ICorDebugFunction Function(uint token, byte[] il, List<uint> deOptimized)
+    {
+      var code = CorCallTests.Fake.Of<ICorDebugCode>((name, args) =>
+      {
+        if (name == nameof(ICorDebugCode.GetSize)) args[0] = (uint) il.Length;
+        if (name == nameof(ICorDebugCode.GetCode)) { il.CopyTo((byte[]) args[3], 0); args[4] = (uint) il.Length; }
+        return 0;
+      });
+      return CorCallTests.Fake.Of<IDeOptimizableFunction>((name, args) =>
+      {
+        if (name == nameof(ICorDebugFunction.GetILCode)) args[0] = code;
+        if (name == nameof(ICorDebugFunction5.AreOptimizationsDisabled)) args[0] = deOptimized.Contains(token);
+        if (name == nameof(ICorDebugFunction5.DisableOptimizations)) deOptimized.Add(token);
+        return 0;
+      });
+    }
+
+    public interface IDeOptimizableFunction : ICorDebugFunction, ICorDebugFunction5
+    {
     }
 
     private static ILifetimeScope BeginSession(IContainer container) =>
@@ -153,6 +180,50 @@ namespace Mono.Debugging.Win32.Tests
       // With two domains to choose from, none is guessed.
       manager.GetOrCreateAppDomainInfo(new Domain(2, "second"));
       Assert.Equal(0ul, DomainIdOfTaskIn(withoutId));
+    /// <summary>The statement a step into starts from: calls into the core library, named through its reference facade.</summary>
+    private static string Statement(string text) => string.Concat(text, text).Trim().ToUpperInvariant().ToLowerInvariant();
+
+    private static uint Token(string name) => (uint) typeof(string).GetMethod(name, Type.EmptyTypes).MetadataToken;
+
+    /// <summary>Steps into <see cref="Statement"/> from just after its first call; gives the core library's functions de-optimized.</summary>
+    private static List<uint> StepInto(bool deOptimizationOn)
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container);
+      var options = session.Resolve<DebuggerSessionOptions>();
+      options.EnableExternalSourceDebug = options.DeOptimizeMethodsOnStepInAndMethodsWithBreakpoints = deOptimizationOn;
+      var corSession = session.Resolve<CorDebuggerSession>();
+      var domain = new Domain(1, "domain");
+      var coreLibrary = new Module(typeof(object).Assembly.Location, new Assembly(domain));
+      var own = new Module(typeof(AppDomainsTests).Assembly.Location, new Assembly(domain));
+      foreach (var module in new[] { coreLibrary, own, new Module(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(coreLibrary.Path), "System.Runtime.dll"), new Assembly(domain)) })
+        corSession.AppDomainsManager.GetOrCreateModuleInfo(module);
+      var statement = typeof(AppDomainsTests).GetMethod(nameof(Statement), BindingFlags.NonPublic | BindingFlags.Static);
+      var il = statement.GetMethodBody().GetILAsByteArray();
+      // The thread runs in the domain.
+      var corThread = CorCallTests.Fake.Of<ICorDebugThread>((_, args) =>
+      {
+        args[0] = domain;
+        return 0;
+      });
+      var thread = CorCallTests.Fake.Of<Threads.ICorThread>((name, _) => name == "get_ThreadId" ? 1u : corThread);
+      var context = new Steppers.Impl.CorStepContext(corSession, thread, null, null, null, Function((uint) statement.MetadataToken, il, own.DeOptimized),
+        own, null, (uint) statement.MetadataToken, (uint) Array.IndexOf(il, (byte) 0x28) + 5, new COR_DEBUG_STEP_RANGE { startOffset = 0, endOffset = (uint) il.Length });
+
+      session.Resolve<Steppers.Impl.DeOptimizeCallingMethodStepListener>().BeforeStepInto(context);
+      return coreLibrary.DeOptimized;
+    }
+
+    [Fact]
+    public void AStepIntoDeOptimizesTheFirstTwoCallsFromTheCurrentOffset()
+    {
+      Assert.Equal(new[] { Token(nameof(string.Trim)), Token(nameof(string.ToUpperInvariant)) }, StepInto(true));
+    }
+
+    [Fact]
+    public void AStepIntoDeOptimizesNothingWhenTheOptionsAreOff()
+    {
+      Assert.Empty(StepInto(false));
     }
   }
 }

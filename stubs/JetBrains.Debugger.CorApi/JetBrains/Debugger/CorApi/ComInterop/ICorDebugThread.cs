@@ -17,5 +17,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
 
     /// <summary>The binding's interface query: this thread as <typeparamref name="T"/>, or null when it does not implement it.</summary>
     T QueryInterfaceOrNull<T>() where T : class => this as T;
+    int GetAppDomain(out ICorDebugAppDomain appDomain);
   }
 }

@@ -83,6 +83,8 @@ namespace Mono.Debugging.Win32.Tests
       builder.RegisterModule(new JetLifetimeModule());
       builder.RegisterModule(JetLoggingModule.Instance);
       return builder.Build();
+    }
+
     /// <summary>A function whose IL is <paramref name="il"/> and whose optimizations, once turned off, are listed in <paramref name="deOptimized"/>.</summary>
     private static ICorDebugFunction Function(uint token, byte[] il, List<uint> deOptimized)
     {
@@ -180,6 +182,8 @@ namespace Mono.Debugging.Win32.Tests
       // With two domains to choose from, none is guessed.
       manager.GetOrCreateAppDomainInfo(new Domain(2, "second"));
       Assert.Equal(0ul, DomainIdOfTaskIn(withoutId));
+    }
+
     /// <summary>The statement a step into starts from: calls into the core library, named through its reference facade.</summary>
     private static string Statement(string text) => string.Concat(text, text).Trim().ToUpperInvariant().ToLowerInvariant();
 

@@ -151,6 +151,7 @@ namespace Mono.Debugging.Win32.Tests
       public int GetProcess(out ICorDebugProcess process) => throw new System.NotSupportedException();
       public int CreateEval(out ICorDebugEval eval) => throw new System.NotSupportedException();
       public int GetCurrentException(out ICorDebugValue exception) => throw new System.NotSupportedException();
+      public int GetAppDomain(out ICorDebugAppDomain appDomain) => throw new System.NotSupportedException();
       public int GetObject(out ICorDebugValue threadObject) => throw new System.NotSupportedException();
     }
 

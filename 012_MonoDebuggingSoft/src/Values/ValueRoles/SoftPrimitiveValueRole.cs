@@ -7,7 +7,7 @@ using Mono.Debugging.TypeSystem;
 namespace Mono.Debugging.Soft.Values.ValueRoles
 {
   /// <summary>A primitive value (a number, char or bool) as the runtime sent it; as an object it is boxed.</summary>
-  public class SoftPrimitiveValueRole : SoftMutableToObjectValueRoleBase, IPrimitiveValueRole
+  public class SoftPrimitiveValueRole : MutableToObjectValueRoleBase<Value>, IPrimitiveValueRole
   {
     public SoftPrimitiveValueRole(IValueReference<Value> valueReference, IReifiedType reifiedType, IValueFetchOptions creationOptions,
       IValueRoleFactory<Value> roleFactory)

@@ -7,7 +7,7 @@ using Mono.Debugging.TypeSystem;
 namespace Mono.Debugging.Soft.Values.ValueRoles
 {
   /// <summary>A string mirror: its text is read from the runtime; as an object it is the string object itself.</summary>
-  public class SoftStringValueRole : SoftMutableToObjectValueRoleBase, IStringValueRole
+  public class SoftStringValueRole : MutableToObjectValueRoleBase<Value>, IStringValueRole
   {
     public SoftStringValueRole(IValueReference<Value> valueReference, IReifiedType reifiedType, IValueFetchOptions creationOptions,
       IValueRoleFactory<Value> roleFactory)

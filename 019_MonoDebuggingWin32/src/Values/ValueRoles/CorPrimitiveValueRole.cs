@@ -9,33 +9,19 @@ using Mono.Debugging.TypeSystem;
 namespace Mono.Debugging.Win32.Values.ValueRoles
 {
   /// <summary>A primitive value (a number, char or bool) read through the API's generic value; as an object it is boxed.</summary>
-  public class CorPrimitiveValueRole : IPrimitiveValueRole, IMutableToObjectValueRole<ICorValue>
+  public class CorPrimitiveValueRole : MutableToObjectValueRoleBase<ICorValue>, IPrimitiveValueRole
   {
-    protected readonly IValueServicesFacade<ICorValue> ValueServices;
-
     public CorPrimitiveValueRole(IValueReference<ICorValue> valueReference, IReifiedType reifiedType,
       IValueServicesFacade<ICorValue> valueServices, IValueFetchOptions creationOptions)
+      : base(valueReference, reifiedType, creationOptions, valueServices.RoleFactory)
     {
-      ValueReference = valueReference;
-      ReifiedType = reifiedType;
-      ValueServices = valueServices;
-      CreationOptions = creationOptions;
     }
-
-    public IReifiedType ReifiedType { get; }
-
-    public IValueReference<ICorValue> ValueReference { get; }
-
-    public IValueFetchOptions CreationOptions { get; }
 
     public virtual bool IsBoxed => false;
 
     public virtual object GetPrimitive() =>
       ValueReference.GetValue(CreationOptions).Value.Unwrap().QIThrowError<ICorDebugGenericValue>("The value is not a primitive").GetValue();
 
-    public virtual IObjectValueRole<ICorValue> ToObject() =>
-      ValueServices.RoleFactory.CreateObjectRole(ValueReference, (IReifiedType<ICorValue>) ReifiedType, CreationOptions, true);
-
-    IObjectValueRole IMutableToObjectValueRole.ToObject() => ToObject();
+    public override IObjectValueRole<ICorValue> ToObject() => ToObject(true);
   }
 }

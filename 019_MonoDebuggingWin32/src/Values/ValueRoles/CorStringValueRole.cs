@@ -10,24 +10,13 @@ using Mono.Debugging.TypeSystem;
 namespace Mono.Debugging.Win32.Values.ValueRoles
 {
   /// <summary>A string: its text read through the API's string value; as an object it is the string object itself.</summary>
-  public class CorStringValueRole : IStringValueRole, IMutableToObjectValueRole<ICorValue>
+  public class CorStringValueRole : MutableToObjectValueRoleBase<ICorValue>, IStringValueRole
   {
-    private readonly IValueServicesFacade<ICorValue> myValueServices;
-
     public CorStringValueRole(IValueReference<ICorValue> valueReference, IReifiedType reifiedType,
       IValueServicesFacade<ICorValue> valueServices, IValueFetchOptions creationOptions)
+      : base(valueReference, reifiedType, creationOptions, valueServices.RoleFactory)
     {
-      ValueReference = valueReference;
-      ReifiedType = reifiedType;
-      myValueServices = valueServices;
-      CreationOptions = creationOptions;
     }
-
-    public IReifiedType ReifiedType { get; }
-
-    public IValueReference<ICorValue> ValueReference { get; }
-
-    public IValueFetchOptions CreationOptions { get; }
 
     private ICorDebugStringValue StringValue =>
       ValueReference.GetValue(CreationOptions).Value.Unwrap().QIThrowError<ICorDebugStringValue>("The value is not a string");
@@ -52,9 +41,6 @@ namespace Mono.Debugging.Win32.Values.ValueRoles
       }
     }
 
-    public IObjectValueRole<ICorValue> ToObject() =>
-      myValueServices.RoleFactory.CreateObjectRole(ValueReference, (IReifiedType<ICorValue>) ReifiedType, CreationOptions, false);
-
-    IObjectValueRole IMutableToObjectValueRole.ToObject() => ToObject();
+    public override IObjectValueRole<ICorValue> ToObject() => ToObject(false);
   }
 }

@@ -69,18 +69,11 @@ namespace Mono.Debugging.Win32.Tests
     [Fact]
     public void ModulesAreKeptPerDomainAndFoundByTheirVersionId()
     {
-      var builder = new ContainerBuilder();
-      builder.RegisterModule(new JetLifetimeModule());
-      builder.RegisterModule(JetLoggingModule.Instance);
-      using var container = builder.Build();
-      using var session = container.BeginLifetimeScope(b =>
+      using var container = SessionSetUp.BuildContainer();
+      using var session = SessionSetUp.BeginSession(container, GenericCoreClrDebuggerType.Instance, b =>
       {
-        b.RegisterModule(new SessionComponentsModule(GenericCoreClrDebuggerType.Instance, new HashSet<System.Reflection.Assembly> { typeof(CorDebuggerSession).Assembly }));
-        b.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
-        b.RegisterType<Mono.Debugging.Client.HeuristicPathResolver>().AsSelf().InstancePerLifetimeScope();
         b.RegisterType<WorkerModules>().AsImplementedInterfaces();
         b.RegisterType<ModulesExternalSymbolsProvider>().As<IModulesExternalSymbolsProvider>().InstancePerLifetimeScope();
-        b.RegisterInstance(new DebuggerSessionOptions());
       });
       var manager = session.Resolve<CorDebuggerSession>().AppDomainsManager;
       var first = new Domain(1, "first");

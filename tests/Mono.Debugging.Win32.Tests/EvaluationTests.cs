@@ -1,8 +1,4 @@
-using System.Collections.Generic;
-using System.Reflection;
 using Autofac;
-using Debugger.Common;
-using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Values.Render;
@@ -12,38 +8,17 @@ using Mono.Debugging.Evaluation.NewGen.VirtualExecution;
 using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.Win32.CorMethodCalls;
 using Mono.Debugging.Win32.RuntimeInvocation;
+using static Mono.Debugging.Win32.Tests.SessionSetUp;
 
 namespace Mono.Debugging.Win32.Tests
 {
   public class EvaluationTests
   {
-    private class WorkerServices : ITypeDebugInfoProvider, IExpressionRangeProvider, ISourceHashCheckerProvider
-    {
-    }
-
-    private static ILifetimeScope BeginCoreClrSession(IContainer container) =>
-      container.BeginLifetimeScope(builder =>
-      {
-        builder.RegisterModule(new SessionComponentsModule(GenericCoreClrDebuggerType.Instance, new HashSet<Assembly> { typeof(CorDebuggerSession).Assembly }));
-        builder.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
-        builder.RegisterType<Mono.Debugging.Client.HeuristicPathResolver>().AsSelf().InstancePerLifetimeScope();
-        builder.RegisterType<WorkerServices>().AsImplementedInterfaces();
-        builder.RegisterInstance(new DebuggerSessionOptions());
-      });
-
-    private static IContainer BuildContainer()
-    {
-      var builder = new ContainerBuilder();
-      builder.RegisterModule(new JetLifetimeModule());
-      builder.RegisterModule(JetLoggingModule.Instance);
-      return builder.Build();
-    }
-
     [Fact]
     public void MethodCallsOfTheValueRolesRunThroughTheSessionsRuntimeInvocator()
     {
       using var container = BuildContainer();
-      using var session = BeginCoreClrSession(container);
+      using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
 
       var invocator = Assert.IsType<CorRuntimeInvocator>(session.Resolve<IMetadataLiteInvocator<ICorValue>>());
       Assert.Same(session.Resolve<CorDebuggerSession>(), invocator.Session);
@@ -53,7 +28,7 @@ namespace Mono.Debugging.Win32.Tests
     public void NoCallRunsWhenTheOptionsForbidRunningDebuggeeCode()
     {
       using var container = BuildContainer();
-      using var session = BeginCoreClrSession(container);
+      using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
       var corSession = session.Resolve<CorDebuggerSession>();
       var options = new PresentationOptions { AllowTargetInvoke = false };
 
@@ -77,7 +52,7 @@ namespace Mono.Debugging.Win32.Tests
     public void CompiledExpressionsDoNotRunBeforeTheDebuggeesCoreLibraryIsLoaded()
     {
       using var container = BuildContainer();
-      using var session = BeginCoreClrSession(container);
+      using var session = BeginSession(container, GenericCoreClrDebuggerType.Instance);
       var executor = session.Resolve<IILCodeExecutor<ICorValue>>();
 
       Assert.Throws<InterpreterException>(() => executor.ExecuteMethod(null, null, new EvaluationOptions(), JetBrains.Lifetimes.Lifetime.Eternal));

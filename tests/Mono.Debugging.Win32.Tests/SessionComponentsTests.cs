@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Autofac;
 using Debugger.Common;
+using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
 using Mono.Debugging.Client.DebuggerOptions;
-using Mono.Debugging.Autofac;
 using Mono.Debugging.Win32;
 using Mono.Debugging.Win32.CorDebugThreadTools;
 using Mono.Debugging.Win32.Steppers.Impl;
@@ -13,34 +12,12 @@ using Mono.Debugging.Win32.TasksView.FramesProcessing;
 using Mono.Debugging.Async.Graph.Fillers.Frames.Processors;
 using Mono.Debugging.Win32.Frames;
 using Mono.Debugging.Win32.Threads;
+using static Mono.Debugging.Win32.Tests.SessionSetUp;
 
 namespace Mono.Debugging.Win32.Tests
 {
   public class SessionComponentsTests
   {
-    /// <summary>The services the debugger worker hands into each session.</summary>
-    private class WorkerServices : ITypeDebugInfoProvider, IExpressionRangeProvider, ISourceHashCheckerProvider
-    {
-    }
-
-    private static ILifetimeScope BeginSession(IContainer container, DebuggerType debuggerType) =>
-      container.BeginLifetimeScope(builder =>
-      {
-        builder.RegisterModule(new SessionComponentsModule(debuggerType, new HashSet<Assembly> { typeof(CorDebuggerSession).Assembly }));
-        builder.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
-        builder.RegisterType<Mono.Debugging.Client.HeuristicPathResolver>().AsSelf().InstancePerLifetimeScope();
-        builder.RegisterType<WorkerServices>().AsImplementedInterfaces();
-        builder.RegisterInstance(new DebuggerSessionOptions());
-      });
-
-    private static IContainer BuildContainer()
-    {
-      var builder = new ContainerBuilder();
-      builder.RegisterModule(new JetLifetimeModule());
-      builder.RegisterModule(JetLoggingModule.Instance);
-      return builder.Build();
-    }
-
     [Fact]
     public void CoreClrSessionCreatesTheEngineComponents()
     {

@@ -6,4 +6,6 @@ namespace Mono.Debugging.Backend.Threads;
 public interface IThread<out TThread> : Client.Threads.IThread
 {
     TThread Thread { get; }
+
+    IThreadPhysicalAdapter PhysicalAdapter { get; }
 }

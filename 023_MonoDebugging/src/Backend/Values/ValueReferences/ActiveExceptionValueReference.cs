@@ -1,7 +1,6 @@
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.Backend.Values.ValueRoles;
 using Mono.Debugging.Client.CallStacks;
-using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Client.Values;
 using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.TypeSystem;
@@ -11,10 +10,10 @@ namespace Mono.Debugging.Backend.Values.ValueReferences
   /// <summary>The exception a thread is throwing, read from the thread's adapter each time it is asked for.</summary>
   public class ActiveExceptionValueReference<TValue> : IValueReference<TValue> where TValue : class
   {
-    private readonly IThread myThread;
+    private readonly IThread<object> myThread;
     private readonly IValueRoleFactory<TValue> myRoleFactory;
 
-    public ActiveExceptionValueReference(IThread thread, ITypeUniverse typeUniverse, IValueRoleFactory<TValue> roleFactory)
+    public ActiveExceptionValueReference(IThread<object> thread, ITypeUniverse typeUniverse, IValueRoleFactory<TValue> roleFactory)
     {
       myThread = thread;
       myRoleFactory = roleFactory;
@@ -23,9 +22,8 @@ namespace Mono.Debugging.Backend.Values.ValueReferences
     public MetadataLite.API.IMetadataTypeLite DeclaredType => null;
     public string DefaultName => "$exception";
 
-    // The engines' threads are DebuggerThread<TThread>, whose adapter gives the value.
     public TValue GetValue(IValueFetchOptions options) =>
-      ((IThreadPhysicalAdapter<TValue>) myThread.GetType().GetProperty("PhysicalAdapter")!.GetValue(myThread))!.GetActiveException();
+      ((IThreadPhysicalAdapter<TValue>) myThread.PhysicalAdapter).GetActiveException();
 
     public bool IsWriteable => false;
 

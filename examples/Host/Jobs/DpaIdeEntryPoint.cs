@@ -42,6 +42,8 @@ namespace Host.Jobs
     public static (HostSolution Solution, DpaRiderModel Frontend) Start(Lifetime lifetime, string folder)
     {
       JetBrains.Util.Logging.Logger.AttachRootListener(lifetime, new WarningsLog(), JetBrains.Diagnostics.LoggingLevel.WARN);
+      // The IDE's UI culture, which the plug-ins' resource accessors (038's monitoring texts) watch.
+      StandaloneCultureContextComponent.Ensure(lifetime);
       var shell = new ComponentContainer(lifetime).Register(new JetBrains.Application.Threading.Threading()).Register(new SolutionsManager())
         .Register(new JetBrains.Application.UI.Components.Clipboard()).Compose();
       var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(folder, InteractionContext.Local) };

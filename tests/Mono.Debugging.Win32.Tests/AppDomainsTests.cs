@@ -77,14 +77,6 @@ namespace Mono.Debugging.Win32.Tests
       public void SymbolsAddedForModule(IModuleInfo moduleInfo, FileSystemPath pathToSymbols) { }
     }
 
-    private static IContainer BuildContainer()
-    {
-      var builder = new ContainerBuilder();
-      builder.RegisterModule(new JetLifetimeModule());
-      builder.RegisterModule(JetLoggingModule.Instance);
-      return builder.Build();
-    }
-
     /// <summary>A function whose IL is <paramref name="il"/> and whose optimizations, once turned off, are listed in <paramref name="deOptimized"/>.</summary>
     private static ICorDebugFunction Function(uint token, byte[] il, List<uint> deOptimized)
     {
@@ -108,20 +100,16 @@ namespace Mono.Debugging.Win32.Tests
     }
 
     private static ILifetimeScope BeginSession(IContainer container) =>
-      container.BeginLifetimeScope(b =>
+      SessionSetUp.BeginSession(container, GenericCoreClrDebuggerType.Instance, b =>
       {
-        b.RegisterModule(new SessionComponentsModule(GenericCoreClrDebuggerType.Instance, new HashSet<System.Reflection.Assembly> { typeof(CorDebuggerSession).Assembly }));
-        b.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
-        b.RegisterType<Mono.Debugging.Client.HeuristicPathResolver>().AsSelf().InstancePerLifetimeScope();
         b.RegisterType<WorkerModules>().AsImplementedInterfaces();
         b.RegisterType<ModulesExternalSymbolsProvider>().As<IModulesExternalSymbolsProvider>().InstancePerLifetimeScope();
-        b.RegisterInstance(new DebuggerSessionOptions());
       });
 
     [Fact]
     public void ModulesAreKeptPerDomainAndFoundByTheirVersionId()
     {
-      using var container = BuildContainer();
+      using var container = SessionSetUp.BuildContainer();
       using var session = BeginSession(container);
       var manager = session.Resolve<CorDebuggerSession>().AppDomainsManager;
       var first = new Domain(1, "first");
@@ -163,7 +151,7 @@ namespace Mono.Debugging.Win32.Tests
     [Fact]
     public void ATaskOfADomainWithoutIdIsTakenToBeInTheOnlyDomainWithAnId()
     {
-      using var container = BuildContainer();
+      using var container = SessionSetUp.BuildContainer();
       using var session = BeginSession(container);
       var corSession = session.Resolve<CorDebuggerSession>();
       var manager = corSession.AppDomainsManager;
@@ -192,7 +180,7 @@ namespace Mono.Debugging.Win32.Tests
     /// <summary>Steps into <see cref="Statement"/> from just after its first call; gives the core library's functions de-optimized.</summary>
     private static List<uint> StepInto(bool deOptimizationOn)
     {
-      using var container = BuildContainer();
+      using var container = SessionSetUp.BuildContainer();
       using var session = BeginSession(container);
       var options = session.Resolve<DebuggerSessionOptions>();
       options.EnableExternalSourceDebug = options.DeOptimizeMethodsOnStepInAndMethodsWithBreakpoints = deOptimizationOn;

@@ -9,6 +9,7 @@ using JetBrains.Util;
 using JetBrains.Util.Special;
 using Mono.Debugging.Autofac;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.StartInfos;
 using Mono.Debugging.Debugee;
 using Mono.Debugging.Win32.ClrDebugging;
@@ -21,13 +22,13 @@ namespace Mono.Debugging.Win32 {
   [DebuggerSessionComponent(typeof(DesktopClrDebuggerType))]
   public class DesktopClrDebuggerSession : CorDebuggerSession {
     /// <inheritdoc />
-    public DesktopClrDebuggerSession([NotNull] Lifetime lifetime, [NotNull] ILogger logger,
+    public DesktopClrDebuggerSession([NotNull] Lifetime lifetime, [NotNull] ILogger logger, DebuggerSessionOptions options,
                                      [NotNull] ITypeDebugInfoProvider typeDebugInfoProvider,
                                      [NotNull] Debugger.Common.IExpressionRangeProvider expressionRangeProvider,
                                      ISourceHashCheckerProvider hashCheckerProvider,
                                      IRazorFilePathResolverManager razorPathResolverManager,
                                      IStackWalkerFactory stackWalkerFactory)
-      : base(lifetime, logger, expressionRangeProvider, hashCheckerProvider, razorPathResolverManager, stackWalkerFactory) { }
+      : base(lifetime, logger, options, expressionRangeProvider, hashCheckerProvider, razorPathResolverManager, stackWalkerFactory) { }
 
     public override bool IsNetCore => false;
 
@@ -115,6 +116,7 @@ namespace Mono.Debugging.Win32 {
     /// </summary>
     public override void OnDebugDump(DebugDumpStartInfo startInfo) {
       try {
+        DumpLocation = startInfo.DumpLocation;
         var result = SosHost.GetSosData();
         // A null result means SOS initialization failed and was already logged inside SosHost.
         if (!result.HasValue) throw new InvalidOperationException("Failed to open dump");

@@ -42,11 +42,13 @@ namespace Mono.Debugging.Win32.Tests
     {
       public int GetAppDomain(out ICorDebugAppDomain appDomain) { appDomain = domain; return 0; }
       public int GetName(uint cchName, out uint pcchName, char[] szName) { pcchName = 0; return -1; }
+      public int EnumerateModules(out ICorDebugModuleEnum modules) { modules = null; return -1; }
     }
 
     private sealed class Domain(uint id, string name) : ICorDebugAppDomain
     {
       public int GetID(out uint domainId) { domainId = id; return 0; }
+      public int EnumerateAssemblies(out ICorDebugAssemblyEnum assemblies) { assemblies = null; return -1; }
 
       public int GetName(uint cchName, out uint pcchName, char[] szName)
       {

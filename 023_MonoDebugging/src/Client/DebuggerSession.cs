@@ -11,6 +11,7 @@ using Mono.Debugging.Autofac;
 using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.Events;
+using Mono.Debugging.Client.StartInfos;
 using Mono.Debugging.Client.Threads;
 using Mono.Debugging.Threading;
 using Mono.Debugging.Tools;
@@ -181,6 +182,19 @@ namespace Mono.Debugging.Client
       Logger.Error(exception);
       return true;
     }
+
+    /// <summary>Starts the debuggee under the engine.</summary>
+    public void Run(DebuggerStartInfo startInfo) => OnRun(startInfo);
+
+    /// <summary>Attaches the engine to a running debuggee.</summary>
+    public void AttachToProcess(ProcessInfo processInfo) => OnAttachToProcess(processInfo);
+
+    protected virtual void OnRun(DebuggerStartInfo startInfo) => throw new NotSupportedException($"{GetType().Name} does not start programs");
+
+    protected virtual void OnAttachToProcess(ProcessInfo processInfo) => throw new NotSupportedException($"{GetType().Name} does not attach to processes");
+
+    /// <summary>Opens a dump of the debuggee instead of a live process.</summary>
+    public virtual void OnDebugDump(DebugDumpStartInfo startInfo) => throw new NotSupportedException($"{GetType().Name} does not open dumps");
 
     public ProcessInfo GetProcessInfo() => new ProcessInfo(ProcessId, ProcessName);
 

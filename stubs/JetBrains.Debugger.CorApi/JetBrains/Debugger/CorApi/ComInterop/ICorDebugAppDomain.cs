@@ -5,5 +5,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     int GetID(out uint id);
     int GetName(uint cchName, out uint pcchName, char[] szName);
+    int EnumerateAssemblies(out ICorDebugAssemblyEnum assemblies);
   }
 }

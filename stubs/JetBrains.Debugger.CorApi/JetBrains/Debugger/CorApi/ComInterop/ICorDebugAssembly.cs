@@ -5,5 +5,6 @@ namespace JetBrains.Debugger.CorApi.ComInterop
   {
     int GetAppDomain(out ICorDebugAppDomain appDomain);
     int GetName(uint cchName, out uint pcchName, char[] szName);
+    int EnumerateModules(out ICorDebugModuleEnum modules);
   }
 }

@@ -13,5 +13,8 @@ namespace JetBrains.Debugger.CorApi.ComInterop
     int SetAllThreadsDebugState(CorDebugThreadState state, ICorDebugThread exceptThisThread);
     int EnumerateThreads(out ICorDebugThreadEnum threads);
     int EnableLogMessages(int onOff);
+    int Terminate(uint exitCode);
+    int GetID(out uint id);
+    int EnumerateAppDomains(out ICorDebugAppDomainEnum appDomains);
   }
 }

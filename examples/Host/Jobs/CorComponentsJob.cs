@@ -15,14 +15,15 @@ namespace Host.Jobs
   {
     public string Name => "cor-components";
 
-    public string Usage => ": the session components of the CLR debugging API engine (and the debug injectors) for a CoreCLR session";
+    public string Usage => " [desktop]: the session components of the CLR debugging API engine (and the debug injectors) for a CoreCLR session (or a desktop CLR one)";
 
     public int Run(string[] args)
     {
       var assemblies = DebuggerContainer.FindAssemblies();
       var engines = new[] { typeof(CorDebuggerSession).Assembly.GetName().Name, typeof(JetBrains.Debugger.DebugInjector.EtwDebuggerStoppageIntervalsProvider).Assembly.GetName().Name };
+      var debuggerType = args.Length > 0 && args[0] == "desktop" ? (CorDebuggerType) DesktopClrDebuggerType.Instance : GenericCoreClrDebuggerType.Instance;
       using var container = DebuggerContainer.Build(assemblies);
-      using var session = DebuggerContainer.BeginSession(container, assemblies, GenericCoreClrDebuggerType.Instance,
+      using var session = DebuggerContainer.BeginSession(container, assemblies, debuggerType,
         builder =>
         {
           // What the worker hands each session: its options, its own options and the queue its main thread pumps.
@@ -35,7 +36,7 @@ namespace Host.Jobs
         .Select(r => r.Activator.LimitType)
         .Where(t => engines.Contains(t.Assembly.GetName().Name))
         .Distinct().OrderBy(t => t.FullName).ToList();
-      Console.WriteLine($"Session of {nameof(GenericCoreClrDebuggerType)}: {components.Count} component(s) of {string.Join(", ", engines)}");
+      Console.WriteLine($"Session of {debuggerType.GetType().Name}: {components.Count} component(s) of {string.Join(", ", engines)}");
       var unresolved = 0;
       foreach (var type in components)
       {

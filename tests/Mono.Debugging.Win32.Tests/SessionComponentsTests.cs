@@ -67,6 +67,17 @@ namespace Mono.Debugging.Win32.Tests
     }
 
     [Fact]
+    public void DesktopClrSessionIsTheSessionOfItsType()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container, DesktopClrDebuggerType.Instance);
+
+      var corSession = Assert.IsType<DesktopClrDebuggerSession>(session.Resolve<CorDebuggerSession>());
+      Assert.False(corSession.IsNetCore);
+      Assert.Same(session.Resolve<SosHost>(), corSession.SosHost);
+    }
+
+    [Fact]
     public void OnlyPrimitivesAreCreatedAsPrimitiveValues()
     {
       Assert.Throws<System.ArgumentException>(() => new Values.CorValueFactory().CreatePrimitive(null, null, "text"));

@@ -44,7 +44,7 @@ namespace Host.Jobs
       }
       var runtime = session.SosHost.GetRuntime();
       Console.WriteLine(runtime == null ? $"ClrMD could not read {dump}" :
-        $"ClrMD read {dump}: {runtime.ClrInfo.Flavor} runtime {runtime.ClrInfo.Version} at 0x{runtime.ClrInfo.ModuleInfo.ImageBase:X}, {runtime.AppDomains.Length} app domain(s), {runtime.Threads.Length} managed thread(s)");
+        $"ClrMD read {dump}: {runtime.ClrInfo.Flavor} runtime {Path.GetFileName(runtime.ClrInfo.ModuleInfo.FileName)} at 0x{runtime.ClrInfo.ModuleInfo.ImageBase:X}, {runtime.AppDomains.Length} app domain(s), {runtime.Threads.Length} managed thread(s)");
       Console.WriteLine(outcome);
       if (args.Length == 0) File.Delete(dump);
       return runtime == null ? 1 : 0;

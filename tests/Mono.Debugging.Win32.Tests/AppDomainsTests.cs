@@ -14,6 +14,9 @@ using Mono.Debugging.Client.AppDomainsInfo;
 using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
+using Mono.Debugging.Win32.Utils;
+using System.Runtime.InteropServices;
+using Microsoft.Diagnostics.Runtime;
 
 namespace Mono.Debugging.Win32.Tests
 {
@@ -41,14 +44,23 @@ namespace Mono.Debugging.Win32.Tests
     private sealed class Assembly(ICorDebugAppDomain domain) : ICorDebugAssembly
     {
       public int GetAppDomain(out ICorDebugAppDomain appDomain) { appDomain = domain; return 0; }
-      public int GetName(uint cchName, out uint pcchName, char[] szName) { pcchName = 0; return -1; }
-      public int EnumerateModules(out ICorDebugModuleEnum modules) { modules = null; return -1; }
+      public int GetName(uint cchName, out uint pcchName, char[] szName)
+      {
+        pcchName = 2;
+        if (szName != null)
+          "A\0".CopyTo(0, szName, 0, 2);
+        return 0;
+      }
+
+      public ICorDebugModule[] Modules = Array.Empty<ICorDebugModule>();
+      public int EnumerateModules(out ICorDebugModuleEnum modules) { modules = new Items(Modules); return 0; }
     }
 
     private sealed class Domain(uint id, string name) : ICorDebugAppDomain
     {
       public int GetID(out uint domainId) { domainId = id; return 0; }
-      public int EnumerateAssemblies(out ICorDebugAssemblyEnum assemblies) { assemblies = null; return -1; }
+      public ICorDebugAssembly[] Assemblies = Array.Empty<ICorDebugAssembly>();
+      public int EnumerateAssemblies(out ICorDebugAssemblyEnum assemblies) { assemblies = new Items(Assemblies); return 0; }
 
       public int GetName(uint cchName, out uint pcchName, char[] szName)
       {
@@ -68,14 +80,63 @@ namespace Mono.Debugging.Win32.Tests
       public void SymbolsAddedForModule(IModuleInfo moduleInfo, FileSystemPath pathToSymbols) { }
     }
 
-    [Fact]
-    public void ModulesAreKeptPerDomainAndFoundByTheirVersionId()
+    /// <summary>The runtime's enumeration of the items, one at a time.</summary>
+    private sealed class Items(params object[] items) : ICorDebugAppDomainEnum, ICorDebugAssemblyEnum, ICorDebugModuleEnum, ICorDebugThreadEnum
     {
-      var builder = new ContainerBuilder();
-      builder.RegisterModule(new JetLifetimeModule());
-      builder.RegisterModule(JetLoggingModule.Instance);
-      using var container = builder.Build();
-      using var session = container.BeginLifetimeScope(b =>
+      private int myNext;
+
+      private int Next<T>(T[] values, out uint fetched)
+      {
+        fetched = myNext < items.Length ? 1u : 0u;
+        if (fetched == 1) values[0] = (T) items[myNext++];
+        return 0;
+      }
+
+      public int Next(uint count, ICorDebugAppDomain[] values, out uint fetched) => Next<ICorDebugAppDomain>(values, out fetched);
+      public int Next(uint count, ICorDebugAssembly[] values, out uint fetched) => Next<ICorDebugAssembly>(values, out fetched);
+      public int Next(uint count, ICorDebugModule[] values, out uint fetched) => Next<ICorDebugModule>(values, out fetched);
+      public int Next(uint count, ICorDebugThread[] values, out uint fetched) => Next<ICorDebugThread>(values, out fetched);
+    }
+
+    /// <summary>A dump's process as the runtime opens it: its domains, and no threads.</summary>
+    private sealed class DumpProcess(params ICorDebugAppDomain[] domains) : ICorDebugProcess
+    {
+      public int EnumerateAppDomains(out ICorDebugAppDomainEnum appDomains) { appDomains = new Items(domains); return 0; }
+      public int EnumerateThreads(out ICorDebugThreadEnum threads) { threads = new Items(); return 0; }
+      public int GetID(out uint id) { id = 42; return 0; }
+      public int HasQueuedCallbacks(ICorDebugThread thread, out int queued) => throw new NotSupportedException();
+      public int ReadMemory(ulong address, uint size, byte[] buffer, out IntPtr read) => throw new NotSupportedException();
+      public int ReadMemory(ulong address, uint size, IntPtr buffer, out IntPtr read) => throw new NotSupportedException();
+      public int WriteMemory(ulong address, uint size, byte[] buffer, out IntPtr written) => throw new NotSupportedException();
+      public int Stop(uint timeout) => throw new NotSupportedException();
+      public int Continue(int isOutOfBand) => throw new NotSupportedException();
+      public int IsRunning(out int running) => throw new NotSupportedException();
+      public int SetAllThreadsDebugState(CorDebugThreadState state, ICorDebugThread exceptThisThread) => throw new NotSupportedException();
+      public int EnableLogMessages(int onOff) => throw new NotSupportedException();
+      public int Terminate(uint exitCode) => throw new NotSupportedException();
+    }
+
+    /// <summary>What ClrMD reads of the dump: here only its name and process id.</summary>
+    private sealed class DumpReader : IDataReader
+    {
+      public string DisplayName => "test.dmp";
+      public int ProcessId => 42;
+      public bool IsThreadSafe => true;
+      public OSPlatform TargetPlatform => OSPlatform.Linux;
+      public Architecture Architecture => Architecture.X64;
+      public int PointerSize => 8;
+      public IEnumerable<ModuleInfo> EnumerateModules() => throw new NotSupportedException();
+      public bool GetThreadContext(uint threadID, uint contextFlags, Span<byte> context) => throw new NotSupportedException();
+      public void FlushCachedData() { }
+      public int Read(ulong address, Span<byte> buffer) => throw new NotSupportedException();
+      public bool Read<T>(ulong address, out T value) where T : unmanaged => throw new NotSupportedException();
+      public T Read<T>(ulong address) where T : unmanaged => throw new NotSupportedException();
+      public bool ReadPointer(ulong address, out ulong value) => throw new NotSupportedException();
+      public ulong ReadPointer(ulong address) => throw new NotSupportedException();
+    }
+
+    private static ILifetimeScope BeginSession(IContainer container) =>
+      container.BeginLifetimeScope(b =>
       {
         b.RegisterModule(new SessionComponentsModule(GenericCoreClrDebuggerType.Instance, new HashSet<System.Reflection.Assembly> { typeof(CorDebuggerSession).Assembly }));
         b.RegisterGeneric(typeof(Mono.Debugging.Backend.ObjectId.ObjectIdManager<>)).As(typeof(Mono.Debugging.Backend.ObjectId.IObjectIdManager<>)).InstancePerLifetimeScope();
@@ -84,6 +145,42 @@ namespace Mono.Debugging.Win32.Tests
         b.RegisterType<ModulesExternalSymbolsProvider>().As<IModulesExternalSymbolsProvider>().InstancePerLifetimeScope();
         b.RegisterInstance(new DebuggerSessionOptions());
       });
+
+    private static IContainer BuildContainer()
+    {
+      var builder = new ContainerBuilder();
+      builder.RegisterModule(new JetLifetimeModule());
+      builder.RegisterModule(JetLoggingModule.Instance);
+      return builder.Build();
+    }
+
+    [Fact]
+    public void ADumpsDomainsAssembliesAndModulesLoadIntoTheSessionWhichThenStops()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container);
+      var corSession = session.Resolve<CorDebuggerSession>();
+      corSession.SymbolReaderFactory = new Debugger.Common.SymReaders.PortablePdbSymbolReaderFactory();
+      var domain = new Domain(1, "dump");
+      var assembly = new Assembly(domain);
+      var module = new Module(typeof(AppDomainsTests).Assembly.Location, assembly);
+      domain.Assemblies = new ICorDebugAssembly[] { assembly };
+      assembly.Modules = new ICorDebugModule[] { module };
+      Mono.Debugging.Client.Events.TargetEventArgs stop = null;
+      corSession.TargetEvent += (_, e) => stop = e;
+
+      new DumpProcess(domain).InitDumpDebugSession(corSession, new DumpReader());
+
+      Assert.Equal("dump", corSession.AppDomainsManager.GetAppDomainInfoById(1).Name);
+      Assert.True(corSession.AppDomainsManager.TryGetModuleInfo(module).Symbols.GetInternalSymbolsInfo().AreLoaded);
+      Assert.Equal(Mono.Debugging.Client.Events.TargetEventType.TargetStopped, stop.Type);
+    }
+
+    [Fact]
+    public void ModulesAreKeptPerDomainAndFoundByTheirVersionId()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container);
       var manager = session.Resolve<CorDebuggerSession>().AppDomainsManager;
       var first = new Domain(1, "first");
       var second = new Domain(2, "second");

@@ -47,6 +47,17 @@ namespace Mono.Debugging.Win32.Tests
     }
 
     [Fact]
+    public void DesktopClrSessionIsTheSessionOfItsType()
+    {
+      using var container = BuildContainer();
+      using var session = BeginSession(container, DesktopClrDebuggerType.Instance);
+
+      var corSession = Assert.IsType<DesktopClrDebuggerSession>(session.Resolve<CorDebuggerSession>());
+      Assert.False(corSession.IsNetCore);
+      Assert.Same(session.Resolve<SosHost>(), corSession.SosHost);
+    }
+
+    [Fact]
     public void OnlyPrimitivesAreCreatedAsPrimitiveValues()
     {
       Assert.Throws<System.ArgumentException>(() => new Values.CorValueFactory().CreatePrimitive(null, null, "text"));
@@ -167,6 +178,9 @@ namespace Mono.Debugging.Win32.Tests
       public int Stop(uint timeout) => throw new System.NotSupportedException();
       public int Continue(int isOutOfBand) => throw new System.NotSupportedException();
       public int IsRunning(out int running) => throw new System.NotSupportedException();
+      public int Terminate(uint exitCode) => throw new System.NotSupportedException();
+      public int GetID(out uint id) => throw new System.NotSupportedException();
+      public int EnumerateAppDomains(out ICorDebugAppDomainEnum appDomains) => throw new System.NotSupportedException();
       public int SetAllThreadsDebugState(CorDebugThreadState state, ICorDebugThread exceptThisThread) => throw new System.NotSupportedException();
       public int EnableLogMessages(int onOff) => throw new System.NotSupportedException();
     }

@@ -16,7 +16,6 @@ using Mono.Debugging.Client.Values.Render;
 using Mono.Debugging.Debugee;
 using Mono.Debugging.Evaluation;
 using Mono.Debugging.ModuleSymbols;
-using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.Win32.CorAppDomainsInfo;
 using Mono.Debugging.Tools;
 using Mono.Debugging.Win32.CorDebugThreadTools;
@@ -101,10 +100,6 @@ namespace Mono.Debugging.Win32
 
     [Injected]
     public SosHost SosHost { get; set; }
-
-    /// <summary>The symbols found for the modules elsewhere than next to their files, one set per version id.</summary>
-    [Injected]
-    public IModulesExternalSymbolsProvider ModulesExternalSymbolsProvider { get; set; }
 
     /// <summary>The flow analysis of the paused frames, where the host gives one: which methods virtual calls reached.</summary>
     [Injected]

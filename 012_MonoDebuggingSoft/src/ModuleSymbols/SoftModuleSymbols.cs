@@ -4,7 +4,6 @@ using JetBrains.Annotations;
 using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.ModuleSymbols.Internal;
-using Mono.Debugging.Soft.ModuleSymbols.External;
 using Mono.Debugging.Soft.ModuleSymbols.Internal;
 using Mono.Debugging.Soft.ModuleSymbols.Runtime;
 using Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo;

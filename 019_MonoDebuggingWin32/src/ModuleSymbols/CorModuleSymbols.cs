@@ -14,7 +14,7 @@ namespace Mono.Debugging.Win32.ModuleSymbols
     [NotNull] private readonly ReaderFactory myReaderFactory;
 
     public CorModuleSymbols([NotNull] CorModuleInfo moduleInfo)
-      : base(moduleInfo, new CorModuleInternalSymbols(moduleInfo), new CorModuleExternalSymbols(moduleInfo))
+      : base(moduleInfo, new CorModuleInternalSymbols(moduleInfo), new SoftModuleExternalSymbols(moduleInfo))
     {
       myReaderFactory = new ReaderFactory(InternalSymbols, ExternalSymbols);
     }

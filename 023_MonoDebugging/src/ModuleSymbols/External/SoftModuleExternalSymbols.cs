@@ -16,7 +16,7 @@ using Mono.Debugging.ModuleSymbols;
 using Mono.Debugging.ModuleSymbols.External;
 using Mono.Debugging.ModuleSymbols.Utils;
 
-namespace Mono.Debugging.Soft.ModuleSymbols.External
+namespace Mono.Debugging.ModuleSymbols.External
 {
   /// <summary>
   /// Per-module view over the session-wide external symbols for this module's MVID, applying the

@@ -1,27 +1,13 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using DPA.Core.Model;
-using System.Net;
-using System.Threading;
-using DPA.Core.DataCollector;
-using DPA.Monitoring.Counters;
-using JetBrains.Application.Processes;
 using JetBrains.AvaloniaExternal.Backend;
-using JetBrains.AvaloniaExternal.Core;
-using JetBrains.Collections.Viewable;
 using JetBrains.DPA.Ide.Core.FrontendControllerScope;
-using JetBrains.DPA.Protocol.Core;
 using JetBrains.Lifetimes;
-using JetBrains.Rd;
-using JetBrains.Rd.Impl;
-using JetBrains.Rd.Reflection;
-using JetBrains.Rd.Tasks;
 using JetBrains.Rider.Model;
 using JetBrains.Util;
-using JetBrains.Util.Concurrency.Threading;
 using Host.Jobs;
 
 namespace JetBrains.DPA.Protocol.Backend.Tests

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using JetBrains.IDE.UI.Options;
 using JetBrains.Rider.Model.UIAutomation;
+using Host.Jobs;
 
 namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
 
@@ -11,12 +12,12 @@ public class OptionsPageTests
   public void GeneralPageChangesTheStorageFolderAndTheCleanupOnlyOnOk()
   {
     using var ide = new ProfilerIde();
-    var page = ide.OpenGeneralOptionsPage();
+    var page = ProfilerIdeJob.OpenGeneralOptionsPage(ide.Shell);
     var newStorage = Path.Combine(ide.Storage.FullPath, "moved");
-    ProfilerIde.Find<BeFolderChooser>(page).Single().Folder.Value = newStorage;
-    ProfilerIde.Find<BeSpinner>(page).First().Value.Value = 3;
-    ProfilerIde.Find<BeSpinner>(page).Last().Value.Value = 2;
-    ProfilerIde.Find<BeCheckbox>(page).Last().Property.Value = true;
+    ProfilerIdeJob.Find<BeFolderChooser>(page).Single().Folder.Value = newStorage;
+    ProfilerIdeJob.Find<BeSpinner>(page).First().Value.Value = 3;
+    ProfilerIdeJob.Find<BeSpinner>(page).Last().Value.Value = 2;
+    ProfilerIdeJob.Find<BeCheckbox>(page).Last().Property.Value = true;
 
     Assert.NotEqual(newStorage, ide.Settings.SnapshotsStoragePath.Value.FullPath);
     Assert.Equal(7, ide.Settings.CleanupByDateThreshold.Value);
@@ -32,8 +33,8 @@ public class OptionsPageTests
   public void StorageFolderMustHaveAnExistingParent()
   {
     using var ide = new ProfilerIde();
-    var page = ide.OpenGeneralOptionsPage();
-    var chooser = ProfilerIde.Find<BeFolderChooser>(page).Single();
+    var page = ProfilerIdeJob.OpenGeneralOptionsPage(ide.Shell);
+    var chooser = ProfilerIdeJob.Find<BeFolderChooser>(page).Single();
 
     chooser.Folder.Value = Path.Combine(ide.Storage.FullPath, "missing", "snapshots");
     Assert.Equal(ValidationStates.Error, chooser.Validate().State);

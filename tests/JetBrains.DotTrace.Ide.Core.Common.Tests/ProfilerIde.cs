@@ -5,28 +5,18 @@ using System.Linq;
 using JetBrains.Application;
 using JetBrains.Application.Components;
 using JetBrains.Application.Settings;
-using JetBrains.Application.UI.Options;
 using JetBrains.Application.UI.Options.OptionsDialog;
-using JetBrains.DotTrace.Ide.Core.Common.Options;
 using JetBrains.IDE.UI;
-using JetBrains.IDE.UI.Options;
-using JetBrains.Rider.Model.UIAutomation;
-using JetBrains.Common.SubsystemsManagement;
-using JetBrains.Common.Timeline.Framework.Interface;
-using JetBrains.Common.Util.Shell.Remoting.Zones;
-using JetBrains.DotTrace.Ide.Rider.SolutionComponents.Local;
-using JetBrains.Rider.Backend.Env;
-using JetBrains.Rider.Backend.Product;
 using JetBrains.Rider.Model;
-using JetBrains.TextControl;
+using JetBrains.Rider.Model.UIAutomation;
 using JetBrains.Common.SnapshotManagement;
 using JetBrains.Common.Util.Shell;
-using JetBrains.DotTrace.DataStructures.Zones;
 using JetBrains.DotTrace.Features.ShellComponents.BothSides.Settings;
 using JetBrains.DotTrace.Ide.Core.Common.Interfaces;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
 using JetBrains.Util;
+using Host.Jobs;
 
 namespace JetBrains.DotTrace.Ide.Core.Common.Tests;
 
@@ -35,11 +25,7 @@ public sealed class ProfilerIde : IDisposable
   private readonly LifetimeDefinition myLifetime = new();
   public ComponentCatalog Catalog => myCatalog;
 
-  private readonly ComponentCatalog myCatalog = new(
-    new[] { typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(JetBrains.dotTrace.Ide.Core.UnitTesting.Core.UnitTestHostProvider.PerformanceHostProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly, typeof(ShellComponentAttribute).Assembly, typeof(HostSolution).Assembly },
-    typeof(IProjectModelZone), typeof(IDotTraceZone), typeof(IViewerOpenerZone), typeof(ILiveRecentSnapshotManagementZone),
-    typeof(IRiderModelZone), typeof(ITextControlsZone), typeof(IRiderFeatureZone), typeof(IRiderProductEnvironmentZone),
-    typeof(ISubsystemsManagementZone), typeof(ITimelineFrameworkZone), typeof(ILocalSideZone), typeof(JetBrains.DotTrace.Common.DalInterface.Zones.ISnapshotFeaturesZone), typeof(JetBrains.Common.UnitTesting.HostController.IDotCommonUnitTestingZone));
+  private readonly ComponentCatalog myCatalog = ProfilerIdeJob.Catalog();
 
   public ProfilerIde()
   {
@@ -97,23 +83,6 @@ public sealed class ProfilerIde : IDisposable
     using (var file = File.OpenWrite(path.FullPath)) file.SetLength(size);
     File.SetLastWriteTime(path.FullPath, DateTime.Now.AddDays(-daysAgo));
     return path;
-  }
-
-  // The options dialog's part: creates the page with what its constructor asks for.
-  public DotTraceIdeGeneralOptionsPage OpenGeneralOptionsPage() =>
-    new ComponentContainer(myLifetime.Lifetime, Shell)
-      .Register(new OptionsPageContext())
-      .Register(new OptionsSettingsSmartContext(Shell.GetComponent<ISettingsStore>().BindToContextTransient(ContextRange.ApplicationWide)))
-      .Register(new IconHostBase())
-      .Register(new[] { typeof(DotTraceIdeGeneralOptionsPage) })
-      .GetComponent<DotTraceIdeGeneralOptionsPage>();
-
-  // The page's controls as the frontend shows them, grids opened.
-  public static T[] Find<T>(BeSimpleOptionsPage page) where T : BeControl
-  {
-    System.Collections.Generic.IEnumerable<BeControl> Open(BeControl control) =>
-      new[] { control }.Concat(control is BeGrid grid ? grid.Children.SelectMany(Open) : Enumerable.Empty<BeControl>());
-    return page.Controls.SelectMany(c => Open(c.Control)).OfType<T>().ToArray();
   }
 
   public static string[] Names(System.Collections.Generic.IEnumerable<ILiveRecentSnapshot> snapshots) =>

@@ -323,7 +323,7 @@ namespace Host.Jobs
       return path;
     }
 
-    private static ComponentCatalog Catalog() =>
+    public static ComponentCatalog Catalog() =>
       new(new[]
         {
           typeof(RiderDotTraceHost).Assembly, typeof(ISolutionSessionsProvider).Assembly, typeof(PerformanceHostProvider).Assembly, typeof(RecentSnapshotsCollection).Assembly,

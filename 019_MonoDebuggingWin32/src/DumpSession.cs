@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.Debugger.CorApi.ComInterop.Eventing;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.UI.Interop;
 using Microsoft.Diagnostics.Runtime;
 using Mono.Debugging.Client.Events;
@@ -34,16 +35,16 @@ namespace Mono.Debugging.Win32
     {
       var processor = mySession.EventProcessor;
       mySession.OnDebuggerOutput(false, $"Opened the dump {myReader.DisplayName} of process {myReader.ProcessId}");
-      var hr = myProcess.EnumerateAppDomains(out var appDomains);
-      foreach (var appDomain in ToList<ICorDebugAppDomain>(hr, "process.EnumerateAppDomains", next => (appDomains.Next(1, next, out var fetched), fetched)))
+      myProcess.EnumerateAppDomains(out var appDomains).AssertSucceeded("process.EnumerateAppDomains");
+      foreach (var appDomain in appDomains.ToList((ICorDebugAppDomainEnum e, uint n, ICorDebugAppDomain[] a, out uint f) => e.Next(n, a, out f)))
       {
         processor.OnCreateAppDomain(new CorAppDomainEventArgs { AppDomain = appDomain, CallbackType = ManagedCallbackType.OnCreateAppDomain });
-        hr = appDomain.EnumerateAssemblies(out var assemblies);
-        foreach (var assembly in ToList<ICorDebugAssembly>(hr, "appDomain.EnumerateAssemblies", next => (assemblies.Next(1, next, out var fetched), fetched)))
+        appDomain.EnumerateAssemblies(out var assemblies).AssertSucceeded("appDomain.EnumerateAssemblies");
+        foreach (var assembly in assemblies.ToList((ICorDebugAssemblyEnum e, uint n, ICorDebugAssembly[] a, out uint f) => e.Next(n, a, out f)))
         {
           processor.OnAssemblyLoad(new CorAssemblyEventArgs { Assembly = assembly, CallbackType = ManagedCallbackType.OnAssemblyLoad });
-          hr = assembly.EnumerateModules(out var modules);
-          foreach (var module in ToList<ICorDebugModule>(hr, "assembly.EnumerateModules", next => (modules.Next(1, next, out var fetched), fetched)))
+          assembly.EnumerateModules(out var modules).AssertSucceeded("assembly.EnumerateModules");
+          foreach (var module in modules.ToList((ICorDebugModuleEnum e, uint n, ICorDebugModule[] a, out uint f) => e.Next(n, a, out f)))
           {
             processor.OnModuleLoad(new CorModuleEventArgs { Module = module, AppDomain = appDomain, CallbackType = ManagedCallbackType.OnModuleLoad });
             myModules.Add(module);
@@ -74,17 +75,6 @@ namespace Mono.Debugging.Win32
         Process = mySession.GetProcessInfo(),
         Thread = mySession.ThreadsManager.GetThread(corThread)
       };
-    }
-
-    /// <summary>The enumerator's items, one at a time, once the call that gave it succeeded.</summary>
-    private static List<T> ToList<T>(int hr, string call, Func<T[], (int hr, uint fetched)> next)
-    {
-      hr.AssertSucceeded(call);
-      var items = new List<T>();
-      var one = new T[1];
-      while (next(one) is var (nextHr, fetched) && nextHr >= 0 && fetched == 1)
-        items.Add(one[0]);
-      return items;
     }
   }
 }

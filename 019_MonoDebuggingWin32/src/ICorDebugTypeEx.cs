@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.UI.Interop;
 
 namespace Mono.Debugging.Win32
@@ -25,14 +26,9 @@ namespace Mono.Debugging.Win32
     /// <summary>The type's own type arguments (none for a non-generic type).</summary>
     public static ICorDebugType[] TypeParametersOnlyObject(ICorDebugType type)
     {
-      var arguments = new List<ICorDebugType>();
-      if (type.EnumerateTypeParameters(out var parameters) >= 0 && parameters != null)
-      {
-        var next = new ICorDebugType[1];
-        while (parameters.Next(1, next, out var fetched) >= 0 && fetched == 1)
-          arguments.Add(next[0]);
-      }
-      return arguments.ToArray();
+      return type.EnumerateTypeParameters(out var parameters) >= 0 && parameters != null
+        ? parameters.ToList((ICorDebugTypeEnum e, uint n, ICorDebugType[] a, out uint f) => e.Next(n, a, out f)).ToArray()
+        : Array.Empty<ICorDebugType>();
     }
 
     /// <summary>The type's class as the application domain has it: a module loaded in several domains gives its class in each.</summary>

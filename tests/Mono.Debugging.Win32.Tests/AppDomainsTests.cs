@@ -120,22 +120,23 @@ namespace Mono.Debugging.Win32.Tests
         b.RegisterType<ModulesExternalSymbolsProvider>().As<IModulesExternalSymbolsProvider>().InstancePerLifetimeScope();
       });
 
-    /// <summary>The runtime's enumeration of the items, one at a time.</summary>
+    /// <summary>The runtime's enumeration of the items, as many at a time as asked for.</summary>
     private sealed class Items(params object[] items) : ICorDebugAppDomainEnum, ICorDebugAssemblyEnum, ICorDebugModuleEnum, ICorDebugThreadEnum
     {
       private int myNext;
 
-      private int Next<T>(T[] values, out uint fetched)
+      private int Next<T>(uint count, T[] values, out uint fetched)
       {
-        fetched = myNext < items.Length ? 1u : 0u;
-        if (fetched == 1) values[0] = (T) items[myNext++];
+        fetched = (uint) Math.Min(count, items.Length - myNext);
+        Array.Copy(items, myNext, values, 0, fetched);
+        myNext += (int) fetched;
         return 0;
       }
 
-      public int Next(uint count, ICorDebugAppDomain[] values, out uint fetched) => Next<ICorDebugAppDomain>(values, out fetched);
-      public int Next(uint count, ICorDebugAssembly[] values, out uint fetched) => Next<ICorDebugAssembly>(values, out fetched);
-      public int Next(uint count, ICorDebugModule[] values, out uint fetched) => Next<ICorDebugModule>(values, out fetched);
-      public int Next(uint count, ICorDebugThread[] values, out uint fetched) => Next<ICorDebugThread>(values, out fetched);
+      public int Next(uint count, ICorDebugAppDomain[] values, out uint fetched) => Next<ICorDebugAppDomain>(count, values, out fetched);
+      public int Next(uint count, ICorDebugAssembly[] values, out uint fetched) => Next<ICorDebugAssembly>(count, values, out fetched);
+      public int Next(uint count, ICorDebugModule[] values, out uint fetched) => Next<ICorDebugModule>(count, values, out fetched);
+      public int Next(uint count, ICorDebugThread[] values, out uint fetched) => Next<ICorDebugThread>(count, values, out fetched);
     }
 
     /// <summary>A dump's process as the runtime opens it: its domains, and no threads.</summary>

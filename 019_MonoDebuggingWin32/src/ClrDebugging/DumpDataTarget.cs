@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Interop.WinApi;
 using Microsoft.Diagnostics.Runtime;
 
 namespace Mono.Debugging.Win32.ClrDebugging
@@ -8,7 +9,6 @@ namespace Mono.Debugging.Win32.ClrDebugging
   /// <summary>A dump's memory and threads as the debugging interface reads them.</summary>
   public class DumpDataTarget : ICorDebugDataTarget
   {
-    private const int E_FAIL = unchecked((int) 0x80004005);
     private readonly IDataReader myReader;
 
     public DumpDataTarget(IDataReader reader)
@@ -32,10 +32,10 @@ namespace Mono.Debugging.Win32.ClrDebugging
     public int ReadVirtual(ulong address, byte[] buffer, uint bytesRequested, out uint bytesRead)
     {
       bytesRead = (uint) myReader.Read(address, buffer.AsSpan(0, (int) bytesRequested));
-      return bytesRead > 0 ? 0 : E_FAIL;
+      return bytesRead > 0 ? 0 : (int) HResults.E_FAIL;
     }
 
     public int GetThreadContext(uint threadId, uint contextFlags, uint contextSize, byte[] context) =>
-      myReader.GetThreadContext(threadId, contextFlags, context.AsSpan(0, (int) contextSize)) ? 0 : E_FAIL;
+      myReader.GetThreadContext(threadId, contextFlags, context.AsSpan(0, (int) contextSize)) ? 0 : (int) HResults.E_FAIL;
   }
 }

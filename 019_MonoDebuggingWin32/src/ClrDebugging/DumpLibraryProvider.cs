@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Interop.WinApi;
 using JetBrains.Lifetimes;
 using Mono.Debugging.Client.StartInfos;
 
@@ -9,7 +10,6 @@ namespace Mono.Debugging.Win32.ClrDebugging
   /// <summary>Loads the runtime's debugging libraries of a dump's build, as the locator finds them, until the lifetime ends.</summary>
   public class DumpLibraryProvider : ICLRDebuggingLibraryProvider
   {
-    private const int E_FAIL = unchecked((int) 0x80004005);
     private readonly DumpBinaryLocator myLocator;
     private readonly Lifetime myLifetime;
 
@@ -23,7 +23,7 @@ namespace Mono.Debugging.Win32.ClrDebugging
     {
       module = IntPtr.Zero;
       var path = myLocator.TryFindBinary(fileName, (int) timestamp, (int) sizeOfImage);
-      if (path.IsEmpty || !NativeLibrary.TryLoad(path.FullPath, out module)) return E_FAIL;
+      if (path.IsEmpty || !NativeLibrary.TryLoad(path.FullPath, out module)) return (int) HResults.E_FAIL;
       var loaded = module;
       myLifetime.OnTermination(() => NativeLibrary.Free(loaded));
       return 0;

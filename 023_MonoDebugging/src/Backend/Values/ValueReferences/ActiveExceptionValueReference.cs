@@ -20,7 +20,7 @@ namespace Mono.Debugging.Backend.Values.ValueReferences
     }
 
     public MetadataLite.API.IMetadataTypeLite DeclaredType => null;
-    public string DefaultName => "$exception";
+    public string DefaultName => ValueReferenceNamingUtil.GetActiveExceptionName();
 
     public TValue GetValue(IValueFetchOptions options) =>
       ((IThreadPhysicalAdapter<TValue>) myThread.PhysicalAdapter).GetActiveException();

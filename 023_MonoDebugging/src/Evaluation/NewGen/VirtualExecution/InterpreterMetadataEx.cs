@@ -32,13 +32,13 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
       IMetadataArrayType => ElementType.Array,
       IMetadataPointerType => ElementType.Ptr,
       IMetadataReferenceType => ElementType.ByRef,
-      _ when type.FullName != null && ourPrimitives.TryGetValue(type.FullName, out var elementType) => elementType,
+      _ when PrimitiveElementType(type.FullName) is { } elementType => elementType,
       IMetadataClassType classType when IsValueTypeDefinition(classType) => ElementType.ValueType,
       _ => ElementType.Class
     };
 
     public static ElementType ToElementType(this Type type) =>
-      ourPrimitives.TryGetValue(type.FullName ?? "", out var elementType) ? elementType : type.IsValueType ? ElementType.ValueType : ElementType.Class;
+      PrimitiveElementType(type.FullName) ?? (type.IsValueType ? ElementType.ValueType : ElementType.Class);
 
     public static bool IsValueType(this IMetadataType type) =>
       type.ToElementType() is not (ElementType.String or ElementType.Object or ElementType.Class or ElementType.SzArray or ElementType.Array or ElementType.Void);

@@ -45,7 +45,7 @@ namespace Mono.Debugging.Evaluation.NewGen.Compilation.RoslynCompilation
 
     private static CSharpCompilation CompileSource(string source, MetadataReference[] references) =>
       CSharpCompilation.Create("DebuggerExpression" + Guid.NewGuid().ToString("N"), new[] { CSharpSyntaxTree.ParseText(source) }, references,
-        new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, optimizationLevel: OptimizationLevel.Debug, allowUnsafe: true));
+        CompilationOptions);
 
     /// <summary>The .NET Framework assembly that holds Linq; an expression using Linq in a domain that has not loaded it misses it.</summary>
     public static readonly AssemblyIdentity LinqLibraryAssemblyIdentity = new AssemblyIdentity("System.Core",

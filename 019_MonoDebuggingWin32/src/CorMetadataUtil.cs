@@ -79,14 +79,7 @@ namespace Mono.Debugging.Win32
       }
       if (type.GetClass(out var corClass) < 0 || corClass == null)
         return null;
-      var arguments = new List<ICorDebugType>();
-      if (type.EnumerateTypeParameters(out var parameters) >= 0 && parameters != null)
-      {
-        var next = new ICorDebugType[1];
-        while (parameters.Next(1, next, out var fetched) >= 0 && fetched == 1)
-          arguments.Add(next[0]);
-      }
-      return GetMetadataType(corClass, session, arguments.ToArray());
+      return GetMetadataType(corClass, session, ICorDebugTypeEx.TypeParametersOnlyObject(type));
     }
 
     /// <summary>The module that declares the type's class, where the runtime looks up the class's methods; throws when the API gives no class.</summary>

@@ -7,10 +7,12 @@ namespace Mono.Debugging.Win32
   public static unsafe class ICorDebugGenericValueEx
   {
     /// <summary>The primitive value as a boxed .NET value of its element type; other values as their bytes.</summary>
-    public static object GetValue(this ICorDebugGenericValue value)
+    public static object GetValue(this ICorDebugGenericValue value) => ToPrimitive(value.Type(), value.GetBytes());
+
+    /// <summary>The primitive of the element type read from its bytes, boxed; other types give their bytes.</summary>
+    public static object ToPrimitive(CorElementType type, byte[] bytes)
     {
-      var bytes = value.GetBytes();
-      switch (value.Type())
+      switch (type)
       {
         case CorElementType.Boolean or CorElementType.ELEMENT_TYPE_BOOLEAN: return bytes[0] != 0;
         case CorElementType.Char or CorElementType.ELEMENT_TYPE_CHAR: return BitConverter.ToChar(bytes, 0);

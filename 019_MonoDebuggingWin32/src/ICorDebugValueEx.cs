@@ -18,6 +18,15 @@ namespace Mono.Debugging.Win32
     public static bool IsVoid(this ICorDebugValue value) => value.Type() is CorElementType.Void or CorElementType.ELEMENT_TYPE_VOID;
 
     /// <summary>Whether the reference is null; throws when the API cannot tell.</summary>
+    /// <summary>The string's characters; throws when the API cannot read them.</summary>
+    public static string GetText(this ICorDebugStringValue value)
+    {
+      value.GetLength(out var length).AssertSucceeded("string.GetLength()");
+      var buffer = new char[length];
+      value.GetString(length, out var fetched, buffer).AssertSucceeded("string.GetString()");
+      return new string(buffer, 0, (int) fetched);
+    }
+
     /// <summary>The value the reference points to; throws when the API cannot give it.</summary>
     public static ICorDebugValue Dereference(this ICorDebugReferenceValue reference)
     {
@@ -47,8 +56,7 @@ namespace Mono.Debugging.Win32
         {
           if (reference.IsNull(out var isNull) >= 0 && isNull != 0)
             return value;
-          reference.Dereference(out var target).AssertSucceeded("reference.Dereference()");
-          value = target;
+          value = reference.Dereference();
         }
         else if (value.QI<ICorDebugBoxValue>() is { } box)
         {

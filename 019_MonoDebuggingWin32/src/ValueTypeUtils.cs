@@ -24,23 +24,7 @@ namespace Mono.Debugging.Win32
       };
       var bytes = new byte[size];
       HResultsEx.AssertSucceeded(process.ReadMemory(address, (uint) size, bytes, out _), "ReadMemory");
-      return elementType switch
-      {
-        CorElementType.ELEMENT_TYPE_BOOLEAN => bytes[0] != 0,
-        CorElementType.ELEMENT_TYPE_I1 => (sbyte) bytes[0],
-        CorElementType.ELEMENT_TYPE_U1 => bytes[0],
-        CorElementType.ELEMENT_TYPE_CHAR => BitConverter.ToChar(bytes, 0),
-        CorElementType.ELEMENT_TYPE_I2 => BitConverter.ToInt16(bytes, 0),
-        CorElementType.ELEMENT_TYPE_U2 => BitConverter.ToUInt16(bytes, 0),
-        CorElementType.ELEMENT_TYPE_I4 => BitConverter.ToInt32(bytes, 0),
-        CorElementType.ELEMENT_TYPE_U4 => BitConverter.ToUInt32(bytes, 0),
-        CorElementType.ELEMENT_TYPE_R4 => BitConverter.ToSingle(bytes, 0),
-        CorElementType.ELEMENT_TYPE_I8 => BitConverter.ToInt64(bytes, 0),
-        CorElementType.ELEMENT_TYPE_U8 => BitConverter.ToUInt64(bytes, 0),
-        CorElementType.ELEMENT_TYPE_R8 => BitConverter.ToDouble(bytes, 0),
-        CorElementType.ELEMENT_TYPE_I => new IntPtr(BitConverter.ToInt64(bytes, 0)),
-        _ => new UIntPtr(BitConverter.ToUInt64(bytes, 0)),
-      };
+      return ICorDebugGenericValueEx.ToPrimitive(elementType, bytes);
     }
   }
 }

@@ -17,12 +17,6 @@ public static partial class ICorDebugThreadUtil
     var reference = fieldValue.QI<ICorDebugReferenceValue>();
     if (reference == null || reference.IsNull())
       return null;
-    var text = reference.Dereference().QI<ICorDebugStringValue>();
-    if (text == null)
-      return null;
-    text.GetLength(out var length).AssertSucceeded("string.GetLength()");
-    var chars = new char[length];
-    text.GetString(length, out var fetched, chars).AssertSucceeded("string.GetString()");
-    return new string(chars, 0, (int) fetched);
+    return reference.Dereference().QI<ICorDebugStringValue>()?.GetText();
   }
 }

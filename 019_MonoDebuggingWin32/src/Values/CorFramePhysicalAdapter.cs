@@ -1,3 +1,4 @@
+using Mono.Debugging.Win32.CallStacks;
 using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
@@ -37,7 +38,7 @@ namespace Mono.Debugging.Win32.Values
     }
 
     /// <summary>The thread the frame runs on.</summary>
-    public ICorDebugThread Thread => ((IThread<ICorThread>) myFrame.CallStack.Thread).Thread.CorDebugThread;
+    public ICorDebugThread Thread => myFrame.GetCorThread().CorDebugThread;
 
     /// <summary>The application domain of the frame's method's assembly.</summary>
     public ICorDebugAppDomain AppDomain => myFrame.Frame.GetFunction().GetModule().GetAssembly().GetAppDomain();
@@ -66,10 +67,10 @@ namespace Mono.Debugging.Win32.Values
       : null;
 
     /// <summary>The frame's generic context: the class's type parameters, then the method's, with their arguments.</summary>
-    private IDictionary<IMetadataTypeParameter, IMetadataType> GetSubstitution()
+    private IDictionary<IMetadataTypeParameter, IMetadataType> GetSubstitution([CanBeNull] IMetadataMethod method)
     {
       var substitution = new Dictionary<IMetadataTypeParameter, IMetadataType>();
-      if (MethodSpecification is not { Method: { } method })
+      if (method == null)
         return substitution;
       var parameters = (method.DeclaringType?.TypeParameters ?? []).Concat(method.TypeParameters).ToArray();
       var arguments = GetTypeArguments().Select(type => type.GetMetadataType(mySession)).ToArray();
@@ -99,7 +100,7 @@ namespace Mono.Debugging.Win32.Values
     {
       if (MethodSpecification is not { Method: { } method })
         yield break;
-      var substitution = GetSubstitution();
+      var substitution = GetSubstitution(method);
       // An instance method's first argument is this.
       var first = method.IsStatic ? 0 : 1;
       for (var i = 0; i < method.Parameters.Length; i++)
@@ -108,7 +109,7 @@ namespace Mono.Debugging.Win32.Values
 
     public IEnumerable<IValueReference<ICorValue>> GetLocalVariables()
     {
-      var substitution = GetSubstitution();
+      var substitution = GetSubstitution(MethodSpecification?.Method);
       for (var i = 0; i < LocalVariableCount; i++)
         yield return new CorLocalVariableReference(null, null, substitution, i, myFrame, myValueServicesFacade.RoleFactory);
     }

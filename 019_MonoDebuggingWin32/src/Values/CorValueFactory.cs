@@ -1,3 +1,4 @@
+using Mono.Debugging.Win32.CallStacks;
 using System.Runtime.InteropServices;
 using JetBrains.Debugger.CorApi.ComInterop;
 using JetBrains.UI.Interop;
@@ -70,7 +71,7 @@ namespace Mono.Debugging.Win32.Values
 
     /// <summary>The runtime type of a metadata type in the application domain of the frame's function.</summary>
     private ICorDebugType CorTypeOf(IStackFrame frame, IMetadataTypeLite type) =>
-      CorMetadataUtil.ConstructCorType(((JetMetadataTypeLite) type).MetadataType, ((CorFramePhysicalAdapter) frame.ToInternal().PhysicalAdapter).AppDomain, Session, null);
+      CorMetadataUtil.ConstructCorType(((JetMetadataTypeLite) type).MetadataType, frame.GetCorAppDomain(), Session, null);
 
     public ICorValue CreateObjectWithConstructorIfNeeded(IStackFrame stackFrame, IEvaluationOptions options, IMetadataTypeLite type, ICorValue[] args) => throw NeedsEvaluation();
 

@@ -40,8 +40,10 @@ namespace Mono.Debugging.Win32.Values.ValueRoles
     {
       get
       {
-        var dimensions = new uint[Rank];
-        ArrayValue.GetDimensions((uint) dimensions.Length, dimensions).AssertSucceeded("array.GetDimensions()");
+        var array = ArrayValue;
+        array.GetRank(out var rank).AssertSucceeded("array.GetRank()");
+        var dimensions = new uint[rank];
+        array.GetDimensions(rank, dimensions).AssertSucceeded("array.GetDimensions()");
         return dimensions.Select(d => (int) d).ToArray();
       }
     }
@@ -50,8 +52,10 @@ namespace Mono.Debugging.Win32.Values.ValueRoles
     {
       get
       {
-        var indices = new uint[Rank];
-        ArrayValue.GetBaseIndicies((uint) indices.Length, indices).AssertSucceeded("array.GetBaseIndicies()");
+        var array = ArrayValue;
+        array.GetRank(out var rank).AssertSucceeded("array.GetRank()");
+        var indices = new uint[rank];
+        array.GetBaseIndicies(rank, indices).AssertSucceeded("array.GetBaseIndicies()");
         return indices.Select(i => (int) i).ToArray();
       }
     }

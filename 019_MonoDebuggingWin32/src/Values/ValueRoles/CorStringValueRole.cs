@@ -21,14 +21,7 @@ namespace Mono.Debugging.Win32.Values.ValueRoles
     private ICorDebugStringValue StringValue =>
       ValueReference.GetValue(CreationOptions).Value.Unwrap().QIThrowError<ICorDebugStringValue>("The value is not a string");
 
-    public string GetString()
-    {
-      var stringValue = StringValue;
-      stringValue.GetLength(out var length).AssertSucceeded("string.GetLength()");
-      var buffer = new char[length];
-      stringValue.GetString(length, out var fetched, buffer).AssertSucceeded("string.GetString()");
-      return new string(buffer, 0, (int) fetched);
-    }
+    public string GetString() => StringValue.GetText();
 
     public string GetSubstring(int startOffset, int length) => GetString()?.Substring(startOffset, length);
 

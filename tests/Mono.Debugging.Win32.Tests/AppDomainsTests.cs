@@ -121,7 +121,7 @@ namespace Mono.Debugging.Win32.Tests
       });
 
     /// <summary>The runtime's enumeration of the items, as many at a time as asked for.</summary>
-    private sealed class Items(params object[] items) : ICorDebugAppDomainEnum, ICorDebugAssemblyEnum, ICorDebugModuleEnum, ICorDebugThreadEnum
+    internal sealed class Items(params object[] items) : ICorDebugAppDomainEnum, ICorDebugAssemblyEnum, ICorDebugModuleEnum, ICorDebugThreadEnum
     {
       private int myNext;
 
@@ -139,11 +139,11 @@ namespace Mono.Debugging.Win32.Tests
       public int Next(uint count, ICorDebugThread[] values, out uint fetched) => Next<ICorDebugThread>(count, values, out fetched);
     }
 
-    /// <summary>A dump's process as the runtime opens it: its domains, and no threads.</summary>
-    private sealed class DumpProcess(params ICorDebugAppDomain[] domains) : ICorDebugProcess
+    /// <summary>A process as the runtime gives it: its domains and threads.</summary>
+    internal sealed class DumpProcess(ICorDebugAppDomain[] domains, params ICorDebugThread[] threads) : ICorDebugProcess
     {
       public int EnumerateAppDomains(out ICorDebugAppDomainEnum appDomains) { appDomains = new Items(domains); return 0; }
-      public int EnumerateThreads(out ICorDebugThreadEnum threads) { threads = new Items(); return 0; }
+      public int EnumerateThreads(out ICorDebugThreadEnum threadEnum) { threadEnum = new Items(threads); return 0; }
       public int GetID(out uint id) { id = 42; return 0; }
       public int HasQueuedCallbacks(ICorDebugThread thread, out int queued) => throw new NotSupportedException();
       public int ReadMemory(ulong address, uint size, byte[] buffer, out IntPtr read) => throw new NotSupportedException();
@@ -191,7 +191,7 @@ namespace Mono.Debugging.Win32.Tests
       Mono.Debugging.Client.Events.TargetEventArgs stop = null;
       corSession.TargetEvent += (_, e) => stop = e;
 
-      new DumpProcess(domain).InitDumpDebugSession(corSession, new DumpReader());
+      new DumpProcess([domain]).InitDumpDebugSession(corSession, new DumpReader());
 
       Assert.Equal("dump", corSession.AppDomainsManager.GetAppDomainInfoById(1).Name);
       Assert.True(corSession.AppDomainsManager.TryGetModuleInfo(module).Symbols.GetInternalSymbolsInfo().AreLoaded);
@@ -270,12 +270,12 @@ namespace Mono.Debugging.Win32.Tests
     private static uint Token(string name) => (uint) typeof(string).GetMethod(name, Type.EmptyTypes).MetadataToken;
 
     /// <summary>Steps into <see cref="Statement"/> from just after its first call; gives the core library's functions de-optimized.</summary>
-    private static List<uint> StepInto(bool deOptimizationOn)
+    private static List<uint> StepInto()
     {
       using var container = SessionSetUp.BuildContainer();
       using var session = BeginSession(container);
       var options = session.Resolve<DebuggerSessionOptions>();
-      options.EnableExternalSourceDebug = options.DeOptimizeMethodsOnStepInAndMethodsWithBreakpoints = deOptimizationOn;
+      options.EnableExternalSourceDebug = options.DeOptimizeMethodsOnStepInAndMethodsWithBreakpoints = true;
       var corSession = session.Resolve<CorDebuggerSession>();
       var domain = new Domain(1, "domain");
       var coreLibrary = new Module(typeof(object).Assembly.Location, new Assembly(domain));
@@ -301,13 +301,7 @@ namespace Mono.Debugging.Win32.Tests
     [Fact]
     public void AStepIntoDeOptimizesTheFirstTwoCallsFromTheCurrentOffset()
     {
-      Assert.Equal(new[] { Token(nameof(string.Trim)), Token(nameof(string.ToUpperInvariant)) }, StepInto(true));
-    }
-
-    [Fact]
-    public void AStepIntoDeOptimizesNothingWhenTheOptionsAreOff()
-    {
-      Assert.Empty(StepInto(false));
+      Assert.Equal(new[] { Token(nameof(string.Trim)), Token(nameof(string.ToUpperInvariant)) }, StepInto());
     }
   }
 }

@@ -46,7 +46,7 @@ namespace Mono.Debugging.Win32.Tests
       public int GetAddress(out ulong address) { address = 0x1000; return 0; }
       public int GetExactType(out ICorDebugType type)
       {
-        type = FrameUtilTests.Fake.Of<ICorDebugType>((name, args) =>
+        type = CorCallTests.Fake.Of<ICorDebugType>((name, args) =>
         {
           if (name == nameof(ICorDebugType.GetType)) args[0] = CorElementType.ELEMENT_TYPE_CLASS;
           return name == nameof(ICorDebugType.GetClass) ? -1 : 0;
@@ -110,10 +110,10 @@ namespace Mono.Debugging.Win32.Tests
       using var container = BuildContainer();
       using var session = BeginCoreClrSession(container);
       var corSession = session.Resolve<CorDebuggerSession>();
-      var adapter = FrameUtilTests.Fake.Of<IFramePhysicalAdapter>((name, _) => name == "get_AppDomainId" ? 7ul : null);
-      var frame = FrameUtilTests.Fake.Of<IStackFrameInternal>((name, _) =>
+      var adapter = CorCallTests.Fake.Of<IFramePhysicalAdapter>((name, _) => name == "get_AppDomainId" ? 7ul : null);
+      var frame = CorCallTests.Fake.Of<IStackFrameInternal>((name, _) =>
         name == "get_DebuggerSession" ? corSession : name == "get_PhysicalAdapter" ? adapter : null);
-      IValue<ICorValue> Value(Result result) => FrameUtilTests.Fake.Of<IValue<ICorValue>>((name, _) => name == "get_ValueReference" ? result : null);
+      IValue<ICorValue> Value(Result result) => CorCallTests.Fake.Of<IValue<ICorValue>>((name, _) => name == "get_ValueReference" ? result : null);
       var tracker = session.Resolve<IEvaluateResultTracker>();
       var thrown = SimpleCorValue.Create(new Thrown());
 
@@ -131,7 +131,7 @@ namespace Mono.Debugging.Win32.Tests
     {
       using var container = BuildContainer();
       using var session = BeginCoreClrSession(container);
-      var frame = FrameUtilTests.Fake.Of<IStackFrame<ICorFrame>>((_, _) => null);
+      var frame = CorCallTests.Fake.Of<IStackFrame<ICorFrame>>((_, _) => null);
 
       Assert.Null(session.Resolve<CorDebuggerEvaluatorTypeResolver>().ResolveTypeName(frame, "List"));
     }

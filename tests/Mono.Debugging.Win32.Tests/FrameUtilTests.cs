@@ -13,20 +13,6 @@ namespace Mono.Debugging.Win32.Tests
 {
   public class FrameUtilTests
   {
-    /// <summary>An interface answered by a function of the called member's name and arguments.</summary>
-    public class Fake : DispatchProxy
-    {
-      private Func<string, object[], object> myAnswer;
-      protected override object Invoke(MethodInfo method, object[] args) => myAnswer(method.Name, args);
-
-      public static T Of<T>(Func<string, object[], object> answer)
-      {
-        var fake = Create<T, Fake>();
-        ((Fake) (object) fake).myAnswer = answer;
-        return fake;
-      }
-    }
-
     private sealed record Point(int Offset, int StartLine, bool IsHidden) : IManagedSequencePoint
     {
       public int EndLine => StartLine;
@@ -35,13 +21,13 @@ namespace Mono.Debugging.Win32.Tests
       public IManagedSymbolDocument Document => null;
     }
 
-    private static readonly IReadonlyModuleSymbols ourSymbols = Fake.Of<IReadonlyModuleSymbols>((name, args) =>
+    private static readonly IReadonlyModuleSymbols ourSymbols = CorCallTests.Fake.Of<IReadonlyModuleSymbols>((name, args) =>
       (uint) args[0] == 0x06000001
-        ? Fake.Of<IManagedSymbolMethod>((_, _) => new IManagedSequencePoint[] { new Point(0, 10, false), new Point(4, 0xFEEFEE, true), new Point(8, 12, false) })
+        ? CorCallTests.Fake.Of<IManagedSymbolMethod>((_, _) => new IManagedSequencePoint[] { new Point(0, 10, false), new Point(4, 0xFEEFEE, true), new Point(8, 12, false) })
         : null);
 
     /// <summary>An IL frame of the method 0x06000001 stopped at the IL offset.</summary>
-    private static ICorFrame FrameAt(uint ip) => Fake.Of<ICorDebugILFrame>((name, args) =>
+    private static ICorFrame FrameAt(uint ip) => CorCallTests.Fake.Of<ICorDebugILFrame>((name, args) =>
     {
       if (name == nameof(ICorDebugILFrame.GetIP)) { args[0] = ip; args[1] = CorDebugMappingResult.MappingResult_Exact; }
       if (name == nameof(ICorDebugFrame.GetFunctionToken)) args[0] = 0x06000001u;

@@ -158,33 +158,6 @@ namespace Mono.Debugging.Win32.Tests
       public int GetAddress(out ulong address) => throw new System.NotSupportedException();
     }
 
-    /// <summary>The debuggee process: here only its threads.</summary>
-    private sealed class Process(params ICorDebugThread[] threads) : ICorDebugProcess, ICorDebugThreadEnum
-    {
-      private int myNext;
-      public int EnumerateThreads(out ICorDebugThreadEnum threadEnum) { myNext = 0; threadEnum = this; return 0; }
-      public int Next(uint count, ICorDebugThread[] values, out uint fetched)
-      {
-        fetched = (uint) System.Math.Min(count, threads.Length - myNext);
-        System.Array.Copy(threads, myNext, values, 0, fetched);
-        myNext += (int) fetched;
-        return 0;
-      }
-
-      public int HasQueuedCallbacks(ICorDebugThread thread, out int queued) => throw new System.NotSupportedException();
-      public int ReadMemory(ulong address, uint size, byte[] buffer, out System.IntPtr read) => throw new System.NotSupportedException();
-      public int ReadMemory(ulong address, uint size, System.IntPtr buffer, out System.IntPtr read) => throw new System.NotSupportedException();
-      public int WriteMemory(ulong address, uint size, byte[] buffer, out System.IntPtr written) => throw new System.NotSupportedException();
-      public int Stop(uint timeout) => throw new System.NotSupportedException();
-      public int Continue(int isOutOfBand) => throw new System.NotSupportedException();
-      public int IsRunning(out int running) => throw new System.NotSupportedException();
-      public int Terminate(uint exitCode) => throw new System.NotSupportedException();
-      public int GetID(out uint id) => throw new System.NotSupportedException();
-      public int EnumerateAppDomains(out ICorDebugAppDomainEnum appDomains) => throw new System.NotSupportedException();
-      public int SetAllThreadsDebugState(CorDebugThreadState state, ICorDebugThread exceptThisThread) => throw new System.NotSupportedException();
-      public int EnableLogMessages(int onOff) => throw new System.NotSupportedException();
-    }
-
     [Fact]
     public void AThreadIsBlockedByTheThreadsOwningTheMonitorsItWaitsOn()
     {
@@ -193,7 +166,7 @@ namespace Mono.Debugging.Win32.Tests
       var corSession = session.Resolve<CorDebuggerSession>();
       var owner = new Thread(2);
       var waiter = new Thread(1, new LockedObject(owner), new LockedObject(owner));
-      var process = new Process(waiter, owner, new Thread(3, new LockedObject(null)), new Thread(4));
+      var process = new AppDomainsTests.DumpProcess([], waiter, owner, new Thread(3, new LockedObject(null)), new Thread(4));
       typeof(CorDebuggerSession).GetProperty(nameof(CorDebuggerSession.CorProcess)).SetValue(corSession, process);
       var finder = session.Resolve<CorDeadLockFinder>();
 

@@ -154,15 +154,14 @@ namespace JetBrains.Metadata.Reader.Impl
     /// <summary>The definition of the type of this name, here or where this assembly forwards it.</summary>
     private (MetadataAssembly, TypeDefinitionHandle) FindType(string fullName)
     {
+      var definition = FindDefinition(fullName);
+      if (!definition.IsNil)
+        return (this, definition);
       var reader = MetadataAccess.Reader;
-      foreach (var handle in reader.TypeDefinitions)
-        if (FullName(reader, handle) == fullName)
-          return (this, handle);
       foreach (var exported in reader.ExportedTypes.Select(reader.GetExportedType))
       {
-        var ns = reader.GetString(exported.Namespace);
         if (exported.IsForwarder && exported.Implementation.Kind == HandleKind.AssemblyReference &&
-            (ns.Length == 0 ? "" : ns + ".") + reader.GetString(exported.Name) == fullName)
+            Qualified(reader.GetString(exported.Namespace), reader.GetString(exported.Name)) == fullName)
           return Loader?.FindLoaded(reader.GetString(reader.GetAssemblyReference((AssemblyReferenceHandle) exported.Implementation).Name))?.FindType(fullName) ?? default;
       }
       return default;
@@ -171,12 +170,15 @@ namespace JetBrains.Metadata.Reader.Impl
     /// <summary>The definition of the type of this name in this assembly; null when it defines none.</summary>
     public IMetadataTypeInfo TryGetTypeInfo(string fullName)
     {
-      var reader = MetadataAccess.Reader;
-      foreach (var handle in reader.TypeDefinitions)
-        if (FullName(reader, handle) == fullName)
-          return GetTypeInfoFromToken((uint) MetadataTokens.GetToken(handle));
-      return null;
+      var definition = FindDefinition(fullName);
+      return definition.IsNil ? null : GetTypeInfoFromToken((uint) MetadataTokens.GetToken(definition));
     }
+
+    /// <summary>The type this assembly defines under the name; nil when it defines none.</summary>
+    private TypeDefinitionHandle FindDefinition(string fullName) =>
+      MetadataAccess.Reader.TypeDefinitions.FirstOrDefault(handle => FullName(MetadataAccess.Reader, handle) == fullName);
+
+    private static string Qualified(string ns, string name) => ns.Length == 0 ? name : ns + "." + name;
 
     private static string FullName(MetadataReader reader, TypeDefinitionHandle handle)
     {
@@ -184,8 +186,7 @@ namespace JetBrains.Metadata.Reader.Impl
       var name = reader.GetString(type.Name);
       var declaring = type.GetDeclaringType();
       if (!declaring.IsNil) return FullName(reader, declaring) + "+" + name;
-      var ns = reader.GetString(type.Namespace);
-      return ns.Length == 0 ? name : ns + "." + name;
+      return Qualified(reader.GetString(type.Namespace), name);
     }
 
     private static string FullName(MetadataReader reader, TypeReferenceHandle handle)
@@ -194,8 +195,7 @@ namespace JetBrains.Metadata.Reader.Impl
       var name = reader.GetString(type.Name);
       if (type.ResolutionScope.Kind == HandleKind.TypeReference)
         return FullName(reader, (TypeReferenceHandle) type.ResolutionScope) + "+" + name;
-      var ns = reader.GetString(type.Namespace);
-      return ns.Length == 0 ? name : ns + "." + name;
+      return Qualified(reader.GetString(type.Namespace), name);
     }
 
     public System.Reflection.AssemblyName AssemblyName => MetadataAccess.Reader.GetAssemblyDefinition().GetAssemblyName();

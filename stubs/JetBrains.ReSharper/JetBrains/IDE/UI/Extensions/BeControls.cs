@@ -25,12 +25,10 @@ public static partial class BeControls
 
   public static BeGrid GetGrid() => new(GridOrientation.Horizontal, new List<BeControl>());
 
-  public static BeGrid InGrid(this BeControl control, GridOrientation orientation, BeSizingType sizingType, BeMarginType marginType) =>
+  public static BeGrid InGrid(this BeControl control, GridOrientation orientation, BeSizingType sizingType, BeMarginType marginType = default) =>
     new(orientation, new List<BeControl> { control });
 
   public static BeIcon GetBeIcon(IconId icon, IIconHost iconHost) => new(icon);
-
-  public static BeGrid InGrid(this BeControl control, GridOrientation orientation, BeSizingType sizingType) => InGrid(control, orientation, sizingType, default);
 
   public static BeGrid GetAutoGrid(GridOrientation orientation, params BeControl[] children) => new(orientation, children);
 

@@ -1,5 +1,6 @@
 using JetBrains.Annotations;
 using JetBrains.Debugger.CorApi.ComInterop;
+using JetBrains.Debugger.CorApi.SharpGenUtil;
 using JetBrains.UI.Interop;
 
 namespace Mono.Debugging.Win32
@@ -28,15 +29,11 @@ namespace Mono.Debugging.Win32
       return running.ToBool();
     }
 
-    /// <summary>The process's threads, one at a time from the runtime's enumeration; throws when the API fails.</summary>
+    /// <summary>The process's threads from the runtime's enumeration; throws when the API fails.</summary>
     public static System.Collections.Generic.List<ICorDebugThread> GetThreads([NotNull] this ICorDebugProcess process)
     {
       process.EnumerateThreads(out var threadEnum).AssertSucceeded("process.EnumerateThreads");
-      var threads = new System.Collections.Generic.List<ICorDebugThread>();
-      var one = new ICorDebugThread[1];
-      while (threadEnum.Next(1, one, out var fetched) >= 0 && fetched == 1)
-        threads.Add(one[0]);
-      return threads;
+      return threadEnum.ToList((ICorDebugThreadEnum e, uint n, ICorDebugThread[] a, out uint f) => e.Next(n, a, out f));
     }
   }
 }

@@ -17,20 +17,21 @@ namespace Host.Jobs
 
     public string Usage => " [desktop]: the session components of the CLR debugging API engine (and the debug injectors) for a CoreCLR session (or a desktop CLR one)";
 
+    /// <summary>What the worker hands each session: its options, its own options and the queue its main thread pumps.</summary>
+    public static void RegisterWorkerServices(ContainerBuilder builder)
+    {
+      builder.RegisterInstance(new DebuggerSessionOptions());
+      builder.RegisterInstance(new DebuggerWorkerOptions()).As<IDebuggerWorkerOptions>();
+      builder.RegisterType<QueuedTasks>().As<IQueuedTasks>().InstancePerLifetimeScope();
+    }
+
     public int Run(string[] args)
     {
       var assemblies = DebuggerContainer.FindAssemblies();
       var engines = new[] { typeof(CorDebuggerSession).Assembly.GetName().Name, typeof(JetBrains.Debugger.DebugInjector.EtwDebuggerStoppageIntervalsProvider).Assembly.GetName().Name };
       var debuggerType = args.Length > 0 && args[0] == "desktop" ? (CorDebuggerType) DesktopClrDebuggerType.Instance : GenericCoreClrDebuggerType.Instance;
       using var container = DebuggerContainer.Build(assemblies);
-      using var session = DebuggerContainer.BeginSession(container, assemblies, debuggerType,
-        builder =>
-        {
-          // What the worker hands each session: its options, its own options and the queue its main thread pumps.
-          builder.RegisterInstance(new DebuggerSessionOptions());
-          builder.RegisterInstance(new DebuggerWorkerOptions()).As<IDebuggerWorkerOptions>();
-          builder.RegisterType<QueuedTasks>().As<IQueuedTasks>().InstancePerLifetimeScope();
-        });
+      using var session = DebuggerContainer.BeginSession(container, assemblies, debuggerType, RegisterWorkerServices);
 
       var components = session.ComponentRegistry.Registrations
         .Select(r => r.Activator.LimitType)

@@ -5,11 +5,8 @@ using System.IO;
 using System.Runtime.InteropServices;
 using Autofac;
 using Host.Debugger;
-using JetBrains.Debugger.Worker;
 using Mono.Debugging.Client;
-using Mono.Debugging.Client.DebuggerOptions;
 using Mono.Debugging.Client.StartInfos;
-using Mono.Debugging.Threading;
 using Mono.Debugging.Win32;
 
 namespace Host.Jobs
@@ -25,12 +22,7 @@ namespace Host.Jobs
       var dump = args.Length > 0 ? args[0] : DumpThisProcess();
       var assemblies = DebuggerContainer.FindAssemblies();
       using var container = DebuggerContainer.Build(assemblies);
-      using var scope = DebuggerContainer.BeginSession(container, assemblies, DesktopClrDebuggerType.Instance, builder =>
-      {
-        builder.RegisterInstance(new DebuggerSessionOptions());
-        builder.RegisterInstance(new DebuggerWorkerOptions()).As<IDebuggerWorkerOptions>();
-        builder.RegisterType<QueuedTasks>().As<IQueuedTasks>().InstancePerLifetimeScope();
-      });
+      using var scope = DebuggerContainer.BeginSession(container, assemblies, DesktopClrDebuggerType.Instance, CorComponentsJob.RegisterWorkerServices);
       var session = scope.Resolve<DesktopClrDebuggerSession>();
       string outcome;
       try

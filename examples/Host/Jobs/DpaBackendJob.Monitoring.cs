@@ -132,8 +132,7 @@ namespace Host.Jobs
       {
         Thread.Sleep(300);
         var tick = (ulong) (DateTime.UtcNow - start).Ticks;
-        Host.Jobs.DpaCollector.Gc(runtime, tick, ++count);
-        Host.Jobs.DpaCollector.Counter(counters, tick, "System.Runtime", "gc-heap-size", "GC Heap Size", "MB", count);
+        DpaCollector.GcSample(runtime, counters, tick, ++count);
       }
       return count;
     }

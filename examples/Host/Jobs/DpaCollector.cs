@@ -134,8 +134,7 @@ namespace Host.Jobs
       var service = storage.CreateSection(lifetime, (int) TimelineSectionTypes.SERVICE, 2);
       var runtime = storage.CreateSection(lifetime, 2121, 1);
       var counters = storage.CreateSection(lifetime, (int) TimelineSectionTypes.DPACountersProvider_event, 1);
-      Gc(runtime, 1, 1);
-      Counter(counters, 1, "System.Runtime", "gc-heap-size", "GC Heap Size", "MB", 1);
+      GcSample(runtime, counters, 1, 1);
       Event(service, 0, (byte) ServiceEvent.SessionStartId11V1, Bytes(new SessionStartId11V1 { ProcessId = (uint) Environment.ProcessId, TimerResolution = 10_000_000,
         Year = (ushort) start.Year, Month = (ushort) start.Month, Day = (ushort) start.Day, Hour = (ushort) start.Hour, Minute = (ushort) start.Minute,
         Second = (ushort) start.Second, Millisecond = (ushort) start.Millisecond, IsEventsOrdered = 1 }));
@@ -152,6 +151,13 @@ namespace Host.Jobs
     /// <summary>An event counter's mean over the last second, as the runtime's counters provider reports it.</summary>
     public static void Counter(IMemoryMappedSection counters, ulong tick, string provider, string name, string displayName, string units, double mean) =>
       Event(counters, tick, (byte) CounterEvent.MeanCounterId2, Strings(provider, name, displayName, units).Concat(BitConverter.GetBytes(mean)).Concat(BitConverter.GetBytes(1.0)).ToArray());
+
+    /// <summary>The garbage collection number <paramref name="count"/> and the GC heap size counter that follows it.</summary>
+    public static void GcSample(IMemoryMappedSection runtime, IMemoryMappedSection counters, ulong tick, uint count)
+    {
+      Gc(runtime, tick, count);
+      Counter(counters, tick, "System.Runtime", "gc-heap-size", "GC Heap Size", "MB", count);
+    }
 
     // EF Core's executing and executed events; SqlClient under it reports the same command once more.
     private static void Command(IMemoryMappedSection section, ulong tick, string text, string duration, bool withSqlClient)

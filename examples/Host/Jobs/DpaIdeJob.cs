@@ -92,7 +92,7 @@ namespace Host.Jobs
 
     /// <summary>The filtering options page as the options dialog shows it over the solution's settings; its edit dialog excludes the method.</summary>
     public static IdeDpaFilteringOptionsPage FilteringPage(Lifetime lifetime, JetBrains.ProjectModel.HostSolution solution, string method) =>
-      new(lifetime, new OptionsPageContext { IsRider = true }, new OptionsSettingsSmartContext(solution.GetComponent<ISettingsStore>().BindToContextLive(lifetime, ContextRange.ApplicationWide)),
+      new(lifetime, new OptionsPageContext { IsRider = true }, new OptionsSettingsSmartContext(SolutionSettings(lifetime, solution)),
         new DpaIdeToolWindows.FrontendDialogs { Texts = [null, null, null, method] }, new JetBrains.IDE.UI.IconHost(), null, new HelpSystem(),
         solution.GetComponent<DPA.Core.SolutionComponents.SolutionScopeComponent>(), solution);
 
@@ -102,7 +102,11 @@ namespace Host.Jobs
 
     /// <summary>A threshold as the options pages store it in the solution's settings.</summary>
     public static void SetThreshold(Lifetime lifetime, JetBrains.ProjectModel.HostSolution solution, IssueType type, long value) =>
-      solution.GetComponent<ISettingsStore>().BindToContextLive(lifetime, ContextRange.ApplicationWide).SetIndexedValue(DpaSettings.ThresholdsExpr, type, value);
+      SolutionSettings(lifetime, solution).SetIndexedValue(DpaSettings.ThresholdsExpr, type, value);
+
+    /// <summary>The settings the options pages read and write.</summary>
+    private static IContextBoundSettingsStoreLive SolutionSettings(Lifetime lifetime, JetBrains.ProjectModel.HostSolution solution) =>
+      solution.GetComponent<ISettingsStore>().BindToContextLive(lifetime, ContextRange.ApplicationWide);
 
     /// <summary>Runs the change and waits until the backend's answer changes the tool window's rows; prints and returns them.</summary>
     public static (List<string> Memory, List<string> Sql) ChangeRows(string what, DpaModel model, Action change)

@@ -485,7 +485,7 @@ internal static class DpaAiAttachments
         foreach (var c in MapTextToCodeRange(sourceFile, file, issueRanges).ToArray())
         {
           graphMarkers.Add(new GraphPrintingMarker(c.FirstNode, DpaPrompts.IssueStartsHereMark, true));
-          graphMarkers.Add(new GraphPrintingMarker(c.LastNode, DpaPrompts.IssueEndsHereMark, true));
+          graphMarkers.Add(new GraphPrintingMarker(c.LastNode, DpaPrompts.IssueEndsHereMark, false));
         }
       }
 
@@ -498,7 +498,7 @@ internal static class DpaAiAttachments
           if (mapped.HasValue)
           {
             graphMarkers.Add(new GraphPrintingMarker(mapped.Value.FirstNode, DpaPrompts.ClosureStartsHereMark.FormatEx(captured), true));
-            graphMarkers.Add(new GraphPrintingMarker(mapped.Value.LastNode, DpaPrompts.ClosureEndsHereMark, true));
+            graphMarkers.Add(new GraphPrintingMarker(mapped.Value.LastNode, DpaPrompts.ClosureEndsHereMark, false));
           }
         }
       }

@@ -43,13 +43,14 @@ public class DpaAiTests
     using var definition = new LifetimeDefinition();
     var (_, solution) = DpaAiJob.Start(definition.Lifetime, Folder, DpaAiJob.IdeZones);
     var chat = solution.GetComponent<ChatToolWindowHost>();
-    DpaAiJob.Attach(solution, new StackTrace(DpaAiJob.StackOf(Folder)));
+    var (frames, closureType) = DpaAiJob.StackOf(Folder);
+    DpaAiJob.Attach(solution, new StackTrace(frames), closureType);
     var (_, _, message) = Assert.Single(chat.Sessions);
     Assert.Contains("Allocated closure type", message.UserMessage);
     Assert.Contains("at Shop.OrderService.Total", message.SystemPrompt);
     Assert.Contains(message.Attachments, attachment => attachment.Path.EndsWith("OrderService.cs") && attachment.Text.Contains("CLOSURE_STARTS_HERE"));
 
-    DpaAiJob.Attach(solution, new StackTrace([DpaAiJob.StackOf(Folder)[2]]));
+    DpaAiJob.Attach(solution, new StackTrace([frames[^1]]), closureType);
     Assert.Single(chat.Sessions);
   }
 
@@ -58,12 +59,42 @@ public class DpaAiTests
   {
     using var definition = new LifetimeDefinition();
     var (_, solution) = DpaAiJob.Start(definition.Lifetime, Folder, DpaAiJob.IdeZones);
-    var attachments = Attach(solution, DpaAiJob.StackOf(Folder), 0);
+    var frames = DpaAiJob.StackOf(Folder).Frames;
+    var attachments = Attach(solution, frames, 0);
     Assert.Equal(new[] { "OrderService.cs", "Order.cs" }, attachments.Select(a => Path.GetFileName(a.Path)));
     Assert.Contains("/* ISSUE_STARTS_HERE */myOrders.Where(/* CLOSURE_STARTS_HERE. Captured objects: customer */order =>", attachments[0].Text);
     Assert.Contains("total += Total(customer);", attachments[0].Text);
-    var outside = DpaAiJob.StackOf(Folder)[2];
-    Assert.Empty(Attach(solution, [outside], 0));
+    Assert.Empty(Attach(solution, [frames[^1]], 0));
+  }
+
+  [Fact]
+  public void AnyFoldersClosureIsTheIssueWithItsMarksAroundWholeNodesAndCodeWithoutOneGivesNoStack()
+  {
+    var folder = Directory.CreateTempSubdirectory().FullName;
+    File.WriteAllText(Path.Combine(folder, "Book.cs"), """
+      using System.Collections.Generic;
+      namespace Acme
+      {
+        public class Book
+        {
+          private readonly List<int> myDays = new();
+          public int Stamp() => myDays.FindIndex(day => day > 0);
+          public List<int> Late(int limit) => myDays.FindAll(delegate (int day) { return day > limit; });
+          public int Count() => Late(30).Count;
+        }
+      }
+      """);
+    using var definition = new LifetimeDefinition();
+    var (_, solution) = DpaAiJob.Start(definition.Lifetime, folder, DpaAiJob.IdeZones);
+    var (frames, closureType) = DpaAiJob.StackOf(folder);
+    Assert.Equal("Acme.Book+<>c__DisplayClass2_0", closureType);
+    Assert.Equal(new[] { "Acme.Book.Late", "Acme.Book.Count", "System.Collections.Generic.List`1.FindAll" }, frames.Select(f => f.UserMethod.NameParts.Fqn));
+    var attachment = Assert.Single(Attach(solution, frames, 0));
+    Assert.Contains("/* ISSUE_STARTS_HERE */myDays.FindAll(/* CLOSURE_STARTS_HERE. Captured objects: limit */delegate (int day) { return day > limit; }/* CLOSURE_ENDS_HERE */)/* ISSUE_ENDS_HERE */;", attachment.Text);
+
+    File.WriteAllText(Path.Combine(folder, "Book.cs"), "class Book { int Stamp(int[] days) => System.Array.FindIndex(days, day => day > 0); }");
+    Assert.Empty(DpaAiJob.StackOf(folder).Frames);
+    Directory.Delete(folder, true);
   }
 
   [Fact]
@@ -71,7 +102,7 @@ public class DpaAiTests
   {
     using var definition = new LifetimeDefinition();
     var (_, solution) = DpaAiJob.Start(definition.Lifetime, Folder, DpaAiJob.IdeZones);
-    var frames = DpaAiJob.StackOf(Folder);
+    var frames = DpaAiJob.StackOf(Folder).Frames;
     var all = string.Concat(Attach(solution, frames, 0).Select(a => a.Text));
     var tight = string.Concat(Attach(solution, frames, DpaAiAssistantParameters.SystemContextTokenLimit - 30).Select(a => a.Text));
     Assert.Contains("Report(", all);

@@ -32,7 +32,7 @@ namespace Host.Jobs
     {
       Files = Directory.GetFiles(folder, "*.cs", SearchOption.AllDirectories).OrderBy(p => p).Select(p => new SourceFile(Path.GetFullPath(p))).ToList();
       var trees = Files.ToDictionary(f => f, f => CSharpSyntaxTree.ParseText(f.Document.GetText(), path: f.Location.FullPath));
-      var compilation = CSharpCompilation.Create("Solution", trees.Values,
+      var compilation = Compilation = CSharpCompilation.Create("Solution", trees.Values,
         new[] { typeof(object), typeof(Enumerable) }.Select(t => MetadataReference.CreateFromFile(t.Assembly.Location))
           .Concat(Directory.GetFiles(Path.GetDirectoryName(typeof(object).Assembly.Location)!, "System.Runtime.dll").Select(p => MetadataReference.CreateFromFile(p))));
       foreach (var (file, tree) in trees)
@@ -45,6 +45,13 @@ namespace Host.Jobs
     }
 
     public IReadOnlyList<SourceFile> Files { get; }
+
+    /// <summary>The folder's code as Roslyn compiled it.</summary>
+    public CSharpCompilation Compilation { get; }
+
+    /// <summary>The type's runtime name: namespace, containing types joined by '+', metadata names.</summary>
+    public static string ClrName(INamedTypeSymbol type) => type.ContainingType != null ? ClrName(type.ContainingType) + "+" + type.MetadataName
+      : type.ContainingNamespace.IsGlobalNamespace ? type.MetadataName : type.ContainingNamespace.ToDisplayString() + "." + type.MetadataName;
 
     private TreeElement Build(SyntaxNodeOrToken item)
     {
@@ -177,8 +184,7 @@ namespace Host.Jobs
 
     private sealed class TypeElement(DpaAiCodeModel model, INamedTypeSymbol type) : Element(model, type), ITypeElement
     {
-      public string ClrName => type.ContainingType != null ? new TypeElement(Model, type.ContainingType).ClrName + "+" + type.MetadataName
-        : type.ContainingNamespace.IsGlobalNamespace ? type.MetadataName : type.ContainingNamespace.ToDisplayString() + "." + type.MetadataName;
+      public string ClrName => DpaAiCodeModel.ClrName(type);
       public IEnumerable<ITypeMember> GetMembers() => type.GetMembers().Select(Model.ToElement).OfType<ITypeMember>();
     }
 

@@ -31,6 +31,9 @@ using JetBrains.Rider.Model;
 using JetBrains.UsageStatistics.FUS.Collectors;
 using JetBrains.UsageStatistics.FUS.EventLog.Fus;
 using JetBrains.Util;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Microsoft.CodeAnalysis.CSharp.Syntax;
 
 namespace Host.Jobs
 {
@@ -56,13 +59,18 @@ namespace Host.Jobs
           Console.WriteLine($"  created {component.GetType().FullName}");
         if (!catalog.IsZoneActive(typeof(IDpaZone))) continue;
 
-        var frames = StackOf(folder);
-        Console.WriteLine("Issue: closure allocation, stack:\n" + string.Join("\n", frames.Select(f => "  " + f)));
-        Attach(solution, new StackTrace(frames));
+        var (frames, closureType) = StackOf(folder);
+        if (frames.Length == 0)
+          Console.WriteLine($"No closure in the C# code of {folder}: no closure allocation issue to explain");
+        else
+        {
+          Console.WriteLine($"Issue: closure allocation of {closureType}, stack:\n" + string.Join("\n", frames.Select(f => "  " + f)));
+          Attach(solution, new StackTrace(frames), closureType);
+        }
         var missing = new StackFrame(new Method(new Module("Vendor.dll"), new MethodNameParts("Vendor.Cache", "Fill", "")),
           new SequencePoint(SequencePointId.Empty, [new DocumentPosition(3, 5, 3, 20)], new Document("/nowhere/Cache.cs", Guid.Empty, null)), 0);
         Console.WriteLine($"Issue: closure allocation in code outside the solution, stack:\n  {missing}");
-        Attach(solution, new StackTrace([missing]));
+        Attach(solution, new StackTrace([missing]), "Vendor.Cache+<>c__DisplayClass0_0");
       }
       return 0;
     }
@@ -89,12 +97,12 @@ namespace Host.Jobs
     /// The "explain with AI" of a closure allocation issue with the stack, as the issue tool window's button asks 025's assistant:
     /// the prompt with the code ranges of the stack's frames goes to the chat stand-in, or the part's not-found text shows.
     /// </summary>
-    public static void Attach(HostSolution solution, StackTrace stackTrace)
+    public static void Attach(HostSolution solution, StackTrace stackTrace, string closureType)
     {
       var session = new SessionInfo(new SessionId(1), "Shop", "/shop/Shop.dll", DateTime.UtcNow);
       var occurrence = new Occurrence<AllocationOccurrencePayload>(new OccurrenceId(1), new AllocationOccurrencePayload(3_145_728), session);
       var issue = new Issue<AllocationIssuePayload, AllocationOccurrencePayload>(new IssueId(1), IssueType.AllocationClosure,
-        new AllocationIssuePayload("Shop.OrderService+<>c__DisplayClass2_0"), occurrence, occurrence, occurrence, stackTrace);
+        new AllocationIssuePayload(closureType), occurrence, occurrence, occurrence, stackTrace);
       var chat = solution.GetComponent<ChatToolWindowHost>();
       var asked = chat.Sessions.Count;
       solution.GetComponent<IDpaAiAssistant>().Ask(new AllocationIssueNode(issue), new ModifiedRangeStorage(solution.Locks));
@@ -106,25 +114,53 @@ namespace Host.Jobs
       }
     }
 
-    /// <summary>The stack of the closure allocated in the sample's OrderService.Total, called from Report, with the frames' places in the source.</summary>
-    public static StackFrame[] StackOf(string folder)
+    /// <summary>
+    /// The stack of the first closure in the folder's C# code (a lambda or anonymous method in a method that captures a local or a parameter),
+    /// as the collector would see its allocation: the method with the call that takes the closure, that method's callers in the code
+    /// (one each, up to six frames), and the library method the closure is handed to; with the closure's type. No frames without a closure.
+    /// </summary>
+    public static (StackFrame[] Frames, string ClosureType) StackOf(string folder)
     {
-      var path = Path.Combine(folder, "OrderService.cs");
-      var lines = File.ReadAllLines(path);
-      StackFrame Frame(string type, string method, string? code)
-      {
-        var line = code == null ? -1 : Array.FindIndex(lines, l => l.Contains(code));
-        var column = line < 0 ? 0 : lines[line].IndexOf(code!, StringComparison.Ordinal);
-        var sequencePoint = line < 0 ? null
-          : new SequencePoint(SequencePointId.Empty, [new DocumentPosition(line + 1, column + 1, line + 1, column + 1 + code!.Length)], new Document(path, Guid.Empty, null));
-        return new StackFrame(new Method(new Module(line < 0 ? "System.Linq.dll" : "Shop.dll"), new MethodNameParts(type, method, "")), sequencePoint, 0);
-      }
-      return
-      [
-        Frame("Shop.OrderService", "Total", "myOrders.Where(order => order.Customer == customer)"),
-        Frame("Shop.OrderService", "Report", "total += Total(customer);"),
-        Frame("System.Linq.Enumerable", "Where", null),
-      ];
+      var compilation = new DpaAiCodeModel(folder).Compilation;
+      var module = new Module(Path.GetFileName(Path.TrimEndingDirectorySeparator(folder)) + ".dll");
+      var closures = from tree in compilation.SyntaxTrees
+        let model = compilation.GetSemanticModel(tree)
+        from lambda in tree.GetRoot().DescendantNodes().OfType<AnonymousFunctionExpressionSyntax>()
+        where lambda.FirstAncestorOrSelf<BaseMethodDeclarationSyntax>() != null
+          && model.AnalyzeDataFlow(lambda)!.CapturedInside.Any(captured => captured is not IParameterSymbol { IsThis: true })
+        select (model, lambda);
+      if (closures.FirstOrDefault() is not ({ } closureModel, { } closure))
+        return ([], "");
+      var declaration = closure.FirstAncestorOrSelf<BaseMethodDeclarationSyntax>()!;
+      var method = closureModel.GetDeclaredSymbol(declaration)!;
+      var call = closure.Parent is ArgumentSyntax { Parent.Parent: InvocationExpressionSyntax invocation } ? invocation : null;
+      var frames = new List<StackFrame> { Frame(method, module, call ?? (SyntaxNode)closure) };
+      for (var callee = method; frames.Count < 6 && CallerOf(compilation, callee) is ({ } callSite, { } caller); callee = caller)
+        frames.Add(Frame(caller, module, callSite.FirstAncestorOrSelf<StatementSyntax>() ?? (SyntaxNode)callSite));
+      if (call != null && closureModel.GetSymbolInfo(call).Symbol is IMethodSymbol { DeclaringSyntaxReferences.IsEmpty: true } library)
+        frames.Add(Frame(library.ReducedFrom ?? library, new Module(library.ContainingAssembly.Name + ".dll"), null));
+      var ordinal = declaration.Parent is TypeDeclarationSyntax type ? type.Members.IndexOf(declaration) : 0;
+      return (frames.ToArray(), $"{DpaAiCodeModel.ClrName(method.ContainingType)}+<>c__DisplayClass{ordinal}_0");
+    }
+
+    /// <summary>The first call of the method in the code, and the method it is made in.</summary>
+    private static (InvocationExpressionSyntax?, IMethodSymbol?) CallerOf(Compilation compilation, IMethodSymbol method) =>
+      (from tree in compilation.SyntaxTrees
+        let model = compilation.GetSemanticModel(tree)
+        from call in tree.GetRoot().DescendantNodes().OfType<InvocationExpressionSyntax>()
+        where SymbolEqualityComparer.Default.Equals(model.GetSymbolInfo(call).Symbol?.OriginalDefinition, method)
+        let caller = call.FirstAncestorOrSelf<BaseMethodDeclarationSyntax>()
+        where caller != null
+        select ((InvocationExpressionSyntax?)call, model.GetDeclaredSymbol(caller))).FirstOrDefault();
+
+    /// <summary>A frame of the method, at the code's place in its file (none for library code).</summary>
+    private static StackFrame Frame(IMethodSymbol method, Module module, SyntaxNode? code)
+    {
+      var span = code?.GetLocation().GetLineSpan();
+      var sequencePoint = span is not { } s ? null : new SequencePoint(SequencePointId.Empty,
+        [new DocumentPosition(s.StartLinePosition.Line + 1, s.StartLinePosition.Character + 1, s.EndLinePosition.Line + 1, s.EndLinePosition.Character + 1)],
+        new Document(s.Path, Guid.Empty, null));
+      return new StackFrame(new Method(module, new MethodNameParts(DpaAiCodeModel.ClrName(method.ContainingType), method.Name, "")), sequencePoint, 0);
     }
 
     private sealed class MessageBoxes : INotificationsPublisher

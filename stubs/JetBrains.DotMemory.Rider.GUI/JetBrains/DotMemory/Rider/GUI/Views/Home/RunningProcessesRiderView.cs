@@ -1,5 +1,4 @@
-using System;
-using System.Windows.Input;
+// Stands in for the memory profiler's GUI library: the home's running processes tool window in the IDE.
 using Avalonia.Controls;
 using JetBrains.AvaloniaExternal.Host.BaseControls;
 using JetBrains.DotMemory.Rider.GUI.ViewModels;
@@ -15,21 +14,5 @@ namespace JetBrains.DotMemory.Rider.GUI.Views.Home
       DockPanel.SetDock(refresh, Dock.Top);
       Content = new DockPanel { Children = { refresh, new ListBox { ItemsSource = viewModel.RunningProcesses } } };
     }
-  }
-
-  /// <summary>The IDE tool window that lists the workspaces opened in this process, newest first.</summary>
-  public class RecentWorkspacesRiderView : MainToolWindowControl
-  {
-    public RecentWorkspacesRiderView(MainRiderViewModel viewModel) : base("Recent Workspaces", null, viewModel.Lifetime) =>
-      Content = new ListBox { ItemsSource = viewModel.RecentWorkspaces };
-  }
-
-  internal sealed class ActionCommand(Action action) : ICommand
-  {
-    public bool CanExecute(object parameter) => true;
-
-    public void Execute(object parameter) => action();
-
-    public event EventHandler CanExecuteChanged { add { } remove { } }
   }
 }

@@ -1,3 +1,4 @@
+// Stands in for the memory profiler's GUI library: the home view model of the profiler hosted in the IDE.
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;

@@ -1,3 +1,4 @@
+// Stands in for the memory profiler's GUI library: the workspaces this UI process has open, by path.
 using System.Collections.Generic;
 using JetBrains.Util;
 
@@ -21,15 +22,5 @@ namespace JetBrains.DotMemory.Rider.GUI
     {
       lock (myWorkspaces) return myWorkspaces.TryGetValue(path.FullPath, out workspace);
     }
-  }
-
-  /// <summary>An open workspace; it can't be closed while a profiling session runs in it.</summary>
-  public class OpenedWorkspace(FileSystemPath path)
-  {
-    public FileSystemPath Path { get; } = path;
-
-    public bool IsProfiling { get; set; }
-
-    public bool CanSafelyCloseSingleTab() => !IsProfiling;
   }
 }

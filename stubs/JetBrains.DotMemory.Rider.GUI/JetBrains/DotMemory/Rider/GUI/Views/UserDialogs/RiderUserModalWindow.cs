@@ -1,3 +1,4 @@
+// Stands in for the memory profiler's GUI library: the modal window the IDE shows a profiler dialog in.
 using Avalonia.Controls;
 using JetBrains.AvaloniaExternal.Host.BaseControls;
 using JetBrains.Lifetimes;

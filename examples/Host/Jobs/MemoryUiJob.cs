@@ -1,8 +1,9 @@
 // memory-ui: plays the IDE for the memory profiler: its backend (016's components, created through the component host) and
 // its frontend (the solution's models over a loopback protocol, and the servers the UI process connects to). The frontend
 // asks for the UI process, which 016 starts; the frontend saves the first frame of its first window as a PNG and clicks
-// it; the backend is asked to run memory profiling, and 016 sends the process the configuration file; the options dialog
-// is cancelled, then confirmed.
+// it; the open command of its second window asks, through 016, for the frontend's file dialog, and the UI process opens the
+// file given; the backend is asked to run memory profiling, and 016 sends the process the configuration file; the options
+// dialog is cancelled, then confirmed.
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -62,7 +63,7 @@ namespace Host.Jobs
     public int Run(string[] args)
     {
       var png = args.FirstOrDefault() ?? "frame.png";
-      var answer = args.Length > 1 ? args[1] : null;
+      var answer = args.Length > 1 ? Path.GetFullPath(args[1]) : null;
       using var display = StartDisplay();
       using var definition = new LifetimeDefinition();
       var lifetime = definition.Lifetime;
@@ -101,6 +102,7 @@ namespace Host.Jobs
       var (render, renderPort) = Server(lifetime, "Render");
       new WindowManagementModel().BindProtocolModel(frontend, nameof(WindowManagementModel), lifetime, logger);
       var windows = new BlockingCollection<StartupWindows[]>();
+      var opened = new BlockingCollection<string>();
       process.ProcessLifetime.Subscribe(lifetime, processLifetime =>
       {
         if (!processLifetime.IsAlive) return;
@@ -108,11 +110,22 @@ namespace Host.Jobs
         startup.BindProtocolModel(process.Model.Proto, nameof(ExternalProcessStartupWindowsModel), processLifetime, logger);
         startup.Widows.Advise(processLifetime, windows.Add);
         process.Model.Profile.Advise(processLifetime, path => Console.WriteLine($"Backend: configuration file {path} sent to the UI process"));
+        process.Model.SelectedWorkspacePath.Advise(processLifetime, path =>
+        {
+          if (path == null) return;
+          Console.WriteLine($"Backend: the UI process opened workspace {path}");
+          opened.Add(path);
+        });
       });
       frontendProcess.Start.Fire(new ExternalProcessFrontendPorts(frontendPort, renderPort));
       WaitFor(() => process.AppState.Value != RemoteApplicationState.Initializing, TimeSpan.FromSeconds(60));
       Console.WriteLine($"UI process: {process.AppState.Value}");
-      if (process.AppState.Value == RemoteApplicationState.Running) ShowFramesAndClick(lifetime, logger, windows, frontend, render, png);
+      if (process.AppState.Value == RemoteApplicationState.Running)
+      {
+        ShowFramesAndClick(lifetime, logger, windows, frontend, render, png);
+        // The file given answers the dialog that the open command asked for, and the UI process opens it.
+        if (answer != null) Take(opened, path => path == answer, 30);
+      }
 
       var target = Process.GetCurrentProcess();
       var configuration = new ProfileConfiguration { Info = new MemoryInfo { CollectAllocations = Collect.Always } };
@@ -120,21 +133,38 @@ namespace Host.Jobs
       Console.WriteLine($"Run memory profiling of {target.ProcessName} ({target.Id}): {task.Result.Value.Status}; can start another: {canStart.CanStartProfiling.Value}");
       WaitFor(() => frontendHost.ProfilingSession.Maybe.HasValue, TimeSpan.FromSeconds(5));
       ShowOptions(lifetime, shell);
-      if (process.AppState.Value == RemoteApplicationState.Running)
-      {
-        if (answer != null) frontendHost.ImportWorkspace.Fire(answer);
-        Thread.Sleep(TimeSpan.FromSeconds(2));
-      }
+      if (process.AppState.Value == RemoteApplicationState.Running) Thread.Sleep(TimeSpan.FromSeconds(2));
       return process.AppState.Value == RemoteApplicationState.Running ? 0 : 2;
     }
 
-    // The frontend shows the first startup window: it saves its first frame, then clicks it and presses a key.
+    // The frontend shows the startup windows: it saves the first frame of the first, then clicks it and presses a key; it
+    // clicks the open command of the second, whose file dialog 016 asks the frontend to show.
     private static void ShowFramesAndClick(Lifetime lifetime, ILogger logger, BlockingCollection<StartupWindows[]> windows,
       IProtocol frontend, IProtocol render, string png)
     {
       var announced = Take(windows, _ => true, 60);
       Console.WriteLine($"startup windows: {announced.Length} ({string.Join(", ", announced.Select(w => w.InputProtocolLink))})");
-      var window = announced[0];
+      var none = new List<InputModifiers>();
+      var (processes, processesDrawn) = Show(lifetime, logger, announced[0], frontend, render, png);
+      Console.WriteLine($"saved {Path.GetFullPath(png)}");
+      processes.InputMessage.Fire(new PointerPressedEventMessage(MouseButton.Left, 200, 10, none));
+      processes.InputMessage.Fire(new PointerReleasedEventMessage(MouseButton.Left, 200, 10, none));
+      processes.InputMessage.Fire(new KeyEventMessage(34 /* Avalonia's Key.Down */, true, none));
+      processesDrawn();
+      Console.WriteLine("clicked Refresh and pressed Down: the window drew anew");
+
+      var (workspaces, workspacesDrawn) = Show(lifetime, logger, announced[1], frontend, render, null);
+      workspaces.InputMessage.Fire(new PointerPressedEventMessage(MouseButton.Left, 200, 10, none));
+      workspaces.InputMessage.Fire(new PointerReleasedEventMessage(MouseButton.Left, 200, 10, none));
+      workspacesDrawn();
+      Console.WriteLine("clicked Open Workspace... in Recent Workspaces");
+    }
+
+    // Shows a startup window at 400x300 and takes its first frame (saved as PNG when a path is given); the action
+    // returned waits for its next frame.
+    private static (ExternalAppInputModel, Action) Show(Lifetime lifetime, ILogger logger, StartupWindows window,
+      IProtocol frontend, IProtocol render, string? png)
+    {
       var input = new ExternalAppInputModel();
       input.BindProtocolModel(frontend, window.InputProtocolLink, lifetime, logger);
       var server = new ExternalAppServerModel();
@@ -145,28 +175,19 @@ namespace Host.Jobs
       input.ClientMessage.Fire(new WindowShown(resolution));
       input.ClientMessage.Fire(new ResizeWindowMessage(resolution));
 
-      var init = (InitFramebufferMessage)Take(messages, m => m is InitFramebufferMessage, 30);
-      Console.WriteLine($"InitFramebuffer {init.FramebufferWidth}x{init.FramebufferHeight}: {string.Join(", ", init.FrameNames)}");
+      // Tool windows share one frame buffer, announced to the first window shown; the first frame read from it is saved.
+      var init = png == null ? null : (InitFramebufferMessage)Take(messages, m => m is InitFramebufferMessage, 30);
+      if (init != null) Console.WriteLine($"InitFramebuffer {init.FramebufferWidth}x{init.FramebufferHeight}: {string.Join(", ", init.FrameNames)}");
       var frames = 0;
-      NewFrameMessage NextFrame()
+      void NextFrame()
       {
         var frame = (NewFrameMessage)Take(messages, m => m is NewFrameMessage, 30);
-        var pixels = File.ReadAllBytes("/dev/shm" + init.FrameNames[frames++ % init.FrameNames.Count]);
+        if (frames++ == 0 && init != null) SavePng(File.ReadAllBytes("/dev/shm" + init.FrameNames[0]), frame, init.FramebufferWidth, png!);
         server.FrameReceivedSignal.Fire(Unit.Instance);
         Console.WriteLine($"NewFrame {frame.RenderWidth}x{frame.RenderHeight} of window {frame.WindowId}");
-        if (frames == 1) SavePng(pixels, frame, init.FramebufferWidth, png);
-        return frame;
       }
       NextFrame();
-      Console.WriteLine($"saved {Path.GetFullPath(png)}");
-
-      var none = new List<InputModifiers>();
-      input.InputMessage.Fire(new PointerPressedEventMessage(MouseButton.Left, 200, 10, none));
-      input.InputMessage.Fire(new PointerReleasedEventMessage(MouseButton.Left, 200, 10, none));
-      input.InputMessage.Fire(new KeyEventMessage(34 /* Avalonia's Key.Down */, true, none));
-      NextFrame();
-      Console.WriteLine("clicked Refresh and pressed Down: the window drew anew");
-
+      return (input, NextFrame);
     }
 
     internal static (IProtocol, int) Server(Lifetime lifetime, string name)

@@ -7,6 +7,7 @@ using JetBrains.Profiler.Windows.Info;
 using JetBrains.Util;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 
 namespace DotMemory.Ide.Core.Tests;
 
@@ -31,8 +32,14 @@ public class ProfilerStarterTests
     Assert.False(ProfilerStarter.IsInstalled(products));
     ProfilerStarter.Profile(new ProfileConfiguration { Info = new MemoryInfo() }, products, new Inheritor());
 
-    Directory.CreateDirectory(Path.Combine(installRoot.FullName, KnownProducts.DotMemory));
+    var hostFolder = Directory.CreateDirectory(Path.Combine(installRoot.FullName, KnownProducts.DotMemory));
     Assert.False(ProfilerStarter.IsInstalled(products));
+    // Only the launcher of this processor counts: the memory-standalone job asks to profile on that answer alone.
+    var other = RuntimeInformation.OSArchitecture == Architecture.X64 ? "arm64" : "x64";
+    File.WriteAllText(Path.Combine(hostFolder.FullName, $"dotMemory.{other}"), "");
+    Assert.False(ProfilerStarter.IsInstalled(products));
+    File.WriteAllText(Path.Combine(hostFolder.FullName, $"dotMemory.{RuntimeInformation.OSArchitecture.ToString().ToLowerInvariant()}"), "");
+    Assert.True(ProfilerStarter.IsInstalled(products));
     installRoot.Delete(true);
   }
 }

@@ -1,4 +1,4 @@
-// Plays the IDE for the standalone memory profiler starter (020): asks whether it runs here and is installed, then asks it to profile.
+// Plays the IDE for the standalone memory profiler starter (020): asks whether it runs here and is installed, and only then asks it to profile.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,10 +22,18 @@ namespace Host.Jobs
     {
       var installRoot = FileSystemPath.Parse(Path.GetFullPath(args.Length > 0 ? args[0] : AppContext.BaseDirectory));
       var products = new InstalledProductsDiscoveryComponent(installRoot);
-      Console.WriteLine($"Supported on this OS: {ProfilerStarter.IsSupportedOnCurrentOs()}");
-      Console.WriteLine($"Installed under {installRoot}: {ProfilerStarter.IsInstalled(products)}");
+      var supported = ProfilerStarter.IsSupportedOnCurrentOs();
+      var installed = ProfilerStarter.IsInstalled(products);
+      Console.WriteLine($"Supported on this OS: {supported}");
+      Console.WriteLine($"Installed under {installRoot}: {installed}");
+      // As the IDE, the job only asks to profile when 020 says the profiler runs here and is installed.
+      if (!supported || !installed)
+      {
+        Console.WriteLine("Profile: not asked, nothing started");
+        return 0;
+      }
       ProfilerStarter.Profile(new ProfileConfiguration { Info = new MemoryInfo() }, products, new Inheritor(args.Skip(1).ToArray()));
-      Console.WriteLine("Profile: returned");
+      Console.WriteLine("Profile: the standalone memory profiler started");
       return 0;
     }
 

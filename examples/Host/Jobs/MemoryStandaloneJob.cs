@@ -16,7 +16,7 @@ namespace Host.Jobs
   {
     public string Name => "memory-standalone";
 
-    public string Usage => "[<install folder>]: whether the standalone memory profiler runs here and is installed, and a profile request";
+    public string Usage => "[<install folder>]: whether the standalone memory profiler runs here and is installed, and then a profile request";
 
     public int Run(string[] args)
     {

@@ -27,9 +27,14 @@ namespace Host.Jobs
 
     public int Run(string[] args)
     {
+      if (args.Length > 1 || args.Length == 1 && args[0] != "desktop")
+      {
+        Console.Error.WriteLine($"usage: Host {Name}{Usage}");
+        return 1;
+      }
       var assemblies = DebuggerContainer.FindAssemblies();
       var engines = new[] { typeof(CorDebuggerSession).Assembly.GetName().Name, typeof(JetBrains.Debugger.DebugInjector.EtwDebuggerStoppageIntervalsProvider).Assembly.GetName().Name };
-      var debuggerType = args.Length > 0 && args[0] == "desktop" ? (CorDebuggerType) DesktopClrDebuggerType.Instance : GenericCoreClrDebuggerType.Instance;
+      var debuggerType = args.Length > 0 ? (CorDebuggerType) DesktopClrDebuggerType.Instance : GenericCoreClrDebuggerType.Instance;
       using var container = DebuggerContainer.Build(assemblies);
       using var session = DebuggerContainer.BeginSession(container, assemblies, debuggerType, RegisterWorkerServices);
 

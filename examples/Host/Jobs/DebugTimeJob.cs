@@ -22,12 +22,9 @@ namespace Host.Jobs
 
     public int Run(string[] args)
     {
-      if (args.Length < 2 || !long.TryParse(args[0], out var from) || !long.TryParse(args[1], out var to))
-      {
-        Console.Error.WriteLine($"usage: Host {Name} {Usage}");
-        return 1;
-      }
-      var stops = args.Skip(2).Select(s => s.Split('-')).Select(p => (Start: long.Parse(p[0]), End: long.Parse(p[1]))).ToList();
+      var stops = args.Skip(2).Select(s => s.Split('-')).ToList();
+      if (args.Length < 2 || !long.TryParse(args[0], out var from) || !long.TryParse(args[1], out var to) || stops.Any(p => p.Length != 2 || !p.All(t => long.TryParse(t, out _))))
+        return PrintUsage();
 
       var options = new DebuggerSessionOptions();
       EventHandler<ModuleLoadedEventArgs> moduleLoaded = null;
@@ -51,13 +48,28 @@ namespace Host.Jobs
       options.ShowElapsedTimeBetweenDebuggerStops.Value = true;
 
       var engine = scope.Resolve<HostStopIntervalsProvider>();
-      foreach (var (start, end) in stops)
-        engine.Stopped(start, end);
+      foreach (var stop in stops)
+        engine.Stopped(long.Parse(stop[0]), long.Parse(stop[1]));
 
       var calculator = scope.Resolve<TimeBetweenDebuggerStopsCalculator>();
-      var ran = tracker.Calculate(Lifetime.Eternal, from, to, calculator).GetAwaiter().GetResult();
+      long? ran;
+      try
+      {
+        ran = tracker.Calculate(Lifetime.Eternal, from, to, calculator).GetAwaiter().GetResult();
+      }
+      catch (ArgumentException e)
+      {
+        Console.Error.WriteLine(e.Message);
+        return PrintUsage();
+      }
       Console.WriteLine($"From {from} to {to} with {stops.Count} stop(s): the debuggee ran {ran?.ToString() ?? "(not tracked)"}");
       return 0;
+    }
+
+    private int PrintUsage()
+    {
+      Console.Error.WriteLine($"usage: Host {Name} {Usage}");
+      return 1;
     }
   }
 }

@@ -50,15 +50,21 @@ namespace Host.Jobs
       File.WriteAllText(source, File.ReadAllText(source).Replace("\"Hello\"", "\"Hello, hot reload\""));
       var built = Wait(service.BuildDelta.Start(lifetime, Unit.Instance));
       log($"body edit built: {built.Kind}, build {built.BuildId}");
+      LogDiagnostics(built, log);
       var applied = built.BuildId is { } buildId && Wait(service.ApplyHotReloadDelta.Start(lifetime, buildId)).Diagnostics.Count == 0;
       log(applied ? "applied" : "not applied");
 
       File.WriteAllText(source, File.ReadAllText(source).Replace("Greet()", "Greet(string name)"));
       var rude = Wait(service.BuildDelta.Start(lifetime, Unit.Instance));
       log($"signature edit built: {rude.Kind}");
-      foreach (var diagnostic in rude.Diagnostics ?? new List<BackendHotReloadDiagnostic>())
-        log($"  rude: {diagnostic.DiagnosticId} {diagnostic.Message} ({Path.GetFileName(diagnostic.FilePath)}:{diagnostic.Line + 1}, project {diagnostic.ProjectId})");
+      LogDiagnostics(rude, log);
       return (applied, rude.Kind == HotReloadBuildDeltaResultKind.CompilationError ? rude.Diagnostics! : new List<BackendHotReloadDiagnostic>());
+    }
+
+    private static void LogDiagnostics(BackendHotReloadBuildDeltaResult result, Action<string> log)
+    {
+      foreach (var diagnostic in result.Diagnostics ?? new List<BackendHotReloadDiagnostic>())
+        log($"  {diagnostic.DiagnosticId} {diagnostic.Message} ({Path.GetFileName(diagnostic.FilePath)}:{diagnostic.Line + 1}, project {diagnostic.ProjectId})");
     }
 
     /// <summary>The frontend opens its hot reload session once the backend reports it initialized.</summary>

@@ -23,7 +23,7 @@ namespace Host.Jobs
     private readonly Guid myProjectGuid;
     private readonly Dictionary<int, RdHotReloadDelta> myDeltas = new Dictionary<int, RdHotReloadDelta>();
     private CSharpCompilation myCompilation;
-    private EmitBaseline myBaseline;
+    private EmitBaseline? myBaseline;
 
     public RoslynWorkerHotReload(string folder, Guid projectGuid)
     {
@@ -35,8 +35,8 @@ namespace Host.Jobs
       using var image = new MemoryStream();
       using var pdb = new MemoryStream();
       var emitted = myCompilation.Emit(image, pdb, options: new EmitOptions(debugInformationFormat: DebugInformationFormat.PortablePdb));
-      if (!emitted.Success) throw new InvalidOperationException(string.Join("; ", emitted.Diagnostics));
-      myBaseline = EmitBaseline.CreateInitialBaseline(myCompilation, ModuleMetadata.CreateFromImage(image.ToArray()), _ => default, _ => default, true);
+      // A project that doesn't compile has no baseline: its errors come back with each delta built.
+      myBaseline = emitted.Success ? EmitBaseline.CreateInitialBaseline(myCompilation, ModuleMetadata.CreateFromImage(image.ToArray()), _ => default, _ => default, true) : null;
     }
 
     /// <summary>A hot reload session: a running process is prepared through its agent's pipe, then its deltas are built and sent there.</summary>
@@ -93,7 +93,7 @@ namespace Host.Jobs
           .Select(m => new SemanticEdit(SemanticEditKind.Update, oldMembers[m.Key], m.Value, null, null, default)));
       }
       if (diagnostics.Count > 0) return new RdHotReloadBuildDeltaResult(RdHotReloadBuildRoslynDeltaResultKind.CompilationError, diagnostics, null);
-      if (edits.Count == 0) return new RdHotReloadBuildDeltaResult(RdHotReloadBuildRoslynDeltaResultKind.ChangesNotCompiled, null, null);
+      if (edits.Count == 0 || myBaseline == null) return new RdHotReloadBuildDeltaResult(RdHotReloadBuildRoslynDeltaResultKind.ChangesNotCompiled, null, null);
 
       using var metadata = new MemoryStream();
       using var il = new MemoryStream();

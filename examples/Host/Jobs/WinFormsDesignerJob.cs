@@ -93,7 +93,11 @@ namespace Host.Jobs
       }
 
       Console.WriteLine("== Errors: a control of an unknown type");
-      var broken = CSharpCodeDomReader.Read(File.ReadAllText(formPath).Replace("new System.Windows.Forms.TextBox()", "new Acme.Controls.FancyBox()"));
+      var broken = CSharpCodeDomReader.Read(File.ReadAllText(formPath));
+      // Its InitializeComponent adds only the unknown control: a failed load's controls would be finalized at Mono's exit, where a TextBox's fails.
+      var statements = broken.Namespaces[0].Types[0].Members.OfType<CodeMemberMethod>().Single().Statements;
+      statements.Clear();
+      statements.Add(new CodeMethodInvokeExpression(new CodePropertyReferenceExpression(new CodeThisReferenceExpression(), "Controls"), "Add", new CodeObjectCreateExpression("Acme.Controls.FancyBox")));
       Open(broken);
       Console.WriteLine(Wait(events, "error"));
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Host.Jobs;
 using JetBrains.Application.BuildScript.Compile;
+using JetBrains.Application.BuildScript.DepsJson;
 using JetBrains.Application.BuildScript.PreCompile.Autofix;
 using JetBrains.Lifetimes;
 using JetBrains.RdBackend.Common.Env;
@@ -23,7 +24,10 @@ public class PlugInTests
     Assert.Equal(new[] { "DpaRider", "Verse" }, artifacts.OfType<RiderBundledProductArtifact>().Select(a => a.ProductTechnicalName).OrderBy(n => n));
     Assert.Equal(new[] { "$(DefineConstants)", "RIDER" }, artifacts.OfType<AutofixAllowedDefineConstant>().Select(a => a.DefineConstant));
     Assert.Equal("Rider", artifacts.OfType<SubplatformComponentForPackagingFast>().Single(c => c.Metadata.ProductInfo != null).Metadata.ProductInfo.ProductTechnicalName);
-    Assert.True(Assert.Single(artifacts.OfType<SubplatformFileForPackagingFast>()).File.Origin.FullPath.EndsWith("Rider.ico"));
+    // The product icon, and the stack worker's (013) runtime settings files with a deps.json for it as host.
+    Assert.Equal(new[] { "Rider.ico", "JetBrains.ClrStack.Worker.windows.runtimeconfig.json", "JetBrains.ClrStack.Worker.netcore.runtimeconfig.json" },
+      artifacts.OfType<SubplatformFileForPackagingFast>().Select(f => Path.GetFileName(f.File.Origin.FullPath)));
+    Assert.Equal("JetBrains.ClrStack.Worker", Assert.Single(artifacts.OfType<DepsJsonFile>()).Host);
   }
 
   [Fact]

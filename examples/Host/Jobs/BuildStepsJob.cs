@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using JetBrains.Application.BuildScript;
 using JetBrains.Application.BuildScript.Application.Eula;
+using JetBrains.Application.BuildScript.Install.Launcher;
 using JetBrains.Application.BuildScript.NuGetHelpers;
 using JetBrains.Application.BuildScript.Solution;
 using JetBrains.Application.Threading.Tasks;
@@ -18,6 +19,11 @@ namespace Host.Jobs
 {
   public class BuildStepsJob : IHostJob
   {
+    /// <summary>The stack worker (013), whose build steps ship it with the IDE's backend.</summary>
+    private static readonly System.Reflection.Assembly Worker = typeof(JetBrains.ClrStack.Worker.ClrStackWorkerMain).Assembly;
+
+    private static readonly System.Reflection.Assembly[] Assemblies = ZonesJob.PlugIns.Append(Worker).ToArray();
+
     public string Name => "build-steps";
 
     public string Usage => "[scratch folder]: the plug-ins' build steps, each with the artifacts it produced";
@@ -37,26 +43,30 @@ namespace Host.Jobs
     }
 
     /// <summary>
-    /// The plug-ins' subplatforms, built from sources, the scratch folder as the product's home (with the product
-    /// icon the packaging takes from its sources), the build time and the licence agreement text.
+    /// The plug-ins' and the stack worker's subplatforms, built from sources, the scratch folder as the product's home (with
+    /// the product icon and the worker's runtime settings files the packaging takes from its sources), the build time, the
+    /// licence agreement text and the native launcher generator.
     /// </summary>
     public static BuildStepRunner Runner(Lifetime lifetime, string scratch)
     {
       var clipart = Path.Combine(scratch, typeof(JetBrains.Rider.Product.BuildScript.RiderActivatorForBuild).Assembly.GetName().Name!, "Clipart");
       Directory.CreateDirectory(clipart);
       File.WriteAllText(Path.Combine(clipart, "Rider.ico"), "icon");
-      var subplatforms = ZonesJob.PlugIns.Select(a => new SubplatformOnSources(
+      var workerSettings = Directory.CreateDirectory(Path.Combine(scratch, Worker.GetName().Name!, "ClrStack.Worker")).FullName;
+      foreach (var runtime in new[] { "windows", "netcore" })
+        File.Copy(Path.ChangeExtension(Worker.Location, ".runtimeconfig.json"), Path.Combine(workerSettings, $"{Worker.GetName().Name}.{runtime}.runtimeconfig.json"), true);
+      var subplatforms = Assemblies.Select(a => new SubplatformOnSources(
         new SubplatformName(a == typeof(JetBrains.Rider.Plugins.Verse.ZoneMarker).Assembly
           ? JetBrains.Rider.Plugins.Verse.BuildScript.VerseInRiderProduct.ThisSubplatformName.RelativePath
           : a == typeof(JetBrains.DPA.Ide.RiderActivator.BuildScript.DPAInRiderProduct).Assembly
             ? JetBrains.DPA.Ide.RiderActivator.BuildScript.DPAInRiderProduct.ShippedWithRiderSubplatform.RelativePath
             : (RelativePath)a.GetName().Name), new[] { a.GetName().Name! })).ToList();
-      return new BuildStepRunner(lifetime, ZonesJob.PlugIns, new object[]
+      return new BuildStepRunner(lifetime, Assemblies, new object[]
       {
         FrontendParts(scratch), new RiderSdkLicenseAgreementArtifact("SDK licence agreement"), new BuildVersionSuffix(""), new TaskHost(),
         new AllAssembliesOnSources(subplatforms), new AllAssembliesOnEverything(subplatforms),
         new ProductHomeDirArtifact(FileSystemPath.Parse(scratch)), new BuiltOn(DateTime.UtcNow),
-        new ToolboxSubscriptionAgreementArtifact("subscription agreement"), JetBrains.Util.Logging.Logger.GetLogger("build-steps"),
+        new ToolboxSubscriptionAgreementArtifact("subscription agreement"), JetBrains.Util.Logging.Logger.GetLogger("build-steps"), new LauncherInstallHelper(),
       }.Concat(InputPackages(subplatforms)).ToArray());
     }
 
@@ -88,7 +98,7 @@ namespace Host.Jobs
     {
       static IJetNugetPackage Package(string id, IEnumerable<string> dependencies) =>
         new JetNugetPackage(new JetPackageIdentity(id, "1.0.0"), dependencies.ToList(), Array.Empty<ImmutableFileItem>());
-      var references = ZonesJob.PlugIns.Select(a => a.GetReferencedAssemblies().Select(r => r.Name!).Where(n => n.StartsWith("JetBrains.")).ToList()).ToList();
+      var references = Assemblies.Select(a => a.GetReferencedAssemblies().Select(r => r.Name!).Where(n => n.StartsWith("JetBrains.")).ToList()).ToList();
       return subplatforms.Select((s, i) => Package(AllAssembliesLocator.GetSubplatformPackageId(s.Name, "JetBrains"), references[i]))
         .Concat(references.SelectMany(r => r).Select(n => Package(n, Array.Empty<string>())))
         .GroupBy(p => p.Identity.Id).Select(g => new InputPackage(g.First()));

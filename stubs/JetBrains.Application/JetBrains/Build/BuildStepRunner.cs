@@ -32,7 +32,7 @@ public class BuildStepRunner
   /// <summary>
   /// Runs every step whose single inputs are there: steps taking only single artifacts first, then one taking a
   /// collection (which gets all artifacts of its element type made so far), and so on until no step is left that can run.
-  /// Returns each step run with the artifacts it produced.
+  /// Returns each step run with the artifacts it produced (returned or given back through out parameters).
   /// </summary>
   public IReadOnlyList<(MethodInfo Step, IReadOnlyList<object> Produced)> Run()
   {
@@ -44,13 +44,15 @@ public class BuildStepRunner
                  ?? pending.FirstOrDefault(CanRun);
       if (step == null) return done;
       pending.Remove(step);
-      var produced = Flatten(Await(step.Invoke(null, step.GetParameters().Select(p => Resolve(p.ParameterType)).ToArray()))).ToList();
+      var parameters = step.GetParameters();
+      var arguments = parameters.Select(p => p.IsOut ? null : Resolve(p.ParameterType)).ToArray();
+      var produced = Flatten(Await(step.Invoke(null, arguments))).Concat(parameters.Where(p => p.IsOut).SelectMany(p => Flatten(arguments[p.Position]))).ToList();
       myArtifacts.AddRange(produced);
       done.Add((step, produced));
     }
   }
 
-  private bool CanRun(MethodInfo step) => step.GetParameters().All(p => ElementType(p.ParameterType) != null || Resolve(p.ParameterType) != null);
+  private bool CanRun(MethodInfo step) => step.GetParameters().All(p => p.IsOut || ElementType(p.ParameterType) != null || Resolve(p.ParameterType) != null);
 
   private object? Resolve(Type type)
   {

@@ -26,7 +26,7 @@ namespace Host.Jobs
 
     public string Name => "build-steps";
 
-    public string Usage => "[scratch folder]: the plug-ins' build steps, each with the artifacts it produced";
+    public string Usage => "[scratch folder]: the plug-ins' and the stack worker's build steps, each with the artifacts it produced";
 
     public int Run(string[] args)
     {

@@ -149,13 +149,17 @@ namespace Host.Jobs
 
     /// <summary>
     /// coverage.txt: per line, the assembly, type, method, file and line of a statement, then test=hits for each test that ran it.
+    /// A line in another form is a <see cref="FormatException"/> naming it.
     /// </summary>
     public static IReadOnlyList<LineHits> ReadLines(string path) =>
-      File.ReadAllLines(path).Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l =>
+      File.ReadAllLines(path).Select((l, index) => (Text: l, Number: index + 1)).Where(l => l.Text.Trim().Length > 0 && !l.Text.StartsWith("#")).Select(l =>
       {
-        var parts = l.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        var hits = parts.Skip(5).Select(p => p.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1]));
-        return new LineHits(parts[0], parts[1], parts[2], parts[3], int.Parse(parts[4]), hits);
+        var parts = l.Text.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var hits = parts.Skip(5).Select(p => p.Split('=')).ToList();
+        if (parts.Length < 5 || !int.TryParse(parts[4], out var line) || line < 1 || hits.Any(h => h.Length != 2 || !int.TryParse(h[1], out _))
+            || hits.Select(h => h[0]).Distinct().Count() != hits.Count)
+          throw new FormatException($"{path}:{l.Number}: '{l.Text}' is not '<assembly> <type> <method> <file> <line> [<test>=<hits> ...]'");
+        return new LineHits(parts[0], parts[1], parts[2], parts[3], line, hits.ToDictionary(h => h[0], h => int.Parse(h[1])));
       }).ToList();
 
     private sealed class ReflectionModels

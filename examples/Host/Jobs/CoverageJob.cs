@@ -37,6 +37,7 @@ using JetBrains.TextControl.DocumentMarkup;
 using JetBrains.ReSharper.Daemon.CodeInsights;
 using JetBrains.ReSharper.Feature.Services.Daemon;
 using JetBrains.dotCover.EntryPoints.Legacy.DocumentsMarkup.Model.Interface.UnitTesting;
+using JetBrains.dotCover.EntryPoints.Legacy.PsiBasedSourceCodeInfo.Model.Interface;
 
 namespace Host.Jobs
 {
@@ -56,17 +57,45 @@ namespace Host.Jobs
         return 1;
       }
       using var definition = new LifetimeDefinition();
-      var ide = new CoverageIde(definition.Lifetime, args[0]);
+      CoverageIde ide;
+      try
+      {
+        ide = new CoverageIde(definition.Lifetime, args[0]);
+      }
+      catch (Exception e) when (e is System.IO.IOException or FormatException)
+      {
+        Console.Error.WriteLine($"coverage: {e.Message}");
+        return 1;
+      }
+      // The steps take their file, methods and lines from the snapshot the engine builds: the first source file of the folder that it covers.
+      var snapshotLines = OpenWorkspace(ide).Lines;
+      var file = snapshotLines.Select(l => l.File).FirstOrDefault(f => System.IO.File.Exists(System.IO.Path.Combine(ide.Folder, f)));
+      if (file == null)
+      {
+        Console.Error.WriteLine($"coverage: no source file named in {System.IO.Path.Combine(ide.Folder, "coverage.txt")} is in {ide.Folder}");
+        return 1;
+      }
       var ok = CoverTests(ide, Console.WriteLine) != null;
-      ok &= ResultsTree(ide, "Divide", Console.WriteLine).Contains("Calculator.cs:12");
-      ok &= Highlighting(ide, "Calculator.cs", Console.WriteLine).Length == 4;
-      ok &= DocumentSummary(ide, "Calculator.cs", Console.WriteLine) == 13;
-      ok &= CoveringTests(ide, "Calculator.cs", Console.WriteLine).Length == 3;
-      ok &= CodeInsight(ide, "Calculator.cs", "Add", Console.WriteLine).Length == 2;
-      ok &= CoveringTestsOfLine(ide, "Calculator.cs", 12, Console.WriteLine).Length == 1;
+      var documentLines = OpenEditor(ide, file).Item1.Document.Lines.Length;
+      var statements = snapshotLines.Where(l => l.File == file && l.Line <= documentLines).ToList();
+      var covered = statements.Where(l => l.IsCovered).ToList();
+      var uncovered = statements.Where(l => !l.IsCovered).Select(l => l.Line).ToList();
+      var searched = (statements.FirstOrDefault(l => !l.IsCovered) ?? snapshotLines.First(l => l.File == file)).Method;
+      var tree = ResultsTree(ide, searched, Console.WriteLine);
+      ok &= snapshotLines.Any(l => l.Method.Contains(searched) && tree.EndsWith($"navigated to {l.File}:{l.Line}"));
+      ok &= Highlighting(ide, file, Console.WriteLine)[0].Split("Line Marker").Length - 1 == statements.Count;
+      ok &= uncovered.Count == 0 || uncovered.Contains(DocumentSummary(ide, file, Console.WriteLine));
+      ok &= CoveringTests(ide, file, Console.WriteLine).Length == covered.SelectMany(l => l.TestHits.Keys).Distinct().Count();
+      if (covered.Count > 0)
+      {
+        var method = covered[0].Method;
+        ok &= CodeInsight(ide, file, method, Console.WriteLine).Length == covered.Where(l => l.Method == method).SelectMany(l => l.TestHits.Keys).Distinct().Count();
+        ok &= CoveringTestsOfLine(ide, file, covered[0].Line, Console.WriteLine).Length == covered[0].TestHits.Count;
+      }
       ok &= ContinuousTesting(ide, Console.WriteLine) == (0, 1);
       ok &= TurnOnPencil(ide, Console.WriteLine) == false;
-      ok &= StoreFilter(ide, "*.Tests", Console.WriteLine).Length == 1;
+      var assembly = snapshotLines.Last().Assembly;
+      ok &= StoreFilter(ide, assembly, Console.WriteLine).Contains(assembly) && OpenWorkspace(ide).Lines.All(l => l.Assembly != assembly);
       Console.WriteLine(ok ? "all steps done" : "a step failed");
       return ok ? 0 : 1;
     }
@@ -110,7 +139,9 @@ namespace Host.Jobs
     {
       var snapshot = OpenWorkspace(ide);
       var timeouts = new RpcTimeouts(TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(10));
-      var workspaceId = WaitFor(() => ide.Frontend.SolutionCoverageBrowser.WorkspaceId.Value);
+      // The frontend follows the backend's active workspace, the one just opened.
+      var workspaceId = ide.Model.SolutionCoverageBrowser.WorkspaceId.Value;
+      WaitFor(() => ide.Frontend.SolutionCoverageBrowser.WorkspaceId.Value == workspaceId ? workspaceId : null);
       var tree = WaitFor(() => ide.Frontend.Workspaces.TryGetValue(workspaceId, out var w) ? w.Snapshot.Value : null).CoverageTree;
       var lines = new List<string>();
       void Print(RdDotCoverCoverageNode node, string indent)
@@ -250,10 +281,16 @@ namespace Host.Jobs
     {
       var (editor, _) = OpenEditor(ide, file);
       var markup = (DocumentMarkup) ide.Solution.GetComponent<IDocumentMarkupManager>().TryGetMarkupModel(editor.Document);
-      var text = string.Join("\n", editor.Document.Lines);
-      var insight = WaitFor(() => markup.GetHighlighters("CoveringTestsCodeInsights")
-        .FirstOrDefault(h => text.Substring(h.Range.StartOffset, h.Range.EndOffset - h.Range.StartOffset) == method)?.GetHighlighting<CodeInsightsHighlighting>());
-      if (insight == null) return new string[0];
+      // The entry stands over the name of the method's declaration, as the solution's code model finds it.
+      var name = ide.Solution.GetComponent<IPsiDeclarationsInfoCollector>().GetDeclarationsInfo(editor.Document)
+        .FirstOrDefault(d => d.SourceCodeInfo.MemberName == method && d.NameRange != null)?.NameRange;
+      var insight = name == null ? null : WaitFor(() => markup.GetHighlighters("CoveringTestsCodeInsights")
+        .FirstOrDefault(h => h.Range == name)?.GetHighlighting<CodeInsightsHighlighting>());
+      if (insight == null)
+      {
+        log($"4. no code insight over {method} in {file}");
+        return new string[0];
+      }
       // The entry keeps the coverage it was made from, as the frontend's click on it would use.
       var details = (IUnitTestsCoverageDetails) insight.GetType().GetProperty("CoverageDetails")!.GetValue(insight)!;
       var tests = details.GetCoveringTests().Select(t => t.First.ShortName).ToArray();

@@ -146,3 +146,42 @@ public class DocumentCoverageTests
       CoverageJob.CoveringTestsOfLine(new CoverageIde(definition.Lifetime, Folder), "Calculator.cs", 12, _ => { }));
   }
 }
+
+public class CoverageFolderTests
+{
+  private static string Folder(string source, string coverage)
+  {
+    var folder = Directory.CreateTempSubdirectory("coverage").FullName;
+    File.WriteAllText(Path.Combine(folder, "Shapes.cs"), source);
+    if (coverage != null) File.WriteAllText(Path.Combine(folder, "coverage.txt"), coverage);
+    return folder;
+  }
+
+  [Fact]
+  public void JobRunsEachStepOnAFolderOfItsOwnAndLeavesOutLinesPastTheDocument()
+  {
+    var folder = Folder("namespace Geo\n{\n  class Circle\n  {\n    double Scale(double f)\n    {\n      if (f == 1)\n        return 1;\n      return f * 2;\n    }\n  }\n}\n",
+      "Geo Geo.Circle Scale Shapes.cs 7 Geo.Specs.Scales=2\nGeo Geo.Circle Scale Shapes.cs 8\nGeo Geo.Circle Scale Shapes.cs 9 Geo.Specs.Scales=1\nGeo Geo.Circle Scale Shapes.cs 40 Geo.Specs.Scales=1\n");
+    Assert.Equal(0, new CoverageJob().Run(new[] { folder }));
+  }
+
+  [Theory]
+  [InlineData(null, "coverage.txt'")]
+  [InlineData("Geo Geo.Circle Scale Shapes.cs 7 Geo.Specs.Scales=2\nGeo Geo.Circle Scale Shapes.cs 8 Geo.Specs.Scales=two\n", "coverage.txt:2: ")]
+  public void MissingOrMalformedCoverageFileEndsTheJobWithOneLine(string coverage, string named)
+  {
+    var error = new StringWriter();
+    var standardError = System.Console.Error;
+    System.Console.SetError(error);
+    try
+    {
+      Assert.Equal(1, new CoverageJob().Run(new[] { Folder("class C { }", coverage) }));
+    }
+    finally
+    {
+      System.Console.SetError(standardError);
+    }
+    Assert.Single(error.ToString().TrimEnd().Split('\n'));
+    Assert.Contains(named, error.ToString());
+  }
+}

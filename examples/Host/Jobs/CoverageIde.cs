@@ -120,7 +120,7 @@ namespace Host.Jobs
     public DictionaryDataContext Context() => new DictionaryDataContext().With(ProjectModelDataConstants.SOLUTION, (ISolution) Solution);
 
     /// <summary>
-    /// The frontend's licence check: the licence stand-in has no licence to give.
+    /// The frontend's answer to 034's licence check (<see cref="RdDotCoverLicenseHost"/>): the Host has no licence to give.
     /// </summary>
     public static bool IsLicensed() => false;
 

@@ -76,8 +76,8 @@ namespace Host.Jobs
         return 1;
       }
       var ok = CoverTests(ide, Console.WriteLine) != null;
-      var documentLines = OpenEditor(ide, file).Item1.Document.Lines.Length;
-      var statements = snapshotLines.Where(l => l.File == file && l.Line <= documentLines).ToList();
+      var document = OpenEditor(ide, file).Item1.Document;
+      var statements = snapshotLines.Where(l => l.IsIn(document)).ToList();
       var covered = statements.Where(l => l.IsCovered).ToList();
       var uncovered = statements.Where(l => !l.IsCovered).Select(l => l.Line).ToList();
       var searched = (statements.FirstOrDefault(l => !l.IsCovered) ?? snapshotLines.First(l => l.File == file)).Method;

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using JetBrains.Application.UI.PopupLayout;
 using JetBrains.Collections.Viewable;
 using JetBrains.DataFlow;
+using JetBrains.DocumentModel;
 using JetBrains.dotCover.Core.CoverageTree;
 using JetBrains.dotCover.EntryPoints.Legacy.CoverageTree.Model.Interface;
 using JetBrains.dotCover.EntryPoints.Legacy.CoverageTree.Presenters.Interface;
@@ -48,10 +49,10 @@ public class CoverageSnapshot : ICoverageTreeStructureProvider, ICoverageDetails
   public IReadOnlyList<LineHits> Lines => myNodes[0].AllLines().ToList();
 
   /// <summary>
-  /// The statements of a source file: each line with its method's node.
+  /// The statements of a document: each of its lines with its method's node.
   /// </summary>
-  public IEnumerable<(CoverageNodeId MethodNodeId, LineHits Line)> StatementsOf(string file) =>
-    myNodes.SelectMany(n => n.Lines.Where(l => l.File == file).Select(l => (n.Id, l)));
+  public IEnumerable<(CoverageNodeId MethodNodeId, LineHits Line)> StatementsOf(IDocument document) =>
+    myNodes.SelectMany(n => n.Lines.Where(l => l.IsIn(document)).Select(l => (n.Id, l)));
 
   /// <summary>
   /// Where the last navigation to code went: file and line.

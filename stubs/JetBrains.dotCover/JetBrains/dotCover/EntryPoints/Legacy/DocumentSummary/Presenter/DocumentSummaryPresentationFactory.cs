@@ -22,7 +22,7 @@ public class DocumentSummaryPresentationFactory
   /// </summary>
   public LineHits[] GetStatements(IDocument document) =>
     myTracker.ActiveWorkspace.Value?.SnapshotContainer.Value?.GetComponent<CoverageSnapshot>().Lines
-      .Where(l => l.File == Path.GetFileName(document.Moniker)).OrderBy(l => l.Line).ToArray() ?? new LineHits[0];
+      .Where(l => l.IsIn(document)).OrderBy(l => l.Line).ToArray() ?? new LineHits[0];
 
   public DocumentSummaryPresentation? CreatePresentation(IDocument document)
   {

@@ -1,6 +1,5 @@
-// Stands in for the coverage engine's coverage of open documents, read from the active workspace's snapshot's per-line hits: each hit line of the document (lines past its end left out) is one statement over the line's text.
+// Stands in for the coverage engine's coverage of open documents, read from the active workspace's snapshot's per-line hits: each hit line of the document is one statement over the line's text.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using JetBrains.Collections.Viewable;
 using JetBrains.DocumentModel;
@@ -26,7 +25,7 @@ public class DocumentCoverageMarkupProvider : IDocumentCoverageMarkupProvider
   {
     var snapshot = myTracker.ActiveWorkspace.Value?.SnapshotContainer.Value?.GetComponent<CoverageSnapshot>();
     if (snapshot == null) return null;
-    var statements = snapshot.StatementsOf(Path.GetFileName(document.Moniker)).Where(s => s.Line.Line <= document.Lines.Length).Select((s, index) =>
+    var statements = snapshot.StatementsOf(document).Select((s, index) =>
     {
       var line = s.Line.Line - 1;
       var start = document.Lines.Take(line).Sum(text => text.Length + 1);

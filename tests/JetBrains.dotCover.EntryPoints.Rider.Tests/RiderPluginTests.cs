@@ -152,16 +152,17 @@ public class CoverageFolderTests
   private static string Folder(string source, string coverage)
   {
     var folder = Directory.CreateTempSubdirectory("coverage").FullName;
-    File.WriteAllText(Path.Combine(folder, "Shapes.cs"), source);
+    Directory.CreateDirectory(Path.Combine(folder, "src"));
+    File.WriteAllText(Path.Combine(folder, "src", "Shapes.cs"), source);
     if (coverage != null) File.WriteAllText(Path.Combine(folder, "coverage.txt"), coverage);
     return folder;
   }
 
   [Fact]
-  public void JobRunsEachStepOnAFolderOfItsOwnAndLeavesOutLinesPastTheDocument()
+  public void JobRunsEachStepOnAFolderOfItsOwnWithItsFileInASubfolderAndLinesPastTheDocumentLeftOut()
   {
     var folder = Folder("namespace Geo\n{\n  class Circle\n  {\n    double Scale(double f)\n    {\n      if (f == 1)\n        return 1;\n      return f * 2;\n    }\n  }\n}\n",
-      "Geo Geo.Circle Scale Shapes.cs 7 Geo.Specs.Scales=2\nGeo Geo.Circle Scale Shapes.cs 8\nGeo Geo.Circle Scale Shapes.cs 9 Geo.Specs.Scales=1\nGeo Geo.Circle Scale Shapes.cs 40 Geo.Specs.Scales=1\n");
+      "Geo Geo.Circle Scale src/Shapes.cs 7 Geo.Specs.Scales=2\nGeo Geo.Circle Scale src/Shapes.cs 8\nGeo Geo.Circle Scale src/Shapes.cs 9 Geo.Specs.Scales=1\nGeo Geo.Circle Scale src/Shapes.cs 40\n");
     Assert.Equal(0, new CoverageJob().Run(new[] { folder }));
   }
 

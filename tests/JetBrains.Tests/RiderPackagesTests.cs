@@ -32,7 +32,9 @@ public class RiderPackagesTests
     Assert.Equal(6, main.Select(m => m.RuntimeId).Distinct().Count());
     Assert.All(main, m => Assert.Contains(m.PackageIdentities, p => p.Id == "JetBrains.Rider.Product"));
     var bundled = artifacts.OfType<RiderBundledProductsPackagesArtifact>().ToList();
-    Assert.Equal(new[] { "DpaRider", "Verse" }, bundled.Select(b => b.OwnersSorted.Single().ProductTechnicalName).OrderBy(n => n));
+    // The coverage plug-in (034) and Verse both need the protocol library: one set owned by both.
+    Assert.Equal(new[] { "DotCoverRider", "DotCoverRider Verse", "DpaRider", "Verse" },
+      bundled.Select(b => string.Join(" ", b.OwnersSorted.Select(o => o.ProductTechnicalName))).OrderBy(n => n, StringComparer.Ordinal));
     Assert.All(bundled, b => Assert.Null(b.RuntimeId));
     Assert.All(bundled, b => Assert.Empty(b.PackageIdentities.Intersect(main[0].PackageIdentities)));
     if (!PlatformUtil.IsRunningUnderWindows)

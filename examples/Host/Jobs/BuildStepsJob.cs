@@ -22,11 +22,17 @@ namespace Host.Jobs
     /// <summary>The stack worker (013), whose build steps ship it with the IDE's backend.</summary>
     private static readonly System.Reflection.Assembly Worker = typeof(JetBrains.ClrStack.Worker.ClrStackWorkerMain).Assembly;
 
-    private static readonly System.Reflection.Assembly[] Assemblies = ZonesJob.PlugIns.Append(Worker).ToArray();
+    /// <summary>The coverage plug-in (034), whose build steps bundle it with the IDE.</summary>
+    private static readonly System.Reflection.Assembly Coverage = typeof(JetBrains.dotCover.EntryPoints.Rider.BuildScript.DotCoverRiderPluginProduct).Assembly;
+
+    /// <summary>The DPA backend (040), whose build steps ship it with the DPA plug-ins.</summary>
+    private static readonly System.Reflection.Assembly DpaBackend = typeof(JetBrains.DPA.Protocol.Backend.BuildScript.GenerateDepsJson).Assembly;
+
+    private static readonly System.Reflection.Assembly[] Assemblies = ZonesJob.PlugIns.Append(Worker).Append(Coverage).Append(DpaBackend).ToArray();
 
     public string Name => "build-steps";
 
-    public string Usage => "[scratch folder]: the plug-ins' and the stack worker's build steps, each with the artifacts it produced";
+    public string Usage => "[scratch folder]: the plug-ins', the stack worker's and the DPA backend's build steps, each with the artifacts it produced";
 
     public int Run(string[] args)
     {
@@ -43,9 +49,9 @@ namespace Host.Jobs
     }
 
     /// <summary>
-    /// The plug-ins' and the stack worker's subplatforms, built from sources, the scratch folder as the product's home (with
-    /// the product icon and the worker's runtime settings files the packaging takes from its sources), the build time, the
-    /// licence agreement text and the native launcher generator.
+    /// The plug-ins', the stack worker's and the DPA backend's subplatforms, built from sources, the scratch folder as the
+    /// product's home (with the product icon, the worker's and the backend's runtime settings files and the backend's extra
+    /// content the packaging takes from its sources), the build time, the licence agreement text and the native launcher generator.
     /// </summary>
     public static BuildStepRunner Runner(Lifetime lifetime, string scratch)
     {
@@ -55,16 +61,22 @@ namespace Host.Jobs
       var workerSettings = Directory.CreateDirectory(Path.Combine(scratch, Worker.GetName().Name!, "ClrStack.Worker")).FullName;
       foreach (var runtime in new[] { "windows", "netcore" })
         File.Copy(Path.ChangeExtension(Worker.Location, ".runtimeconfig.json"), Path.Combine(workerSettings, $"{Worker.GetName().Name}.{runtime}.runtimeconfig.json"), true);
+      var backend = Directory.CreateDirectory(Path.Combine(scratch, DpaBackend.GetName().Name!)).FullName;
+      foreach (var runtime in new[] { "", ".windows" })
+        File.Copy(Path.ChangeExtension(DpaBackend.Location, ".runtimeconfig.json"), Path.Combine(backend, $"{DpaBackend.GetName().Name}{runtime}.runtimeconfig.json"), true);
+      File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(backend, "VS.Backend", "Content")).FullName, "content.txt"), "extra content");
       var subplatforms = Assemblies.Select(a => new SubplatformOnSources(
         new SubplatformName(a == typeof(JetBrains.Rider.Plugins.Verse.ZoneMarker).Assembly
           ? JetBrains.Rider.Plugins.Verse.BuildScript.VerseInRiderProduct.ThisSubplatformName.RelativePath
           : a == typeof(JetBrains.DPA.Ide.RiderActivator.BuildScript.DPAInRiderProduct).Assembly
             ? JetBrains.DPA.Ide.RiderActivator.BuildScript.DPAInRiderProduct.ShippedWithRiderSubplatform.RelativePath
-            : (RelativePath)a.GetName().Name), new[] { a.GetName().Name! })).ToList();
+            : a == Coverage
+              ? JetBrains.dotCover.EntryPoints.Rider.BuildScript.DotCoverRiderPluginProduct.ThisSubplatformName.RelativePath
+              : (RelativePath)a.GetName().Name), new[] { a.GetName().Name! })).ToList();
       return new BuildStepRunner(lifetime, Assemblies, new object[]
       {
         FrontendParts(scratch), new RiderSdkLicenseAgreementArtifact("SDK licence agreement"), new BuildVersionSuffix(""), new TaskHost(),
-        new AllAssembliesOnSources(subplatforms), new AllAssembliesOnEverything(subplatforms),
+        new AllAssembliesOnSources(subplatforms) { ProductHomeDir = FileSystemPath.Parse(scratch) }, new AllAssembliesOnEverything(subplatforms),
         new ProductHomeDirArtifact(FileSystemPath.Parse(scratch)), new BuiltOn(DateTime.UtcNow),
         new ToolboxSubscriptionAgreementArtifact("subscription agreement"), JetBrains.Util.Logging.Logger.GetLogger("build-steps"), new LauncherInstallHelper(),
       }.Concat(InputPackages(subplatforms)).ToArray());

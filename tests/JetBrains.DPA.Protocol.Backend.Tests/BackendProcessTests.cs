@@ -66,6 +66,24 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
       Assert.Equal(new[] { "ReadReport", "HandleRequest" }, loh.StackTrace.StackFrames.Select(frame => frame.Method.NameParts.Name));
     }
 
+    // Job 3: the backend ends as the IDE ends it (the protocol goes, the process exits on its own) and writes its storage;
+    // started again over the same database folder, it has the first run's issues, with their ids, before any new event.
+    [Fact]
+    public void IssuesOfTheFirstRunAreFoundAgainAfterTheBackendRestarts()
+    {
+      var database = FileSystemPath.Parse(Directory.CreateTempSubdirectory("dpa-backend").FullName);
+      string[] Run(bool feed)
+      {
+        using var definition = new LifetimeDefinition();
+        var (frontend, backend) = StartBackend(definition.Lifetime, database);
+        var issues = DpaBackendJob.LoadIssues(definition.Lifetime, backend.ProtocolSolution, DpaBackendJob.OpenProcessingScope(definition.Lifetime, backend));
+        if (feed) DpaBackendJob.FeedStreamingFile(definition.Lifetime, DpaBackendJob.ProcessStarting(definition.Lifetime, frontend, ourProgram));
+        Assert.True(DpaBackendJob.WaitUntil(() => issues.Count == 3, TimeSpan.FromSeconds(30)));
+        return issues.Keys.Select(id => id.ToString()).OrderBy(id => id).ToArray();
+      }
+      Assert.Equal(Run(true), Run(false));
+    }
+
     // Job 4: the backend renders its monitoring window for the IDE; the window's timeline changes as the started
     // process's CPU and memory values and its runtime's garbage collections arrive.
     [Fact]
@@ -80,9 +98,9 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
       Assert.True(DpaBackendJob.GcMarkPixels(frames.Value.Second) > DpaBackendJob.GcMarkPixels(frames.Value.First));
     }
 
-    private static (DpaRiderModel Frontend, DpaExternalProcess Backend) StartBackend(Lifetime lifetime)
+    private static (DpaRiderModel Frontend, DpaExternalProcess Backend) StartBackend(Lifetime lifetime, FileSystemPath database = null)
     {
-      var started = DpaBackendJob.Start(lifetime, FileSystemPath.Parse(Directory.CreateTempSubdirectory("dpa-backend").FullName));
+      var started = DpaBackendJob.Start(lifetime, database ?? FileSystemPath.Parse(Directory.CreateTempSubdirectory("dpa-backend").FullName));
       DpaBackendJob.WaitUntil(() => started.Frontend.DpaReady.Value && started.Frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
       return started;
     }

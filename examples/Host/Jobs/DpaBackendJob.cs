@@ -65,6 +65,9 @@ namespace Host.Jobs
       // The solution's build configuration gets its processing scope on the backend, as 037's stub asks for it.
       var scope = OpenProcessingScope(lifetime, backend);
       Console.WriteLine($"processing scope of {Configuration.Name}: {scope.ProcessingState.Value}");
+      // The issues the backend stored in the database folder in earlier runs come back once its scope is ready.
+      var issues = LoadIssues(lifetime, backend.ProtocolSolution, scope);
+      PrintIssues("issues stored by earlier runs", issues);
 
       // The frontend asks before it starts a .NET process: the answer carries the collector's parameters.
       var result = ProcessStarting(lifetime, frontend, typeof(DpaBackendJob).Assembly.Location);
@@ -80,7 +83,6 @@ namespace Host.Jobs
       Console.WriteLine($"monitoring session {(long) attached.MediatorSessionId}: " + (frontend.Monitoring.Value.Sessions.TryGetValue((long) attached.MediatorSessionId, out var attachedSession)
         ? $"pid {attachedSession.Pid.Value}, {attachedSession.SnapshotPath.Value}" : "none"));
       // The started process's runtime (played by DpaCollector) writes its events into the streaming file it was handed.
-      var issues = LoadIssues(lifetime, backend.ProtocolSolution, scope);
       FeedStreamingFile(lifetime, result);
       WaitUntil(() => issues.Count >= 3, TimeSpan.FromSeconds(30));
       PrintIssues("issues in the protocol's maps, read by the loaders", issues);

@@ -45,12 +45,19 @@ public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TMod
 
   /// <summary>
   /// The owner's state goes Initializing, then Running once the process connects; a missing program, a failed start or
-  /// the process's exit put it in Error and end the process lifetime.
+  /// the process's exit put it in Error and end the process lifetime. When that lifetime ends, the protocol ends first
+  /// (the process sees its IDE go and shuts down); the process is waited for and killed only if it does not exit.
   /// </summary>
   public void Start(Lifetime processLifetime, ExternalProcessFrontendPorts frontendPorts)
   {
     var definition = processLifetime.CreateNested();
     var lifetime = definition.Lifetime;
+    Process? process = null;
+    // Registered before the protocol, so it runs after the protocol's end.
+    lifetime.OnTermination(() =>
+    {
+      if (process is { HasExited: false } && !process.WaitForExit(ExitTimeout)) process.Kill(true);
+    });
     myFacade.AppState.Value = RemoteApplicationState.Initializing;
 
     var program = myDirectory / (myProcessName + ".dll");
@@ -84,17 +91,13 @@ public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TMod
     myPatcher.Patch(new JetProcessStartInfo(startInfo) { Arguments = string.Join(" ", startInfo.ArgumentList) }, new JetProcessRuntimeRequest(null));
     try
     {
-      var process = Process.Start(startInfo)!;
+      process = Process.Start(startInfo)!;
       process.EnableRaisingEvents = true;
       process.Exited += (_, _) =>
       {
         myLogger.Info($"{myProcessName} exited with code {process.ExitCode}");
         Fail(definition);
       };
-      lifetime.OnTermination(() =>
-      {
-        if (!process.HasExited) process.Kill(true);
-      });
     }
     catch (Exception e)
     {
@@ -102,6 +105,8 @@ public class ExternalProcessStarter<TModel> : IExternalProcessStarter where TMod
       Fail(definition);
     }
   }
+
+  private static readonly TimeSpan ExitTimeout = TimeSpan.FromSeconds(10);
 
   private void Fail(LifetimeDefinition definition)
   {

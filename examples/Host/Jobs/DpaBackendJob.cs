@@ -17,6 +17,14 @@ using DPA.Core.DataCollector;
 using DPA.Core.Model;
 using DPA.Core.Model.Id;
 using DPA.Core.Util;
+using BeatyBit.Armature;
+using BeatyBit.Armature.Core;
+using DPA.Core.Session;
+using DPA.Core.ShellComponents;
+using DPA.Core.SolutionComponents.DPA;
+using JetBrains.Application.Components;
+using JetBrains.Application.Settings;
+using JetBrains.ProjectModel;
 using DPA.Core.Processing;
 using JetBrains.DataFlow;
 using JetBrains.DPA.Ide.Core.DpaProcessingScope;
@@ -55,7 +63,7 @@ namespace Host.Jobs
       var database = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "dpa-backend-job"));
       Directory.CreateDirectory(database);
       using var definition = new LifetimeDefinition();
-      var settings = new IdeDpaSettings();
+      var settings = IdeSettings(definition.Lifetime);
       var (frontend, backend) = Start(definition.Lifetime, FileSystemPath.Parse(database), settings);
       Console.WriteLine($"backend process: {backend.AppState.Value}");
       var ready = WaitUntil(() => frontend.DpaReady.Value && frontend.MonitoringReady.Value, TimeSpan.FromSeconds(60));
@@ -88,10 +96,10 @@ namespace Host.Jobs
       PrintIssues("issues in the protocol's maps, read by the loaders", issues);
 
       // The IDE's options change the backend's ready issues: a lower closure threshold adds one, a filter drops one.
-      backend.Scheduler.Queue(() => settings.SetThreshold(IssueType.AllocationClosure, 100 * 1024));
+      backend.Scheduler.Queue(() => settings.Build<IThresholdSettings>().SetThreshold(IssueType.AllocationClosure, 100 * 1024));
       WaitUntil(() => issues.Count == 4, TimeSpan.FromSeconds(10));
       PrintIssues("closure threshold lowered to 100 KB", issues);
-      backend.Scheduler.Queue(() => settings.Filter.Value = new FilterState(new List<IssueFilter>(), new List<IssueFilter> { new IssueFilter("*", "*", "*", "ReadReport") }));
+      backend.Scheduler.Queue(() => ((FilterSettings) settings.Build<IFilterSettings>()).AddExcludeFilter(new IssueFilter("*", "*", "*", "ReadReport")));
       WaitUntil(() => issues.Count == 3, TimeSpan.FromSeconds(10));
       PrintIssues("methods named ReadReport filtered out", issues);
 
@@ -109,7 +117,7 @@ namespace Host.Jobs
     /// The frontend's protocol server with its model, then the backend process started by the controller scope's starter
     /// with the port of that server; DPA and monitoring are turned on as the IDE's solution scope does.
     /// </summary>
-    public static (DpaRiderModel Frontend, DpaExternalProcess Backend) Start(Lifetime lifetime, FileSystemPath database, IdeDpaSettings settings = null, int renderPort = 0)
+    public static (DpaRiderModel Frontend, DpaExternalProcess Backend) Start(Lifetime lifetime, FileSystemPath database, Builder settings = null, int renderPort = 0)
     {
       var (frontend, port) = ServeFrontend(lifetime);
 
@@ -120,10 +128,10 @@ namespace Host.Jobs
       backend.ProtocolSolution.StartMode.Value = ProtocolMonitoringStartMode.Always;
       backend.ProtocolSolution.DpaEnabled.Value = true;
       // The IDE's DPA settings reach the solution's model through 037's setters.
-      settings ??= new IdeDpaSettings();
-      new FrontendThresholdSetterService(settings, backend.ProtocolSolution, lifetime);
-      new FrontendEnableInspectionsSettingsSetterService(settings, backend.ProtocolSolution, lifetime);
-      new FrontendFilterSetterService(settings, backend.ProtocolSolution, lifetime);
+      settings ??= IdeSettings(lifetime);
+      new FrontendThresholdSetterService(settings.Build<IThresholdSettings>(), backend.ProtocolSolution, lifetime);
+      new FrontendEnableInspectionsSettingsSetterService(settings.Build<IEnableInspectionsSettings>(), backend.ProtocolSolution, lifetime);
+      new FrontendFilterSetterService(settings.Build<IFilterSettings>(), backend.ProtocolSolution, lifetime);
       // The monitoring options the IDE's settings service sends: counters every second.
       backend.ProtocolSolution.CounterProtocolSessionSettings.Value = new CounterProtocolSessionSettings(1000,
         new List<string> { "System.Runtime[cpu-usage,working-set,gc-heap-size]" }, new Dictionary<string, Guid>(), new List<string>(), 1000, 10);
@@ -233,34 +241,15 @@ namespace Host.Jobs
       return true;
     }
 
-    /// <summary>The DPA settings as the IDE's options pages hold them: every inspection on, the thresholds of the pages.</summary>
-    public sealed class IdeDpaSettings : IThresholdSettings, IEnableInspectionsSettings, IFilterSettings
+    /// <summary>The IDE's DPA settings (035's, over the solution's settings store), as the dpa job has them.</summary>
+    public static Builder IdeSettings(Lifetime lifetime)
     {
-      private readonly ViewableProperty<IReadOnlyDictionary<IssueType, long>> myThresholds = new(new Dictionary<IssueType, long>
-      {
-        [IssueType.AllocationClosure] = 1024 * 1024, [IssueType.AllocationLoh] = 1024 * 1024, [IssueType.AllocationTopSoh] = 1024 * 1024,
-        [IssueType.SqlCommandCount] = 3, [IssueType.SqlRecordCount] = 100, [IssueType.SqlConnectionCount] = 10,
-        [IssueType.SqlCommandDuration] = TimeSpan.FromMilliseconds(500).Ticks, [IssueType.AspControllerActionDuration] = TimeSpan.FromSeconds(1).Ticks,
-        [IssueType.AspHandlerDuration] = TimeSpan.FromSeconds(1).Ticks, [IssueType.AspViewComponentDuration] = TimeSpan.FromSeconds(1).Ticks
-      });
-
-      public readonly ViewableProperty<FilterState> Filter = new(new FilterState(new List<IssueFilter>(), new List<IssueFilter>()));
-
-      public IReadonlyProperty<IReadOnlyDictionary<IssueType, long>> Thresholds => myThresholds;
-
-      public void SetThreshold(IssueType type, long modelValue) =>
-        myThresholds.Value = new Dictionary<IssueType, long>(myThresholds.Value) { [type] = modelValue };
-
-      public IReadonlyProperty<IReadOnlyDictionary<IssueType, bool>> RequestedInspections => EnabledInspections;
-
-      public IReadonlyProperty<IReadOnlyDictionary<IssueType, bool>> EnabledInspections { get; } =
-        new ViewableProperty<IReadOnlyDictionary<IssueType, bool>>(Enum.GetValues<IssueType>().ToDictionary(type => type, _ => true));
-
-      public IReadonlyProperty<bool> EnableAllocationsUnderDebugging { get; } = new ViewableProperty<bool>(true);
-
-      public void SetEnable(IssueType type, bool value) => throw new NotSupportedException();
-
-      IReadonlyProperty<FilterState> IFilterSettings.FilterState => Filter;
+      var shell = new Builder("Shell", new object[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create });
+      shell.Treat<ILogger>().AsInstance(JetBrains.Util.Logging.Logger.GetLogger("DPA"));
+      shell.Treat<ISolutionStatistics>().AsInstance(new SolutionStatistics(System.Reflection.DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>()));
+      var solution = new HostSolution(lifetime, new ComponentContainer(lifetime));
+      solution.Register(new InMemorySettingsStore()).Compose();
+      return DpaJob.IdeSolution(lifetime, solution, shell);
     }
 
     private sealed class EventPipeMode : ICollectorControllerMode

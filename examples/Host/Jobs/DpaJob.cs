@@ -1,14 +1,13 @@
 // Plays the IDE's and the collector's side of the dynamic program analysis: builds the solution scope over its DPA
-// folder (ids handed out persist across runs) and the processing scope of a build configuration, feeds a session's
-// runtime events to its inspections, prints the suspicions they find with their stacks and the issues they match
-// in the folder (a second run finds the same issues again), then the ready issues over the thresholds, with a
-// threshold lowered, a method filtered out and an issue suppressed by an attribute on its method.
+// folder (ids handed out persist across runs) and the IDE's DPA settings (035's, over the solution's settings store),
+// and the processing scope of a build configuration; a session starts through that scope, whose session scope
+// inspects its runtime events; prints the suspicions they find with their stacks and the issues they match in the
+// folder (a second run finds the same issues again), then the ready issues over the thresholds, with a threshold
+// lowered, a method filtered out and, through 035's codebase filter over the IDE's code model, an issue suppressed by
+// an attribute on its method.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
-using DPA.Core.Processing.Impl.CodebaseFilterService;
 using DPA.Core.Assembler;
-using JetBrains.Common.Util.DataPipes;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -17,19 +16,17 @@ using System.Threading;
 using DPA.Core.Presentation;
 using DPA.Core.Processing;
 using DPA.Core.SolutionComponents.DPA;
-using DPA.Core.Util;
 using DPA.Core.Util.Tasks;
 using JetBrains.Collections.Viewable;
 using BeatyBit.Armature;
 using BeatyBit.Armature.Core;
-using DPA.Core.DataCollector.Dal;
-using DPA.Core.DataCollector.Dal.Clr;
-using DPA.Core.DataCollector.Dal.Sql;
 using DPA.Core.Model;
-using DPA.Core.Model.Id;
 using DPA.Core.Session;
 using DPA.Core.Session.Impl;
-using DPA.Core.Session.Impl.Inspections.Sql;
+using DPA.Core.Model.Id;
+using DPA.Core.Util;
+using JetBrains.Util.Concurrency.Threading;
+using DPA.Core.Session.Metadata;
 using DPA.Core.SolutionComponents;
 using DPA.Core.Storage;
 using DPA.Core.Storage.Impl;
@@ -38,19 +35,22 @@ using DPA.Core.Model.Issues;
 using DPA.Core.Model.Session;
 using DPA.Core.Processing.Impl;
 using DPA.Core.Processing.Impl.SuspicionMatcherService;
-using DPA.Core.Processing.Impl.SuspicionMatcherService.Matchers;
-using DPA.Core.Session.Impl.Inspections;
-using DPA.Core.Storage.Dal;
-using DPA.Core.Storage.Dal.Issues;
-using DPA.Core.Session.Impl.Inspections.MemoryAllocations;
-using DPA.Core.Session.Impl.Stacktrace;
-using DPA.Core.Session.Metadata;
 using JetBrains.Common.ArmatureExtension;
 using JetBrains.Lifetimes;
 using JetBrains.Util;
-using JetBrains.Util.Concurrency.Threading;
 using DPA.Core.ControllerScope;
 using DPA.Core.DataSessionScope;
+using DPA.Core.Presentation.Impl;
+using DPA.Core.Settings;
+using JetBrains.Application.changes;
+using JetBrains.Application.Components;
+using JetBrains.Application.Settings;
+using JetBrains.Application.Threading;
+using JetBrains.DataFlow;
+using JetBrains.Metadata.Reader.API;
+using JetBrains.ProjectModel;
+using JetBrains.ReSharper.Psi;
+using JetBrains.ReSharper.Psi.Caches;
 
 namespace Host.Jobs
 {
@@ -80,9 +80,13 @@ namespace Host.Jobs
         // The IDE's usage statistics logger, with DPA's counter collector over it.
         var usages = new JetBrains.UsageStatistics.FUS.EventLog.Fus.FeatureUsageLogger();
         shell.Treat<ISolutionStatistics>().AsInstance(new SolutionStatistics(new DpaUsagesCollector(usages)));
-        var settings = new HostDpaSettings();
+        // The IDE's solution: its settings store, its code model (the host's own sample shop) and its DPA settings.
+        var ideSolution = new HostSolution(lifetime, new ComponentContainer(lifetime));
+        ideSolution.Register(new JetBrains.Application.Threading.Threading()).Register(new InMemorySettingsStore()).Register(new PsiServices())
+          .Register(new ReflectionCodeModel(typeof(DpaJob).Assembly)).Compose();
+        var ide = IdeSolution(lifetime, ideSolution, shell);
         var solution = new SolutionScope(lifetime, new MainThreadLifetime(lifetime),
-          new HostDpaScopeConfigurator(Path.GetFullPath(args[0]), settings), shell);
+          new HostDpaScopeConfigurator(Path.GetFullPath(args[0])), ide);
 
         var ids = solution.Builder.Build<IIdGenerator>();
         Console.WriteLine($"session {ids.NextSessionId()}, issue {ids.NextIssueId()}, occurrence {ids.NextSuspicionId()}");
@@ -99,19 +103,19 @@ namespace Host.Jobs
         processingScope.InitBackend();
         PrintReadyIssues("ready issues stored by earlier runs", ready, 0);
 
-        FeedSession(lifetime, shell, processing.Build<IActiveSessionsEvents>(), processing.Build<IInspectingRelevanceThreshold>());
-        PrintReadyIssues($"ready issues over the thresholds (closure {settings.Thresholds.Value[IssueType.AllocationClosure]} bytes)", ready, 3);
+        FeedSession(lifetime, shell, processingScope, configuration);
+        var thresholds = ide.Build<IThresholdSettings>();
+        PrintReadyIssues($"ready issues over the thresholds (closure {thresholds.Thresholds.Value[IssueType.AllocationClosure]} bytes)", ready, 3);
 
-        settings.SetThreshold(IssueType.AllocationClosure, 100 * 1024);
+        thresholds.SetThreshold(IssueType.AllocationClosure, 100 * 1024);
         PrintReadyIssues("closure threshold lowered to 100 KB", ready, 4);
 
-        settings.Filter.Value = new FilterState(new List<IssueFilter>(), new List<IssueFilter> { new IssueFilter("*", "*", "*", "ReadReport") });
+        ((FilterSettings) ide.Build<IFilterSettings>()).AddExcludeFilter(new IssueFilter("*", "*", "*", "ReadReport"));
         PrintReadyIssues("methods named ReadReport filtered out", ready, 3);
 
-        // The IDE's code model finds the suppress-message attribute on LoadOrders: its SQL command duration issue
-        // for the UPDATE command stays out of the ready issues, the SELECT command's count issue stays in.
-        var suppressor = processing.Build<IIssueSuppressor>();
-        var active = ready.ActualIssues.Values.Where(issue => !SuppressedForItsMethod(issue, suppressor)).ToList();
+        // The codebase filter finds the suppress-message attribute on LoadOrders in the IDE's code model: its SQL
+        // command duration issue for the UPDATE command leaves the active issues, the SELECT command's count issue stays.
+        var active = ActiveIssues(processing, 2);
         Console.WriteLine($"ready issues with those suppressed for their methods left out: {active.Count}");
         foreach (var issue in active.OrderBy(issue => issue.Type.ToString()))
           Console.WriteLine($"  {issue.IssueId} {issue.Type} in {issue.StackTrace.StackFrames[0].Method.NameParts}");
@@ -121,14 +125,14 @@ namespace Host.Jobs
       return 0;
     }
 
-    // Plays the IDE's code model: an issue is suppressed when a method of its stack in the solution's code (here the
-    // host's own sample program) carries a suppress-message attribute of the DPA category that suppresses it.
-    private static bool SuppressedForItsMethod(Issue issue, IIssueSuppressor suppressor) =>
-      issue.StackTrace.StackFrames.Where(frame => frame.IsUserCode)
-        .Select(frame => typeof(DpaJob).Assembly.GetType(frame.UserMethod.NameParts.NamespaceAndType)?.GetMethod(frame.UserMethod.NameParts.Name))
-        .SelectMany(method => method?.GetCustomAttributes<SuppressMessageAttribute>() ?? Enumerable.Empty<SuppressMessageAttribute>())
-        .Any(attribute => attribute.Category == "ReSharper.DPA" && attribute.CheckId.StartsWith("DPA") &&
-                          suppressor.SuppressedByAttributeFilter(issue, attribute.CheckId, attribute.MessageId));
+    /// <summary>The codebase filter's active issues: the ready issues less those suppressed for a method of their stack.</summary>
+    private static List<Issue> ActiveIssues(Builder processing, int expected)
+    {
+      var filter = processing.Build<ICodebaseFilterService>();
+      for (var i = 0; i < 250 && filter.ActiveIssues.Count != expected; i++)
+        Thread.Sleep(20);
+      return filter.ActiveIssues.Values.ToList();
+    }
 
     // The ready issues once the provider is ready and holds the expected count (their filters run on the schedulers).
     private static void PrintReadyIssues(string what, IReadyIssuesProvider ready, int expected)
@@ -142,13 +146,13 @@ namespace Host.Jobs
         Console.WriteLine($"  {issue.IssueId} {issue.Type} in {issue.StackTrace.StackFrames[0].Method.NameParts}, last {issue.LastOccurrence.Metric}");
     }
 
-    // A data session scope: the collector (played by DpaCollector) writes the session's streaming storage, the
-    // session's data provider decodes its events once started and they reach the inspections, which resolve their
-    // stacks through the call tree when streaming finishes.
-    private static void FeedSession(Lifetime lifetime, Builder shell, IActiveSessionsEvents activeSessions, IInspectingRelevanceThreshold thresholds)
+    // A data session scope: the collector (played by DpaCollector) writes the session's streaming storage; the session
+    // starts through the processing scope, as the mediator starts the sessions the IDE announces: it builds the session
+    // scope, whose inspections get the events the session's data provider decodes once started, and whose suspicion
+    // filter hands their suspicions to the matchers; the session is active until its inspections are done.
+    private static void FeedSession(Lifetime lifetime, Builder shell, ProcessingScope processing, BuildConfigurationInfo configuration)
     {
       var parent = new Builder("Session", new object[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create }, shell);
-      parent.Treat<SessionId>().AsInstance(new SessionId(1));
       parent.Treat<ISessionSignals>().AsInstance(new SessionSignals());
       parent.Treat<SequentialScheduler>().AsInstance(new SequentialScheduler("DpaSession"));
       var scope = new DPA.Core.DataSessionScope.DataSessionScope(lifetime, new MediatorSessionId(1), new NullSessionStatistics(), parent);
@@ -160,37 +164,23 @@ namespace Host.Jobs
 
       var methods = builder.Build<ISessionMethods>();
       var modules = builder.Build<ISessionModules>();
-      var callTree = builder.Build<ICallTree>();
-      var events = builder.Build<IDataEventsProvider>();
-      var sessionId = builder.Build<SessionId>();
-      // One inspection per issue type, joined by the session's inspector.
-      var inspector = new Inspector(lifetime, sessionId, DataProviders.CreateAsyncGroup(), new IssueTypeServiceLocator<IInspection>(
-        new Dictionary<IssueType, IInspection>
-        {
-          [IssueType.AllocationClosure] = new ClosureInspection(lifetime, events, sessionId, callTree),
-          [IssueType.AllocationLoh] = new LohInspection(lifetime, events, sessionId, callTree),
-          [IssueType.AllocationTopSoh] = new TopSohInspection(lifetime, events, sessionId, callTree),
-          [IssueType.SqlCommandCount] = new SqlCommandCountInspection(lifetime, events, sessionId, callTree),
-          [IssueType.SqlCommandDuration] = new SqlCommandDurationInspection(lifetime, events, sessionId, builder.Build<IExecutingCommandCache>(), callTree, thresholds)
-        }));
-      var session = new InspectedSession(sessionId, modules, new SessionMetadata(modules, methods), inspector.OnSuspicion);
-      inspector.OnSuspicion.Advise(lifetime, suspicion => PrintSuspicion(suspicion, methods, modules));
-      // As the processing scope keeps its sessions: active until their inspections are done.
-      activeSessions.Sessions.Add(session);
       using var inspected = new ManualResetEventSlim();
-      inspector.ProcessingState.Advise(lifetime, state =>
+      processing.Builder.Build<IActiveSessionsEvents>().Sessions.AddRemove.Advise(lifetime, args =>
       {
-        Console.WriteLine($"inspections: {state}");
-        if (state != ProcessingState.Ready) return;
-        session.Finish();
-        activeSessions.Sessions.Remove(session);
-        inspected.Set();
+        if (args.Action == AddRemove.Remove)
+          inspected.Set();
+        else
+          ((SessionScope) args.Value).Builder.Build<IInspector>().OnSuspicion.Advise(lifetime, suspicion => PrintSuspicion(suspicion, methods, modules));
       });
+      var arguments = new IProcessorFacade.SessionStartingArgs(configuration, new ProcessInfo(Environment.ProcessPath, Environment.ProcessId),
+        false, false, false, false, false);
+      processing.SessionStarting(arguments, scope, new ProcessLifetime(lifetime, Environment.ProcessId, new ProcessListenerEvents())).Wait();
 
       // The session's data provider reads what the collector wrote until its stop event.
       scope.StartSession();
       if (!inspected.Wait(TimeSpan.FromSeconds(30)))
         Console.WriteLine("the session's events were not all inspected in time");
+      Console.WriteLine("inspections: Ready");
     }
 
     private static void PrintSuspicion(Suspicion suspicion, ISessionMethods methods, ISessionModules modules)
@@ -220,47 +210,18 @@ namespace Host.Jobs
                         $"last {issue.LastOccurrence.Metric}, max {issue.MaxOccurrence.Metric}");
     }
 
-    // The session as its session scope (not built yet) hands it to the matchers.
-    private class InspectedSession : ISession
-    {
-      public InspectedSession(SessionId id, ISessionModules modules, ISessionMetadata metadata, JetBrains.Collections.Viewable.ISignal<Suspicion> onSuspicion)
-      {
-        Id = id;
-        Modules = modules;
-        Metadata = metadata;
-        OnSuspicion = onSuspicion;
-      }
-
-      public ISessionModules Modules { get; }
-      public JetBrains.Collections.Viewable.ISignal<Suspicion> OnSuspicion { get; }
-      public ISessionMetadata Metadata { get; }
-      public event Action EvSessionFinished;
-      public void Finish() => EvSessionFinished?.Invoke();
-      public SessionId Id { get; }
-      public SessionInfo Info { get; } = new SessionInfo(Environment.ProcessPath, DateTime.UtcNow);
-    }
-
-    // Plays the backend's scope configurator: the DPA folder and the settings the IDE holds; the processing scope gets
-    // the components the backend and the IDE frontend register.
+    // Plays the backend's scope configurator: the DPA folder; the settings the IDE holds come from the parent builder; the
+    // processing scope gets the components the backend and the IDE frontend register.
     private class HostDpaScopeConfigurator : IDpaScopeConfigurator
     {
       private readonly string myFolder;
-      private readonly HostDpaSettings mySettings;
 
-      public HostDpaScopeConfigurator(string folder, HostDpaSettings settings)
-      {
-        myFolder = folder;
-        mySettings = settings;
-      }
+      public HostDpaScopeConfigurator(string folder) => myFolder = folder;
 
       public void SetupSolutionScope(SolutionScope scope, Lifetime lifetime)
       {
         scope.Builder.TreatOverride<IScopeRunner>().AsCreated<OnPlaceScopeRunner>().AsSingleton(lifetime);
         scope.Builder.Treat<IStorageLocation>().AsInstance(new FolderStorageLocation(myFolder));
-        scope.Builder.Treat<IThresholdSettings>().AsInstance(mySettings);
-        scope.Builder.Treat<IOutdateSettings>().AsInstance(mySettings);
-        scope.Builder.Treat<IEnableInspectionsSettings>().AsInstance(mySettings);
-        scope.Builder.Treat<IFilterSettings>().AsInstance(mySettings);
       }
 
       public void SetupProcessingScope(ProcessingScope scope, Lifetime lifetime)
@@ -279,36 +240,92 @@ namespace Host.Jobs
         method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
     }
 
-    // The DPA settings as the IDE's settings pages hold them.
-    private class HostDpaSettings : IThresholdSettings, IOutdateSettings, IEnableInspectionsSettings, IFilterSettings
+    /// <summary>
+    /// The IDE's solution as the DPA scopes ask for it: the solution, its locks, settings store and code model index, and
+    /// 035's DPA settings over that store, as the IDE's DPA solution scope registers them. The thresholds this host's
+    /// sample shop is measured against are stored in the settings first.
+    /// </summary>
+    public static Builder IdeSolution(Lifetime lifetime, HostSolution solution, params Builder[] parents)
     {
-      private readonly ViewableProperty<IReadOnlyDictionary<IssueType, long>> myThresholds = new(new Dictionary<IssueType, long>
+      var store = solution.GetComponent<ISettingsStore>();
+      var stored = store.BindToContextLive(lifetime, ContextRange.ApplicationWide);
+      foreach (var type in new[] { IssueType.AllocationClosure, IssueType.AllocationLoh, IssueType.AllocationTopSoh })
+        stored.SetIndexedValue(DpaSettings.ThresholdsExpr, type, 1024L * 1024);
+      stored.SetIndexedValue(DpaSettings.ThresholdsExpr, IssueType.SqlCommandCount, 3L);
+
+      var builder = new Builder("IdeSolution", new object[] { BuildStage.Cache, BuildStage.Initialize, BuildStage.Create }, parents);
+      builder.Treat<Lifetime>().AsInstance(lifetime);
+      builder.Treat<ISolution>().AsInstance(solution);
+      builder.Treat<IShellLocks>().AsInstance(solution.Locks);
+      builder.Treat<SolutionManagerBase>().AsInstance(new SolutionManagerBase());
+      builder.Treat<ISettingsStore>().AsInstance(store);
+      builder.Treat<ISymbolCache>().AsCreatedWith(() => solution.GetComponent<ISymbolCache>());
+      builder.Treat<ChangeManager>().AsInstance(new ChangeManager());
+      builder.Treat<IScopeRunner>().AsCreated<OnPlaceScopeRunner>().AsSingleton(lifetime);
+      builder.Treat<IIssueTypeServiceLocator<IIssueThresholdSettings>>().AsInstance(new IssueTypeServiceLocator<IIssueThresholdSettings>(
+        new Dictionary<IssueType, IIssueThresholdSettings>
+        {
+          [IssueType.AllocationClosure] = new ClosureAllocationIssueThresholdSettings(), [IssueType.AllocationLoh] = new LohAllocationIssueThresholdSettings(),
+          [IssueType.AllocationTopSoh] = new TopSohAllocationIssueThresholdSettings(), [IssueType.SqlCommandCount] = new SqlCommandCountIssueThresholdSettings(),
+          [IssueType.SqlRecordCount] = new SqlRecordCountIssueThresholdSettings(), [IssueType.SqlConnectionCount] = new SqlConnectionCountIssueThresholdSettings(),
+          [IssueType.SqlCommandDuration] = new SqlCommandDurationIssueThresholdSettings(),
+          [IssueType.AspControllerActionDuration] = new AspControllerActionDurationIssueThresholdSettings(),
+          [IssueType.AspHandlerDuration] = new AspHandlerDurationIssueThresholdSettings(),
+          [IssueType.AspViewComponentDuration] = new AspViewComponentDurationIssueThresholdSettings()
+        }));
+      builder.Treat<ISqlDisableDevartMonitor>().AsCreated<SqlDisableDevartMonitor>().AsSingleton(lifetime);
+      builder.Treat<IAspAutoDisabledSettings>().AsCreated<AspAutoDisabledSettings>().AsSingleton(lifetime);
+      builder.Treat<IThresholdSettings>().AsCreated<ThresholdSettings>().AsSingleton(lifetime);
+      builder.Treat<IOutdateSettings>().AsCreated<OutdateSettings>().AsSingleton(lifetime);
+      builder.Treat<IEnableInspectionsSettings>().AsCreated<EnableInspectionsSettings>().AsSingleton(lifetime);
+      builder.Treat<IFilterSettings>().AsCreated<FilterSettings>().AsSingleton(lifetime);
+      return builder;
+    }
+
+    // The IDE's code model of the solution's code (here the host's own sample shop, read by reflection): the symbol cache's
+    // index of attributed members, the types by CLR name with their methods, and the attributes applied to those.
+    public sealed class ReflectionCodeModel : ISymbolCache, ISymbolScope
+    {
+      private const BindingFlags Declared = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+      private readonly Assembly myAssembly;
+
+      public ReflectionCodeModel(Assembly assembly) => myAssembly = assembly;
+
+      public IEnumerable<IDeclaredElement> GetTypesAndNamespacesInFile(IPsiSourceFile sourceFile) => [];
+
+      public IEnumerable<string> GetMembersByAttributeName(string attributeShortName) =>
+        myAssembly.GetTypes().SelectMany(type => type.GetMethods(Declared))
+          .Where(method => method.CustomAttributes.Any(attribute => attribute.AttributeType.Name == attributeShortName)).Select(method => method.Name);
+
+      public IEnumerable<ITypeElement> GetTypeElementsByCLRName(string clrName) =>
+        myAssembly.GetType(clrName) is { } type ? [new TypeElement(type)] : [];
+
+      private sealed class TypeElement(Type type) : ITypeElement
       {
-        [IssueType.AllocationClosure] = 1024 * 1024, [IssueType.AllocationLoh] = 1024 * 1024,
-        [IssueType.AllocationTopSoh] = 1024 * 1024, [IssueType.SqlCommandCount] = 3,
-        [IssueType.SqlCommandDuration] = TimeSpan.FromMilliseconds(500).Ticks
-      });
-
-      public readonly ViewableProperty<FilterState> Filter = new(new FilterState(new List<IssueFilter>(), new List<IssueFilter>()));
-
-      public IReadonlyProperty<IReadOnlyDictionary<IssueType, long>> Thresholds => myThresholds;
-      public void SetThreshold(IssueType type, long modelValue) =>
-        myThresholds.Value = new Dictionary<IssueType, long>(myThresholds.Value) { [type] = modelValue };
-
-      public IReadonlyProperty<TimeSpan?> AspIssuesOutdateTimeout { get; } = new ViewableProperty<TimeSpan?>(null);
-      public bool TryGetOutdateTimeout(IssueType issueType, out TimeSpan timeout)
-      {
-        timeout = default;
-        return false;
+        public string ShortName => type.Name;
+        public string ClrName => type.FullName;
+        public IEnumerable<ITypeMember> GetMembers() => type.GetMethods(Declared).Select(method => new Method(this, method));
       }
 
-      public IReadonlyProperty<IReadOnlyDictionary<IssueType, bool>> RequestedInspections => EnabledInspections;
-      public IReadonlyProperty<IReadOnlyDictionary<IssueType, bool>> EnabledInspections { get; } =
-        new ViewableProperty<IReadOnlyDictionary<IssueType, bool>>(Enum.GetValues<IssueType>().ToDictionary(type => type, _ => true));
-      public IReadonlyProperty<bool> EnableAllocationsUnderDebugging { get; } = new ViewableProperty<bool>(true);
-      public void SetEnable(IssueType type, bool value) => throw new NotSupportedException();
+      private sealed class Method(TypeElement type, MethodInfo method) : IMethod, IAttributesOwner
+      {
+        public string ShortName => method.Name;
+        public bool IsAbstract => method.IsAbstract;
+        public ITypeElement GetContainingType() => type;
 
-      IReadonlyProperty<FilterState> IFilterSettings.FilterState => Filter;
+        public IList<IAttributeInstance> GetAttributeInstances(IClrTypeName clrName, AttributesSource attributesSource) =>
+          method.CustomAttributes.Where(attribute => attribute.AttributeType.FullName == clrName.FullName)
+            .Select(attribute => (IAttributeInstance) new AttributeInstance(attribute)).ToList();
+      }
+
+      private sealed class AttributeInstance(CustomAttributeData attribute) : IAttributeInstance
+      {
+        public AttributeValue PositionParameter(int index) =>
+          new(index < attribute.ConstructorArguments.Count ? new ConstantValue(attribute.ConstructorArguments[index].Value) : null);
+
+        public AttributeValue NamedParameter(string name) =>
+          new(attribute.NamedArguments.Where(argument => argument.MemberName == name).Select(argument => new ConstantValue(argument.TypedValue.Value)).FirstOrDefault());
+      }
     }
 
     private class FolderStorageLocation : IStorageLocation

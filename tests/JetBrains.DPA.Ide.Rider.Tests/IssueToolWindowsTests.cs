@@ -4,7 +4,6 @@ using DPA.Core.Model;
 using DPA.Core.Presentation.Impl;
 using DPA.Core.Settings;
 using Host.Jobs;
-using JetBrains.Application.Settings;
 using JetBrains.Application.UI.Components;
 using JetBrains.DPA.Ide.Core.Actions;
 using JetBrains.Lifetimes;
@@ -71,31 +70,13 @@ namespace JetBrains.DPA.Ide.Rider.Tests
     }
 
     [Fact]
-    public void MonitoringSettingsAndTheOptionsPagesStartModeReachTheBackendAndTheFrontendsChangeComesBack()
+    public void TheMonitoringSettingsGoFromTheEntryPointsScopeToTheBackendAndTheFrontendsChangeComesBack()
     {
       using var definition = new LifetimeDefinition();
-      var solution = new HostSolution(definition.Lifetime, new JetBrains.Application.Components.ComponentContainer(definition.Lifetime).Compose());
-      var (backend, protocol, store) = DpaIdeSettings.ConnectMonitoring(definition.Lifetime, solution);
-      var settings = store.BindToContextLive(definition.Lifetime, ContextRange.ApplicationWide);
-      Assert.Equal(System.TimeSpan.FromSeconds(1), backend.SqlCommandDurationInspectionThreshold.Value);
-
-      settings.SetValue(Monitoring.Settings.MonitoringSettings.SqlCommandDurationInspectionThresholdExpr, 2.5);
-      var page = new Monitoring.Options.MonitoringOptionsPage(definition.Lifetime, new JetBrains.Application.UI.Options.OptionsPageContext(),
-        new JetBrains.Application.UI.Options.OptionsDialog.OptionsSettingsSmartContext(settings), new JetBrains.IDE.UI.IconHost(), new JetBrains.Application.UI.Help.HelpSystem());
-      page.Controls.Select(control => control.Control).OfType<JetBrains.IDE.UI.Options.BeSettingControl<MonitoringStartMode>>().Single().Value =
-        MonitoringStartMode.StartWithoutDebugging;
-      Assert.Equal((System.TimeSpan.FromSeconds(2.5), MonitoringStartMode.StartWithoutDebugging),
-        (backend.SqlCommandDurationInspectionThreshold.Value, backend.StartMode.Value));
-
-      // The counters options page adds a provider through its edit dialog, switched on.
-      var counters = new Monitoring.Options.MonitoringCountersOptionsPage(definition.Lifetime, new JetBrains.Application.UI.Options.OptionsPageContext(),
-        new JetBrains.Application.UI.Options.OptionsDialog.OptionsSettingsSmartContext(settings), new DpaIdeToolWindows.FrontendDialogs { Texts = ["System.Runtime", "{9ed0ba5f-0da4-4e45-9ad5-13a4e2b0d4c5}"] },
-        new JetBrains.IDE.UI.IconHost(), null, new JetBrains.Application.UI.Help.HelpSystem());
-      counters.Controls.SelectMany(control => DpaIdeToolWindows.Find<JetBrains.IDE.UI.Options.BeStringList>(control.Control)).First().AddOrEdit(null);
-      Assert.Equal("System.Runtime", Assert.Single(backend.EventCountersProviders.Value!).ProviderName);
-
-      protocol.ToolwindowAutoOpen.Value = true;
-      Assert.True(settings.GetValue(Monitoring.Settings.MonitoringSettings.ToolwindowAutoOpenExpr));
+      var (solution, frontend) = DpaIdeEntryPoint.Start(definition.Lifetime, Directory.CreateTempSubdirectory("dpa-ide").FullName);
+      var (autoOpen, setting, counters, monitoredWithoutDebugger) = DpaIdeJob.ShowMonitoringSettings(definition.Lifetime, solution, frontend);
+      Assert.Equal((true, false, false), (autoOpen, setting, monitoredWithoutDebugger));
+      Assert.StartsWith("System.Runtime:", counters);
     }
   }
 }

@@ -3,7 +3,8 @@
 // frontend announces gets its collector parameters; its events go through the real backend into the solution's own DPA
 // scopes: the status bar and the tool window's rows. The grid's actions on those rows (copy, exclude by method, mark as
 // fixed) and a threshold stored in the solution's settings go back through 037's setters and providers to the backend,
-// and the rows and status bar follow what it answers (DpaIdeToolWindows).
+// and the rows and status bar follow what it answers (DpaIdeToolWindows). The monitoring settings go from the entry point's
+// monitoring scope to the backend, which answers with them (ShowMonitoringSettings).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,33 +62,60 @@ namespace Host.Jobs
       DpaIdeToolWindows.PrintLists("filtering", filtering);
       ChangeRows("exclude filter added on the filtering options page", model, () => ExcludeList(filtering).AddOrEdit(null));
       DpaIdeToolWindows.PrintThresholds(model);
-      var (monitoring, protocol, store) = DpaIdeSettings.ConnectMonitoring(lifetime, solution);
-      var settings = store.BindToContextLive(lifetime, ContextRange.ApplicationWide);
-      Console.WriteLine($"backend SQL command duration threshold: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");
-      // The solution's monitoring settings get a higher SQL command duration threshold.
+      ShowMonitoringSettings(lifetime, solution, frontend);
+      var usages = new MonitoringSettingsUsagesCollector(new JetBrains.UsageStatistics.FUS.EventLog.Fus.FeatureUsageLogger(), solution.GetComponent<ISettingsStore>(), solution);
+      Console.WriteLine($"usage statistics: {string.Join(", ", usages.GetMetricsAsync(lifetime).Result)}");
+      return 0;
+    }
+
+    /// <summary>
+    /// The monitoring settings, stored in the solution's settings, go through the entry point's monitoring scope to the
+    /// backend process (040); what it received shows in what it answers the frontend: the auto-open flag in the frontend's
+    /// monitoring model (and the frontend's change back in the settings), the counter providers in a run's collector
+    /// parameters, the start mode "only during debugging" in a run without the debugger that it no longer monitors.
+    /// </summary>
+    public static (bool AutoOpen, bool SettingAfterFrontendChange, string Counters, bool MonitoredWithoutDebugger) ShowMonitoringSettings(
+      Lifetime lifetime, JetBrains.ProjectModel.HostSolution solution, DpaRiderModel frontend)
+    {
+      var settings = SolutionSettings(lifetime, solution);
+      var monitoring = frontend.Monitoring.Value;
       settings.SetValue(MonitoringSettings.SqlCommandDurationInspectionThresholdExpr, 2.5);
-      Console.WriteLine($"settings: SQL command duration threshold 2.5 s -> backend: {monitoring.SqlCommandDurationInspectionThreshold.Value.TotalSeconds} s");
-      // The monitoring options page as the options dialog shows it; the user picks "only during debugging" and turns on
-      // opening the tool window.
+      Console.WriteLine("settings: SQL command duration threshold 2.5 s (the backend's monitoring sessions read it; none of its answers shows it)");
+      // The monitoring options page as the options dialog shows it over the solution's settings.
       var page = new MonitoringOptionsPage(lifetime, new OptionsPageContext { IsRider = true }, new OptionsSettingsSmartContext(settings),
         new JetBrains.IDE.UI.IconHost(), new HelpSystem());
       var controls = page.Controls.Select(control => control.Control).ToList();
-      controls.OfType<BeSettingControl<MonitoringStartMode>>().Single().Value = MonitoringStartMode.StartWithoutDebugging;
-      Console.WriteLine($"options page: start mode only during debugging -> backend: {monitoring.StartMode.Value}, model: {protocol.StartMode.Value}");
       controls.OfType<BeSettingControl<bool>>().First().Value = true;
-      Console.WriteLine($"options page: open the tool window on issues -> model: {protocol.ToolwindowAutoOpen.Value}");
-      protocol.ToolwindowAutoOpen.Value = false;
-      Console.WriteLine($"frontend turns it off -> settings: {settings.GetValue(MonitoringSettings.ToolwindowAutoOpenExpr)}");
-      // The counters page switches the runtime's counter provider on.
+      DpaBackendJob.WaitUntil(() => monitoring.ToolwindowAutoOpen.Value, TimeSpan.FromSeconds(10));
+      var autoOpen = monitoring.ToolwindowAutoOpen.Value;
+      Console.WriteLine($"options page: open the tool window on issues -> backend's monitoring model at the frontend: {autoOpen}");
+      monitoring.ToolwindowAutoOpen.Value = false;
+      DpaBackendJob.WaitUntil(() => !settings.GetValue(MonitoringSettings.ToolwindowAutoOpenExpr), TimeSpan.FromSeconds(10));
+      var setting = settings.GetValue(MonitoringSettings.ToolwindowAutoOpenExpr);
+      Console.WriteLine($"frontend turns it off -> backend -> solution's settings: {setting}");
+      // The counters options page adds the runtime's counter provider through its edit dialog, switched on; the backend's
+      // collector parameters of a run list it.
       var runtime = DPA.Monitoring.Counters.CountersProviders.SystemRuntimeProvider;
-      settings.SetIndexedValue(MonitoringSettings.CounterProvidersGuidsExpr, runtime.ProviderName, runtime.ProviderGuid);
-      settings.SetIndexedValue(MonitoringSettings.CountersExpr, runtime.ProviderName, true);
-      Console.WriteLine($"counters: {runtime.ProviderName} on -> backend counter providers: {string.Join(", ", monitoring.EventCountersProviders.Value!.Select(provider => provider.ProviderName))}");
-      DpaIdeToolWindows.PrintLists("counters", new MonitoringCountersOptionsPage(lifetime, new OptionsPageContext { IsRider = true },
-        new OptionsSettingsSmartContext(settings), new DpaIdeToolWindows.FrontendDialogs(), new JetBrains.IDE.UI.IconHost(), null, new HelpSystem()));
-      var usages = new MonitoringSettingsUsagesCollector(new JetBrains.UsageStatistics.FUS.EventLog.Fus.FeatureUsageLogger(), store, solution);
-      Console.WriteLine($"usage statistics: {string.Join(", ", usages.GetMetricsAsync(lifetime).Result)}");
-      return 0;
+      var countersPage = new MonitoringCountersOptionsPage(lifetime, new OptionsPageContext { IsRider = true }, new OptionsSettingsSmartContext(settings),
+        new DpaIdeToolWindows.FrontendDialogs { Texts = [runtime.ProviderName, runtime.ProviderGuid.ToString("B")] }, new JetBrains.IDE.UI.IconHost(), null, new HelpSystem());
+      countersPage.Controls.SelectMany(control => DpaIdeToolWindows.Find<BeStringList>(control.Control)).First().AddOrEdit(null);
+      DpaIdeToolWindows.PrintLists("counters", countersPage);
+      var exe = typeof(DpaIdeJob).Assembly.Location;
+      ProcessResult run = null;
+      DpaBackendJob.WaitUntil(() => !string.IsNullOrEmpty((run = DpaBackendJob.ProcessStarting(lifetime, frontend, exe)).CollectorSessionArgs.EventCountersProviders), TimeSpan.FromSeconds(10));
+      var counters = run.CollectorSessionArgs.EventCountersProviders;
+      Console.WriteLine($"counters: {runtime.ProviderName} on -> backend's answer to a run: session {run.MediatorSessionId}, counters {counters}, " +
+                        $"monitoring session {(monitoring.Sessions.ContainsKey((long) run.MediatorSessionId) ? "yes" : "none")}");
+      // The user picks "only during debugging": the backend rebuilds its monitoring scope, and a run without the debugger is
+      // no longer monitored.
+      controls.OfType<BeSettingControl<MonitoringStartMode>>().Single().Value = MonitoringStartMode.StartWithoutDebugging;
+      DpaBackendJob.WaitUntil(() => !frontend.MonitoringReady.Value, TimeSpan.FromSeconds(10));
+      DpaBackendJob.WaitUntil(() => frontend.MonitoringReady.Value, TimeSpan.FromSeconds(30));
+      run = DpaBackendJob.ProcessStarting(lifetime, frontend, exe);
+      var monitored = monitoring.Sessions.ContainsKey((long) run.MediatorSessionId);
+      Console.WriteLine($"options page: start mode only during debugging -> backend's answer to a run without the debugger: session {run.MediatorSessionId}, " +
+                        $"counters {run.CollectorSessionArgs.EventCountersProviders}, monitoring session {(monitored ? "yes" : "none")}");
+      return (autoOpen, setting, counters, monitored);
     }
 
     /// <summary>The filtering options page as the options dialog shows it over the solution's settings; its edit dialog excludes the method.</summary>

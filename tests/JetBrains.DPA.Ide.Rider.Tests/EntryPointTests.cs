@@ -3,6 +3,8 @@ using Host.Jobs;
 using JetBrains.DPA.Ide.Core.SolutionComponents;
 using JetBrains.Lifetimes;
 using JetBrains.ProjectModel;
+using JetBrains.ReSharper.Feature.Services.Protocol;
+using JetBrains.Rider.Model;
 
 namespace JetBrains.DPA.Ide.Rider.Tests
 {
@@ -17,6 +19,22 @@ namespace JetBrains.DPA.Ide.Rider.Tests
       var (solution, frontend) = DpaIdeEntryPoint.Start(definition.Lifetime, Directory.CreateTempSubdirectory("dpa-ide").FullName);
       Assert.True(frontend.DpaReady.Value && frontend.MonitoringReady.Value);
       Assert.True(solution.GetComponent<ContainerComponents>().IsIdeDpaEnabledComponent.IsEnabled.Value);
+    }
+
+    [Fact]
+    public void TheSolutionsSettingsAreThoseItsFolderKeeps()
+    {
+      var folder = Directory.CreateTempSubdirectory("dpa-ide").FullName;
+      using (var first = new LifetimeDefinition())
+      {
+        var (solution, _) = DpaIdeEntryPoint.Start(first.Lifetime, folder);
+        solution.GetComponent<JetBrains.Application.Settings.ISettingsStore>().BindToContextLive(first.Lifetime, JetBrains.Application.Settings.ContextRange.ApplicationWide)
+          .SetValue(Monitoring.Settings.MonitoringSettings.StartModeExpr, global::DPA.Core.Settings.MonitoringStartMode.StartWithoutDebugging);
+      }
+      using var second = new LifetimeDefinition();
+      var (again, _) = DpaIdeEntryPoint.Start(second.Lifetime, folder);
+      Assert.Equal(global::DPA.Core.Settings.MonitoringStartMode.StartWithoutDebugging,
+        again.GetProtocolSolution().GetDpaModel().MonitoringStartMode.Value);
     }
 
     [Fact]

@@ -38,6 +38,9 @@ namespace Host.Jobs
 {
   public static class DpaIdeEntryPoint
   {
+    /// <summary>The file in the solution's folder that holds the solution's settings.</summary>
+    public const string SettingsFile = "settings.json";
+
     /// <summary>The solution with the entry point created as its component, loaded; returns the frontend's DPA model once the backend has connected.</summary>
     public static (HostSolution Solution, DpaRiderModel Frontend) Start(Lifetime lifetime, string folder)
     {
@@ -46,13 +49,16 @@ namespace Host.Jobs
       StandaloneCultureContextComponent.Ensure(lifetime);
       var shell = new ComponentContainer(lifetime).Register(new JetBrains.Application.Threading.Threading()).Register(new SolutionsManager())
         .Register(new JetBrains.Application.UI.Components.Clipboard()).Compose();
-      var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(folder, InteractionContext.Local) };
+      var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(System.IO.Path.GetFullPath(folder), InteractionContext.Local) };
+      // The solution's settings are those its folder keeps.
+      var settings = new InMemorySettingsStore();
+      settings.KeepInFile(lifetime, System.IO.Path.Combine(solution.SolutionDirectory.FullPath, SettingsFile));
       // The IDE's current solution, as the tool windows read it through the shell.
       JetBrains.ReSharper.Resources.Shell.Shell.Instance = shell;
       shell.GetComponent<SolutionsManager>().Solution = solution;
       var loggers = new ReflectionSerializersFacade().Activator.Activate<LoggerModel>();
       loggers.TraceCategories.Value = new List<string>();
-      solution.Register(new SolutionModel(solution.GetProtocolSolution())).Register(loggers).Register(new InMemorySettingsStore())
+      solution.Register(new SolutionModel(solution.GetProtocolSolution())).Register(loggers).Register(settings)
         .Register(new DotNetProcessStartInfoPatcher()).Register(new RdDispatcher(lifetime)).Register(new JetBrains.Application.UI.Help.HelpSystem())
         .Register(new SolutionStatistics(DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>()))
         .Register(DispatchProxy.Create<IDpaUsagesCollector, DpaJob.UsagesNotCollected>())

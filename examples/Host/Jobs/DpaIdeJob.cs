@@ -23,6 +23,7 @@ using JetBrains.IDE.UI.Options;
 using JetBrains.DPA.Ide.Core.Actions;
 using JetBrains.DPA.Ide.Core.Options;
 using JetBrains.Lifetimes;
+using JetBrains.ProjectModel.Caches;
 using JetBrains.ReSharper.Feature.Services.Protocol;
 using JetBrains.Rider.Model;
 
@@ -44,9 +45,20 @@ namespace Host.Jobs
       Console.WriteLine($"solution {Path.GetFullPath(args[0])}");
       using var definition = new LifetimeDefinition();
       var lifetime = definition.Lifetime;
+      var settingsFile = Path.Combine(Path.GetFullPath(args[0]), DpaIdeEntryPoint.SettingsFile);
+      var earlier = File.Exists(settingsFile);
       var (solution, frontend) = DpaIdeEntryPoint.Start(lifetime, args[0]);
+      Console.WriteLine($"solution's settings: {settingsFile}{(earlier ? " (kept from an earlier run)" : "")}, caches: {solution.GetComponent<ISolutionCaches>().PersistentCacheFolder}");
       ShowRunIssues(lifetime, solution, AnnounceRun(lifetime, solution, frontend));
       var model = solution.GetProtocolSolution().GetDpaModel();
+      if (earlier)
+      {
+        // The folder's solution was set up by an earlier run: the filters and thresholds it keeps are in force.
+        DpaIdeToolWindows.PrintLists("filtering", FilteringPage(lifetime, solution, null));
+        DpaIdeToolWindows.PrintThresholds(model);
+        Console.WriteLine("(a new folder runs the whole job)");
+        return 0;
+      }
       // The options pages store lower thresholds in the solution's settings: the backend's issues under the defaults come in.
       ChangeRows("LOH threshold lowered to 1.5 MB in the solution's settings", model, () => SetThreshold(lifetime, solution, IssueType.AllocationLoh, 1_572_864));
       ChangeRows("closure threshold lowered to 100 KB", model, () => SetThreshold(lifetime, solution, IssueType.AllocationClosure, 100 * 1024));

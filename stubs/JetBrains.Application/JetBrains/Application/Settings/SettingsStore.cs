@@ -1,7 +1,10 @@
-// Stands in for the host platform's settings store: values kept in memory, keyed by settings key and entry; an entry never set reads as its [SettingsEntry] default.
+// Stands in for the host platform's settings store: values kept in memory (or also in a file), keyed by settings key and entry; an entry never set reads as its [SettingsEntry] default.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using JetBrains.Application.Settings.Implementation;
@@ -47,6 +50,32 @@ public class SettingsStore : ISettingsStore, IContextBoundSettingsStoreLive
     myValues.TryRemove(id, out _);
     myChanged.Fire(id);
   }
+
+  /// <summary>
+  /// Keeps the values in a file, as the IDE keeps a solution's settings in its folder: the values the file holds are read
+  /// now, and after each change until the lifetime ends all values are written to it again (with their types, as text).
+  /// </summary>
+  public void KeepInFile(Lifetime lifetime, string path)
+  {
+    object Read(string type, string text) => TypeDescriptor.GetConverter(Type.GetType(type, true)!).ConvertFromInvariantString(text)!;
+    if (File.Exists(path))
+      foreach (var saved in System.Text.Json.JsonSerializer.Deserialize<List<SavedValue>>(File.ReadAllText(path))!)
+        if (saved.KeyType == null) myValues[saved.Entry] = Read(saved.ValueType, saved.Value);
+        else myIndexed.Set(new SettingsIndexedEntry(Type.GetType(saved.KeyType, true)!, saved.Entry), Read(saved.IndexType!, saved.Index!), Read(saved.ValueType, saved.Value));
+    SavedValue Saved(string? keyType, string entry, object? index, object value) => new(keyType, entry, index?.GetType().AssemblyQualifiedName,
+      index == null ? null : TypeDescriptor.GetConverter(index).ConvertToInvariantString(index), value.GetType().AssemblyQualifiedName!, TypeDescriptor.GetConverter(value).ConvertToInvariantString(value)!);
+    void Write()
+    {
+      var values = myValues.Select(pair => Saved(null, pair.Key, null, pair.Value))
+        .Concat(myIndexed.All().Select(saved => Saved(saved.Entry.KeyType.AssemblyQualifiedName, saved.Entry.Name, saved.Index, saved.Value)));
+      lock (myValues) File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(values.ToList(), new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));
+    }
+    myChanged.Advise(lifetime, _ => Write());
+    myIndexed.Changed.Advise(lifetime, _ => Write());
+  }
+
+  /// <summary>One value as the settings file holds it; a plain entry has no key type and no index.</summary>
+  private sealed record SavedValue(string? KeyType, string Entry, string? IndexType, string? Index, string ValueType, string Value);
 
   public IProperty<TValue> GetValueProperty<TKey, TValue>(Lifetime lifetime, Expression<Func<TKey, TValue>> entry)
   {

@@ -1,4 +1,4 @@
-// Stands in for the IDE's store of the solution's caches on disk: a folder per solution under the temporary folder.
+// Stands in for the IDE's store of the solution's caches on disk: the folder "caches" in the solution's folder.
 using JetBrains.Util;
 
 namespace JetBrains.ProjectModel.Caches;
@@ -6,7 +6,7 @@ namespace JetBrains.ProjectModel.Caches;
 public class SolutionCaches : ISolutionCaches
 {
   public SolutionCaches(ISolution solution) =>
-    PersistentCacheFolder = FileSystemPath.Parse(System.IO.Path.GetTempPath()).Combine("SolutionCaches").Combine(solution.SolutionDirectory.Path.Name);
+    PersistentCacheFolder = solution.SolutionDirectory.ToNativeFileSystemPath().Combine("caches");
 
   public FileSystemPath PersistentCacheFolder { get; }
 }

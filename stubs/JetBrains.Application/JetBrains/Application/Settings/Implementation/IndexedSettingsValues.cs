@@ -45,6 +45,17 @@ public class IndexedSettingsValues
       return myValues.TryGetValue(entry, out var values) ? new Dictionary<object, object>(values) : new Dictionary<object, object>();
   }
 
+  /// <summary>Every stored value with its entry and index.</summary>
+  public List<(SettingsEntry Entry, object Index, object Value)> All()
+  {
+    var all = new List<(SettingsEntry, object, object)>();
+    lock (myValues)
+      foreach (var (entry, values) in myValues)
+        foreach (var (index, value) in values)
+          all.Add((entry, index, value));
+    return all;
+  }
+
   // A key object whose plain fields hold the stored values and whose indexed fields read the stored indexed values.
   public TKey GetKey<TKey>(Func<FieldInfo, object?> getValue)
   {

@@ -51,6 +51,7 @@ namespace Host.Jobs
         .Register(new JetBrains.Application.UI.Components.Clipboard()).Compose();
       var solution = new HostSolution(lifetime, shell) { SolutionDirectory = VirtualFileSystemPath.Parse(System.IO.Path.GetFullPath(folder), InteractionContext.Local) };
       // The solution's settings are those its folder keeps.
+      System.IO.Directory.CreateDirectory(solution.SolutionDirectory.FullPath);
       var settings = new InMemorySettingsStore();
       settings.KeepInFile(lifetime, System.IO.Path.Combine(solution.SolutionDirectory.FullPath, SettingsFile));
       // The IDE's current solution, as the tool windows read it through the shell.

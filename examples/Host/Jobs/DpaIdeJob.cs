@@ -33,7 +33,7 @@ namespace Host.Jobs
   {
     public string Name => "dpa-ide";
 
-    public string Usage => "<folder>: the DPA plug-ins for the solution in the folder; the status indicator and the issue tool windows follow the issues a run finds, and the grid's actions and the thresholds change them";
+    public string Usage => "<folder>: the DPA plug-ins for the solution in the folder (its settings and caches are the folder's); the status indicator and the issue tool windows follow the issues a run finds, and the grid's actions and the thresholds change them";
 
     public int Run(string[] args)
     {

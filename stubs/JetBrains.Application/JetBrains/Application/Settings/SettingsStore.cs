@@ -66,9 +66,10 @@ public class SettingsStore : ISettingsStore, IContextBoundSettingsStoreLive
       index == null ? null : TypeDescriptor.GetConverter(index).ConvertToInvariantString(index), value.GetType().AssemblyQualifiedName!, TypeDescriptor.GetConverter(value).ConvertToInvariantString(value)!);
     void Write()
     {
-      var values = myValues.Select(pair => Saved(null, pair.Key, null, pair.Value))
-        .Concat(myIndexed.All().Select(saved => Saved(saved.Entry.KeyType.AssemblyQualifiedName, saved.Entry.Name, saved.Index, saved.Value)));
-      lock (myValues) File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(values.ToList(), new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));
+      lock (myValues)
+        File.WriteAllText(path, System.Text.Json.JsonSerializer.Serialize(myValues.Select(pair => Saved(null, pair.Key, null, pair.Value))
+          .Concat(myIndexed.All().Select(saved => Saved(saved.Entry.KeyType.AssemblyQualifiedName, saved.Entry.Name, saved.Index, saved.Value))).ToList(),
+          new System.Text.Json.JsonSerializerOptions { WriteIndented = true }));
     }
     myChanged.Advise(lifetime, _ => Write());
     myIndexed.Changed.Advise(lifetime, _ => Write());

@@ -32,6 +32,8 @@ namespace JetBrains.Rd.Base
     public virtual void Bind(Lifetime lifetime, IRdDynamic parent, string name)
     {
       if (RdId.IsNil) throw new InvalidOperationException($"{GetType().Name} `{name}` must be identified before it is bound");
+      // A value that arrives while its parent's lifetime ends is not bound.
+      if (!lifetime.IsAlive) return;
       myParent = parent;
       Location = parent.Location + "." + name;
       lifetime.OnTermination(() => myParent = null);

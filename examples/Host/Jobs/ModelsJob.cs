@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using JetBrains.AvaloniaExternal.Core;
 using JetBrains.Collections.Viewable;
 using JetBrains.Debugger.Model.Plugins.Unity;
 using JetBrains.Lifetimes;
@@ -84,8 +85,7 @@ namespace Host.Jobs
 
     private static T Bound<T>(Lifetime lifetime, IProtocol protocol, string name, T model) where T : RdBindableBase
     {
-      model.Identify(protocol.Identities, RdId.Root.Mix(name));
-      model.Bind(lifetime, protocol, name);
+      model.BindProtocolModel(protocol, name, lifetime, JetBrains.Util.Logging.Logger.Root);
       return model;
     }
   }

@@ -33,9 +33,10 @@ public class JetSerializationProvider : IDesignerSerializationProvider
     if (currentSerializer == null && objectType != null)
     {
       // One serializer instance is cached per object type, so each attribute type is created only
-      // once; later lookups for that type return the cached instance whatever serializerType is
-      // asked for.
-      if (myCreatedSerializersCache.TryGetValue(objectType, out object? localSpecificSerializer))
+      // once; later lookups for that type return the cached instance when it is of the
+      // serializerType asked for.
+      if (myCreatedSerializersCache.TryGetValue(objectType, out object? localSpecificSerializer)
+          && serializerType.IsInstanceOfType(localSpecificSerializer))
         return localSpecificSerializer;
 
       foreach (DesignerSerializerAttribute metadataAttribute in objectType.GetCustomAttributes<DesignerSerializerAttribute>().ToArray())
@@ -46,7 +47,7 @@ public class JetSerializationProvider : IDesignerSerializationProvider
           if (type != null && type.IsAssignableTo(serializerType))
           {
             object instance = Activator.CreateInstance(type)!;
-            myCreatedSerializersCache.Add(objectType, instance);
+            myCreatedSerializersCache[objectType] = instance;
 
             return instance;
           }

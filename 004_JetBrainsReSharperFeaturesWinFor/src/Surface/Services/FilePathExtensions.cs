@@ -15,12 +15,12 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
     }
 
     /// <summary>
-    /// Returns null for absolute paths. Only relative protocol paths are rebased against
+    /// Returns null for relative paths. Only absolute protocol paths are made relative to
     /// relativeTo.
     /// </summary>
     public static RelativePath TryGetRelativePath(this FilePath path, FileSystemPath relativeTo)
     {
-      return path.IsRelative ? FileSystemPath.Parse(path.Path, FileSystemPathInternStrategy.INTERN).MakeRelativeTo(relativeTo) : null;
+      return !path.IsRelative ? FileSystemPath.Parse(path.Path, FileSystemPathInternStrategy.INTERN).MakeRelativeTo(relativeTo) : null;
     }
 
     public static FilePath ToFilePath(this FileSystemPath path)

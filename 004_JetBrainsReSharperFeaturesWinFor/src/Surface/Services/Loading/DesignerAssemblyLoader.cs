@@ -116,7 +116,8 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
       // Startup assemblies return null even when they are in the cache.
       if (myInitialAssemblies.Contains(fullAssemblyName))
         return null;
-      if (!myLoadedAssemblies.TryGetValue(fullAssemblyName, out var path))
+      var name = AssemblyNameInfo.TryParse(fullAssemblyName)?.Name;
+      if (!myLoadedAssemblies.TryGetValue(fullAssemblyName, out var path) && (name == null || !myLoadedAssemblies.TryGetValue(name, out path)))
         return null;
       return path.Location;
     }

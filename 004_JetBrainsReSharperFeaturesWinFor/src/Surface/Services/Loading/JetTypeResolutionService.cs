@@ -195,6 +195,13 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
 
         standardResolvedType = standardResolvedType.MakeGenericType(typeArguments.ToArray());
       }
+
+      if (typeReference.ArrayRank > 0 && standardResolvedType != null)
+      {
+        standardResolvedType = typeReference.ArrayRank == 1
+          ? standardResolvedType.MakeArrayType()
+          : standardResolvedType.MakeArrayType(typeReference.ArrayRank);
+      }
       
       // Unresolvable designer types get a fallback factory so the component still opens instead of
       // failing.

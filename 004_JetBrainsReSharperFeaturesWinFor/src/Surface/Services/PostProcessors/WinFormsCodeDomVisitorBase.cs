@@ -617,8 +617,8 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
     }
 
     /// <summary>
-    /// Only the event reference is walked for an attach statement. Its Listener expression is not
-    /// visited, unlike in the remove-event handler.
+    /// The event reference is walked first for an attach statement, then its Listener expression,
+    /// as in the remove-event handler.
     /// </summary>
     public virtual void VisitCodeAttachEventStatement(CodeAttachEventStatement codeAttachEventStatement,
       TContext context)
@@ -629,6 +629,7 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
       VisitCodeObject(codeAttachEventStatement, context);
 
       VisitCodeEventReferenceExpression(codeAttachEventStatement.Event, context);
+      VisitCodeExpression(codeAttachEventStatement.Listener, context);
     }
 
     /// <summary>

@@ -194,10 +194,9 @@ internal class WinFormsDesignerEndPoint : ProtocolEndPoint<WinFormsProcessModel,
             return;
 
           var baseType = typeReference.BaseType;
-          // The namespace is stripped only when the type name both starts with it plus a dot and
-          // ends with a dot plus it. With namespace "App", "App.Form1.App" becomes "Form1.App",
-          // while "App.Form1" is left unchanged.
-          if (baseType.StartsWith(@namespace + ".") && baseType.EndsWith("." + @namespace))
+          // The namespace is stripped when the type name starts with it plus a dot. With namespace
+          // "App", "App.Form1" becomes "Form1". A global:: reference keeps its full name.
+          if (baseType.StartsWith(@namespace + ".") && (typeReference.Options & CodeTypeReferenceOptions.GlobalReference) == 0)
             typeReference.BaseType = typeReference.BaseType.Substring(@namespace.Length + 1);
         });
         designSurface.AddService<IJetDesignerUnitPostProcessor>(new JetDesignerCompileUnitPostProcessor(rootUnitPostProcessor));

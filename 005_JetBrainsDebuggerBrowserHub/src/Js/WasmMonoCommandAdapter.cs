@@ -124,8 +124,10 @@ public class WasmMonoCommandAdapter
 
                     myLogger.Info("Returning back read metadata blob...");
             
+                    var newData = new byte[writer.Length];
+                    writer.SaveTo(newData, 0, newData.Length);
                     var pkt = new ReplyPacket(packet.Id, (ushort) 0, 
-                        new PackedPayload(ms3.ToArray()));
+                        new PackedPayload(newData));
                     return pkt;
                 }
             }

@@ -16,6 +16,7 @@ namespace JetBrains.DotTrace.Ide.Core.Common.Actions.SnapshotList
   /// Group that holds the open-in-viewer actions: the timeline action is inserted first and the
   /// performance action last.
   /// </summary>
+  [ActionGroup(ActionGroupInsertStyles.Embedded)]
   public class IdeOpenInViewerActionGroup : IAction
   {
   }

@@ -5,4 +5,5 @@ public enum ActionGroupInsertStyles
 {
   None,
   Submenu,
+  Embedded,
 }

@@ -64,7 +64,7 @@ namespace JetBrains.DotTrace.Ide.Core.Common.ShellComponents.Profiling
       var originalConfig = GetProfileConfiguration(source);
       // A null modifier, or a modifier that returns null, leaves the loaded configuration
       // unchanged.
-      var modified = modifyConfigurationFunc?.Invoke(originalConfig) ?? originalConfig;
+      var modified = modifyConfigurationFunc?.Invoke(originalConfig.Clone()) ?? originalConfig;
       
       // The app-model-id preparation runs only when arguments are shown. EditProfileConfiguration
       // shows them only for unit-test configurations.
@@ -75,6 +75,9 @@ namespace JetBrains.DotTrace.Ide.Core.Common.ShellComponents.Profiling
         modified, windowTitle, myCanStartProfiling.Value.CanStartProvider, validateArguments, source);
       if (edited == null)
         return null;
+
+      if (validateArguments != ShowArgumentsMode.DontShow)
+        myMetroAppUserModelIdHelper.Value.AfterConfigurationEdit(edited);
 
       // Cleanup also receives the configuration as loaded before modification, so it can compare
       // it with the user's result. What gets stored may therefore differ from what is returned.

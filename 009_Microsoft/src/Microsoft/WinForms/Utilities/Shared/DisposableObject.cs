@@ -45,6 +45,7 @@ namespace Microsoft.WinForms.Utilities.Shared
             Dispose(disposing: true);
             // Set after the hook, so IsDisposed stays false while Dispose(bool) is running.
             IsDisposed = true;
+            GC.SuppressFinalize(this);
         }
     }
 }

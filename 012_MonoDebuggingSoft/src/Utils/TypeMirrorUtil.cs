@@ -549,7 +549,7 @@ namespace Mono.Debugging.Soft.Utils
 				// The character just before the matched suffix must be a namespace or nesting
 				// separator, so "List" matches "System.Collections.Generic.List" but not
 				// "System.Collections.Generic.MyList".
-				int c = typeName [typeName.Length - name.Length];
+				int c = typeName [typeName.Length - name.Length - 1];
 				if (c != '.' && c != '+')
 					return false;
 			} else if (typeName != name) {

@@ -50,9 +50,9 @@ namespace Mono.Debugging.Soft.Values.ValueReferences
     }
 
     /// <summary>
-    /// Reports the Field origin kind, not Method as arguments do.
+    /// Reports the LocalVariable origin kind, not Method as arguments do.
     /// </summary>
-    public ValueOriginKind OriginKind => ValueOriginKind.Field;
+    public ValueOriginKind OriginKind => ValueOriginKind.LocalVariable;
 
     public ValueFlags DefaultFlags => ValueFlags.CanSetValue;
 

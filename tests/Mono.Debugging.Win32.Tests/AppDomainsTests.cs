@@ -42,10 +42,12 @@ namespace Mono.Debugging.Win32.Tests
       public int GetMetaDataInterface(ref Guid riid, out object metadata) { metadata = null; return unchecked((int) 0x80004002); }
       /// <summary>The module's functions, each made on the first ask; they turn their optimizations off into <see cref="DeOptimized"/>.</summary>
       public List<uint> DeOptimized { get; } = new();
+      /// <summary>The methods that have no IL, as abstract ones.</summary>
+      public uint[] WithoutIl { get; init; } = Array.Empty<uint>();
 
       public int GetFunctionFromToken(uint methodDef, out ICorDebugFunction function)
       {
-        function = Function(methodDef, Array.Empty<byte>(), DeOptimized);
+        function = Function(methodDef, WithoutIl.Contains(methodDef) ? null : Array.Empty<byte>(), DeOptimized);
         return 0;
       }
       public int GetClassFromToken(uint typeDef, out ICorDebugClass corClass) { corClass = null; return -1; }
@@ -91,18 +93,28 @@ namespace Mono.Debugging.Win32.Tests
       public void SymbolsAddedForModule(IModuleInfo moduleInfo, FileSystemPath pathToSymbols) { }
     }
 
-    /// <summary>A function whose IL is <paramref name="il"/> and whose optimizations, once turned off, are listed in <paramref name="deOptimized"/>.</summary>
+    /// <summary>A function whose IL is <paramref name="il"/> (none when null) and whose optimizations, once turned off, are listed in <paramref name="deOptimized"/>.</summary>
     private static ICorDebugFunction Function(uint token, byte[] il, List<uint> deOptimized)
     {
       var code = CorCallTests.Fake.Of<ICorDebugCode>((name, args) =>
       {
         if (name == nameof(ICorDebugCode.GetSize)) args[0] = (uint) il.Length;
         if (name == nameof(ICorDebugCode.GetCode)) { il.CopyTo((byte[]) args[3], 0); args[4] = (uint) il.Length; }
+        if (name == nameof(ICorDebugCode.CreateBreakpoint))
+          args[1] = CorCallTests.Fake.Of<ICorDebugFunctionBreakpoint>((breakpointCall, breakpointArgs) =>
+          {
+            if (breakpointCall == nameof(ICorDebugFunctionBreakpoint.IsActive)) breakpointArgs[0] = 0;
+            return 0;
+          });
         return 0;
       });
       return CorCallTests.Fake.Of<IDeOptimizableFunction>((name, args) =>
       {
-        if (name == nameof(ICorDebugFunction.GetILCode)) args[0] = code;
+        if (name == nameof(ICorDebugFunction.GetILCode))
+        {
+          if (il == null) return (int) JetBrains.Interop.WinApi.HResults.E_FAIL;
+          args[0] = code;
+        }
         if (name == nameof(ICorDebugFunction5.AreOptimizationsDisabled)) args[0] = deOptimized.Contains(token);
         if (name == nameof(ICorDebugFunction5.DisableOptimizations)) deOptimized.Add(token);
         return 0;
@@ -296,6 +308,29 @@ namespace Mono.Debugging.Win32.Tests
 
       session.Resolve<Steppers.Impl.DeOptimizeCallingMethodStepListener>().BeforeStepInto(context);
       return coreLibrary.DeOptimized;
+    }
+
+    private abstract class Shape
+    {
+      public abstract double Area();
+      public double Area(double scale) => Area() * scale;
+    }
+
+    [Fact]
+    public void AMethodBreakpointBindsEachOverloadThatTakesOneThoughAnotherHasNoIl()
+    {
+      using var container = SessionSetUp.BuildContainer();
+      using var session = BeginSession(container);
+      var corSession = session.Resolve<CorDebuggerSession>();
+      var abstractArea = (uint) typeof(Shape).GetMethod(nameof(Shape.Area), Type.EmptyTypes).MetadataToken;
+      corSession.AppDomainsManager.GetOrCreateModuleInfo(
+        new Module(typeof(AppDomainsTests).Assembly.Location, new Assembly(new Domain(1, "domain"))) { WithoutIl = new[] { abstractArea } });
+
+      var info = session.Resolve<Breakpoints.CorBreakpointsManager>()
+        .Add(new Mono.Debugging.Client.MethodBreakpoint(JetBrains.Lifetimes.Lifetime.Eternal, typeof(Shape).FullName, nameof(Shape.Area)));
+
+      Assert.Single(info.BindingBreakEvents);
+      Assert.Equal(Mono.Debugging.Client.BreakEventStatus.Bound, info.Status);
     }
 
     [Fact]

@@ -219,10 +219,13 @@ public class CorBreakpointsManager(
       var methodToken = method.Token;
       var offset = ValidateMethodBreakpointInsertionOffset(methodToken.Value, moduleInfo);
       var insertionResult = CreateCorDebugFunctionBreakpoint(moduleInfo, method.Token, offset, out var pMethodBreakpoint);
-      // If any overload fails, only that failure is returned, and bindings already made for
-      // earlier overloads are dropped from the result.
+      // If an overload fails, its failure is added to the result, and bindings for the other
+      // overloads are kept.
       if (pMethodBreakpoint == null)
-        return insertionResult;
+      {
+        insertionResults.AddRange(insertionResult);
+        continue;
+      }
   
       LogBreakpointInserted(breakpoint);
       var binding = new CorBindingMethodBreakpoint(breakpoint.Lifetime.Intersect(moduleInfo.Lifetime), Logger, moduleInfo.Module, pMethodBreakpoint, method.Token, breakpoint.ToString());

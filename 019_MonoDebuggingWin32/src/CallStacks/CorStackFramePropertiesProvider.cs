@@ -209,7 +209,7 @@ namespace Mono.Debugging.Win32.CallStacks
 
           // Set for every IL frame, even when metadata was missing.
           addressSpace = "Managed";
-          isExternalCode = true;
+          isExternalCode = origin == StackFrameOrigin.External;
           break;
 
         case ICorDebugFrameEx.CorFrameType.NativeFrame:

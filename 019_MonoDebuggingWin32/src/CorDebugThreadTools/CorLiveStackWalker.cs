@@ -19,12 +19,12 @@ public class CorLiveStackWalker : ICorStackWalker
 
         (int hr, IList<ICorDebugChain> chains) = thread.GetChainsSafe();
 
-        // The early return depends on trace being enabled. With tracing off, a failed chain
-        // enumeration falls through to the loop with whatever list GetChainsSafe returned.
-        if (hr.FAILED() && myLogger.IsTraceEnabled())
+        // A failed chain enumeration returns early; the failure is traced when trace is enabled.
+        if (hr.FAILED())
         {
-            myLogger.Trace(
-                $"Failed to enumerate chains for thread {thread.GetThreadId()}: {((HResults)hr).GetFullMessageForHr()}");
+            if (myLogger.IsTraceEnabled())
+                myLogger.Trace(
+                    $"Failed to enumerate chains for thread {thread.GetThreadId()}: {((HResults)hr).GetFullMessageForHr()}");
 
             return EmptyList<ICorDebugFrame>.Instance;
         }
@@ -37,12 +37,12 @@ public class CorLiveStackWalker : ICorStackWalker
 
             (int hrGetFrames, IList<ICorDebugFrame> frames) = chain.GetFramesSafe();
 
-            // The same pattern applies here. With tracing off, the frames from a failed call are
-            // added as returned.
-            if (hrGetFrames.FAILED() && myLogger.IsTraceEnabled())
+            // The same pattern applies here. The frames from a failed call are never added.
+            if (hrGetFrames.FAILED())
             {
-                myLogger.Trace(
-                    $"Failed to enumerate frames of chain: {((HResults)hrGetFrames).GetFullMessageForHr()}");
+                if (myLogger.IsTraceEnabled())
+                    myLogger.Trace(
+                        $"Failed to enumerate frames of chain: {((HResults)hrGetFrames).GetFullMessageForHr()}");
             }
             else
             {

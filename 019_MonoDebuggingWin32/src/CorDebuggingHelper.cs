@@ -74,7 +74,7 @@ namespace Mono.Debugging.Win32
 
     private void ThrowIfNotDotNet5OrHigher()
     {
-      if (myDebuggerSession.DebugeeRuntime.IsDotNetCoreAtLeast(5) != default(TriState))
+      if (myDebuggerSession.DebugeeRuntime.IsDotNetCoreAtLeast(5) != TriState.True)
         throw new InvalidOperationException("Pinning is supported starting with .NET 5");
     }
   }

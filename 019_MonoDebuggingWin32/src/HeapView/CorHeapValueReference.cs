@@ -39,7 +39,7 @@ namespace Mono.Debugging.Win32.HeapView
     /// <summary>
     /// Name shows the object's address so distinct heap objects stay distinguishable.
     /// </summary>
-    public override string DefaultName => $"@0x{Address}";
+    public override string DefaultName => $"@0x{Address:X}";
 
     public override ValueOriginKind OriginKind => ValueOriginKind.Object;
 

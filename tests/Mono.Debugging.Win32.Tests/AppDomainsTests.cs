@@ -211,6 +211,25 @@ namespace Mono.Debugging.Win32.Tests
     }
 
     [Fact]
+    public void AUserBreakStopsTheSessionWithAPlainStop()
+    {
+      using var container = SessionSetUp.BuildContainer();
+      using var session = BeginSession(container);
+      var corSession = session.Resolve<CorDebuggerSession>();
+      Mono.Debugging.Client.Events.TargetEventArgs stop = null;
+      corSession.TargetEvent += (_, e) => stop = e;
+      var thread = CorCallTests.Fake.Of<ICorDebugThread>((name, args) =>
+      {
+        if (name == nameof(ICorDebugThread.GetID)) args[0] = 1u;
+        return 0;
+      });
+
+      session.Resolve<RuntimeEventProcessing.CorRuntimeEventProcessor>().OnBreak(new JetBrains.Debugger.CorApi.ComInterop.Eventing.CorThreadEventArgs { Thread = thread });
+
+      Assert.Equal(Mono.Debugging.Client.Events.TargetEventType.TargetStopped, stop.Type);
+    }
+
+    [Fact]
     public void ModulesAreKeptPerDomainAndFoundByTheirVersionId()
     {
       using var container = SessionSetUp.BuildContainer();

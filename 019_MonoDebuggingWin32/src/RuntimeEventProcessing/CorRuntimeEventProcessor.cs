@@ -823,7 +823,7 @@ public class CorRuntimeEventProcessor
       }
     }
 
-    var eventArgs = new TargetEventArgs(TargetEventType.ExceptionThrown)
+    var eventArgs = new TargetEventArgs(TargetEventType.TargetStopped)
     {
       Process = Session.GetProcessInfo(),
       Thread = ThreadsManager.GetThread(thread)

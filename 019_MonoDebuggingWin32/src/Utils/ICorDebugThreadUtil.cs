@@ -87,7 +87,7 @@ public static (ICorDebugILFrame ActiveFrame, IManagedSymbolMethod Symbol) GetAct
 
   var currentFunction = activeIlFrame.GetFunction();
   var module = currentFunction.GetModule();
-  var met = session.GetModuleSymbols(module).GetSymbolMethod(currentFunction, SymbolsSourceType.All);
+  var met = session.GetModuleSymbols(module)?.GetSymbolMethod(currentFunction, SymbolsSourceType.All);
 
   if (met == null)
   {

@@ -77,6 +77,22 @@ public class FrameBufferStorageTests
   }
 
   [Fact]
+  public void AResizeWaitingForABusyFrameGoesOnWhenTheOwnerIsReleased()
+  {
+    var storage = new FrameBufferStorage(1, "W", new MemoryFrameFactory());
+    var owner = new object();
+    storage.AcquireOwnership(owner);
+    storage.Resize(1, 1);
+    storage.GetHandle(owner);
+
+    var resize = Task.Run(() => storage.Resize(2, 2));
+    Assert.False(resize.Wait(100));
+    storage.ReleaseOwner(owner);
+    Assert.True(resize.Wait(5000));
+    Assert.Equal(new[] { "W0+" }, resize.Result);
+  }
+
+  [Fact]
   public void DisposeDeletesFramesButNotOneInUse()
   {
     var factory = new MemoryFrameFactory();

@@ -157,9 +157,9 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer
     /// </summary>
     private void WaitTillAllFramesAreProcessed()
     {
-      while (myFrameCount != 0)
+      while (myFrameCount != 0 && !myDisposed && myOwner != null)
       {
-        // Thread will wait until all frames are saved
+        // Thread will wait until all frames are saved, the owner is released or the storage is disposed
         Monitor.Wait(myLockObj);
       }
     }
@@ -244,7 +244,7 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer
         myOwner = null;
         // Wakes a thread waiting in GetHandle so it can return null instead of waiting for a frame
         // that will never be acknowledged.
-        Monitor.Pulse(myLockObj);
+        Monitor.PulseAll(myLockObj);
       }
     }
     
@@ -274,7 +274,7 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer
         }
         myDisposed = true;
         // Wakes a blocked GetHandle or Resize so it sees the disposed flag and returns.
-        Monitor.Pulse(myLockObj);
+        Monitor.PulseAll(myLockObj);
       }
     }
     

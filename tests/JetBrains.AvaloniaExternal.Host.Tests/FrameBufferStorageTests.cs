@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer;
+using JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.Linux;
 
 namespace JetBrains.AvaloniaExternal.Host.Tests;
 
@@ -90,6 +94,16 @@ public class FrameBufferStorageTests
     storage.ReleaseOwner(owner);
     Assert.True(resize.Wait(5000));
     Assert.Equal(new[] { "W0+" }, resize.Result);
+  }
+
+  [Fact]
+  public void ALinuxFrameKeepsNoDescriptorOfItsSharedMemoryOpen()
+  {
+    if (!OperatingSystem.IsLinux()) return;
+    var frame = new LinuxFrameFactory("Tests").CreateFrame("W", 64);
+    var open = Directory.GetFiles("/proc/self/fd").Select(fd => new FileInfo(fd).LinkTarget).ToList();
+    frame.Delete();
+    Assert.DoesNotContain("/dev/shm" + frame.GetLocation(), open);
   }
 
   [Fact]

@@ -27,6 +27,9 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.Linux
     private const int ProtectionWrite = 0x2;
     private const int MapShared = 0x1;
     private static readonly IntPtr InvalidPointer = new IntPtr(InvalidHandle);
+
+    [DllImport("libc", EntryPoint = "close", SetLastError = true)]
+    private static extern int CloseDescriptor(int fd);
     
     private readonly ILogger _logger;
     private readonly UniqueFrameNameGenerator _nameGenerator;
@@ -40,7 +43,7 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.Linux
     public IFrame CreateFrame(string windowTitle, long frameSize)
     {
       var frameName = _nameGenerator.Generate(windowTitle);
-      // The file descriptor is never closed here. The mapping itself stays valid after the
+      // The file descriptor is closed once mmap has run. The mapping itself stays valid after the
       // descriptor is closed.
       var fd = LibRt.ShmOpen(frameName.Name, OpenReadWrite | OpenCreate, OwnerReadWriteMode);
       if (fd == InvalidHandle)
@@ -56,6 +59,7 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.Linux
       {
         GenerateError();
       }
+      CloseDescriptor(fd);
       return new LinuxFrame(this, windowTitle, mapped, frameSize, frameName);
     }
     

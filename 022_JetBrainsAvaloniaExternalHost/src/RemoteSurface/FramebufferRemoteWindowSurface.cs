@@ -41,10 +41,10 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface
     }
 
     /// <summary>
-    /// One static byte, shared by all surfaces, backs the 1×1 placeholder frame returned once the
+    /// One static 4-byte pixel, shared by all surfaces, backs the 1×1 placeholder frame returned once the
     /// session has ended.
     /// </summary>
-    private static readonly IntPtr _emptyFrameAddr = System.Runtime.InteropServices.Marshal.AllocHGlobal(1);
+    private static readonly IntPtr _emptyFrameAddr = System.Runtime.InteropServices.Marshal.AllocHGlobal(4);
     private static readonly PixelSize _emptyFrameSize = new PixelSize(1, 1);
 
     private ILockedFramebuffer LockInternal()
@@ -69,7 +69,7 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface
       if (frame == null)
       {
         // Session has been finished.
-        return new LockedFramebuffer(_emptyFrameAddr, _emptyFrameSize, 1, Vector.One, PixelFormat.Bgra8888, null);
+        return new LockedFramebuffer(_emptyFrameAddr, _emptyFrameSize, 4, Vector.One, PixelFormat.Bgra8888, null);
       }
 
       // The handle is read on every lock, because the frame can move between frames.

@@ -125,9 +125,12 @@ namespace Mono.Debugging.Backend.EvaluateResultValueTracker
               }
               break;
             }
-          // Other reference kinds return early. Only Value has been changed, and the earlier
-          // results stay in the holder.
+          // Other reference kinds return early. The holder then keeps no result for the new value.
           default:
+            holder.CreatedSyntheticVariablesCountWithinCall = createdSyntheticsWithinCall;
+            holder.DomainId = stackFrame.GetAppDomainId();
+            holder.SuccessEvalResult = null;
+            holder.ExceptionEvalResult = null;
             return;
         }
 

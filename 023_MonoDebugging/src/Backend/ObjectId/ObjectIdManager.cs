@@ -251,6 +251,7 @@ namespace Mono.Debugging.Backend.ObjectId
 
       // The loop works on a snapshot, because the maps are changed as it runs, both by re-keying
       // and by removal.
+      var movedReferences = new List<(string, ulong, IUserVariableReference<TValue>)>();
       foreach ((string label, ulong oldAddress) in myLabelToAddress.ToList())
       {
         Logger.Trace($"Processing object id (label {label}, address {oldAddress})");
@@ -261,15 +262,14 @@ namespace Mono.Debugging.Backend.ObjectId
           TValue value = reference.GetValue(DebuggerSession.EvaluationOptions);
           var newAddress = Support.GetAddress(value);
 
-          // If an object moves onto an address that another label still holds, that entry is
-          // overwritten. The other label then points at this reference.
+          // Moved entries are added back only after every label has been processed, so an object
+          // that moves onto an address another label still holds does not overwrite that entry.
           if (oldAddress != newAddress)
           {
             Logger.Trace($"New address: {newAddress}");
             myLabelToAddress.RemoveMapping(label, oldAddress);
-            myLabelToAddress.Add(label, newAddress);
             myAddressToReference.Remove(oldAddress);
-            myAddressToReference[newAddress] = reference;
+            movedReferences.Add((label, newAddress, reference));
           }
         }
         catch (Exception)
@@ -277,6 +277,12 @@ namespace Mono.Debugging.Backend.ObjectId
           Logger.Trace($"The user value {label} may become invalid. Removing it.");
           DisposeAndRemoveReference(oldAddress, label);
         }
+      }
+
+      foreach ((string movedLabel, ulong movedAddress, IUserVariableReference<TValue> movedReference) in movedReferences)
+      {
+        myLabelToAddress.Add(movedLabel, movedAddress);
+        myAddressToReference[movedAddress] = movedReference;
       }
     }
 

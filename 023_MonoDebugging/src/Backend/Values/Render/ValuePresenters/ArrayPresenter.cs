@@ -21,8 +21,8 @@ namespace Mono.Debugging.Backend.Values.Render.ValuePresenters
       // Sizes are joined per dimension, so a 2-by-3 array of int shows as "int[2, 3]".
       var indices = string.Join(", ", dimensions);
       var elementTypeName = elementType.FormatCSharp(options);
-      // An empty array is flagged as a null object so it is shown differently from a filled one.
-      var flags = (ValueFlags)(valueRole.IsEmpty() ? PresentationFlags.NullObject : PresentationFlags.Array);
+      // An empty array is flagged as having no children so it is shown differently from a filled one.
+      var flags = valueRole.IsEmpty() ? ValueFlags.NoChildren : ValueFlags.None;
       return SimplePresentation.CreateSuccess(ValuePresentationPart.Default($"{elementTypeName}[{indices}]")
         .WrapWithBraces(options.WrapObjectPresentationWithBraces), flags, instanceType);
     }

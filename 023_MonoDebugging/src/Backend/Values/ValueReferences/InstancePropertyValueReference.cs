@@ -76,7 +76,7 @@ namespace Mono.Debugging.Backend.Values.ValueReferences
     }
 
     public ValueOriginKind OriginKind => ValueOriginKind.Property;
-    public ValueFlags DefaultFlags => Property.GetAllFlags() | ValueFlags.PinnableToTop | ValueFlags.DataBreakpointValue;
+    public ValueFlags DefaultFlags => Property.GetAllFlags() | ValueFlags.PinnableToTop;
 
     public IStackFrame OriginatingFrame => ThisObject.OriginatingFrame;
 

@@ -73,7 +73,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.List
     public IEnumerable<IValueReference<TValue>> GetElementReferences()
     {
       var items = GetItemsArray();
-      for (int i = 0; i < items.Dimensions[0]; i++)
+      for (int i = 0, count = Count(); i < count; i++)
       {
         yield return items.GetElementReference(i);
       }

@@ -10,9 +10,10 @@ namespace Mono.Debugging.Client.ManagedSymbols.PdbSymbols.Roslyn {
 		}
 
 		public bool Equals(AssemblyIdentity x, AssemblyIdentity y) {
-			// Equality is whatever the desktop comparer reports, and it must give exactly the
-			// configured result; any other outcome counts as unequal.
-			return DesktopAssemblyIdentityComparer.Default.Compare(x, y) == myComparisonResult;
+			// Equality is whatever the desktop comparer reports, and it must give the configured
+			// result or plain equivalence; any other outcome counts as unequal.
+			var result = DesktopAssemblyIdentityComparer.Default.Compare(x, y);
+			return result == myComparisonResult || result == AssemblyIdentityComparer.ComparisonResult.Equivalent;
 		}
 
 		/// <summary>

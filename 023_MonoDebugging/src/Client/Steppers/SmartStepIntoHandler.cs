@@ -181,8 +181,8 @@ namespace Mono.Debugging.Client.Steppers
       // Scan forward from the last match, so route points already passed are never matched again.
       for (var i = myCurrentVisitedRoutePoint + 1; i < myMethodTokensRoute.Count; i++)
       {
-        // Either the identifier or the token is enough for a match.
-        if (myMethodTokensRoute[i].Identifier == stackElementShortInfo.Identifier ||
+        // Both the identifier and the token must agree for a match.
+        if (myMethodTokensRoute[i].Identifier == stackElementShortInfo.Identifier &&
             myMethodTokensRoute[i].MetadataToken == stackElementShortInfo.MetadataToken)
         {
           myCurrentVisitedRoutePoint = i;

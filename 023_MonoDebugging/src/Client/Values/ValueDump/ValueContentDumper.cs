@@ -71,10 +71,10 @@ public abstract class ValueContentDumper<TValue> : IValueContentDumper
           currentKeyPresentation.KeyName, displayValue, canBeDetailed));
         // Expansion differs from the recorded flag: a missing mark still allows expansion, and
         // only an explicit false blocks it. Types implementing IEnumerable are never expanded,
-        // matched by the interface's full name.
+        // matched by the interface's simple name.
         if (currentValuePresentation.CanBeDetailed() != false &&
             !currentValueReference.DeclaredType.GetBaseTypesAndInterfacesRecursivelyAndSelf().Any(x =>
-              x.Name == typeof(System.Collections.IEnumerable).FullName))
+              x.Name == typeof(System.Collections.IEnumerable).Name))
           queue.EnqueueRange(currentValue.GetChildren(options)
             .Select(x => new ParentPrefixAndChild(currentValueFullPath, x)));
       }

@@ -173,6 +173,8 @@ namespace Mono.Debugging.Evaluation.NewGen.VirtualExecution
           corValuesForMarshalling = concreteArguments.ToArray();
 
           result = myInterpreterContext.CallMethodInternal(methodInstantiation, argumentTypes, concreteArguments, null, ConstrainedTo, InterpreterStackFrame, marshaller, out _);
+
+          ConstrainedTo = null;
         }
         else
         {

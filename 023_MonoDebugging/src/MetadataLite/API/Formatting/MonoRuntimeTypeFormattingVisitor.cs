@@ -120,7 +120,8 @@ namespace Mono.Debugging.MetadataLite.API.Formatting
       if (backtickIndex == -1)
         return name;
 
-      return name.Substring(0, backtickIndex + 1) + type.GenericParameterCount;
+      var ownCount = type.GenericParameterCount - (type.DeclaringType?.GenericParameterCount ?? 0);
+      return name.Substring(0, backtickIndex + 1) + ownCount;
     }
   }
 }

@@ -26,7 +26,14 @@ namespace Mono.Debugging.ModuleSymbols.External
     /// <summary>
     /// Returns a copy, so callers can enumerate it while the set changes.
     /// </summary>
-    public IReadOnlyCollection<LoadedSymbols> UsedSymbols => myUsedSymbols.ToArray();
+    public IReadOnlyCollection<LoadedSymbols> UsedSymbols
+    {
+      get
+      {
+        lock (myLock)
+          return myUsedSymbols.ToArray();
+      }
+    }
 
     public void Add(LoadedSymbols symbols)
     {
@@ -46,13 +53,17 @@ namespace Mono.Debugging.ModuleSymbols.External
 
     public bool HasOnly(LoadedSymbols symbols)
     {
-      return myLoadedSymbols.Count == 1 && myLoadedSymbols.Contains(symbols);
+      lock (myLock)
+        return myLoadedSymbols.Count == 1 && myLoadedSymbols.Contains(symbols);
     }
 
     public void Clear()
     {
-      myLoadedSymbols.Clear();
-      myUsedSymbols.Clear();
+      lock (myLock)
+      {
+        myLoadedSymbols.Clear();
+        myUsedSymbols.Clear();
+      }
       mySignal.Fire();
     }
 

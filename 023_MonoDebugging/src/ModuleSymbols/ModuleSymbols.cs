@@ -104,7 +104,7 @@ namespace Mono.Debugging.ModuleSymbols
               return externalSymbolsUpdateResult.ToSymbolsLoadingResult<FileSystemPath>();
             // Symbols fetched externally are loaded into the internal symbols with version
             // mismatch disallowed.
-            return this.HandleSymbolsLoad(new Func<OneOf<SymbolsData, SymbolsLoadingFailureReason>>((() => this.InternalSymbols.Update(externalSymbolsUpdateResult.GetValue(), false, DebugSymbolsKind.Io)))).ToSymbolsLoadingResult<SymbolsData>();
+            return this.HandleSymbolsUpdate(new Func<OneOf<SymbolsData, SymbolsLoadingFailureReason>>((() => this.InternalSymbols.Update(externalSymbolsUpdateResult.GetValue(), false, DebugSymbolsKind.Io)))).ToSymbolsLoadingResult<SymbolsData>();
           }
         }
       }

@@ -29,7 +29,7 @@ public class FetchedCachedValue<TValue>(Func<IValueFetchOptions, TValue> creator
       var cause = cachedValue.ExceptionDispatchInfo.SourceException;
       //  EvaluatorAbortedException -- because something else aborted the computation
       if (cause is EvaluatorAbortedException)
-        return false;
+        return true;
 
       if (cause.IsOperationCanceled() || cause is TimeOutException)
       {

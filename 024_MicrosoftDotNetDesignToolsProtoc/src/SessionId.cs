@@ -54,7 +54,6 @@ public readonly struct SessionId : IEquatable<SessionId>
 	{
 		var hashCode = new HashCode();
 		hashCode.Add(Id);
-		hashCode.Add(ProcessId);
 		return hashCode.ToHashCode();
 	}
 

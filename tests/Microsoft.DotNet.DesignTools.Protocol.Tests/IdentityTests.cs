@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+
+namespace Microsoft.DotNet.DesignTools.Protocol.Tests;
+
+/// <summary>Session ids and type identities as keys and names of what crosses the pipe.</summary>
+public class IdentityTests
+{
+  [Fact]
+  public void ASessionIdWithoutProcessFindsTheEqualOneWithProcessInAHashSet()
+  {
+    var sessions = new HashSet<SessionId> { new SessionId(5, 12) };
+
+    Assert.Contains(new SessionId(5), sessions);
+  }
+
+}

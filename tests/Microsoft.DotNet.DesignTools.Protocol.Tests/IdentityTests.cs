@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Microsoft.DotNet.DesignTools.Protocol.Types;
 
 namespace Microsoft.DotNet.DesignTools.Protocol.Tests;
 
@@ -13,4 +14,10 @@ public class IdentityTests
     Assert.Contains(new SessionId(5), sessions);
   }
 
+  [Fact]
+  public void AGenericTypeDefinitionIsIdentifiedAsItsConstructedTypes()
+  {
+    Assert.Equal(TypeIdentity.FromType(typeof(List<int>)), TypeIdentity.FromType(typeof(List<>)));
+    Assert.Equal(2, TypeIdentity.FromType(typeof(Dictionary<int, string>.KeyCollection)).TypeArguments?.Length);
+  }
 }

@@ -160,6 +160,9 @@ public partial class TypeIdentity : IEquatable<TypeIdentity>
 		StringBuilder builder = new ();
 
         AppendName(type, builder, out int[] typeNameArity);
+        // A generic type definition has no type arguments, so its parameter count is its arity.
+        if (type.IsGenericTypeDefinition)
+            typeNameArity = [type.GetGenericArguments().Length];
 
         // Dynamic assemblies contribute their simple name; all other assemblies contribute their
         // full display name.
@@ -214,6 +217,8 @@ public partial class TypeIdentity : IEquatable<TypeIdentity>
                 }
                 else if (type.IsGenericTypeDefinition)
                 {
+                    builder.Append(type.Namespace);
+                    builder.Append('.');
                     AppendGeneric(type, builder, ref typeNameArity);
                 }
                 else

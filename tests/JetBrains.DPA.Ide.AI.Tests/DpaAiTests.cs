@@ -68,6 +68,17 @@ public class DpaAiTests
   }
 
   [Fact]
+  public void AFramePastTheEndOfItsShortenedFileGivesNoAttachments()
+  {
+    using var definition = new LifetimeDefinition();
+    var (_, solution) = DpaAiJob.Start(definition.Lifetime, Folder, DpaAiJob.IdeZones);
+    var frame = DpaAiJob.StackOf(Folder).Frames[0];
+    var past = File.ReadAllLines(frame.SequencePoint.Document.Url).Length + 1;
+    var moved = new StackFrame(frame.Method, new SequencePoint(frame.SequencePoint.Id, [new DocumentPosition(past, 1, past, 2)], frame.SequencePoint.Document), 0);
+    Assert.Empty(Attach(solution, [moved], 0));
+  }
+
+  [Fact]
   public void AnyFoldersClosureIsTheIssueWithItsMarksAroundWholeNodesAndCodeWithoutOneGivesNoStack()
   {
     var folder = Directory.CreateTempSubdirectory().FullName;

@@ -111,7 +111,7 @@ internal static class DpaAiAttachments
 
     var lastLine = document.GetLineCount();
 
-    if (startLine > lastLine || endLine > lastLine)
+    if (startLine >= lastLine || endLine >= lastLine)
     {
       return null;
     }
@@ -663,11 +663,11 @@ internal static class DpaAiAttachments
             }
           }
 
-          // Issue ranges in a file that is already a frame file are added to the current frame's
-          // ranges set, which may belong to another file, and not to that file's own entry.
-          if (filesWithRanges.ContainsKey(psiSourceFile))
+          // Issue ranges in a file that is already a frame file are added to that file's own
+          // ranges set.
+          if (filesWithRanges.TryGetValue(psiSourceFile, out var existingRanges))
           {
-            ranges.AddRange(fileRanges2.IssueRanges);
+            existingRanges.AddRange(fileRanges2.IssueRanges);
           }
           else if (filesWithIssueMarkingRanges.TryGetValue(psiSourceFile, out var issueRanges))
           {
@@ -754,7 +754,7 @@ internal static class DpaAiAttachments
 
           var fileFromSolution = solution.FindProjectItemsByLocation(path).FirstOrDefault() as IProjectFile;
 
-          if (fileFromSolution?.ToSourceFile() is { } solutionFile)
+          if (fileFromSolution?.ToSourceFile() is { } solutionFile && stackFrame.SequencePoint.DocumentPositions.Length != 0)
           {
             var range = TryGetTextRange(stackFrame, solutionFile.Document, stackFrame.SequencePoint.DocumentPositions[0], modifiedRangeStorage);
 

@@ -31,7 +31,7 @@ public class RiderRoslynSourceGeneratorMonitor
         // Subscribe before seeding the initial value below, so a change landing in between still
         // gets reported.
         mySourceGeneratorMonitor.GeneratorsStatusChanged.Advise(lifetime, ViewStatus);
-        myRiderSolutionLifecycle.SourceGeneratorsStatus.Value = MapStatus(mySourceGeneratorMonitor.GeneratorsStatus);
+        ViewStatus();
     }
 
     private void ViewStatus()

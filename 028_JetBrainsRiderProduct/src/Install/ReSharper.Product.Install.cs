@@ -180,6 +180,7 @@ namespace JetBrains.Rider.Product.Install
         });
     }
     
+    [BuildStep]
     public static ICollection<AssemblyToNgenInstallArtifact> ProvideAssembliesToNgen(
       ExtractPackagesToBinDir extractToBinDir, [NotNull] ProductBinariesDirArtifact binDir, ILogger logger)
     {

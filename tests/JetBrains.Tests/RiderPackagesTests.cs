@@ -69,7 +69,7 @@ public class RiderPackagesTests
       Array.Empty<InputPackage>(), Array.Empty<ExtractPackageRelativePath>(), null!, logger).Result;
 
     Assert.Empty(Pack(null));
-    Assert.Empty(Pack(new RiderJavaPartLocation($"{full};{empty}")));
+    Assert.IsType<InvalidOperationException>(Assert.Throws<AggregateException>(() => Pack(new RiderJavaPartLocation($"{full};{empty}"))).InnerException);
   }
 
   [Fact]

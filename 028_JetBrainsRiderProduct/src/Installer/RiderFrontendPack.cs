@@ -145,6 +145,7 @@ namespace JetBrains.Rider.Product.Installer
       catch (Exception e)
       {
         logger.Error(e, $"Failed to make Rider frontend package on {javapart.GetType().Name} given as {javapart.QuoteIfNeeded()}.");
+        throw;
       }
       return EmptyList<ProductBinaryPackageArtifact>.Instance;
     }
@@ -220,6 +221,7 @@ namespace JetBrains.Rider.Product.Installer
       catch (Exception e) 
       {
         logger.Error(e, "Failed to make Rider frontend package.");
+        throw;
       }
       return null;
     }

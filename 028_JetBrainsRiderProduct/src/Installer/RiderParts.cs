@@ -102,7 +102,7 @@ namespace JetBrains.Rider.Product.Installer
                     (lookupInputPackages[x].SingleOrFirstOrDefaultErr(
                         $"Could not find the Input Package for the package {x}.")));
                 // Bundled plugins are extracted for .NET Core on the operating system the build
-                // runs on. This is the same runtime the main sets use below; the set's own
+                // runs on. The main sets below use their own runtime instead; this set's own
                 // RuntimeId only affects the archive name.
                 var bundlednupkgs = await ExtractFilesWithSymbolsAndNativesAsync(
                     nupkgsWithBins.AsReadOnlyCollection(),
@@ -125,7 +125,7 @@ namespace JetBrains.Rider.Product.Installer
                         // The identity list is materialised to an array here because the helper
                         // takes a read-only collection.
                         IEnumerable<ImmutableFileItem> nupkgs = await ExtractFilesWithSymbolsAndNativesAsync(nupkgsWithBins,
-                            (JetClrImplementation.NetCore, JetRuntimeId.OSRuntimeId));
+                            (JetClrImplementation.NetCore, ownedpkgs.RuntimeId));
 
                         return new RiderInstaller.RiderArtifact(
                             Compression.ZipCompress(

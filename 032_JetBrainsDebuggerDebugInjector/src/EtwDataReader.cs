@@ -58,10 +58,9 @@ public class DataReader
   }
 
   /// <summary>
-  /// Returns true once a known service event is met, and false when none is ready yet, so the
+  /// Returns true once a metadata telemetry event is met, and false when none is ready yet, so the
   /// caller retries. Only a metadata telemetry event sets isStarted, and only if the runtime
-  /// section exists. Option and start info events return true with isStarted false, which ends the
-  /// wait with no events read.
+  /// section exists. Option and start info events are skipped and reading goes on.
   /// </summary>
   public bool TryProcessServiceSection(out bool isStarted)
   {
@@ -76,6 +75,7 @@ public class DataReader
           return true;
         case Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider.EventId.SessionOptions:
         case Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider.EventId.SessionStartInfo:
+          break;
         case Timeline.EventLog.Converter.Events.ManifestBased.ProfilerSessionDataProvider.EventId.SessionMetadataTelemetryDeviceCharacteristicsV1:
           return true;
       }

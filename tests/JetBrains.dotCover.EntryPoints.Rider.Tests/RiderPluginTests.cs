@@ -1,12 +1,15 @@
+using System;
 using System.IO;
 using System.Linq;
 using Host.Jobs;
 using JetBrains.Application.Settings;
+using JetBrains.Core;
 using JetBrains.DataFlow;
 using JetBrains.dotCover.EntryPoints.Legacy.CoverageIndicator.ViewModel.Interface;
 using JetBrains.dotCover.Model.Interface.Highlighting;
 using JetBrains.dotCover.Model.Settings;
 using JetBrains.Lifetimes;
+using JetBrains.Rd.Tasks;
 using JetBrains.ReSharper.Feature.Services.Pencils.Filters;
 using JetBrains.Rider.Model;
 
@@ -84,6 +87,20 @@ public class ResultsTreeTests
     var tree = CoverageJob.ResultsTree(new CoverageIde(definition.Lifetime, Folder), "Divide", _ => { });
     Assert.Contains("Divide 66% (2/3)", tree);
     Assert.Contains("found: Divide; navigated to Calculator.cs:12", tree);
+  }
+
+  [Fact]
+  public void WhileSearchingAFoundTypeExpandsAndItsMethodsHaveNoChildren()
+  {
+    using var definition = new LifetimeDefinition();
+    var ide = new CoverageIde(definition.Lifetime, Folder);
+    CoverageJob.ResultsTree(ide, "Calculator", _ => { });
+    var tree = ide.Frontend.Workspaces[ide.Model.SolutionCoverageBrowser.WorkspaceId.Value].Snapshot.Value.CoverageTree;
+    var timeouts = new RpcTimeouts(TimeSpan.FromSeconds(5), TimeSpan.FromSeconds(10));
+    RdDotCoverCoverageNode Child(RdDotCoverCoverageNode node, string name) => tree.GetChildren.Sync(node.Id, timeouts).Single(n => n.Name == name);
+    var calculator = Child(Child(Child(tree.GetRoot.Sync(Unit.Instance, timeouts), "Demo"), "Demo"), "Calculator");
+    Assert.True(tree.HasChildren.Sync(calculator.Id, timeouts));
+    Assert.False(tree.HasChildren.Sync(Child(calculator, "Add").Id, timeouts));
   }
 
   [Fact]

@@ -114,11 +114,13 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.CoverageTree
 
     public async Task<bool> HasChildren(CoverageNodeId nodeId)
     {
-      // The check is inverted. A node with no matching descendants reports true without fetching
-      // its info, and only nodes that do have matches ask the structure provider. A missing node
-      // info gives false.
-      if (!myCoverageTreeQuickSearchPresenter.NodeHasQuickSearchMatchingChildren(nodeId))
-        return true;
+      // A node that the search filters out, with no matching descendants and not matched or
+      // accepted itself, reports false without fetching its info; the others ask the structure
+      // provider, so a matched subtree still expands. A missing node info gives false.
+      if (!myCoverageTreeQuickSearchPresenter.NodeHasQuickSearchMatchingChildren(nodeId)
+          && !myChildrenAcceptedByParentSet.Contains(nodeId)
+          && !myCoverageTreeQuickSearchPresenter.NodeMatchesQuickSearch(nodeId))
+        return false;
 
       var nodeInfo = await myTreeStructureProvider.GetNodeInfo(nodeId);
       return nodeInfo?.HasChildren ?? false;

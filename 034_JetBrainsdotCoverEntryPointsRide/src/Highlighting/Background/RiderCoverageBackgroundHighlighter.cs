@@ -41,9 +41,9 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting.Background
     public HighlighterLayer? Layer { get; set; }
 
     /// <summary>
-    /// Always reported as valid, whatever the state of the range marker.
+    /// Valid while the range marker is valid.
     /// </summary>
-    public bool IsValid => true;
+    public bool IsValid => myRangeMarker.IsValid;
 
     /// <summary>
     /// With no AttributeId the highlighter falls back to UNDEFINED attributes.

@@ -643,10 +643,9 @@ public class DotCoverRiderMarkupModelContributor
       // Each collection gets a share of the 200-item budget in proportion to its size. Example:
       // 300 added, 100 removed and 0 updated give a total of 400, so the added chunk size is 150,
       // the removed chunk size is 50, and updated gets no chunks.
-      int num = (int)((float)collection.Count / (float)highlightersCount * 200f);
+      int num = collection.Count == 0 ? 0 : Math.Max(1, (int)((float)collection.Count / (float)highlightersCount * 200f));
       // A share of zero happens only for an empty collection here, because any non-empty
-      // collection gets at least 200/total of the budget and the total is at least 200 on this
-      // path.
+      // collection gets a chunk size of at least one.
       if (num == 0)
       {
         return new List<List<IHighlighter>>();

@@ -284,8 +284,8 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.UnitTesting.CoveringTests
 
                             RdDotCoverCoveringTestId id =
                                 new RdDotCoverCoveringTestId(session.Id, element.Id);
-                            // This check is made without the lock, so two getters can both pass it
-                            // for the same id and the second Add would throw.
+                            // This check is made without the lock to skip known ids early; it is
+                            // repeated under the lock before the insert.
                             if (collectedTests.ContainsKey(id))
                             {
                                 continue; // to reduce queue load
@@ -300,6 +300,11 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.UnitTesting.CoveringTests
                             // a concurrent result update cannot count a test before it is stored.
                             lock (collectedTests)
                             {
+                                if (collectedTests.ContainsKey(id))
+                                {
+                                    continue;
+                                }
+
                                 rdTest.UpdateTestResultInfo(testResult, myIconHost);
                                 if (rdTest.Status.Value == RdUnitTestStatus.Failed)
                                 {

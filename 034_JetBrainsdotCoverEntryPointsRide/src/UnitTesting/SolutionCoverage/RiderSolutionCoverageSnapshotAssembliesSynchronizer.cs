@@ -168,10 +168,10 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.UnitTesting.SolutionCover
           {
             ICumulativeSnapshotUpdater snapshotUpdater = workspace.GetComponent<ICumulativeSnapshotUpdater>();
 
-            // The old path is loaded; for a rename this is the path before the rename.
+            // The old path is loaded; for a rename the path after the rename is loaded.
             addDataTask = snapshotUpdater.AddDataFromAssembliesAsync(
               NullProgressId.Instance,
-              new[] {change.OldPath.FullPath},
+              new[] {(change.ChangeType == FileSystemChangeType.RENAMED ? change.NewPath : change.OldPath).FullPath},
               myFiltersProvider.GetExcludedAssemblies(),
               myFiltersProvider.GetExcludedAttributes());
           });

@@ -91,7 +91,7 @@ namespace DPA.Core.Assembler
     public IProperty<T> GetMainThreadProperty<T>(string name, Func<IProperty<T>> bind, T defaultValue = default)
     {
       AssertNotRun();
-      var result = new Property<T>(name);
+      var result = new Property<T>(name, defaultValue);
       // The bind factory is called only once Run happens, not when this method is called.
       myStartSignal.Advise(myLifetime, (_) => bind().FlowInto(myLifetime, result));
       return result;

@@ -180,10 +180,10 @@ namespace DPA.Core.Assembler
             // Under read access we need to check if presentationScopeLifetime is terminated
             presentationScopeLifetime.TryExecute(() =>
             {
-              // Setup is given the main thread lifetime, not the presentation scope lifetime.
+              // Setup is given the presentation scope lifetime.
               var presentationComponents = new PresentationScope(presentationScopeLifetime, mainThreadLifetime, processingScope);
 
-              SetupPresentationScope(presentationComponents, mainThreadLifetime);
+              SetupPresentationScope(presentationComponents, presentationScopeLifetime);
               ourLogger.Verbose("Run presentation scope");
             });
           }

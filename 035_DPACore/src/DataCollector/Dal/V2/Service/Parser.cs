@@ -36,9 +36,8 @@ namespace DPA.Core.DataCollector.Dal.V2.Service
 					var sessionName = contentReader.ReadAnsiStringUntilNullOrEnd(size);
 					var processId = contentReader.ReadUInt32();
 					// Limits the second string by the size left after the first string and its
-					// terminator; the 4 is added back here rather than subtracted for the process
-					// id.
-					var processName = contentReader.ReadAnsiStringUntilNullOrEnd(size - (sessionName.Length + 1 - 4));
+					// terminator; the 4 bytes of the process id are subtracted as well.
+					var processName = contentReader.ReadAnsiStringUntilNullOrEnd(size - (sessionName.Length + 1) - 4);
 					buffer.SessionInterruptedId2 =new SessionInterruptedId2(){SessionName = sessionName,ProcessId = processId,ProcessName = processName};
 					break;
 				}

@@ -211,6 +211,11 @@ namespace DPA.Core.DataCollector.Etw
         {
           OnCollectorStopped((int)ErrorCode.DpaCollectorStreamTerminated, e.Message);
         }
+        catch (ApplicationException e)
+        {
+          OnCollectorStopped((int)ErrorCode.DpaCollectorStreamTerminated, e.Message);
+          throw;
+        }
       }
     }
 
@@ -376,7 +381,7 @@ namespace DPA.Core.DataCollector.Etw
 
       // The counter is static and shared by all instances; replies are matched to callers only by
       // this value.
-      int correlationId = ++ourLastCorrelationId;
+      int correlationId = Interlocked.Increment(ref ourLastCorrelationId);
 
       ourLogger.Verbose("{0} command: {1} CorrelationId:{2}", nameof(DoTransactionAsync), command, correlationId);
 
@@ -457,7 +462,7 @@ namespace DPA.Core.DataCollector.Etw
 
       // Stop is fire-and-forget: no transaction is registered, so any reply with this id is logged
       // as unknown.
-      return WriteCommandAsync(++ourLastCorrelationId, Commands.Stop, _ => { });
+      return WriteCommandAsync(Interlocked.Increment(ref ourLastCorrelationId), Commands.Stop, _ => { });
     }
   }
 

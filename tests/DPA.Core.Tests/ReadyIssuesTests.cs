@@ -71,6 +71,22 @@ namespace DPA.Core.Tests
       Assert.Equal(new[] { new IssueId(7) }, archive.Removed);
     }
 
+    [Fact]
+    public void AnArchivedIssueThatANewerSessionReportsLeavesTheArchiveOnce()
+    {
+      using var definition = new LifetimeDefinition();
+      var archive = new Archive();
+      var merger = new Merger(definition.Lifetime, archive, new Issues());
+      merger.AddIssue(SessionIssue(3, 500));
+      merger.OnSessionFinished(new FinishedSession(new SessionId(3)));
+      merger.AddIssue(SessionIssue(4, 600));
+      Assert.Equal(new[] { new IssueId(7) }, archive.Removed);
+
+      merger.OutdateIssue(new IssueId(7));
+      Assert.Empty(merger.ActualIssues);
+      Assert.Equal(new[] { new IssueId(7) }, archive.Removed);
+    }
+
     private static Issue Issue(long id, string method)
     {
       var occurrence = new Occurrence<AllocationOccurrencePayload>(new OccurrenceId(id), new AllocationOccurrencePayload(2_000_000),

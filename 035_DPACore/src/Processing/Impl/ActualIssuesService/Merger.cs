@@ -126,7 +126,7 @@ namespace DPA.Core.Processing.Impl.ActualIssuesService
       {
         ourLogger.Trace("update issue {0}", matchedIssue.IssueId);
         // Once a newer session reports the issue, it is live again, so the archived copy is
-        // removed. IsArchived is not reset here; it becomes true again only when that session
+        // removed and IsArchived is reset; it becomes true again only when that session
         // finishes.
         if (mergedIssue.IsArchived)
         {
@@ -134,6 +134,7 @@ namespace DPA.Core.Processing.Impl.ActualIssuesService
             matchedIssue.SessionId);
 
           myIssuesArchive.RemoveIssue(mergedIssue.Issue.IssueId);
+          mergedIssue.IsArchived = false;
         }
 
         mergedIssue.SessionId = matchedIssue.SessionId;

@@ -144,7 +144,7 @@ namespace DPA.Core.Processing.Impl
         if (!RuntimeInfo.IsRunningUnderWindows)
           return false;
 
-        var globalInWin64 = Registry.LocalMachine.InProcessSpecific();
+        var globalInWin64 = Registry.LocalMachine.InSystemNative();
         if (CheckParameter(globalInWin64, "COR_ENABLE_PROFILING"))
           return true;
         if (CheckParameter(globalInWin64, "CORECLR_ENABLE_PROFILING"))

@@ -50,9 +50,9 @@ namespace DPA.Core.Processing.Impl
         });
       });
 
-      // Bound for the eternal lifetime, so the filtered flow is never stopped by the component
-      // lifetime.
-      issuesSource.ActualIssues.FlowIntoFiltered(Lifetime.Eternal, actualIssues, filteringPredicate, ourLog);
+      // Bound for the component lifetime, so the filtered flow stops when the component
+      // lifetime terminates.
+      issuesSource.ActualIssues.FlowIntoFiltered(lifetime, actualIssues, filteringPredicate, ourLog);
     }
 
     [NotNull]

@@ -19,7 +19,7 @@ namespace DPA.Core.Processing.Impl.ProcessTree
     {
       Lifetime = lifetime;
       ProcessStartInfo = processStartInfo;
-      myIsProcessExited = new ViewableProperty<bool>();
+      myIsProcessExited = new ViewableProperty<bool>(false);
     }
 
     public int ProcessId => ProcessStartInfo.ProcessId;

@@ -25,6 +25,8 @@ namespace DPA.Core.Session.Impl
     [NotNull] private readonly ISessionModules mySessionModules;
     private readonly Queue<Suspicion> mySuspicions = new Queue<Suspicion>();
     private Dictionary<int, AsyncFrameReference> myUnresolvedAsyncFrames = new Dictionary<int, AsyncFrameReference>();
+    private readonly Dictionary<int, List<AsyncFrameReference>> myAdditionalUnresolvedAsyncFrames =
+      new Dictionary<int, List<AsyncFrameReference>>();
     private readonly Dictionary<int, ModuleUnresolvedData> myUnresolvedAsyncMethods = 
       new Dictionary<int, ModuleUnresolvedData>();
     
@@ -109,14 +111,25 @@ namespace DPA.Core.Session.Impl
       
       // Each method is classified only once across all suspicions. Without this check, duplicate
       // names would pile up in the per-module lists.
-      if (myAsyncMethodResolverMarkers[methodIndex])
+      var alreadyMarked = myAsyncMethodResolverMarkers[methodIndex];
+      if (alreadyMarked && (stackFrame.IlOffset != -2 || myUnresolvedAsyncFrames.ContainsKey(methodIndex)))
       {
+        if (stackFrame.IlOffset == -2)
+        {
+          if (!myAdditionalUnresolvedAsyncFrames.TryGetValue(methodIndex, out var frames))
+          {
+            myAdditionalUnresolvedAsyncFrames.Add(methodIndex, frames = new List<AsyncFrameReference>());
+          }
+
+          frames.Add(frameReference);
+        }
+
         return;
       }
 
       myAsyncMethodResolverMarkers[methodIndex] = true;
       var method = mySessionMethods.GetMetadataMethod(methodIndex);
-      if (TryGetAsyncMethodName(method.MethodNameParts, out var name))
+      if (!alreadyMarked && TryGetAsyncMethodName(method.MethodNameParts, out var name))
       {
         GetModuleUnresolvedData(method).UnresolvedMethodImplementations.Add(name);
       }
@@ -125,8 +138,8 @@ namespace DPA.Core.Session.Impl
       // remembered so they can be rewritten once the declaring method is known.
       if (stackFrame.IlOffset == -2)
       {
-        // Only one frame reference is kept per method index. The marker check above returns early
-        // on repeat sightings, so a later frame for the same method is never recorded.
+        // The first unresolved frame reference is kept per method index; later unresolved frames
+        // for the same method are kept in the additional frame lists.
         myUnresolvedAsyncFrames[methodIndex] = frameReference;
         GetModuleUnresolvedData(method).UnresolvedDeclarations.Add(method.MethodNameParts.Fqn);
       }
@@ -324,6 +337,13 @@ namespace DPA.Core.Session.Impl
         // The stack trace's frame array is changed in place. This happens before the queued
         // suspicions are fired, so listeners see the repaired frames.
         frameReference.RuntimeStackTrace.StackFrames[frameReference.FrameIndex] = newStackFrame;
+        if (myAdditionalUnresolvedAsyncFrames.TryGetValue(declaration, out var additionalFrames))
+        {
+          foreach (var additionalFrame in additionalFrames)
+          {
+            additionalFrame.RuntimeStackTrace.StackFrames[additionalFrame.FrameIndex] = newStackFrame;
+          }
+        }
       }
     }
 

@@ -724,6 +724,7 @@ namespace DPA.Core.Session.Impl
           case EventId.ProfilerConsoleTimelineMarker:
           case EventId.ProfilerTriggerWindowTimelineMarker:
           case EventId.ProfilerCheckInstancesTimelineMarker:
+          case EventId.ProfilerMonotonicFrequency:
             myLogger.Error($"Unexpected service event: {myServiceSectionReader.Buffer.EventId}");
             break;
           default:

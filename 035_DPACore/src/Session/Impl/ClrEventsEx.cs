@@ -95,7 +95,7 @@ namespace DPA.Core.Session.Impl
       if (collectFlags.HasFlag(CollectFlags.EfSqlCommandExecuting) ||
           collectFlags.HasFlag(CollectFlags.SystemSqlCommandBefore) ||
           collectFlags.HasFlag(CollectFlags.MicrosoftSqlCommandBefore) ||
-          collectFlags.HasFlag(CollectFlags.JbSqlConnection))
+          collectFlags.HasFlag(CollectFlags.JbSqlCommandExecuting))
         source.OnCommandExecutingWithCallstack.FlowInto(lifetime, target.OnCommandExecutingWithCallstack);
 
       if (collectFlags.HasFlag(CollectFlags.EfSqlCommandExecuted) ||
@@ -164,7 +164,6 @@ namespace DPA.Core.Session.Impl
     public static void RedirectNoDebuggerBreakDataEvents(this ClrEvents source, Lifetime lifetime, ClrEvents target)
     {
       source.OnModuleLoad.FlowInto(lifetime, target.OnModuleLoad);
-      source.OnMethodLoad.FlowInto(lifetime, target.OnMethodLoad);
       source.OnMethodLoad.FlowInto(lifetime, target.OnMethodLoad);
       source.OnMethodOffsets.FlowInto(lifetime, target.OnMethodOffsets);
 

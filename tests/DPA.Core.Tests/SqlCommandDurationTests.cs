@@ -51,6 +51,28 @@ namespace DPA.Core.Tests
       Assert.Equal(ProcessingState.Ready, inspection.ProcessingState.Value);
     }
 
+    [Fact]
+    public void ACommandWithoutItsOwnDurationIsTimedInTheSessionsTimerResolution()
+    {
+      using var definition = new LifetimeDefinition();
+      var clrEvents = new ClrEvents();
+      var cache = new ExecutingCommandCache();
+      var events = new DataEventsProvider(definition.Lifetime, clrEvents, cache, new NullSessionStatistics());
+      var inspection = new SqlCommandDurationInspection(definition.Lifetime, events, default, cache, new CallTree(), new Threshold());
+      var suspicions = new List<Suspicion<SqlCommandTextIssuePayload, DurationOccurrencePayload>>();
+      inspection.OnSuspicion.Advise(definition.Lifetime, s => suspicions.Add((Suspicion<SqlCommandTextIssuePayload, DurationOccurrencePayload>) s));
+
+      // 1000 ticks a second: the command runs from tick 1000 to tick 1600, 600 ms.
+      clrEvents.SessionStarted.Fire(new SessionStarted(1, true, 1000, DateTime.UtcNow, 0));
+      var id = Guid.NewGuid();
+      clrEvents.OnCommandExecutingWithCallstack.Fire(1000, new EventWithCallstack<CommandExecuting>(new CommandExecuting(SqlProviderType.SqlClient, 1, id, "UPDATE Stock"), UserNode));
+      clrEvents.OnCommandExecuted.Fire(1600, new CommandExecuted(1, id, null));
+      clrEvents.EventsFinished.Fire();
+
+      var payload = Assert.Single(suspicions).OccurrencePayload;
+      Assert.Equal((600, 1), ((int) payload.MaxDuration.TotalMilliseconds, payload.CountOverThreshold));
+    }
+
     [Theory]
     [InlineData(null, null, true)]
     [InlineData("Orders", null, true)]

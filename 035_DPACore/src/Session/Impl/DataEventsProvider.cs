@@ -192,7 +192,7 @@ namespace DPA.Core.Session.Impl
       // This lifetime lives only until the session-started event, so the first subscription below
       // stops once the session begins.
       var waitSessionStartLifetimeDefinition = Lifetime.Define(lifetime, "DataEventsProviderSessionStartWait");
-      clrEvents.SessionStarted.Advise(lifetime, @event => { waitSessionStartLifetimeDefinition.Terminate(); });
+      clrEvents.SessionStarted.Advise(lifetime, @event => { waitSessionStartLifetimeDefinition.Terminate(); SessionStarted.Fire(@event); });
       // Before the session starts, each finished event fires StreamingFinished twice, once through
       // this subscription and once through the next.
       clrEvents.EventsFinished.Advise(waitSessionStartLifetimeDefinition.Lifetime, _ => { StreamingFinished.Fire(); });

@@ -14,8 +14,8 @@ public class ExceptionEventHandler
         clrEvents.OnSumEventCounter.AdviseWithTimestamp(lifetime, counter =>
         {
             // Only the System.Runtime exception-count counter produces a marker. Each sample
-            // becomes a zero-length event at its timestamp, whatever its value.
-            if (counter.Event is { Name: "exception-count", ProviderName: "System.Runtime" })
+            // with a positive value becomes a zero-length event at its timestamp.
+            if (counter.Event is { Name: "exception-count", ProviderName: "System.Runtime", Increment: > 0 })
                 sessionDataContainer.AddEvent(MonitoringDataKind.Exception, sessionTickCalculator.ToDateTime(counter.Timestamp), sessionTickCalculator.ToDateTime(counter.Timestamp));
         });
     }

@@ -44,5 +44,26 @@ namespace DPA.Monitoring.Tests
       // 30 ticks a second, so three samples take at least two tick intervals
       Assert.True(elapsed >= TimeSpan.FromSeconds(2.0 / 30));
     }
+
+    // Issues are kept sorted by start; removing one must remove that issue, not another with the same start.
+    [Fact]
+    public void RemovingAnIssueLeavesTheOtherIssueWithTheSameStart()
+    {
+      using var lifetime = new LifetimeDefinition();
+      var processLifetime = new ProcessLifetime(lifetime.Lifetime, new ProcessStartInfo(Environment.ProcessId, DateTime.Now, 1, "app", false, null, default));
+      var controlEvents = new ControlEvents();
+      var container = new MonitoringSessionDataContainer(lifetime.Lifetime, default, Fake<IMonitoringSharedSettings>.Create(), processLifetime,
+        new MonitoringDataContainer(lifetime.Lifetime, new DpaRiderModel()), new ProtocolSession(1, false),
+        new ClrSessionTickCalculator(lifetime.Lifetime, controlEvents), Fake<IMonitoringSessionStatistics>.Create(), controlEvents,
+        new TimerService(lifetime.Lifetime), Fake<IStreamingStorage>.Create());
+      var start = DateTime.Now;
+      var first = container.AddIssue(MonitoringDataKind.UiFreeze, start, start.AddSeconds(1), null);
+      var second = container.AddIssue(MonitoringDataKind.UiFreeze, start, start.AddSeconds(2), null);
+
+      container.RemoveIssue(first);
+
+      Assert.Equal(1, container.IssueCount);
+      Assert.Same(second, container.GetIssue(0));
+    }
   }
 }

@@ -268,9 +268,11 @@ namespace DPA.Monitoring.Services
 
       lock (myIssues)
       {
-        // Equal Start values compare equal, so this may find and remove a different issue with the
-        // same Start.
+        // Equal Start values compare equal, so the search may land on a different issue with the
+        // same Start; the exact instance is then looked up.
         var index = myIssues.BinarySearch(issue, default(IssueComparer));
+        if (index >= 0 && !ReferenceEquals(myIssues[index], issue))
+          index = myIssues.FindIndex(x => ReferenceEquals(x, issue));
         if (index < 0)
         {
           throw new InvalidOperationException("Issue was not found");

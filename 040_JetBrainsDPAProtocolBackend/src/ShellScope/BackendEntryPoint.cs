@@ -82,7 +82,7 @@ public class BackendEntryPoint
         if (controllerScope == null) return;
         // The DPA scope lives only while DpaEnabled is true; toggling it off ends
         // dpaEnabledLifetime and the scope.
-        dpaProtocolSolution.DpaEnabled.View(lifetime, (dpaEnabledLifetime, isDpaEnabled) =>
+        dpaProtocolSolution.DpaEnabled.View(anyLifetime, (dpaEnabledLifetime, isDpaEnabled) =>
         {
           if (!isDpaEnabled) return;
           
@@ -106,7 +106,7 @@ public class BackendEntryPoint
           }).NoAwait();
         });
           
-        dpaProtocolSolution.StartMode.View(lifetime, (monitoringEnabledLifetime, monitoringStartMode) =>
+        dpaProtocolSolution.StartMode.View(anyLifetime, (monitoringEnabledLifetime, monitoringStartMode) =>
         {
           // No monitoring scope is built in MiniDump start mode.
           if (monitoringStartMode == ProtocolMonitoringStartMode.MiniDump) return;
@@ -133,7 +133,7 @@ public class BackendEntryPoint
         });
       }
       
-      AdvanceProtocolState(scheduler, lifetime, solution).NoAwait();
+      AdvanceProtocolState(scheduler, solutionLifetime, solution).NoAwait();
     });
   }
 }

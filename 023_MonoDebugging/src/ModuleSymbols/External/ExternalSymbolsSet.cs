@@ -76,7 +76,8 @@ namespace Mono.Debugging.ModuleSymbols.External
     {
       myDecompiledSourcesEnabled = enabled;
       // Recomputes the used set from the loaded set; the signal fires even if nothing changed.
-      Sync();
+      lock (myLock)
+        Sync();
 
       mySignal.Fire();
     }

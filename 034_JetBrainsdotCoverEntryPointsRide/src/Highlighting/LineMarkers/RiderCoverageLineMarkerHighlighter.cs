@@ -48,9 +48,9 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.Highlighting.LineMarkers
     public string AttributeId { get; set; }
 
     /// <summary>
-    /// Validity is not tied to the range marker; it is always reported as valid.
+    /// Valid while the range marker is valid.
     /// </summary>
-    public bool IsValid => true;
+    public bool IsValid => myRangeMarker.IsValid;
 
     /// <summary>
     /// With no AttributeId the attributes are UNDEFINED, and the model creator then finds no text

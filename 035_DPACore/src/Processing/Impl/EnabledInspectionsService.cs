@@ -58,8 +58,8 @@ namespace DPA.Core.Processing.Impl
         );
       });
 
-      // Flows for the eternal lifetime; issues pass only after the predicate stops being null.
-      issuesSource.ActualIssues.FlowIntoFiltered(Lifetime.Eternal, ActualIssues, filteringPredicate, ourLog);
+      // Flows for the component lifetime; issues pass only after the predicate stops being null.
+      issuesSource.ActualIssues.FlowIntoFiltered(lifetime, ActualIssues, filteringPredicate, ourLog);
     }
   }
 }

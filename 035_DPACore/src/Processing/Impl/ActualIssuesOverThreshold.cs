@@ -55,8 +55,8 @@ namespace DPA.Core.Processing.Impl
                         return predicate;
                     });
                 });
-            // Bound to Lifetime.Eternal, so this flow is not ended by the lifetime passed in.
-            issuesSource.ActualIssues.FlowIntoFiltered(Lifetime.Eternal, myIssuesOverThreshold, filteringPredicate, ourLog);
+            // Bound to the lifetime passed in, so this flow ends with it.
+            issuesSource.ActualIssues.FlowIntoFiltered(lifetime, myIssuesOverThreshold, filteringPredicate, ourLog);
 
             // Readiness is taken from the source as is; filtering adds no state of its own.
             State = issuesSource.State;

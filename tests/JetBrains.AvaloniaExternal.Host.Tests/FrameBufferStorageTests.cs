@@ -1,6 +1,10 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer;
+using JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.Linux;
 
 namespace JetBrains.AvaloniaExternal.Host.Tests;
 
@@ -74,6 +78,32 @@ public class FrameBufferStorageTests
     Assert.False(released.Wait(100));
     storage.ReleaseOwner(owner);
     Assert.Null(released.Result);
+  }
+
+  [Fact]
+  public void AResizeWaitingForABusyFrameGoesOnWhenTheOwnerIsReleased()
+  {
+    var storage = new FrameBufferStorage(1, "W", new MemoryFrameFactory());
+    var owner = new object();
+    storage.AcquireOwnership(owner);
+    storage.Resize(1, 1);
+    storage.GetHandle(owner);
+
+    var resize = Task.Run(() => storage.Resize(2, 2));
+    Assert.False(resize.Wait(100));
+    storage.ReleaseOwner(owner);
+    Assert.True(resize.Wait(5000));
+    Assert.Equal(new[] { "W0+" }, resize.Result);
+  }
+
+  [Fact]
+  public void ALinuxFrameKeepsNoDescriptorOfItsSharedMemoryOpen()
+  {
+    if (!OperatingSystem.IsLinux()) return;
+    var frame = new LinuxFrameFactory("Tests").CreateFrame("W", 64);
+    var open = Directory.GetFiles("/proc/self/fd").Select(fd => new FileInfo(fd).LinkTarget).ToList();
+    frame.Delete();
+    Assert.DoesNotContain("/dev/shm" + frame.GetLocation(), open);
   }
 
   [Fact]

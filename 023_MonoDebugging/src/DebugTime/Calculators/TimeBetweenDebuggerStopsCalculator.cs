@@ -33,12 +33,12 @@ namespace Mono.Debugging.DebugTime.Calculators
       // If debugger was stopped for all time queried, then just return 0
       var fromInterval = closedIntervals.GetFloorInterval(from, true);
       var toInterval = closedIntervals.GetFloorInterval(to, true);
-      if (fromInterval is {} from1 && toInterval is {} to1)
+      if (fromInterval is {} fromStop && toInterval is {} toStop)
       {
-        if (from1.Contains(from) && to1.Contains(to))
+        if (fromStop.Contains(from) && toStop.Contains(to))
         {
           // Both ends fall in the same stop, so the whole window was stopped.
-          if (from1.Equals(to1))
+          if (fromStop.Equals(toStop))
             return 0;
         }
       }

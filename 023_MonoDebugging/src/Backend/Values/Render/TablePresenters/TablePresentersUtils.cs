@@ -288,7 +288,7 @@ namespace Mono.Debugging.Backend.Values.Render.TablePresenters {
               ? property.LookupVirtualPropertyLite(objectValueRole.Type)
               : property;
 
-            bool predicate4(IPropertyValueReference x)
+            bool matchesResolvedProperty(IPropertyValueReference x)
             {
               if (debuggerSession.IsIl2Cpp)
               {
@@ -300,13 +300,13 @@ namespace Mono.Debugging.Backend.Values.Render.TablePresenters {
                 return x.Property.MetadataToken == resolvedProperty.MetadataToken;
             }
 
-            var valueReference2 = propertyValueReferences.FirstOrDefault(predicate4);
-            if (valueReference2 == null) {
+            var propertyReference = propertyValueReferences.FirstOrDefault(matchesResolvedProperty);
+            if (propertyReference == null) {
               throw new InvalidOperationException(
                 $"We were unable to find \"{resolvedProperty}\" property on {objectValueRole.Type} type");
             }
 
-            result.Add((IValueReference<TValue>)valueReference2);
+            result.Add((IValueReference<TValue>)propertyReference);
             break;
         }
       }

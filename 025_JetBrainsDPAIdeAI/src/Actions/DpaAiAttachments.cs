@@ -530,9 +530,9 @@ internal static class DpaAiAttachments
         return results;
       }
 
-      var content2 = FormFileContent(file.Language.Name, codeSet.PsiSourceFile.Name, codeSet.Code);
+      var codeSetContent = FormFileContent(file.Language.Name, codeSet.PsiSourceFile.Name, codeSet.Code);
 
-      currentTokenLimit -= options.TokenCounter.Count(content2);
+      currentTokenLimit -= options.TokenCounter.Count(codeSetContent);
 
       // The first attachment is always kept, even when it alone goes over the budget. Later ones
       // that push the limit to zero or below stop the walk without being added.
@@ -541,11 +541,11 @@ internal static class DpaAiAttachments
         return results;
       }
 
-      var path2 = codeSet.PsiSourceFile.GetLocation().FullPath;
+      var codeSetPath = codeSet.PsiSourceFile.GetLocation().FullPath;
 
-      var fa2 = new AssistantFileAttachment(path2, content2);
+      var codeSetAttachment = new AssistantFileAttachment(codeSetPath, codeSetContent);
 
-      results.Add(fa2);
+      results.Add(codeSetAttachment);
     }
 
     return results;

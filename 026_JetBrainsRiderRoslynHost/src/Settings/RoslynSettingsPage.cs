@@ -149,16 +149,16 @@ namespace JetBrains.Rider.Roslyn.Host.Settings
                     continue;
                 
                 var severity = MakeAnalyzersSeverity(lifetime, diagnostic.DiagnosticDescriptorId, settingsService);
-                var model1 = new RoslynInspectionInSettings(diagnostic.Title, diagnostic.Category, severity);
+                var inspection = new RoslynInspectionInSettings(diagnostic.Title, diagnostic.Category, severity);
                 // Only a row turning selected writes the property; deselection leaves the last
                 // description in place.
-                model1.IsSelected.Change.Advise(lifetime, selected =>
+                inspection.IsSelected.Change.Advise(lifetime, selected =>
                 {
                     if (selected)
                         selectedProperty.Value = info;
                 });
 
-                model.Inspections.Add(lifetime, model1);
+                model.Inspections.Add(lifetime, inspection);
             }
         }
 
@@ -186,14 +186,14 @@ namespace JetBrains.Rider.Roslyn.Host.Settings
             {
                 var provider = info.Item;
                 var severity = MakeRefactoringSeverity(lifetime, provider.RefactoringClass, settingsService);
-                var model1 = new RoslynInspectionInSettings(provider.Text, "Context Actions", severity);
-                model1.IsSelected.Change.Advise(lifetime, selected =>
+                var inspection = new RoslynInspectionInSettings(provider.Text, "Context Actions", severity);
+                inspection.IsSelected.Change.Advise(lifetime, selected =>
                 {
                     if (selected)
                         selectedProperty.Value = info;
                 });
 
-                model.Inspections.Add(lifetime, model1);
+                model.Inspections.Add(lifetime, inspection);
             }
         }
 

@@ -101,9 +101,9 @@ public sealed class DotMemoryRiderEntryPoint
       hostProcess = HostProcess.VisualStudio;
     else
       hostProcess = HostProcess.Unknown;
-    IThemeLoader component1 = platformComponentContainer.GetComponent<IThemeLoader>();
-    IThreading component2 = platformComponentContainer.GetComponent<IThreading>();
-    IIconHost component3 = platformComponentContainer.GetComponent<IIconHost>();
+    IThemeLoader themeLoader = platformComponentContainer.GetComponent<IThemeLoader>();
+    IThreading threading = platformComponentContainer.GetComponent<IThreading>();
+    IIconHost iconHost = platformComponentContainer.GetComponent<IIconHost>();
 
     // Used both as the launcher's disconnect callback and on launch failure; either path requests
     // shutdown with Success status.
@@ -113,7 +113,7 @@ public sealed class DotMemoryRiderEntryPoint
     // propagating.
     try
     {
-      ((OffscreenApplicationLauncher<DotMemoryBackendModel, DotMemoryRiderModel>) new DotMemoryAppLauncher(lifetime, riderGlobalScope, component1, processArguments, processAvaloniaArguments, component2, new Action(Dc), component3, hostProcess, productConfigurations.IsInternalMode())).Launch();
+      ((OffscreenApplicationLauncher<DotMemoryBackendModel, DotMemoryRiderModel>) new DotMemoryAppLauncher(lifetime, riderGlobalScope, themeLoader, processArguments, processAvaloniaArguments, threading, new Action(Dc), iconHost, hostProcess, productConfigurations.IsInternalMode())).Launch();
       riderGlobalScope.RunActiveServices();
     }
     catch

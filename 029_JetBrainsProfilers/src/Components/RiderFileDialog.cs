@@ -49,11 +49,11 @@ namespace JetBrains.Profilers.Components
     {
       // An explicit initial folder wins; otherwise the last remembered open folder is used, and an
       // unparsable stored value gives an empty path.
-      var paramz = GetParams(title, ChooseFileType.AllFilesOnly, initialFolder ??
+      var dialogParams = GetParams(title, ChooseFileType.AllFilesOnly, initialFolder ??
                                                                  FileSystemPath.TryParse(
                                                                    myOpenFolder.Value));
 
-      var resultingFolder = myDialogModel.BrowseForOpenFolder.Sync(paramz, myEndlessTimeout);
+      var resultingFolder = myDialogModel.BrowseForOpenFolder.Sync(dialogParams, myEndlessTimeout);
       var fsPath = FileSystemPath.TryParse(resultingFolder.Path);
       // A cancelled or empty result parses to the empty path and is reported as null without
       // touching the remembered folder.
@@ -88,10 +88,10 @@ namespace JetBrains.Profilers.Components
     public FileSystemPath BrowseForOpenFile(string windowtitle, ChooseFileType[] filetypes,
       FileSystemPath initialDirectory = null)
     {
-      var params1 = GetParams(windowtitle, filetypes, initialDirectory ??
+      var dialogParams = GetParams(windowtitle, filetypes, initialDirectory ??
                                                        FileSystemPath.TryParse(myOpenFolder.Value));
 
-      var fileSystemPath = myDialogModel.BrowseForOpenFile.Sync(params1, myEndlessTimeout);
+      var fileSystemPath = myDialogModel.BrowseForOpenFile.Sync(dialogParams, myEndlessTimeout);
       if (fileSystemPath == null) return null;
 
       // Unlike the folder and save pickers, the full chosen file path is stored as the open
@@ -103,10 +103,10 @@ namespace JetBrains.Profilers.Components
     public ICollection<FileSystemPath> BrowseForOpenMultipleFiles(string windowtitle, ChooseFileType[] filetypes,
       FileSystemPath initialDirectory = null)
     {
-      var params1 = GetParams(windowtitle, filetypes, initialDirectory ??
+      var dialogParams = GetParams(windowtitle, filetypes, initialDirectory ??
                                                        FileSystemPath.TryParse(myOpenFolder.Value));
 
-      var directory = myDialogModel.BrowseForOpenMultipleFiles.Sync(params1, myEndlessTimeout);
+      var directory = myDialogModel.BrowseForOpenMultipleFiles.Sync(dialogParams, myEndlessTimeout);
       // Only the first selected file is remembered; an empty selection leaves the stored folder
       // unchanged.
       if (directory != null && directory.Count > 0)
@@ -135,10 +135,10 @@ namespace JetBrains.Profilers.Components
     public FileSystemPath BrowseForSaveFile(string windowtitle, ChooseFileType[] filetypes,
       FileSystemPath initialDirectory = null, string fileName = null)
     {
-      var params1 = GetParams(windowtitle, filetypes, initialDirectory ??
+      var dialogParams = GetParams(windowtitle, filetypes, initialDirectory ??
                                                        FileSystemPath.TryParse(mySaveFolder.Value), fileName);
 
-      var resultingFolder = myDialogModel.BrowseForSaveFile.Sync(params1, myEndlessTimeout);
+      var resultingFolder = myDialogModel.BrowseForSaveFile.Sync(dialogParams, myEndlessTimeout);
       // The null-conditional lets a null reply parse to the empty path, which is then reported as
       // null.
       var fsPath = FileSystemPath.TryParse(resultingFolder?.Path);

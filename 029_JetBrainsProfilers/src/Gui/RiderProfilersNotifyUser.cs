@@ -32,13 +32,13 @@ public class RiderProfilersNotifyUser(
     // Without an action the editor notification is sent with a null action.
     if (notification.NotificationAction.HasValue)
     {
-      DmNotificationAction notificationAction1 = notification.NotificationAction.Value;
+      DmNotificationAction dmNotificationAction = notification.NotificationAction.Value;
       // Each typed parameter list is copied pair by pair into the editor's typed data-context
       // values, preserving order; empty lists give empty arrays.
-      IntDataCtxVal[] array1 = notificationAction1.IntDataContextParams.Select<(string property, int value), IntDataCtxVal>((Func<(string property, int value), IntDataCtxVal>) (x => new IntDataCtxVal(x.property, x.value))).ToArray<IntDataCtxVal>();
-      StringDataCtxVal[] array2 = notificationAction1.StringDataContextParams.Select<(string property, string value), StringDataCtxVal>((Func<(string property, string value), StringDataCtxVal>) (x => new StringDataCtxVal(x.property, x.value))).ToArray<StringDataCtxVal>();
-      BooleanDataCtxVal[] array3 = notificationAction1.BoolDataContextParams.Select<(string property, bool value), BooleanDataCtxVal>((Func<(string property, bool value), BooleanDataCtxVal>) (x => new BooleanDataCtxVal(x.property, x.value))).ToArray<BooleanDataCtxVal>();
-      notificationAction = new NotificationAction(notificationAction1.ActionId, notificationAction1.Text, array1, array2, array3);
+      IntDataCtxVal[] intParams = dmNotificationAction.IntDataContextParams.Select<(string property, int value), IntDataCtxVal>((Func<(string property, int value), IntDataCtxVal>) (x => new IntDataCtxVal(x.property, x.value))).ToArray<IntDataCtxVal>();
+      StringDataCtxVal[] stringParams = dmNotificationAction.StringDataContextParams.Select<(string property, string value), StringDataCtxVal>((Func<(string property, string value), StringDataCtxVal>) (x => new StringDataCtxVal(x.property, x.value))).ToArray<StringDataCtxVal>();
+      BooleanDataCtxVal[] boolParams = dmNotificationAction.BoolDataContextParams.Select<(string property, bool value), BooleanDataCtxVal>((Func<(string property, bool value), BooleanDataCtxVal>) (x => new BooleanDataCtxVal(x.property, x.value))).ToArray<BooleanDataCtxVal>();
+      notificationAction = new NotificationAction(dmNotificationAction.ActionId, dmNotificationAction.Text, intParams, stringParams, boolParams);
     }
     // No project id and no hyperlinks; type is always INFO regardless of the source notification.
     NotificationModel notificationModel = new NotificationModel((RdProjectId) null, notification.MenuText.ToString(), notification.Tooltip.ToString(), true, RdNotificationEntryType.INFO, new List<NotificationHyperlink>(), notificationAction: notificationAction);

@@ -43,14 +43,14 @@ public class DataReader
   {
     // The section enumerator lives only for this search; the runtime section reader is bound to
     // the reader's own lifetime.
-    using var lifetime2 = Lifetime.Define(myLifetime, "GlobalMmsSectionEnumerator");
-    var isectionsEnumerator = myStorage.LoadSections(lifetime2.Lifetime);
-    while (isectionsEnumerator.MoveNext())
+    using var enumeratorLifetime = Lifetime.Define(myLifetime, "GlobalMmsSectionEnumerator");
+    var sectionsEnumerator = myStorage.LoadSections(enumeratorLifetime.Lifetime);
+    while (sectionsEnumerator.MoveNext())
     {
       // Both types are compared as ushort values because they come from different enum types.
-      if ((ushort)isectionsEnumerator.Current.Type == (ushort)TimelineSectionTypes.DotNetRuntime)
+      if ((ushort)sectionsEnumerator.Current.Type == (ushort)TimelineSectionTypes.DotNetRuntime)
       {
-        myDotNetRuntimeSectionReader = new SectionParserStreamReader<RuntimeEvents.OneEventBuffer, RuntimeEvents.Parser>(myLifetime, isectionsEnumerator.Current.CreateSection(myLifetime));
+        myDotNetRuntimeSectionReader = new SectionParserStreamReader<RuntimeEvents.OneEventBuffer, RuntimeEvents.Parser>(myLifetime, sectionsEnumerator.Current.CreateSection(myLifetime));
         return true;
       }
     }

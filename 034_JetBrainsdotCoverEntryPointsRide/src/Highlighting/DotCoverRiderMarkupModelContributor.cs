@@ -317,12 +317,12 @@ public class DotCoverRiderMarkupModelContributor
       // a blank line inside a statement, it covers the whole line without its line break.
       int GetStartOffsetInValuableLineRange(Int32<DocLine> lineNumber)
       {
-        if (!statementLineContext.ValuableLineRanges.TryGetValue(lineNumber, out var value2))
+        if (!statementLineContext.ValuableLineRanges.TryGetValue(lineNumber, out var lineRange))
         {
           return context.Document.GetLineStartOffset(lineNumber);
         }
 
-        return value2.StartOffset;
+        return lineRange.StartOffset;
       }
       int GetEndOffsetInValuableLineRange(Int32<DocLine> lineNumber)
       {
@@ -376,10 +376,10 @@ public class DotCoverRiderMarkupModelContributor
     // A background is needed when the mode is not line-markers-only and the statement either has
     // no background yet or its old one is being removed. The second check keeps existing,
     // unchanged backgrounds from being duplicated.
-    bool flag = HighlightingModeSerializer.ParseOrGetDefault(myProperties.HighlightingModeString.Value) != HighlightingMode.OnlyMarkers && (!context.ValidDocumentInfo.StatementBackgrounds.ContainsKey(statementId) || context.Statements.StatementsToRemoveBackgrounds.Contains(statementId));
+    bool needsBackground = HighlightingModeSerializer.ParseOrGetDefault(myProperties.HighlightingModeString.Value) != HighlightingMode.OnlyMarkers && (!context.ValidDocumentInfo.StatementBackgrounds.ContainsKey(statementId) || context.Statements.StatementsToRemoveBackgrounds.Contains(statementId));
     // The same rule for line markers, applied when the mode is not background-only.
-    bool flag2 = HighlightingModeSerializer.ParseOrGetDefault(myProperties.HighlightingModeString.Value) != HighlightingMode.OnlyFullLine && (!context.ValidDocumentInfo.StatementLineMarkers.ContainsKey(statementId) || context.Statements.StatementsToRemoveLineMarkers.Contains(statementId));
-    if (!flag && !flag2)
+    bool needsLineMarkers = HighlightingModeSerializer.ParseOrGetDefault(myProperties.HighlightingModeString.Value) != HighlightingMode.OnlyFullLine && (!context.ValidDocumentInfo.StatementLineMarkers.ContainsKey(statementId) || context.Statements.StatementsToRemoveLineMarkers.Contains(statementId));
+    if (!needsBackground && !needsLineMarkers)
     {
       return;
     }
@@ -408,7 +408,7 @@ public class DotCoverRiderMarkupModelContributor
       }
     }
 
-    if (flag2)
+    if (needsLineMarkers)
     {
       // The loop walks document line numbers, not linesInfo indices, so blank lines between the
       // first and last non-empty lines also get the statement recorded.
@@ -418,7 +418,7 @@ public class DotCoverRiderMarkupModelContributor
       }
     }
 
-    if (!flag)
+    if (!needsBackground)
     {
       return;
     }
@@ -632,10 +632,10 @@ public class DotCoverRiderMarkupModelContributor
     // up, so each call carries at most about one budget's worth of highlighters in all.
     for (int i = 0; i < Math.Max(Math.Max(addedChunks.Count, removedChunks.Count), updatedChunks.Count); i++)
     {
-      List<IHighlighter> added2 = ((i < addedChunks.Count) ? addedChunks[i] : null);
-      List<IHighlighter> removed2 = ((i < removedChunks.Count) ? removedChunks[i] : null);
-      List<IHighlighter> updated2 = ((i < updatedChunks.Count) ? updatedChunks[i] : null);
-      markupModelContributor.OnHighlighterChanged(added2, removed2, updated2);
+      List<IHighlighter> addedChunk = ((i < addedChunks.Count) ? addedChunks[i] : null);
+      List<IHighlighter> removedChunk = ((i < removedChunks.Count) ? removedChunks[i] : null);
+      List<IHighlighter> updatedChunk = ((i < updatedChunks.Count) ? updatedChunks[i] : null);
+      markupModelContributor.OnHighlighterChanged(addedChunk, removedChunk, updatedChunk);
     }
 
     List<List<IHighlighter>> GetChunks(IReadOnlyCollection<IHighlighter> collection)
@@ -689,27 +689,27 @@ public class DotCoverRiderMarkupModelContributor
   private static TextRange GetValuableLineRange(LineInfo lineInfo, IDocument document)
   {
     string lineText = document.GetLineText(lineInfo.Number);
-    int num = 0;
-    int num2 = 0;
+    int leadingWhitespace = 0;
+    int trailingWhitespace = 0;
     // Leading whitespace is skipped first. Trailing whitespace is trimmed only if some
     // non-whitespace text remains, so an all-whitespace line gives an empty range at its end
     // rather than a range with start past end.
-    while (num < lineText.Length && char.IsWhiteSpace(lineText, num))
+    while (leadingWhitespace < lineText.Length && char.IsWhiteSpace(lineText, leadingWhitespace))
     {
-      num++;
+      leadingWhitespace++;
     }
 
-    if (num < lineText.Length)
+    if (leadingWhitespace < lineText.Length)
     {
-      while (num2 < lineText.Length && char.IsWhiteSpace(lineText, lineText.Length - num2 - 1))
+      while (trailingWhitespace < lineText.Length && char.IsWhiteSpace(lineText, lineText.Length - trailingWhitespace - 1))
       {
-        num2++;
+        trailingWhitespace++;
       }
     }
 
     // Example: the line "  x = 1; " starting at offset 100 with length 9 gives 2 leading and 1
     // trailing whitespace characters, so the range is 102 to 108.
-    return new TextRange(lineInfo.Range.StartOffset + num, lineInfo.Range.EndOffset - num2);
+    return new TextRange(lineInfo.Range.StartOffset + leadingWhitespace, lineInfo.Range.EndOffset - trailingWhitespace);
   }
 
   private readonly record struct LineInfo(Int32<DocLine> Number, TextRange Range);

@@ -129,29 +129,29 @@ namespace DPA.Core.DataSessionScope
           this.myRuntimeMethodId2ManagedMethodIndex[this.myReader.Buffer.CLRMethodMethodLoadVerboseId13.MethodID] = index;
           break;
         case EventId.CLRMethodMethodILToNativeMapId15:
-          ulong methodID1 = this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.MethodID;
-          int num1;
-          if (this.myRuntimeMethodId2ManagedMethodIndex.Remove(methodID1, out num1))
+          ulong methodId = this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.MethodID;
+          int managedMethodIndex;
+          if (this.myRuntimeMethodId2ManagedMethodIndex.Remove(methodId, out managedMethodIndex))
           {
             // Offsets are narrowed from uint to int by an unchecked cast, so values above
             // int.MaxValue turn negative.
-            this.myClrEvents.OnMethodOffsets.Fire(new MethodOffsets(num1, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.NativeOffsets, item => (int) item)));
+            this.myClrEvents.OnMethodOffsets.Fire(new MethodOffsets(managedMethodIndex, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.NativeOffsets, item => (int) item)));
             break;
           }
           // Index 0 is a placeholder; the method load event overwrites it before the offsets are
           // fired.
-          this.myUnresolvedMethodOffsets[methodID1] = new MethodOffsets(0, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.NativeOffsets, item => (int) item));
+          this.myUnresolvedMethodOffsets[methodId] = new MethodOffsets(0, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId15.NativeOffsets, item => (int) item));
           break;
         case EventId.CLRMethodMethodILToNativeMapId16V1:
-          ulong methodID2 = this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.MethodID;
-          int num2;
-          if (this.myRuntimeMethodId2ManagedMethodIndex.Remove(methodID2, out num2))
+          ulong methodIdV1 = this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.MethodID;
+          int managedMethodIndexV1;
+          if (this.myRuntimeMethodId2ManagedMethodIndex.Remove(methodIdV1, out managedMethodIndexV1))
           {
-            this.myClrEvents.OnMethodOffsets.Fire(new MethodOffsets(num2, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.NativeOffsets, item => (int) item)));
+            this.myClrEvents.OnMethodOffsets.Fire(new MethodOffsets(managedMethodIndexV1, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.NativeOffsets, item => (int) item)));
             break;
           }
           // Same pairing as the unversioned map event, read from the V1 payload.
-          this.myUnresolvedMethodOffsets[methodID2] = new MethodOffsets(0, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.NativeOffsets, item => (int) item));
+          this.myUnresolvedMethodOffsets[methodIdV1] = new MethodOffsets(0, Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.ILOffsets, item => (int) item), Array.ConvertAll<uint, int>(this.myReader.Buffer.CLRMethodMethodILToNativeMapId16V1.NativeOffsets, item => (int) item));
           break;
         case EventId.DebugIPCEvent_StartId23:
           this.myClrEvents.OnDebugIpcStart.Fire(this.myReader.Buffer.SystemData.Tick, new DebugIpcStart(this.myReader.Buffer.SystemData.ThreadId));

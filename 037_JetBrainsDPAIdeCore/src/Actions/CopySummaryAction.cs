@@ -33,19 +33,19 @@ namespace JetBrains.DPA.Ide.Core.Actions
       StringBuilder output = new StringBuilder();
       // True until the first node is written, so the separator appears only between summaries, not
       // before the first one.
-      bool flag = true;
+      bool isFirst = true;
       ISolution solution = context.GetData<ISolution>(ProjectModelDataConstants.SOLUTION);
       // Without a solution, usage statistics are skipped but the text is still copied.
       ISolutionStatistics statistics = solution != null ? solution.GetComponent<ISolutionStatistics>() : (ISolutionStatistics) null;
       foreach (IssueNode issueNode in data)
       {
-        if (!flag)
+        if (!isFirst)
         {
           output.AppendLine();
           output.AppendLine("----------");
           output.AppendLine();
         }
-        flag = false;
+        isFirst = false;
         issueNode.AppendSummary(output);
         // Counted once per copied issue, so copying three issues records three usages.
         statistics?.CopySummaryAction(issueNode.IssueType);

@@ -30,19 +30,19 @@ namespace JetBrains.DPA.Ide.Core.Actions
       if (data == null)
         return;
       StringBuilder output = new StringBuilder();
-      bool flag = true;
+      bool isFirst = true;
       ISolution solution = context.GetData<ISolution>(ProjectModelDataConstants.SOLUTION);
       ISolutionStatistics statistics = solution != null ? solution.GetComponent<ISolutionStatistics>() : (ISolutionStatistics) null;
       foreach (IssueNode issueNode in data)
       {
         // The separator has no leading blank line here, since each entry already ends with the
         // blank line that follows its stack.
-        if (!flag)
+        if (!isFirst)
         {
           output.AppendLine("----------");
           output.AppendLine();
         }
-        flag = false;
+        isFirst = false;
         issueNode.AppendSummary(output);
         output.AppendLine();
         // Null frames are dropped before printing; the modified-range storage from the context is

@@ -118,7 +118,7 @@ namespace Mono.Debugging.ModuleSymbols
     {
       OneOf<SymbolsData, SymbolsLoadingFailureReason> symbolsLoadingFailureReason;
       using (this.myInternalSymbolsLock.UsingWriteLock())
-        symbolsLoadingFailureReason = this.HandleSymbolsUpdate((Func<OneOf<SymbolsData, SymbolsLoadingFailureReason>>) (() => this.InternalSymbols.Update(symbols, debugSymbolsKind)));
+        symbolsLoadingFailureReason = this.HandleSymbolsUpdate(() => this.InternalSymbols.Update(symbols, debugSymbolsKind));
       return symbolsLoadingFailureReason.ToSymbolsLoadingResult<SymbolsData>();
     }
 
@@ -129,7 +129,7 @@ namespace Mono.Debugging.ModuleSymbols
     {
       OneOf<SymbolsData, SymbolsLoadingFailureReason> symbolsLoadingFailureReason;
       using (this.myInternalSymbolsLock.UsingWriteLock())
-        symbolsLoadingFailureReason = this.HandleSymbolsUpdate((Func<OneOf<SymbolsData, SymbolsLoadingFailureReason>>) (() => this.InternalSymbols.Update(symbolsPath, allowVersionsMismatch, debugSymbolsKind)));
+        symbolsLoadingFailureReason = this.HandleSymbolsUpdate(() => this.InternalSymbols.Update(symbolsPath, allowVersionsMismatch, debugSymbolsKind));
       return symbolsLoadingFailureReason.ToSymbolsLoadingResult<SymbolsData>();
     }
 

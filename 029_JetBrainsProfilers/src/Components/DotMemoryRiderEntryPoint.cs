@@ -131,7 +131,7 @@ public sealed class DotMemoryRiderEntryPoint
     {
       CommandLineAdapter parser = new CommandLineAdapter(commandLine);
       // Extra arguments are ignored so options meant for other components do not fail parsing.
-      DotMemoryCommandLineOptions lineOptions = Mapper.Custom<DotMemoryCommandLineOptions>((IOptionMarkers) parser, (Action<CommandLineMapperSettings.Builder>) (x => x.IgnoreExcessiveArguments().DisableHelpTextValidation())).Map((ICommandLineParser) parser);
+      DotMemoryCommandLineOptions lineOptions = Mapper.Custom<DotMemoryCommandLineOptions>((IOptionMarkers) parser, x => x.IgnoreExcessiveArguments().DisableHelpTextValidation()).Map((ICommandLineParser) parser);
       if (lineOptions == null)
         return;
       InternalSettings.Current = lineOptions.Internal;

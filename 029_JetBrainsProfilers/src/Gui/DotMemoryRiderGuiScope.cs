@@ -60,7 +60,7 @@ public class DotMemoryRiderGuiScope :
     // the home lifetime, builder and shell container.
     builder.TreatOverride<IProfileItemScope>().AsCreatedWith((Func<IHomeActivator, IProfileItemScope>) (activator => (IProfileItemScope) new RiderDotMemoryProfileItemScope(homeLifetime, builder, shellComponentContainer, activator)));
     // The factory is created lazily on first resolve, then kept as a singleton.
-    builder.Treat<ISnapshotFilterFactory>().AsCreatedWith((Func<ISnapshotFilterFactory>) (() => (ISnapshotFilterFactory) new SnapshotBySolutionFilterFactory(filterBySolution, factory.Create<RunnableSolutionProjects>()))).AsSingleton();
+    builder.Treat<ISnapshotFilterFactory>().AsCreatedWith(() => (ISnapshotFilterFactory) new SnapshotBySolutionFilterFactory(filterBySolution, factory.Create<RunnableSolutionProjects>())).AsSingleton();
     builder.Treat<CurrentDmInstanceOpenedWorkspaces>().AsSingleton();
   }
 
@@ -74,14 +74,14 @@ public class DotMemoryRiderGuiScope :
     ProbingScope.ShowFloatingProfilingControllerForProfilingSession nopFloatingController = (ProbingScope.ShowFloatingProfilingControllerForProfilingSession) (_ => { });
     builder.Treat<ProfilerStateTracker>().AsIs().AsSingleton();
     builder.Treat<IProbeStateTransform>().AsInstance((IProbeStateTransform) new RiderProbeStateTransform());
-    builder.Treat<IDataProvider<ProbingScope.ShowFloatingProfilingControllerForProfilingSession>>().AsCreatedWith((Func<IDataProvider<ProbingScope.ShowFloatingProfilingControllerForProfilingSession>>) (() => nopFloatingController.AsDataProvider()));
+    builder.Treat<IDataProvider<ProbingScope.ShowFloatingProfilingControllerForProfilingSession>>().AsCreatedWith(() => nopFloatingController.AsDataProvider());
     builder.Treat<ControlViewer>().AsCreated<RiderControlViewer>().AsSingleton(guiLifetime);
     // Must run after ProfilerStateTracker is registered above, otherwise the factory cannot create
     // it.
     factory.Create<ProfilerStateTracker>().RunningState.Value = factory.Create<IProperty<RunningMode>>();
     // Each profiling session's controller is activated for that session's own lifetime, including
     // sessions already present when this runs.
-    profilingSessionScopes.ForEachItem<IProfilingSessionScope>(guiLifetime, (Action<Lifetime, IProfilingSessionScope>) ((lifetime, scope) => scope.Create<IDataProvider<IProfilingSessionController>>().Activate(lifetime)));
+    profilingSessionScopes.ForEachItem<IProfilingSessionScope>(guiLifetime, (lifetime, scope) => scope.Create<IDataProvider<IProfilingSessionController>>().Activate(lifetime));
   }
 
   public override void RegisterProbingScopeUiServices(

@@ -35,9 +35,9 @@ public class RiderProfilersNotifyUser(
       DmNotificationAction dmNotificationAction = notification.NotificationAction.Value;
       // Each typed parameter list is copied pair by pair into the editor's typed data-context
       // values, preserving order; empty lists give empty arrays.
-      IntDataCtxVal[] intParams = dmNotificationAction.IntDataContextParams.Select<(string property, int value), IntDataCtxVal>((Func<(string property, int value), IntDataCtxVal>) (x => new IntDataCtxVal(x.property, x.value))).ToArray<IntDataCtxVal>();
-      StringDataCtxVal[] stringParams = dmNotificationAction.StringDataContextParams.Select<(string property, string value), StringDataCtxVal>((Func<(string property, string value), StringDataCtxVal>) (x => new StringDataCtxVal(x.property, x.value))).ToArray<StringDataCtxVal>();
-      BooleanDataCtxVal[] boolParams = dmNotificationAction.BoolDataContextParams.Select<(string property, bool value), BooleanDataCtxVal>((Func<(string property, bool value), BooleanDataCtxVal>) (x => new BooleanDataCtxVal(x.property, x.value))).ToArray<BooleanDataCtxVal>();
+      IntDataCtxVal[] intParams = dmNotificationAction.IntDataContextParams.Select<(string property, int value), IntDataCtxVal>(x => new IntDataCtxVal(x.property, x.value)).ToArray<IntDataCtxVal>();
+      StringDataCtxVal[] stringParams = dmNotificationAction.StringDataContextParams.Select<(string property, string value), StringDataCtxVal>(x => new StringDataCtxVal(x.property, x.value)).ToArray<StringDataCtxVal>();
+      BooleanDataCtxVal[] boolParams = dmNotificationAction.BoolDataContextParams.Select<(string property, bool value), BooleanDataCtxVal>(x => new BooleanDataCtxVal(x.property, x.value)).ToArray<BooleanDataCtxVal>();
       notificationAction = new NotificationAction(dmNotificationAction.ActionId, dmNotificationAction.Text, intParams, stringParams, boolParams);
     }
     // No project id and no hyperlinks; type is always INFO regardless of the source notification.

@@ -67,7 +67,7 @@ namespace JetBrains.DPA.Ide.Core.Assembler
       Builder.Treat<ILocalizationEnvProvider>((object) null).AsInstance(controllerComponents.LocalizationEnvProvider);
       // Resolved through a factory rather than AsInstance, so the component's HelpSystem is read
       // only when something first asks for it.
-      Builder.Treat<HelpSystem>((object) null).AsCreatedWith((Func<HelpSystem>) (() => controllerComponents.HelpSystem));
+      Builder.Treat<HelpSystem>((object) null).AsCreatedWith(() => controllerComponents.HelpSystem);
       // When the host gives no viewer API, a stub is registered so consumers can always resolve
       // IDotTraceViewerApi without a null check.
       if (dotTraceViewerApi != null)
@@ -83,12 +83,12 @@ namespace JetBrains.DPA.Ide.Core.Assembler
       Builder.Treat<EventPipeCollectorControllerProvider>((object) null).AsIs().AsSingleton(lifetime);
       // The provider is chosen from ICollectorControllerMode when first resolved; both concrete
       // providers are registered above so either branch can be built.
-      Builder.Treat<ICollectorControllerProvider>((object) null).AsCreatedWith<ICollectorControllerMode>((Func<ICollectorControllerMode, ICollectorControllerProvider>) (mode => mode.Mode == CollectorControllerMode.ETW ? (ICollectorControllerProvider) this.Builder.Build<EtwCollectorControllerProvider>() : (ICollectorControllerProvider) this.Builder.Build<EventPipeCollectorControllerProvider>())).AsSingleton(lifetime);
+      Builder.Treat<ICollectorControllerProvider>((object) null).AsCreatedWith<ICollectorControllerMode>(mode => mode.Mode == CollectorControllerMode.ETW ? (ICollectorControllerProvider) this.Builder.Build<EtwCollectorControllerProvider>() : (ICollectorControllerProvider) this.Builder.Build<EventPipeCollectorControllerProvider>()).AsSingleton(lifetime);
       Builder.Treat<EtwPresentationCollectorHost>((object) null).AsIs().AsSingleton(lifetime);
       Builder.Treat<EventPipePresentationCollectorHost>((object) null).AsIs().AsSingleton(lifetime);
       // Same mode switch as the controller provider, so the presentation host always matches the
       // collector kind (ETW or EventPipe).
-      Builder.Treat<IPresentationCollectorHost>((object) null).AsCreatedWith<ICollectorControllerMode>((Func<ICollectorControllerMode, IPresentationCollectorHost>) (mode => mode.Mode == CollectorControllerMode.ETW ? (IPresentationCollectorHost) this.Builder.Build<EtwPresentationCollectorHost>() : (IPresentationCollectorHost) this.Builder.Build<EventPipePresentationCollectorHost>())).AsSingleton(lifetime);
+      Builder.Treat<IPresentationCollectorHost>((object) null).AsCreatedWith<ICollectorControllerMode>(mode => mode.Mode == CollectorControllerMode.ETW ? (IPresentationCollectorHost) this.Builder.Build<EtwPresentationCollectorHost>() : (IPresentationCollectorHost) this.Builder.Build<EventPipePresentationCollectorHost>()).AsSingleton(lifetime);
       Builder.Treat<FrontendEtwHostController>((object) null).AsIs().AsSingleton(lifetime);
       // Not a singleton here, so the lines below depend on how DpaExternalProcess itself is
       // registered to share one process instance.
@@ -96,10 +96,10 @@ namespace JetBrains.DPA.Ide.Core.Assembler
       Builder.Treat<DpaExternalProcessStarter>((object) null).AsIs().AsSingleton(lifetime);
       // The scheduler and the three protocol objects below are taken from the same
       // DpaExternalProcess, so they belong to one connection.
-      Builder.Treat<DpaBackendProtocolScheduler>((object) null).AsCreatedWith<DpaExternalProcess>((Func<DpaExternalProcess, DpaBackendProtocolScheduler>) (factory => factory.Scheduler)).AsSingleton(lifetime);
-      Builder.Treat<IDpaProtocolRoot>((object) null).AsCreatedWith<DpaExternalProcess>((Func<DpaExternalProcess, IDpaProtocolRoot>) (factory => factory.DpaRoot)).AsSingleton(lifetime);
-      Builder.Treat<DpaProtocolStatistics>((object) null).AsCreatedWith<DpaExternalProcess>((Func<DpaExternalProcess, DpaProtocolStatistics>) (factory => factory.ProtocolStatistics)).AsSingleton(lifetime);
-      Builder.Treat<DpaProtocolSolution>((object) null).AsCreatedWith<DpaExternalProcess>((Func<DpaExternalProcess, DpaProtocolSolution>) (factory => factory.ProtocolSolution)).AsSingleton(lifetime);
+      Builder.Treat<DpaBackendProtocolScheduler>((object) null).AsCreatedWith<DpaExternalProcess>(factory => factory.Scheduler).AsSingleton(lifetime);
+      Builder.Treat<IDpaProtocolRoot>((object) null).AsCreatedWith<DpaExternalProcess>(factory => factory.DpaRoot).AsSingleton(lifetime);
+      Builder.Treat<DpaProtocolStatistics>((object) null).AsCreatedWith<DpaExternalProcess>(factory => factory.ProtocolStatistics).AsSingleton(lifetime);
+      Builder.Treat<DpaProtocolSolution>((object) null).AsCreatedWith<DpaExternalProcess>(factory => factory.ProtocolSolution).AsSingleton(lifetime);
       Builder.Treat<ReflectionSerializersFacade>((object) null).AsIs().AsSingleton(lifetime);
       // Runs after the defaults so the configurator can see them and override any of them, and
       // before the mode check so it can register ICollectorControllerMode.

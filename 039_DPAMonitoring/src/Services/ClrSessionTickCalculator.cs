@@ -19,7 +19,7 @@ namespace DPA.Monitoring.Services
     {
       // Only the first SessionStarted is kept; later ones are ignored. Until it arrives,
       // CanConvert is false and the conversions below must not be called.
-      controlEvents.SessionStarted.AdviseOnce<DPA.Core.DataCollector.Dal.SessionStarted>(lifetime, (Action<DPA.Core.DataCollector.Dal.SessionStarted>) (sessionStarted => this.mySessionStarted = sessionStarted));
+      controlEvents.SessionStarted.AdviseOnce<DPA.Core.DataCollector.Dal.SessionStarted>(lifetime, sessionStarted => this.mySessionStarted = sessionStarted);
     }
 
     /// <summary>

@@ -98,8 +98,7 @@ public class StreamingStorage : IStreamingStorage
 
   private static IMemoryMappedStorage OpenExistingMemoryMappedStorage(Lifetime storageLifetime, SafeFileHandle storageFileHandle)
   {
-    var mms = MemoryMappedStorageFactory.OpenReadWrite(storageLifetime, storageFileHandle, MmsDirectoryHeaderAlignment);
-    return mms;
+    return MemoryMappedStorageFactory.OpenReadWrite(storageLifetime, storageFileHandle, MmsDirectoryHeaderAlignment);
   }
 
   private static IMemoryMappedStorage CreateNewMemoryMappedStorage(Lifetime storageLifetime, SafeFileHandle stoarageFileHandle)
@@ -119,8 +118,7 @@ public class StreamingStorage : IStreamingStorage
     }
 
     // now create MMS for a newly created MMS file
-    var mms = MemoryMappedStorageFactory.Create(storageLifetime, stoarageFileHandle, MmsDirectoryHeaderAlignment);
-    return mms;
+    return MemoryMappedStorageFactory.Create(storageLifetime, stoarageFileHandle, MmsDirectoryHeaderAlignment);
   }
 
   private bool myOwnsFile;

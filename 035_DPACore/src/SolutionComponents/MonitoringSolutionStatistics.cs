@@ -20,8 +20,7 @@ public class MonitoringSolutionStatistics : IMonitoringSolutionStatistics
   {
     // The post-increment gives the first session 1 and the second 2. These ids come from this
     // counter, not from the collector.
-    var activityStatistics = new MonitoringSessionStatistics(myCollector, new StatisticsSessionId(myLastActivityId++));
-    return activityStatistics;
+    return new MonitoringSessionStatistics(myCollector, new StatisticsSessionId(myLastActivityId++));
   }
   
   private IMonitoringUsagesCollector myCollector;

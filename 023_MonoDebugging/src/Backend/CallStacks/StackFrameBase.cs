@@ -90,8 +90,7 @@ namespace Mono.Debugging.Backend.CallStacks
 
         public IEnumerable<IValueEntity> GetExtraValues()
         {
-            var result = FrameServices.ValuesProviders.GetValuesProvider(this).GetExtraFrameValues(this);
-            return result;
+            return FrameServices.ValuesProviders.GetValuesProvider(this).GetExtraFrameValues(this);
         }
 
         public IValue EvaluateExpression (string expression, IEvaluationOptions options) => FrameServices.ValuesProviders.GetValuesProvider(this).EvaluateExpression(this, expression, options);

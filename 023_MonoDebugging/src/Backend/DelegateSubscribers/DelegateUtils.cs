@@ -39,8 +39,7 @@ namespace Mono.Debugging.Backend.DelegateSubscribers
       {
         return null;
       }
-      var getMatchedWithDelegateSignatureMethodIfSingle = GetMatchedWithDelegateSignatureMethodIfSingle();
-      return getMatchedWithDelegateSignatureMethodIfSingle;
+      return GetMatchedWithDelegateSignatureMethodIfSingle();
 
       [CanBeNull]
       IMetadataMethodLite GetMatchedWithDelegateSignatureMethodIfSingle()

@@ -31,8 +31,7 @@ namespace JetBrains.dotCover.EntryPoints.Common.ContinuousTesting.Actions
         /// </summary>
         protected override UnitTestElements GetUnitTestElements(IDataContext context)
         {
-            var testElements = context.TryGetSelectedUnitTestElementsFromContextSession();
-            return testElements;
+            return context.TryGetSelectedUnitTestElementsFromContextSession();
         }
     }
 }

@@ -84,8 +84,7 @@ namespace Mono.Debugging.Backend.Values.ValueReferences
         public static TRole  GetExactPrimaryRoleSafe<TValue, TRole>([NotNull] this IValueReference<TValue> valueReference, IValueFetchOptions options)
             where TRole : class, IValueRole
         {
-            var role = valueReference.GetPrimaryRole(options) as TRole;
-            return role;
+            return valueReference.GetPrimaryRole(options) as TRole;
         }
 
         

@@ -87,8 +87,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
     [NotNull]
     public IFieldValueReference<TValue> GetIdFieldReference()
     {
-      var idFieldReference = this.GetInstanceFieldReferenceOrThrow("m_taskId");
-      return idFieldReference;
+      return this.GetInstanceFieldReferenceOrThrow("m_taskId");
     }
 
     /// <summary>
@@ -142,8 +141,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
     {
       // Resolves Task in the frame's app domain and throws if it cannot be reified there.
       var taskType = (IReifiedType<TValue>) typeUniverse.GetReifiedTypeStrict(frame.GetAppDomainId(), "System.Threading.Tasks.Task");
-      var idCounterFieldReference = taskType.GetStaticFieldReferenceOrThrow(frame, "s_taskIdCounter");
-      return idCounterFieldReference;
+      return taskType.GetStaticFieldReferenceOrThrow(frame, "s_taskIdCounter");
     }
 
     /// <summary>
@@ -215,8 +213,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
       // value.
       var tStateFlags = stateFlagsReference.AsPrimitive(CreationOptions).GetPrimitive();
 
-      var stateFlags = Convert.ToInt32(tStateFlags);
-      return stateFlags;
+      return Convert.ToInt32(tStateFlags);
     }
 
     /// <summary>

@@ -146,16 +146,16 @@ namespace DPA.Core.DataCollector.Dal.Clr
         {
             // Each step is hash * -1521134295 + next field hash, wrapping on overflow. Reordering
             // the fields changes every hash.
-            int num = System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_managedMethodIndex) * -1521134295 + System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_managedModuleIndex);
-            int num2 = System.Collections.Generic.EqualityComparer<uint>.Default.GetHashCode(_token);
-            int num3 = System.Collections.Generic.EqualityComparer<uint>.Default.GetHashCode(_size);
+            int hash = System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_managedMethodIndex) * -1521134295 + System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_managedModuleIndex);
+            int tokenHash = System.Collections.Generic.EqualityComparer<uint>.Default.GetHashCode(_token);
+            int sizeHash = System.Collections.Generic.EqualityComparer<uint>.Default.GetHashCode(_size);
             // A ulong hashes as its low 32 bits XOR its high 32 bits. So 4294967297, whose halves
             // are both 1, hashes to 0, the same as 0.
-            int num4 = System.Collections.Generic.EqualityComparer<ulong>.Default.GetHashCode(_startAddress);
+            int startAddressHash = System.Collections.Generic.EqualityComparer<ulong>.Default.GetHashCode(_startAddress);
             // String hashes can differ between processes, so this hash is only comparable within
             // one run.
             var equalityComparer = System.Collections.Generic.EqualityComparer<string>.Default;
-            return ((((((num * -1521134295 + num2) * -1521134295 + num3) * -1521134295 + num4) * -1521134295 + equalityComparer.GetHashCode(_namespaceAndType)) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(_name)) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(_signature)) * -1521134295 + System.Collections.Generic.EqualityComparer<uint>.Default.GetHashCode(_callTreeNodeReference);
+            return ((((((hash * -1521134295 + tokenHash) * -1521134295 + sizeHash) * -1521134295 + startAddressHash) * -1521134295 + equalityComparer.GetHashCode(_namespaceAndType)) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(_name)) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(_signature)) * -1521134295 + System.Collections.Generic.EqualityComparer<uint>.Default.GetHashCode(_callTreeNodeReference);
         }
 
         public override bool Equals(object? obj)

@@ -71,9 +71,9 @@ public readonly struct MethodOffsets : IEquatable<MethodOffsets>
 
     public override int GetHashCode()
     {
-        int num = System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_managedMethodIndex) * -1521134295 + System.Collections.Generic.EqualityComparer<int[]>.Default.GetHashCode(_ilOffsets);
+        int hash = System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_managedMethodIndex) * -1521134295 + System.Collections.Generic.EqualityComparer<int[]>.Default.GetHashCode(_ilOffsets);
         var equalityComparer = System.Collections.Generic.EqualityComparer<int[]>.Default;
-        return num * -1521134295 + equalityComparer.GetHashCode(_nativeOffsets);
+        return hash * -1521134295 + equalityComparer.GetHashCode(_nativeOffsets);
     }
 
     public override bool Equals(object? obj)

@@ -90,11 +90,11 @@ public readonly struct ModuleLoad : IEquatable<ModuleLoad>
 
     public override int GetHashCode()
     {
-        int num = System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_managedModuleIndex) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(_ilPath);
+        int hash = System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(_managedModuleIndex) * -1521134295 + System.Collections.Generic.EqualityComparer<string>.Default.GetHashCode(_ilPath);
         var equalityComparer = System.Collections.Generic.EqualityComparer<string>.Default;
         // Combined in declaration order with wrapping multiply-add. The string hashes can differ
         // between processes, so this hash is only comparable within one run.
-        return (num * -1521134295 + equalityComparer.GetHashCode(_managedPdbBuildPath)) * -1521134295 + System.Collections.Generic.EqualityComparer<EngineType>.Default.GetHashCode(_engine);
+        return (hash * -1521134295 + equalityComparer.GetHashCode(_managedPdbBuildPath)) * -1521134295 + System.Collections.Generic.EqualityComparer<EngineType>.Default.GetHashCode(_engine);
     }
 
     public override bool Equals(object? obj)

@@ -120,7 +120,7 @@ namespace DPA.Core.Util
     public static long MBToBytes(this int megabytes)
     {
       // Widening to long before multiplying avoids int overflow for sizes of 2048 MB and above.
-      return megabytes * 1024L * 1024L;
+      return megabytes * BytesInMegabyte;
     }
   }
 }

@@ -21,7 +21,7 @@ namespace DPA.Core.Assembler
 
         /// <summary>
         /// Returned for native projects or if CLR for the process was initialized beforehand without
-        /// rider knowledge. ET-256
+        /// rider knowledge.
         /// </summary>
         NothingToMonitor,
 

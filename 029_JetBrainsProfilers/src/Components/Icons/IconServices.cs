@@ -80,8 +80,8 @@ namespace JetBrains.Profilers.Components.Icons
       // Each compiled icon is extracted at most once per key into a light and a dark SVG source.
       return myExtractedSvgStrings.GetOrAdd(compiledIconCsId, id =>
       {
-        var tiImage1 = myCompiledIconOwner.TryGetImage2(compiledIconCsId, myLightTheme, null);
-        var tiImage2 = myCompiledIconOwner.TryGetImage2(compiledIconCsId, myDarkTheme, null);
+        var lightImage = myCompiledIconOwner.TryGetImage2(compiledIconCsId, myLightTheme, null);
+        var darkImage = myCompiledIconOwner.TryGetImage2(compiledIconCsId, myDarkTheme, null);
 
         // The dark source name inserts _dark before the last dot, e.g. Pack.Icon gives
         // Pack_dark.Icon; with no dot the suffix is just appended.
@@ -91,12 +91,12 @@ namespace JetBrains.Profilers.Components.Icons
           right = "." + right;
 
         // The size comes from the light image only and is clamped to at least 1 by 1.
-        var maxIconSize = JetRects.Max(tiImage1.GetLogicalSize(), new JetSize(1, 1));
-        var iconSource1 = new IconSource(compiledIconCsId.FullName,
-          Encoding.UTF8.GetBytes(TiImageConverter.ToTiSvg(tiImage1)));
+        var maxIconSize = JetRects.Max(lightImage.GetLogicalSize(), new JetSize(1, 1));
+        var lightIconSource = new IconSource(compiledIconCsId.FullName,
+          Encoding.UTF8.GetBytes(TiImageConverter.ToTiSvg(lightImage)));
 
-        var iconSource2 = new IconSource(left + "_dark" + right,
-          Encoding.UTF8.GetBytes(TiImageConverter.ToTiSvg(tiImage2)));
+        var darkIconSource = new IconSource(left + "_dark" + right,
+          Encoding.UTF8.GetBytes(TiImageConverter.ToTiSvg(darkImage)));
 
         // Interlocked increment gives each extracted icon a unique identity even when factories
         // run concurrently.
@@ -104,7 +104,7 @@ namespace JetBrains.Profilers.Components.Icons
         var imageIconModelId = new ImageIconModelId(identity, compiledIconCsId.FullName, null, null);
 
         var imageIconSources =
-          new ImageIconSources(identity, compiledIconCsId.FullName, new List<IconSource> { iconSource1, iconSource2 }, 0);
+          new ImageIconSources(identity, compiledIconCsId.FullName, new List<IconSource> { lightIconSource, darkIconSource }, 0);
 
         return new ImageIconModel(imageIconModelId, (int)maxIconSize.Width, (int)maxIconSize.Height, imageIconSources);
       });

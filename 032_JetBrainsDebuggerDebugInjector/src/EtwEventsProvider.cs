@@ -61,7 +61,6 @@ public class EtwEventsProvider
   [NotNull]
   private ICollectorController CreateCollectorController(Lifetime lifetime)
     {
-      Lifetime lifetime2 = lifetime;
       CollectorControllerMode collectorControllerMode;
       switch (Options.DpaCollectorMode)
       {
@@ -76,7 +75,7 @@ public class EtwEventsProvider
           // Catch above logs it.
           throw new ArgumentOutOfRangeException("DpaCollectorMode", Options.DpaCollectorMode, null);
       }
-      return CollectorControllerUtil.CreateCollectorController(lifetime2, collectorControllerMode, CREATE_CONTROLLER_TIMEOUT, null);
+      return CollectorControllerUtil.CreateCollectorController(lifetime, collectorControllerMode, CREATE_CONTROLLER_TIMEOUT, null);
     }
 
   [NotNull]

@@ -78,8 +78,7 @@ public class EnumerableDecorator<TValue>
 
 
     var enumeratorType = enumeratorInstance.Type;
-    var getMove2 = enumeratorType.FindImplementingInterfaceMethod(moveNextReference);
-    var moveNext = getMove2;
+    var moveNext = enumeratorType.FindImplementingInterfaceMethod(moveNextReference);
     myNextMethod = moveNext.NotNull($"There is no method MoveNext in type {enumerableType}");
     // Current is matched by its getter implementing IEnumerator.get_Current, so an explicitly
     // implemented Current is still found; the true flag is passed to the property lookup.

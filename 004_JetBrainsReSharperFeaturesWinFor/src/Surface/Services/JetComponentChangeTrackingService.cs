@@ -42,9 +42,9 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
 
         // Chained renames collapse, so A->B followed by B->C is stored as A->C. FindKey returns
         // the key whose value is OldName.
-        var str = myRenamedComponents.FindKey(args.OldName);
-        if (str != null)
-          myRenamedComponents[str] = args.NewName;
+        var originalName = myRenamedComponents.FindKey(args.OldName);
+        if (originalName != null)
+          myRenamedComponents[originalName] = args.NewName;
         else
           myRenamedComponents[args.OldName] = args.NewName;
       };
@@ -52,20 +52,20 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
         if (designerHost.Loading) return;
         // Assumes a removed component is still sited. A null Site would throw here, unlike in the
         // ComponentChanged handler.
-        var remove = args.Component.Site.Name;
-        myAffectedElements.Add(remove);
-        myRemovedElements.Add(remove);
+        var removedName = args.Component.Site.Name;
+        myAffectedElements.Add(removedName);
+        myRemovedElements.Add(removedName);
       };
       changeService.ComponentAdded += (sender, args) => {
         if (designerHost.Loading) return;
-        var add = args.Component.Site.Name;
-        myAffectedElements.Add(add);
+        var addedName = args.Component.Site.Name;
+        myAffectedElements.Add(addedName);
       };
       changeService.ComponentChanged += (sender, args) => {
         if (designerHost.Loading) return;
-        var str = (args.Component as IComponent)?.Site?.Name;
-        if (str == null) return;
-        myAffectedElements.Add(str);
+        var changedName = (args.Component as IComponent)?.Site?.Name;
+        if (changedName == null) return;
+        myAffectedElements.Add(changedName);
       };
     }
 

@@ -68,10 +68,10 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
         // and associated components.
         selectionToCopy = PrependComponentNames(selectionToCopy);
         if (DesignerSerializationService == null) return;
-        object obj = DesignerSerializationService.Serialize(selectionToCopy);
+        object serializedSelection = DesignerSerializationService.Serialize(selectionToCopy);
         // The clipboard data is stored before anything is destroyed, so a failure during removal
         // still leaves the copy in place.
-        myClipboard.SetData(obj);
+        myClipboard.SetData(serializedSelection);
 
         if (DesignerHost == null) return;
         Control parentControl = null;
@@ -183,8 +183,8 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
         if (DesignerSerializationService == null) return;
         var selectionToCopy = GetCopySelection();
         selectionToCopy = PrependComponentNames(selectionToCopy);
-        object obj = DesignerSerializationService.Serialize(selectionToCopy);
-        myClipboard.SetData(obj);
+        object serializedSelection = DesignerSerializationService.Serialize(selectionToCopy);
+        myClipboard.SetData(serializedSelection);
       }
       finally
       {
@@ -588,13 +588,13 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
               // "GridSize" property and falls back to 8x8 when missing or empty.
               if (gridSize.IsEmpty)
               {
-                IComponent o = DesignerHost?.RootComponent;
-                if (o is Control)
+                IComponent rootComponent = DesignerHost?.RootComponent;
+                if (rootComponent is Control)
                 {
-                  PropertyDescriptor prop = GetProperty(o, "GridSize");
+                  PropertyDescriptor prop = GetProperty(rootComponent, "GridSize");
                   if (prop != null)
                   {
-                    gridSize = (Size) prop.GetValue(o);
+                    gridSize = (Size) prop.GetValue(rootComponent);
                   }
                 }
 
@@ -620,9 +620,9 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
               }
               else
               {
-                var p1 = new Point(alignedPos.X + gridSize.Width, alignedPos.Y + gridSize.Height);
-                width = p1.X;
-                height = p1.Y;
+                var pointWithGridStep = new Point(alignedPos.X + gridSize.Width, alignedPos.Y + gridSize.Height);
+                width = pointWithGridStep.X;
+                height = pointWithGridStep.Y;
               }
 
               // When the shifted position would spill past the parent, it restarts at the upper

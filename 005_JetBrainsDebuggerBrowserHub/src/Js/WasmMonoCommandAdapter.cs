@@ -104,10 +104,10 @@ public class WasmMonoCommandAdapter
 
             var data = assembliesLocationRequest.Data;
             
-            using var ms2 = new MemoryStream(data.Bytes);
+            using var dataStream = new MemoryStream(data.Bytes);
             {
-                using var reader2 = new SoftPacketReader(ms2);
-                var realPath = reader2.ReadString();
+                using var dataReader = new SoftPacketReader(dataStream);
+                var realPath = dataReader.ReadString();
                 
                 myLogger.Info($"Assembly real path: {realPath}");
                 // Exceptions from reading the file are not caught here and propagate to the
@@ -115,8 +115,8 @@ public class WasmMonoCommandAdapter
                 var blob = await File.ReadAllBytesAsync(realPath);
                 
                 myLogger.Info($"Read {blob.Length} bytes from filesystem.");
-                using var ms3 = new MemoryStream();
-                using var writer = new SoftPacketWriter(ms3);
+                using var blobStream = new MemoryStream();
+                using var writer = new SoftPacketWriter(blobStream);
                 {
                     // The blob is written as a length-prefixed byte array, the form the debugger
                     // expects for a metadata blob.
@@ -195,8 +195,8 @@ public class WasmMonoCommandAdapter
             // patched packet
             var patchedPayloadBytes = reader.ReadBytes(payload.Bytes.Length - 2);
             
-            using var ms2 = new MemoryStream();
-            using var writer = new SoftPacketWriter(ms2);
+            using var outputStream = new MemoryStream();
+            using var writer = new SoftPacketWriter(outputStream);
             writer.WriteByte(kind);
             // Reset our fake byte
             writer.WriteByte((byte) 0);
@@ -235,8 +235,8 @@ public class WasmMonoCommandAdapter
 
             // add suffix in order to distinguish our implementation
             // works in debug logs.
-            using var ms2 = new MemoryStream();
-            using var writer = new SoftPacketWriter(ms2);
+            using var outputStream = new MemoryStream();
+            using var writer = new SoftPacketWriter(outputStream);
             writer.WriteString(vmVersion + " (wasm-mini)");
             writer.WriteInt32(major);
             writer.WriteInt32(minor);
@@ -270,8 +270,8 @@ public class WasmMonoCommandAdapter
                 throw new WasmAssemblyMissingException(assemblyPath.FullPath);
             }
             
-            using var ms2 = new MemoryStream();
-            using var writer = new SoftPacketWriter(ms2);
+            using var outputStream = new MemoryStream();
+            using var writer = new SoftPacketWriter(outputStream);
             writer.WriteString(assemblyPath.FullPath);
 
             var newData = new byte[writer.Length];
@@ -290,25 +290,25 @@ public class WasmMonoCommandAdapter
             // The reply is patched only for Step requests; the kind is read from the arguments as
             // sent, after PatchEventRequestSet has rewritten them.
             using var ms = new MemoryStream(sentPacket.Arguments.Bytes);
-            using (var reader2 = new SoftPacketReader(ms))
+            using (var argumentsReader = new SoftPacketReader(ms))
             {
-                var kind = reader2.ReadByte();
+                var kind = argumentsReader.ReadByte();
                 if (kind != ((byte) EventType.Step))
                 {
                     return packet;
                 }
             }
 
-            using var pms = new MemoryStream(packet.Data.Bytes);
-            using var p = new SoftPacketReader(pms);
+            using var replyStream = new MemoryStream(packet.Data.Bytes);
+            using var replyReader = new SoftPacketReader(replyStream);
             // For Step replies a leading byte is skipped and only the next 4 bytes, the request
             // id, are kept; any further data is discarded.
-            p.ReadByte();
-            var patchedData = p.ReadBytes(4);
+            replyReader.ReadByte();
+            var patchedData = replyReader.ReadBytes(4);
 
-            var tmp = packet;
-            tmp.Data = new(patchedData);
-            return tmp;
+            var patchedPacket = packet;
+            patchedPacket.Data = new(patchedData);
+            return patchedPacket;
         }
 
         var pp = ((sentPacket.CommandSet, sentPacket.Command)) switch

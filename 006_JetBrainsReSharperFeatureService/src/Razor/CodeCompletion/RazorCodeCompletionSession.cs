@@ -154,21 +154,21 @@ public class RazorCodeCompletionSession : ICodeCompletionSession
 
       foreach (IInsertionChecker checker in this.checkers)
       {
-        CompletionResult temp = checker.CheckAndFormat(codeToInsert, treeOffset, tokenNode, out string formattedCodeTemp);
+        CompletionResult checkerResult = checker.CheckAndFormat(codeToInsert, treeOffset, tokenNode, out string formattedCodeTemp);
 
         // SmthInsert is provisional: it records the text and lets later checkers try for a
         // stronger verdict. Any other verdict, including Success and Failed, is final and stops
         // the loop. If every checker returns SmthInsert, the last one's text is used. If there are
         // no checkers, the result is Failed with null text.
-        if (temp == CompletionResult.SmthInsert)
+        if (checkerResult == CompletionResult.SmthInsert)
         {
           formattedCode = formattedCodeTemp;
-          result = temp;
+          result = checkerResult;
           continue;
         }
 
         formattedCode = formattedCodeTemp;
-        return temp;
+        return checkerResult;
       }
       return result;
     }

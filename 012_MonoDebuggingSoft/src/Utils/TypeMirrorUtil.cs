@@ -134,7 +134,7 @@ namespace Mono.Debugging.Soft.Utils
             // need a lookup by open type name.
             if (softModuleInfo.Module.VirtualMachine.Version.AtLeast(2, 12))
             {
-                var list1 = new List<TypeMirror>();
+                var typeDefinitions = new List<TypeMirror>();
                 var types = softModuleInfo.GetTypes(path);
 
                 foreach (var type in types)
@@ -142,10 +142,10 @@ namespace Mono.Debugging.Soft.Utils
                     // Types are only kept if one of their source files matches the path, since the
                     // per-path type list may hold types from other files.
                     if (type.GetSourceFiles(true).Any(path.Match))
-                        list1.Add(Mono.Debugging.Soft.TypeMirrorUtil.GetGenericTypeDefinitionSafe(type));
+                        typeDefinitions.Add(Mono.Debugging.Soft.TypeMirrorUtil.GetGenericTypeDefinitionSafe(type));
                 }
 
-                return list1;
+                return typeDefinitions;
             }
             else
             {

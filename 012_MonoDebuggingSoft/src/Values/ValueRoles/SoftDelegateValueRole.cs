@@ -141,8 +141,8 @@ namespace Mono.Debugging.Soft.Values.ValueRoles
         if (symbolicModule == null)
           throw new InvalidOperationException("Unable to get module info of " + metadataMethod.Name + " method");
 
-        var old = TryGetSymbols(symbolicModule, SymbolsSourceType.BestQuality, metadataMethod);
-        if (old != null) return old;
+        var bestQualitySourceInfo = TryGetSymbols(symbolicModule, SymbolsSourceType.BestQuality, metadataMethod);
+        if (bestQualitySourceInfo != null) return bestQualitySourceInfo;
         // Critical Condition: It's a decompiled method.
         var managedSymbolMethod = symbolicModule.Symbols
           .GetMethod(metadataMethod.MetadataToken, SymbolsSourceType.Decompiled)

@@ -31,9 +31,9 @@ public class CorNewArrayCall : CorCall {
   protected override void RuntimeInvoke() {
     // The cast to uint does not check the value: a negative size becomes a very large length, and
     // the runtime then rejects it.
-    var u = (uint) mySize;
+    var length = (uint) mySize;
     _eval.QueryInterface<ICorDebugEval>()
-      .NewArray(myElemType, myCorElemClass, 1, u, 0)
+      .NewArray(myElemType, myCorElemClass, 1, length, 0)
       .AssertSucceeded($"Could not create a new array of size {mySize:N0}.");
   }
 

@@ -115,9 +115,9 @@ namespace Mono.Debugging.Win32.HeapView
                             {
                                 // A runtime field with no matching metadata token is logged and
                                 // dropped instead of failing the whole enumeration.
-                                HResultsEx.AssertSucceeded(CorDebugProcess.GetTypeForTypeID(myTypeId, out var type2), $"Failed to fetch actual ICorDebugType for TypeId {myTypeId}");
+                                HResultsEx.AssertSucceeded(CorDebugProcess.GetTypeForTypeID(myTypeId, out var actualType), $"Failed to fetch actual ICorDebugType for TypeId {myTypeId}");
 
-                                var reifiedType = HeapReference.TypeUniverse.GetReifiedType(type2);
+                                var reifiedType = HeapReference.TypeUniverse.GetReifiedType(actualType);
                                 Logger.GetLogger<CorObjectHeapRole>().Warn($"Unable to fetch metadata field for COR_FIELD (offset = {field.offset}, token = {field.token}, type = {field.fieldType}). Parent type is {reifiedType.MetadataType}");
                             }
                         }

@@ -26,12 +26,12 @@ namespace Mono.Debugging.Win32.Steppers.Impl
             var method = CorMetadataUtil.GetMetadataMethod(mySession, frame);
             // The caller's type is needed too: a non-MoveNext frame called from a builder is
             // infrastructure even when its own type is not in the skip list.
-            var method2 = CorMetadataUtil.GetMetadataMethod(mySession,  frame.GetCallerSafe());
+            var callerMethod = CorMetadataUtil.GetMetadataMethod(mySession,  frame.GetCallerSafe());
 
             var name = method?.DeclaringType.FullyQualifiedName;
-            var name2 = method2?.DeclaringType.FullyQualifiedName;
+            var callerName = callerMethod?.DeclaringType.FullyQualifiedName;
 
-            myLogger.Trace($"CSharpAsyncFrameFilter: name0 = {name}, name1 = {name2}");
+            myLogger.Trace($"CSharpAsyncFrameFilter: name0 = {name}, name1 = {callerName}");
 
             // A null name from unresolved metadata is not in the set, so such frames are not
             // skipped here.
@@ -52,11 +52,11 @@ namespace Mono.Debugging.Win32.Steppers.Impl
             // MoveNext holds the user's async body, so it is kept even when a builder called it.
             if (method?.Name != "MoveNext")
             {
-                if (name2 == "System.Runtime.CompilerServices.AsyncTaskMethodBuilder" ||
-                    name2 == "System.Runtime.CompilerServices.AsyncTaskMethodBuilder`1" ||
-                    name2 == "System.Runtime.CompilerServices.AsyncValueTaskMethodBuilder" ||
-                    name2 == "System.Runtime.CompilerServices.AsyncValueTaskMethodBuilder`1" ||
-                    name2 == "System.Runtime.CompilerServices.AsyncMethodBuilderCore")
+                if (callerName == "System.Runtime.CompilerServices.AsyncTaskMethodBuilder" ||
+                    callerName == "System.Runtime.CompilerServices.AsyncTaskMethodBuilder`1" ||
+                    callerName == "System.Runtime.CompilerServices.AsyncValueTaskMethodBuilder" ||
+                    callerName == "System.Runtime.CompilerServices.AsyncValueTaskMethodBuilder`1" ||
+                    callerName == "System.Runtime.CompilerServices.AsyncMethodBuilderCore")
                 {
                     return true;
                 }

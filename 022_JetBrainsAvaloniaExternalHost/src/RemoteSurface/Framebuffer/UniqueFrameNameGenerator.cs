@@ -63,20 +63,20 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer
 
     public FrameName Generate(string windowTitle)
     {
-      int num;
+      int number;
       if (_releasedFrameNumbers.Count == 0)
       {
         _frameNumber++;
-        num = _frameNumber;
+        number = _frameNumber;
       }
       else
       {
         // Released numbers are reused in FIFO order before the counter grows any further.
-        num = _releasedFrameNumbers.Dequeue();
+        number = _releasedFrameNumbers.Dequeue();
       }
 
-      var name = GenerateName(num, windowTitle);
-      return new FrameName(num, name, this);
+      var name = GenerateName(number, windowTitle);
+      return new FrameName(number, name, this);
     }
 
     internal void Release(FrameName frameName)

@@ -109,11 +109,11 @@ namespace JetBrains.DotTrace.Ide.Core.Common.Options
       AddControl(cleanupBySizeCheckBoxGrid);
       {
         var inputVarPath = settingsProvider.SnapshotsStoragePath;
-        var inputVarPath1 = inputVarPath.Value;
+        var initialStoragePath = inputVarPath.Value;
 
         AddFolderChooserOption(
-          GetUiProperty(inputVarPath, (FileSystemPath file) => file.FullPath, name => FileSystemPath.Parse(name)), inputVarPath1,
-          inputVarPath1, iconHostBase, commonFileDialogs,
+          GetUiProperty(inputVarPath, (FileSystemPath file) => file.FullPath, name => FileSystemPath.Parse(name)), initialStoragePath,
+          initialStoragePath, iconHostBase, commonFileDialogs,
           null, UIResources.Options_StorageLocation_Label,
           new[]
           {

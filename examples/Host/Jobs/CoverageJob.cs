@@ -152,9 +152,9 @@ namespace Host.Jobs
       }
       Print(tree.GetRoot.Sync(Unit.Instance, timeouts), "   ");
       var finished = new System.Threading.ManualResetEventSlim();
-      var search2 = ide.Frontend.Workspaces[workspaceId].Snapshot.Value.Search;
-      search2.SearchIsFinishedSignal.Advise(Lifetime.Eternal, _ => finished.Set());
-      search2.SearchQuery.Fire(search);
+      var searchModel = ide.Frontend.Workspaces[workspaceId].Snapshot.Value.Search;
+      searchModel.SearchIsFinishedSignal.Advise(Lifetime.Eternal, _ => finished.Set());
+      searchModel.SearchQuery.Fire(search);
       finished.Wait(TimeSpan.FromSeconds(5));
       var found = new List<RdDotCoverCoverageNode>();
       void Find(RdDotCoverCoverageNode node)

@@ -65,8 +65,7 @@ public class WasmMonoCommandAdapter
         // browser-hosted runtime.
         if (packet.CommandSet == CommandSet.VirtualMachine && packet.Command == (byte)CmdVirtualMachine.Exit)
         {
-            var pkt = new ReplyPacket(packet.Id, (ushort)0, PackedPayload.Empty);
-            return pkt;
+            return new ReplyPacket(packet.Id, (ushort)0, PackedPayload.Empty);
         }
 
         // GetMetadataBlob is served from disk: the adapter asks for the assembly location, which
@@ -97,9 +96,8 @@ public class WasmMonoCommandAdapter
                 myLogger.Error($"Recieved error while retreiving assembly location: {assembliesLocationRequest.ErrorCode}");
                 // The error code from the location lookup is handed back unchanged, with an empty
                 // payload.
-                var pkt = new ReplyPacket(packet.Id, (ushort) assembliesLocationRequest.ErrorCode,
+                return new ReplyPacket(packet.Id, (ushort) assembliesLocationRequest.ErrorCode,
                     PackedPayload.Empty);
-                return pkt;
             }
 
             var data = assembliesLocationRequest.Data;
@@ -142,9 +140,7 @@ public class WasmMonoCommandAdapter
         var reply = await myMessenger.SendToMonoAsync(packet).ConfigureAwait(false);
 
         // returned packet can be different
-        var patched = PatchReplyPacket(packet, reply);
-        
-        return patched;
+        return PatchReplyPacket(packet, reply);
     }
 
     /// <summary>
@@ -202,7 +198,7 @@ public class WasmMonoCommandAdapter
             writer.WriteByte((byte) 0);
             // The byte count is length - 2 because two bytes, the kind and the fake byte, were
             // already consumed.
-            writer.WriteBytes(patchedPayloadBytes, (byte) 0, patchedPayloadBytes.Length);
+            writer.WriteBytes(patchedPayloadBytes, 0, patchedPayloadBytes.Length);
             var newData = new byte[writer.Length];
             writer.SaveTo(newData, 0, newData.Length);
 
@@ -311,14 +307,12 @@ public class WasmMonoCommandAdapter
             return patchedPacket;
         }
 
-        var pp = ((sentPacket.CommandSet, sentPacket.Command)) switch
+        return ((sentPacket.CommandSet, sentPacket.Command)) switch
         {
             (CommandSet.VirtualMachine, (byte) CmdVirtualMachine.Version) => PatchVmVersion(),
             (CommandSet.Assembly, (byte) CmdAssembly.GetLocation) => PatchAssemblyGetLocation(),
             (CommandSet.EventRequest, (byte) CmdEventRequest.Set) => PatchEventRequestSet(),
             _ => packet
         };
-
-        return pp;
     }
 }

@@ -34,10 +34,10 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
 
     public IModuleInfo<ModuleMirror> CorLib { get; private set; }
 
-    IDebuggerSession IAppDomainInfo.Session => (IDebuggerSession) this.Session;
+    IDebuggerSession IAppDomainInfo.Session => this.Session;
 
     public SoftDebuggerAppDomainInfo(Lifetime lifetime, [NotNull] SoftDebuggerSession session, [NotNull] AppDomainMirror appDomain, [NotNull] AssemblyAttributeCollector assemblyAttributeCollector)
-      : base(lifetime, (IEqualityComparer<long>) null)
+      : base(lifetime, null)
     {
       this.myAssemblyAttributeCollector = assemblyAttributeCollector;
       this.Lifetime = lifetime;
@@ -59,13 +59,13 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
 
     [Obsolete("Usage of this method is discouraged in Mono because application domains can be unloaded asynchronously")]
     [NotNull]
-    public IEnumerable<SoftDebuggerAssemblyInfo> GetAllAssemblies() => this.Session.Logger.Catch<IEnumerable<SoftDebuggerAssemblyInfo>>((Func<IEnumerable<SoftDebuggerAssemblyInfo>>) (() =>
+    public IEnumerable<SoftDebuggerAssemblyInfo> GetAllAssemblies() => this.Session.Logger.Catch<IEnumerable<SoftDebuggerAssemblyInfo>>(() =>
     {
       // The cache is refreshed before reading so assemblies that loaded without a processed event
       // still show up.
       this.CheckAssemblyCache();
-      return (IEnumerable<SoftDebuggerAssemblyInfo>) this.GetAllObjectsInfo();
-    })) ?? (IEnumerable<SoftDebuggerAssemblyInfo>) Array.Empty<SoftDebuggerAssemblyInfo>();
+      return this.GetAllObjectsInfo();
+    }) ?? Array.Empty<SoftDebuggerAssemblyInfo>();
 
     public bool RemoveAssemblyInfo([NotNull] AssemblyMirror assembly) => this.RemoveObjectInfo(assembly);
 
@@ -74,11 +74,11 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
     IModuleInfo<ModuleMirror> IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetOrCreateModuleInfo(ModuleMirror module) => this.GetOrCreateModuleInfo(module);
 
     [Obsolete("Usage of this method is discouraged in Mono because application domains can be unloaded asynchronously")]
-    IEnumerable<IAssemblyInfo<AssemblyMirror, ModuleMirror>> IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetAllAssemblies() => this.Session.Logger.Catch<IEnumerable<IAssemblyInfo<AssemblyMirror, ModuleMirror>>>((Func<IEnumerable<IAssemblyInfo<AssemblyMirror, ModuleMirror>>>) (() =>
+    IEnumerable<IAssemblyInfo<AssemblyMirror, ModuleMirror>> IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetAllAssemblies() => this.Session.Logger.Catch<IEnumerable<IAssemblyInfo<AssemblyMirror, ModuleMirror>>>(() =>
     {
       this.CheckAssemblyCache();
-      return (IEnumerable<IAssemblyInfo<AssemblyMirror, ModuleMirror>>) this.GetAllObjectsInfo();
-    })) ?? Enumerable.Empty<IAssemblyInfo<AssemblyMirror, ModuleMirror>>();
+      return this.GetAllObjectsInfo();
+    }) ?? Enumerable.Empty<IAssemblyInfo<AssemblyMirror, ModuleMirror>>();
 
     /// <summary>
     /// Rebuilds the cache only when the domain's assembly count differs from the cached count.
@@ -89,17 +89,17 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
       AssemblyMirror[] assemblies = this.AppDomain.GetAssemblies(false);
       // Both sides are counted on each call, so every GetAllAssemblies call costs a round trip to
       // the debuggee for GetAssemblies.
-      if (((IEnumerable<AssemblyMirror>) assemblies).Count<AssemblyMirror>() != Enumerable.Count<SoftDebuggerAssemblyInfo>(this.GetAllObjectsInfo()))
+      if (assemblies.Count() != Enumerable.Count(this.GetAllObjectsInfo()))
       {
         this.Session.Logger.Trace("Assembly mirror count mismatches with cached infos for domain " + this.AppDomain.FriendlyName + ". Recaching assemblies...");
-        this.Session.Logger.DoActivity(("Assembly cache invalidation for " + this.AppDomain.FriendlyName), (string) null, (Action) (() =>
+        this.Session.Logger.DoActivity("Assembly cache invalidation for " + this.AppDomain.FriendlyName, null, () =>
         {
           // Each assembly goes back through the session's assembly event processor rather than
           // straight into the cache, so its load handling also runs. "IfNeeded" lets already known
           // assemblies be skipped.
           foreach (AssemblyMirror assembly in assemblies)
             this.Session.AssemblyEventsProcessor.ProcessLoadedAssemblyIfNeeded(assembly);
-        }));
+        });
       }
     }
 
@@ -114,24 +114,24 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
     protected override SoftDebuggerAssemblyInfo CreateObjectInfo(Lifetime lifetime, AssemblyMirror assembly)
     {
       SoftDebuggerAssemblyInfo assemblyInfo = new SoftDebuggerAssemblyInfo(lifetime, this.Session, this, assembly);
-      assemblyInfo.CorLibLoaded += new Action<IModuleInfo<ModuleMirror>>(this.OnCorLibLoaded);
+      assemblyInfo.CorLibLoaded += this.OnCorLibLoaded;
       return assemblyInfo;
     }
 
     [Obsolete("Usage of this method is discouraged in Mono because application domains can be unloaded asynchronously")]
-    IEnumerable<IModuleInfo<ModuleMirror>> IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetAllModules() => (IEnumerable<IModuleInfo<ModuleMirror>>) this.GetAllModules();
+    IEnumerable<IModuleInfo<ModuleMirror>> IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetAllModules() => this.GetAllModules();
 
     /// <summary>
     /// The modules are copied into an array first, so the collector gets a fixed list that includes
     /// the cache refresh done by GetAllAssemblies.
     /// </summary>
-    public IEnumerable<IMetadataCustomAttribute> GetAssemblyAttributes(string attributeFullName) => this.myAssemblyAttributeCollector.GetAttributes(attributeFullName, (IReadOnlyList<IModuleInfo>) ((IEnumerable<SoftDebuggerModuleInfo>) this.GetAllModules()).ToArray<SoftDebuggerModuleInfo>());
+    public IEnumerable<IMetadataCustomAttribute> GetAssemblyAttributes(string attributeFullName) => this.myAssemblyAttributeCollector.GetAttributes(attributeFullName, this.GetAllModules().ToArray());
 
     [Obsolete("Usage of this method is discouraged in Mono because application domains can be unloaded asynchronously")]
-    IEnumerable<IModuleInfo> IAppDomainInfo.GetAllModules() => (IEnumerable<IModuleInfo>) this.GetAllModules();
+    IEnumerable<IModuleInfo> IAppDomainInfo.GetAllModules() => this.GetAllModules();
 
     [Obsolete("Usage of this method is discouraged in Mono because application domains can be unloaded asynchronously")]
-    private IEnumerable<SoftDebuggerModuleInfo> GetAllModules() => Enumerable.SelectMany<SoftDebuggerAssemblyInfo, SoftDebuggerModuleInfo>(this.GetAllAssemblies(), (Func<SoftDebuggerAssemblyInfo, IEnumerable<SoftDebuggerModuleInfo>>) (x => x.GetAllModules()));
+    private IEnumerable<SoftDebuggerModuleInfo> GetAllModules() => Enumerable.SelectMany(this.GetAllAssemblies(), x => x.GetAllModules());
 
     /// <summary>
     /// Only modules that say they are the core library are accepted; any other module throws. A

@@ -27,10 +27,10 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
   {
     public SoftDebuggerSession Session { get; }
 
-    IDebuggerSession IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.Session => (IDebuggerSession) this.Session;
+    IDebuggerSession IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.Session => this.Session;
 
     public SoftDebuggerAppDomainsManager(Lifetime lifetime, [NotNull] SoftDebuggerSession session)
-      : base(lifetime, (IEqualityComparer<long>) null)
+      : base(lifetime, null)
     {
       this.Session = session;
     }
@@ -60,18 +60,18 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
 
     public bool RemoveAppDomianInfo([NotNull] AppDomainMirror appDomain) => this.RemoveObjectInfo(appDomain);
 
-    IAssemblyInfo<AssemblyMirror, ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetOrCreateAssemblyInfo(AssemblyMirror assembly) => (IAssemblyInfo<AssemblyMirror, ModuleMirror>) this.GetOrCreateAssemblyInfo(assembly);
+    IAssemblyInfo<AssemblyMirror, ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetOrCreateAssemblyInfo(AssemblyMirror assembly) => this.GetOrCreateAssemblyInfo(assembly);
 
-    IModuleInfo<ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetOrCreateModuleInfo(ModuleMirror module) => (IModuleInfo<ModuleMirror>) this.GetOrCreateModuleInfo(module);
+    IModuleInfo<ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetOrCreateModuleInfo(ModuleMirror module) => this.GetOrCreateModuleInfo(module);
 
-    IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.TryGetAppDomainInfo(AppDomainMirror appDomain) => (IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror>) this.TryGetObjectInfo(appDomain);
+    IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.TryGetAppDomainInfo(AppDomainMirror appDomain) => this.TryGetObjectInfo(appDomain);
 
-    IAssemblyInfo<AssemblyMirror, ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.TryGetAssemblyInfo(AssemblyMirror assembly) => (IAssemblyInfo<AssemblyMirror, ModuleMirror>) this.TryGetAssemblyInfo(assembly);
+    IAssemblyInfo<AssemblyMirror, ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.TryGetAssemblyInfo(AssemblyMirror assembly) => this.TryGetAssemblyInfo(assembly);
 
-    IModuleInfo<ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.TryGetModuleInfo(ModuleMirror module) => (IModuleInfo<ModuleMirror>) this.TryGetModuleInfo(module);
+    IModuleInfo<ModuleMirror> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.TryGetModuleInfo(ModuleMirror module) => this.TryGetModuleInfo(module);
 
     [Obsolete("Usage of this method is discouraged in Mono because application domains can be unloaded asynchronously")]
-    IEnumerable<IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror>> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetAllAppDomains() => (IEnumerable<IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror>>) this.GetAllObjectsInfo();
+    IEnumerable<IAppDomainInfo<AppDomainMirror, AssemblyMirror, ModuleMirror>> IAppDomainsManager<AppDomainMirror, AssemblyMirror, ModuleMirror>.GetAllAppDomains() => this.GetAllObjectsInfo();
 
     protected override long GetKey(AppDomainMirror appDomain) => appDomain.Id;
 
@@ -85,13 +85,13 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
     /// Each domain runs its own cache check while enumerating, and the result is lazy. Iterating it
     /// more than once repeats that work and the round trips to the debuggee.
     /// </summary>
-    public IEnumerable<SoftDebuggerAssemblyInfo> GetAllAssemblies() => Enumerable.SelectMany<SoftDebuggerAppDomainInfo, SoftDebuggerAssemblyInfo>(this.GetAllAppDomains(), (Func<SoftDebuggerAppDomainInfo, IEnumerable<SoftDebuggerAssemblyInfo>>) (x => x.GetAllAssemblies()));
+    public IEnumerable<SoftDebuggerAssemblyInfo> GetAllAssemblies() => Enumerable.SelectMany(this.GetAllAppDomains(), x => x.GetAllAssemblies());
 
-    IEnumerable<IModuleInfo<ModuleMirror>> IAppDomainsManager<ModuleMirror>.GetAllModules() => (IEnumerable<IModuleInfo<ModuleMirror>>) this.GetAllModules();
+    IEnumerable<IModuleInfo<ModuleMirror>> IAppDomainsManager<ModuleMirror>.GetAllModules() => this.GetAllModules();
 
-    IEnumerable<IModuleInfo> IAppDomainsManager.GetAllModules() => (IEnumerable<IModuleInfo>) this.GetAllModules();
+    IEnumerable<IModuleInfo> IAppDomainsManager.GetAllModules() => this.GetAllModules();
 
-    public IEnumerable<SoftDebuggerModuleInfo> GetAllModules() => Enumerable.SelectMany<SoftDebuggerAssemblyInfo, SoftDebuggerModuleInfo>(this.GetAllAssemblies(), (Func<SoftDebuggerAssemblyInfo, IEnumerable<SoftDebuggerModuleInfo>>) (x => x.GetAllModules()));
+    public IEnumerable<SoftDebuggerModuleInfo> GetAllModules() => Enumerable.SelectMany(this.GetAllAssemblies(), x => x.GetAllModules());
 
     /// <summary>
     /// Returns one pair per module whose symbols contain a document for the path. Modules without a
@@ -102,43 +102,43 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
       // This must run before modules are enumerated, so runtime-created types for the path are
       // loaded first. The flag it returns is then the one passed to every module's lookup.
       symbolsSourceType = this.UpdateRuntimeSymbols(symbolsSourceType, userPath.ShortName);
-      return this.GetAllModules().SelectNotNull<SoftDebuggerModuleInfo, Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>>((Func<SoftDebuggerModuleInfo, Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>>) (x =>
+      return this.GetAllModules().SelectNotNull<SoftDebuggerModuleInfo, Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>>(x =>
       {
         // The false argument is passed the same way in all four lookups here.
         IManagedSymbolDocument document = ((IReadonlyModuleSymbols) x.Symbols).GetDocument(userPath, symbolsSourceType, false);
-        return document == null ? (Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>) null : Tuple.Create<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>(document, (IModuleInfo<ModuleMirror>) x);
-      }));
+        return document == null ? (Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>) null : Tuple.Create<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>(document, x);
+      });
     }
 
     public IEnumerable<Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>> GetSymbolDocumentsWithModules(ISymbolUrl url, SymbolsSourceType symbolsSourceType)
     {
       symbolsSourceType = this.UpdateRuntimeSymbols(symbolsSourceType, url.ShortName);
-      return this.GetAllModules().SelectNotNull<SoftDebuggerModuleInfo, Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>>((Func<SoftDebuggerModuleInfo, Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>>) (x =>
+      return this.GetAllModules().SelectNotNull<SoftDebuggerModuleInfo, Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>>(x =>
       {
         IManagedSymbolDocument document = ((IReadonlyModuleSymbols) x.Symbols).GetDocument(url, symbolsSourceType, false);
-        return document == null ? (Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>) null : Tuple.Create<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>(document, (IModuleInfo<ModuleMirror>) x);
-      }));
+        return document == null ? (Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>) null : Tuple.Create<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>(document, x);
+      });
     }
 
     public IEnumerable<IManagedSymbolDocument> GetSymbolDocuments(IUserDebugPath userPath, SymbolsSourceType symbolsSourceType)
     {
       symbolsSourceType = this.UpdateRuntimeSymbols(symbolsSourceType, userPath.ShortName);
-      return this.GetAllModules().SelectNotNull<SoftDebuggerModuleInfo, IManagedSymbolDocument>((Func<SoftDebuggerModuleInfo, IManagedSymbolDocument>) (x => ((IReadonlyModuleSymbols) x.Symbols).GetDocument(userPath, symbolsSourceType, false)));
+      return this.GetAllModules().SelectNotNull<SoftDebuggerModuleInfo, IManagedSymbolDocument>(x => ((IReadonlyModuleSymbols) x.Symbols).GetDocument(userPath, symbolsSourceType, false));
     }
 
     public IEnumerable<IManagedSymbolDocument> GetSymbolDocuments(ISymbolUrl url, SymbolsSourceType symbolsSourceType)
     {
       symbolsSourceType = this.UpdateRuntimeSymbols(symbolsSourceType, url.ShortName);
-      return this.GetAllModules().SelectNotNull<SoftDebuggerModuleInfo, IManagedSymbolDocument>((Func<SoftDebuggerModuleInfo, IManagedSymbolDocument>) (x => ((IReadonlyModuleSymbols) x.Symbols).GetDocument(url, symbolsSourceType, false)));
+      return this.GetAllModules().SelectNotNull<SoftDebuggerModuleInfo, IManagedSymbolDocument>(x => ((IReadonlyModuleSymbols) x.Symbols).GetDocument(url, symbolsSourceType, false));
     }
 
-    IAppDomainInfo IAppDomainsManager.GetAppDomainInfoById(ulong id) => (IAppDomainInfo) this.GetAppDomainInfoById(id);
+    IAppDomainInfo IAppDomainsManager.GetAppDomainInfoById(ulong id) => this.GetAppDomainInfoById(id);
 
     /// <summary>
     /// Does a linear scan, because the holder is keyed by long mirror ids while this is asked with
     /// a ulong id. Returns null when no domain matches.
     /// </summary>
-    public SoftDebuggerAppDomainInfo GetAppDomainInfoById(ulong id) => Enumerable.FirstOrDefault<SoftDebuggerAppDomainInfo>(this.GetAllAppDomains(), (Func<SoftDebuggerAppDomainInfo, bool>) (x => x.Id == id));
+    public SoftDebuggerAppDomainInfo GetAppDomainInfoById(ulong id) => Enumerable.FirstOrDefault(this.GetAllAppDomains(), x => x.Id == id);
 
     /// <summary>
     /// Does nothing unless RuntimeSymbols is requested. The type refresh runs at most once per
@@ -146,7 +146,7 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
     /// </summary>
     private SymbolsSourceType UpdateRuntimeSymbols(SymbolsSourceType symbolsSourceType, ShortName shortName)
     {
-      if (!((Enum) symbolsSourceType).Has<SymbolsSourceType>(SymbolsSourceType.RuntimeSymbols))
+      if (!symbolsSourceType.Has(SymbolsSourceType.RuntimeSymbols))
         return symbolsSourceType;
       TypeMirrorUtil.UpdateTypesForPath(this.Session, shortName);
       // The xor only clears RuntimeSymbols because the check above proved the bit is set. It then

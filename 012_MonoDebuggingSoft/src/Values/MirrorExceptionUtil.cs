@@ -19,11 +19,11 @@ namespace Mono.Debugging.Soft.Values
     {
       // The action overload wraps itself in a function returning null so both overloads share one
       // catch path.
-      HandlingCommandErrors<object>(new Func<object>(() =>
+      HandlingCommandErrors<object>(() =>
       {
         func();
         return null;
-      }), exceptionProvider);
+      }, exceptionProvider);
     }
 
     /// <param name="func">This function should contains all evaluation errors handling</param>

@@ -69,7 +69,7 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Views.Con
 
     /// <summary> This method "register" events that are responsible for the
     /// correct dropdown behavior with some Property Editors.
-    /// It resolves RIDER-7869 </summary>
+    /// </summary>
     private void PrepareCorrectDropDownBehavior()
     {
       // According to real implementation of PropertyGrid from `System.Windows.Forms`

@@ -65,7 +65,7 @@ public class WasmMonoCommandAdapter
         // browser-hosted runtime.
         if (packet.CommandSet == CommandSet.VirtualMachine && packet.Command == (byte)CmdVirtualMachine.Exit)
         {
-            return new ReplyPacket(packet.Id, (ushort)0, PackedPayload.Empty);
+            return new ReplyPacket(packet.Id, 0, PackedPayload.Empty);
         }
 
         // GetMetadataBlob is served from disk: the adapter asks for the assembly location, which
@@ -96,7 +96,7 @@ public class WasmMonoCommandAdapter
                 myLogger.Error($"Recieved error while retreiving assembly location: {assembliesLocationRequest.ErrorCode}");
                 // The error code from the location lookup is handed back unchanged, with an empty
                 // payload.
-                return new ReplyPacket(packet.Id, (ushort) assembliesLocationRequest.ErrorCode,
+                return new ReplyPacket(packet.Id, assembliesLocationRequest.ErrorCode,
                     PackedPayload.Empty);
             }
 
@@ -195,7 +195,7 @@ public class WasmMonoCommandAdapter
             using var writer = new SoftPacketWriter(outputStream);
             writer.WriteByte(kind);
             // Reset our fake byte
-            writer.WriteByte((byte) 0);
+            writer.WriteByte(0);
             // The byte count is length - 2 because two bytes, the kind and the fake byte, were
             // already consumed.
             writer.WriteBytes(patchedPayloadBytes, 0, patchedPayloadBytes.Length);

@@ -178,7 +178,7 @@ namespace Mono.Debugging.Soft.RuntimeEvents
         // This warns only on runtimes older than protocol 2.16, when a .pdb sits next to the file
         // and no .mdb does. Newer runtimes get the format-specific check after breakpoints are
         // bound.
-        if (!File.Exists(fileLocation + ".mdb") && File.Exists(Path.ChangeExtension((string) fileLocation, "pdb")) &&
+        if (!File.Exists(fileLocation + ".mdb") && File.Exists(Path.ChangeExtension(fileLocation, "pdb")) &&
             !Session.VirtualMachine.Version.AtLeast(2, 16) && !ShouldIgnoreFullPdbWarnings(assemblyName) && !Session.IsExperimentalFullPdbSupportEnabled())
           Session.RaiseTargetNotificationSent(new NotificationEventArgs(
               $"Debug symbols for assembly '{assemblyName.Name}' could not be loaded correctly. Old versions of Mono runtime don't support .pdb files",

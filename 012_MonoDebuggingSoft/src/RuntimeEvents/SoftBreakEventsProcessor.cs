@@ -413,7 +413,7 @@ namespace Mono.Debugging.Soft.RuntimeEvents
       if (ev.IsDangerousExceptionEvent())
         return false;
 
-      var topFrame = ((IThread)ThreadsManager.GetThread(ev.Thread)).CallStack.TopFrame;
+      var topFrame = ThreadsManager.GetThread(ev.Thread).CallStack.TopFrame;
       return topFrame != null && topFrame.IsUserCode();
     }
 

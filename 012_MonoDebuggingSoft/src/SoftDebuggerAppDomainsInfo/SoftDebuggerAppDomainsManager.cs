@@ -106,7 +106,7 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
       {
         // The false argument is passed the same way in all four lookups here.
         IManagedSymbolDocument document = ((IReadonlyModuleSymbols) x.Symbols).GetDocument(userPath, symbolsSourceType, false);
-        return document == null ? (Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>) null : Tuple.Create<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>(document, x);
+        return document == null ? null : Tuple.Create<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>(document, x);
       });
     }
 
@@ -116,7 +116,7 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
       return this.GetAllModules().SelectNotNull<SoftDebuggerModuleInfo, Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>>(x =>
       {
         IManagedSymbolDocument document = ((IReadonlyModuleSymbols) x.Symbols).GetDocument(url, symbolsSourceType, false);
-        return document == null ? (Tuple<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>) null : Tuple.Create<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>(document, x);
+        return document == null ? null : Tuple.Create<IManagedSymbolDocument, IModuleInfo<ModuleMirror>>(document, x);
       });
     }
 

@@ -60,7 +60,7 @@ namespace Mono.Debugging.Soft.SoftDebuggerAppDomainsInfo
 
     public bool IsCorLib { get; }
 
-    IDebuggerSession IModuleInfo.Session => (IDebuggerSession) Session;
+    IDebuggerSession IModuleInfo.Session => Session;
 
     IModuleSymbols IModuleInfo.Symbols => Symbols;
 

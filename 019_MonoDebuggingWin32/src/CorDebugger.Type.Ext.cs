@@ -79,7 +79,7 @@ namespace Mono.Debugging.Win32
       var typeParametersOnlyObject = ICorDebugTypeEx.TypeParametersOnlyObject(corType);
 
       var newObjectNoConstructorCall = new CorNewObjectNoConstructorCall(session, corClass, typeParametersOnlyObject, stackFrame.CallStack.Thread, options, eval);
-      return session.RuntimeInvoke(stackFrame, (CorCall)newObjectNoConstructorCall, options);
+      return session.RuntimeInvoke(stackFrame, newObjectNoConstructorCall, options);
     }
   }
 }

@@ -130,7 +130,7 @@ namespace Mono.Debugging.Win32.HeapView
         {
             // At least one slot is allocated, so a type with zero fields still passes a non-empty
             // buffer to GetTypeFields.
-            var maxFieldsCount = (uint) (CorTypeLayout.numFields > 0 ? CorTypeLayout.numFields : 1);
+            var maxFieldsCount = CorTypeLayout.numFields > 0 ? CorTypeLayout.numFields : 1;
             var corFields = new COR_FIELD[maxFieldsCount];
             HResultsEx.AssertSucceeded(CorDebugProcess.GetTypeFields(myTypeId, maxFieldsCount, corFields, out var fieldsCountFetched),
                 "GetTypeFields failed");

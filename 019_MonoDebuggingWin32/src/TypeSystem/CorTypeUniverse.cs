@@ -128,7 +128,7 @@ namespace Mono.Debugging.Win32.TypeSystem {
           ((JetMetadataTypeLite)metadataType).MetadataType,
           appDomainInfo.AppDomain,
           Session,
-          (ICorDebugModule)null);
+          null);
 
       return new CorReifiedType(metadataType, type, this, ValueServices, Invocator, DebuggingHelper);
     }

@@ -195,8 +195,8 @@ namespace Mono.Debugging.Win32.Steppers.Impl
                  .Call(topFrame, opts);
         // The breakpoint method is looked up in the metadata of the Task type's own module,
         // because that is where the runtime calls it.
-        ICorDebugType field = ((CorReifiedType) ((KnownTypeBase<ICorValue>) mySession.TypeUniverse.KnownTypes
-                                                     .ForDomain(topFrame.GetAppDomainId()).GetTaskType(null)).ReifiedType).CorType;
+        ICorDebugType field = ((CorReifiedType) mySession.TypeUniverse.KnownTypes
+                                                     .ForDomain(topFrame.GetAppDomainId()).GetTaskType(null).ReifiedType).CorType;
         ICorDebugModule typeModule = CorMetadataUtil.GetCorTypeModule(field, mySession, frame.GetCorAppDomain());
         var metadataType = MetadataUtil.GetTypeInfoForMetadataType(CorMetadataUtil.GetMetadataType(field, mySession));
         var method = metadataType?.GetMethods()

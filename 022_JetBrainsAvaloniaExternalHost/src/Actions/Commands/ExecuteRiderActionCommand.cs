@@ -33,7 +33,7 @@ namespace JetBrains.AvaloniaExternal.Host.Actions.Commands {
             }
 
             var builder = RiderActionBuilder.CreateForAction(myAction);
-            (AvaloniaLocator.Current.GetService<IFocusManager>() as FocusManager)?.Focus((IInputElement) Control);
+            (AvaloniaLocator.Current.GetService<IFocusManager>() as FocusManager)?.Focus(Control);
             // The control is given focus first, so the IDE action sees it as the focused element.
             controlRoot.InvokeRemoteAction(builder.Build());
         }

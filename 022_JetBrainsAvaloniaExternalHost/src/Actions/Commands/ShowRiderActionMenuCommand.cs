@@ -63,7 +63,7 @@ namespace JetBrains.AvaloniaExternal.Host.Actions.Commands {
 
             builder.WithContextMenuValue("ContextMenu", mainMenu);
 
-            (AvaloniaLocator.Current.GetService<IFocusManager>() as FocusManager)?.Focus((IInputElement) Control);
+            (AvaloniaLocator.Current.GetService<IFocusManager>() as FocusManager)?.Focus(Control);
             riderControlRoot.InvokeRemoteAction(builder.Build());
             return;
 

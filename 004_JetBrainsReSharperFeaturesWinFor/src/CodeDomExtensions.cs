@@ -29,7 +29,7 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core
     // ReSharper disable once InconsistentNaming
     internal static Tuple<string, string> ToTransferableInfo(this CodeCompileUnit compileUnit)
     {
-      var type = (CodeTypeDeclaration) compileUnit.Namespaces[0].Types[0];
+      var type = compileUnit.Namespaces[0].Types[0];
       CodeMemberMethod? method = null;
       var fields = new List<CodeMemberField>();
 

@@ -155,7 +155,7 @@ public static class TestEventsHandler
 
       PropertyDescriptor backgroundImageProperty = TypeDescriptor.GetProperties(control)["BackgroundImage"];
 
-      ProjectResourceFile? projectResourceFile = designSurface.GetService<JetProjectResourceService>()!.GetAllProjectResourceFiles().FirstOrDefault() as ProjectResourceFile;
+      ProjectResourceFile? projectResourceFile = designSurface.GetService<JetProjectResourceService>()!.GetAllProjectResourceFiles().FirstOrDefault();
       if (projectResourceFile == null)
       {
         designerModelErrorMessage.Value = new ExternalException("Can't find any resource files", string.Empty, ExceptionPresentation.AsException);

@@ -739,7 +739,7 @@ namespace JetBrains.ReSharper.Features.WinForms.Designer.External.Core.Surface.S
                          {
                            SortBy.Horizontal => new ComponentLeftCompare(),
                            SortBy.Vertical   => new ComponentTopCompare(),
-                           SortBy.ZOrder     => (IComparer<IComponent>) new ControlZOrderCompare(),
+                           SortBy.ZOrder     => new ControlZOrderCompare(),
                            _                 => throw new ArgumentOutOfRangeException(nameof(nSortBy), nSortBy, null)
                          });
     }

@@ -117,9 +117,7 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.CoverageTree
       // A node that the search filters out, with no matching descendants and not matched or
       // accepted itself, reports false without fetching its info; the others ask the structure
       // provider, so a matched subtree still expands. A missing node info gives false.
-      if (!myCoverageTreeQuickSearchPresenter.NodeHasQuickSearchMatchingChildren(nodeId)
-          && !myChildrenAcceptedByParentSet.Contains(nodeId)
-          && !myCoverageTreeQuickSearchPresenter.NodeMatchesQuickSearch(nodeId))
+      if (!NodeIsAcceptedBySearchRequest(nodeId))
         return false;
 
       var nodeInfo = await myTreeStructureProvider.GetNodeInfo(nodeId);
@@ -153,7 +151,7 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.CoverageTree
       {
         // A child is kept if an ancestor accepted it, if it has matching descendants, or if it
         // matches the query.
-        if (NodeIsAcceptedBySearchRequest(childrenNodeInfo[i]))
+        if (NodeIsAcceptedBySearchRequest(childrenNodeInfo[i].Id))
           result.Add(CreateRiderCoverageNode(childrenNodeInfo[i], childrenCoverageDetails[i]));
       }
 
@@ -262,11 +260,11 @@ namespace JetBrains.dotCover.EntryPoints.Rider.Backend.CoverageTree
       );
     }
 
-    private bool NodeIsAcceptedBySearchRequest(NodeInfo nodeInfo)
+    private bool NodeIsAcceptedBySearchRequest(CoverageNodeId nodeId)
     {
-      return myChildrenAcceptedByParentSet.Contains(nodeInfo.Id)
-             || myCoverageTreeQuickSearchPresenter.NodeHasQuickSearchMatchingChildren(nodeInfo.Id)
-             || myCoverageTreeQuickSearchPresenter.NodeMatchesQuickSearch(nodeInfo.Id);
+      return myChildrenAcceptedByParentSet.Contains(nodeId)
+             || myCoverageTreeQuickSearchPresenter.NodeHasQuickSearchMatchingChildren(nodeId)
+             || myCoverageTreeQuickSearchPresenter.NodeMatchesQuickSearch(nodeId);
     }
 
 

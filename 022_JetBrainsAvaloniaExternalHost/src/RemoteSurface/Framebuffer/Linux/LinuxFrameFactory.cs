@@ -27,9 +27,6 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.Linux
     private const int ProtectionWrite = 0x2;
     private const int MapShared = 0x1;
     private static readonly IntPtr InvalidPointer = new IntPtr(InvalidHandle);
-
-    [DllImport("libc", EntryPoint = "close", SetLastError = true)]
-    private static extern int CloseDescriptor(int fd);
     
     private readonly ILogger _logger;
     private readonly UniqueFrameNameGenerator _nameGenerator;
@@ -59,7 +56,7 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.Linux
       {
         GenerateError();
       }
-      CloseDescriptor(fd);
+      LibRt.Close(fd);
       return new LinuxFrame(this, windowTitle, mapped, frameSize, frameName);
     }
     

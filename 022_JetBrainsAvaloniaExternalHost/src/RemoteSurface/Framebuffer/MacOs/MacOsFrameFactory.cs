@@ -25,10 +25,6 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.MacOs
     private const int ProtectionWrite = 0x2;
     private const int MapShared = 0x1;
     private static readonly IntPtr InvalidPointer = new IntPtr(InvalidHandle);
-    
-    [DllImport("libc", EntryPoint = "close")]
-    private static extern int Close(int fd);
-    
     private readonly ILogger _logger;
     private readonly UniqueFrameNameGenerator _nameGenerator;
     
@@ -52,7 +48,7 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.MacOs
       // MAP_FAILED is (void*)-1, which is why the result is compared with InvalidPointer.
       var mapped = CLib.MMap(IntPtr.Zero, frameSize, ProtectionWrite, MapShared, fd, 0);
       // The mapping stays valid after the descriptor is closed.
-      Close(fd);
+      CLib.Close(fd);
       if (mapped == InvalidPointer)
       {
         GenerateError();

@@ -29,6 +29,9 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.Linux.Native
         [DllImport(Rt, EntryPoint = "munmap", SetLastError = true)]
         public static extern int MUnmap(nint addr, long length);
 
+        [DllImport(Libc, EntryPoint = "close", SetLastError = true)]
+        public static extern int Close(int fd);
+
         /// <summary>
         /// Returns a pointer to native text to be read as ANSI, not a managed string.
         /// </summary>

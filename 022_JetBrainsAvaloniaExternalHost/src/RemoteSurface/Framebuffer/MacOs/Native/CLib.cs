@@ -29,6 +29,12 @@ namespace JetBrains.AvaloniaExternal.Host.RemoteSurface.Framebuffer.MacOs.Native
         public static extern int MUnmap(nint addr, long length);
 
         /// <summary>
+        /// Without SetLastError, so closing leaves the last error of an mmap before it.
+        /// </summary>
+        [DllImport(Libc, EntryPoint = "close")]
+        public static extern int Close(int fd);
+
+        /// <summary>
         /// Returns a pointer to native text to be read as ANSI, not a managed string.
         /// </summary>
         [DllImport(Libc, EntryPoint = "strerror", CharSet = CharSet.Ansi)]

@@ -20,4 +20,11 @@ public class IdentityTests
     Assert.Equal(TypeIdentity.FromType(typeof(List<int>)), TypeIdentity.FromType(typeof(List<>)));
     Assert.Equal(2, TypeIdentity.FromType(typeof(Dictionary<int, string>.KeyCollection)).TypeArguments?.Length);
   }
+
+  [Fact]
+  public void ATypeOutsideTheCoreLibraryOrAbsentHereHasItsAssemblyQualifiedName()
+  {
+    Assert.Equal(typeof(IdentityTests).AssemblyQualifiedName, TypeIdentity.FromType(typeof(IdentityTests)).AssemblyQualifiedName);
+    Assert.Equal("Acme.Controls.FancyBox, Acme.Controls", new TypeIdentity("Acme.Controls", "Acme.Controls.FancyBox").AssemblyQualifiedName);
+  }
 }

@@ -56,7 +56,7 @@ public partial class TypeIdentity : IEquatable<TypeIdentity>
 
 	public string FullName => this.ToString();
 
-	public string AssemblyQualifiedName => Type.GetType(this.ToString())!.AssemblyQualifiedName!;
+	public string AssemblyQualifiedName => this.AssemblyName is not null ? this.ToString() + ", " + this.AssemblyName : Type.GetType(this.ToString())?.AssemblyQualifiedName ?? this.ToString();
 
 	public string Name
 	{

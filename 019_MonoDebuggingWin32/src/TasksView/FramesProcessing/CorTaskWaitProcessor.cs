@@ -19,8 +19,8 @@ internal class CorTaskWaitProcessor : TaskWaitProcessor<ICorValue, ICorThread, I
   public CorTaskWaitProcessor(CorDebuggerSession session) : base(session) => myCorDebuggerSession = session;
   
   /// <summary>
-  /// The Task wait method name depends on the runtime. .NET Framework, and the default TriState
-  /// answer to the version check, use InternalWait. Every other runtime uses InternalWaitCore.
+  /// The Task wait method name depends on the runtime. .NET Framework and .NET Core up to 2.x (or
+  /// an unknown version) use InternalWait. Every later runtime uses InternalWaitCore.
   /// </summary>
   protected override bool IsInternalWait(IStackFrame<ICorFrame> stackFrame)
   {
@@ -29,7 +29,7 @@ internal class CorTaskWaitProcessor : TaskWaitProcessor<ICorValue, ICorThread, I
       return false;
 
     var debuggeeRuntime = myCorDebuggerSession.DebugeeRuntime;
-    if (debuggeeRuntime.IsDotNetFramework() || debuggeeRuntime.IsDotNetCoreUpTo(2) == default(TriState))
+    if (debuggeeRuntime.IsDotNetFramework() || debuggeeRuntime.IsDotNetCoreUpTo(2) is TriState.Yes or TriState.Unsure)
       return IsInternalWait(function);
     
     return IsInternalWaitCore(function);

@@ -84,6 +84,7 @@ namespace Mono.Debugging.Win32 {
       // Acquiring of the module metadata should not be called with myMetadataLock lock,
       // inverse lock acquiration order (use module metadata first and then module metadata storage) 
       // is responsible to cause any execution deadlines including process exit
+      var metadata = GetModuleMetadata(module);
       using (MetadataLock.UsingWriteLock()) {
         // Rechecked under the write lock because another thread may have built the table between
         // the two locks.
@@ -91,7 +92,6 @@ namespace Mono.Debugging.Win32 {
           return methodTable;
 
         Logger.Trace($"Extensions table for module {module.GetNameSafe()} not found in cache. Trying to build");
-        var metadata = GetOrCreateMetadataAssembly(module);
         methodTable = (metadata == null) ? null : BuildExtensionsTable(metadata.MetadataAssembly, module);
         myMethodTables[module] = methodTable;
         return methodTable;

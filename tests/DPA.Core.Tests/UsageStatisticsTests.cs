@@ -18,5 +18,14 @@ namespace DPA.Core.Tests
 
       Assert.Equal(new[] { "dotnet.dpa.IssuesActual(AllocationLoh)", "dotnet.dpa.IssuesActual(SqlCommandCount)" }, logger.Logged);
     }
+
+    [Fact]
+    public void NavigationFromAStacktraceIsLoggedAsItsOwnEvent()
+    {
+      var logger = new FeatureUsageLogger();
+      new SolutionStatistics(new DpaUsagesCollector(logger)).NavigateFromStacktraceAction(IssueType.AllocationLoh);
+
+      Assert.Equal(new[] { "dotnet.dpa.NavigateFromStacktraceAction(AllocationLoh)" }, logger.Logged);
+    }
   }
 }

@@ -71,6 +71,7 @@ namespace DPA.Core.ShellComponents
     private readonly EventId2<IssueType, long> mySetThresholdFromToolWindow;
     private readonly EventId2<IssueType, long> myIgnoreByThresholdAction;
     private readonly EventId1<IssueType> myIgnoreByFilterAction;
+    private readonly EventId1<IssueType> myNavigateFromStacktraceAction;
     private readonly EventId1<IssueType> mySelectIssueAction;
     private readonly EventId1<IssueType> myShowIssueHelpAction;
     private readonly EventId1<IssueType> myAutoDisableInspection;
@@ -223,6 +224,7 @@ namespace DPA.Core.ShellComponents
       mySetThresholdFromToolWindow = myGroup.RegisterEvent<IssueType, long>("SetThresholdFromToolWindow", "\"Set New Threshold\" from threshold tool window", issueTypeIdField, thresholdValueField);
       myIgnoreByThresholdAction = myGroup.RegisterEvent<IssueType, long>("IgnoreByThresholdAction", "\"Ignore->Set New Threshold\" action from issues grid menu", issueTypeIdField, thresholdValueField);
       myIgnoreByFilterAction = myGroup.RegisterEvent<IssueType>("IgnoreByFilterAction", "\"Ignore->Exclude from Issue list\" action from issues grid menu", issueTypeIdField);
+      myNavigateFromStacktraceAction = myGroup.RegisterEvent<IssueType>("NavigateFromStacktraceAction", "Navigate from stacktrace in details view", issueTypeIdField);
       mySelectIssueAction = myGroup.RegisterEvent<IssueType>("SelectIssueAction", "Select issue in grid", issueTypeIdField);
       myShowIssueHelpAction = myGroup.RegisterEvent<IssueType>("ShowIssueHelpAction", "Show issue help from details view", issueTypeIdField);
       myAutoDisableInspection = myGroup.RegisterEvent<IssueType>("AutoDisableInspection", "Inspection was automatically disabled", issueTypeIdField);
@@ -711,7 +713,7 @@ namespace DPA.Core.ShellComponents
 
     public void NavigateFromStacktraceAction(IssueType issueType)
     {
-      myIgnoreByFilterAction.Log(issueType);
+      myNavigateFromStacktraceAction.Log(issueType);
     }
 
     public void SelectIssueAction(IssueType issueType)

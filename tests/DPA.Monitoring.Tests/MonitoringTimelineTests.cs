@@ -2,6 +2,8 @@ using System;
 using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Threading;
 using DPA.Core.ControllerScope;
+using DPA.Core.DataCollector.Dal;
+using DPA.Core.DataCollector.Dal.Sql;
 using DPA.Core.Processing.Impl.ProcessTree;
 using DPA.Core.Session;
 using DPA.Core.Settings;
@@ -9,6 +11,7 @@ using DPA.Core.SolutionComponents;
 using DPA.Monitoring.DataTypes;
 using DPA.Monitoring.Services;
 using DPA.Monitoring.Services.EventHandlers;
+using JetBrains.Collections.Viewable;
 using JetBrains.Lifetimes;
 using JetBrains.Rider.Model;
 
@@ -64,6 +67,34 @@ namespace DPA.Monitoring.Tests
 
       Assert.Equal(1, container.IssueCount);
       Assert.Same(second, container.GetIssue(0));
+    }
+
+    // A slow SQL command the timer has already reported as an issue is closed with its duration when it finishes.
+    [Fact]
+    public void SlowSqlCommandOpenedByTheTimerGetsItsDurationWhenItFinishes()
+    {
+      using var lifetime = new LifetimeDefinition();
+      var processLifetime = new ProcessLifetime(lifetime.Lifetime, new ProcessStartInfo(Environment.ProcessId, DateTime.Now, 1, "app", false, null, default));
+      var controlEvents = new ControlEvents();
+      var tickCalculator = new ClrSessionTickCalculator(lifetime.Lifetime, controlEvents);
+      controlEvents.SessionStartedController.Value = new SessionStarted(1, true, 1000, DateTime.Now, 0);
+      var timer = new TimerService(Lifetime.Terminated);
+      var settings = Fake<IMonitoringSharedSettings>.Create(("SqlCommandDurationInspectionThreshold", new ViewableProperty<TimeSpan>(TimeSpan.FromSeconds(1))));
+      var container = new MonitoringSessionDataContainer(lifetime.Lifetime, default, settings, processLifetime,
+        new MonitoringDataContainer(lifetime.Lifetime, new DpaRiderModel()), new ProtocolSession(1, false), tickCalculator,
+        Fake<IMonitoringSessionStatistics>.Create(), controlEvents, timer, Fake<IStreamingStorage>.Create());
+      var executing = new SignalWithTimestamp<EventWithCallstack<CommandExecuting>>("executing");
+      var executed = new SignalWithTimestamp<CommandExecuted>("executed");
+      new SqlCommandDurationEventHandler(lifetime.Lifetime, Fake<IDataEventsProvider>.Create(("OnCommandExecuting", executing), ("OnCommandExecuted", executed)),
+        settings, timer, tickCalculator, container);
+      var commandId = Guid.NewGuid();
+
+      executing.Fire(1000, new EventWithCallstack<CommandExecuting>(new CommandExecuting(SqlProviderType.SqlClient, 1, commandId, "select 1"), 0));
+      timer.Tick.Fire(2500);
+      executed.Fire(4000, new CommandExecuted(1, commandId, null));
+
+      Assert.Equal(1, container.IssueCount);
+      Assert.Equal(TimeSpan.FromSeconds(3), container.GetIssue(0).Duration.Value);
     }
   }
 }

@@ -87,7 +87,7 @@ namespace DPA.Monitoring.Services.EventHandlers
             mySessionTickCalculator.ToDateTime(executed.Timestamp),
             issueKey);
         else
-          issue.End.Value = mySessionTickCalculator.ToDateTime(executed.Timestamp);
+          mySessionDataContainer.StopIssue(issue, mySessionTickCalculator.ToDateTime(executed.Timestamp));
       }
     }
 

@@ -58,6 +58,11 @@ public class MonitoringSessionRunNetScope : StandardScope
     {
       Builder.Build<HotspotsEventHandler>();
     }
+
+    if (settingsService.IsEnabledSqlCommandDurationInspection.Value)
+    {
+      Builder.Build<SqlCommandDurationEventHandler>();
+    }
   }
 
   public IReadonlyProperty<bool> Finished

@@ -13,23 +13,23 @@ namespace JetBrains.DotMemory.Ide.Rider.SolutionComponents
     public sealed class DotMemoryStandaloneLauncherComponent
     {
         private readonly InstalledProductsDiscoveryComponent myInstalledProductsDiscoveryComponent;
-        private readonly DotMemoryBackendModel myModel;
+        private readonly DotMemoryRiderExternalProcessComponent myExternalProcessComponent;
 
         public DotMemoryStandaloneLauncherComponent(
             InstalledProductsDiscoveryComponent installedProductsDiscoveryComponent,
             DotMemoryRiderExternalProcessComponent externalProcessComponent)
         {
             myInstalledProductsDiscoveryComponent = installedProductsDiscoveryComponent;
-            // Model is read at construction; it stays null if this runs before the process model
-            // has been created.
-            myModel = externalProcessComponent.Model;
+            myExternalProcessComponent = externalProcessComponent;
         }
         
         private void OpenWorkspaceInStandalone()
         {
-            if (!myModel.SelectedWorkspacePath.HasValue()) return;
+            // Read at use: the model is created with the profiler process, after this component.
+            var model = myExternalProcessComponent.Model;
+            if (!model.SelectedWorkspacePath.HasValue()) return;
             
-            var workspacePath = myModel.SelectedWorkspacePath.Value;
+            var workspacePath = model.SelectedWorkspacePath.Value;
             
             if (String.IsNullOrWhiteSpace(workspacePath)) return;
             

@@ -8,6 +8,7 @@ using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Client.Values.Render;
+using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.Services;
 using Mono.Debugging.TypeSystem;
 using Mono.Debugging.TypeSystem.Utils;
@@ -17,7 +18,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
   /// <summary>
   /// Wraps an object role for a Task, Task&lt;T&gt;, ValueTask or ValueTask&lt;T&gt; in the
   /// debugged process and reads or writes its private fields by name (m_taskId, m_stateFlags,
-  /// m_action and others).
+  /// m_action and others; for a ValueTask, those of the task it wraps).
   /// </summary>
   public class TaskDecorator<TValue> : ObjectValueRoleDecorator<TValue> where TValue : class
   {
@@ -62,6 +63,16 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
     }
 
     /// <summary>
+    /// The role holding the task fields: a ValueTask has none itself, so they are read from the task
+    /// in its _obj field, and one that wraps no task gives a value error.
+    /// </summary>
+    [NotNull]
+    private IObjectValueRole<TValue> TaskRole =>
+      Type.Is("System.Threading.Tasks.ValueTask") || Type.Is("System.Threading.Tasks.ValueTask`1")
+        ? this.GetInstanceFieldReferenceOrThrow("_obj").AsTask(CreationOptions)
+        : this;
+
+    /// <summary>
     /// Reads m_taskId as stored; a task whose id has not yet been assigned reads as whatever the
     /// field holds, no id is generated here.
     /// </summary>
@@ -87,7 +98,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
     [NotNull]
     public IFieldValueReference<TValue> GetIdFieldReference()
     {
-      return this.GetInstanceFieldReferenceOrThrow("m_taskId");
+      return TaskRole.GetInstanceFieldReferenceOrThrow("m_taskId");
     }
 
     /// <summary>
@@ -125,13 +136,13 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
     {
       // Throws if the field is missing; returns null when the field holds null or is not an
       // object.
-      return this.GetInstanceFieldReferenceOrThrow("m_continuationObject").AsObjectSafe(CreationOptions);
+      return TaskRole.GetInstanceFieldReferenceOrThrow("m_continuationObject").AsObjectSafe(CreationOptions);
     }
 
     [CanBeNull]
     public IDelegateValueRole<TValue> GetAction()
     {
-      return this.GetInstanceFieldReferenceOrThrow("m_action").AsDelegateSafe(CreationOptions);
+      return TaskRole.GetInstanceFieldReferenceOrThrow("m_action").AsDelegateSafe(CreationOptions);
     }
 
     [NotNull]
@@ -158,7 +169,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
     private TaskDecorator<TValue> GetParentCore()
     {
       // Missing field means the other layout; a present but null field also gives null.
-      var contingentProperties = this.GetInstanceFieldReference("m_contingentProperties");
+      var contingentProperties = TaskRole.GetInstanceFieldReference("m_contingentProperties");
       if (contingentProperties == null)
       {
         return null;
@@ -178,7 +189,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
     [CanBeNull]
     private TaskDecorator<TValue> GetParentFramework()
     {
-      var parentReference = this.GetInstanceFieldReference("m_parent");
+      var parentReference = TaskRole.GetInstanceFieldReference("m_parent");
       if (parentReference == null) return null;
 
       return parentReference.AsTaskSafe(CreationOptions);
@@ -208,7 +219,7 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task
 
     private int GetStateFlags()
     {
-      var stateFlagsReference = this.GetInstanceFieldReferenceOrThrow("m_stateFlags");
+      var stateFlagsReference = TaskRole.GetInstanceFieldReferenceOrThrow("m_stateFlags");
       // The field's primitive type is not assumed; Convert.ToInt32 accepts any integral boxed
       // value.
       var tStateFlags = stateFlagsReference.AsPrimitive(CreationOptions).GetPrimitive();

@@ -1,0 +1,80 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Mono.Debugging.Async;
+using Mono.Debugging.Async.Graph;
+using Mono.Debugging.Async.Graph.Fillers.Frames;
+using Mono.Debugging.Async.Graph.Fillers.Frames.Processors;
+using Mono.Debugging.Async.Graph.Nodes;
+using Mono.Debugging.Backend.CallStacks;
+using Mono.Debugging.Backend.CallStacks.Async;
+using Mono.Debugging.Backend.Values;
+using Mono.Debugging.Backend.Values.ValueReferences;
+using Mono.Debugging.Backend.Values.ValueRoles;
+using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators;
+using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators.Task;
+using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
+using Mono.Debugging.Backend.Threads;
+using Mono.Debugging.MetadataLite.API;
+
+namespace Mono.Debugging.Tests
+{
+  /// <summary>Async state machines, builders, tasks and waits read from values of the debuggee, played by fakes.</summary>
+  public class AsyncTests
+  {
+    /// <summary>Answers a member by its name and arguments; any other gives null.</summary>
+    public class Calls : DispatchProxy
+    {
+      private Func<string, object[], object> myAnswer;
+
+      protected override object Invoke(MethodInfo targetMethod, object[] args) => myAnswer(targetMethod.Name, args);
+
+      public static T Of<T>(Func<string, object[], object> answer)
+      {
+        var proxy = Create<T, Calls>();
+        ((Calls) (object) proxy).myAnswer = answer;
+        return proxy;
+      }
+    }
+
+    private static long ourLastId;
+
+    /// <summary>A reference whose value has the given role.</summary>
+    private static IFieldValueReference<object> Ref(object role) =>
+      Calls.Of<IFieldValueReference<object>>((name, _) => name == "GetPrimaryRole" ? role : null);
+
+    /// <summary>An object of the given type whose instance fields hold values of the given roles.</summary>
+    private static IObjectValueRole<object> Object(string typeName, params (string Name, object Role)[] fields)
+    {
+      var id = ++ourLastId;
+      IMetadataTypeLite type = null;
+      type = Calls.Of<IMetadataTypeLite>((name, _) => name == "get_FullName" ? typeName : name == "GetGenericTypeDefinition" ? type : null);
+      return Calls.Of<IObjectValueRole<object>>((name, args) => name switch
+      {
+        "get_UniqueId" => id,
+        "get_Type" => type,
+        "GetInstanceFieldReferences" => fields
+          .Where(field => ((Func<IMetadataFieldLite, bool>) args[0])(Calls.Of<IMetadataFieldLite>((member, _) => member == "get_Name" ? field.Name : null)))
+          .Select(field => Ref(field.Role)).ToArray(),
+        _ => null
+      });
+    }
+
+    private static TaskDecorator<object> Task(params (string Name, object Role)[] fields) =>
+      new TaskDecorator<object>(Object("System.Threading.Tasks.Task", fields), null);
+
+    private static IPrimitiveValueRole Primitive(object value) =>
+      Calls.Of<IPrimitiveValueRole>((name, _) => name == "GetPrimitive" ? value : null);
+
+    [Fact]
+    public void AValueTaskGivesTheStateOfTheTaskItWraps()
+    {
+      var task = Task(("m_stateFlags", Primitive((int) TaskStateFlags.RanToCompletion)));
+      var valueTask = new TaskDecorator<object>(Object("System.Threading.Tasks.ValueTask`1", ("_obj", task)), null);
+
+      Assert.Equal(TaskStateFlags.RanToCompletion, valueTask.GetState());
+    }
+  }
+}

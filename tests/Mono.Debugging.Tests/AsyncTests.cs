@@ -76,5 +76,15 @@ namespace Mono.Debugging.Tests
 
       Assert.Equal(TaskStateFlags.RanToCompletion, valueTask.GetState());
     }
+
+    [Fact]
+    public void AnAsyncVoidBuilderGivesTheTaskOfItsInnerNonGenericBuilder()
+    {
+      var task = Task();
+      var inner = new AsyncTaskMethodBuilderDecorator<object>(Object("System.Runtime.CompilerServices.AsyncTaskMethodBuilder", ("m_task", task)));
+      var builder = new AsyncVoidMethodBuilderDecorator<object>(Object("System.Runtime.CompilerServices.AsyncVoidMethodBuilder", ("_builder", inner)));
+
+      Assert.Same(task, builder.GetTask());
+    }
   }
 }

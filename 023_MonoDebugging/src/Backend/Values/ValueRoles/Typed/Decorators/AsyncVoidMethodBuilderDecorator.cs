@@ -13,8 +13,8 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators
     }
 
     /// <summary>
-    /// The task comes only from the inner _builder, read as an AsyncTaskMethodBuilder`1; null when
-    /// that field is missing.
+    /// The task comes only from the inner _builder, read as a non-generic AsyncTaskMethodBuilder;
+    /// null when that field is missing.
     /// </summary>
     public TaskDecorator<TValue> GetTask()
     {
@@ -22,10 +22,10 @@ namespace Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators
     }
 
     [CanBeNull]
-    private AsyncTaskMethodBuilder1Decorator<TValue> GetInnerBuilder()
+    private AsyncTaskMethodBuilderDecorator<TValue> GetInnerBuilder()
     {
       var field = this.GetInstanceFieldReference("_builder", false);
-      return field?.AsAsyncTaskMethodBuilder1Safe(CreationOptions);
+      return field?.AsAsyncTaskMethodBuilderSafe(CreationOptions);
     }
 
     [DebuggerSessionComponent]

@@ -86,5 +86,46 @@ namespace Mono.Debugging.Tests
 
       Assert.Same(task, builder.GetTask());
     }
+
+    private class EventWait : ManualResetEventSlimWaitProcessor<object, object, object>
+    {
+      public EventWait(IDebuggerSession session) : base(session)
+      {
+      }
+
+      protected override bool IsManualResetEventSlimWait(IStackFrame<object> stackFrame) => true;
+    }
+
+    private class FramesProcessors : StackFramesProcessorManager<object, object, object>
+    {
+      public FramesProcessors(params IStackFramesProcessor<object, object, object>[] processors) : base(processors)
+      {
+      }
+    }
+
+    [Fact]
+    public void AThreadBlockedInAnEventWaitWaitsForTheTasksThatWaitOnTheEvent()
+    {
+      var thread = Calls.Of<IThread<object>>((name, _) => name == "get_Id" ? 1L : null);
+      var callStack = Calls.Of<ICallStack>((name, _) => name == "get_Thread" ? thread : null);
+      var mres = new ManualResetEventSlimDecorator<object>(Object("System.Threading.ManualResetEventSlim"));
+      var frame = Calls.Of<IStackFrame<object>>((name, _) => name switch
+      {
+        "get_Index" => 0,
+        "get_CallStack" => callStack,
+        "GetThis" => Calls.Of<IValue<object>>((member, _) => member == "get_ValueReference" ? Ref(mres) : null),
+        _ => null
+      });
+      var stacks = new[] { new CallStack(1, new IStackFrame[] { frame }) };
+      var task = Task(("m_stateFlags", Primitive(0)));
+      var graph = new AsyncGraphBuilder<object, object>(Array.Empty<TaskDecorator<object>>(), stacks);
+      graph.SynchronousWait(mres, task);
+
+      new FramesProcessors(new EventWait(Calls.Of<IDebuggerSession>((_, _) => null)))
+        .Fill(graph, stacks, Array.Empty<TaskDecorator<object>>(), null, CancellationToken.None);
+
+      var waiting = graph.GetNodes().OfType<ThreadNode<object>>().Single();
+      Assert.Same(task, ((TaskNode<object>) waiting.WaitsSynchronously().Single()).Task);
+    }
   }
 }

@@ -5,6 +5,7 @@ using Mono.Debugging.Backend.Values.ValueRoles.Typed.Decorators;
 using Mono.Debugging.Backend.Values.ValueReferences;
 using Mono.Debugging.Backend.Values;
 using Mono.Debugging.Client;
+using Mono.Debugging.Client.CallStacks;
 using JetBrains.Util;
 
 namespace Mono.Debugging.Async.Graph.Fillers.Frames.Processors
@@ -25,13 +26,13 @@ namespace Mono.Debugging.Async.Graph.Fillers.Frames.Processors
 
     public bool IsApplicable(IStackFrame<TFrame> stackFrame, AsyncGraphBuilder<TValue, TThread> graphBuilder)
     {
-      // Frames without a graph node are skipped, which lets ProcessAfter ask for the node with the
-      // throwing lookup.
-      return graphBuilder.GetNodeForFrame(stackFrame) != null && IsManualResetEventSlimWait(stackFrame);
+      return IsManualResetEventSlimWait(stackFrame);
     }
 
     public void ProcessBefore(IStackFrame<TFrame> stackFrame, AsyncGraphBuilder<TValue, TThread> graphBuilder)
     {
+      // Gives the thread a node first so ProcessAfter finds one for this frame.
+      graphBuilder.AssignThreadIfNoCurrent(stackFrame.GetThread());
     }
 
     /// <summary>

@@ -127,5 +127,38 @@ namespace Mono.Debugging.Tests
       var waiting = graph.GetNodes().OfType<ThreadNode<object>>().Single();
       Assert.Same(task, ((TaskNode<object>) waiting.WaitsSynchronously().Single()).Task);
     }
+
+    private class MoveNextFrames : AsyncFramesProviderBase<object, object>
+    {
+      public MoveNextFrames() : base(JetBrains.Util.Logging.Logger.GetLogger<MoveNextFrames>())
+      {
+        Session = Calls.Of<IDebuggerSessionInternal>((_, _) => null);
+        FrameServices = Calls.Of<IStackFrameServicesFacade<object>>((name, _) => name == "get_Session" ? Session : null);
+      }
+
+      protected override bool IsFrameMoveNextMethod(IStackFrame<object> frame) => true;
+    }
+
+    /// <summary>A MoveNext frame whose state machine's task is awaited by one more state machine.</summary>
+    private static IStackFrame<object> MoveNextFrame()
+    {
+      AsyncStateMachineDecorator<object> StateMachine(object continuation) =>
+        new AsyncStateMachineDecorator<object>(Object("Program+<Run>d__0", ("<>t__builder",
+          new AsyncTaskMethodBuilder1Decorator<object>(Object("System.Runtime.CompilerServices.AsyncTaskMethodBuilder`1",
+            ("m_task", Task(("m_continuationObject", continuation))))))));
+
+      var awaiting = StateMachine(null);
+      var box = new AsyncStateMachineBoxDecorator<object>(Object("System.Runtime.CompilerServices.AsyncTaskMethodBuilder`1+AsyncStateMachineBox`1", ("StateMachine", awaiting)), null);
+      var adapter = Calls.Of<IFramePhysicalAdapter<object>>((name, _) => name == "GetThis" ? Ref(StateMachine(box)) : null);
+      return Calls.Of<IStackFrame<object>>((name, _) => name == "get_PhysicalAdapter" ? adapter : null);
+    }
+
+    [Fact]
+    public void AsyncFramesOfDifferentMoveNextFramesHaveTheirOwnIndices()
+    {
+      var frames = new MoveNextFrames().GetAsyncFrames(new[] { MoveNextFrame(), MoveNextFrame() }, Array.Empty<IStackFrame<object>>(), CancellationToken.None);
+
+      Assert.Equal(new[] { 2, 3 }, frames.Select(frame => frame.Index));
+    }
   }
 }

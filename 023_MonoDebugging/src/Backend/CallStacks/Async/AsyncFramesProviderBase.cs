@@ -45,12 +45,12 @@ namespace Mono.Debugging.Backend.CallStacks.Async
          // Async frames are numbered after the physical ones, so with 5 physical frames the first
          // async frame gets index 5.
          if (physicalFrames.IsEmpty()) yield break;
+         // One counter for the whole stack, so async frames from different MoveNext frames never
+         // share an index.
+         int asyncIndex = 0;
          foreach (var frame in physicalFrames)
          {
             cancellationToken.ThrowIfCancellationRequested();
-            // The counter restarts for every physical frame, so async frames from different
-            // MoveNext frames can share an index.
-            int asyncIndex = 0;
             foreach(var asyncStateMachine  in CalculateStateMachines (frame))
             {
                cancellationToken.ThrowIfCancellationRequested();

@@ -51,9 +51,8 @@ namespace Mono.Debugging.Backend.Values.ValueReferences
     public IMetadataEntityLite? Entity => (OriginReference as IMetadataEntityValueReference)?.Entity;
 
     /// <summary>
-    /// The parent is the frame's parent rather than the wrapped reference, so this node hangs off
-    /// the frame's parent in the hierarchy.
+    /// The wrapped reference's parent, so this node hangs off the object that owns the member.
     /// </summary>
-    public IDebuggerHierarchyObject Parent => OriginatingFrame.Parent;
+    public IDebuggerHierarchyObject Parent => OriginReference.Parent;
   }
 }

@@ -12,6 +12,7 @@ using JetBrains.Metadata.Reader.API;
 using JetBrains.Util;
 using Mono.Debugging.MetadataLite.API;
 using Mono.Debugging.MetadataLite.JetMetadataLite;
+using Mono.Debugging.MetadataLite.API.Selectors;
 
 namespace Mono.Debugging.Tests
 {
@@ -89,6 +90,15 @@ namespace Mono.Debugging.Tests
       Assert.True(lite.IsConstructedGenericType);
       Assert.Equal("Dictionary", lite.ShortName);
       Assert.Throws<FormatException>(() => "List`1[[A]".ParseTypeName());
+    }
+
+    [Fact]
+    public void ByNameSelectorsWithOneNameAreOneKeyForTheDefaultComparer()
+    {
+      var selectors = new HashSet<MethodSelector> { MethodSelectors.ByName("Load") };
+
+      Assert.Contains(MethodSelectors.ByName("Load"), selectors);
+      Assert.False(selectors.Add(MethodSelectors.ByName("Load")));
     }
   }
 }

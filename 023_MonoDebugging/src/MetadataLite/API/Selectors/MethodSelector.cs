@@ -18,7 +18,7 @@ namespace Mono.Debugging.MetadataLite.API.Selectors
 
     public static implicit operator Func<IMetadataMethodLite, bool>(MethodSelector selector) => selector.Filter;
 
-    public bool Equals(MethodSelector other)
+    public virtual bool Equals(MethodSelector other)
     {
       if (other is null)
         return false;

@@ -88,6 +88,8 @@ namespace Mono.Debugging.MetadataLite.API.Selectors
         return Equals((ByNameMethodSelector)obj);
       }
 
+      public override bool Equals(MethodSelector other) => Equals((object)other);
+
       public override int GetHashCode() => myName?.GetHashCode() ?? 0;
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using DPA.Core.Model;
 using JetBrains.AvaloniaExternal.Backend;
 using JetBrains.DPA.Ide.Core.FrontendControllerScope;
@@ -79,6 +80,9 @@ namespace JetBrains.DPA.Protocol.Backend.Tests
         var issues = DpaBackendJob.LoadIssues(definition.Lifetime, backend.ProtocolSolution, DpaBackendJob.OpenProcessingScope(definition.Lifetime, backend));
         if (feed) DpaBackendJob.FeedStreamingFile(definition.Lifetime, DpaBackendJob.ProcessStarting(definition.Lifetime, frontend, ourProgram));
         Assert.True(DpaBackendJob.WaitUntil(() => issues.Count == 3, TimeSpan.FromSeconds(30)));
+        // The issues reach the IDE while the session still runs; the backend archives them when the session ends, which
+        // the IDE side doesn't see, so the IDE stays a moment before it goes, as a user does.
+        if (feed) Thread.Sleep(TimeSpan.FromSeconds(2));
         return issues.Keys.Select(id => id.ToString()).OrderBy(id => id).ToArray();
       }
       Assert.Equal(Run(true), Run(false));

@@ -302,10 +302,17 @@ namespace Host.Jobs
     {
       for (var i = 0; i < 100; i++)
       {
-        if (get() is { } value) return value;
+        if (TryGet(get) is { } value) return value;
         System.Threading.Thread.Sleep(50);
       }
       return get();
+    }
+
+    // The frontend's maps and lists change on the wire's thread; a read that meets a change is tried again.
+    private static T TryGet<T>(Func<T> get) where T : class
+    {
+      try { return get(); }
+      catch (InvalidOperationException) { return null; }
     }
 
     /// <summary>

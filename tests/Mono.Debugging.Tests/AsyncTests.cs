@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Mono.Debugging.Async;
 using Mono.Debugging.Async.Graph;
@@ -18,45 +17,31 @@ using Mono.Debugging.Client;
 using Mono.Debugging.Client.CallStacks;
 using Mono.Debugging.Backend.Threads;
 using Mono.Debugging.MetadataLite.API;
+using static Mono.Debugging.Tests.ILCodeInterpreterTests;
 
 namespace Mono.Debugging.Tests
 {
   /// <summary>Async state machines, builders, tasks and waits read from values of the debuggee, played by fakes.</summary>
   public class AsyncTests
   {
-    /// <summary>Answers a member by its name and arguments; any other gives null.</summary>
-    public class Calls : DispatchProxy
-    {
-      private Func<string, object[], object> myAnswer;
-
-      protected override object Invoke(MethodInfo targetMethod, object[] args) => myAnswer(targetMethod.Name, args);
-
-      public static T Of<T>(Func<string, object[], object> answer)
-      {
-        var proxy = Create<T, Calls>();
-        ((Calls) (object) proxy).myAnswer = answer;
-        return proxy;
-      }
-    }
-
     private static long ourLastId;
 
     /// <summary>A reference whose value has the given role.</summary>
     private static IFieldValueReference<object> Ref(object role) =>
-      Calls.Of<IFieldValueReference<object>>((name, _) => name == "GetPrimaryRole" ? role : null);
+      Answers.Create<IFieldValueReference<object>>(name => name == "GetPrimaryRole" ? role : null);
 
     /// <summary>An object of the given type whose instance fields hold values of the given roles.</summary>
     private static IObjectValueRole<object> Object(string typeName, params (string Name, object Role)[] fields)
     {
       var id = ++ourLastId;
       IMetadataTypeLite type = null;
-      type = Calls.Of<IMetadataTypeLite>((name, _) => name == "get_FullName" ? typeName : name == "GetGenericTypeDefinition" ? type : null);
-      return Calls.Of<IObjectValueRole<object>>((name, args) => name switch
+      type = Answers.Create<IMetadataTypeLite>(name => name == "get_FullName" ? typeName : name == "GetGenericTypeDefinition" ? type : null);
+      return Answers.Create<IObjectValueRole<object>>((name, args) => name switch
       {
         "get_UniqueId" => id,
         "get_Type" => type,
         "GetInstanceFieldReferences" => fields
-          .Where(field => ((Func<IMetadataFieldLite, bool>) args[0])(Calls.Of<IMetadataFieldLite>((member, _) => member == "get_Name" ? field.Name : null)))
+          .Where(field => ((Func<IMetadataFieldLite, bool>) args[0])(Answers.Create<IMetadataFieldLite>(member => member == "get_Name" ? field.Name : null)))
           .Select(field => Ref(field.Role)).ToArray(),
         _ => null
       });
@@ -66,7 +51,7 @@ namespace Mono.Debugging.Tests
       new TaskDecorator<object>(Object("System.Threading.Tasks.Task", fields), null);
 
     private static IPrimitiveValueRole Primitive(object value) =>
-      Calls.Of<IPrimitiveValueRole>((name, _) => name == "GetPrimitive" ? value : null);
+      Answers.Create<IPrimitiveValueRole>(name => name == "GetPrimitive" ? value : null);
 
     [Fact]
     public void AValueTaskGivesTheStateOfTheTaskItWraps()
@@ -106,14 +91,14 @@ namespace Mono.Debugging.Tests
     [Fact]
     public void AThreadBlockedInAnEventWaitWaitsForTheTasksThatWaitOnTheEvent()
     {
-      var thread = Calls.Of<IThread<object>>((name, _) => name == "get_Id" ? 1L : null);
-      var callStack = Calls.Of<ICallStack>((name, _) => name == "get_Thread" ? thread : null);
+      var thread = Answers.Create<IThread<object>>(name => name == "get_Id" ? 1L : null);
+      var callStack = Answers.Create<ICallStack>(name => name == "get_Thread" ? thread : null);
       var mres = new ManualResetEventSlimDecorator<object>(Object("System.Threading.ManualResetEventSlim"));
-      var frame = Calls.Of<IStackFrame<object>>((name, _) => name switch
+      var frame = Answers.Create<IStackFrame<object>>(name => name switch
       {
         "get_Index" => 0,
         "get_CallStack" => callStack,
-        "GetThis" => Calls.Of<IValue<object>>((member, _) => member == "get_ValueReference" ? Ref(mres) : null),
+        "GetThis" => Answers.Create<IValue<object>>(member => member == "get_ValueReference" ? Ref(mres) : null),
         _ => null
       });
       var stacks = new[] { new CallStack(1, new IStackFrame[] { frame }) };
@@ -121,7 +106,7 @@ namespace Mono.Debugging.Tests
       var graph = new AsyncGraphBuilder<object, object>(Array.Empty<TaskDecorator<object>>(), stacks);
       graph.SynchronousWait(mres, task);
 
-      new FramesProcessors(new EventWait(Calls.Of<IDebuggerSession>((_, _) => null)))
+      new FramesProcessors(new EventWait(Answers.Create<IDebuggerSession>(_ => null)))
         .Fill(graph, stacks, Array.Empty<TaskDecorator<object>>(), null, CancellationToken.None);
 
       var waiting = graph.GetNodes().OfType<ThreadNode<object>>().Single();
@@ -132,8 +117,8 @@ namespace Mono.Debugging.Tests
     {
       public MoveNextFrames() : base(JetBrains.Util.Logging.Logger.GetLogger<MoveNextFrames>())
       {
-        Session = Calls.Of<IDebuggerSessionInternal>((_, _) => null);
-        FrameServices = Calls.Of<IStackFrameServicesFacade<object>>((name, _) => name == "get_Session" ? Session : null);
+        Session = Answers.Create<IDebuggerSessionInternal>(_ => null);
+        FrameServices = Answers.Create<IStackFrameServicesFacade<object>>(name => name == "get_Session" ? Session : null);
       }
 
       protected override bool IsFrameMoveNextMethod(IStackFrame<object> frame) => true;
@@ -149,8 +134,8 @@ namespace Mono.Debugging.Tests
 
       var awaiting = StateMachine(null);
       var box = new AsyncStateMachineBoxDecorator<object>(Object("System.Runtime.CompilerServices.AsyncTaskMethodBuilder`1+AsyncStateMachineBox`1", ("StateMachine", awaiting)), null);
-      var adapter = Calls.Of<IFramePhysicalAdapter<object>>((name, _) => name == "GetThis" ? Ref(StateMachine(box)) : null);
-      return Calls.Of<IStackFrame<object>>((name, _) => name == "get_PhysicalAdapter" ? adapter : null);
+      var adapter = Answers.Create<IFramePhysicalAdapter<object>>(name => name == "GetThis" ? Ref(StateMachine(box)) : null);
+      return Answers.Create<IStackFrame<object>>(name => name == "get_PhysicalAdapter" ? adapter : null);
     }
 
     [Fact]

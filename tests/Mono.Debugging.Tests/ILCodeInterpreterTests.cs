@@ -52,15 +52,17 @@ namespace Mono.Debugging.Tests
       public IMethodBodyExceptionHandler[] ExceptionHandlers => Array.Empty<IMethodBodyExceptionHandler>();
     }
 
-    /// <summary>Answers the members a test names; any other gives null.</summary>
+    /// <summary>Answers the members a test names, by name or by name and arguments; any other gives null.</summary>
     public class Answers : DispatchProxy
     {
-      public Func<string, object> Answer;
+      public Func<string, object[], object> Answer;
 
       protected override object Invoke(MethodInfo targetMethod, object[] args) =>
-        Answer(targetMethod.Name);
+        Answer(targetMethod.Name, args);
 
-      public static T Create<T>(Func<string, object> answer)
+      public static T Create<T>(Func<string, object> answer) => Create<T>((name, _) => answer(name));
+
+      public static T Create<T>(Func<string, object[], object> answer)
       {
         var proxy = DispatchProxy.Create<T, Answers>();
         ((Answers) (object) proxy).Answer = answer;
